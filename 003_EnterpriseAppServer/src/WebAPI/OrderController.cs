@@ -1,0 +1,225 @@
+using System.Web.Http;
+using ObsaLin.Applications;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
+using System.Collections.Generic;
+using System;
+using System.Linq;
+using System.Net.Http;
+using ObsaLin.Common;
+using Grassland.Foundation;
+using ObsaLin.Applications.Retail;
+
+namespace Enterprise.AppServer.WebAPI
+{
+    [RoutePrefix("api/POS")]
+    public class POSController : ApiController
+    {
+        [Dependency]
+        public IEventAggregator EventAggregator { get; set; }
+
+        [Dependency]
+        public IRuntimeStorage RuntimeStorage { get; set; }
+
+
+        [Dependency]
+        public IConfigurationManager ConfigurationManager { get; set; }
+
+        [Route("Order")]
+        public object PostOrder(OrderModel model)
+        {
+
+            EventAggregator.GetEvent<POSSubmissionEvent>().Publish(new Tuple<List<CartListItem>, int>(model.Carts, model.OrderPointId));
+
+
+
+            return Ok();
+        }
+
+        [Route("Change")]
+        public object PostChange(OrderChangeModel model)
+        {
+            var orderPointsLayout = RuntimeStorage.GetConfiguration<IOrderPointLayout>("OrderLayout");
+
+            if (orderPointsLayout != null)
+            {
+                var orderPointS = orderPointsLayout.RetrieveOrderPoint(model.OrderPointId);
+
+
+                if (orderPointS != null)
+                {
+                    if (model.Delete != Guid.Empty)
+                    {
+
+
+                        var deleting = orderPointS.ItemsOrdered.FirstOrDefault(x => x.Guid == model.Delete);
+                        if (deleting != null)
+                        {
+                            orderPointS.ItemsOrdered.Remove(deleting);
+
+                        }
+                    }
+                    else
+                    {
+                        model.Carts.ToList().ForEach(x =>
+                        {
+                            x.Price = x.UnitPrice * x.Quantity;
+                        });
+                        var oldOrder = orderPointS.ItemsOrdered.ToList();
+                        var newOrder = model.Carts.ToList();
+                        if (newOrder.Count == 0)
+                        {
+                            orderPointS.ItemsOrdered = new System.Collections.ObjectModel.ObservableCollection<CartListItem>();
+                        }
+                        else
+                        {
+                            var orderItems = model.Carts.Select(y => y.Guid).ToList();
+                            var newItems = oldOrder.Where(x => !orderItems.Contains(x.Guid)).ToList();
+                            orderPointS.ItemsOrdered = new System.Collections.ObjectModel.ObservableCollection<CartListItem>(model.Carts);
+                            newItems.ForEach(x =>
+                            {
+                                orderPointS.ItemsOrdered.Add(x);
+                            });
+                        }
+
+                    }
+                    orderPointsLayout.Refresh(orderPointS);
+
+                }
+            }
+
+
+
+
+
+            return Ok();
+        }
+
+        [Route("Confirm")]
+        public object PostConfirm(OrderModel model)
+        {
+            EventAggregator.GetEvent<POSConfirmEvent>().Publish(new Tuple<List<CartListItem>, int>(model.Carts, model.OrderPointId));
+
+            return Ok();
+        }
+
+        public object GetOrders(int orderPointId)
+        {
+            var orderPointsLayout = RuntimeStorage.GetConfiguration<IOrderPointLayout>("OrderLayout");
+
+            if(orderPointsLayout != null)
+            {
+                var orderPoints = orderPointsLayout.RetrieveOrderPoint(orderPointId);
+
+                if(orderPoints != null)
+                {
+                    orderPoints.ItemsOrdered.ToList().ForEach(x =>
+                    {
+                        x.IsSelected = false;
+                        if(x.Guid == Guid.Empty)
+                        {
+                            x.Guid = Guid.NewGuid();
+                        }
+                    });
+
+                    orderPoints.LastUpdated = DateTime.Now;
+                    var model = new OrderPointModel
+                    {
+                        LastUpdate = orderPoints.LastUpdated,
+                        OrderPointId = orderPointId,
+                        OrderPointName = orderPoints.OrderPointName,
+                        Carts = orderPoints.ItemsOrdered.ToList()
+                };
+
+
+                return model;
+                }
+            }
+
+            return BadRequest();
+
+
+        }
+
+        [Route("Configuration")]
+        public object GetConfiguration()
+        {
+            return new { TakeAwayPrice = ConfigurationManager.Set<CRMConfiguration>().Get(x=>x.Retail.TakeAwayPrice) };
+
+        }
+
+        [Route("Layout")]
+        public object GetLayout()
+        {
+            var orderLayout = RuntimeStorage.GetConfiguration<IOrderPointLayout>("OrderLayout");
+
+            return orderLayout.CurrentOrderPoints;
+        }
+
+        [Route("Waiter")]
+        public object GetWaiter()
+        {
+            var param = Request.GetQueryStrings()["payload"];
+
+            var orderLayout = RuntimeStorage.GetConfiguration<IOrderPointLayout>("OrderLayout");
+            if(orderLayout != null)
+            {
+                var orderPoint = orderLayout.CurrentOrderPoints.FirstOrDefault(x => x.Payload == param);
+                if(orderPoint != null)
+                {
+                    if (orderPoint.Called == null)
+                    {
+                        orderPoint.Called = DateTime.Now;
+                    }
+                    orderPoint.Called = orderPoint.Called;
+                    return Ok();
+                }
+            }
+
+            return BadRequest();
+        }
+
+        public object GetHasOrderPoint()
+        {
+            return new { EnableOrderPoint = ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Retail.EnableOrderPoint) };
+        }
+    }
+    public static class HttpRequestMessageExtensions
+    {
+        public static Dictionary<string, string> GetQueryStrings(this System.Net.Http.HttpRequestMessage request)
+        {
+            return request.GetQueryNameValuePairs()
+                          .ToDictionary(kv => kv.Key, kv => kv.Value, StringComparer.OrdinalIgnoreCase);
+        }
+    }
+
+
+    public class OrderModel
+    {
+        public int OrderPointId { get; set; }
+
+        public List<CartListItem> Carts { get; set; }
+    }
+    public class OrderChangeModel
+    {
+        public DateTime LastUpdate { get; set; }
+        public int OrderPointId { get; set; }
+        public string Change { get; set; }
+        public Guid Delete { get; set; }
+
+        public List<CartListItem> Carts { get; set; }
+
+    }
+
+    public class OrderPointModel
+    {
+        public DateTime LastUpdate { get; set; }
+        public int OrderPointId { get; set; }
+        public string OrderPointName { get; set; }
+
+        public List<CartListItem> Carts { get; set; }
+
+
+
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.ServiceModel;
+using Grassland.Foundation;
+using Grassland.Infrastructure.Event;
+using Microsoft.Practices.Prism.Events;
+
+namespace Grassland.Client
+{
+    /// <summary>
+    /// A base class for the implementation of IGrasslandServiceXXX, upside is the WCF client, downside is <c>GrasslandSecurityGuard</c> and <c>LocalSettingsManager</c>.
+    /// This class is designed to add some flexibility to the Grassland framework for adding some additional parameters to add new methods and still reuse the channel code.
+    /// You can override the endpoint name in the inherit classes to determinate which host to link.
+    /// You can also provide some additional methods in inherit classes to provide the flexibility mentioned above.
+    /// </summary>
+    /// <typeparam name="T">The WCF contract type in the host.</typeparam>
+    public abstract class GrasslandClientBase<T>
+    {
+        protected abstract string endPoint { get; }
+        public IGrasslandSecurityGuard SecurityGuard { get; set; }
+        public ILocalSettingsManager LocalSettingsManager { get; set; }
+        public ChannelFactory<T> ChannelFactory;
+        public GrasslandClientBase(IGrasslandSecurityGuard securityGuard, ILocalSettingsManager localSettingsManager, IEventAggregator eventService)
+        {
+            SecurityGuard = securityGuard;
+            LocalSettingsManager = localSettingsManager;
+
+            eventService.GetEvent<UserChangeEvent>().Subscribe(UserChanged);
+            UserChanged(null);
+        }
+
+        private void UserChanged(string user)
+        {
+            ChannelFactory = new ChannelFactory<T>(endPoint);
+            if (!string.IsNullOrEmpty(LocalSettingsManager.ServerAddress))
+            {
+                var uri = ChannelFactory.Endpoint.Address.Uri;
+                var endpoint = new EndpointAddress(new Uri(@"net.tcp://" + LocalSettingsManager.ServerAddress + uri.LocalPath), ChannelFactory.Endpoint.Address.Identity);
+                ChannelFactory.Endpoint.Address = endpoint;
+            }
+            ChannelFactory.Credentials.UserName.UserName = SecurityGuard.CurrentUser;
+            ChannelFactory.Credentials.UserName.Password = SecurityGuard.Password;
+        }
+    }
+}

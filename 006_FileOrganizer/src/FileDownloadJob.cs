@@ -1,0 +1,12 @@
+using FileOrganizer.Domains;
+using Grassland;
+
+namespace FileOrganizer
+{
+    /// <summary>
+    /// Empty class with no members yet.
+    /// </summary>
+    public class FileDownloadJob
+    {
+    }
+}

@@ -1,0 +1,110 @@
+using FileOrganizer.Domains;
+using Grassland.Domain;
+using Grassland.Foundation;
+using Microsoft.Practices.Unity;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Security.Principal;
+
+namespace FileOrganizer
+{
+	public class GatewayAccessManager
+	{
+
+		[Dependency]
+		public IServiceBase<FileOrganizerConfiguration> Gateways
+		{
+			get;
+			set;
+		}
+
+		[Dependency]
+		public IConfigurationManager ConfigurationManager
+		{
+			get;
+			set;
+		}
+
+		[Dependency]
+		public IServiceBase<FileOrganizerConfiguration> FOCs
+		{
+			get;
+			set;
+		}
+
+		public GatewayAccessManager()
+		{
+		}
+
+		public bool Auth(int gatewayId, IPrincipal user)
+		{
+			FileOrganizerConfiguration item = Gateways.GetItemById(new int?(gatewayId), new string[0]);
+			bool flag;
+			if (item != null)
+			{
+				if (!item.Audit.Deleted)
+				{
+					if (item.WebAccess)
+					{
+						if (!item.EnableAccessCode || user != null && user.Identity.Name == item.AccessCode || user != null && user.Identity.Name == ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey, (Func<string, bool>)null))
+						{
+							flag = true;
+						}
+						else
+						{
+							flag = false;
+						}
+					}
+					else
+					{
+						flag = false;
+					}
+				}
+				else
+				{
+					flag = false;
+				}
+			}
+			else
+			{
+				flag = false;
+			}
+			return flag;
+		}
+
+		public List<FileOrganizerConfiguration> GetAvailableGateway(IPrincipal user)
+		{
+			Func<FileOrganizerConfiguration, bool> func = null;
+			List<FileOrganizerConfiguration> list = (
+				from x in this.FOCs.GetCollection(null, new string[0])
+				where x.WebAccess && !x.Audit.Deleted
+				orderby x.EnableAccessCode, x.PrivateAccess, x.Id
+				select x).ToList<FileOrganizerConfiguration>();
+			if (user != null)
+			{
+				if (this.ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey, (Func<string, bool>)null) != user.Identity.Name)
+				{
+					List<FileOrganizerConfiguration> fileOrganizerConfigurations = list;
+					if (func == null)
+					{
+						func = (FileOrganizerConfiguration x) => (!x.PrivateAccess ? true : x.AccessCode == user.Identity.Name);
+					}
+					list = (
+						from x in fileOrganizerConfigurations
+						where func(x)
+						select x).ToList<FileOrganizerConfiguration>();
+				}
+			}
+			else
+			{
+				list = (
+					from x in list
+					where !x.PrivateAccess
+					select x).ToList<FileOrganizerConfiguration>();
+			}
+			return list;
+		}
+	}
+}

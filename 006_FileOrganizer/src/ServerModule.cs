@@ -1,0 +1,84 @@
+using FileOrganizer.Domains;
+using FileOrganizer.Domains.DTO;
+using Grassland.Client;
+using Grassland.Declarative;
+using Grassland.Declarative.DialogService.Dialogs;
+using Grassland.Foundation;
+using Grassland.Host;
+using Grassland.Services;
+using Grassland.Services.Contracts;
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.Unity;
+using System.Windows;
+
+namespace FileOrganizer
+{
+    /// <summary>
+    /// Hosts the local security, standard and stream services, all sharing one child container and
+    /// one authentication manager.
+    /// </summary>
+    public class ServerModule : IModule
+    {
+        private UnityServiceHost host;
+        private UnityServiceHost host2;
+
+        private UnityServiceHost host4;
+
+        [Dependency]
+        public IUnityContainer Container { get; set; }
+
+        [Dependency]
+        public IRegionManager RegionManager { get; set; }
+        public void Initialize()
+        {
+            Container.RegisterType<IFileManager, FileManager>();
+
+            var childContainer = Container.CreateChildContainer();
+
+            var authenticationManager = new GrasslandServiceAuthenticationManager();
+            // The same instance is registered under both interfaces so every hosted service sees
+            // one authentication state.
+            childContainer.RegisterInstance<IGrasslandAuthenticationManager>(authenticationManager)
+                .RegisterInstance<IServiceAuthenticationManager>(authenticationManager)
+                .RegisterType<GrasslandAuditService>(new PerResolveLifetimeManager())
+                .RegisterType<IServiceResourceManager, ServiceResourceManager>(new ContainerControlledLifetimeManager());
+
+            try
+            {
+                host = new UnityServiceHost(typeof(SecurityCenter));
+                host.Container = childContainer;
+                host.Open();
+
+                host2 = new UnityServiceHost(typeof(GrasslandStandardService));
+                host2.Container = childContainer;
+                host2.Open();
+
+                host4 = new UnityServiceHost(typeof(GrasslandStreamService));
+                host4.Container = childContainer;
+                host4.Open();
+
+                // These registrations sit after the hosts open, so if any host fails to open they
+                // are skipped along with the rest.
+                Container.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>))
+                .RegisterType(typeof(ICollectionService<>), typeof(ServiceBase<>))
+                .RegisterType(typeof(IAsyncCollectionService<>), typeof(ServiceBase<>))
+                .RegisterType(typeof(IAsyncServiceBase<>), typeof(ServiceBase<>));
+
+                Container.RegisterType<IGrasslandStreamService, GrasslandStreamService>();
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Throws if Initialize failed before every host was created, since the fields would still
+        /// be null.
+        /// </summary>
+        public void Dispose()
+        {
+            host.Close();
+            host2.Close();
+            host4.Close();
+        }
+    }
+}

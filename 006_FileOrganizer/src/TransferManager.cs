@@ -1,0 +1,6 @@
+namespace FileOrganizer
+{
+    public class TransferManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FileOrganizer.Utility
+{
+	public class ImageProcessor
+	{
+		public ImageProcessor()
+		{
+		}
+	}
+}

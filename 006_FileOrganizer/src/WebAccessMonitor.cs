@@ -1,0 +1,106 @@
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Timers;
+
+namespace FileOrganizer
+{
+	public class WebAccessMonitor
+	{
+		[Dependency]
+		public IEventAggregator EventService
+		{
+			get;
+			set;
+		}
+
+		[Dependency]
+		public IUnityContainer Container
+		{
+			get;
+			set;
+		}
+
+		public List<WebRequestDashboard> WebRequests
+		{
+			get;
+			set;
+		}
+
+		public WebAccessMonitor()
+		{
+			this.WebRequests = new List<WebRequestDashboard>();
+			System.Timers.Timer vsTypesTimer = new System.Timers.Timer()
+			{
+				Interval = 60 * 1000
+			};
+			vsTypesTimer.Elapsed += new ElapsedEventHandler(this.timer_Elapsed);
+			vsTypesTimer.Start();
+			this.Process = true;
+		}
+
+		private void timer_Elapsed(object sender, ElapsedEventArgs e)
+		{
+			if (this.WebRequests.Any<WebRequestDashboard>((WebRequestDashboard x) => x.Added.AddMinutes(5) < DateTime.Now))
+			{
+				this.WebRequests.RemoveAll((WebRequestDashboard x) => x.Added.AddMinutes(5) < DateTime.Now);
+				this.EventService.GetEvent<WebRequestUpdateEvent>().Publish("");
+			}
+		}
+
+		public void NewRequest(HttpRequestMessage request)
+		{
+			string remoteIpAddress = string.Empty;
+			Microsoft.Owin.OwinContext owinContext = request.Properties["MS_OwinContext"] as Microsoft.Owin.OwinContext;
+			if (owinContext != null)
+			{
+				try
+				{
+					remoteIpAddress = owinContext.Request.RemoteIpAddress;
+				}
+				catch
+				{
+				}
+			}
+			if (!this.WebRequests.Any<WebRequestDashboard>((WebRequestDashboard x) => x.IPAddress == remoteIpAddress))
+			{
+				WebRequestDashboard webRequestDashboard = new WebRequestDashboard()
+				{
+					Name = "",
+					DeviceName = "",
+					IPAddress = remoteIpAddress,
+					Type = "Desktop"
+				};
+				this.WebRequests.Add(webRequestDashboard);
+				this.EventService.GetEvent<WebRequestUpdateEvent>().Publish("");
+				Task.Factory.StartNew(() => {
+					try
+					{
+						webRequestDashboard.DeviceName = System.Net.Dns.GetHostEntry(remoteIpAddress).HostName;
+					}
+					catch (Exception)
+					{
+						webRequestDashboard.Type = "Mobile";
+					}
+				}).ContinueWith((Task x) => {
+				});
+				return;
+			}
+			(
+				from x in this.WebRequests
+				where x.IPAddress == remoteIpAddress
+				select x).ToList<WebRequestDashboard>().ForEach((WebRequestDashboard x) => x.Added = DateTime.Now);
+		}
+
+		public bool Process
+		{
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,134 @@
+using System;
+using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using Microsoft.Practices.EnterpriseLibrary.Validation;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.Logging;
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.Prism.UnityExtensions;
+using Microsoft.Practices.ServiceLocation;
+using Microsoft.Practices.Unity;
+using Grassland.Applications;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+
+namespace Grassland
+{
+    public class GrasslandBootstrapper : UnityBootstrapper
+    {
+        protected override System.Windows.DependencyObject CreateShell()
+        {
+            MainWindow shell = ServiceLocator.Current.GetInstance<MainWindow>();
+            Container.RegisterInstance<System.Windows.Window>("MainWindow", shell);
+            Container.RegisterInstance<IMainWindowService>(shell);
+            return shell;
+        }
+
+        protected override void InitializeShell()
+        {
+            // Runs before the window is shown, so a failed check leaves no visible shell.
+            CheckProtectedConfigurationProvider();
+            System.Windows.Application.Current.MainWindow = Shell as System.Windows.Window;
+            System.Windows.Application.Current.MainWindow.Show();
+        }
+
+        protected override void ConfigureContainer()
+        {
+            string dataDirectory = AppDomain.CurrentDomain.GetData("DataDirectory") as string;
+            // A DataDirectory already set on the AppDomain wins; the local settings folder is used
+            // only when none was set.
+            if (dataDirectory == null)
+            {
+                ILocalSettingsManager localSettings = Container.Resolve<ILocalSettingsManager>();
+                // An empty folder setting skips creation but is still stored as DataDirectory.
+                if (!String.IsNullOrEmpty(localSettings.CurrentDataFolder) && !System.IO.Directory.Exists(localSettings.CurrentDataFolder))
+                {
+                    System.IO.Directory.CreateDirectory(localSettings.CurrentDataFolder);
+                }
+                AppDomain.CurrentDomain.SetData("DataDirectory", localSettings.CurrentDataFolder);
+            }
+
+            #region org logic
+
+            EventAggregator eventAggregator = new EventAggregator();
+            Container.RegisterInstance<IEventAggregator>(eventAggregator);
+
+            UnityServiceLocator locator = new UnityServiceLocator(Container);
+            // The service locator is set here rather than by the base class, so resolves through
+            // ServiceLocator work for the rest of this method.
+            ServiceLocator.SetLocatorProvider(() => locator);
+
+            Container.RegisterType<IGrasslandAuditService, Grassland.Services.GrasslandAuditService>();
+            Container.RegisterType<Grassland.Foundation.ILicenseManager, PortableLicenseManager>( new ContainerControlledLifetimeManager());
+            Container.RegisterType<Grassland.Foundation.IConfigurationManager, Grassland.Business.GrasslandConfigurationManager>(new ContainerControlledLifetimeManager());
+            // Validator and exception services come from the Enterprise Library container and are
+            // handed to Unity as fixed instances.
+            ValidatorFactory validateFactory = EnterpriseLibraryContainer.Current.GetInstance<ValidatorFactory>();
+            Container.RegisterInstance<ValidatorFactory>(validateFactory);
+            ExceptionManager exceptionManager = EnterpriseLibraryContainer.Current.GetInstance<ExceptionManager>();
+            Container.RegisterInstance<ExceptionManager>(exceptionManager);
+            // The document view manager subscribes to document events in its constructor, so it is
+            // resolved eagerly here to start listening at startup.
+            GrasslandDocumentViewManager documentviewManager = Container.Resolve<GrasslandDocumentViewManager>();
+            Container.RegisterInstance<IDocumentViewManager>(documentviewManager, new ContainerControlledLifetimeManager());
+
+            // The concrete type and the interface are both singletons but registered separately,
+            // so each may hold its own instance.
+            Container.RegisterType<Grassland.Applications.GrasslandEntityNavigationService>(new ContainerControlledLifetimeManager());
+            Container.RegisterType<Grassland.Foundation.IEntityNavigationService, Grassland.Applications.GrasslandEntityNavigationService>(new ContainerControlledLifetimeManager());
+            Container.RegisterType<MainTabService>(new ContainerControlledLifetimeManager());
+            RuntimeStorage runtimeStorage = Container.Resolve<RuntimeStorage>();
+            Container.RegisterInstance<Grassland.Foundation.IRuntimeStorage>(runtimeStorage);
+
+            var interceptor = Container.Resolve<NavigationInterceptor>();
+            Container.RegisterInstance(typeof(NavigationInterceptor), interceptor, new ContainerControlledLifetimeManager());
+
+            ExtensionRegistry extensionRegistry = Container.Resolve<ExtensionRegistry>();
+            Container.RegisterInstance(typeof(ExtensionRegistry), extensionRegistry, new ContainerControlledLifetimeManager());
+
+            #endregion
+            // These registrations mirror the base container setup; the ones with true are
+            // singletons, and the journal and navigation types get a new instance per resolve.
+            Logger.Log("Adding Default Configuration", Category.Debug, Priority.Low);
+            Container.AddNewExtension<UnityBootstrapperExtension>();
+            Container.RegisterInstance<ILoggerFacade>(Logger);
+            Container.RegisterInstance<IModuleCatalog>(ModuleCatalog);
+            RegisterTypeIfMissing(typeof(IServiceLocator), typeof(UnityServiceLocatorAdapter), true);
+            RegisterTypeIfMissing(typeof(IModuleInitializer), typeof(ModuleInitializer), true);
+            RegisterTypeIfMissing(typeof(IModuleManager), typeof(ModuleManager), true);
+            RegisterTypeIfMissing(typeof(RegionAdapterMappings), typeof(RegionAdapterMappings), true);
+            RegisterTypeIfMissing(typeof(IRegionManager), typeof(Microsoft.Practices.Prism.Regions.RegionManager), true);
+            // IEventAggregator is already registered above, so this does not replace it.
+            RegisterTypeIfMissing(typeof(IEventAggregator), typeof(EventAggregator), true);
+            // The custom view registry and content loader stand in for the stock Prism ones.
+            RegisterTypeIfMissing(typeof(IRegionViewRegistry), typeof(GrasslandRegionViewRegistry), true);
+            RegisterTypeIfMissing(typeof(IRegionBehaviorFactory), typeof(Microsoft.Practices.Prism.Regions.RegionBehaviorFactory), true);
+            RegisterTypeIfMissing(typeof(IRegionNavigationJournalEntry), typeof(RegionNavigationJournalEntry), false);
+            RegisterTypeIfMissing(typeof(IRegionNavigationJournal), typeof(RegionNavigationJournal), false);
+            RegisterTypeIfMissing(typeof(IRegionNavigationService), typeof(RegionNavigationService), false);
+            RegisterTypeIfMissing(typeof(IRegionNavigationContentLoader), typeof(GrasslandRegionNavigationContentLoader), true);
+        }
+
+        protected override RegionAdapterMappings ConfigureRegionAdapterMappings()
+        {
+            RegionAdapterMappings mappings = base.ConfigureRegionAdapterMappings();
+            // Adapters are resolved through TryResolve, so a type Unity cannot build yields a null
+            // mapping.
+            mappings.RegisterMapping(typeof(Grassland.Infrastructure.MenuBar), UnityContainerHelper.TryResolve<Grassland.Infrastructure.MenuBarRegionAdapter>(Container));
+            mappings.RegisterMapping(typeof(System.Windows.Controls.Ribbon.Ribbon), UnityContainerHelper.TryResolve<Grassland.Infrastructure.Utility.RibbonRegionAdapter>(Container));
+            return mappings;
+        }
+
+
+        private static void CheckProtectedConfigurationProvider()
+        {
+            System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
+            var sect = (System.Configuration.ProtectedConfigurationSection)config.GetSection("configProtectedData");
+            // Only the first configured provider is checked, and it must match this type name
+            // exactly; any other value stops startup with an exception.
+            if (sect.Providers[0].Type != "Grassland.Security.GrasslandProtectedConfigurationProvider, Grassland.Security")
+                throw new ApplicationException("Configuration file is tampered.");
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System.Data;
+using System.ComponentModel;
+
+namespace Grassland.Business
+{
+    public class RecordMergeRow<T> : INotifyPropertyChanged
+    {
+        public System.Data.DataRow DataRow { get; set; }
+
+        RecordMergeRowStatus status;
+        public RecordMergeRowStatus Status
+        {
+            get { return status; }
+            set
+            {
+                // Raises a change notification on every assignment, even when the status is
+                // unchanged.
+                status = value;
+                this.OnPropertyChanged("Status");
+            }
+        }
+
+        /// <summary>
+        /// Raises no notification; set it before Status or Result so listeners reacting to those
+        /// see the new text.
+        /// </summary>
+        public string ErrorMessage { get; set; }
+
+        public string Message { get; set; }
+
+        RecordMergeResult result;
+        public RecordMergeResult Result
+        {
+            get { return result; }
+            set
+            {
+                result = value;
+                this.OnPropertyChanged("Result");
+            }
+        }
+
+        public T Item { get; set; }
+
+        // Event wiring
+        public event PropertyChangedEventHandler PropertyChanged;
+        public virtual void OnPropertyChanged(string propertyName)
+        {
+            // Does nothing when no listener is attached.
+            if (PropertyChanged != null)
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

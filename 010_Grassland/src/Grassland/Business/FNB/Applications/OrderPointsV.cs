@@ -1,0 +1,21 @@
+namespace Grassland.Business.FNB.Applications
+{
+    using System.Linq.Expressions;
+    using CRM.Applications;
+    using CRM.Common;
+    using CRM.Common.Models;
+    using CRM.Common.Views;
+    using Domains;
+    using Grassland.Applications;
+
+    /// <summary>
+    /// List view for order points; all behaviour comes from ListV.
+    /// </summary>
+    public class OrderPointsV : ListV
+    {
+        public OrderPointsV()
+            : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Grassland.Business.MY
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class MalaysiaTaxCodes
+    {
+      
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace ObsaLin.Common
+{
+    using Common;
+    using Domain;
+    using Foundation;
+    using Enterprise.Domain.DTO;
+    using System.ServiceModel;
+ 
+    /// <summary>
+    /// Remote contract for the receivables report.
+    /// </summary>
+    [ServiceContract]
+    public interface IAccountReceivableService
+    {
+        /// <summary>
+        /// Returns the due items of receivables; takes no filter.
+        /// </summary>
+        [OperationContract]
+        List<AccountDueReportItem> RetrieveReceivableDueReport();
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using System.ServiceModel;
+
+namespace ObsaLin.Common
+{
+    using Common;
+    using Domain;
+    using Foundation;
+    using Enterprise.Domain.DTO;
+
+    /// <summary>
+    /// Remote contract for the back order report.
+    /// </summary>
+    [ServiceContract]
+    public interface IBackOrderReportService
+    {
+        /// <summary>
+        /// Builds the back order report with no filter arguments.
+        /// </summary>
+        [OperationContract]
+        List<BackOrderReportItem> PrepareBackOrderReport();
+    }
+}

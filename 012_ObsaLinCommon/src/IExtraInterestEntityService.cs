@@ -1,0 +1,30 @@
+using System;
+
+namespace ObsaLin.Common
+{
+    using Common;
+    using Domain;
+    using Foundation;
+ 
+    using System.ServiceModel;
+    using Enterprise.Domain;
+ 
+    /// <summary>
+    /// Remote contract for reading interest records of any entity.
+    /// </summary>
+    [ServiceContract]
+    public interface IExtraInterestEntityService
+    {
+        /// <summary>
+        /// The entity is named by a string together with its id.
+        /// </summary>
+        [OperationContract]
+        InterestEntity GetInterestWithAttachments(string entity, Int32 entityId);
+
+        /// <summary>
+        /// Same lookup as above, loading the note instead of attachments.
+        /// </summary>
+        [OperationContract]
+        InterestEntity GetInterestWithNote(string entity, Int32 entityId);
+    }
+}

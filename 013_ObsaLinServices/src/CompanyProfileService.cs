@@ -1,0 +1,13 @@
+using System.Web;
+using Velvolor.Enterprise.Domain;
+
+namespace ObsaLin.Services
+{
+    /// <summary>
+    /// Adds no behaviour of its own and relies entirely on the shared base service.
+    /// </summary>
+    public class CompanyProfileService : ObsaLinService<CompanyProfile>
+    {
+
+    }
+}

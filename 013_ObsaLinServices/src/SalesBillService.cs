@@ -1,0 +1,140 @@
+using ObsaLin.Common;
+using Velvolor.Domain;
+using Velvolor.Enterprise.Common;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Enterprise.Domain.DTO;
+using Velvolor.Foundation;
+using Velvolor.Services;
+using Velvolor.Services.Extension;
+using Microsoft.Practices.Unity;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ObsaLin.Services
+{
+    public class SalesBillService : ServiceBase<SalesBill>
+    {
+        [Dependency]
+        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        [Dependency]
+        public IServiceBase<Product> Products { get; set; }
+        [Dependency]
+        public IConfigurationManager ConfigurationManager { get; set; }
+        [Dependency]
+        public IServiceBase<CompanyBranch> CompanyBranches { get; set; }
+        [Dependency]
+        public ReportSummaryProcessor SummaryProcessor { get; set; }
+        [Dependency]
+        public IServiceBase<Currency> Currencies { get; set; }
+        [Dependency]
+        public IServiceBase<ProductProcessDTO> ProductProcessDTOs { get; set; }
+        [Dependency]
+        public IServiceBase<TaxTable> TaxTables { get; set; }
+
+        protected override void SubmitCore(IVelvolorDataContext entities, SalesBill model)
+        {
+            base.SubmitCore(entities, model);
+
+            // The summary is computed after the base submit, so the totals are set on the model
+            // only after the base processing has run.
+            prepareSummary(model);
+
+            // Stock is deducted only when both Retail.ProcessInventory and Inventory.Enable are
+            // on; deductProduct checks the second flag.
+            if(ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x=>x.Retail.ProcessInventory))
+                deductProduct(model);
+        }
+
+        private void prepareSummary(SalesBill model)
+        {
+            // An existing summary is kept as is, so resubmitting a bill does not recompute its tax
+            // or totals.
+            if (model.Summary == null)
+            {
+                if (model.TaxTableUsedId != null)
+                {
+                    var taxTable = TaxTables.GetItem(model.TaxTableUsedId.Value.ToString());
+                    if (taxTable != null)
+                    {
+                        // A new tax charge processor is assigned to the shared SummaryProcessor
+                        // only when the bill names a tax table that is found; otherwise the
+                        // processor's current one is used.
+                        SummaryProcessor.TaxChargeProcessor = new VelvolorTaxChargeProcessor();
+                        SummaryProcessor.TaxChargeProcessor.SetSettings(taxTable.Settings);
+                    }
+                }
+                var summary = SummaryProcessor.GetSummary(model.Currency.ForeignCurrencyId, model.SalesBillLines.ToList<ITaxable>());
+                model.Summary = summary;
+                // The bill total is the Total of the last summary row flagged FinalAmount; a
+                // missing total becomes 0.
+                model.Currency.Total = summary.Last(x => x.FinalAmount).Total.GetValueOrDefault();
+                // A ForeignCurrencyId of 0 skips the conversion step.
+                if (model.Currency.ForeignCurrencyId != 0)
+                {
+                    var foreignCurrency = Currencies.GetItem(model.Currency.ForeignCurrencyId.ToString());
+                    CurrencyProcessor.ProcessCurrency(model.Currency.Total, model.Currency, foreignCurrency);
+                }
+            }
+        }
+
+        private void deductProduct(SalesBill salesBill)
+        {
+            if(ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x=>x.Inventory.Enable))
+            {
+                var productPackages = salesBill.SalesBillLines.Where(x =>
+                        {
+                            // Lines without a product or with zero or negative quantity are never
+                            // deducted, and only products carrying the Stock flag qualify.
+                            if (x.ProductId != null && x.Quantity > 0)
+                            {
+                                var product = Products.GetItemById(x.ProductId.Value);
+                                if (product.Type.HasFlag(ProductType.Stock))
+                                    return true;
+                            }
+                            return false;
+                        })
+                .Select(x => new
+                {
+                    ProductId = x.ProductId.Value,
+                    Quantity = (double)x.Quantity,
+                    UnitPrice = x.UnitPrice,
+                    Serials = x.Dynamic.GetProperty<List<string>>("Serials"),
+                    ContinuousQuantity = x.Dynamic.GetProperty<double>("ContinuousQuantity")
+                })
+                .ToList();
+                 
+                productPackages.ForEach(x =>
+                {
+                    int? storeId = null;
+                    // Without a branch, the stock unit is submitted with a null StoreId.
+                    if(salesBill.BranchId!=null)
+                    {
+                        var branch = CompanyBranches.GetItemById(salesBill.BranchId.Value);
+                        storeId = branch.StoreId;
+                    }
+                    var product = Products.GetItem(x.ProductId.ToString());
+                    var quantity = x.Quantity;
+                    // A nonzero ContinuousQuantity from the line's dynamic properties replaces the
+                    // line quantity.
+                    if (x.ContinuousQuantity != 0)
+                        quantity = x.ContinuousQuantity;
+
+                    ProductProcessDTOs.Submit(new ProductProcessDTO
+                    {
+                        Product = product,
+                        Type = ProductProcessType.Sale,
+                        StockUnit = new StockUnit
+                        {
+                            Quantity = quantity,
+                            StoreId = storeId,
+                            Serials = x.Serials,
+                            UnitValue = x.UnitPrice
+                        },
+                        DocLink = EntityLinkCreator.GenerateLink(salesBill)
+                    });
+                });
+            }
+        }
+    }
+}

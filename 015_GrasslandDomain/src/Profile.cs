@@ -1,0 +1,160 @@
+namespace Grassland.Domain
+{
+    [Declarative.AutoDataContract()]
+    [Declarative.AutoNotifyPropertyChanged()]
+    [Declarative.DataContextName(Name = "Data")]
+    [System.Runtime.Serialization.DataContract()]
+    public class Profile : System.ComponentModel.INotifyPropertyChanged, Declarative.INotifyPropertyChangedAmendment
+    {
+        private int M__id;
+        private System.DateTime M__lastUpdatedDate;
+        private string M__propertyNames;
+        private string M__propertyValuesString;
+        private byte[] M__propertyValuesBinary;
+        /// <summary>
+        /// The handler is stored in this internal field and not in a compiler-generated event, so
+        /// NotifyPropertyChanged below can invoke it directly.
+        /// </summary>
+        internal System.ComponentModel.PropertyChangedEventHandler M__propertyChanged;
+
+        /// <summary>
+        /// Occurs when a property value changes.
+        /// </summary>
+        event System.ComponentModel.PropertyChangedEventHandler System.ComponentModel.INotifyPropertyChanged.PropertyChanged
+        {
+            add
+            {
+                // Delegate combine and remove are not made atomic here, so subscriptions from
+                // several threads at once can lose a handler.
+                this.M__propertyChanged += value;
+            }
+
+            remove
+            {
+                this.M__propertyChanged -= value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the Id property value.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember()]
+        public int Id
+        {
+            get
+            {
+                return this.M__id;
+            }
+
+            set
+            {
+                // The old value is captured before the field is written so the notifier can
+                // compare the value before and after the assignment.
+                int oldValue = this.Id;
+                this.M__id = value;
+                Declarative.NotificationAmender<Profile>.OnPropertyChanged<int>(this, "Id", oldValue, value, this.Id);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the LastUpdatedDate property value.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember()]
+        public System.DateTime LastUpdatedDate
+        {
+            get
+            {
+                return this.M__lastUpdatedDate;
+            }
+
+            set
+            {
+                System.DateTime oldValue = this.LastUpdatedDate;
+                this.M__lastUpdatedDate = value;
+                Declarative.NotificationAmender<Profile>.OnPropertyChanged<System.DateTime>(this, "LastUpdatedDate", oldValue, value, this.LastUpdatedDate);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the PropertyNames property value.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember()]
+        public string PropertyNames
+        {
+            get
+            {
+                return this.M__propertyNames;
+            }
+
+            set
+            {
+                string oldValue = this.PropertyNames;
+                this.M__propertyNames = value;
+                Declarative.NotificationAmender<Profile>.OnPropertyChanged<string>(this, "PropertyNames", oldValue, value, this.PropertyNames);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the PropertyValuesString property value.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember()]
+        public string PropertyValuesString
+        {
+            get
+            {
+                return this.M__propertyValuesString;
+            }
+
+            set
+            {
+                string oldValue = this.PropertyValuesString;
+                this.M__propertyValuesString = value;
+                Declarative.NotificationAmender<Profile>.OnPropertyChanged<string>(this, "PropertyValuesString", oldValue, value, this.PropertyValuesString);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the PropertyValuesBinary property value.
+        /// </summary>
+        [System.Runtime.Serialization.DataMember()]
+        public byte[] PropertyValuesBinary
+        {
+            get
+            {
+                return this.M__propertyValuesBinary;
+            }
+
+            set
+            {
+                byte[] oldValue = this.PropertyValuesBinary;
+                this.M__propertyValuesBinary = value;
+                // The array is stored by reference, so changing its elements in place raises no
+                // notification; only assigning a new array does.
+                Declarative.NotificationAmender<Profile>.OnPropertyChanged<byte[]>(this, "PropertyValuesBinary", oldValue, value, this.PropertyValuesBinary);
+            }
+        }
+
+        /// <summary>
+        /// Raises model changed event
+        /// </summary>
+        /// <param name="arg0">Property name</param>
+        void Declarative.INotifyPropertyChangedAmendment.OnPropertyChanged(string arg0)
+        {
+            // Raising by name goes through the shared helper, which ends up in
+            // NotifyPropertyChanged below.
+            Declarative.NotifyHelper.RaiseEvent(this, arg0);
+        }
+
+        /// <summary>
+        /// Notifies that the value for the specified property has changed.
+        /// </summary>
+        /// <param name="arg0">Property argument</param>
+        void Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg0)
+        {
+            // With no subscribers the field is null, and the notification is dropped instead of
+            // throwing.
+            if ((this.M__propertyChanged != null))
+                this.M__propertyChanged(this, arg0);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Grassland.Applications;
+using Grassland.Dynamics.Controls;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Grassland.Enterprise.Applications
+{
+    public class BranchEditV : WorkV
+    {
+        public BranchEditV()
+        {
+            // Marks this view's auto fields with the EF generation type.
+            AutoField.SetFieldType(this, GenerationType.EF);
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using Velvolor.Domain;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Foundation;
+using Velvolor.Infrastructure.Navigation;
+using Microsoft.Practices.Prism.ViewModel;
+using Microsoft.Practices.Unity;
+
+namespace Velvolor.Enterprise.Applications
+{
+    /// <summary>
+    /// Holds the chosen parent category and a breadcrumb of its ancestors, shown as "Root &gt;
+    /// Child &gt; Leaf".
+    /// </summary>
+    public class ParentProductCategorySelectionVM : NotificationObject
+    {
+        [Dependency]
+        public VelvolorNavigationService NavigationService { get; set; }
+        private ProductCategory selectedProductCategory;
+        private string categoryTree;
+        [Dependency]
+        public IServiceBase<ProductCategory> ProductCategories { get; set; }
+
+        public ProductCategory SelectedProductCategory
+        {
+            get { return selectedProductCategory; }
+            set
+            {
+                selectedProductCategory = value;
+                this.RaisePropertyChanged(() => SelectedProductCategory);
+                // Setting null leaves CategoryTree showing the previous path.
+                if (selectedProductCategory != null)
+                {
+                    this.CategoryTree = this.selectedProductCategory.Name;
+                    ProductCategory currentCat = this.selectedProductCategory;
+                    // Walks up through ParentCategory_Id, loading one ancestor per step. The loop
+                    // ends only when it reaches a category that has no parent.
+                    while (currentCat.ParentCategory_Id.HasValue)
+                    {
+                        currentCat = this.ProductCategories.GetItemById(currentCat.ParentCategory_Id,null);
+                        // Each ancestor is prepended. Starting from "Leaf", the text becomes
+                        // "Child > Leaf" and then "Root > Child > Leaf".
+                        this.CategoryTree = currentCat.Name + " > " + this.CategoryTree;
+                    }
+                }
+            }
+        }
+
+        public string CategoryTree
+        {
+            get { return categoryTree; }
+            set
+            {
+                categoryTree = value;
+                this.RaisePropertyChanged(() => CategoryTree);
+            }
+        }
+
+
+    }
+}

@@ -1,0 +1,14 @@
+using System.Globalization;
+
+namespace Grassland.Enterprise.Common
+{
+    public class PurchaseInvoicePaymentProcessResult
+    {
+        public decimal? ForeignBalance { get; set; }
+
+        public decimal? LocalBalance { get; set; }
+        public NumberFormatInfo ForeignCurrencyFormat { get; set; }
+
+        public int ForeignCurrencyId { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using Velvolor.Declarative;
+using System.Globalization;
+
+namespace Velvolor.Enterprise.Common
+{
+    [VelvolorConfigurations]
+    public class FormatConfiguration
+    {
+        public CurrencyConfiguration Currency { get; set; }
+    }
+
+    public class CurrencyConfiguration
+    {
+        /// <summary>
+        /// The property name is misspelled, but it must stay as it is, since the name may be how
+        /// the setting is stored.
+        /// </summary>
+        public bool UseDifferenctSymbol { get; set; }
+
+        public NumberFormatInfo NumberFormatInfo { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using Velvolor.Enterprise.Domain;
+using Velvolor.Foundation;
+
+namespace Velvolor.Enterprise.Common
+{
+    /// <summary>
+    /// Contract for selecting serials against the selected product, with a required count.
+    /// </summary>
+    public interface IWithSerialSelect
+    {
+        IDynamic DynamicStorage { get; }
+        int SerialQuantityRequired { get; }
+        Product SelectedProduct { get; }
+
+        void RefreshSerialRequirement();
+    }
+}

@@ -1,0 +1,12 @@
+namespace Velvolor.Enterprise.Common
+{
+    /// <summary>
+    /// Inventory setup levels, from Basic through Advanced to ERP.
+    /// </summary>
+    public enum InventoryConfigurationType
+    {
+        Basic,
+        Advanced,
+        ERP
+    }
+}

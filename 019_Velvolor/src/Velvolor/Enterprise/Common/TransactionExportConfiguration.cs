@@ -1,0 +1,29 @@
+using Velvolor.Declarative;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Foundation;
+
+namespace Velvolor.Enterprise.Common
+{
+    public class TransactionExportConfiguration
+    {
+        public bool Enable { get; set; }
+
+        /// <summary>
+        /// Kept as a string of tax ids; this class does not parse or check it.
+        /// </summary>
+        public string InclusiveTaxIds { get; set; }
+
+        public string ExclusiveTaxIds { get; set; }
+
+        public bool EnableCustomerCode { get; set; }
+
+        public string DefaultSalesAccount { get; set; }
+
+        public string DefaultDebtorCode { get; set; }
+
+        /// <summary>
+        /// Held as a double, unlike the decimal amounts used elsewhere in currency handling.
+        /// </summary>
+        public double TaxRate { get; set; }
+    }
+}

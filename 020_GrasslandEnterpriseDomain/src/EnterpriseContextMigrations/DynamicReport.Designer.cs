@@ -1,0 +1,28 @@
+namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.1-30610")]
+    public sealed partial class DynamicReport : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(DynamicReport));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201601301702307_DynamicReport"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

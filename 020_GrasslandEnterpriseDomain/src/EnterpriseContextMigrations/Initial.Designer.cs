@@ -1,0 +1,10 @@
+namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations {
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.1-30610")]
+    public sealed partial class Initial : DbMigration, IMigrationMetadata {
+    }
+}

@@ -1,0 +1,28 @@
+namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
+{
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.1-30610")]
+    public sealed partial class taxcodepurchaseorder : IMigrationMetadata
+    {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(taxcodepurchaseorder));
+        
+        string IMigrationMetadata.Id
+        {
+            get { return "201504110216557_taxcode-purchaseorder"; }
+        }
+        
+        string IMigrationMetadata.Source
+        {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target
+        {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization;
+using Velvolor.Declarative;
+using Velvolor.Domain;
+
+namespace Velvolor.Enterprise.Domain
+{
+    [AutoNotifyPropertyChanged,AutoDataContract]
+    public class Note
+        : VelvolorStandardEntity
+    {
+        /// <summary>
+        /// The MultilineText hint asks editors for a multi-line box; the entity adds no fields of
+        /// its own.
+        /// </summary>
+        [DataMember, DataType(DataType.MultilineText)]
+        public string Content { get; set; }
+    }
+}

@@ -1,0 +1,35 @@
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Runtime.Serialization;
+using Velvolor.Declarative;
+using Velvolor.Domain;
+
+namespace Velvolor.Enterprise.Domain
+{
+  [AutoDataContract]
+  [AutoNotifyPropertyChanged]
+  [DataContract]
+  public class SalesPayment : VelvolorAuditable, INotifyPropertyChangedAmendment
+  {
+    /// <summary>
+    /// Not nullable, so every payment needs a payment method; zero is not a valid key.
+    /// </summary>
+    [DataMember]
+    public int PaymentMethodId { get; set; }
+    [DataMember]
+    public PaymentMethod PaymentMethod { get; set; }
+    /// <summary>
+    /// Nullable, so a payment can be stored without being attached to a sales bill.
+    /// </summary>
+    [DataMember]
+    public int? SalesBillId { get; set; }
+    [DataMember]
+    public SalesBill SalesBill { get; set; }
+    /// <summary>
+    /// Uses decimal to avoid rounding errors in money amounts.
+    /// </summary>
+    [DataMember]
+    public decimal Amount { get; set; }
+    [DataMember]
+    public string ReferenceNumber { get; set; }
+  }
+}

@@ -1,0 +1,11 @@
+namespace Velvolor.Enterprise.Domain
+{
+    using System;
+
+    /// <summary>
+    /// Marker only, with no members. Fields carrying it are skipped by stocktaking.
+    /// </summary>
+    public class StockTakeIgnoreAttribute : Attribute
+    {
+    }
+}

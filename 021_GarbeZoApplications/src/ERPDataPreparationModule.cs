@@ -1,0 +1,59 @@
+using GarbeZo.Applications;
+using Velvolor.Declarative;
+using Velvolor.Enterprise.Applications;
+using Velvolor.Enterprise.Domain;
+using GarbeZo.Common;
+using Velvolor.Foundation;
+using Velvolor.Services;
+using Velvolor.Utilities;
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Unity;
+using System;
+
+namespace GarbeZo.Applications
+{
+    /// <summary>
+    /// ERP 数据准备模块
+    /// </summary>
+    public class ERPDataPreparationModule : IModule
+    {
+        /// <summary>
+        /// 依赖容器
+        /// </summary>
+        [Dependency]
+        public IUnityContainer Container
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// 公司简档服务
+        /// </summary>
+        [Dependency]
+        public IAsyncServiceBase<CompanyProfile> CompanyProfiles
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// 初始化模块
+        /// </summary>
+        public void Initialize()
+        {
+            prepareDocumentControl();
+        }
+
+        // 预先创建文档编构操作器
+        private void prepareDocumentControl()
+        {
+            var DocumentControlService = Container.Resolve<VelvolorDocumentService>();
+            var DocumentTypes = Enum.GetValues(typeof(ERPDocumentType));
+            foreach (var DocumentType in DocumentTypes)
+                if ( DocumentType.GetFormat() != null && !DocumentControlService.CheckDocumentControlExists(DocumentType.ToString()))
+                    DocumentControlService.AddDocumentControl(DocumentType.ToString(), DocumentType.GetDisplayName(), DocumentType.GetFormat(), DocumentType.GetRevisionFormat());
+
+        }
+    }
+}

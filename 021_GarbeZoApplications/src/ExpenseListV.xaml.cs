@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+using Velvolor.Infrastructure;
+using Microsoft.Practices.Prism;
+using Velvolor.Applications;
+using Velvolor.Foundation;
+using GarbeZo.Common;
+using ObsaLin.Common;
+
+namespace GarbeZo.Applications
+{
+    /// <summary>
+    /// Adds nothing to ListV; the "View Expense" menu action navigates to this type.
+    /// </summary>
+    public class ExpenseListV : ListV
+    {
+        public ExpenseListV()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace GarbeZo.Applications
+{
+    public partial class GoodsReceivedNoteV : UserControl
+    {
+        public GoodsReceivedNoteV(GoodsReceivedNoteVM vm)
+        {
+            InitializeComponent();
+            // The view model comes from the constructor, so the container must supply it.
+            DataContext = vm;
+        }
+    }
+}

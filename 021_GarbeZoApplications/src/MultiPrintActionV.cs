@@ -1,0 +1,12 @@
+using Velvolor.Applications;
+
+namespace GarbeZo.Applications
+{
+    /// <summary>
+    /// Adds no members of its own to ActionV.
+    /// </summary>
+    public class MultiPrintActionV : ActionV
+    {
+       
+    }
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Data;
+using Velvolor.Applications;
+using Velvolor.Declarative;
+using Velvolor.Infrastructure;
+using Velvolor.Domain;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Foundation;
+using GarbeZo.Common;
+
+namespace GarbeZo.Applications
+{
+    [SideBar(Domain = typeof(PurchaseInvoice))]
+    public class PurchaseInvoiceBarV : MenuItemV
+    {
+        public PurchaseInvoiceBarV()
+        {
+        }
+    }
+
+    public class PurchaseInvoiceBarVM : MenuItemVM
+    {
+        public PurchaseInvoiceBarVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        {
+            Items = new List<StandardMenu>(new[]{
+                new StandardMenu("ViewPurchaseInvoices", "View Purchase Invoices"),
+                new StandardMenu("NewPurchaseInvoice", "New Purchase Invoice", !secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.PurchaseInvoice.Create))),
+                new StandardMenu("Archive", "Archive"),
+                new StandardMenu("", ""),
+            });
+
+            // The whole side menu depends on view permission, read once when the menu is built.
+            Enabled = secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.PurchaseInvoice.View));
+        }
+    }
+}

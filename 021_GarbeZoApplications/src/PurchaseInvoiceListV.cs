@@ -1,0 +1,14 @@
+using Velvolor.Applications;
+
+namespace GarbeZo.Applications
+{
+    /// <summary>
+    /// List view for purchase invoices; all behaviour is in PurchaseInvoiceListVM.
+    /// </summary>
+    public class PurchaseInvoiceListV : ListV
+    {
+        public PurchaseInvoiceListV()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+using Velvolor.Applications;
+
+namespace GarbeZo.Applications
+{
+	/// <summary>
+	/// This list view adds nothing to ListV.
+	/// </summary>
+	public class PurchaseRequisitionsV : ListV
+	{
+		public PurchaseRequisitionsV()
+		{
+		}
+	}
+}

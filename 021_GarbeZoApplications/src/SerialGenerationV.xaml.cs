@@ -1,0 +1,23 @@
+using Aviad.WPF.Controls;
+using Velvolor.Infrastructure;
+using Velvolor.Utilities;
+using Microsoft.Practices.Unity;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input.Custom;
+
+namespace GarbeZo.Applications
+{
+    /// <summary>
+    /// Interaction logic for SerialGenerationV.xaml
+    /// </summary>
+    public partial class SerialGenerationV : UserControl
+    {
+        public SerialGenerationV(SerialGenerationVM vm)
+        {
+            InitializeComponent();
+            // The injected view model becomes the DataContext for every binding in the XAML.
+            this.DataContext = vm;
+        }
+    }
+}

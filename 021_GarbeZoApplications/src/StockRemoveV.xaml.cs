@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Practices.Prism.ViewModel;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
+using Grassland.Infrastructure.Interaction;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+using Grassland.Infrastructure.Navigation;
+using Microsoft.Practices.Unity;
+using Grassland.Infrastructure.Interactivity;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using GarbeZo.Domain;
+using GarbeZo.Services;
+using Grassland.Domain;
+using System.ComponentModel.DataAnnotations;
+using System.Linq.Expressions;
+
+namespace GarbeZo.Applications
+{
+    /// <summary>
+    /// StockRemoveV.xaml 的交互逻辑
+    /// </summary>
+    public partial class StockRemoveV : UserControl
+    {
+        public StockRemoveV(StockRemoveVM vm)
+        {
+            InitializeComponent();
+            this.DataContext = vm;
+        }
+    }
+}

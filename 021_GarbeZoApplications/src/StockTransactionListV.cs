@@ -1,0 +1,12 @@
+using Velvolor.Applications;
+
+namespace GarbeZo.Applications
+{
+    /// <summary>
+    /// Adds no members of its own to ListV.
+    /// </summary>
+    public class StockTransactionListV : ListV
+    {
+       
+    }
+}

@@ -1,0 +1,19 @@
+using Grassland.Applications;
+using Grassland.Dynamics.Controls;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using System.Windows;
+
+namespace GarbeZo.Applications
+{
+    public class StoreVM : WorkVM<Store>
+    {
+        public StoreVM()
+        {
+            // Name is shown as a disabled string field. Description uses the default field
+            // settings.
+            AddField(() => Model.Name, FieldType.EditString, enabled: false)
+                .AddField(() => Model.Description);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.ServiceModel;
+using Velvolor.Enterprise.Domain;
+
+namespace GarbeZo.Common
+{
+    [ServiceContract]
+    public interface IExtraStockReceiveService
+    {
+        /// <summary>
+        /// Takes the stock receive id and returns the resulting StockReceive.
+        /// </summary>
+        [OperationContract]
+        StockReceive StockReceiveProcessed(int stockReceiveId);
+    }
+}

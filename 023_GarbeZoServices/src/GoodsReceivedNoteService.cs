@@ -1,0 +1,74 @@
+using System.Linq;
+using Velvolor.Domain;
+using Velvolor.Domain.Search;
+using Velvolor.Foundation;
+using Velvolor.Services;
+using Velvolor.Services.Contract;
+using Microsoft.Practices.Unity;
+using System.Linq.Expressions;
+using Velvolor.Enterprise.Domain;
+
+namespace GarbeZo.Services
+{
+    public class GoodsReceivedNoteService : GarbeZoService<GoodsReceivedNote>
+    {
+
+
+        [Dependency]
+        public PurchaseOrderService PurchaseOrders { get; set; }
+
+        [Dependency]
+        public IServiceBase<Vendor> Vendors { get; set; }
+
+        [Dependency]
+        public IConfigurationManager ConfigurationManager { get; set; }
+
+        /// <summary>
+        /// 储存至数据库
+        /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
+        public override GoodsReceivedNote Submit(GoodsReceivedNote model)
+        {
+            // The note is saved first so the context below can find it by model.Id.
+            var qr = base.Submit(model);
+          
+            if (ConfigurationManager.Set<CRM.Common.CRMConfiguration>().Get(x => x.SystemIntegration.PurchaseRequisitionIntegration))
+            {
+                using (var context = new EnterpriseContext())
+                {
+                    // Lazy loading with proxies lets the chain from note line to purchase order
+                    // line to requisition load on access.
+                    context.Configuration.LazyLoadingEnabled = true;
+                    context.Configuration.ProxyCreationEnabled = true;
+                    var qr1 = context.GoodsReceivedNotes.Find(model.Id);
+                    // Lines with nothing received are skipped, so their requisitions are not
+                    // reported.
+                    foreach (var item in qr1.GoodsReceivedNoteLines.Where(x => x.ReceivedQuantity > 0))
+                    {
+                        // Lines without a purchase order line, requisition line or requisition are
+                        // skipped.
+                        if (item.PurchaseOrderLine != null && item.PurchaseOrderLine.PurchaseRequisitionLine != null && item.PurchaseOrderLine.PurchaseRequisitionLine.PurchaseRequisition != null)
+                        {
+                            var improvementProblem = item.PurchaseOrderLine.PurchaseRequisitionLine.PurchaseRequisition;
+
+                            // Only requisitions with a nonzero IntegrationId are reported to the
+                            // external system.
+                            if (improvementProblem.Dynamic.GetProperty<int>("IntegrationId") != 0)
+                            {
+                                var integrationService = Container.Resolve<PurchaseRequisitionIntegrationService>();
+                                // Called once per qualifying line, so a requisition on several
+                                // lines is reported more than once.
+                                integrationService.SubmitGoodsReceived(improvementProblem, model);
+
+                            }
+                        }
+                    }
+
+                }
+            }
+
+            return qr;
+        }
+    }
+}

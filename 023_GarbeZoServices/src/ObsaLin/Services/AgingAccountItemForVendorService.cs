@@ -1,0 +1,135 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using Velvolor.Foundation;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Foundation.DTO;
+using GarbeZo.Common;
+using Velvolor.Domain;
+using Microsoft.Practices.Unity;
+using Velvolor.Enterprise.Domain.DTO.QueryModels;
+using Velvolor.Enterprise.Common;
+
+namespace ObsaLin.Services
+{
+    public class AgingAccountItemForVendorService
+        : IServiceBase<Velvolor.Enterprise.Domain.DTO.AgingAccountItemForVendor>,
+          ICollectionService<Velvolor.Enterprise.Domain.DTO.AgingAccountItemForVendor>,
+          IDeleteService<Velvolor.Enterprise.Domain.DTO.AgingAccountItemForVendor>
+    {
+        [Dependency]
+        public IConfigurationManager ConfigurationManager { get; set; }
+
+        [Dependency]
+        public IUnityContainer Container { get; set; }
+
+        [Dependency]
+        public IServiceBase<Customer> Customers { get; set; }
+
+        /// <summary>
+        /// paging is 30 days, give the data of 30, 60, 90, 120, 150, more 150
+        /// <para>a specific vendor</para>
+        /// <para>outstanding = purchase value - payment value</para>
+        /// </summary>
+        /// <param name="vendorId"></param>
+        /// <returns></returns>
+        public Enterprise.Domain.DTO.AgingAccountItemForVendor GetAgingAccount(int? vendorId)
+        {
+            List<PurchaseOrder> allBalances = new List<PurchaseOrder>();
+            List<CreditNote> creditNotes = new List<CreditNote>();
+
+            using (var context = new EnterpriseContext())
+            {
+                var purchaseOrderfiltered = context.CreateQuery<PurchaseOrder>("[PurchaseOrders]").Where("it.Audit.Deleted = False");
+
+                var purchaseOrder =
+                    purchaseOrderfiltered
+                        .Where(x => x.Status != PurchaseOrderStatus.Cancelled && x.Status != PurchaseOrderStatus.Closed)
+                        .Include("PaymentLines.Payment");
+
+                if (vendorId.HasValue)
+                {
+                    purchaseOrder = purchaseOrder.Where(x => x.VendorId.HasValue && x.VendorId.Value == vendorId);
+                }
+
+                allBalances = purchaseOrder.ToList();
+            }
+
+            #region set aging
+
+            /*
+             * will populate data from -30 days to -180d with step size 30 
+             * */
+            var rtn = new Enterprise.Domain.DTO.AgingAccountItemForVendor();
+            List<decimal> aging = new List<decimal>();
+
+            var start = DateTime.Today.AddDays(-30);
+            while (DateTime.Today - start <= TimeSpan.FromDays(150))
+            {
+                var tempPOs = allBalances.Where(x => x.Document.Date > start);
+
+                var amountInPeriod =
+                    tempPOs.Sum(x => x.Currency.Total - x.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Approved).Sum(y => y.LocalPaymentValue ?? 0));
+
+                allBalances.RemoveAll(x => x.Document.Date > start);
+
+                start = start.AddDays(-30);
+
+                aging.Add(amountInPeriod);
+            }
+
+            var amountAboveOneFiftyDays =
+                allBalances.Sum(x => x.Currency.Total - x.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Approved).Sum(y => y.LocalPaymentValue ?? 0));
+
+            //above 150d
+            aging.Add(amountAboveOneFiftyDays);
+
+            rtn.BelowThirty = aging[0];
+            rtn.Sixty = aging[1];
+            rtn.Ninety = aging[2];
+            rtn.HundredTweenty = aging[3];
+            rtn.HundredFifty = aging[4];
+            rtn.AboveHundredFifty = aging[5];
+
+            #endregion
+
+            return rtn;
+        }
+
+        /// <summary>
+        /// get aging account for a specific vendor
+        /// </summary>
+        /// <param name="id">no vendor ID</param>
+        /// <returns></returns>
+        public Enterprise.Domain.DTO.AgingAccountItemForVendor GetItem(string id, string[] includes = null)
+        {
+            return GetAgingAccount(int.Parse(id));
+        }
+
+        public Enterprise.Domain.DTO.AgingAccountItemForVendor GetItemById(int? id, string[] includes = null)
+        {
+          throw new NotImplementedException();
+        }
+
+        public IEnumerable<Enterprise.Domain.DTO.AgingAccountItemForVendor> GetCollection(string query = null, string[] includes = null)
+        {
+            throw new NotImplementedException();
+
+        }
+
+        public void Delete(Enterprise.Domain.DTO.AgingAccountItemForVendor item)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Enterprise.Domain.DTO.AgingAccountItemForVendor Submit(Enterprise.Domain.DTO.AgingAccountItemForVendor model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public IResultSet<Enterprise.Domain.DTO.AgingAccountItemForVendor> Query(QueryModel queryModel)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

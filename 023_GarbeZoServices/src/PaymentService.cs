@@ -1,0 +1,59 @@
+using Microsoft.Practices.Unity;
+
+using System.Linq;
+using System.Data.Entity;
+
+using Velvolor.Enterprise.Domain;
+using Velvolor.Foundation;
+using Velvolor.Enterprise.Domain.DTO;
+using Velvolor.Foundation.DTO;
+using Velvolor.Enterprise.Common;
+
+namespace GarbeZo.Services
+{
+    public class PaymentService : GarbeZoService<Payment>
+    {
+        [Dependency]
+        public IServiceBase<Currency> Currencies { get; set; }
+
+        [Dependency]
+        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+
+        [Dependency]
+        public ReportSummaryProcessor SummaryProcessor { get; set; }
+
+
+        protected override void SubmitCore(IVelvolorDataContext entities, Payment model)
+        {
+            model.PaymentLines.ToList().ForEach(x =>
+            {
+                x.PaymentId = model.Id;
+                if (x.Id == 0)
+                {
+                    x.EntityHandler.MarkAsAdded();
+                }
+                else
+                {
+                    x.EntityHandler.MarkAsModified();
+                }
+            });
+
+            if (model.PaymentLines.Any())
+            {
+                var summary = SummaryProcessor.GetPaymentSummary(model.Currency.ForeignCurrencyId, model.PaymentLines);
+                model.Summary = summary;
+                model.Currency.Total = model.PaymentLines.Sum(x => x.PaymentValue) ?? 0;
+
+                if (model.Currency.ForeignCurrencyId != default(int))
+                {
+                    var baseCurrency = Currencies.GetItem(model.Currency.ForeignCurrencyId.ToString());
+                    CurrencyProcessor.ProcessCurrency(model.Currency.Total, model.Currency, baseCurrency);
+                }
+                
+                model.PaymentLines.ToList().ForEach(x => x.Dynamic.Serialize());
+                model.Dynamic.Serialize();
+            }
+            base.SubmitCore(entities, model);
+        }
+    }
+}

@@ -1,0 +1,111 @@
+using Velvolor.Enterprise.Domain;
+using Velvolor.Enterprise.Domain.DTO;
+using Velvolor.Foundation;
+using Velvolor.Foundation.DTO;
+using Microsoft.Practices.Unity;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GarbeZo.Services
+{
+    /// <summary>
+    /// Only Query returns data; every other member of these interfaces throws
+    /// NotImplementedException.
+    /// </summary>
+    public class StockTransactionDTOService : IServiceBase<StockTransactionDTO>, ICollectionService<StockTransactionDTO>, IDeleteService<StockTransactionDTO>
+    {
+        public StockTransactionDTO GetItem(string id, string[] includes = null)
+        {
+            throw new NotImplementedException();
+        }
+
+        public StockTransactionDTO GetItemById(int? id, string[] includes = null)
+        {
+            throw new NotImplementedException();
+        }
+
+        [Dependency]
+        public IServiceBase<StockTransaction> StockTransaction { get; set; }
+
+        [Dependency]
+        public IServiceBase<Invoice> Invoices { get; set; }
+
+        [Dependency]
+        public IServiceBase<SalesBill> SalesBills { get; set; }
+
+        [Dependency]
+        public IServiceBase<CashBill> CashBills { get; set; }
+
+        [Dependency]
+        public IServiceBase<CreditNote> CreditNotes { get; set; }
+
+        public IResultSet<StockTransactionDTO> Query(QueryModel query)
+        {
+            // Dates are formatted to the minute, so seconds are dropped: an end time of 14:30:59
+            // becomes 14:30, and documents later in that minute fall outside. BETWEEN includes
+            // both ends.
+            var inv = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(InvoiceStatus.Abandonned), query.StartDate, query.EndDate);
+            // Abandoned invoices are left out, and their lines are included.
+            Invoices.GetCollection(inv, new string[] { "InvoiceLines" });
+            var query2 = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(SalesBillStatus.Draff), query.StartDate, query.EndDate);
+            SalesBills.GetCollection(query2, new string[] { "SalesBillLines" });
+            var query3 = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(CashBillStatus.Draff), query.StartDate, query.EndDate);
+            CashBills.GetCollection(query3, new string[] { "CashBillLines" });
+            // Credit notes must be neither voided nor draft; both statuses are excluded in one
+            // clause.
+            var query4 = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(CreditNoteStatus.Voided, CreditNoteStatus.Draff), query.StartDate, query.EndDate);
+            CreditNotes.GetCollection(query4, new string[] { "CreditNoteLines" });
+            // This replaces any includes the caller set, because the projection below reads
+            // Product and Store.
+            query.Includes = new string[] {  "Product", "Stock", "Store", "StockState" };
+            var p = StockTransaction.Query(query);
+           
+            // StoreName reads Store only when StoreId is set. Product, Link and Audit are read
+            // without a check, so each transaction must have them.
+            var resultList = p.List.Select(x => new StockTransactionDTO
+            {
+                ProductId = x.ProductId,
+                Quantity = x.Quantity,
+                TransactionType=x.TransactionType,
+                Unit = x.Unit,
+                UnitCost = x.UnitCost,
+                SellingPrice = VelvolorDynamicHelper.GetProperty<decimal?>(x.Dynamic, "SellingPrice"),
+                Cost = x.Cost,
+                StoreId = x.StoreId,
+                StockStateId = x.StockStateId,
+                StockId = x.StockId,
+                Serial = x.Serial,
+                SecondarySerial = x.SecondarySerial,
+                ItemCode = x.Product.ItemCode,
+                ProductName = x.Product.Name,
+                StoreName=x.StoreId!=null? x.Store.Name:null,                
+                DocumentId = x.Link.ItemIdentifier,
+                Date=x.Audit.CreatedDate
+
+            }).ToList();
+            // TotalItems comes from the underlying query, not from the size of resultList, so
+            // paging totals cover the whole filtered set.
+            return new ResultSet<StockTransactionDTO>()
+            {
+                List = resultList,
+                TotalItems = p.TotalItems
+            };
+        }
+
+        public StockTransactionDTO Submit(StockTransactionDTO model)
+        {
+            throw new NotImplementedException();
+        }
+
+        public IEnumerable<StockTransactionDTO> GetCollection(string query = null, string[] includes = null)
+        {
+            throw new NotImplementedException();
+        }
+
+        public void Delete(StockTransactionDTO item)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

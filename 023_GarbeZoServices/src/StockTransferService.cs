@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Linq;
+using ObsaLin.Common;
+using Velvolor.Domain;
+using GarbeZo.Common;
+using Velvolor.Foundation;
+using Velvolor.Enterprise.Common;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Enterprise.Domain.DTO;
+using Velvolor.Services;
+using Microsoft.Practices.Unity;
+using System;
+using System.Data.Entity;
+using GarbeZo.Services.Business;
+
+namespace GarbeZo.Services
+{
+    public class StockTransferService : ServiceBase<StockTransfer>, IStockTransferService, IExtraStockTransferService
+    {
+        [Dependency]
+        public IConfigurationManager ConfigurationManager { get; set; }
+
+        [Dependency]
+        public IServiceBase<Product> Products { get; set; }
+
+        [Dependency]
+        public IProductStockService ProductStockService { get; set; }
+
+        /// <summary>
+        /// First half of a transfer: stock leaves the source store, and the destination is passed
+        /// along for the later transfer in.
+        /// </summary>
+        public StockTransfer StockTransferOut(int stockTransferId)
+        {
+            var model = this.GetItemById(stockTransferId, "StockTransferLines.Product");
+            model.Status = StockTransferStatus.Processed;
+            // The line Id is kept because the transfer in looks the movement up by it rather than
+            // by product or quantity.
+            var lines = model.StockTransferLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Stockable) && x.Quantity != null).Select(x => new
+            {
+                x.Id,
+                ProductId = x.ProductId.Value,
+                Quantity = x.Quantity.Value,
+                UnitCost = x.UnitValue,
+                Unit = x.Unit,
+                Serials = x.Dynamic.GetProperty<List<string>>("Serials")
+            }).ToList();
+            // DestinationStoreId.Value throws if the destination is unset; this happens inside the
+            // first booked line, before anything is submitted.
+            lines.ForEach(x => ProductStockService.ProductStockTransferOut(x.ProductId, new StockUnit { Quantity = x.Quantity, UnitValue = x.UnitCost, Unit = x.Unit, StoreId = model.SourceStoreId, Serials = x.Serials }, model.DestinationStoreId.Value, x.Id, EntityLinkCreator.GenerateLink(model)));
+            model = this.Submit(model);
+            return model;
+        }
+
+        /// <summary>
+        /// Second half of a transfer: books in what the transfer out recorded, keyed only by line
+        /// Id.
+        /// </summary>
+        public StockTransfer StockTransferIn(int stockTransferId)
+        {
+            var model = this.GetItemById(stockTransferId, "StockTransferLines.Product");
+            // Both halves set the same Processed status, so the status alone does not tell whether
+            // stock has arrived.
+            model.Status = StockTransferStatus.Processed;
+            // Quantity, cost, unit and serials are projected but only Id is passed on, so the
+            // amounts come from the transfer out record.
+            var lines = model.StockTransferLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Stockable) && x.Quantity != null).Select(x => new
+            {
+                x.Id,
+                ProductId = x.ProductId.Value,
+                Quantity = x.Quantity.Value,
+                UnitCost = x.UnitValue,
+                Unit = x.Unit,
+                Serials = x.Dynamic.GetProperty<List<string>>("Serials")
+            }).ToList();
+            lines.ForEach(x => ProductStockService.ProductStockTransferIn(x.Id, EntityLinkCreator.GenerateLink(model)));
+            model = this.Submit(model);
+            return model;
+        }
+    }
+}

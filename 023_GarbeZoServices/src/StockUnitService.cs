@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Practices.Unity;
+using System.Linq;
+using Velvolor.Foundation;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Enterprise.Domain.DTO;
+
+namespace GarbeZo.Services
+{
+    public class StockUnitService : IServiceBase<Velvolor.Enterprise.Domain.DTO.StockUnit>,
+        ICollectionService<Velvolor.Enterprise.Domain.DTO.StockUnit>,
+        IDeleteService<Velvolor.Enterprise.Domain.DTO.StockUnit>
+    {
+        [Dependency]
+        public IServiceBase<Stock> Stocks { get; set; }
+
+        [Dependency]
+        public IServiceBase<Product> Products { get; set; }
+
+        [Dependency]
+        public IConfigurationManager ConfigurationManager { get; set; }
+
+        public IEnumerable<Enterprise.Domain.DTO.StockUnit> GetCollection(string query = null, string[] includes = null)
+        {
+
+            var qs = QueryStringParser.Parse(query);
+
+            string queryString = null;
+
+            if (qs["storeId"] != null && qs["productId"] != null)
+            {
+                queryString = "it.ProductId = {0} AND it.StoreId = {1}";
+            }
+            else if (qs["productId"] != null)
+            {
+                queryString = "it.ProductId = {0}";
+            }
+            else if (qs["storeId"] != null)
+            {
+                queryString = "it.StoreId = {1}";
+            }
+
+            string realqueryString = null;
+            if (!string.IsNullOrEmpty(queryString))
+                realqueryString = string.Format(queryString, ToQueryLiteral(qs["productId"]), ToQueryLiteral(qs["storeId"]));
+
+            if (query != null && query.StartsWith("?query="))
+                realqueryString = query.Substring(7);
+
+            var result = Stocks.GetCollection(realqueryString, includes: new string[] { "Serials" });
+
+            return result.Select(x => new Enterprise.Domain.DTO.StockUnit()
+            {
+                ProductId = x.ProductId,
+                Quantity = x.Quantity,
+                StoreId = x.StoreId,
+                Unit = x.Unit,
+                UnitValue = x.UnitCost,
+                Serials = x.Serials.Select(y => y.Serial).ToList()
+            }).ToList();
+                
+        }
+
+        public void Delete(StockUnit item)
+        {
+            throw new NotImplementedException();
+        }
+
+        public StockUnit GetItem(string id, string[] includes = null)
+        {
+           
+            var qs = QueryStringParser.Parse(id);
+
+            string queryString = null;
+
+            if (qs["storeId"] != null && qs["productId"] != null)
+            {
+                queryString = "it.ProductId = {0} AND it.StoreId = {1}";
+            }
+            else if (qs["productId"] != null)
+            {
+                queryString = "it.ProductId = {0}";
+            }
+            else if (qs["storeId"] != null)
+            {
+                queryString = "it.StoreId = {1}";
+            }
+
+            queryString = "it.Product.ItemCode = '{0}' OR EXISTS(SELECT r.Id FROM it.Serials AS r WHERE r.Serial = '%{0}%')";
+
+            string realqueryString = null;
+            if (!string.IsNullOrEmpty(queryString))
+                realqueryString = string.Format(queryString, EscapeQuotes(qs["productId"]), EscapeQuotes(qs["storeId"]));
+
+            if(qs["query"] != null)
+                realqueryString = qs["query"].ToString();
+
+            var result = Stocks.GetCollection(realqueryString, includes: new string[] { "Serials" });
+
+            result.Select(x => new Enterprise.Domain.DTO.StockUnit()
+            {
+                ProductId = x.ProductId,
+                Quantity = x.Quantity,
+                StoreId = x.StoreId,
+                Unit = x.Unit,
+                UnitValue = x.UnitCost,
+                Serials = x.Serials.Select(y => y.Serial).ToList()
+            }).ToList();
+            
+
+            return null;
+        }
+
+        public StockUnit GetItemById(int? id, string[] includes = null)
+        {
+            throw new NotImplementedException();
+        }
+
+        public Foundation.DTO.IResultSet<StockUnit> Query(Foundation.DTO.QueryModel query)
+        {
+            throw new NotImplementedException();
+        }
+
+        public StockUnit Submit(StockUnit model)
+        {
+            throw new NotImplementedException();
+        }
+
+        private static string ToQueryLiteral(string value)
+        {
+            long number;
+            if (value == null || long.TryParse(value, out number))
+                return value;
+
+            return "'" + value.Replace("'", "''") + "'";
+        }
+
+        private static string EscapeQuotes(string value)
+        {
+            return value == null ? null : value.Replace("'", "''");
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Velvolor.Enterprise.Domain;
+
+namespace GarbeZo.Services
+{
+    public class VendorService : GarbeZoService<Vendor>
+    {
+    }
+}

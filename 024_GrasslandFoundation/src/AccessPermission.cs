@@ -1,0 +1,15 @@
+namespace Grassland.Foundation
+{
+    using System;
+
+    [Flags]
+    public enum AccessPermission
+    {
+        None = 0,
+        View = 1,
+        List = 2,
+        Create = 4,
+        Update = 8,
+        Delete = 16
+    }
+}

@@ -1,0 +1,7 @@
+namespace Grassland.Foundation
+{
+    public interface IAuditable
+    {
+        IAudit Audit { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Grassland.Foundation
+{
+    public interface IDeleteService<T>
+    {
+        /// <summary>
+        /// Deletes one item.
+        /// </summary>
+        void Delete(T item);
+    }
+}

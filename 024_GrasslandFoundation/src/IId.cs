@@ -1,0 +1,10 @@
+namespace Grassland.Foundation
+{
+    public interface IId
+    {
+        /// <summary>
+        /// The primary key of the entity.
+        /// </summary>
+        int Id { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Grassland.Foundation
+{
+    /// <summary>
+    /// The kind of template used to build a document.
+    /// </summary>
+    public enum TemplateType
+    {
+        MSReporting,
+        Docx,
+        File
+    }
+}

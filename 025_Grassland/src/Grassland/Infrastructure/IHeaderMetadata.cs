@@ -1,0 +1,13 @@
+namespace Grassland.Infrastructure
+{
+    /// <summary>
+    /// Header Property Metadata data.
+    /// </summary>
+    public interface IHeaderMetadata
+    {
+        /// <summary>
+        /// UI Header.
+        /// </summary>
+        string Header { get; }
+    }
+}

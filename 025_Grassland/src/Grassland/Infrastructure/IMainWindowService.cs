@@ -1,0 +1,13 @@
+namespace Grassland.Infrastructure
+{
+    /// <summary>
+    /// Define some methods for Main Window Service.
+    /// </summary>
+    public interface IMainWindowService
+    {
+        /// <summary>
+        /// CancelUpdate.
+        /// </summary>
+        void CancelUpdate();
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Windows.Controls;
+using Grassland.Applications;
+using ObsaLin.Common;
+using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
+using Microsoft.Practices.Unity;
+using Grassland.Foundation;
+using Microsoft.Practices.Prism.Regions;
+using Grassland.MRP.Common;
+
+namespace Grassland.MRP.Applications
+{
+    [AutoCommands]
+    public class MINListVM : ListVM<MaterialIssueNote>
+    {
+        /// <summary>
+        /// Detail, edit and action view types are handed to the base list in that order.
+        /// </summary>
+        public MINListVM() : base(typeof(MINV), typeof(MINEditV), typeof(MINActionV))
+        {
+            this.SetColumn<string>(x => x.Document.DocumentId,
+                "Document ID",
+                headerTemplate: DataGridColumnHelper.GenerateLink("DocumentId", "Document.DocumentId", "ViewCommand"))
+                .SetColumn<DateTime>(x => x.Document.Date, "Date", false, width: 150)
+                .SetColumn<string>(x => x.WOID, "Work Order")
+                .SetColumn<MaterialIssueNoteStatus>(x => x.Status, "Status", false, width: 150)
+                .SetColumn<DateTime>(x => x.Audit.UpdatedDate,
+                    "Last Update",
+                    false,
+                    headerTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 150));
+        }
+
+        bool archive = false;
+
+        /// <summary>
+        /// Any value under the "archive" key, even "false", selects archived notes; only its
+        /// absence selects open ones.
+        /// </summary>
+        public override void OnNavigatedTo(NavigationContext navigationContext)
+        {
+            base.OnNavigatedTo(navigationContext);
+
+            // With no navigation context the flag keeps whatever the previous navigation set.
+            if (navigationContext != null)
+            {
+                if (navigationContext.Parameters["archive"] != null)
+                {
+                    this.archive = true;
+                }
+                else
+                {
+                    this.archive = false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Archived lists show Completed or Cancelled notes, open lists only Imported ones; the
+        /// base predicate is replaced, not extended.
+        /// </summary>
+        protected override QueryModel processQuery(QueryModel model)
+        {
+            var q = base.processQuery(model);
+            if (archive)
+            {
+                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Completed) + " OR " +
+                    DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Cancelled);
+            }
+            else
+            {
+                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Imported);
+            }
+            return q;
+        }
+    }
+}

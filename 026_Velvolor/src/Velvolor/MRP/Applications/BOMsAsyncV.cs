@@ -1,0 +1,124 @@
+using Velvolor.Applications;
+using ObsaLin.Common;
+using Velvolor.MRP.Common;
+using Microsoft.Practices.Prism.Events;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Navigation;
+using Velvolor.Enterprise.Domain;
+
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Unity;
+using Velvolor.Infrastructure;
+using Microsoft.Practices.Prism;
+using Velvolor.Foundation;
+using System.ComponentModel;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using System.Security.Policy;
+
+using System.Linq.Expressions;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+
+namespace Velvolor.MRP.Applications
+{
+    public class AsyncCollectionVBase : DataGrid
+    {
+
+        private AsyncSearchV searchToolBar;
+        private AsyncCollectionV collectionToolBar;
+
+        public bool EnableSearch { get; set; }
+
+        public bool EnableCollectionBar { get; set; }
+
+        public AsyncCollectionVBase()
+        {
+            if (!DesignerProperties.GetIsInDesignMode(this))
+            {
+                //ItemsSource
+                this.SetBinding(ItemsControl.ItemsSourceProperty, "Items");
+                //SelectCommand
+                this.SetBinding(Selected.CommandProperty, "SelectCommand");
+                //DoubleClick
+                this.SetBinding(SelectedDoubleClick.CommandProperty, "DecideCommand");
+            }
+
+            EnableCollectionBar = true;
+            EnableSearch = true;
+        }
+        static AsyncCollectionVBase()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(AsyncCollectionVBase), new FrameworkPropertyMetadata(typeof(AsyncCollectionVBase)));
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+
+            this.searchToolBar = base.Template.FindName("PART_SeachToolBar", this) as AsyncSearchV;
+            this.collectionToolBar = base.Template.FindName("PART_CollectionToolBar", this) as AsyncCollectionV;
+
+            if (!EnableSearch && searchToolBar != null)
+                searchToolBar.Visibility = System.Windows.Visibility.Collapsed;
+            if (!EnableCollectionBar && collectionToolBar != null)
+                collectionToolBar.Visibility = System.Windows.Visibility.Collapsed;
+        }
+    }
+
+    /// <summary>
+    /// BOMsAsyncV.xaml 的交互逻辑
+    /// </summary>
+    public partial class BOMsAsyncV : AsyncCollectionVBase
+    {
+        public BOMsAsyncV(BOMsAsyncVM vm)
+        {
+            InitializeComponent();
+            this.DataContext = vm;
+        }
+    }
+
+    public class BOMsAsyncVM : VelvolorAsyncCollectionVM<BillOfMaterial>
+    {
+        public BOMsAsyncVM(IEventAggregator eventService)
+            : base(eventService)
+        {
+            query = DocumentStatusQuery.Generate(BillOfMaterialStatus.Discontinued, BillOfMaterialStatus.Released);
+
+            includes = new string[]{
+                "Product"
+            };
+
+            this.QueryActions = new List<Tuple<string, string>>()
+            {
+             new Tuple<string, string>("it.Document.DocumentId LIKE '%{0}%'", "BOM No"),
+                new Tuple<string, string>("it.Product.ItemCode LIKE '%{0}%'", "Product Item Code"),
+                new Tuple<string, string>("it.Product.Name LIKE '%{0}%'", "Product Name")
+            };
+        }
+
+        protected override void SelectItem(BillOfMaterial item)
+        {
+            base.SelectItem(item);
+            if (item!=null) 
+            {
+                UriQuery query = new UriQuery();
+                query.Add("id", item.Id.ToString());
+                NavigationService.RequestContextualMenu(typeof(BOMTabV), query);
+            }
+        }
+
+        public override void OnNavigatedFrom(Microsoft.Practices.Prism.Regions.NavigationContext navigationContext)
+        {
+            base.OnNavigatedFrom(navigationContext);
+            NavigationService.RemoveContextualMenu(typeof(BOMTabV));
+        }
+
+        public override Type ItemDetailView
+        {
+            get { return typeof(BOMV); }
+        }
+    }
+}

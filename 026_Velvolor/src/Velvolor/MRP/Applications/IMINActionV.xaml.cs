@@ -1,0 +1,106 @@
+using System;
+using Microsoft.Practices.Unity;
+using Velvolor.Applications;
+using System.Windows.Controls;
+using Velvolor.Infrastructure;
+using Velvolor.Infrastructure.Event;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Foundation;
+using Velvolor.MRP.Common;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+using Velvolor.Infrastructure.Syntax;
+using Velvolor.Declarative;
+using Microsoft.Practices.Prism.Events;
+using Velvolor.MRP.Applications.IMIN;
+using Velvolor.Enterprise.Domain.DTO.Material;
+
+namespace Velvolor.MRP.Applications
+{
+    /// <summary>
+    /// The ribbon buttons appear in context for issue notes.
+    /// </summary>
+    [RibbonContextual(Domain = typeof(IndirectMaterialIssueNote))]
+    public class IMINActionV : ActionV
+    {
+        public IMINActionV()
+        {
+        }
+    }
+
+
+    [AutoCommands]
+    public class IMINActionVM : ActionVM<IndirectMaterialIssueNote>
+    {
+        [Dependency]
+        public IServiceBase<MaterialProcessDTO> MaterialProcessDTOs { get; set; }
+
+        [AutoCommand]
+        [VelvolorActionTab("print", GroupName = "View", Icon = "Print", Color="DarkGray", SplitOptions = "PrintTemplates")]
+        private void print()
+        {
+            var view_data = new DocumentViewData();
+            view_data.DocumentType = typeof(IndirectMaterialIssueNote).Name;
+            view_data.Data.Id = Model.Id;
+            view_data.DocumentName = Model.Document.DocumentId;
+            NavigationService.RequestDocument(typeof(IndirectMaterialIssueNote), view_data);
+        }
+
+        [AutoCommand]
+        [VelvolorActionTab("view", GroupName = "View", Icon = "FileTextOutline", Color="CornFlowerBlue")]
+        private void view()
+        {
+            if (Model != null)
+            {
+                Microsoft.Practices.Prism.UriQuery query = new Microsoft.Practices.Prism.UriQuery();
+                query.Add("id", Model.Id.ToString());
+                NavigationService.RequestNavigateAction(typeof(IMINV), query);
+            }
+        }
+        /// <summary>
+        /// Viewing is always allowed, and view() itself skips the action when there is no model.
+        /// </summary>
+        private bool canView()
+        { return true; }
+        [AutoCommand]
+        [VelvolorActionTab("process", GroupName = "Operation", Icon = "Flag")]
+        private void process()
+        {
+             
+            // Processing is requested by note id. The refresh event afterwards lets open views
+            // reload the changed status.
+            MaterialProcessDTOs.Submit(new MaterialProcessDTO()
+            {
+                Type = MaterialProcessType.IndirectMaterialIssueNoteProcessDTO,
+                InDirectMaterialIssueNoteId = Model.Id,
+            });
+            EventService.GetEvent<RefreshEvent<IndirectMaterialIssueNote>>().Publish(Model);
+        }
+        /// <summary>
+        /// This needs Process permission and a model. Only Completed notes are excluded, so a
+        /// Cancelled note can still be processed.
+        /// </summary>
+        private bool canProcess()
+        {
+            if (!SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.IndirectMaterialIssueNote.Process))) return false;
+            if (Model == null) return false;
+            return Model.Status != IndirectMaterialIssueNoteStatus.Completed;
+        }
+
+        [AutoCommand]
+        [VelvolorActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#ea5238")]
+        private void cancel()
+        {
+            // The status is set and saved straight away, without going through the edit form.
+            Model.Status = IndirectMaterialIssueNoteStatus.Cancelled;
+            SaveOperation();
+        }
+        /// <summary>
+        /// This checks permission only, not status or whether a model is present.
+        /// </summary>
+        private bool canCancel()
+        {
+            if (!SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.IndirectMaterialIssueNote.Cancel))) return false;
+            return true;
+        }
+    }
+}

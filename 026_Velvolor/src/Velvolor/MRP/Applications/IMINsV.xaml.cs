@@ -1,0 +1,22 @@
+using Velvolor.Enterprise.Domain;
+using Velvolor.Applications;
+
+namespace Velvolor.MRP.Applications
+{
+    /// <summary>
+    /// IMINsV.xaml 的交互逻辑
+    /// </summary>
+    public partial class IMINsV : CollectionVBase
+    {
+        /// <summary>
+        /// The view model is injected, and it becomes the binding source only after the XAML is
+        /// loaded.
+        /// </summary>
+        public IMINsV(IMINsVM vm)
+        {
+            InitializeComponent();
+
+            this.DataContext = vm;
+        }
+    }
+}

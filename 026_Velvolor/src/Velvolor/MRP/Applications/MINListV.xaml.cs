@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Practices.Prism;
+using Microsoft.Practices.Prism.Interactivity;
+using Velvolor.Applications;
+using Velvolor.MRP.Common;
+
+namespace Velvolor.MRP.Applications
+{
+    /// <summary>
+    /// Plain list view; behaviour comes from ListV and its view model.
+    /// </summary>
+    public class MINListV : ListV
+    {
+        
+    }
+}

@@ -1,0 +1,18 @@
+using Velvolor.Applications;
+
+namespace Velvolor.MRP.Applications
+{
+    /// <summary>
+    /// MINsAsyncV.xaml 的交互逻辑
+    /// </summary>
+    public partial class MINsAsyncV : AsyncCollectionVBase
+    {
+        public MINsAsyncV(MINsAsyncVM vm)
+        {
+            InitializeComponent();
+
+            // Binds the injected view model once the XAML components exist.
+            this.DataContext = vm;
+        }
+    }
+}

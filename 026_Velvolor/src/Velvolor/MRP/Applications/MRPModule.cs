@@ -1,0 +1,51 @@
+using Velvolor.Applications;
+using Velvolor.Declarative;
+using Velvolor.Infrastructure;
+using Velvolor.Infrastructure.Navigation;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.Unity;
+
+
+
+namespace Velvolor.MRP.Applications
+{
+    public class MRPModule : IModule
+    {
+        [Dependency]
+        public IRegionManager RegionManager { get; set; }
+
+        [Dependency]
+        public VelvolorNavigationService NavigationService { get; set; }
+        [Dependency]
+        public IUnityContainer Container { get; set; }
+        [Dependency]
+        public IEventAggregator EventService { get; set; }
+        public void Initialize()
+        {
+            // All menu entries share OutlookMenuRegion. Prism builds these views when that region
+            // is created, not during this call.
+            RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(MaterialMenuV))
+                    .RegisterViewWithRegion("OutlookMenuRegion", typeof(BOMMenuV))
+                    .RegisterViewWithRegion("OutlookMenuRegion", typeof(WorkOrderMenuV))
+                    .RegisterViewWithRegion("OutlookMenuRegion", typeof(WorkOrderRequestMenuV))
+                    .RegisterViewWithRegion("OutlookMenuRegion", typeof(MINMenuV))
+                    .RegisterViewWithRegion("OutlookMenuRegion", typeof(MRNMenuV))
+                    .RegisterViewWithRegion("OutlookMenuRegion", typeof(IMINMenuV))
+                    .RegisterViewWithRegion("OutlookMenuRegion", typeof(WorkSheetMenuV));
+
+
+            // Maps entity type names to the views that open them. The keys are plain strings and
+            // must match the names used elsewhere, such as the "MaterialReturnNote" document type
+            // set by the return-note print action.
+            Container.Resolve<VelvolorEntityNavigationService>()
+                .Register("BillOfMaterial", typeof(BOMV))
+                .Register("WorkOrder", typeof(WorkOrderV))
+                .Register("MaterialIssueNote", typeof(MINV))
+                .Register("IndirectMaterialIssueNote", typeof(IMINV))
+                .Register("MaterialReturnNote", typeof(MRNV));
+        }
+    }
+
+}

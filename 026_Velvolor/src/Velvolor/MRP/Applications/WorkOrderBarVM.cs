@@ -1,0 +1,35 @@
+namespace Velvolor.MRP.Applications
+{
+    using Microsoft.Practices.Prism.Commands;
+    using Microsoft.Practices.Prism;
+    using Velvolor.Infrastructure;
+    using Microsoft.Practices.Prism.Regions;
+    using Velvolor.Applications;
+    using Velvolor.Foundation;
+    using Velvolor.MRP.Common;
+
+    public class WorkOrderBarVM : MenuItemVM
+    {
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="WorkOrderBarVM"/> class.
+        /// </summary>
+        public WorkOrderBarVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        {
+            UriQuery query = new UriQuery();
+            query.Add("new", "new");
+
+            SetMenuAction("View Work Orders", () => NavigationService.RequestNavigateData(typeof(WorkOrdersV), DisplayMode.New), true)
+           .SetMenuAction(
+                "New Work Order",
+                () => NavigationService.RequestNavigateAction(typeof(WorkOrderEditV), query),
+                secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkOrder.Create))).SetMenuAction("Archive", () =>
+                    NavigationService.RequestNavigateData(typeof(WorkOrderAsyncV), DisplayMode.New), true);
+
+
+            Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkOrder.View));
+
+        }
+
+    }
+}

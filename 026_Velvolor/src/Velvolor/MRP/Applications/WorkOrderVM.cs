@@ -1,0 +1,36 @@
+namespace Velvolor.MRP.Applications
+{
+    using Velvolor.Applications;
+    using Velvolor.Declarative;
+    using Velvolor.Enterprise.Domain;
+    using Microsoft.Practices.Prism;
+    using System.Linq;
+
+    [QuickPropertyChanged]
+    public class WorkOrderVM : VelvolorDetailVM<WorkOrder>, INotifyPropertyChangedAmendment
+    {
+        public WorkOrderVM()
+        {
+            // WorkSheets must be loaded for the produced total.
+            includes = new string[] { "WorkOrderLines", "WorkSheets" };
+        }
+
+        private double quantityProduced;
+
+        [RaiseChanged]
+        public double QuantityProduced
+        {
+            get { return quantityProduced; }
+            set { quantityProduced = value; }
+        }
+
+        protected override void modelRetrieved(UriQuery query)
+        {
+            // Only approved worksheets count, and with none the total is 0. Approved 10 and 5 plus
+            // an unapproved 7 give 15.
+            QuantityProduced = Model.WorkSheets
+                .Where(x => x.Status == WorkSheetStatus.Approved)
+                .Sum(x => x.Quantity);
+        }
+    }
+}

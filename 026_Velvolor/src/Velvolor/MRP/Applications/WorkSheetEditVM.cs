@@ -1,0 +1,78 @@
+using Velvolor.Declarative;
+
+using Velvolor.Applications;
+using Velvolor.Domain;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Foundation;
+using Velvolor.Infrastructure;
+
+using Microsoft.Practices.Unity;
+
+using System.Linq;
+
+namespace Velvolor.MRP.Applications
+{
+    public class WorkSheetEditVM : VelvolorEditVM<WorkSheet>
+    {
+        public WorkSheetEditVM()
+        {
+            includes = new string[] { "WorkOrder.WorkSheets" };
+        }
+
+        protected override void onModelChanged(WorkSheet model)
+        {
+            // A replaced model is recomputed against the currently selected work order.
+            updateQuantities();
+        }
+
+        [Dependency]
+        public WorkOrderSearch WOSearch { get; set; }
+
+        [Dependency]
+        public IServiceBase<WorkSheet> WorkSheets { get; set; }
+
+        private void updateQuantities()
+        {
+            // With no work order chosen, the model's quantities stay as they were.
+            if (SelectedWorkOrder != null)
+            {
+                // Reloads the chosen order with its sheets and counts only ReportOff sheets.
+                // Example: ordered 100, reported-off sheets of 30 and 20 give produced 50, balance
+                // 50.
+                this.Model.QuantityProduced = WOSearch.Service.GetItemById(selectedWorkOrder.Id, "WorkSheets").WorkSheets.Where(x => x.Status == WorkSheetStatus.ReportOff).Sum(x => x.Quantity);
+                this.Model.QuantityBalance = selectedWorkOrder.Quantity - this.Model.QuantityProduced;
+            }
+        }
+        WorkOrder selectedWorkOrder;
+        public WorkOrder SelectedWorkOrder
+        {
+            get { return selectedWorkOrder; }
+            set
+            {
+                // Reassigning the same instance returns early, so nothing is recomputed or raised.
+                if (selectedWorkOrder == value) return;
+                selectedWorkOrder = value;
+                if (selectedWorkOrder != null)
+                {
+                    confirmWorkOrder(selectedWorkOrder);
+                }
+                else
+                {
+                    resetWorkOrder();
+                }
+                RaisePropertyChanged(() => SelectedWorkOrder);
+
+            }
+        }
+
+        private void resetWorkOrder()
+        {
+        }
+
+        private void confirmWorkOrder(WorkOrder selectedWorkOrder)
+        {
+            updateQuantities();
+        }
+
+    }
+}

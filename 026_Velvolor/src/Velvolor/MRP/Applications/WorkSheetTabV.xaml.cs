@@ -1,0 +1,18 @@
+using Velvolor.Applications;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Infrastructure;
+using Microsoft.Practices.Prism.Regions;
+using System.Windows.Controls;
+
+namespace Velvolor.MRP.Applications
+{
+    /// <summary>
+    /// Registered as the contextual ribbon tab for WorkSheet items; its buttons come from
+    /// WorkSheetTabVM.
+    /// </summary>
+    [RibbonContextual(Domain = typeof(WorkSheet))]
+    public class WorkSheetTabV : StandardTabV<WorkSheetTabVM>
+    {
+        public WorkSheetTabV(WorkSheetTabVM vm) : base(vm) { }
+    }
+}

@@ -1,0 +1,111 @@
+using Microsoft.Practices.Prism.Regions;
+using Velvolor.Infrastructure;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+using Velvolor.MRP.Common;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Infrastructure.Interaction;
+using Velvolor.Applications;
+using Microsoft.Practices.Unity;
+using System.Collections.Generic;
+using Velvolor.Infrastructure.Event;
+using Velvolor.Domain;
+using Velvolor.Foundation;
+using Velvolor.Enterprise.Common;
+
+namespace Velvolor.MRP.Applications
+{
+    /// <summary>
+    /// Contextual tab actions for the single sheet held in Model.
+    /// </summary>
+    public class WorkSheetTabVM : VelvolorMenuVM<WorkSheet>
+    {
+        [Dependency]
+        public IWorkSheetService WorkSheetService { get; set; }
+        private DelegateCommand printCommand;
+        public System.Windows.Input.ICommand PrintCommand
+        {
+            // Print has no can-execute check, so it is offered whatever the status or permissions.
+            get { return printCommand ?? (printCommand = new DelegateCommand(print)); }
+        }
+        private void print()
+        {
+            // The print request identifies the sheet by id and by its document number, with
+            // templates allowed.
+            var newNotification = new InteractionDocument();
+            newNotification.Parameters.DocumentType = "WorkSheet";
+            newNotification.Parameters.Data.Id = Model.Id;
+            newNotification.Parameters.DocumentName = Model.Document.DocumentId;
+            newNotification.TemplateEnabled = true;
+
+            InteractionService.Raise(newNotification);
+        }
+        public List<TabActionGroup> ActionGroups { get; set; }
+        public WorkSheetTabVM() : base(true) {
+            // Reading ApproveCommand and CancelCommand here creates both commands; print is not
+            // part of these groups.
+            ActionGroups = new List<TabActionGroup>()
+            {
+               new TabActionGroup(){Header = "Operation",
+                    Actions = new List<TabAction>()
+                    {
+                        new TabAction(){Name = "Approve", LargeImage = @"/Velvolor.Infrastructure;component/Images/document_mark_as_final.png", Command =ApproveCommand},
+                        new TabAction(){Name = "Cancel", LargeImage = @"/Velvolor.Infrastructure;component/Images/cross.png", Command =CancelCommand}
+                    }
+                }
+            };
+        }
+        private DelegateCommand cancelCommand;
+        public System.Windows.Input.ICommand CancelCommand
+        {
+            get { return cancelCommand ?? (cancelCommand = new DelegateCommand(cancel, canCancel)); }
+        }
+        private void cancel()
+        {
+            // The status is set before SaveOperation so the save carries the cancelled state.
+            Model.Status = WorkSheetStatus.Cancelled;
+            SaveOperation();
+        }
+        private bool canCancel()
+        {
+ 
+            if(!SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x=>x.WorkSheet.Cancel)))
+            {
+                return false;
+            }
+            // A closed sheet can still be cancelled; only an already cancelled one is refused.
+            if(Model.Status == WorkSheetStatus.Cancelled)
+            {
+                return false;
+            }
+            return true;
+
+        }
+        private DelegateCommand approveCommand;
+        public System.Windows.Input.ICommand ApproveCommand
+        {
+            get { return approveCommand ?? (approveCommand = new DelegateCommand(approve, canApprove)); }
+        }
+        private void approve()
+        {
+            ((IExtraWorkSheetService)WorkSheetService).WorkSheetApproved(Model.Id);
+            // Approval went through the service by id rather than through Model, so listeners are
+            // told to refresh the sheet.
+            EventService.GetEvent<RefreshEvent<WorkSheet>>().Publish(Model);
+        }
+
+        private bool canApprove()
+        {
+            if (!SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkSheet.Approve)))
+            {
+                return false;
+            }
+            // Only Closed blocks approval; a cancelled sheet still passes this check.
+            if (Model.Status == WorkSheetStatus.Closed)
+            {
+                return false;
+            }
+            return true;
+
+        }
+    }
+}

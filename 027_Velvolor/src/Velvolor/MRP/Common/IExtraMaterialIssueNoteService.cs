@@ -1,0 +1,19 @@
+using System.ServiceModel;
+using Velvolor.Enterprise.Domain;
+
+namespace Velvolor.MRP.Common
+{
+	/// <summary>
+	/// WCF exposes only members marked OperationContract. The call takes the issue note id and
+	/// returns the updated note.
+	/// </summary>
+	[ServiceContract]
+	public interface IExtraMaterialIssueNoteService
+	{
+		/// <summary>
+		/// (扩展)材料领用单加工完成处理
+		/// </summary>
+		[OperationContract]
+		MaterialIssueNote MaterialIssueNoteProcessed(int materialIssueNoteId);
+	}
+}

@@ -1,0 +1,19 @@
+using System.ServiceModel;
+using Velvolor.Enterprise.Domain;
+
+namespace Velvolor.MRP.Common
+{
+	/// <summary>
+	/// WCF exposes only members marked OperationContract. The call takes the return note id and
+	/// returns the updated note.
+	/// </summary>
+	[ServiceContract]
+	public interface IExtraMaterialReturnNoteService
+	{
+		/// <summary>
+		/// (扩展)材料退回单加工完成处理
+		/// </summary>
+		[OperationContract]
+		MaterialReturnNote MaterialReturnNoteProcessed(int materialReturnNoteId);
+	}
+}

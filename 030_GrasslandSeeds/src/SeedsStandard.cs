@@ -1,0 +1,135 @@
+using System;
+using System.Activities;
+using System.Activities.Expressions;
+using System.Activities.XamlIntegration;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel;
+
+namespace Grassland.Seeds
+{
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public class SeedsStandardF : Activity, ISupportInitialize
+    {
+        /// <summary>
+        /// Set before loading so a nested call returns at once.
+        /// </summary>
+        private bool _contentLoaded;
+        private InOutArgument<object> _Target;
+        private InOutArgument<List<string>> _Logs;
+        private InArgument<GrasslandSeed[]> _Seeds;
+
+        public SeedsStandardF()
+        {
+            // The activity body comes from the compiled XAML resource for this type; without this
+            // call the activity has no implementation to run.
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Passed in and out so the workflow can replace the target object, not just change it.
+        /// </summary>
+        public InOutArgument<object> Target { get { return _Target; } set {_Target = value;} }
+        public InOutArgument<List<string>> Logs { get { return _Logs; } set {_Logs = value; }}
+ 
+        public InArgument<GrasslandSeed[]> Seeds { get { return _Seeds; } set{ _Seeds = value; }}
+
+        /// <summary>
+        /// Loads the XAML at most once; the flag stops the constructor and EndInit from loading it
+        /// twice.
+        /// </summary>
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+            _contentLoaded = true;
+            ActivityXamlServices.InitializeComponent(typeof(SeedsStandardF), this);
+        }
+
+        void ISupportInitialize.BeginInit()
+        {
+        }
+
+        /// <summary>
+        /// XAML loading calls EndInit after setting properties, so content is loaded here too,
+        /// guarded by the flag.
+        /// </summary>
+        void ISupportInitialize.EndInit()
+        {
+            this.InitializeComponent();
+        }
+    }
+
+
+    [Serializable]
+    public enum TextPlacement
+    {
+        [Display(Name = "Insert Before")]
+        InsertBefore,
+
+        [Display(Name = "Insert Line Before")]
+        InsertLineBefore,
+
+        [Display(Name = "Insert After")]
+        InsertAfter,
+        
+        [Display(Name = "Insert Line After")]
+        InsertLineAfter,
+
+        [Display(Name = "Replace")]
+        Replace,
+    }
+
+    public enum CalculationType
+    {
+        /// <summary>
+        /// Mark up by exact percentage
+        /// </summary>
+        [Display(Name = "Mark Up by Percentage")]
+        MarkUpByPercent,
+
+        /// <summary>
+        /// Mark down by exact percentage
+        /// </summary>
+        [Display(Name = "Mark Down by Percentage")]
+        MarkDownByPercent,
+
+        /// <summary>
+        /// Mark up by exact amount
+        /// </summary>
+        [Display(Name = "Mark Up")]
+        MarkUp,
+
+        /// <summary>
+        /// Mark down by exact amount
+        /// </summary>
+        [Display(Name = "Mark Down")]
+        MarkDown,
+
+        /// <summary>
+        /// Use fixed value
+        /// </summary>
+        [Display(Name = "Fixed")]
+        Fixed,
+    }
+
+    /// <summary>
+    /// object that has an associated seeds
+    /// </summary>
+    public interface IWithSeed
+    {
+        GrasslandSeeds Seeds { get; }
+    }
+
+    public interface IGeneralSeedService
+    {
+        void Save(GenericSeed seeds);
+
+        /// <summary>
+        /// Seeds are looked up by the full type name of the object they apply to.
+        /// </summary>
+        GenericSeed Retrieve(string typeFullName);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Velvolor.Services
+{
+    using Foundation;
+    using Domain;
+    using Foundation.DTO;
+    using Domain.DTO;
+    using Microsoft.Practices.Unity;
+
+    public partial class DTOServiceBase<T> : IServiceBase<T>
+        where T : VelvolorDTOEntity, new()
+    {
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Velvolor.Enterprise.Common;
+
+namespace ObsaLin.Applications
+{
+    /// <summary>
+    /// Fixed set of account mappings, each transaction type with one debit and one credit entry.
+    /// Unlike the view model, it ignores which modules are enabled and uses "Income:Sales" rather
+    /// than "Sales and CoGS:Sales".
+    /// </summary>
+    public class AccountingSetupVSample
+    {
+        public System.Collections.Generic.List<AccountName> AccountNames
+        {
+            get
+            {
+                // A new list is built on every get, so changes made to the returned list are not
+                // kept between reads.
+                return new System.Collections.Generic.List<AccountName>
+                {
+                    new AccountName
+                    {
+                        // Pairs are grouped by type with the debit first, except
+                        // AccountReceivablePayment where money moves from receivable to checking.
+                        Type = AccountItemType.Sales,
+                        Entry = DebitCredit.Debit,
+                        Name = "Assets:Accounts Receivable"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.Sales,
+                        Entry = DebitCredit.Credit,
+                        Name = "Income:Sales"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.Retail,
+                        Entry = DebitCredit.Debit,
+                        Name = "Assets:Cash"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.Retail,
+                        Entry = DebitCredit.Credit,
+                        Name = "Income:Sales"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.CashBill,
+                        Entry = DebitCredit.Debit,
+                        Name = "Assets:Cash"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.CashBill,
+                        Entry = DebitCredit.Credit,
+                        Name = "Income:Sales"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.CreditNote,
+                        Entry = DebitCredit.Debit,
+                        Name = "Assets:Accounts Receivable"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.CreditNote,
+                        Entry = DebitCredit.Credit,
+                        Name = "Income:Sales"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.AccountReceivablePayment,
+                        Entry = DebitCredit.Debit,
+                        Name = "Assets:Checking Account"
+                    },
+                    new AccountName
+                    {
+                        Type = AccountItemType.AccountReceivablePayment,
+                        Entry = DebitCredit.Credit,
+                        Name = "Assets:Accounts Receivable"
+                    }
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Velvolor.Enterprise.Applications;
+using Velvolor.Enterprise.Common;
+using Velvolor.Infrastructure;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ObsaLin.Applications
+{
+    /// <summary>
+    /// CashBillsAsyncV.xaml 的交互逻辑
+    /// </summary>
+    public partial class CashBillsAsyncV : UserControl
+    {
+        public CashBillsAsyncV(CashBillsAsyncVM vm)
+        {
+            // The view model comes from the container through the constructor and is set as the
+            // binding source.
+            InitializeComponent();
+            this.DataContext = vm;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Velvolor.Applications;
+using Velvolor.Infrastructure;
+
+namespace ObsaLin.Applications
+{
+    /// <summary>
+    /// Registers this view as the "Customer" contextual ribbon tab shown while a single customer is
+    /// open.
+    /// </summary>
+    [RibbonContextual("Customer", "DarkGreen")]
+    public class CustomerActionV : ActionV
+    {
+        public CustomerActionV()
+        {
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Velvolor.Applications;
+using Velvolor.Infrastructure;
+using Microsoft.Practices.ServiceLocation;
+using Microsoft.Practices.Unity;
+using System.Windows.Controls;
+using System.Windows;
+using Microsoft.Practices.Prism.Events;
+using Velvolor.Enterprise.Domain;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+
+namespace ObsaLin.Applications
+{
+    /// <summary>
+    /// Empty view type; everything it shows and does comes from ListV and the view model, so it
+    /// exists to be named as the list view for customers.
+    /// </summary>
+    public class CustomerListV : ListV
+    {
+        public CustomerListV()
+        {
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using Velvolor.Applications;
+using ObsaLin.Common;
+using Velvolor.Enterprise.Common;
+using Velvolor.Foundation;
+using Velvolor.Infrastructure;
+using Microsoft.Practices.Prism;
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.Unity;
+
+namespace ObsaLin.Applications
+{
+    public class CustomerMenuVM : MenuItemVM
+    {
+
+        public CustomerMenuVM(IConfigurationManager configuration, IVelvolorSecurityGuard secGuard)
+        {
+
+            // Each menu entry's last argument decides whether it is enabled; "View Customers"
+            // always is, and the report needs both the credit-limit setting and its view
+            // permission.
+            SetMenuAction("View Customers", () => { NavigationService.RequestNavigateData(typeof(CustomerListV), DisplayMode.NavigateTo); }, true)
+                .SetMenuAction("New Customer", newCustomer, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Customer.Create)))
+                .SetMenuSeparator()
+                .SetMenuActionWithName("Credit Limits Report", genericReport, configuration.Set<CRMConfiguration>().Get(x => x.Customer.EnableCustomerCreditLimit) && secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Customer.CustomerLimit.View)))
+                .SetMenuActionWithName("Export Customer list to Excel format", ExportListInExcel);
+            // The whole menu turns on only when the customer module is enabled in configuration
+            // and the user may view customers.
+            Enabled = configuration.Set<CRMConfiguration>().Get(x => x.Customer.Enable) && secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Customer.View));
+        }
+
+        private void newCustomer()
+        {
+            UriQuery query = new UriQuery();
+            // The "new" query key tells the edit view to start a blank customer instead of loading
+            // one.
+            query.Add("new", "new");
+
+            NavigationService.RequestNavigateAction(typeof(CustomerEditV), query);
+        }
+
+        [Dependency]
+        public VelvolorInteractionService InteractionService { get; set; }
+
+        public override void OnNavigatedTo(NavigationContext navigationContext)
+        {
+            base.OnNavigatedTo(navigationContext);
+            // Selecting the menu itself opens the customer list, the same as "View Customers".
+            NavigationService.RequestNavigateData(typeof(CustomerListV), DisplayMode.NavigateTo);
+        }
+
+        private void genericReport(string actionName)
+        {
+
+            UriQuery query = new UriQuery();
+            // Only "CreditLimitsReport" is handled; any other action name does nothing.
+            if (actionName == "CreditLimitsReport")
+            {
+                query.Add("targetType", typeof(CRM.Common.DocumentGeneration.CustomerCreditLimitReportGenerator).AssemblyQualifiedName);
+                query.Add("documentType", actionName);
+
+                DocumentViewData documentData = new DocumentViewData();
+                documentData.DocumentName = actionName;
+                documentData.DocumentType = actionName;
+                NavigationService.RequestDocument(typeof(Enterprise.Domain.DTO.CustomerCreditLimitReportItem), documentData);
+            }
+
+
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using Velvolor.Applications;
+using ObsaLin.Common;
+using Velvolor.Foundation;
+using Velvolor.Infrastructure;
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.Prism.Logging;
+using Microsoft.Practices.EnterpriseLibrary.Logging;
+using Velvolor.Enterprise.Domain;
+using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
+using Microsoft.Practices.Prism.Interactivity.DefaultPopupWindows;
+using Microsoft.Practices.Prism.Commands;
+using System.Windows.Controls;
+using Velvolor.Enterprise.Business;
+using Velvolor.Enterprise.Applications;
+using Velvolor.Enterprise.Common;
+
+namespace ObsaLin.Applications
+{
+    /// <summary>
+    /// Registers this view in the side bar for the Invoice domain.
+    /// </summary>
+    [SideBar(Domain = typeof(Velvolor.Enterprise.Domain.Invoice))]
+    public class InvoiceMenuV : MenuItemV
+    {
+    }
+
+    public class InvoiceMenuVM : MenuItemVM
+    {
+        public InvoiceMenuVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        {
+            SetMenuAction("View Invoices", () =>
+                {
+                    this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.List);
+                }, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Invoice.View)));
+
+            SetMenuAction("New Invoice", newInvoice, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Invoice.Create)));
+
+            // The same archive query is reused by the invoice and credit note archive entries, so
+            // changing it affects both.
+            var archiveI = new Microsoft.Practices.Prism.UriQuery();
+            archiveI.Add("archive", "archive");
+            SetMenuAction("Archive", () =>
+            {
+                this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.List, archiveI);
+            }, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Invoice.View))).SetMenuSeparator();
+
+
+            // The Credit Notes group appears only when credit notes are enabled in configuration
+            // and the user may view them. Its view and archive children carry no extra rule of
+            // their own.
+            SetMenuAction("Credit Notes", null, configurationManager.Set<CRMConfiguration>().Get<bool>(x => x.CreditNote.Enable) &&
+                secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.CreditNote.View)),
+                x => x.SetChildMenuAction("View Credit Note", () =>
+                        {
+                            this.NavigationService.RequestNavigateData(typeof(CreditNoteListV), DisplayMode.List);
+                        })
+                    .SetChildMenuAction("New Credit Note", newCreditNote,
+                        secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(y => y.CreditNote.Create)))
+                    .SetChildMenuAction("New Sales Protection", newSalesProtection,
+                        secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(y => y.CreditNote.Create)))
+                    .SetChildMenuAction("Credit Note Archive", () =>
+                            {
+                                this.NavigationService.RequestNavigateData(typeof(CreditNoteListV), DisplayMode.List, archiveI);
+                            })
+            ).SetMenuSeparator();
+
+            // The Delivery group depends only on the multiple delivery setting and checks no user
+            // permission.
+            SetMenuAction("Delivery", null,
+                configurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Delivering.EnableMultipleDelivery),
+                x => x.SetChildMenuAction("Delivery Notes", () =>
+                {
+                    this.NavigationService.RequestNavigateData(typeof(DeliveryNoteListV), DisplayMode.List);
+                }));
+
+            // The whole menu is disabled unless invoicing is enabled and the user may view
+            // invoices, whatever the individual entries allow.
+            Enabled = configurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.Enable) &&
+                secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Invoice.View));
+        }
+
+        private void newInvoice()
+        {
+            var para = new Microsoft.Practices.Prism.UriQuery();
+            para.Add("new", "new");
+            this.NavigationService.RequestNavigateAction(typeof(InvoiceNewV), para);
+        }
+        private void newCreditNote()
+        {
+            var para = new Microsoft.Practices.Prism.UriQuery();
+            para.Add("new", "new");
+            this.NavigationService.RequestNavigateAction(typeof(CreditNoteNewV), para);
+        }
+        private void viewRecurring()
+        {
+            var para = new Microsoft.Practices.Prism.UriQuery();
+            para.Add("recurring", "recurring");
+            this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.List, para);
+        }
+
+        private void newSalesProtection()
+        {
+            var para = new Microsoft.Practices.Prism.UriQuery();
+            para.Add("new", "new");
+            para.Add("salesProtection", "salesProtection");
+            this.NavigationService.RequestNavigateAction(typeof(SalesProtectionEditV), para);
+        }
+
+
+        public override void OnNavigatedTo(Microsoft.Practices.Prism.Regions.NavigationContext navigationContext)
+        {
+            base.OnNavigatedTo(navigationContext);
+
+            //Default
+            this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.List);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using Microsoft.Practices.Prism;
+using Microsoft.Practices.Prism.ViewModel;
+using Velvolor.Foundation;
+using System.ComponentModel.DataAnnotations;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Applications;
+using Velvolor.Enterprise.Common;
+
+
+namespace ObsaLin.Applications
+{
+    /// <summary>
+    /// Design-time data for the sales order selection form.
+    /// </summary>
+    public class InvoiceSalesOrderSelectionVSample
+    {
+        #region Added Sales Order
+
+        public System.Collections.Generic.List<Object> AddedSalesOrders
+        {
+            get
+            {
+
+                // A new list is built on every read, so the designer always sees exactly one row.
+                List<Object> addedOrders = new List<Object>();
+
+                addedOrders.Add(new { DocumentNumber = "Test" });
+
+                return addedOrders;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,27 @@
+using ObsaLin.Common;
+using Velvolor.Enterprise.Domain;
+using Velvolor.Infrastructure.Converter;
+using Microsoft.Practices.Prism.ViewModel;
+
+namespace ObsaLin.Applications
+{
+    /// <summary>
+    /// Wraps a Product with a selection flag. Only IsSelected raises change notifications, and
+    /// Model does not.
+    /// </summary>
+    public class ItemSelectionVM : NotificationObject
+    {
+        public Product Model { get; set; }
+
+        private bool isSelected;
+        public bool IsSelected
+        {
+            get { return isSelected; }
+            set
+            {
+                isSelected = value;
+                RaisePropertyChanged(() => IsSelected);
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Microsoft.Windows.Controls.Ribbon;
+
+namespace ObsaLin.Applications
+{
+    public partial class QuotationContextualTabV : RibbonContextualTabGroup
+    {
+
+        /// <summary>
+        /// Ribbon contextual group shown with the quotation tab.
+        /// </summary>
+        public QuotationContextualTabV()
+        {
+            InitializeComponent();
+        }
+    }
+}

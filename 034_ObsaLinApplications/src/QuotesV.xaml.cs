@@ -1,0 +1,11 @@
+using Grassland.Applications;
+
+namespace ObsaLin.Applications
+{
+    public class QuotesV : ListV
+    {
+        public QuotesV()
+        {
+        }
+    }
+}

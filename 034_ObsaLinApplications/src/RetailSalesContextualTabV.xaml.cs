@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+using Velvolor.Declarative;
+using Velvolor.Applications;
+using Microsoft.Practices.Prism;
+using Microsoft.Practices.Prism.ViewModel;
+using Velvolor.Infrastructure;
+using Velvolor.Enterprise.Domain;
+
+namespace ObsaLin.Applications
+{
+    /// <summary>
+    /// RetailSalesContextualTabV.xaml 的交互逻辑
+    /// </summary>
+    public partial class RetailSalesContextualTabV
+    {
+        /// <summary>
+        /// Contextual ribbon tab shown alongside the retail sales tab; it has no logic of its own.
+        /// </summary>
+        public RetailSalesContextualTabV()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,243 @@
+using Velvolor.Client;
+using Velvolor.Enterprise.Common;
+using Velvolor.Enterprise.Domain;
+using GarbeZo.Common;
+using Velvolor.Foundation;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
+
+namespace GarbeZo.Client
+{
+    public class StandardERPClient<T> : VelvolorStandardClient<T, IVelvolorStandardCenterChannel> where T : VelvolorEntity, new()
+    {
+        public StandardERPClient(IVelvolorSecurityGuard securityGuard,
+            ILocalSettingsManager localSettingsManager,
+            IEventAggregator eventService)
+            : base(securityGuard, localSettingsManager, eventService)
+        {
+        }
+    }
+
+    public class ERPProxy<T> : StandardERPClient<T> where T : VelvolorEntity, new()
+    {
+        public ERPProxy(IVelvolorSecurityGuard securityGuard,
+            ILocalSettingsManager localSettingsManager,
+            IEventAggregator eventService)
+            : base(securityGuard, localSettingsManager, eventService)
+        {
+        }
+
+        /// <summary>
+        /// Filled by Unity property injection after construction, so it is null inside the
+        /// constructor and set only when resolved through the container.
+        /// </summary>
+        [Dependency]
+        public ERPExtendedProxy ExtendedProxy { get; set; }
+    }
+
+    public class GoodsReceivedNoteProxy : ERPProxy<GoodsReceivedNote>, IGoodsReceivedNoteService
+    {
+        public GoodsReceivedNoteProxy(IVelvolorSecurityGuard securityGuard,
+            ILocalSettingsManager localSettingsManager,
+            IEventAggregator eventService)
+            : base(securityGuard, localSettingsManager, eventService)
+        {
+        }
+
+        public GoodsReceivedNote PrepareGoodsReceivedNote(int purchaseOrderId)
+        {
+            // A fresh channel per call; each workflow step opens, uses and disposes its own
+            // channel rather than sharing one.
+            var channel = ExtendedProxy.ChannelFactory.CreateChannel();
+
+            // Disposing closes the channel; after Abort in the catch, Dispose still runs on the
+            // already aborted channel.
+            using (channel)
+            {
+                try
+                {
+                    // The extended channel is cast to the specific service contract; if the
+                    // channel does not implement it, the cast throws and the catch turns that into
+                    // null.
+                    return ((IExtraGoodReceivedNoteService)channel).PrepareGoodsReceivedNote(purchaseOrderId);
+                }
+                catch
+                {
+                    // Abort tears the channel down without a graceful close, so a faulted channel
+                    // is not left half open before Dispose.
+                    channel.Abort();
+                    // Every failure, including fault, timeout and cast errors, yields null, so
+                    // callers must treat null as "step failed" and cannot tell the cause.
+                    return null;
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Marks the note as received through the extended service; same per-call channel and
+        /// null-on-failure rules as PrepareGoodsReceivedNote.
+        /// </summary>
+        public GoodsReceivedNote Received(int goodsReceivedNoteId)
+        {
+            var channel = ExtendedProxy.ChannelFactory.CreateChannel();
+
+            using (channel)
+            {
+                try
+                {
+                    return ((IExtraGoodReceivedNoteService)channel).Received(goodsReceivedNoteId);
+                }
+                catch
+                {
+                    channel.Abort();
+                    return null;
+                }
+            }
+        }
+    }
+
+    public class PurchaseOrderProxy : ERPProxy<PurchaseOrder>, IPurchaseOrderService
+    {
+        public PurchaseOrderProxy(IVelvolorSecurityGuard securityGuard,
+            ILocalSettingsManager localSettingsManager,
+            IEventAggregator eventService)
+            : base(securityGuard, localSettingsManager, eventService)
+        {
+        }
+
+        /// <summary>
+        /// Runs the stock-received step for the order; returns the updated order, or null when the
+        /// call fails.
+        /// </summary>
+        public PurchaseOrder PurchaseOrderStockReceived(int purchaseOrderId)
+        {
+            var channel = ExtendedProxy.ChannelFactory.CreateChannel();
+
+            using (channel)
+            {
+                try
+                {
+                    return ((IExtraPurchaseOrderService)channel).PurchaseOrderStockReceived(purchaseOrderId);
+                }
+                catch
+                {
+                    channel.Abort();
+                    return null;
+                }
+            }
+        }
+    }
+
+    public class StockIssueProxy : ERPProxy<StockIssue>, IStockIssueService
+    {
+        public StockIssueProxy(IVelvolorSecurityGuard securityGuard,
+            ILocalSettingsManager localSettingsManager,
+            IEventAggregator eventService)
+            : base(securityGuard, localSettingsManager, eventService)
+        {
+        }
+
+        /// <summary>
+        /// Processes the stock issue and returns the updated record, or null on any failure.
+        /// </summary>
+        public StockIssue StockIssueProcessed(int stockIssueId)
+        {
+            var channel = ExtendedProxy.ChannelFactory.CreateChannel();
+
+            using (channel)
+            {
+                try
+                {
+                    return ((IExtraStockIssueService)channel).StockIssueProcessed(stockIssueId);
+                }
+                catch
+                {
+                    channel.Abort();
+                    return null;
+                }
+            }
+        }
+    }
+
+    public class StockReceiveProxy : ERPProxy<StockReceive>, IStockReceiveService
+    {
+        public StockReceiveProxy(IVelvolorSecurityGuard securityGuard,
+            ILocalSettingsManager localSettingsManager,
+            IEventAggregator eventService)
+            : base(securityGuard, localSettingsManager, eventService)
+        {
+        }
+
+        /// <summary>
+        /// Processes the stock receive and returns the updated record, or null on any failure.
+        /// </summary>
+        public StockReceive StockReceiveProcessed(int stockReceiveId)
+        {
+            var channel = ExtendedProxy.ChannelFactory.CreateChannel();
+
+            using (channel)
+            {
+                try
+                {
+                    return ((IExtraStockReceiveService)channel).StockReceiveProcessed(stockReceiveId);
+                }
+                catch
+                {
+                    channel.Abort();
+                    return null;
+                }
+            }
+        }
+    }
+
+    public class StockTransferProxy : ERPProxy<StockTransfer>, IStockTransferService
+    {
+        public StockTransferProxy(IVelvolorSecurityGuard securityGuard,
+            ILocalSettingsManager localSettingsManager,
+            IEventAggregator eventService)
+            : base(securityGuard, localSettingsManager, eventService)
+        {
+        }
+
+        /// <summary>
+        /// Transfer out and transfer in are separate calls, each on its own channel; a null here
+        /// means this step failed and the other is unaffected.
+        /// </summary>
+        public StockTransfer StockTransferOut(int stockTransferId)
+        {
+            var channel = ExtendedProxy.ChannelFactory.CreateChannel();
+
+            using (channel)
+            {
+                try
+                {
+                    return ((IExtraStockTransferService)channel).StockTransferOut(stockTransferId);
+                }
+                catch
+                {
+                    channel.Abort();
+                    return null;
+                }
+            }
+        }
+
+        public StockTransfer StockTransferIn(int stockTransferId)
+        {
+            var channel = ExtendedProxy.ChannelFactory.CreateChannel();
+
+            using (channel)
+            {
+                try
+                {
+                    return ((IExtraStockTransferService)channel).StockTransferIn(stockTransferId);
+                }
+                catch
+                {
+                    channel.Abort();
+                    return null;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.MRP.Common;
+using Microsoft.Practices.Prism.Events;
+using System.ServiceModel;
+
+namespace Grassland.MRP.Client
+{
+    public class WorkSheetProxy : MRPProxy<WorkSheet>, IWorkSheetService, IExtraWorkSheetService
+    {
+        public WorkSheetProxy(IGrasslandSecurityGuard securityGuard, ILocalSettingsManager localSettingsManager, IEventAggregator eventService) : base(securityGuard, localSettingsManager, eventService) { }
+
+        public WorkSheet WorkSheetApproved(int workSheetId)
+        {
+            // A new channel is created for each approval call and disposed when the using block
+            // ends.
+            using (var proxy = ExtendedProxy.ChannelFactory.CreateChannel())
+            {
+                try
+                {
+                    // The server returns the approved work sheet, so callers can use its state
+                    // directly.
+                    return proxy.WorkSheetApproved(workSheetId);
+                }
+                catch
+                {
+                    // Any exception aborts the channel and gives null, so callers cannot tell one
+                    // kind of failure from another.
+                    proxy.Abort();
+                    return null;
+                }
+            }
+        }
+    }
+}
