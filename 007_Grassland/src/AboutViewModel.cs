@@ -9,7 +9,7 @@ namespace Grassland
     using System.Windows.Input;
     using Microsoft.Practices.Unity;
     using Microsoft.Practices.Prism.ViewModel;
-    using GrasslandUpdate.Business;
+    using GrasslandUpdate.Business.DXLDomain;
     using Grassland.Infrastructure;
     using Grassland.Foundation;
     using System.Diagnostics;

@@ -24,7 +24,7 @@ using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
 using Grassland.Infrastructure.Navigation;
 using Grassland.Infrastructure.Services;
-using GrasslandUpdate.Business;
+using GrasslandUpdate.Business.DXLDomain;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;

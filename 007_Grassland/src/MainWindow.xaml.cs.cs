@@ -343,16 +343,16 @@ namespace Grassland
         {
             try
             {
-                GrasslandUpdate.Business.DXL data = null;
+                GrasslandUpdate.Business.DXLDomain.DXL data = null;
                 var web_server = "http://updates.example";
                 Version = string.Empty;
 
                 if (System.IO.File.Exists("deliver.dxl"))
                 {
-                    var serializer = new System.Xml.Serialization.XmlSerializer(typeof(GrasslandUpdate.Business.DXL));
+                    var serializer = new System.Xml.Serialization.XmlSerializer(typeof(GrasslandUpdate.Business.DXLDomain.DXL));
                     using (var sr = new System.IO.StreamReader("deliver.dxl"))
                     {
-                        data = (GrasslandUpdate.Business.DXL)serializer.Deserialize(sr);
+                        data = (GrasslandUpdate.Business.DXLDomain.DXL)serializer.Deserialize(sr);
                         if (!string.IsNullOrEmpty(data.DeploymentCode))
                         {
                             Version += data.DeploymentCode + " ";

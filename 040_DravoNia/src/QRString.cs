@@ -129,7 +129,7 @@ namespace DravoNia
             switch (_dateLength.ToString())
             {
                 case "8":
-                    DateTime.TryParseExact(_dateString, "yyyyMMdd", provider, DateTimeStyles.None, out _date);
+                    DateTime.TryParseExact(_dateString.Trim(), "yyyyMMdd", provider, DateTimeStyles.None, out _date);
                     break;
                 default:
                     DateTime.TryParseExact(_dateString, "yyyyMMddHHmmss", provider, DateTimeStyles.None, out _date);

@@ -145,7 +145,7 @@ namespace GrasslandUpdater
 
             if (this.dxlPath != null)
             {
-                shouldUpdate = File.Exists(this.dxlPath);
+                shouldUpdate = File.Exists(this.dxlPath + "\\deliver.dxl");
             }
 
 		    if (shouldUpdate)
