@@ -12,7 +12,7 @@ namespace Grassland.Utilities
         {
             // distance in number of seconds
             TimeSpan delta = new TimeSpan(DateTime.Now.Ticks - inputDate.Ticks);
-            double seconds = Math.Abs(delta.TotalSeconds);
+            double seconds = delta.TotalSeconds;
             if (seconds < 0d)
             {
                 return "not yet";
