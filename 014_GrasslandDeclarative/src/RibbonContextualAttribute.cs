@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Media;
 
 namespace Grassland.Declarative
 {
@@ -21,5 +22,34 @@ namespace Grassland.Declarative
             // readers of ContextualTab must handle both.
             this.ContextualTab = contextualTab;
         }
+
+        /// <summary>
+        /// For a Domain only: the tab takes the domain type's display name and UIPresentation colour.
+        /// </summary>
+        public RibbonContextualAttribute()
+        {
+        }
+
+        /// <param name="header">Header of the contextual tab group</param>
+        /// <param name="backgroundColor">Its colour, a name or "#AARRGGBB"</param>
+        public RibbonContextualAttribute(string header, string backgroundColor)
+        {
+            this.Header = header;
+            this.backgroundColor = backgroundColor;
+        }
+
+        /// <summary>
+        /// The domain type whose contextual tab group this is.
+        /// </summary>
+        public Type Domain { get; set; }
+
+        public string Header { get; set; }
+
+        private readonly string backgroundColor;
+
+        /// <summary>
+        /// Converted when read, so reading the attribute itself needs no WPF.
+        /// </summary>
+        public Color BackgroundColor => (Color)ColorConverter.ConvertFromString(backgroundColor);
     }
 }
