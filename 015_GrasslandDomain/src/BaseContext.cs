@@ -4,6 +4,7 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Linq;
 using Grassland.Foundation;
+using EntityState = System.Data.Entity.EntityState;
 using System.Reflection;
 using System.Data.Entity.Core.Objects;
 

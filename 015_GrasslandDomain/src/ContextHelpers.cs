@@ -2,6 +2,7 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Linq;
 using Grassland.Foundation;
+using EntityState = System.Data.Entity.EntityState;
 
 namespace Grassland.Domain
 {

@@ -110,10 +110,10 @@ namespace Grassland.Domain
                 // The check is case-sensitive and tests only the ending. "x.RDL" counts as
                 // Document, while "myrdl" counts as Report. A null Filename throws.
                 if (Filename.EndsWith("rdlc") || Filename.EndsWith("rdl"))
-                return TemplateType.Report;
+                return TemplateType.MSReporting;
                 else
                 {
-                    return TemplateType.Document;
+                    return TemplateType.Docx;
                 }
             }
         }

@@ -25,7 +25,7 @@ namespace Grassland.Domain
 		[DataMember]
 		public GrasslandDynamic Dynamic { get; set; }
 
-        public object Extension
+        public dynamic Extension
         {
 			get
             {

@@ -19,7 +19,7 @@ namespace Grassland.Domain
 		public string Expansion { get; set; }
 
 		[IgnoreDataMember]
-		public object Extension
+		public dynamic Extension
 		{
 			get
 			{

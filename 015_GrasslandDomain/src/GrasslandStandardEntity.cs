@@ -59,7 +59,7 @@ namespace Grassland.Domain
         /// <summary>
         /// 扩展信息
         /// </summary>
-        public object Extension
+        public dynamic Extension
         {
             get
             {

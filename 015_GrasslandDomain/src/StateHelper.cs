@@ -2,6 +2,7 @@ namespace Grassland.Domain
 {
     using System.Data.Entity;
     using Grassland.Foundation;
+    using EntityState = System.Data.Entity.EntityState;
 
     public class StateHelper
     {
