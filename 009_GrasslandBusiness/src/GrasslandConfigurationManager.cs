@@ -276,7 +276,7 @@ namespace Grassland.Business
 
             if (setting == null)
             {
-                var attr = AttributeRetriever.GetAttribute<ConfigurationProperty>(this, propInfo);
+                var attr = AttributeRetriever.GetAttribute<ConfigurationPropertyAttribute>(this, propInfo);
                 if (attr != null)
                 {
                     propInfo.SetValue(this, attr.DefaultValue);

@@ -41,9 +41,17 @@ namespace Grassland.Business
             Func<T, object> exportPropertyFunc = null,
             string hint = null,
             string elementStyle = null,
-            Type columnType = null
+            Type columnType = null,
+            string remark = null,
+            string cellWidget = null,
+            string disabledReason = null,
+            string caption = null
             )
         {
+            // Callers of other releases name the header, hint and style by these names.
+            columnName = columnName ?? caption;
+            hint = hint ?? remark ?? disabledReason;
+            elementStyle = elementStyle ?? cellWidget;
             MemberExpression mInfo = propertySelector.Body as MemberExpression;
             if (mInfo != null)
             {

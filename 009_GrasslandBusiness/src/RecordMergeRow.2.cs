@@ -5,16 +5,10 @@ namespace Grassland.Business
     /// <summary>
     /// One sheet or export row: its DataRow, processing Status, compare Result and matched record.
     /// </summary>
-    public class RecordMergeRow<T>
+    public partial class RecordMergeRow<T>
     {
         
         public DataRow DataRow { get; set; }
-
-        public string ErrorMessage { get; set; }
-
-        public RecordMergeRowStatus Status { get; set; }
-
-        public RecordMergeResult Result { get; set; }
 
         /// <summary>
         /// Stays default until compareMerge finds a stored record.

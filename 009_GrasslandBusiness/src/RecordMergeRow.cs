@@ -3,10 +3,8 @@ using System.ComponentModel;
 
 namespace Grassland.Business
 {
-    public class RecordMergeRow<T> : INotifyPropertyChanged
+    public partial class RecordMergeRow<T> : INotifyPropertyChanged
     {
-        public System.Data.DataRow DataRow { get; set; }
-
         RecordMergeRowStatus status;
         public RecordMergeRowStatus Status
         {
@@ -38,8 +36,6 @@ namespace Grassland.Business
                 this.OnPropertyChanged("Result");
             }
         }
-
-        public T Item { get; set; }
 
         // Event wiring
         public event PropertyChangedEventHandler PropertyChanged;

@@ -5,7 +5,9 @@ namespace Grassland.Business
     /// </summary>
     public enum RecordMergeResult
     {
-        New = 0, Unchanged, Modified, Delete
+        New = 0, Unchanged, Modified, Delete,
+        // Names callers of other releases use for the same results.
+        Identical = Unchanged, ToDelete = Delete, DeleteSuccess = Delete
     }
 
     /// <summary>
@@ -18,6 +20,9 @@ namespace Grassland.Business
         Saved,
         Deleted,
         Error,
-        Warning
+        Warning,
+        // Names callers of other releases use for the same states.
+        SaveSubmitted = Saved, Succeeded = Saved, Completed = Saved, Done = Saved, Inserted = Saved,
+        DeleteSubmitted = Deleted
     }
 }
