@@ -1,6 +1,7 @@
 using Grassland.Foundation;
 using System;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Runtime.Serialization;
 
@@ -53,6 +54,16 @@ namespace Grassland.Domain
         public virtual void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
+        /// For setters written as OnPropertyChanged(s => P, oldValue, value): raises for P when the
+        /// value changed.
+        /// </summary>
+        public void OnPropertyChanged<TProperty>(Expression<Func<object, TProperty>> property, TProperty oldValue, TProperty newValue)
+        {
+            if (!Equals(oldValue, newValue))
+                OnPropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
         [DataMember]
         public GrasslandDynamic Dynamic { get; set; }

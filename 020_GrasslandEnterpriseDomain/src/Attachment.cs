@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 namespace Grassland.Enterprise.Domain
 {
     /// <summary>
-    /// Records change notifications through the Amend pattern. KnownType lets the data-contract
+    /// Setters raise change notifications with the old and new value. KnownType lets the data-contract
     /// serializer accept an InterestEntity in AttachmentEntity.
     /// </summary>
     [AutoNotifyPropertyChanged()]
@@ -25,23 +25,23 @@ namespace Grassland.Enterprise.Domain
         public string Name
         {
             get { return name; }
-            // The old value is read before the field is overwritten so that Amend gets both the
+            // The old value is read before the field is overwritten so that the notification gets both the
             // previous and the new value. Every setter in these files keeps this order.
-            set { string oldValue = Name; name = value; PropertyChanged.Amend(this, o => o.Name, oldValue, value); }
+            set { string oldValue = Name; name = value; OnPropertyChanged(s => Name, oldValue, value); }
         }
         string path;
         [DataMember]
         public string Path
         {
             get { return path; }
-            set { string oldValue = Path; path = value; PropertyChanged.Amend(this, o => o.Path, oldValue, value); }
+            set { string oldValue = Path; path = value; OnPropertyChanged(s => Path, oldValue, value); }
         }
         DateTime addedOn;
         [DataMember]
         public DateTime AddedOn
         {
             get { return addedOn; }
-            set { DateTime oldValue = AddedOn; addedOn = value; PropertyChanged.Amend(this, o => o.AddedOn, oldValue, value); }
+            set { DateTime oldValue = AddedOn; addedOn = value; OnPropertyChanged(s => AddedOn, oldValue, value); }
         }
         int attachmentEntityId;
         [DataMember]
@@ -50,14 +50,14 @@ namespace Grassland.Enterprise.Domain
             get { return attachmentEntityId; }
             // Foreign key paired with AttachmentEntity below. The two can be set apart from each
             // other.
-            set { int oldValue = AttachmentEntityId; attachmentEntityId = value; PropertyChanged.Amend(this, o => o.AttachmentEntityId, oldValue, value); }
+            set { int oldValue = AttachmentEntityId; attachmentEntityId = value; OnPropertyChanged(s => AttachmentEntityId, oldValue, value); }
         }
         InterestEntity attachmentEntity;
         [DataMember]
         public InterestEntity AttachmentEntity
         {
             get { return attachmentEntity; }
-            set { InterestEntity oldValue = AttachmentEntity; attachmentEntity = value; PropertyChanged.Amend(this, o => o.AttachmentEntity, oldValue, value); }
+            set { InterestEntity oldValue = AttachmentEntity; attachmentEntity = value; OnPropertyChanged(s => AttachmentEntity, oldValue, value); }
         }
 
 
@@ -71,7 +71,7 @@ namespace Grassland.Enterprise.Domain
         public bool FileFound
         {
             get { return fileFound; }
-            set { bool oldValue = FileFound; fileFound = value; PropertyChanged.Amend(this, o => o.FileFound, oldValue, value); }
+            set { bool oldValue = FileFound; fileFound = value; OnPropertyChanged(s => FileFound, oldValue, value); }
         }
         /// <summary>
         /// Runtime-only like FileFound: it is serialized but never persisted.
@@ -82,7 +82,12 @@ namespace Grassland.Enterprise.Domain
         public string IconBase64
         {
             get { return iconBase64; }
-            set { string oldValue = IconBase64; iconBase64 = value; PropertyChanged.Amend(this, o => o.IconBase64, oldValue, value); }
+            set { string oldValue = IconBase64; iconBase64 = value; OnPropertyChanged(s => IconBase64, oldValue, value); }
+        }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
         }
     }
 }

@@ -62,7 +62,7 @@ namespace Grassland.Enterprise.Domain
         public TrackableCollection<BillOfMaterialLine> BillOfMaterialLines
         {
             get { return billOfMaterialLines; }
-            set { var oldValue = BillOfMaterialLines; billOfMaterialLines = value; PropertyChanged.Amend(this, o => o.BillOfMaterialLines, oldValue, value); }
+            set { var oldValue = BillOfMaterialLines; billOfMaterialLines = value; OnPropertyChanged(s => BillOfMaterialLines, oldValue, value); }
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Grassland.Enterprise.Domain
         public int? ProductId
         {
             get { return productId; }
-            set { var oldValue = ProductId; productId = value; PropertyChanged.Amend(this, o => o.ProductId, oldValue, value); }
+            set { var oldValue = ProductId; productId = value; OnPropertyChanged(s => ProductId, oldValue, value); }
         }
 
         Product product;
@@ -81,7 +81,7 @@ namespace Grassland.Enterprise.Domain
         public Product Product
         {
             get { return product; }
-            set { var oldValue = Product; product = value; PropertyChanged.Amend(this, o => o.Product, oldValue, value); }
+            set { var oldValue = Product; product = value; OnPropertyChanged(s => Product, oldValue, value); }
         }
 
         string referenceID;
@@ -89,14 +89,14 @@ namespace Grassland.Enterprise.Domain
         public string ReferenceID
         {
             get { return referenceID; }
-            set { string oldValue = ReferenceID; referenceID = value; PropertyChanged.Amend(this, o => o.ReferenceID, oldValue, value); }
+            set { string oldValue = ReferenceID; referenceID = value; OnPropertyChanged(s => ReferenceID, oldValue, value); }
         }
         BillOfMaterialStatus status;
         [DataMember]
         public BillOfMaterialStatus Status
         {
             get { return status; }
-            set { BillOfMaterialStatus oldValue = Status; status = value; PropertyChanged.Amend(this, o => o.Status, oldValue, value); }
+            set { BillOfMaterialStatus oldValue = Status; status = value; OnPropertyChanged(s => Status, oldValue, value); }
         }
 
         /// <summary>
@@ -113,6 +113,11 @@ namespace Grassland.Enterprise.Domain
                 }
                 return string.Empty;
             }
+        }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
         }
     }
 
@@ -131,7 +136,7 @@ namespace Grassland.Enterprise.Domain
         {
 
             get { return no; }
-            set { int? oldValue = No; no = value; PropertyChanged.Amend(this, o => o.No, oldValue, value); }
+            set { int? oldValue = No; no = value; OnPropertyChanged(s => No, oldValue, value); }
         }
 
         int? order;
@@ -139,7 +144,7 @@ namespace Grassland.Enterprise.Domain
         public int? Order
         {
             get { return order; }
-            set { int? oldValue = Order; order = value; PropertyChanged.Amend(this, o => o.Order, oldValue, value); }
+            set { int? oldValue = Order; order = value; OnPropertyChanged(s => Order, oldValue, value); }
         }
         
         string itemCode;
@@ -147,42 +152,42 @@ namespace Grassland.Enterprise.Domain
         public string ItemCode
         {
             get { return itemCode; }
-            set { string oldValue = ItemCode; itemCode = value; PropertyChanged.Amend(this, o => o.ItemCode, oldValue, value); }
+            set { string oldValue = ItemCode; itemCode = value; OnPropertyChanged(s => ItemCode, oldValue, value); }
         }
         string name;
         [DataMember]
         public string Name
         {
             get { return name; }
-            set { string oldValue = Name; name = value; PropertyChanged.Amend(this, o => o.Name, oldValue, value); }
+            set { string oldValue = Name; name = value; OnPropertyChanged(s => Name, oldValue, value); }
         }
         string unit;
         [DataMember]
         public string Unit
         {
             get { return unit; }
-            set { string oldValue = Unit; unit = value; PropertyChanged.Amend(this, o => o.Unit, oldValue, value); }
+            set { string oldValue = Unit; unit = value; OnPropertyChanged(s => Unit, oldValue, value); }
         }
         double? quantity;
         [DataMember]
         public double? Quantity
         {
             get { return quantity; }
-            set { double? oldValue = Quantity; quantity = value; PropertyChanged.Amend(this, o => o.Quantity, oldValue, value); }
+            set { double? oldValue = Quantity; quantity = value; OnPropertyChanged(s => Quantity, oldValue, value); }
         }
         int? materialId;
         [DataMember]
         public int? MaterialId
         {
             get { return materialId; }
-            set { int? oldValue = MaterialId; materialId = value; PropertyChanged.Amend(this, o => o.MaterialId, oldValue, value); }
+            set { int? oldValue = MaterialId; materialId = value; OnPropertyChanged(s => MaterialId, oldValue, value); }
         }
         Material material;
         [DataMember]
         public Material Material
         {
             get { return material; }
-            set { Material oldValue = Material; material = value; PropertyChanged.Amend(this, o => o.Material, oldValue, value); }
+            set { Material oldValue = Material; material = value; OnPropertyChanged(s => Material, oldValue, value); }
         }
 
         /// <summary>
@@ -193,7 +198,7 @@ namespace Grassland.Enterprise.Domain
         public int BillOfMaterialId
         {
             get { return billOfMaterialId; }
-            set { var oldValue = BillOfMaterialId; billOfMaterialId = value; PropertyChanged.Amend(this, o => o.BillOfMaterialId, oldValue, value); }
+            set { var oldValue = BillOfMaterialId; billOfMaterialId = value; OnPropertyChanged(s => BillOfMaterialId, oldValue, value); }
         }
 
         BillOfMaterial billOfMaterial;
@@ -201,7 +206,7 @@ namespace Grassland.Enterprise.Domain
         public BillOfMaterial BillOfMaterial
         {
             get { return billOfMaterial; }
-            set { var oldValue = BillOfMaterial; billOfMaterial = value; PropertyChanged.Amend(this, o => o.BillOfMaterial, oldValue, value); }
+            set { var oldValue = BillOfMaterial; billOfMaterial = value; OnPropertyChanged(s => BillOfMaterial, oldValue, value); }
         }
     }
 }

@@ -27,6 +27,8 @@ namespace Grassland.Enterprise.Domain
         /// </summary>
         StockTransfer = 2,
         StockIssue = 3,
-        StockReceive = 4
+        StockReceive = 4,
+        // Members the callers use under these names.
+        BillOfMaterial = 5
     }
 }

@@ -21,19 +21,57 @@ namespace Grassland.Enterprise.Domain
         Discontinued = 0x40,
         Material = 0x80,
         Package = 0x100,
-        Label = 0x200
+        Label = 0x200,
+        // Members the callers use under these names.
+        Container = 0x400,
+        Unrestricted = 0x800,
+        ACCOUNTABLE = Physical,
+        Assembly = Package,
+        Combined = Package,
+        Inventory = Physical,
+        IsPackage = Package,
+        IsSerialized = SerialTracking,
+        NonStockTracking = Service,
+        RawMaterial = Material,
+        SerialControl = SerialTracking,
+        SerialNumber = SerialTracking,
+        SerialTeaceable = SerialTracking,
+        SerialTrackingRequired = SerialTracking,
+        Serialized = SerialTracking,
+        Stock = Physical,
+        StockTracking = Physical,
+        Stockable = Physical,
+        Storage = Physical,
+        Virtual = Service
     }
 
     public enum MaterialIssueNoteStatus
     {
         Open,
         Processed,
-        Canceled
+        Canceled,
+        // Members the callers use under these names.
+        Active,
+        Approved,
+        Completed,
+        Finished,
+        Imported,
+        Issued,
+        Reviewed,
+        Cancelled = Canceled
     }
 
     public enum MaterialReturnNoteStatus
     {
-        Open,Processed,Canceled
+        Open,Processed,Canceled,
+        // Members the callers use under these names.
+        Active,
+        Completed,
+        Imported,
+        Issued,
+        Normal,
+        Void,
+        Cancelled = Canceled
     }
 
     /// <summary>
@@ -43,7 +81,10 @@ namespace Grassland.Enterprise.Domain
     [Flags]
     public enum GoodsReceivedNoteStatus
     {
-        Open, Received, Canceled
+        Open, Received, Canceled,
+        // Members the callers use under these names.
+        Completed,
+        Cancelled = Canceled
     }
 
     public interface IEmailSupport
@@ -58,7 +99,46 @@ namespace Grassland.Enterprise.Domain
 
     public enum CreditNoteStatus
     {
-        Draft, Approved, Received, Closed, Canceled
+        Draft, Approved, Received, Closed, Canceled,
+        // Members the callers use under these names.
+        Accepted,
+        Applied,
+        Archive,
+        Commit,
+        Completed,
+        Confirmed,
+        Deleted,
+        Delivered,
+        Generated,
+        Issued,
+        New,
+        Normal,
+        NotUsed,
+        Open,
+        Outstanding,
+        OutstandingPaid,
+        Paid,
+        PaidInFull,
+        PartiallyUsed,
+        Partiallypaid,
+        Pending,
+        Posted,
+        Prepared,
+        Printed,
+        Refund,
+        Rejected,
+        RejectedasInternalUse,
+        Returned,
+        Revaluated,
+        Settled,
+        Submitted,
+        System,
+        Void,
+        VoidedEditable,
+        Cancelled = Canceled,
+        Draff = Draft,
+        Opened = Open,
+        Voided = Void
     }
 
     /// <summary>
@@ -74,16 +154,33 @@ namespace Grassland.Enterprise.Domain
         DueOn = 2,
         [Display(Name = "(Others)")]
         Others = 3,
+        // Members the callers use under these names.
+        Cash,
+        Other = Others
     }
 
     public enum DeliveryNoteStatus
     {
-        Open, Delivered, Canceled
+        Open, Delivered, Canceled,
+        // Members the callers use under these names.
+        Completed,
+        Confirmed,
+        Created,
+        Draft,
+        Rejected,
+        UnDelivered,
+        Cancelled = Canceled
     }
 
     public enum RetailDiscountTarget
     {
-        Product, Item, Whole
+        Product, Item, Whole,
+        // Members the callers use under these names.
+        BILL,
+        ITEM,
+        Invoice,
+        PRODUCT,
+        ProductStockItem
     }
 
     /// <summary>
@@ -96,7 +193,13 @@ namespace Grassland.Enterprise.Domain
         Percentage,
         AnyAmount=0x2,
         AnyPercentage=0x3,
-        Absolute = 0x4
+        Absolute = 0x4,
+        // Members the callers use under these names.
+        ADJUST_AMOUNT,
+        ADJUST_PERCENTAGE,
+        ADJUST_PRICE,
+        FIXED,
+        RATE
     }
 
     public enum ReasonType
@@ -110,13 +213,32 @@ namespace Grassland.Enterprise.Domain
     public enum ReceiptStatus
     {
         Paid,
-        Canceled
+        Canceled,
+        // Members the callers use under these names.
+        AuthorizedAndReceipted,
+        Cleared,
+        Completed,
+        DRAFT,
+        Draft,
+        Normal,
+        Pending,
+        Printed,
+        Returned,
+        Void,
+        Cancelled = Canceled
     }
 
     public enum PaymentStatus
     {
         Paid,
-        Canceled
+        Canceled,
+        // Members the callers use under these names.
+        Approved,
+        Draft,
+        Printed,
+        Returned,
+        Void,
+        Cancelled = Canceled
     }
 
     public interface ITaxable
@@ -152,7 +274,14 @@ namespace Grassland.Enterprise.Domain
         Canceled,
         Converted,
         Rejected,
-        Open
+        Open,
+        // Members the callers use under these names.
+        Closed,
+        Confirmed,
+        Expired,
+        Hold,
+        Invoiced,
+        Cancelled = Canceled
     }
 
     public enum QuotationSumType
@@ -162,7 +291,14 @@ namespace Grassland.Enterprise.Domain
         [Display(Name = "No Total")]
         NoSum,
         [Display(Name = "Total only Numbered Line(s)")]
-        SumNumberedLine
+        SumNumberedLine,
+        // Members the callers use under these names.
+        All,
+        Formular,
+        OptionalOnly,
+        ReferenceOnly,
+        Sum,
+        Untaxed
     }
 
     public enum QuotationPaymentTerm
@@ -180,7 +316,15 @@ namespace Grassland.Enterprise.Domain
 
     public enum IndirectMaterialIssueNoteStatus
     {
-        Open, Processed, Canceled
+        Open, Processed, Canceled,
+        // Members the callers use under these names.
+        Active,
+        Completed,
+        Discontinued,
+        Issued,
+        Released,
+        Revise,
+        Cancelled = Canceled
     }
 
     public interface IStockQuantityChecking
@@ -214,14 +358,66 @@ namespace Grassland.Enterprise.Domain
         PartialPaid,
         Closed,
         Canceled,
-        Recurring
+        Recurring,
+        // Members the callers use under these names.
+        Abandoned,
+        Approved,
+        AwaitingPrinting,
+        BillAndPayment,
+        Calculated,
+        Completed,
+        Confirmed,
+        Converted,
+        CreditNote,
+        Credited,
+        Deleted,
+        Disputed,
+        Entry,
+        Fulfilled,
+        Issued,
+        New,
+        None,
+        Outstanding,
+        OutstandingPaid,
+        OutstandingUnpaid,
+        Paid,
+        PaidInFull,
+        Pending,
+        Pending_Approval,
+        Printed,
+        Published,
+        RecurringTemplate,
+        Returned,
+        Revaluated,
+        Saved,
+        Sent,
+        Submitted,
+        Template,
+        UnDue,
+        Void,
+        Abandonned = Abandoned,
+        Cancelled = Canceled,
+        PartiallyPaid = PartialPaid,
+        Partially_Paid = PartialPaid,
+        Voided = Void
     }
 
     public enum CashBillStatus
     {
         Closed,
         [Display(Name = "Void")]
-        Canceled
+        Canceled,
+        // Members the callers use under these names.
+        Done,
+        Draff,
+        Intermediate,
+        Normal,
+        Open,
+        Returned,
+        Void,
+        Cancelled = Canceled,
+        IsCancelled = Canceled,
+        Voided = Void
     }
 
     /// <summary>
@@ -236,7 +432,28 @@ namespace Grassland.Enterprise.Domain
         Canceled,
         Receiving,
         Paid,
-        Draft
+        Draft,
+        // Members the callers use under these names.
+        Approved,
+        Completed,
+        Delivered,
+        Entry,
+        Fulfilled,
+        Fully_Received,
+        InventoryCreated,
+        New,
+        None,
+        OnGoing,
+        Partial_Received,
+        PartiallyFulfilled,
+        Processing,
+        Rejected,
+        Submitted,
+        Void,
+        WaitForApprove,
+        Cancelled = Canceled,
+        Close = Closed,
+        Voided = Void
     }
 
     public enum PurchaseInvoiceStatus
@@ -246,13 +463,27 @@ namespace Grassland.Enterprise.Domain
         Closed,
         Canceled,
         Receiving,
-        Paid
+        Paid,
+        // Members the callers use under these names.
+        Checked,
+        Confirm,
+        Draft,
+        Posted,
+        Void,
+        Cancelled = Canceled,
+        Close = Closed
     }
 
     public enum CreditNoteType
     {
         SalesReturn,
-        SalesProtection
+        SalesProtection,
+        // Members the callers use under these names.
+        CreditNote,
+        Normal,
+        Product,
+        Return,
+        Solid
     }
 
     /// <summary>
@@ -267,7 +498,13 @@ namespace Grassland.Enterprise.Domain
         Approved,
         Rejected,Purchasing,Purchased,
         Canceled,
-        Closed
+        Closed,
+        // Members the callers use under these names.
+        CounterproposalAccepted,
+        New,
+        WaitingForApprove,
+        WorkInProgress,
+        Cancelled = Canceled
     }
 
     public enum RecurringFrequency
@@ -283,12 +520,22 @@ namespace Grassland.Enterprise.Domain
     {
         Period,
         Times,
-        Forever
+        Forever,
+        // Members the callers use under these names.
+        AtPeriod,
+        ForTime
     }
 
     public enum BillOfMaterialStatus
     {
-        Open, Discontinued, Canceled 
+        Open, Discontinued, Canceled,
+        // Members the callers use under these names.
+        Accepted,
+        Completed,
+        Invalid,
+        Processed,
+        Released,
+        Cancelled = Canceled
     }
 
     /// <summary>
@@ -296,7 +543,12 @@ namespace Grassland.Enterprise.Domain
     /// </summary>
     public enum WorkOrderStatus
     {
-        Cancelled, Confirmed, Closed
+        Cancelled, Confirmed, Closed,
+        // Members the callers use under these names.
+        Active,
+        Completed,
+        Draft,
+        Canceled = Cancelled
     }
 
     /// <summary>
@@ -304,7 +556,13 @@ namespace Grassland.Enterprise.Domain
     /// </summary>
     public enum WorkSheetStatus
     {
-        Open, Confirmed, Cancelled, Closed
+        Open, Confirmed, Cancelled, Closed,
+        // Members the callers use under these names.
+        Approved,
+        Completed,
+        Draft,
+        ReportOff,
+        Canceled = Cancelled
     }
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Grassland.Foundation;
-using Grassland.Foundation.Exceptions;
 using Grassland.Domain;
 using System.Runtime.Serialization;
 using Grassland.Declarative;

@@ -70,7 +70,7 @@ namespace Grassland.Enterprise.Domain
 				// carries both; swapping these lines would send the new value twice.
 				var oldValue = this.ItemCode;
 				_ItemCode = value;
-				NotificationAmender<Material>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "ItemCode", oldValue, value, this.ItemCode);
+				NotificationAmender<Material>.OnPropertyChanged(this, "ItemCode", oldValue, value, this.ItemCode);
 			}
 		}
 
@@ -86,7 +86,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Name;
 				_Name = value;
-				NotificationAmender<Material>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Name", oldValue, value, this.Name);
+				NotificationAmender<Material>.OnPropertyChanged(this, "Name", oldValue, value, this.Name);
 			}
 		}
 
@@ -102,7 +102,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Unit;
 				_Unit = value;
-				NotificationAmender<Material>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Unit", oldValue, value, this.Unit);
+				NotificationAmender<Material>.OnPropertyChanged(this, "Unit", oldValue, value, this.Unit);
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.ProductId;
 				_ProductId = value;
-				NotificationAmender<Material>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "ProductId", oldValue, value, this.ProductId);
+				NotificationAmender<Material>.OnPropertyChanged(this, "ProductId", oldValue, value, this.ProductId);
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Product;
 				_Product = value;
-				NotificationAmender<Material>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Product", oldValue, value, this.Product);
+				NotificationAmender<Material>.OnPropertyChanged(this, "Product", oldValue, value, this.Product);
 			}
 		}
 
@@ -152,7 +152,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Substitutions;
 				_Substitutions = value;
-				NotificationAmender<Material>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Substitutions", oldValue, value, this.Substitutions);
+				NotificationAmender<Material>.OnPropertyChanged(this, "Substitutions", oldValue, value, this.Substitutions);
 			}
 		}
 	}

@@ -78,7 +78,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.MaterialIssueNoteLines;
 				_MaterialIssueNoteLines = value;
-				NotificationAmender<MaterialIssueNote>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "MaterialIssueNoteLines", oldValue, value, this.MaterialIssueNoteLines);
+				NotificationAmender<MaterialIssueNote>.OnPropertyChanged(this, "MaterialIssueNoteLines", oldValue, value, this.MaterialIssueNoteLines);
 			}
 		}
 		
@@ -98,7 +98,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.WorkOrderId;
 				_WorkOrderId = value;
-				NotificationAmender<MaterialIssueNote>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "WorkOrderId", oldValue, value, this.WorkOrderId);
+				NotificationAmender<MaterialIssueNote>.OnPropertyChanged(this, "WorkOrderId", oldValue, value, this.WorkOrderId);
 			}
 		}
 
@@ -115,7 +115,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.WorkOrder;
 				_WorkOrder = value;
-				NotificationAmender<MaterialIssueNote>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "WorkOrder", oldValue, value, this.WorkOrder);
+				NotificationAmender<MaterialIssueNote>.OnPropertyChanged(this, "WorkOrder", oldValue, value, this.WorkOrder);
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.WOID;
 				_WOID = value;
-				NotificationAmender<MaterialIssueNote>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "WOID", oldValue, value, this.WOID);
+				NotificationAmender<MaterialIssueNote>.OnPropertyChanged(this, "WOID", oldValue, value, this.WOID);
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Status;
 				_Status = value;
-				NotificationAmender<MaterialIssueNote>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Status", oldValue, value, this.Status);
+				NotificationAmender<MaterialIssueNote>.OnPropertyChanged(this, "Status", oldValue, value, this.Status);
 			}
 		}
 
@@ -170,7 +170,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.StoreId;
 				_StoreId = value;
-				NotificationAmender<MaterialIssueNote>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "StoreId", oldValue, value, this.StoreId);
+				NotificationAmender<MaterialIssueNote>.OnPropertyChanged(this, "StoreId", oldValue, value, this.StoreId);
 			}
 		}
 
@@ -187,7 +187,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Store;
 				_Store = value;
-				NotificationAmender<MaterialIssueNote>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Store", oldValue, value, this.Store);
+				NotificationAmender<MaterialIssueNote>.OnPropertyChanged(this, "Store", oldValue, value, this.Store);
 			}
 		}
 	}

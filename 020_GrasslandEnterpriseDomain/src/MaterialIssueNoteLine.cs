@@ -57,7 +57,7 @@ namespace Grassland.Enterprise.Domain
 				// report both.
 				var oldValue = this.No;
 				_No = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "No", oldValue, value, this.No);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "No", oldValue, value, this.No);
 			}
 		}
 
@@ -73,7 +73,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Order;
 				_Order = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Order", oldValue, value, this.Order);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "Order", oldValue, value, this.Order);
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.ItemCode;
 				_ItemCode = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "ItemCode", oldValue, value, this.ItemCode);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "ItemCode", oldValue, value, this.ItemCode);
 			}
 		}
 
@@ -105,7 +105,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Name;
 				_Name = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Name", oldValue, value, this.Name);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "Name", oldValue, value, this.Name);
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Unit;
 				_Unit = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Unit", oldValue, value, this.Unit);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "Unit", oldValue, value, this.Unit);
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.Quantity;
 				_Quantity = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "Quantity", oldValue, value, this.Quantity);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "Quantity", oldValue, value, this.Quantity);
 			}
 		}
 
@@ -153,7 +153,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.WorkOrderLineId;
 				_WorkOrderLineId = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "WorkOrderLineId", oldValue, value, this.WorkOrderLineId);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "WorkOrderLineId", oldValue, value, this.WorkOrderLineId);
 			}
 		}
 
@@ -170,7 +170,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.WorkOrderLine;
 				_WorkOrderLine = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "WorkOrderLine", oldValue, value, this.WorkOrderLine);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "WorkOrderLine", oldValue, value, this.WorkOrderLine);
 			}
 		}
 
@@ -186,7 +186,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.MaterialIssueNoteId;
 				_MaterialIssueNoteId = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "MaterialIssueNoteId", oldValue, value, this.MaterialIssueNoteId);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "MaterialIssueNoteId", oldValue, value, this.MaterialIssueNoteId);
 			}
 		}
 
@@ -207,7 +207,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.MaterialIssueNote;
 				_MaterialIssueNote = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "MaterialIssueNote", oldValue, value, this.MaterialIssueNote);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "MaterialIssueNote", oldValue, value, this.MaterialIssueNote);
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.QuantityRequired;
 				_QuantityRequired = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "QuantityRequired", oldValue, value, this.QuantityRequired);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "QuantityRequired", oldValue, value, this.QuantityRequired);
 			}
 		}
 
@@ -239,7 +239,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.QuantityBalance;
 				_QuantityBalance = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "QuantityBalance", oldValue, value, this.QuantityBalance);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "QuantityBalance", oldValue, value, this.QuantityBalance);
 			}
 		}
 
@@ -257,7 +257,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.RawMaterialId;
 				_RawMaterialId = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "RawMaterialId", oldValue, value, this.RawMaterialId);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "RawMaterialId", oldValue, value, this.RawMaterialId);
 			}
 		}
 
@@ -274,7 +274,7 @@ namespace Grassland.Enterprise.Domain
 			{
 				var oldValue = this.RawMaterial;
 				_RawMaterial = value;
-				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged((INotifyPropertyChangedAmendment)this, "RawMaterial", oldValue, value, this.RawMaterial);
+				NotificationAmender<MaterialIssueNoteLine>.OnPropertyChanged(this, "RawMaterial", oldValue, value, this.RawMaterial);
 			}
 		}
 		

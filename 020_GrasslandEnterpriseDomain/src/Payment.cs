@@ -97,5 +97,10 @@ namespace Grassland.Enterprise.Domain
         public int? BranchId { get; set; }
         [DataMember]
         public virtual CompanyBranch Branch { get; set; }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
+        }
     }
 }

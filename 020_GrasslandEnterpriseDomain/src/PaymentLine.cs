@@ -62,5 +62,10 @@ namespace Grassland.Enterprise.Domain
                 }
             }
         }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
+        }
     }
 }

@@ -18,5 +18,10 @@ namespace Grassland.Enterprise.Domain
         /// </summary>
         [DataMember]
         public TrackableCollection<ProductOptionGroup> Groups { get; set; }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
+        }
     }
 }

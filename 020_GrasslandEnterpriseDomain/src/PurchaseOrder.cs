@@ -118,7 +118,7 @@ namespace Grassland.Enterprise.Domain
                 {
                     purchaseOrderLines.CollectionChanged += PurchaseOrderLines_CollectionChanged;
                 }
-                OnPropertyChanged();
+                OnPropertyChanged("PurchaseOrderLines");
             }
         }
 
@@ -148,7 +148,7 @@ namespace Grassland.Enterprise.Domain
             set
             {
                 Dynamic.SetProperty("Summary", value);
-                OnPropertyChanged();
+                OnPropertyChanged("Summary");
             }
         }
 

@@ -227,5 +227,10 @@ namespace Grassland.Enterprise.Domain
 
         [DataMember]
         public string SalesPersonName { get; set; }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
+        }
     }
 }

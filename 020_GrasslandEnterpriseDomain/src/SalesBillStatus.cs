@@ -16,6 +16,16 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 已作废
         /// </summary>
-        Void
+        Void,
+        // Members the callers use under these names.
+        Cancelled,
+        Done,
+        Draff,
+        Effective,
+        Intermediate,
+        Normal,
+        Open,
+        Returned,
+        Voided = Void
     }
 }

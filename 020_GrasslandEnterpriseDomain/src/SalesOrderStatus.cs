@@ -18,6 +18,16 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 关闭
         /// </summary>
-        Closed
+        Closed,
+        // Members the callers use under these names.
+        Approved,
+        Complete,
+        Current,
+        Draft,
+        New,
+        Returned,
+        Submitted,
+        Voided,
+        Cancelled = Canceled
     }
 }

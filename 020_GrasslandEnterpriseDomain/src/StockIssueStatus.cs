@@ -21,6 +21,9 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 已取消
         /// </summary>
-        Canceled = 2
+        Canceled = 2,
+        // Members the callers use under these names.
+        Approved,
+        Completed
     }
 }

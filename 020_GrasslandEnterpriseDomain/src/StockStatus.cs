@@ -41,6 +41,13 @@ namespace Grassland.Enterprise.Domain
         /// 借用中
         /// </summary>
         [Display(Name = "On Loan")]
-        Loan = 16
+        Loan = 16,
+        // Members the callers use under these names.
+        Available = Normal,
+        InStock = Normal,
+        NonWorking = Faulty,
+        OnHand = Normal,
+        PartiallyWorking = PartiallyFaulty,
+        PartilyWorking = PartiallyFaulty
     }
 }

@@ -168,6 +168,33 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 工作单-出借
         /// </summary>
-        Loan
+        Loan,
+        // Members the callers use under these names.
+        Add,
+        Adjustment,
+        Allocation,
+        DirectIssue,
+        MaterialCheckout,
+        Out,
+        RemovePhysically,
+        SalesIn,
+        Stockin,
+        Transfer,
+        AdjustCost = CostAdjustment,
+        AdjustQuantity = QuantityAdjustment,
+        Buy = Purchase,
+        CostAdjusted = CostAdjustment,
+        Issue = StockIssue,
+        MergeInto = MergeTo,
+        MergeOutFrom = MergeFrom,
+        Production = Produce,
+        QuantityAdjusted = QuantityAdjustment,
+        Receive = StockReceive,
+        Sale = Sales,
+        SalesOut = Sales,
+        SalesReturn = Return,
+        Sell = Sales,
+        TransferIn = StockTransferIn,
+        TransferOut = StockTransferOut
     }
 }

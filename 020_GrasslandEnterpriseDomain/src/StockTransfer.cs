@@ -1,7 +1,5 @@
 using Grassland.Declarative;
-using Grassland.Declarative.Generators;
 using Grassland.Domain;
-using Grassland.Enterprise.Domain.Finance;
 using System;
 using System.CodeDom;
 using System.ComponentModel.DataAnnotations;

@@ -1,7 +1,6 @@
 using Grassland.Domain;
 using Grassland.Declarative;
 using System.Runtime.Serialization;
-using Grassland.Enterprise.Domain.Finance;
 
 namespace Grassland.Enterprise.Domain
 {

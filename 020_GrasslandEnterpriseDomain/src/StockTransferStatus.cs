@@ -27,6 +27,11 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 已取消
         /// </summary>
-        Canceled = 3
+        Canceled = 3,
+        // Members the callers use under these names.
+        Completed,
+        InProgress,
+        Processed,
+        Verified
     }
 }

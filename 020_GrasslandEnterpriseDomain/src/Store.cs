@@ -1,8 +1,5 @@
-using Grassland.Enterprise.Domain.Finance;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain.BusinessDomain;
-using Grassland.Enterprise.Domain.Division;
-using Grassland.Enterprise.Domain.ProductDomain;
 using System.Linq.Expressions;
 using System.ComponentModel.DataAnnotations;
 

@@ -18,6 +18,9 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 已取消
         /// </summary>
-        Canceled
+        Canceled,
+        // Members the callers use under these names.
+        Completed,
+        Cancelled = Canceled
     }
 }

@@ -38,14 +38,14 @@ namespace Grassland.Security
             }
             if (roleList == null)
             {
-                roleList = RoleService.GetCollection(includePaths:"Authorization").ToList();
+                roleList = RoleService.GetCollection(includes: new[] { "Authorization" }).ToList();
             }
             //check user and role
             if (UserName != principal.Identity.Name && !String.IsNullOrEmpty(principal.Identity.Name))
             {
                 try
                 {
-                    roleList = RoleService.GetCollection(includePaths: "Authorization").ToList();
+                    roleList = RoleService.GetCollection(includes: new[] { "Authorization" }).ToList();
                     UserName = principal.Identity.Name;
                     RoleNames = Roles.GetRolesForUser(UserName).ToList();
                 }

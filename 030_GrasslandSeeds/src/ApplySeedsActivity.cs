@@ -392,13 +392,6 @@ namespace Grassland.Seeds
     #endregion
 
 
-    public interface IGeneralSeedService
-    {
-        GenericSeed Retrieve(string typeFullName);
-
-        void Save(GenericSeed genericSeed);
-    }
-
     public class GeneralSeedRetriever : IGeneralSeedService
     {
         [Dependency]

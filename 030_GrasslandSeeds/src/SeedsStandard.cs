@@ -1,7 +1,7 @@
 using System;
 using System.Activities;
 using System.Activities.Expressions;
-using System.Activities.XamlIntegration;
+using System.Activities.Statements;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel;
@@ -21,8 +21,7 @@ namespace Grassland.Seeds
 
         public SeedsStandardF()
         {
-            // The activity body comes from the compiled XAML resource for this type; without this
-            // call the activity has no implementation to run.
+            // Sets the activity body; without this call the activity has no implementation to run.
             this.InitializeComponent();
         }
 
@@ -35,7 +34,7 @@ namespace Grassland.Seeds
         public InArgument<GrasslandSeed[]> Seeds { get { return _Seeds; } set{ _Seeds = value; }}
 
         /// <summary>
-        /// Loads the XAML at most once; the flag stops the constructor and EndInit from loading it
+        /// Sets the body at most once; the flag stops the constructor and EndInit from setting it
         /// twice.
         /// </summary>
         public void InitializeComponent()
@@ -45,7 +44,53 @@ namespace Grassland.Seeds
                 return;
             }
             _contentLoaded = true;
-            ActivityXamlServices.InitializeComponent(typeof(SeedsStandardF), this);
+            this.Implementation = this.createBody;
+        }
+
+        /// <summary>
+        /// The body: Logs gets a list when the caller gave none, then each seed runs ReplaceA and
+        /// then ModifyA on Target.
+        /// </summary>
+        private Activity createBody()
+        {
+            var seed = new DelegateInArgument<GrasslandSeed>("seed");
+            return new Sequence
+            {
+                Activities =
+                {
+                    new Assign<List<string>>
+                    {
+                        To = new OutArgument<List<string>>(new ArgumentReference<List<string>>("Logs")),
+                        Value = new InArgument<List<string>>(c => this.Logs.Get(c) ?? new List<string>())
+                    },
+                    new ForEach<GrasslandSeed>
+                    {
+                        Values = new InArgument<IEnumerable<GrasslandSeed>>(c => this.Seeds.Get(c)),
+                        Body = new ActivityAction<GrasslandSeed>
+                        {
+                            Argument = seed,
+                            Handler = new Sequence
+                            {
+                                Activities =
+                                {
+                                    new ReplaceA
+                                    {
+                                        Item = new InOutArgument<object>(new ArgumentReference<object>("Target")),
+                                        Logs = new InOutArgument<List<string>>(new ArgumentReference<List<string>>("Logs")),
+                                        Seed = new InArgument<GrasslandSeed>(seed)
+                                    },
+                                    new ModifyA
+                                    {
+                                        Item = new InOutArgument<object>(new ArgumentReference<object>("Target")),
+                                        Logs = new InOutArgument<List<string>>(new ArgumentReference<List<string>>("Logs")),
+                                        Seed = new InArgument<GrasslandSeed>(seed)
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            };
         }
 
         void ISupportInitialize.BeginInit()

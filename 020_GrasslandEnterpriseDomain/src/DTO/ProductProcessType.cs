@@ -90,6 +90,36 @@ namespace Grassland.Enterprise.Domain.DTO
         /// <summary>
         /// 拆包业务
         /// </summary>
-        Unpack
+        Unpack,
+        // Members the callers use under these names.
+        Add,
+        CreditNoteIn,
+        Deduct,
+        DeliveryNoteOut,
+        OutStockDelivery,
+        OutStockDeliveryCancel,
+        OutStockDeliveryReturn,
+        Outbound,
+        Receiving,
+        Resolve,
+        ReverseCashBill,
+        ReverseCashBillPeriodic,
+        TRANSFER,
+        UninStorage,
+        UnpackSale,
+        CostAdjustment = AdjustCost,
+        IndirectIssueNoteToStock = IndirectMaterialIssue,
+        InventoryCount = StockTake,
+        MaterialIssueNoteToStock = MaterialIssue,
+        MaterialReturnNoteToStock = MaterialReturn,
+        PurchaseOrderIn = Purchase,
+        Sale = Sales,
+        StockManualIn = StockReceive,
+        StockManualOut = StockIssue,
+        StockTransferIn = ProductStockTransferIn,
+        StockTransferOut = ProductStockTransferOut,
+        TAKE = StockTake,
+        WorkOrderMaterialIssued = MaterialIssue,
+        WorkOrderMaterialReturned = MaterialReturn
     }
 }

@@ -1,7 +1,6 @@
 using Grassland.Declarative;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
-using Grassland.Foundation.Helper;
 
 using System;
 using System.Runtime.Serialization;

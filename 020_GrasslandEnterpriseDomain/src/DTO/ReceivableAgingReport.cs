@@ -1,6 +1,5 @@
 using Grassland.Declarative;
 using Grassland.Foundation;
-using Grassland.Foundation.Exceptions;
 using System;
 using System.Runtime.Serialization;
 

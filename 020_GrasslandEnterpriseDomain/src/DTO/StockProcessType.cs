@@ -44,6 +44,21 @@ namespace Grassland.Enterprise.Domain.DTO
         /// <summary>
         /// 购入退回
         /// </summary>
-        CreditNoteReceived
+        CreditNoteReceived,
+        // Members the callers use under these names.
+        Automatic,
+        Return,
+        CreditNote = CreditNoteReceived,
+        CreditNoteStockIn = CreditNoteReceived,
+        Deliver = Delivered,
+        DeliveryNoteStockOut = Delivered,
+        GoodsReceived = GoodsReceive,
+        GoodsReceivedNoteStockIn = GoodsReceive,
+        PurchaseOrder = Purchase,
+        PurchaseOrderStockIn = Purchase,
+        StockIssueOut = Issue,
+        StockReceiveIn = Receive,
+        StockTransferIn = TransferIn,
+        StockTransferOut = TransferOut
     }
 }

@@ -97,14 +97,4 @@ namespace Grassland.Enterprise.Domain.DTO
 
         public DateTime Date { get; set; }
     }
-
-    /// <summary>
-    /// Metadata holder only: attributes placed here apply to the matching StockTransactionDTO
-    /// members through MetadataType.
-    /// </summary>
-    public class StockTransactionMeta
-    {
-        [ItemIdentifier]
-        public Int32 Id { get; set; }
-    }
 }

@@ -13,6 +13,9 @@ namespace Grassland.Enterprise.Domain.DTO
         /// <summary>
         /// 出口检查
         /// </summary>
-        Out
+        Out,
+        // Members the callers use under these names.
+        DEDUCT,
+        Outgoing
     }
 }

@@ -1,5 +1,4 @@
 using Grassland.Declarative;
-using Grassland.Enterprise.Domain.ValueObject;
 using Grassland.Foundation;
 
 using System.Collections.Generic;
@@ -12,6 +11,8 @@ namespace Grassland.Enterprise.Domain.DTO
     [AutoNotifyPropertyChanged]
     public class StockUnit : GrasslandEntity, INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         [DataMember]
         public double? Quantity { get; set; }
 

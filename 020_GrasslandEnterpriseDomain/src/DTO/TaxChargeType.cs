@@ -10,6 +10,13 @@ namespace Grassland.Enterprise.Domain.DTO
         /// <summary>
         /// Paid is one; this enum is distinct from the status enums that also have a Paid member.
         /// </summary>
-        Paid
+        Paid,
+        // Members the callers use under these names.
+        PR,
+        SERVICE_CHARGE,
+        SR,
+        TAX,
+        UTC,
+        UTF
     }
 }

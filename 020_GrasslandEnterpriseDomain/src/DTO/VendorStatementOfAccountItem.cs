@@ -3,7 +3,6 @@ using Grassland.Domain;
 
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
-using Grassland.Foundation.Helper;
 using System;
 using System.Runtime.Serialization;
 

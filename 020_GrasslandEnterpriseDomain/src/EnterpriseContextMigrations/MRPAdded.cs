@@ -9,6 +9,89 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
         private readonly ResourceManager Resources = new ResourceManager(typeof(MRPAdded));
         
         /// <summary>
+        /// The manufacturing tables with their keys and indexes, the inverse of Down. Only the key
+        /// and reference columns are known here (the model snapshot of this step is missing).
+        /// </summary>
+        public override void Up()
+        {
+            AddColumn("dbo.PurchaseOrders", "ExpectedArrivalDate", c => c.DateTime());
+            CreateTable("dbo.Materials", c => new { Id = c.Int(nullable: false, identity: true), ProductId = c.Int(nullable: false) })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.Products", t => t.ProductId)
+                .Index(t => t.ProductId);
+            CreateTable("dbo.MaterialSubstitutions", c => new { Id = c.Int(nullable: false, identity: true), ProductId = c.Int(nullable: false), Material_Id = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.Products", t => t.ProductId)
+                .ForeignKey("dbo.Materials", t => t.Material_Id)
+                .Index(t => t.ProductId)
+                .Index(t => t.Material_Id);
+            CreateTable("dbo.BillOfMaterials", c => new { Id = c.Int(nullable: false, identity: true), ProductId = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.Products", t => t.ProductId)
+                .Index(t => t.ProductId);
+            CreateTable("dbo.BillOfMaterialLines", c => new { Id = c.Int(nullable: false, identity: true), MaterialId = c.Int(), BillOfMaterialId = c.Int(nullable: false) })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.Materials", t => t.MaterialId)
+                .ForeignKey("dbo.BillOfMaterials", t => t.BillOfMaterialId, cascadeDelete: true)
+                .Index(t => t.MaterialId)
+                .Index(t => t.BillOfMaterialId);
+            CreateTable("dbo.IndirectMaterialIssueNotes", c => new { Id = c.Int(nullable: false, identity: true), StoreId = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.Stores", t => t.StoreId)
+                .Index(t => t.StoreId);
+            CreateTable("dbo.IndirectMaterialIssueNoteLines", c => new { Id = c.Int(nullable: false, identity: true), IndirectMaterialIssueNoteId = c.Int(nullable: false), RawMaterialId = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.IndirectMaterialIssueNotes", t => t.IndirectMaterialIssueNoteId, cascadeDelete: true)
+                .ForeignKey("dbo.Products", t => t.RawMaterialId)
+                .Index(t => t.IndirectMaterialIssueNoteId)
+                .Index(t => t.RawMaterialId);
+            CreateTable("dbo.WorkOrders", c => new { Id = c.Int(nullable: false, identity: true), BillOfMaterialId = c.Int(nullable: false) })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.BillOfMaterials", t => t.BillOfMaterialId)
+                .Index(t => t.BillOfMaterialId);
+            CreateTable("dbo.WorkOrderLines", c => new { Id = c.Int(nullable: false, identity: true), BillOfMaterialLineId = c.Int(), WorkOrderId = c.Int(nullable: false) })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.BillOfMaterialLines", t => t.BillOfMaterialLineId)
+                .ForeignKey("dbo.WorkOrders", t => t.WorkOrderId, cascadeDelete: true)
+                .Index(t => t.BillOfMaterialLineId)
+                .Index(t => t.WorkOrderId);
+            CreateTable("dbo.MaterialIssueNotes", c => new { Id = c.Int(nullable: false, identity: true), WorkOrderId = c.Int(nullable: false), StoreId = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.WorkOrders", t => t.WorkOrderId)
+                .ForeignKey("dbo.Stores", t => t.StoreId)
+                .Index(t => t.WorkOrderId)
+                .Index(t => t.StoreId);
+            CreateTable("dbo.MaterialIssueNoteLines", c => new { Id = c.Int(nullable: false, identity: true), WorkOrderLineId = c.Int(), MaterialIssueNoteId = c.Int(nullable: false), RawMaterialId = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.WorkOrderLines", t => t.WorkOrderLineId)
+                .ForeignKey("dbo.MaterialIssueNotes", t => t.MaterialIssueNoteId, cascadeDelete: true)
+                .ForeignKey("dbo.Products", t => t.RawMaterialId)
+                .Index(t => t.WorkOrderLineId)
+                .Index(t => t.MaterialIssueNoteId)
+                .Index(t => t.RawMaterialId);
+            CreateTable("dbo.MaterialReturnNotes", c => new { Id = c.Int(nullable: false, identity: true), WorkOrderId = c.Int(nullable: false), StoreId = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.WorkOrders", t => t.WorkOrderId)
+                .ForeignKey("dbo.Stores", t => t.StoreId)
+                .Index(t => t.WorkOrderId)
+                .Index(t => t.StoreId);
+            CreateTable("dbo.MaterialReturnNoteLines", c => new { Id = c.Int(nullable: false, identity: true), WorkOrderLineId = c.Int(), MaterialReturnNoteId = c.Int(nullable: false), RawMaterialId = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.WorkOrderLines", t => t.WorkOrderLineId)
+                .ForeignKey("dbo.MaterialReturnNotes", t => t.MaterialReturnNoteId, cascadeDelete: true)
+                .ForeignKey("dbo.Products", t => t.RawMaterialId)
+                .Index(t => t.WorkOrderLineId)
+                .Index(t => t.MaterialReturnNoteId)
+                .Index(t => t.RawMaterialId);
+            CreateTable("dbo.WorkSheets", c => new { Id = c.Int(nullable: false, identity: true), WorkOrderId = c.Int(nullable: false), StoreId = c.Int() })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.WorkOrders", t => t.WorkOrderId)
+                .ForeignKey("dbo.Stores", t => t.StoreId)
+                .Index(t => t.WorkOrderId)
+                .Index(t => t.StoreId);
+        }
+
+        /// <summary>
         /// Reverses the manufacturing planning step. Every row in these tables and every
         /// ExpectedArrivalDate value is lost, and running it again does not bring them back.
         /// </summary>

@@ -21,6 +21,12 @@ namespace Grassland.Enterprise.Domain.DTO.Material
         /// <summary>
         /// 工作单
         /// </summary>
-        WorkSheet
+        WorkSheet,
+        // Members the callers use under these names.
+        IndirectMaterialIssueNoteProcessDTO,
+        Issue,
+        Return,
+        WorkSheetCheck,
+        IndirectMaterialIssueNote = InDirectMaterialIssueNote
     }
 }

@@ -1,15 +1,15 @@
 using Microsoft.Practices.Unity;
 using System.Data.Entity;
 using System.Data.Entity.Migrations;
-using Velvolor.Domain;
+using Grassland.Domain;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     /// <summary>
     /// This context shares BaseContext and exposes only purchase orders, stock transactions and
     /// requisitions.
     /// </summary>
-    public class ERPContext : BaseContext<CRMContext>
+    public class ERPContext : BaseContext<ERPContext>
     {
         public DbSet<PurchaseOrder> PurchaseOrders { get; set; }
         public DbSet<StockTransaction> StockTransactions { get; set; }

@@ -5,9 +5,9 @@ using System.Data.Entity.Migrations;
 using System.Data.Entity.ModelConfiguration.Configuration;
 using System.Data.Entity.ModelConfiguration.Conventions;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
-    public class EnterpriseContext : Velvolor.Domain.BaseContext<EnterpriseContext>
+    public class EnterpriseContext : Grassland.Domain.BaseContext<EnterpriseContext>
     {
         public EnterpriseContext(string ConnectionString) : base(ConnectionString)
         {
@@ -171,7 +171,7 @@ namespace Velvolor.Enterprise.Domain
     /// On first use of the context, this applies any pending migrations from the configuration
     /// below and then runs its Seed.
     /// </summary>
-    public class EnterpriseContextInitializer : MigrateDatabaseToLatestVersion<EnterpriseContext, Velvolor.Enterprise.Domain.EnterpriseContextMigrations.Configuration>
+    public class EnterpriseContextInitializer : MigrateDatabaseToLatestVersion<EnterpriseContext, Grassland.Enterprise.Domain.EnterpriseContextMigrations.Configuration>
     {
     }
 }

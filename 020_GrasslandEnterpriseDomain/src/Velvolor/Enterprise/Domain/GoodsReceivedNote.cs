@@ -1,17 +1,17 @@
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Declarative;
+using Grassland.Domain;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     [AutoNotifyPropertyChanged]
     [AutoDataContract]    
     [KnownType(typeof(GoodsReceivedNoteLine))]
     [Document]
-    public class GoodsReceivedNote : VelvolorDocumentable
+    public class GoodsReceivedNote : GrasslandDocumentable
     {
         /// <summary>
         /// The lines collection starts empty, so a new note never has null lines before any are

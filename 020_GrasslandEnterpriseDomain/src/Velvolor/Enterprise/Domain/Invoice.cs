@@ -1,8 +1,8 @@
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
-    using Velvolor.Enterprise.Domain.DTO;
-    using Velvolor.Foundation;
-    using Velvolor.Declarative;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Foundation;
+    using Grassland.Declarative;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel.DataAnnotations;
@@ -10,7 +10,7 @@ namespace Velvolor.Enterprise.Domain
     using System.Linq;
     using System.Runtime.Serialization;
     using DataType = System.ComponentModel.DataAnnotations.DataType;
-    using Velvolor.Domain;
+    using Grassland.Domain;
 
 
     [Document(ShortName = "INV", Color = "Blue")]
@@ -21,7 +21,7 @@ namespace Velvolor.Enterprise.Domain
     [KnownType(typeof (CreditNote))]
     [KnownType(typeof (DeliveryNote))]
     [KnownType(typeof (SalesOrder))]
-    public class Invoice : VelvolorDocumentable, IEmailSupport, IWithStoreSelect,INotifyPropertyChangedAmendment
+    public class Invoice : GrasslandDocumentable, IEmailSupport, IWithStoreSelect,INotifyPropertyChangedAmendment
     {
 
         [Display(Name = "Order No.")]
@@ -118,7 +118,7 @@ namespace Velvolor.Enterprise.Domain
             // Default due date is one month from today, e.g. created on 31 Jan it falls on the
             // last day of February.
             this.DueOnDate = DateTime.Today.AddMonths(1);
-            this.Currency = new VelvolorCurrency();
+            this.Currency = new GrasslandCurrency();
             // The setter above already subscribed this handler, so this second subscription makes
             // it run twice for each line change until InvoiceLines is reassigned.
             this.InvoiceLines.CollectionChanged += InvoiceLines_CollectionChanged;
@@ -189,7 +189,7 @@ namespace Velvolor.Enterprise.Domain
         public string OtherPaymentTerm { get; set; }
 
         [DataMember]
-        public VelvolorCurrency Currency { get; set; }
+        public GrasslandCurrency Currency { get; set; }
 
         public string SendingEmail
         {
@@ -345,6 +345,11 @@ namespace Velvolor.Enterprise.Domain
                 return string.Empty;
             }
             set { base.CustomTextField4 = value; }
+        }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
         }
     }
 

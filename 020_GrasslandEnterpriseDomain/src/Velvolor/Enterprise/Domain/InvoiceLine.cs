@@ -1,14 +1,14 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Runtime.Serialization;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Foundation;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     [AutoDataContract,AutoNotifyPropertyChanged]
     public class InvoiceLine
-        : VelvolorStandardEntity
+        : GrasslandStandardEntity
         , ITaxable
         , IStockQuantityChecking
     {
@@ -82,15 +82,15 @@ namespace Velvolor.Enterprise.Domain
         {
             get
             {
-                if (VelvolorDynamicHelper.ContainsProperty(this.Dynamic, "CurrentQuantity"))
-                    return VelvolorDynamicHelper.GetProperty<double?>(this.Dynamic, "CurrentQuantity");
+                if (GrasslandDynamicHelper.ContainsProperty(this.Dynamic, "CurrentQuantity"))
+                    return GrasslandDynamicHelper.GetProperty<double?>(this.Dynamic, "CurrentQuantity");
 
                 return null;
             }
 
             set
             {
-                VelvolorDynamicHelper.SetProperty(this.Dynamic, "CurrentQuantity", value);
+                GrasslandDynamicHelper.SetProperty(this.Dynamic, "CurrentQuantity", value);
                 OnPropertyChanged("CurrentQuantity");
             }
         }

@@ -1,13 +1,13 @@
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Declarative;
+using Grassland.Domain;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     [AutoNotifyPropertyChanged,AutoDataContract]
     public class Note
-        : VelvolorStandardEntity
+        : GrasslandStandardEntity
     {
         /// <summary>
         /// The MultilineText hint asks editors for a multi-line box; the entity adds no fields of

@@ -1,15 +1,15 @@
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Runtime.Serialization;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Foundation;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     [AutoNotifyPropertyChanged,AutoDataContract]
     public class PaymentMethod
-        : VelvolorAuditable
+        : GrasslandAuditable
     {
         [DataMember]
         public string Name { get; set; }
@@ -35,15 +35,15 @@ namespace Velvolor.Enterprise.Domain
         {
             get 
             { 
-                if (VelvolorDynamicHelper.ContainsProperty(this.Dynamic, "SortOrder"))
-                    return VelvolorDynamicHelper.GetProperty<int>(this.Dynamic, "SortOrder");
+                if (GrasslandDynamicHelper.ContainsProperty(this.Dynamic, "SortOrder"))
+                    return GrasslandDynamicHelper.GetProperty<int>(this.Dynamic, "SortOrder");
 
                 return 0;
             }
 
             set
             {
-                VelvolorDynamicHelper.SetProperty(this.Dynamic, "SortOrder", value);
+                GrasslandDynamicHelper.SetProperty(this.Dynamic, "SortOrder", value);
                 OnPropertyChanged("SortOrder");
             }
         }
@@ -57,15 +57,15 @@ namespace Velvolor.Enterprise.Domain
         {
             get
             {
-                if (VelvolorDynamicHelper.ContainsProperty(this.Dynamic, "AccountNumber"))
-                    return VelvolorDynamicHelper.GetProperty<string>(this.Dynamic, "AccountNumber");
+                if (GrasslandDynamicHelper.ContainsProperty(this.Dynamic, "AccountNumber"))
+                    return GrasslandDynamicHelper.GetProperty<string>(this.Dynamic, "AccountNumber");
 
                 return string.Empty;
             }
 
             set
             {
-                VelvolorDynamicHelper.SetProperty(this.Dynamic, "AccountNumber", value);
+                GrasslandDynamicHelper.SetProperty(this.Dynamic, "AccountNumber", value);
                 OnPropertyChanged("AccountNumber");
             }
         }

@@ -1,13 +1,13 @@
 using System.ComponentModel.DataAnnotations;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Declarative;
+using Grassland.Domain;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     /// <summary>
     /// Has no data contract or change notification attributes, unlike the other entities here.
     /// </summary>
-    public class PaymentTerm : VelvolorStandardEntity
+    public class PaymentTerm : GrasslandStandardEntity
     {
         public string Name { get; set; }
 

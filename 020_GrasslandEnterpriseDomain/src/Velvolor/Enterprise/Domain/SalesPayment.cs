@@ -1,14 +1,14 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Runtime.Serialization;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Declarative;
+using Grassland.Domain;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
   [AutoDataContract]
   [AutoNotifyPropertyChanged]
   [DataContract]
-  public class SalesPayment : VelvolorAuditable, INotifyPropertyChangedAmendment
+  public class SalesPayment : GrasslandAuditable, INotifyPropertyChangedAmendment
   {
     /// <summary>
     /// Not nullable, so every payment needs a payment method; zero is not a valid key.
@@ -31,5 +31,10 @@ namespace Velvolor.Enterprise.Domain
     public decimal Amount { get; set; }
     [DataMember]
     public string ReferenceNumber { get; set; }
+
+      void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+      {
+          NotifyHelper.RaiseArgEvent(this, args);
+      }
   }
 }

@@ -1,11 +1,10 @@
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     using System;
     using System.ComponentModel.DataAnnotations;
     using System.Runtime.Serialization;
-    using Velvolor.Domain;
-    using Velvolor.Domain.Services;
-    using Velvolor.Declarative;
+    using Grassland.Domain;
+    using Grassland.Declarative;
     using Newtonsoft.Json;
     using Microsoft.Practices.Unity;
 
@@ -16,7 +15,7 @@ namespace Velvolor.Enterprise.Domain
         DocumentTypeName = "StockIssue",
         DocumentIdFormat = "STI{0:D4}",
         RevisionFormat = "-{0:D2}")]
-    public partial class StockIssue : VelvolorDocumentable
+    public partial class StockIssue : GrasslandDocumentable
     {
         /// <summary>
         /// The line collection is created here so a new issue starts with an empty, non-null list

@@ -1,13 +1,13 @@
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     using System.Runtime.Serialization;
-    using Velvolor.Domain;
-    using Velvolor.Declarative;
+    using Grassland.Domain;
+    using Grassland.Declarative;
 
     [DataContract()]
     [AutoDataContract()]
     [AutoNotifyPropertyChanged()]
-    public partial class StockIssueLine : VelvolorStandardEntity
+    public partial class StockIssueLine : GrasslandStandardEntity
     {
         [DataMember()]
         public int? No { get; set; }

@@ -1,7 +1,7 @@
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
-    using Velvolor.Declarative;
-    using Velvolor.Domain;
+    using Grassland.Declarative;
+    using Grassland.Domain;
     using System;
     using System.ComponentModel.DataAnnotations;
     using System.Runtime.Serialization;
@@ -14,7 +14,7 @@ namespace Velvolor.Enterprise.Domain
         DocumentTypeName = "StockReceive",
         DocumentIdFormat = "STR{0:D4}",
         RevisionFormat = "-{0:D2}")]
-    public partial class StockReceive : VelvolorDocumentable
+    public partial class StockReceive : GrasslandDocumentable
     {
         /// <summary>
         /// The line collection is created here so a new receive starts with an empty, non-null

@@ -1,12 +1,12 @@
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
-    using Velvolor.Domain;
-    using Velvolor.Foundation;
+    using Grassland.Domain;
+    using Grassland.Foundation;
     using System.ComponentModel.DataAnnotations.Schema;
     using System.Runtime.Serialization;
     using Newtonsoft.Json;
 
-    public class StockSerial : VelvolorStandardEntity
+    public class StockSerial : GrasslandStandardEntity
     {
         public string Serial { get; set; }
 

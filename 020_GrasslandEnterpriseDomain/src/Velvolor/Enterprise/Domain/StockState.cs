@@ -1,14 +1,14 @@
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     using System.ComponentModel.DataAnnotations;
     using System.Runtime.Serialization;
-    using Velvolor.Domain;
-    using Velvolor.Declarative;
+    using Grassland.Domain;
+    using Grassland.Declarative;
 
     [DataContract()]
     [AutoDataContract()]
     [AutoNotifyPropertyChanged()]
-    public partial class StockState : VelvolorAuditable
+    public partial class StockState : GrasslandAuditable
     {
         /// <summary>
         /// Name of a stock condition that transactions can reference through StockStateId.

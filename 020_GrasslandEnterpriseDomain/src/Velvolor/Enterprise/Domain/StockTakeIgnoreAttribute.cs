@@ -1,4 +1,4 @@
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
     using System;
 

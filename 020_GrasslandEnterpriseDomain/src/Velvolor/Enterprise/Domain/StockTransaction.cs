@@ -1,7 +1,8 @@
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
-    using Velvolor.Domain;
-    using Velvolor.Foundation;
+    using Grassland.Declarative;
+    using Grassland.Domain;
+    using Grassland.Foundation;
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
     using System.Runtime.Serialization;
@@ -9,7 +10,7 @@ namespace Velvolor.Enterprise.Domain
     using Newtonsoft.Json;
 
     [MetadataType(typeof(StockTransactionMeta))]
-    public partial class StockTransaction : VelvolorAuditable
+    public partial class StockTransaction : GrasslandAuditable
     {
         /// <summary>
         /// Both links are created up front so Link and Base are never null on a new transaction and

@@ -1,6 +1,6 @@
 using System;
 
-namespace Velvolor.Enterprise.Domain
+namespace Grassland.Enterprise.Domain
 {
   [Flags]
   public enum StockType
@@ -11,5 +11,8 @@ namespace Velvolor.Enterprise.Domain
     Standard = 0x00,
     Store = 0x01,
     Unique = 0x02,
+      // Members the callers use under these names.
+      Manual = 0x4,
+      Triggered = 0x8
   }
 }

@@ -1,6 +1,6 @@
 using System.Data.Entity.Migrations;
 
-namespace Velvolor.Enterprise.Domain.CRMContextMigrations
+namespace Grassland.Enterprise.Domain.CRMContextMigrations
 {
   /// <summary>
   /// Automatic migrations are on, so model changes to CRMDataContext are applied to the schema

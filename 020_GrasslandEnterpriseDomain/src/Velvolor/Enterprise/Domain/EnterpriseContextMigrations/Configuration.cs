@@ -3,7 +3,7 @@ using System.Data.Entity;
 using System.Data.Entity.Migrations;
 using System.Linq;
 
-namespace Velvolor.Enterprise.Domain.EnterpriseContextMigrations
+namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
 {
     public sealed class Configuration : DbMigrationsConfiguration<EnterpriseContext>
     {
