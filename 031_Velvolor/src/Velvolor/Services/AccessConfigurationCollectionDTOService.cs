@@ -1,4 +1,4 @@
-namespace Velvolor.Services
+namespace Grassland.Services
 {
     using Foundation;
     using Domain;

@@ -1,4 +1,4 @@
-namespace Velvolor.Services
+namespace Grassland.Services
 {
     using Foundation;
     using Domain;
@@ -7,7 +7,7 @@ namespace Velvolor.Services
     using Microsoft.Practices.Unity;
 
     public partial class DTOServiceBase<T> : IServiceBase<T>
-        where T : VelvolorDTOEntity, new()
+        where T : GrasslandDTOEntity, new()
     {
     }
 }

@@ -1,7 +1,7 @@
-namespace Velvolor.Services
+namespace Grassland.Services
 {
-    using Velvolor.Declarative;
-    using Velvolor.Domain;
+    using Grassland.Declarative;
+    using Grassland.Domain;
 
     public class EntityLinkCreator
     {
@@ -19,9 +19,9 @@ namespace Velvolor.Services
             EntityLink link = new EntityLink();
 
             // Checked first, so an object matching both types takes the document form.
-            if (entity is VelvolorDocumentable)
+            if (entity is GrasslandDocumentable)
             {
-                var doc = entity as VelvolorDocumentable;
+                var doc = entity as GrasslandDocumentable;
 
                 link.LinkedId = doc.Id;
 
@@ -31,9 +31,9 @@ namespace Velvolor.Services
 
                 link.TypeName = DocumentHelper.RetrieveDocumentTypeName(entity);
             }
-            else if (entity is VelvolorStandardEntity)
+            else if (entity is GrasslandStandardEntity)
             {
-                link.LinkedId = (entity as VelvolorStandardEntity).Id;
+                link.LinkedId = (entity as GrasslandStandardEntity).Id;
 
                 // Standard entities get no Name. Objects of any other type return the empty link.
                 link.ItemIdentifier = ItemIdentifierHelper.GetIdentifier(entity);

@@ -1,7 +1,7 @@
-namespace Velvolor.Services
+namespace Grassland.Services
 {
-    using Velvolor.Foundation;
-    using Velvolor.Foundation.DTO;
+    using Grassland.Foundation;
+    using Grassland.Foundation.DTO;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -27,7 +27,7 @@ namespace Velvolor.Services
                         try
                         {
                             
-                            var list = assembly.GetExportedTypes().Where(e => e.IsSubclassOf(typeof(VelvolorEntity))).ToList();
+                            var list = assembly.GetExportedTypes().Where(e => e.IsSubclassOf(typeof(GrasslandEntity))).ToList();
 
                             var dto = assembly.GetExportedTypes().Where(e => e.IsSubclassOf(typeof(QueryModel))).ToList();
 
@@ -43,12 +43,20 @@ namespace Velvolor.Services
 
                 knownTypes.RemoveAll(x => x == typeof(ResultSet<>));
 
-                // Makes the closed ResultSet<VelvolorEntity> appear among the known types.
-                knownTypes.Add(typeof(ResultSet<VelvolorEntity>));
+                // Makes the closed ResultSet<GrasslandEntity> appear among the known types.
+                knownTypes.Add(typeof(ResultSet<GrasslandEntity>));
 
             }
 
             return knownTypes;
+        }
+
+        /// <summary>
+        /// The same list in the form a WCF [ServiceKnownType] provider method takes.
+        /// </summary>
+        public static IEnumerable<Type> GetTypes(System.Reflection.ICustomAttributeProvider provider)
+        {
+            return GetTypes();
         }
 
         static bool IsBaseType(Type t, Type baseType)

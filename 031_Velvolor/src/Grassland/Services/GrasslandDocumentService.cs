@@ -1,0 +1,72 @@
+using Grassland.Domain;
+using Grassland.Foundation;
+using Microsoft.Practices.Unity;
+using System;
+using System.Linq;
+
+namespace Grassland.Services
+{
+    /// <summary>
+    /// Document numbering: one DocumentControl per document type name holds the running serial
+    /// and the formats of the document id ({0} the serial, {1} the date) and of its revision
+    /// suffix ({0} the revision).
+    /// </summary>
+    public class GrasslandDocumentService
+    {
+        [Dependency]
+        public IServiceBase<DocumentControl> DocumentControls { get; set; }
+
+        public bool CheckDocumentControlExists(string documentTypeName)
+        {
+            return this.getDocumentControl(documentTypeName) != null;
+        }
+
+        public void AddDocumentControl(string documentTypeName, string name, string documentIdFormat, string revisionFormat)
+        {
+            this.DocumentControls.Submit(new DocumentControl()
+            {
+                DocumentTypeName = documentTypeName,
+                Name = name,
+                DocumentIdFormat = documentIdFormat,
+                RevisionFormat = revisionFormat
+            });
+        }
+
+        /// <summary>
+        /// A document not numbered yet (Serial 0) takes the next serial of its type's control; one
+        /// asking for UpdateRevision goes to the next revision. A type with no control is left as is.
+        /// </summary>
+        public void AssignDocumentId(IDocument document)
+        {
+            if (document.Serial != 0 && !document.UpdateRevision)
+                return;
+
+            var control = this.getDocumentControl(document.DocumentTypeName);
+            if (control == null)
+                return;
+
+            if (document.Serial == 0)
+            {
+                control.Serial = control.Serial + 1;
+                this.DocumentControls.Submit(control);
+
+                document.Serial = control.Serial;
+                document.Revision = 0;
+            }
+            else
+            {
+                document.Revision = document.Revision + 1;
+            }
+
+            document.UpdateRevision = false;
+
+            document.DocumentId = string.Format(control.DocumentIdFormat, document.Serial, document.Date)
+                + (document.Revision > 0 ? string.Format(control.RevisionFormat ?? string.Empty, document.Revision, document.Date) : string.Empty);
+        }
+
+        private DocumentControl getDocumentControl(string documentTypeName)
+        {
+            return this.DocumentControls.GetCollection().FirstOrDefault(x => x.DocumentTypeName == documentTypeName);
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+
+namespace Grassland.Host
+{
+    /// <summary>
+    /// A ServiceHost whose service instances are resolved from Container, so their [Dependency]
+    /// members are filled. Container must be set before Open.
+    /// </summary>
+    public class UnityServiceHost : ServiceHost
+    {
+        public UnityServiceHost(Type serviceType, params Uri[] baseAddresses)
+            : base(serviceType, baseAddresses)
+        {
+        }
+
+        public IUnityContainer Container { get; set; }
+
+        protected override void OnOpening()
+        {
+            if (this.Description.Behaviors.Find<UnityServiceBehavior>() == null)
+                this.Description.Behaviors.Add(new UnityServiceBehavior(this));
+
+            foreach (var operation in this.Description.Endpoints.SelectMany(x => x.Contract.Operations))
+            {
+                if (operation.Behaviors.Find<KnownTypesSerializerBehavior>() == null)
+                {
+                    operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                    operation.Behaviors.Add(new KnownTypesSerializerBehavior(operation));
+                }
+            }
+
+            base.OnOpening();
+        }
+
+        /// <summary>
+        /// Hands the operation's known types ([ServiceKnownType]) to its serializers: Mono's
+        /// formatter drops them on synchronous operations.
+        /// </summary>
+        private class KnownTypesSerializerBehavior : DataContractSerializerOperationBehavior
+        {
+            private readonly OperationDescription operation;
+
+            public KnownTypesSerializerBehavior(OperationDescription operation)
+                : base(operation)
+            {
+                this.operation = operation;
+            }
+
+            public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
+            {
+                return base.CreateSerializer(type, name, ns, this.withOperationKnownTypes(knownTypes));
+            }
+
+            public override XmlObjectSerializer CreateSerializer(Type type, System.Xml.XmlDictionaryString name, System.Xml.XmlDictionaryString ns, IList<Type> knownTypes)
+            {
+                return base.CreateSerializer(type, name, ns, this.withOperationKnownTypes(knownTypes));
+            }
+
+            private IList<Type> withOperationKnownTypes(IList<Type> knownTypes)
+            {
+                return (knownTypes ?? new List<Type>()).Concat(this.operation.KnownTypes).Distinct().ToList();
+            }
+        }
+
+        private class UnityServiceBehavior : IServiceBehavior
+        {
+            private readonly UnityServiceHost host;
+
+            public UnityServiceBehavior(UnityServiceHost host)
+            {
+                this.host = host;
+            }
+
+            public void AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase, Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters)
+            {
+            }
+
+            public void ApplyDispatchBehavior(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+            {
+                var provider = new UnityInstanceProvider(this.host, serviceDescription.ServiceType);
+
+                foreach (ChannelDispatcher channelDispatcher in serviceHostBase.ChannelDispatchers)
+                {
+                    foreach (EndpointDispatcher endpoint in channelDispatcher.Endpoints)
+                    {
+                        endpoint.DispatchRuntime.InstanceProvider = provider;
+                    }
+                }
+            }
+
+            public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+            {
+            }
+        }
+
+        private class UnityInstanceProvider : IInstanceProvider
+        {
+            private readonly UnityServiceHost host;
+            private readonly Type serviceType;
+
+            public UnityInstanceProvider(UnityServiceHost host, Type serviceType)
+            {
+                this.host = host;
+                this.serviceType = serviceType;
+            }
+
+            public object GetInstance(InstanceContext instanceContext)
+            {
+                return this.host.Container.Resolve(this.serviceType);
+            }
+
+            public object GetInstance(InstanceContext instanceContext, System.ServiceModel.Channels.Message message)
+            {
+                return this.GetInstance(instanceContext);
+            }
+
+            public void ReleaseInstance(InstanceContext instanceContext, object instance)
+            {
+            }
+        }
+    }
+}
