@@ -443,7 +443,7 @@ namespace Grassland
 		private void UpdateRole()
 		{
 			NavigationService.ClearHistory();
-			NavigationService.RequestNavigateData(typeof(RolesV), Grassland.Infrastructure.DisplayMode.Update);
+			NavigationService.RequestNavigateData(typeof(RolesV), Grassland.Infrastructure.DisplayMode.Edit);
 		}
 
 		bool canUpdateRole;
@@ -466,7 +466,7 @@ namespace Grassland
 
 		private void MaxUp()
 		{
-			NavigationService.ArrangeView(PaneView.Primary);
+			NavigationService.ArrangeView(PaneView.MaxDown);
 		}
 
 		public bool CanArrangeView => NavigationService.CanArrangeView();
@@ -484,7 +484,7 @@ namespace Grassland
 
 		private void MaxDown()
 		{
-			NavigationService.ArrangeView(PaneView.Secondary);
+			NavigationService.ArrangeView(PaneView.MaxUp);
 		}
 
 		private bool CanMaxDown()
@@ -500,7 +500,7 @@ namespace Grassland
 
 		private void Combine()
 		{
-			NavigationService.ArrangeView(PaneView.Multiple);
+			NavigationService.ArrangeView(PaneView.Combine);
 		}
 
 		private bool CanCombine()

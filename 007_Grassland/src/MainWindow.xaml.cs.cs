@@ -522,13 +522,13 @@ namespace Grassland
 
         void ShowTemplatedDocument(Tuple<DocumentGenerationData, DocumentViewData> e)
         {
-            if (e.Item1.Type == TemplateType.ReportingServices)
+            if (e.Item1.Type == TemplateType.MSReporting)
             {
                 var doc = Container.Resolve<GrasslandDocumentViewer>();
                 doc.GenerateReportingDocument(e.Item1, e.Item2);
                 doc.Show();
             }
-            else if (e.Item1.Type == TemplateType.Document)
+            else if (e.Item1.Type == TemplateType.Docx)
             {
                 var doc = Container.Resolve<TemplatedDocumentViewer>();
                 var path = doc.Run(e.Item1.TemplateStream

@@ -43,7 +43,7 @@ namespace Grassland
         private void MaxUp()
         {
             // Maximises the active pane.
-            NavigationService.ArrangeView(PaneView.Maximize);
+            NavigationService.ArrangeView(PaneView.MaxUp);
         }
 
         private bool CanMaxUp()
@@ -65,7 +65,7 @@ namespace Grassland
         private void MaxDown()
         {
             // Restores panes to the default layout.
-            NavigationService.ArrangeView(PaneView.Default);
+            NavigationService.ArrangeView(PaneView.MaxDown);
         }
 
         private bool CanMaxDown()

@@ -74,7 +74,7 @@ namespace Grassland
         /// </summary>
         private void Add()
         {
-            NavigationService.RequestNavigateData(typeof(RolesV), DisplayMode.NotOkCancel);
+            NavigationService.RequestNavigateData(typeof(RolesV), DisplayMode.Select);
         }
 
         private bool CanAdd()

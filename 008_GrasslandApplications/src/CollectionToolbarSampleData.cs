@@ -15,6 +15,6 @@ namespace Grassland.Applications
                 return "Project";
             }
         }
-        public DisplayMode Mode { get { return DisplayMode.Create; } }
+        public DisplayMode Mode { get { return DisplayMode.Edit; } }
     }
 }

@@ -167,7 +167,7 @@ namespace Grassland.Applications
                 // The file bytes are fetched again by id, because the list items may not carry
                 // them.
                 selectedTemplate.FileStream = DocumentTemplates.GetItemById(value.Id).FileStream;
-                if (SelectedTemplate != null && SelectedTemplate.Type == TemplateType.Report)
+                if (SelectedTemplate != null && SelectedTemplate.Type == TemplateType.MSReporting)
                 {
                     // Only report templates are previewed in the viewer; Word templates are left
                     // out here.

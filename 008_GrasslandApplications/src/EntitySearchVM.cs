@@ -267,7 +267,7 @@ namespace Grassland.Applications
                 return;
             }
             // Opens the select view as a popup with no parameters.
-            this.NavigationService.RequestNavigateData(this.selectView, DisplayMode.PopUp, null);
+            this.NavigationService.RequestNavigateData(this.selectView, DisplayMode.Window, null);
         }
 
         private bool canSelect()

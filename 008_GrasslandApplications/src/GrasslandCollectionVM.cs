@@ -508,7 +508,7 @@ namespace Grassland.Applications
             {
                 return;
             }
-            if (this.Mode == DisplayMode.Confirm)
+            if (this.Mode == DisplayMode.Select)
             {
                 Confirm(item);
             }

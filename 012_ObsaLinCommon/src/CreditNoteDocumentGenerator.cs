@@ -67,7 +67,7 @@ namespace ObsaLin.Common
             // Any other template type gets no data sets, only the stream, type and name.
             switch (template.Type)
             {
-                case Foundation.TemplateType.MS_Reporting:
+                case Foundation.TemplateType.MSReporting:
                     prepareForMSReporting(data, document, viewData);
                     break;
                 case Foundation.TemplateType.Docx:

@@ -86,7 +86,7 @@ namespace ObsaLin.Common
             // Template Checking
             switch (template.Type)
             {
-                case TemplateType.MicrosoftReporting:
+                case TemplateType.MSReporting:
                     this.prepareForMSReporting(data, document, viewData);
                     break;
                 case TemplateType.Docx:

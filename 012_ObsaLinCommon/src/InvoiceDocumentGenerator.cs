@@ -98,7 +98,7 @@ namespace ObsaLin.Common
                     prepareForMSReporting(output, invoice, viewData);
 
                     break;
-                case TemplateType.MSWord:
+                case TemplateType.Docx:
                     prepareForDocx(output, invoice, viewData);
 
                     break;

@@ -61,7 +61,7 @@ namespace ObsaLin.Common
             // stream, type and name.
             switch (template.Type)
             {
-                case TemplateType.RDLC:
+                case TemplateType.MSReporting:
                     prepareForMSReporting(generationData, document, viewData);
                     break;
                 case TemplateType.Docx:

@@ -89,7 +89,7 @@ namespace ObsaLin.Common
                 case TemplateType.MSReporting:
                     prepareForMSReporting(gData, document, viewData);
                     break;
-                case TemplateType.OpenXML:
+                case TemplateType.Docx:
                     prepareForDocx(gData, document, viewData);
                     break;
             }

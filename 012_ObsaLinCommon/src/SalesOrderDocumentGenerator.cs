@@ -75,10 +75,10 @@ namespace ObsaLin.Common
             // Other template types get only the stream, type and name, with no data sets.
             switch (template.Type)
             {
-                case TemplateType.Microsoft:
+                case TemplateType.MSReporting:
                     prepareForMSReporting(result, document, viewData);
                     break;
-                case TemplateType.Word:
+                case TemplateType.Docx:
                     prepareForDocx(result, document, viewData);
                     break;
             }

@@ -171,7 +171,7 @@ namespace Grassland.Dynamics.Controls
         {
             // Views is assumed non-null here. The select button is shown only when Views.ListView
             // is set.
-            ServiceLocator.Current.GetInstance<GrasslandNavigationService>().RequestList(Views.ListView, DisplayMode.ViewBySelectable);
+            ServiceLocator.Current.GetInstance<GrasslandNavigationService>().RequestList(Views.ListView, DisplayMode.Select);
         }
 
         private void btnUpdate_Click(object sender, RoutedEventArgs e)

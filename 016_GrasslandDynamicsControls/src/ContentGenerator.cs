@@ -77,7 +77,7 @@ namespace Grassland.Dynamics.Controls
                     // null value leaves the type as object, which matches no branch, so the
                     // wrapper's content stays null.
                     if (propType == typeof(object)) {
-                        Object v = pathes.RetrieveValueFromPropertyPath(DataContext);
+                        Object v = PropertyHelper.RetrieveValueFromPropertyPath(pathes, DataContext);
                         if (v != null) {
                             propType = v.GetType();
                         }

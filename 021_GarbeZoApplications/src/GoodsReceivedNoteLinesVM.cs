@@ -14,7 +14,7 @@ using Microsoft.Practices.Unity;
 using Velvolor.Declarative;
 using System.Windows.Input;
 using GarbeZo.Common;
-using Velvolor.Dynamics.Controls;
+using Grassland.Dynamics.Controls;
 using GarbeZo.Applications;
 
 namespace GarbeZo.Applications

@@ -79,7 +79,7 @@ namespace GarbeZo.Applications
         protected override void SelectItem(GoodsReceivedNote item)
         {
             base.SelectItem(item);
-            if (item != null && Mode== DisplayMode.select)
+            if (item != null && Mode== DisplayMode.View)
             {
                 UriQuery query = new UriQuery();
                 query.Add("id", item.Id.ToString());

@@ -144,7 +144,7 @@ namespace GarbeZo.Applications
 
         void Navigate(string item)
         {
-            NavigationService.RequestNavigateData("ProductsV", DisplayMode.EditorialView);
+            NavigationService.RequestNavigateData("ProductsV", DisplayMode.Edit);
 
         }
 

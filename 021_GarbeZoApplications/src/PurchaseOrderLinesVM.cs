@@ -566,7 +566,7 @@ namespace GarbeZo.Applications
 
         void Select()
         {
-            NavigationService.ArrangeView(PaneView.Left);
+            NavigationService.ArrangeView(PaneView.Combine);
             NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Select);
         }
         #endregion
@@ -604,7 +604,7 @@ namespace GarbeZo.Applications
         {
             var query = new UriQuery();
             query.Add("release", "no");
-            NavigationService.ArrangeView(PaneView.Left);
+            NavigationService.ArrangeView(PaneView.Combine);
             NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Select, query);
             // Opening the list sets HideProductList to true, and HideList sets it back to false.
             HideProductList = true;
@@ -630,7 +630,7 @@ namespace GarbeZo.Applications
 
         void HideList()
         {
-            NavigationService.ArrangeView(PaneView.Main);
+            NavigationService.ArrangeView(PaneView.MaxUp);
             HideProductList = false;
         }
         bool hideProductList;
@@ -788,7 +788,7 @@ namespace GarbeZo.Applications
                 // The filter is passed to the history list as a JSON string in the navigation
                 // query.
                 query.Add("filters", Newtonsoft.Json.JsonConvert.SerializeObject(filters));
-                NavigationService.RequestList(typeof(PurchasedHistoryListV), DisplayMode.Detail, query);
+                NavigationService.RequestList(typeof(PurchasedHistoryListV), DisplayMode.View, query);
             }
         }
         private bool canViewPriceHistory(PurchaseOrderLineVM line)

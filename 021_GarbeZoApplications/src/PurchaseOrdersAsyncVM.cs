@@ -66,7 +66,7 @@ namespace GarbeZo.Applications
         protected override void SelectItem(PurchaseOrder item)
         {
             base.SelectItem(item);
-            if (item != null && Mode== DisplayMode.select)
+            if (item != null && Mode== DisplayMode.View)
             {
                 UriQuery query = new UriQuery();
                 query.Add("id", item.Id.ToString());

@@ -46,7 +46,7 @@ namespace GarbeZo.Applications
         /// </summary>
         private void ProductGotFocus(object sender, RoutedEventArgs e)
         {
-            NavigationService.RequestNavigateData(typeof(ProductsV), DisplayMode.PopUp, null);
+            NavigationService.RequestNavigateData(typeof(ProductsV), DisplayMode.Window, null);
         }
     }
 }

@@ -236,7 +236,7 @@ namespace GarbeZo.Applications
         void Navigate(string item)
         {
             // The parameter is not used. This always opens ProductsV as a tab.
-            NavigationService.RequestNavigateData("ProductsV", DisplayMode.TabItem);
+            NavigationService.RequestNavigateData("ProductsV", DisplayMode.View);
         }
 
         bool CanNavigate(string item)

@@ -40,7 +40,7 @@ namespace GarbeZo.Applications
         /// </summary>
         private void ProductGotFocus(object sender, RoutedEventArgs e)
         {
-            NavigationService.RequestNavigateData("ProductsV", DisplayMode.PopUp, null);
+            NavigationService.RequestNavigateData("ProductsV", DisplayMode.Window, null);
         }
 
     }

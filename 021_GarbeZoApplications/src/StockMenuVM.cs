@@ -35,14 +35,14 @@ namespace GarbeZo.Applications
         public StockMenuVM(IConfigurationManager configurationManager,IVelvolorSecurityGuard secGuard)
             : base()
         {
-            SetMenuAction("View On Orders",()=>NavigationService.RequestNavigateData(typeof(StockOnOrderListV),DisplayMode.List), secGuard.Authorized(x => x.Stock.View))
-    .                SetMenuAction("View On Requests,", () => NavigationService.RequestNavigateData(typeof(StockOnRequestListV), DisplayMode.List), secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
-                .SetMenuAction("View Stock", () => NavigationService.RequestNavigateData(typeof(StockListV), DisplayMode.List),secGuard.Authorized(x=>x.Stock.View))
-                .SetMenuAction("Serial Search", () => NavigationService.RequestNavigateData(typeof(StockSerialListV), DisplayMode.List), configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x=>x.Product.SerialTracking) && secGuard.Authorized(x => x.Stock.View))
-                .SetMenuAction("View Transactions", () => NavigationService.RequestNavigateData(typeof(StockTransactionListV), DisplayMode.List), 
+            SetMenuAction("View On Orders",()=>NavigationService.RequestNavigateData(typeof(StockOnOrderListV),DisplayMode.View), secGuard.Authorized(x => x.Stock.View))
+    .                SetMenuAction("View On Requests,", () => NavigationService.RequestNavigateData(typeof(StockOnRequestListV), DisplayMode.View), secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
+                .SetMenuAction("View Stock", () => NavigationService.RequestNavigateData(typeof(StockListV), DisplayMode.View),secGuard.Authorized(x=>x.Stock.View))
+                .SetMenuAction("Serial Search", () => NavigationService.RequestNavigateData(typeof(StockSerialListV), DisplayMode.View), configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x=>x.Product.SerialTracking) && secGuard.Authorized(x => x.Stock.View))
+                .SetMenuAction("View Transactions", () => NavigationService.RequestNavigateData(typeof(StockTransactionListV), DisplayMode.View), 
                 configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.RecordStockTransaction) && secGuard.Authorized(x => x.StockTransaction.View))
-                .SetMenuAction("Stock Level Warning", () => NavigationService.RequestList(typeof(StockLevelWarningListV), DisplayMode.List), secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
-                .SetMenuAction("View Stock Receive", () => NavigationService.RequestList(typeof(StockReceiveListV), DisplayMode.List), configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(x => x.Stock.View))
+                .SetMenuAction("Stock Level Warning", () => NavigationService.RequestList(typeof(StockLevelWarningListV), DisplayMode.View), secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
+                .SetMenuAction("View Stock Receive", () => NavigationService.RequestList(typeof(StockReceiveListV), DisplayMode.View), configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(x => x.Stock.View))
                 .SetMenuAction("Stock Receive", stockReceive,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(x=>x.Stock.CreateStockReceive))
                 .SetMenuActionWithName("Stock Receive Report",genericReport, configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(x => x.Stock.View));
             // The trailing separator depends only on the feature flag, not on permission, so it
@@ -51,7 +51,7 @@ namespace GarbeZo.Applications
             {
                 SetMenuSeparator();
             }
-            SetMenuAction("View Stock Issue", () => NavigationService.RequestList(typeof(StockIssuesListV), DisplayMode.List), configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(x=>x.Stock.View))
+            SetMenuAction("View Stock Issue", () => NavigationService.RequestList(typeof(StockIssuesListV), DisplayMode.View), configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(x=>x.Stock.View))
                 .SetMenuAction("Stock Issue", stockIssue,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(x=>x.Stock.CreateStockIssue))
                 .SetMenuActionWithName("Stock Issue Report", genericReport,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(x=>x.Stock.View));
             // As with receiving, this separator follows only the issuing flag.
@@ -61,7 +61,7 @@ namespace GarbeZo.Applications
             }
             // Transfers need both multiple locations and transfer enabled; all three transfer
             // entries repeat that pair of flags.
-            SetMenuAction("View Stock Transfers", () => NavigationService.RequestNavigateData(typeof(StockTransferListV), DisplayMode.List),
+            SetMenuAction("View Stock Transfers", () => NavigationService.RequestNavigateData(typeof(StockTransferListV), DisplayMode.View),
             configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.StockTransfering.Enable) && secGuard.Authorized(x=>x.Stock.View))
                 .SetMenuAction("Stock Transfer", stockTransfer,
                 configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.StockTransfering.Enable) && secGuard.Authorized(x=>x.Stock.CreateStockTransfer))
@@ -75,16 +75,16 @@ namespace GarbeZo.Applications
                 SetMenuSeparator();
                 }
             }
-            SetMenuAction("View Stock Movement Reason", () => NavigationService.RequestList(typeof(StockMovementReasonListV), DisplayMode.List), secGuard.Authorized(x => x.Stock.View))
+            SetMenuAction("View Stock Movement Reason", () => NavigationService.RequestList(typeof(StockMovementReasonListV), DisplayMode.View), secGuard.Authorized(x => x.Stock.View))
     .                           SetMenuAction("New Stock Movement Reason", () => NavigationService.RequestWork(typeof(StockMovementReasonEditV)), secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
                 .SetMenuAction("Stock Take", () => NavigationService.RequestNavigateAction(typeof(StockTakeV)),secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
                 .SetMenuActionWithName("Stock Report", genericReport, secGuard.Authorized(x => x.Stock.View))
                 .SetMenuActionWithName("Stock Detail Report", genericReport, secGuard.Authorized(x => x.Stock.View))
                 .SetMenuActionWithName("Stock Transaction Report", genericReport, secGuard.Authorized(x => x.Stock.View))
                 .SetMenuAction("Stock On Hand Report", ()=>NavigationService.RequestWork(typeof(StockOnHandReportConfigurationV)), secGuard.Authorized(x => x.Stock.View))
-                .SetMenuAction("View Store", () => NavigationService.RequestNavigateData(typeof(StoreListV), DisplayMode.List), 
+                .SetMenuAction("View Store", () => NavigationService.RequestNavigateData(typeof(StoreListV), DisplayMode.View), 
                         configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && secGuard.Authorized(x => x.Stock.View))
-                .SetMenuAction("View Stock States", () => NavigationService.RequestNavigateData(typeof(StockStateListV), DisplayMode.Detail),
+                .SetMenuAction("View Stock States", () => NavigationService.RequestNavigateData(typeof(StockStateListV), DisplayMode.View),
                 configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.StockState) && secGuard.Authorized(x => x.Stock.View))
             .SetMenuAction("Serial Generation", () => NavigationService.RequestNavigateAction(typeof(SerialGenerationV)),
                 configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.SerialTracking) && secGuard.Authorized(x => x.Stock.View));

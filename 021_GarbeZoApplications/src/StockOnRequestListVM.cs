@@ -1,6 +1,6 @@
 using Velvolor.Applications;
 using Velvolor.Declarative;
-using Velvolor.Dynamics.Controls;
+using Grassland.Dynamics.Controls;
 using Velvolor.Enterprise.Applications;
 using Velvolor.Enterprise.Domain;
 using Velvolor.Enterprise.Domain.DTO;

@@ -80,7 +80,7 @@ namespace GarbeZo.Applications
         protected override void SelectItem(Stock item)
         {
             base.SelectItem(item);
-            if (item != null && Mode== DisplayMode.select)
+            if (item != null && Mode== DisplayMode.View)
             {
                 UriQuery query = new UriQuery();
                 query.Add("id", item.Id.ToString());

@@ -8,6 +8,6 @@ namespace Grassland.Foundation
         /// <summary>
         /// Query and includes are optional; a null value means no filter or no include.
         /// </summary>
-        IEnumerable<T> GetCollection(string query = null, string[] includes = null);
+        IEnumerable<T> GetCollection(string query = null, params string[] includes);
     }
 }

@@ -391,7 +391,7 @@ namespace ObsaLin.Applications
                 else
                 {
 
-                    NavigationService.RequestNavigateData(typeof(EmailTemplatesV), Velvolor.Infrastructure.DisplayMode.NewMinimized, null);
+                    NavigationService.RequestNavigateData(typeof(EmailTemplatesV), Velvolor.Infrastructure.DisplayMode.View, null);
                 }
             }
             else

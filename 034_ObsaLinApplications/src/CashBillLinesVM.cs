@@ -445,7 +445,7 @@ namespace ObsaLin.Applications
 
         void Select()
         {
-            NavigationService.ArrangeView(PaneView.Right);
+            NavigationService.ArrangeView(PaneView.Combine);
             NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Select, null);
         }
 
@@ -471,7 +471,7 @@ namespace ObsaLin.Applications
         void ShowList()
         {
             var productListQuery = new UriQuery();
-            NavigationService.ArrangeView(PaneView.Right);
+            NavigationService.ArrangeView(PaneView.Combine);
             NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Select, productListQuery);
             // HideProductList is true while the product list pane is open; ShowProductList is its
             // inverse and is notified with it.
@@ -488,7 +488,7 @@ namespace ObsaLin.Applications
 
         void HideList()
         {
-            NavigationService.ArrangeView(PaneView.Left);
+            NavigationService.ArrangeView(PaneView.MaxUp);
             HideProductList = false;
         }
         bool hideProductList;

@@ -82,7 +82,7 @@ namespace ObsaLin.Applications {
 
         private void viewTodayCashBills() {
             var uq = new UriQuery { { "today", "today" } };
-            this.NavigationService.RequestNavigateData( typeof( CashBillListV ), DisplayMode.List, uq );
+            this.NavigationService.RequestNavigateData( typeof( CashBillListV ), DisplayMode.View, uq );
         }
     }
 }

@@ -59,7 +59,7 @@ namespace ObsaLin.Applications
         {
             base.SelectItem(item);
 
-            if (item != null && base.Mode == DisplayMode.AddMode)
+            if (item != null && base.Mode == DisplayMode.View)
             {
                 UriQuery query = new UriQuery();
                 query.Add("id", item.Id.ToString());

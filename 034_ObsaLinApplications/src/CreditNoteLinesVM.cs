@@ -223,8 +223,8 @@ namespace ObsaLin.Applications
             var param = new UriQuery();
             // Passed to the product list view as "release" = "no".
             param.Add("release", "no");
-            NavigationService.ArrangeView(PaneView.ProductList);
-            NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Show, param);
+            NavigationService.ArrangeView(PaneView.Combine);
+            NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.View, param);
             // HideProductList is set to true when the list is shown, so ShowProductList then reads
             // false.
             HideProductList = true;
@@ -245,7 +245,7 @@ namespace ObsaLin.Applications
         }
         private void HideList()
         {
-            NavigationService.ArrangeView(PaneView.Full);
+            NavigationService.ArrangeView(PaneView.MaxUp);
             HideProductList = false;
         }
 

@@ -88,7 +88,7 @@ namespace ObsaLin.Applications
             base.SelectItem(item);
             // The action menu is shown only for a real selection in normal mode; other modes keep
             // the plain selection.
-            if (item != null && Mode == DisplayMode.Normal)
+            if (item != null && Mode == DisplayMode.View)
             {
                 // When in normal mode, needs to show the action view,
                 var query = new UriQuery();

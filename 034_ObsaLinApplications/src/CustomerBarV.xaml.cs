@@ -1,4 +1,4 @@
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,6 +29,8 @@ namespace ObsaLin.Applications
             logo.EndInit();
         }
         #region IHeaderMetadata Members
+        public int SortOrder { get; set; }
+
         public string Header { get { return "Customer"; } }
         #endregion
         #region IIconMetadata Members

@@ -24,7 +24,7 @@ namespace ObsaLin.Applications
                 // Case labels must match the keys given to Items above; unmatched keys fall to
                 // default and do nothing.
                 case "ViewCustomer":
-                    NavigationService.RequestNavigateData(typeof(CustomersV), DisplayMode.Normal, null);
+                    NavigationService.RequestNavigateData(typeof(CustomersV), DisplayMode.View, null);
                     break;
                 case "NewCustomer":
                     // Only the new-customer request carries a query, with a "new" entry.
@@ -40,7 +40,7 @@ namespace ObsaLin.Applications
             base.OnNavigatedTo(navigationContext);
             // Arriving at this section opens the customer list, just as choosing "View Customers"
             // does.
-            NavigationService.RequestNavigateData(typeof(CustomersV), DisplayMode.Normal, null);
+            NavigationService.RequestNavigateData(typeof(CustomersV), DisplayMode.View, null);
         }
     }
 }

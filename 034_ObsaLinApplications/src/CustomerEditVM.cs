@@ -134,7 +134,7 @@ namespace ObsaLin.Applications
                     // arrives through paymentTermConfirmed and is stored as OtherPaymentTerm.
                     if (Model.Extension.PaymentTerm == InvoicePaymentTerm.Other)
                     {
-                        NavigationService.RequestNavigateData(typeof(PaymentTermsV), DisplayMode.ShowWindow);
+                        NavigationService.RequestNavigateData(typeof(PaymentTermsV), DisplayMode.Window);
                     }
                 }
                 // Raised even when Model is null, so the bound control reverts to the default.

@@ -18,7 +18,7 @@ namespace ObsaLin.Applications
             // Each menu entry's last argument decides whether it is enabled; "View Customers"
             // always is, and the report needs both the credit-limit setting and its view
             // permission.
-            SetMenuAction("View Customers", () => { NavigationService.RequestNavigateData(typeof(CustomerListV), DisplayMode.NavigateTo); }, true)
+            SetMenuAction("View Customers", () => { NavigationService.RequestNavigateData(typeof(CustomerListV), DisplayMode.View); }, true)
                 .SetMenuAction("New Customer", newCustomer, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Customer.Create)))
                 .SetMenuSeparator()
                 .SetMenuActionWithName("Credit Limits Report", genericReport, configuration.Set<CRMConfiguration>().Get(x => x.Customer.EnableCustomerCreditLimit) && secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Customer.CustomerLimit.View)))
@@ -45,7 +45,7 @@ namespace ObsaLin.Applications
         {
             base.OnNavigatedTo(navigationContext);
             // Selecting the menu itself opens the customer list, the same as "View Customers".
-            NavigationService.RequestNavigateData(typeof(CustomerListV), DisplayMode.NavigateTo);
+            NavigationService.RequestNavigateData(typeof(CustomerListV), DisplayMode.View);
         }
 
         private void genericReport(string actionName)

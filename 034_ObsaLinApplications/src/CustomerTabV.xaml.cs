@@ -1,4 +1,4 @@
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 using Grassland.Applications;
 using Grassland.Declarative;
 using Grassland.Domain;

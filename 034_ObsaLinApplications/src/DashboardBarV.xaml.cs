@@ -1,4 +1,4 @@
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 using Grassland.Applications;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
@@ -22,6 +22,8 @@ namespace ObsaLin.Applications
         /// Outlook-bar section metadata: the header text and the icon shown for this section.
         /// </summary>
         BitmapImage logo;
+
+        public int SortOrder { get; set; }
 
         public string Header
         {

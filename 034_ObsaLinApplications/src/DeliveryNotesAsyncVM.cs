@@ -57,7 +57,7 @@ namespace ObsaLin.Applications
             base.SelectItem(item);
 
             // The action menu is offered only in Browser mode, keyed by the note id.
-            if (item != null && Mode == DisplayMode.Browser)
+            if (item != null && Mode == DisplayMode.View)
             {
                 var query = new UriQuery();
                 query.Add("id", item.Id.ToString());

@@ -363,7 +363,7 @@ namespace ObsaLin.Applications
                 // loaded into the embedded report viewer. Every other type just updates the
                 // selection. Each RDLC assignment rebuilds the sample data and reads the document
                 // control again.
-                if(SelectedTemplate != null && SelectedTemplate.Type == Grassland.Foundation.TemplateType.RDLC)
+                if(SelectedTemplate != null && SelectedTemplate.Type == Grassland.Foundation.TemplateType.MSReporting)
                 {
                     View.SetUpLocalReport(SelectedTemplate.FileStream, prepareSampleData());
                 }
@@ -482,7 +482,7 @@ namespace ObsaLin.Applications
             // The template manager receives the current type under the key "documentType", which
             // differs from the "document" key this screen reads.
             param.Add("documentType", Model.DocumentTypeName);
-            NavigationService.RequestNavigateData(typeof(DocumentTemplatesV), DisplayMode.Exclusive, param);
+            NavigationService.RequestNavigateData(typeof(DocumentTemplatesV), DisplayMode.View, param);
         }
 
         #endregion

@@ -209,7 +209,7 @@ namespace ObsaLin.Applications
 
 		void ConfigureTaxCharge()
 		{
-			NavigationService.RequestNavigateData(typeof(TaxTablesV), DisplayMode.Inform, null);
+			NavigationService.RequestNavigateData(typeof(TaxTablesV), DisplayMode.View, null);
 		}
 
 		bool CanConfigureTaxCharge()

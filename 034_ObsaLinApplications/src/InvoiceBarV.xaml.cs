@@ -5,7 +5,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism.Regions;
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 
 namespace ObsaLin.Applications
@@ -37,6 +37,8 @@ namespace ObsaLin.Applications
         /// Header and Icon are read by the outlook bar through IOdysseyOutlookBarSectionMetadata to
         /// label this section.
         /// </summary>
+        public int SortOrder { get; set; }
+
         public string Header
         {
             get { return "Invoice"; }

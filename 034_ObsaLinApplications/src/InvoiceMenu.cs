@@ -31,7 +31,7 @@ namespace ObsaLin.Applications
         {
             SetMenuAction("View Invoices", () =>
                 {
-                    this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.List);
+                    this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.View);
                 }, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Invoice.View)));
 
             SetMenuAction("New Invoice", newInvoice, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Invoice.Create)));
@@ -42,7 +42,7 @@ namespace ObsaLin.Applications
             archiveI.Add("archive", "archive");
             SetMenuAction("Archive", () =>
             {
-                this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.List, archiveI);
+                this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.View, archiveI);
             }, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Invoice.View))).SetMenuSeparator();
 
 
@@ -53,7 +53,7 @@ namespace ObsaLin.Applications
                 secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.CreditNote.View)),
                 x => x.SetChildMenuAction("View Credit Note", () =>
                         {
-                            this.NavigationService.RequestNavigateData(typeof(CreditNoteListV), DisplayMode.List);
+                            this.NavigationService.RequestNavigateData(typeof(CreditNoteListV), DisplayMode.View);
                         })
                     .SetChildMenuAction("New Credit Note", newCreditNote,
                         secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(y => y.CreditNote.Create)))
@@ -61,7 +61,7 @@ namespace ObsaLin.Applications
                         secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(y => y.CreditNote.Create)))
                     .SetChildMenuAction("Credit Note Archive", () =>
                             {
-                                this.NavigationService.RequestNavigateData(typeof(CreditNoteListV), DisplayMode.List, archiveI);
+                                this.NavigationService.RequestNavigateData(typeof(CreditNoteListV), DisplayMode.View, archiveI);
                             })
             ).SetMenuSeparator();
 
@@ -71,7 +71,7 @@ namespace ObsaLin.Applications
                 configurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Delivering.EnableMultipleDelivery),
                 x => x.SetChildMenuAction("Delivery Notes", () =>
                 {
-                    this.NavigationService.RequestNavigateData(typeof(DeliveryNoteListV), DisplayMode.List);
+                    this.NavigationService.RequestNavigateData(typeof(DeliveryNoteListV), DisplayMode.View);
                 }));
 
             // The whole menu is disabled unless invoicing is enabled and the user may view
@@ -96,7 +96,7 @@ namespace ObsaLin.Applications
         {
             var para = new Microsoft.Practices.Prism.UriQuery();
             para.Add("recurring", "recurring");
-            this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.List, para);
+            this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.View, para);
         }
 
         private void newSalesProtection()
@@ -113,7 +113,7 @@ namespace ObsaLin.Applications
             base.OnNavigatedTo(navigationContext);
 
             //Default
-            this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.List);
+            this.NavigationService.RequestNavigateData(typeof(InvoicesListV), DisplayMode.View);
         }
     }
 }

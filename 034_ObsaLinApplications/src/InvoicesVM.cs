@@ -90,7 +90,7 @@ namespace ObsaLin.Applications
 
             // The action menu is only offered in Normal mode, so selection in other modes does not
             // open it.
-            if (item != null && this.Mode == DisplayMode.Normal)
+            if (item != null && this.Mode == DisplayMode.View)
             {
                 var query = new UriQuery()
                     { 

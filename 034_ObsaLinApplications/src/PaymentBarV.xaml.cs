@@ -1,4 +1,4 @@
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows;
@@ -29,6 +29,8 @@ namespace ObsaLin.Applications
         /// The header and icon satisfy IOdysseyOutlookBarSectionMetadata for the outlook bar
         /// section.
         /// </summary>
+        public int SortOrder { get; set; }
+
         public string Header
         {
             get { return "Receipt"; }

@@ -1,4 +1,4 @@
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 using Grassland.Applications;
 using System.Collections.Generic;
 using Microsoft.Practices.Prism.Regions;
@@ -37,7 +37,7 @@ namespace ObsaLin.Applications
             switch (menu)
             {
                 case "ViewReceipt":
-                    NavigationService.RequestNavigateData(typeof(PaymentsAsyncV), DisplayMode.Dashboard);
+                    NavigationService.RequestNavigateData(typeof(PaymentsAsyncV), DisplayMode.View);
                     break;
                 case "NewReceipt":
                     NavigationService.RequestNavigateAction(typeof(PaymentNewV), query);
@@ -54,7 +54,7 @@ namespace ObsaLin.Applications
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
             base.OnNavigatedTo(navigationContext);
-            NavigationService.RequestNavigateData(typeof(PaymentsAsyncV), DisplayMode.Dashboard);
+            NavigationService.RequestNavigateData(typeof(PaymentsAsyncV), DisplayMode.View);
         }
     }
 }

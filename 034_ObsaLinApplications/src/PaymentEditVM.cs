@@ -404,7 +404,7 @@ namespace ObsaLin.Applications
 
         private void Navigate(string item)
         {
-            this.NavigationService.RequestNavigateData(typeof(CustomerListV), DisplayMode.Detail, null);
+            this.NavigationService.RequestNavigateData(typeof(CustomerListV), DisplayMode.View, null);
         }
 
         private bool CanNavigate(string item)

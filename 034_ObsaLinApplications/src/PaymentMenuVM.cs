@@ -14,7 +14,7 @@ namespace ObsaLin.Applications
         {
             SetMenuAction("View Receipts", () =>
             {
-                NavigationService.RequestNavigateData(typeof(ReceiptsAsyncV), DisplayMode.Read, null);
+                NavigationService.RequestNavigateData(typeof(ReceiptsAsyncV), DisplayMode.View, null);
             }, true)
             .SetMenuAction("New Receipt", NewReceipt
                 , secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Receipt.Create)));
@@ -34,7 +34,7 @@ namespace ObsaLin.Applications
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
             base.OnNavigatedTo(navigationContext);
-            NavigationService.RequestNavigateData(typeof(ReceiptsAsyncV), DisplayMode.Read, null);
+            NavigationService.RequestNavigateData(typeof(ReceiptsAsyncV), DisplayMode.View, null);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace ObsaLin.Applications
             base.SelectItem(item);
 
             //Show the receipt quick action bar.
-            if (item != null && Mode==DisplayMode.Read)
+            if (item != null && Mode==DisplayMode.View)
             {
                 UriQuery query = new UriQuery();
                 query.Add("id", item.Id.ToString());

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 
 namespace ObsaLin.Applications
 {
@@ -33,6 +33,8 @@ namespace ObsaLin.Applications
         /// Section label and icon supplied to the outlook bar through
         /// IOdysseyOutlookBarSectionMetadata.
         /// </summary>
+        public int SortOrder { get; set; }
+
         public string Header
         {
             get { return "Product"; }

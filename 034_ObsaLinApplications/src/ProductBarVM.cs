@@ -33,7 +33,7 @@ namespace ObsaLin.Applications
                     break;
                 case "ManageCategory":
                     // Categories open in Search mode with no query parameters.
-                    NavigationService.RequestNavigateData(typeof(ProductCategoriesV), DisplayMode.Search, null);
+                    NavigationService.RequestNavigateData(typeof(ProductCategoriesV), DisplayMode.Select, null);
                     break;
                 case "ImportProductData":
                     NavigationService.RequestNavigateAction(typeof(ProductImportV));

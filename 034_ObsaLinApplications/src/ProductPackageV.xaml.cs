@@ -60,7 +60,7 @@ namespace ObsaLin.Applications
         {
             // Opens the product list asynchronously with no data; adding to Items is not done
             // here.
-            NavigationService.RequestNavigateData(typeof(ProductsV), DisplayMode.AsyncOpen, null);
+            NavigationService.RequestNavigateData(typeof(ProductsV), DisplayMode.View, null);
 
         }
         private bool CanAdd()

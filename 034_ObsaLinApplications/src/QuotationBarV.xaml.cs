@@ -12,7 +12,7 @@ namespace ObsaLin.Applications
 	/// <summary>
 	/// Interaction logic for QuotationBarV.xaml
 	/// </summary>
-	public partial class QuotationBarV : UserControl, Lanvaria.Presentation.Composite.Metadata.IOdysseyOutlookBarSectionMetadata
+	public partial class QuotationBarV : UserControl, Grassland.Infrastructure.IOdysseyOutlookBarSectionMetadata
 	{
         /// <summary>
         /// The bitmap is decoded once per view and shared through Icon, so the bar section always
@@ -31,6 +31,8 @@ namespace ObsaLin.Applications
             logo.UriSource = new Uri("pack://application:,,,/ObsaLin.Applications;component/Images/32/doc_aqua.png");
             logo.EndInit();
         }
+
+        public int SortOrder { get; set; }
 
         public string Header
         {

@@ -17,7 +17,7 @@ namespace ObsaLin.Applications
     using Velvolor.Enterprise.Domain.DTO;
     using Velvolor.Foundation;
 
-    using Velvolor.Dynamics.Controls;
+    using Grassland.Dynamics.Controls;
     using Velvolor.Foundation.DTO;
     using Velvolor.Infrastructure;
     using Velvolor.Infrastructure.Interaction;
@@ -409,8 +409,8 @@ namespace ObsaLin.Applications
 
         private void Select()
         {
-            this.NavigationService.ArrangeView(PaneView.Middle);
-            this.NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Single, null);
+            this.NavigationService.ArrangeView(PaneView.Combine);
+            this.NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.View, null);
         }
 
         public ICommand SearchCommand
@@ -432,8 +432,8 @@ namespace ObsaLin.Applications
         {
             UriQuery query = new UriQuery();
             query.Add("release", "no");
-            this.NavigationService.ArrangeView(PaneView.Middle);
-            this.NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Single, query);
+            this.NavigationService.ArrangeView(PaneView.Combine);
+            this.NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.View, query);
 
             // HideProductList turns true when the list is shown, so the view can offer the hide
             // command. The name describes that button, not the list.
@@ -452,7 +452,7 @@ namespace ObsaLin.Applications
 
         private void HideList()
         {
-            this.NavigationService.ArrangeView(PaneView.Hide);
+            this.NavigationService.ArrangeView(PaneView.MaxUp);
             this.HideProductList = false;
         }
 

@@ -71,7 +71,7 @@ namespace ObsaLin.Applications
             base.SelectItem(item);
 
             // The action menu is requested only for a selected item while the list is in New mode.
-            if (item != null && Mode == DisplayMode.New)
+            if (item != null && Mode == DisplayMode.View)
             {
                 UriQuery query = new UriQuery();
                 query.Add("id", item.Id.ToString());

@@ -14,7 +14,7 @@ namespace ObsaLin.Applications
         {
             SetMenuAction("View Receipts", () =>
             {
-                NavigationService.RequestList(typeof(ReceiptListV), DisplayMode.Dock);
+                NavigationService.RequestList(typeof(ReceiptListV), DisplayMode.View);
             },true);
 
             // The third argument gates this action on the receipt create right.

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -42,6 +42,8 @@ namespace ObsaLin.Applications
         /// <summary>
         /// Header and Icon are the metadata the outlook bar shows for this section.
         /// </summary>
+        public int SortOrder { get; set; }
+
         public string Header
         {
             get { return "Retail"; }
@@ -91,19 +93,19 @@ namespace ObsaLin.Applications
                     // values just repeat the key.
                     var query = new UriQuery();
                     query.Add("today", "today");
-                    NavigationService.RequestNavigateData(typeof(SalesV), DisplayMode.Default, query);
+                    NavigationService.RequestNavigateData(typeof(SalesV), DisplayMode.View, query);
                     // Each sales list is followed by arranging the left pane.
-                    NavigationService.ArrangeView(PaneView.Left);
+                    NavigationService.ArrangeView(PaneView.MaxDown);
                     break;
                 case "YesterdaySales":
                     var x = new UriQuery();
                     x.Add("yesterday", "yesterday");
-                    NavigationService.RequestNavigateData(typeof(SalesV), DisplayMode.Default, x);
-                    NavigationService.ArrangeView(PaneView.Left);
+                    NavigationService.RequestNavigateData(typeof(SalesV), DisplayMode.View, x);
+                    NavigationService.ArrangeView(PaneView.MaxDown);
                     break;
                 case "ViewSales":                                       
-                    NavigationService.RequestNavigateData(typeof(RetailSalesAsyncV), DisplayMode.Default, null);
-                    NavigationService.ArrangeView(PaneView.Left);
+                    NavigationService.RequestNavigateData(typeof(RetailSalesAsyncV), DisplayMode.View, null);
+                    NavigationService.ArrangeView(PaneView.MaxDown);
                     break;
                 case "TodaySettlement" :
                     issueTodaySettlementReport();

@@ -138,22 +138,22 @@ namespace ObsaLin.Applications
             // The key "today" (or "yesterday" below) picks the date filter in RetailSalesListV.
             // With no key, ViewSales shows all sales.
             query.Add("today", "today");
-            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.Customized, query);
-            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.Workspace);
+            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.View, query);
+            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.MaxDown);
         }
 
         public void YesterdaySales()
         {
             UriQuery query = new UriQuery();
             query.Add("yesterday", "yesterday");
-            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.Customized, query);
-            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.Workspace);
+            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.View, query);
+            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.MaxDown);
         }
 
         public void ViewSales()
         {
-            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.Customized);
-            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.Workspace);
+            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.View);
+            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.MaxDown);
         }
 
         /// <summary>

@@ -91,7 +91,7 @@ namespace ObsaLin.Applications
 
             // A contextual menu is shown only while browsing, and it is removed in
             // OnNavigatedFrom.
-            if (item != null && Mode == DisplayMode.Browser)
+            if (item != null && Mode == DisplayMode.View)
             {
                 var query = new UriQuery();
                 query.Add("id", item.Id.ToString());

@@ -76,7 +76,7 @@ namespace ObsaLin.Applications
         {
             base.SelectItem(item);
 
-            if (item != null && Mode == DisplayMode.Browser)
+            if (item != null && Mode == DisplayMode.View)
             {
                 var query = new UriQuery();
                 query.Add("id", item.Id.ToString());

@@ -20,7 +20,7 @@ namespace ObsaLin.Applications
 	/// <summary>
 	/// Interaction logic for SettingsBarV.xaml
 	/// </summary>
-	public partial class SettingsBarV : UserControl, Lanvaria.Presentation.Composite.Metadata.IOdysseyOutlookBarSectionMetadata
+	public partial class SettingsBarV : UserControl, Grassland.Infrastructure.IOdysseyOutlookBarSectionMetadata
 	{
         /// <summary>
         /// Each settings bar view holds its own icon bitmap, decoded once in the constructor.
@@ -42,6 +42,8 @@ namespace ObsaLin.Applications
         /// <summary>
         /// Header and Icon satisfy the outlook bar section metadata used to draw the section.
         /// </summary>
+        public int SortOrder { get; set; }
+
         public string Header
         {
             get { return "Settings"; }

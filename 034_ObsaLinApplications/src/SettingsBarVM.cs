@@ -58,25 +58,25 @@ namespace ObsaLin.Applications
                 case "InvoiceTemplate":
                     // Template views share one selector view, and the "document" value picks which
                     // template set it lists in preview listing mode.
-                    queries = new UriQuery() { { "document", "Invoice" }, { "view", PaneView.PreviewListing.ToString() } };
+                    queries = new UriQuery() { { "document", "Invoice" }, { "view", PaneView.MaxDown.ToString() } };
                     NavigationService.RequestNavigateAction(typeof(DocumentTemplateSelectorV), queries);
                     break;
                 case "QuotationTemplate":
-                    queries = new UriQuery() { { "document", "Quotation" }, { "view", PaneView.PreviewListing.ToString() } };
+                    queries = new UriQuery() { { "document", "Quotation" }, { "view", PaneView.MaxDown.ToString() } };
                     NavigationService.RequestNavigateAction(typeof(DocumentTemplateSelectorV), queries);
                     break;
                 case "CreditNoteTemplate":
-                    queries = new UriQuery() { { "document", "CreditNote" }, { "view", PaneView.PreviewListing.ToString() } };
+                    queries = new UriQuery() { { "document", "CreditNote" }, { "view", PaneView.MaxDown.ToString() } };
                     NavigationService.RequestNavigateAction(typeof(DocumentTemplateSelectorV), queries);
                     break;
                 case "ReceiptTemplate":
-                    queries = new UriQuery() { { "document", "Receipt" }, { "view", PaneView.PreviewListing.ToString() } };
+                    queries = new UriQuery() { { "document", "Receipt" }, { "view", PaneView.MaxDown.ToString() } };
                     NavigationService.RequestNavigateAction(typeof(DocumentTemplateSelectorV), queries);
                     break;
                 // DeliveryNoteTemplate, NewSettings and ImportCustomerData have no menu item
                 // above, so they run only when another caller passes those keys.
                 case "DeliveryNoteTemplate":
-                    queries = new UriQuery() { { "document", "DeliveryNote" }, { "view", PaneView.PreviewListing.ToString() } };
+                    queries = new UriQuery() { { "document", "DeliveryNote" }, { "view", PaneView.MaxDown.ToString() } };
                     NavigationService.RequestNavigateAction(typeof(DocumentTemplateSelectorV), queries);
                     break;
                 case "NewSettings":

@@ -55,7 +55,7 @@ namespace ObsaLin.Applications
 
             .SetMenuAction("View Branches", () =>
                 {
-                    NavigationService.RequestNavigateData(typeof(BranchesV), DisplayMode.CollectionCreateable);
+                    NavigationService.RequestNavigateData(typeof(BranchesV), DisplayMode.Edit);
                 }, configurationManager.Set<EnterpriseConfiguration>().Get(x => x.Branch.Enable))
 
             .SetMenuAction("Templates", null, true, x => x
@@ -135,13 +135,13 @@ namespace ObsaLin.Applications
                 })
                 .SetChildMenuAction("Email Templates", () =>
                     {
-                        NavigationService.RequestNavigateData(typeof(EmailTemplateListV), DisplayMode.Collection);
+                        NavigationService.RequestNavigateData(typeof(EmailTemplateListV), DisplayMode.View);
                     })
                 )
             .SetMenuAction("Sales Persons", null, configurationManager.Set<CRMConfiguration>().Get(y => y.SalesPerson.Enable), x =>
                         x.SetChildMenuAction("View Sales Persons", () =>
                             {
-                                NavigationService.RequestNavigateData(typeof(SalesPersonsV), DisplayMode.Collection);
+                                NavigationService.RequestNavigateData(typeof(SalesPersonsV), DisplayMode.View);
                             })
                         .SetChildMenuAction("New Sales Person", () =>
                         {
@@ -149,15 +149,15 @@ namespace ObsaLin.Applications
                         }))
             .SetMenuAction("Other Payment Terms", () =>
                 {
-                    NavigationService.RequestNavigateData(typeof(PaymentTermsV), DisplayMode.CollectionCreateable);
+                    NavigationService.RequestNavigateData(typeof(PaymentTermsV), DisplayMode.Edit);
                 }, true)
             .SetMenuAction("Payment Methods", () =>
                 {
-                    NavigationService.RequestNavigateData(typeof(PaymentMethodsV), DisplayMode.CollectionCreateable);
+                    NavigationService.RequestNavigateData(typeof(PaymentMethodsV), DisplayMode.Edit);
                 }, true)
             .SetMenuAction("Multi Currencies", () =>
                 {
-                    NavigationService.RequestNavigateData(typeof(CurrenciesV), DisplayMode.Collection);
+                    NavigationService.RequestNavigateData(typeof(CurrenciesV), DisplayMode.View);
                 }, configurationManager.Set<EnterpriseConfiguration>().Get(x => x.MultipleCurrency.Enable))
             .SetMenuSeparator()
             .SetMenuAction("Import", null, true, x => x
@@ -203,7 +203,7 @@ namespace ObsaLin.Applications
 
             SetMenuAction("Customized Reports", () =>
                 {
-                    NavigationService.RequestList(typeof(BusinessDynamicReportsV), DisplayMode.Collection);
+                    NavigationService.RequestList(typeof(BusinessDynamicReportsV), DisplayMode.View);
                 })
             .SetMenuSeparator();
 
@@ -275,7 +275,7 @@ namespace ObsaLin.Applications
             }
 
             // The templates always open in a window pane.
-            query.Add("view", PaneView.Window.ToString());
+            query.Add("view", PaneView.MaxUp.ToString());
 
             NavigationService.RequestNavigateAction(typeof(DocumentTemplateSelectorV), query);
         }
@@ -293,22 +293,22 @@ namespace ObsaLin.Applications
 
         private void ViewCurrencies()
         {
-            NavigationService.RequestNavigateData(typeof(CurrenciesV), DisplayMode.Collection);
+            NavigationService.RequestNavigateData(typeof(CurrenciesV), DisplayMode.View);
         }
 
         private void ViewPaymentMethods()
         {
-            NavigationService.RequestNavigateData(typeof(PaymentMethodsV), DisplayMode.CollectionCreateable);
+            NavigationService.RequestNavigateData(typeof(PaymentMethodsV), DisplayMode.Edit);
         }
 
         private void ViewPaymentTerms()
         {
-            NavigationService.RequestNavigateData(typeof(PaymentTermsV), DisplayMode.CollectionCreateable);
+            NavigationService.RequestNavigateData(typeof(PaymentTermsV), DisplayMode.Edit);
         }
 
         private void ViewBranches()
         {
-            NavigationService.RequestNavigateData(typeof(BranchesV), DisplayMode.CollectionCreateable);
+            NavigationService.RequestNavigateData(typeof(BranchesV), DisplayMode.Edit);
         }
         private void ViewGeneralSettings()
         {
@@ -331,7 +331,7 @@ namespace ObsaLin.Applications
 
         private void ViewBusinessDynamicReport()
         {
-            NavigationService.RequestList(typeof(BusinessDynamicReportsV), DisplayMode.Collection);
+            NavigationService.RequestList(typeof(BusinessDynamicReportsV), DisplayMode.View);
         }
     }
 } 

@@ -1,4 +1,4 @@
-using Lanvaria.Presentation.Composite.Metadata;
+using Grassland.Infrastructure;
 using Grassland.Applications;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;

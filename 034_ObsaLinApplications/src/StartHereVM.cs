@@ -90,7 +90,7 @@ namespace ObsaLin.Applications
         {
             UriQuery query = new UriQuery();
             query.Add("new", "new");
-            query.Add("view", PaneView.Document.ToString());
+            query.Add("view", PaneView.MaxUp.ToString());
 
             switch (item)
             {

@@ -34,7 +34,7 @@ namespace FileOrganizer.Applications
         {
             SetMenuAction("Manage Gateways", () =>
             {
-                NavigationService.RequestList(typeof(GatewaysV), displayMode: Grassland.Infrastructure.DisplayMode.Popup);
+                NavigationService.RequestList(typeof(GatewaysV), displayMode: Grassland.Infrastructure.DisplayMode.Window);
             }, localSettingsManager.IsClient == false)
             .SetMenuAction("New Gateway",  () =>
             {
@@ -44,11 +44,11 @@ namespace FileOrganizer.Applications
             }, localSettingsManager.IsClient == false)
             .SetMenu("Access Rights", () => 
             {
-                NavigationService.RequestList(typeof(AccessRightsV), displayMode: Grassland.Infrastructure.DisplayMode.Popup); 
+                NavigationService.RequestList(typeof(AccessRightsV), displayMode: Grassland.Infrastructure.DisplayMode.Window); 
             }, enabled: localSettingsManager.IsClient == false)
             .SetMenuAction("Servers", () =>
             {
-                NavigationService.RequestList(typeof(ServerConnectionsV), displayMode: Grassland.Infrastructure.DisplayMode.Popup);
+                NavigationService.RequestList(typeof(ServerConnectionsV), displayMode: Grassland.Infrastructure.DisplayMode.Window);
             })
              .SetMenuAction("New server", () => 
             {

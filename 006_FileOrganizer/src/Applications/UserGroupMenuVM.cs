@@ -20,9 +20,9 @@ namespace FileOrganizer.Applications
         {                                    
             // Registers the four entries in menu order, with a separator between the group entries
             // and the user entries. Groups open as a list workspace, users as a plain workspace.
-            SetMenuAction("User Groups", () => NavigationService.RequestList(typeof(UserGroupsV), DisplayMode.ListWorkspace), true)
+            SetMenuAction("User Groups", () => NavigationService.RequestList(typeof(UserGroupsV), DisplayMode.View), true)
             .SetMenuAction("New User Group", () => NavigationService.RequestWork(typeof(UserGroupEditV)), true).SetMenuSeparator()
-            .SetMenuAction("View Users", () => NavigationService.RequestList(typeof(NorrilorUsersV), DisplayMode.Workspace), true)
+            .SetMenuAction("View Users", () => NavigationService.RequestList(typeof(NorrilorUsersV), DisplayMode.View), true)
             .SetMenuAction("Add New User", () => NavigationService.RequestWork(typeof(NorrilorUserEditV)), true);
             
             // Check if client network

@@ -232,7 +232,7 @@ namespace Grassland.Account
         }
         private void ViewUsers()
         {
-            NavigationService.RequestNavigateData(typeof(Account.UsersV), Infrastructure.DisplayMode.view);
+            NavigationService.RequestNavigateData(typeof(Account.UsersV), Infrastructure.DisplayMode.View);
         }
 
         private bool CanViewUsers()
@@ -267,7 +267,7 @@ namespace Grassland.Account
         private void UpdateRole()
         {
             NavigationService.ClearHistory();
-            NavigationService.RequestNavigateData(typeof(Account.UsersV), DisplayMode.update);
+            NavigationService.RequestNavigateData(typeof(Account.UsersV), DisplayMode.Edit);
         }
 
         bool canUpdateRole;
@@ -286,7 +286,7 @@ namespace Grassland.Account
         }
         private void MaxUp()
         {
-            NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.dataViewMax);            
+            NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.MaxDown);            
         }
         private bool CanMaxUp()
         {
@@ -300,7 +300,7 @@ namespace Grassland.Account
         }
         private void MaxDown()
         {
-            NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.normal);            
+            NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.Combine);            
         }
         private bool CanMaxDown()
         {
@@ -315,7 +315,7 @@ namespace Grassland.Account
         }
         private void Combine()
         {
-            NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.secondaryViewMax);
+            NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.MaxUp);
         }
         private bool CanCombine()
         {

@@ -60,7 +60,7 @@ namespace ObsaLin.Common.DocumentGeneration
             // type are returned.
             switch (template.Type)
             {
-                case TemplateType.CrystalReport:
+                case TemplateType.MSReporting:
                     prepareForMSReporting(data, document, viewData);
                     break;
                 case TemplateType.Docx:

@@ -69,10 +69,10 @@ namespace GarbeZo.Common.DocumentGeneration
             // Template types other than these two get no data sets, only the stream and type.
             switch (template.Type)
             {
-                case TemplateType.Microsoft:
+                case TemplateType.MSReporting:
                     this.prepareForMSReporting(data, document, viewData);
                     break;
-                case TemplateType.MSWord:
+                case TemplateType.Docx:
                     this.prepareForDocx(data, document, viewData);
                     break;
                 default:

@@ -95,10 +95,10 @@ namespace GarbeZo.Common.DocumentGeneration
             // no data.
             switch (template.Type)
             {
-                case TemplateType.MicrosoftReportDefinition:
+                case TemplateType.MSReporting:
                     this.prepareForMSReporting(result, document, viewData);
                     break;
-                case TemplateType.MicrosoftWordDocument:
+                case TemplateType.Docx:
                     this.prepareForDocx(result, document, viewData);
                     break;
             }

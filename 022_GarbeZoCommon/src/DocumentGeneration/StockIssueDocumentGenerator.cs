@@ -88,7 +88,7 @@ namespace GarbeZo.Common.DocumentGeneration
                 case TemplateType.MSReporting:
                     prepareForMSReporting(docData, document, viewData);
                     break;
-                case TemplateType.DocX:
+                case TemplateType.Docx:
                     prepareForDocx(docData, document, viewData);
                     break;
             }

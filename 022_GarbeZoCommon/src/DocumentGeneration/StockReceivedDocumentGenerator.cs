@@ -96,7 +96,7 @@ namespace GarbeZo.Common.DocumentGeneration
                 case TemplateType.MSReporting:
                     this.prepareForMSReporting(result, document, viewData);
                     break;
-                case TemplateType.DocX:
+                case TemplateType.Docx:
                     this.prepareForDocx(result, document, viewData);
                     break;
             }

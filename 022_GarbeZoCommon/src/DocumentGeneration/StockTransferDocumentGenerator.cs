@@ -74,13 +74,13 @@ namespace GarbeZo.Common.DocumentGeneration
 			// sets.
 			switch (template.Type)
 			{
-				case TemplateType.MS_RDLC:
+				case TemplateType.MSReporting:
 					{
 						PrepareForMSReporting(_Data, document, viewData);
 						break;
 					}
 
-				case TemplateType.DOCX:
+				case TemplateType.Docx:
 					{
 						PrepareForDocx(_Data, document, viewData);
 						break;

@@ -16,6 +16,10 @@ namespace Grassland.Infrastructure
         /// <summary>
         /// 用于编辑阶段.
         /// </summary>
-        Edit
+        Edit,
+        /// <summary>
+        /// Shown in a window of its own instead of the data pane.
+        /// </summary>
+        Window
     }
 }

@@ -42,7 +42,7 @@ namespace Grassland.Infrastructure
         public void SetDrawingMode(DrawingMode mode)
         {
             this.mode = mode;
-            if (mode == DrawingMode.FreeDraw)
+            if (mode == DrawingMode.Freehand)
             {
                 this.EditingMode = InkCanvasEditingMode.Ink;
             }

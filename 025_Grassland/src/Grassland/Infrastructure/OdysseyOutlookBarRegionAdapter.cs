@@ -9,6 +9,7 @@ using System.Windows.Media.Imaging;
 using BradaFen.Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Odyssey.Controls;
+using Grassland.Declarative;
 
 namespace Grassland.Infrastructure
 {

@@ -17,7 +17,7 @@ namespace Grassland.Services
             return this.GetItem(id?.ToString(), includes);
         }
 
-        public IEnumerable<AccessConfigurationCollectionDTO> GetCollection(string query = null, string[] includes = null)
+        public IEnumerable<AccessConfigurationCollectionDTO> GetCollection(string query = null, params string[] includes)
         {
             return new List<AccessConfigurationCollectionDTO>() { this.GetItem(null, includes) };
         }

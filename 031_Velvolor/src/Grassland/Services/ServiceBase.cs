@@ -77,7 +77,7 @@ namespace Grassland.Services
             return this.GetItemById(string.IsNullOrEmpty(id) ? (int?)null : Convert.ToInt32(id), includes);
         }
 
-        public virtual IEnumerable<T> GetCollection(string query = null, string[] includes = null)
+        public virtual IEnumerable<T> GetCollection(string query = null, params string[] includes)
         {
             this.recheckLicense();
 

@@ -34,7 +34,7 @@ namespace Grassland.Enterprise.Applications
         {
             // Focusing the category field opens the category list as a dialog instead of letting
             // the user type a value.
-            NavigationService.RequestNavigateData(typeof(ProductCategoriesV), DisplayMode.Dialog);
+            NavigationService.RequestNavigateData(typeof(ProductCategoriesV), DisplayMode.Window);
         }
     }
 }

@@ -9,7 +9,7 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System;
-using Velvolor.Dynamics.Controls;
+using Grassland.Dynamics.Controls;
 using System.Windows;
 using System.Windows.Input;
 using Velvolor.Business;

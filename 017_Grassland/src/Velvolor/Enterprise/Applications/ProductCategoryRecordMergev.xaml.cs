@@ -7,7 +7,7 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
-using Velvolor.Dynamics.Controls;
+using Grassland.Dynamics.Controls;
 using System.Windows;
 using Velvolor.Business;
 using Velvolor.Applications;

@@ -27,7 +27,7 @@ namespace Velvolor.Enterprise.Applications
             // Passing true shows View Products for everyone. The other entries depend on a
             // security rule or a configuration switch.
             SetMenuAction("View Products", () =>
-                    NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Document), true)
+                    NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.View), true)
                 .SetMenuAction("New Product", NewProduct, secGuard.Authorized(RuleSet<EnterpriseAuthorizationRules>.Rule(x => x.Product.Create)))
                     .SetMenuSeparator()
                 .SetMenuAction("Manage Category", ManageCategory, configurationManager.Set<CRMConfiguration>().Get(x => x.ProductCategory.Enable))
@@ -51,9 +51,9 @@ namespace Velvolor.Enterprise.Applications
         void ManageCategory()
         {
             if (multiLevelCategory)
-                NavigationService.RequestNavigateData(typeof(MultiLevelProductCategoryListV), DisplayMode.ListView);
+                NavigationService.RequestNavigateData(typeof(MultiLevelProductCategoryListV), DisplayMode.View);
             else
-                NavigationService.RequestNavigateData(typeof(ProductCategoriesV), DisplayMode.ListView);
+                NavigationService.RequestNavigateData(typeof(ProductCategoriesV), DisplayMode.View);
         }
         #region Navigation
         /// <summary>
@@ -62,7 +62,7 @@ namespace Velvolor.Enterprise.Applications
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
             base.OnNavigatedTo(navigationContext);
-            NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.Document);
+            NavigationService.RequestNavigateData(typeof(ProductListV), DisplayMode.View);
         }
         #endregion
         #region Reports

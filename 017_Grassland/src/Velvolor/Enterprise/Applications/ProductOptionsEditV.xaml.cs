@@ -30,7 +30,7 @@ using Velvolor.Business.Process;
 using Velvolor.Business.Configs;
 using Velvolor.Business.Transfer;
 
-using Velvolor.Dynamics.Controls;
+using Grassland.Dynamics.Controls;
 
 namespace Velvolor.Enterprise.Applications {
     /// <summary>

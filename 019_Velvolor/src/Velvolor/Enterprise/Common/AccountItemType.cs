@@ -1,4 +1,4 @@
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Categories of account item, spanning documents, tax charges, payment methods and inventory.
@@ -16,5 +16,17 @@ namespace Velvolor.Enterprise.Common
         PaymentMethod,
         Inventory,
         CostOfGoodsSold,
+
+        // The names the accounting setup and export screens use for the same items.
+        Sales = Invoice,
+        SalesInvoicce = Invoice,
+        AccountReceivablePayment = Receipt,
+        RetailSales = Retail,
+        CashSalesBill = CashBill,
+        Tax = TaxCharge,
+        Purchase = PurchaseOrder,
+        AccountPayablePayment = Payment,
+        SupplierPayment = Payment,
+        CostOfGoodSold = CostOfGoodsSold,
     }
 }

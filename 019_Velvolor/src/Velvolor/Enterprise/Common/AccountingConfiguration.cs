@@ -1,11 +1,11 @@
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     public class AccountingConfiguration
     {

@@ -1,4 +1,4 @@
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Cost basis choices for basic inventory: latest, highest or average.

@@ -1,4 +1,4 @@
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Side of a ledger entry; the default value is Debit.

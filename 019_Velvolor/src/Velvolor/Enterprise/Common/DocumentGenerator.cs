@@ -1,10 +1,10 @@
 using Microsoft.Practices.Unity;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// This is a base class which provide general and basic function
@@ -14,7 +14,7 @@ namespace Velvolor.Enterprise.Common
     public abstract class DocumentGenerator<T> : IDocumentGenerator<T>
     {
         /// <summary>
-        /// Unity dependency injection container of the entire Velvolor framework
+        /// Unity dependency injection container of the entire Grassland framework
         /// </summary>
         [Dependency]
         public IUnityContainer Container { get; set; }
@@ -60,7 +60,7 @@ namespace Velvolor.Enterprise.Common
         {
             get
             {
-                var sg = Container.Resolve<IVelvolorSecurityGuard>();
+                var sg = Container.Resolve<IGrasslandSecurityGuard>();
                 return sg.CurrentUser;
             }
         }

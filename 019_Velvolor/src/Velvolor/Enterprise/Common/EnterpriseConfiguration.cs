@@ -1,16 +1,16 @@
 using System;
-using Velvolor.Declarative;
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
+using Grassland.Declarative;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Groups enterprise settings under one configuration root; each property is a settings
     /// section.
     /// </summary>
-    [VelvolorConfigurations]
+    [GrasslandConfigurations]
     public class EnterpriseConfiguration
     {
         public InventoryConfiguration Inventory { get; set; }

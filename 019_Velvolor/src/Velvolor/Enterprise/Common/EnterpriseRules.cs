@@ -1,7 +1,7 @@
-using Velvolor.Declarative;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Foundation;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Tenants can decide which modules required in their subscription

@@ -1,9 +1,9 @@
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using System.Globalization;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
-    [VelvolorConfigurations]
+    [GrasslandConfigurations]
     public class FormatConfiguration
     {
         public CurrencyConfiguration Currency { get; set; }

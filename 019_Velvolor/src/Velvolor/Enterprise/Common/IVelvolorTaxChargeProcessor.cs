@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.BusinessDomain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
+using Grassland.Enterprise.Domain.DTO;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
-    public interface IVelvolorTaxChargeProcessor
+    public interface IGrasslandTaxChargeProcessor
     {
         /// <summary>
         /// Inputs are optional and default to null when no manual values are supplied.

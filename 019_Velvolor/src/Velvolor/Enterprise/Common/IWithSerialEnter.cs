@@ -1,7 +1,7 @@
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using System.ServiceModel;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Contract for entering serials: storage, required count, refresh and product id.

@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Contract for selecting serials against the selected product, with a required count.

@@ -1,4 +1,4 @@
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Inventory setup levels, from Basic through Advanced to ERP.
@@ -7,6 +7,14 @@ namespace Velvolor.Enterprise.Common
     {
         Basic,
         Advanced,
-        ERP
+        ERP,
+
+        // Members the services and product screens compare against.
+        Perpetual,
+        Instant,
+        PerpetualInventory = Perpetual,
+        Quantity = Basic,
+        Default = Basic,
+        BasicInventory = Basic
     }
 }

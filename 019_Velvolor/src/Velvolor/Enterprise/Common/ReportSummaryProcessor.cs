@@ -1,21 +1,21 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
     /// Builds the summary lines shown under documents and formats each total as currency text.
     /// </summary>
     public class ReportSummaryProcessor
     {
-        public VelvolorTaxChargeProcessor TaxChargeProcessor { get; set; }
+        public GrasslandTaxChargeProcessor TaxChargeProcessor { get; set; }
         private IServiceBase<Currency> currencies { get; set; }
 
-        public ReportSummaryProcessor(VelvolorTaxChargeProcessor taxChargeProcessor, IServiceBase<Currency> currencies) 
+        public ReportSummaryProcessor(GrasslandTaxChargeProcessor taxChargeProcessor, IServiceBase<Currency> currencies) 
         {
             TaxChargeProcessor = taxChargeProcessor;
             this.currencies = currencies;

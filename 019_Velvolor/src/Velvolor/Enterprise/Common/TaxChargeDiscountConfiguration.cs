@@ -1,11 +1,11 @@
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     /// <summary>
-    /// Marked with VelvolorConfigurations; groups the default summary table settings.
+    /// Marked with GrasslandConfigurations; groups the default summary table settings.
     /// </summary>
-    [VelvolorConfigurations]
+    [GrasslandConfigurations]
     public class TaxChargeDiscountConfiguration
     {
         public DefaultSummaryTableConfiguration DefaultTables { get; set; }

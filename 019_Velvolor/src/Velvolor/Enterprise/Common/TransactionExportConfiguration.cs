@@ -1,8 +1,8 @@
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
     public class TransactionExportConfiguration
     {

@@ -1,23 +1,23 @@
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Velvolor.Enterprise.Common
+namespace Grassland.Enterprise.Common
 {
-    public class VelvolorCurrencyProcessor
+    public class GrasslandCurrencyProcessor
     {
         /// <summary>
-        /// Process invoice total to VelvolorCurrency (Order matters).
+        /// Process invoice total to GrasslandCurrency (Order matters).
         /// Return Invoice total in local currency and foreign currency
         /// </summary>
         public CurrencyProcessResult ProcessCurrency(
             decimal? documentTotal,
-            VelvolorCurrency data,
+            GrasslandCurrency data,
             Currency currencyUsed)
         {
             // A null currency record is replaced with a new one, so the result always has a
             // Currency to return.
-            if (data == null) data = new VelvolorCurrency();
+            if (data == null) data = new GrasslandCurrency();
 
             var docTotal = documentTotal ?? 0;
             // Totals below 0.0001, including any negative total, are clamped to zero.

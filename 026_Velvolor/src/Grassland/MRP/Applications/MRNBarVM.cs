@@ -23,10 +23,10 @@ namespace Grassland.MRP.Applications
 
             // New is gated separately by the Create rule, so a user can view notes yet be unable
             // to create one.
-            SetMenuAction("View Material Return", () => NavigationService.RequestNavigateData(typeof(MRNsV), DisplayMode.Global)).
+            SetMenuAction("View Material Return", () => NavigationService.RequestNavigateData(typeof(MRNsV), DisplayMode.View)).
                 SetMenuAction("New Material Return", () => NavigationService.RequestNavigateAction(typeof(MRNEditV), query),
                     secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.MaterialReturnNote.Create))).
-                SetMenuAction("Archive", () => NavigationService.RequestNavigateData(typeof(MRNsAsyncV), DisplayMode.Global));
+                SetMenuAction("Archive", () => NavigationService.RequestNavigateData(typeof(MRNsAsyncV), DisplayMode.View));
             Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.MaterialReturnNote.View));
         }
     }

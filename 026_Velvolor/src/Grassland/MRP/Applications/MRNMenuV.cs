@@ -38,7 +38,7 @@ namespace Grassland.MRP.Applications
             }, secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.MaterialReturnNote.Create)))
             .SetMenuAction("Archive", () =>
             {
-                NavigationService.RequestNavigateData(typeof(MRNListV), DisplayMode.Standard, archiveM);
+                NavigationService.RequestNavigateData(typeof(MRNListV), DisplayMode.View, archiveM);
             });
 
             // The menu needs both the View permission and the return note setting enabled in

@@ -30,7 +30,7 @@ namespace Grassland.MRP.Applications
                 NavigationService.RequestNavigateAction(typeof(WorkOrderEditV), query);
             }, secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkOrder.Create))).SetMenuAction("Archive", () =>
             {
-                NavigationService.RequestNavigateData(typeof(WorkOrderListV), Grassland.Infrastructure.DisplayMode.Default, archiveW);
+                NavigationService.RequestNavigateData(typeof(WorkOrderListV), Grassland.Infrastructure.DisplayMode.View, archiveW);
             });
             // The menu needs both the View permission and the configuration switch. Both are read
             // only once, here.

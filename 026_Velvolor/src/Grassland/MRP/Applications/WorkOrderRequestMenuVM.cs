@@ -31,7 +31,7 @@ namespace Grassland.MRP.Applications
                 NavigationService.RequestNavigateData(typeof(WorkOrderRequestListV));
             })
                 .SetMenuAction("New Work Order Request", () => { NavigationService.RequestNavigateAction(typeof(WorkOrderRequestEditV), query); })
-                .SetMenuAction("Archive Work Order Request", () => { NavigationService.RequestNavigateData(typeof(WorkOrderRequestListV), Grassland.Infrastructure.DisplayMode.Normal, archiveQuery); })
+                .SetMenuAction("Archive Work Order Request", () => { NavigationService.RequestNavigateData(typeof(WorkOrderRequestListV), Grassland.Infrastructure.DisplayMode.View, archiveQuery); })
                 ;
             // The entry is enabled only when the user holds view rights and the feature is
             // switched on in MRP configuration.

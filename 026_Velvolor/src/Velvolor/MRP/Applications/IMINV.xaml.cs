@@ -45,9 +45,9 @@ namespace Velvolor.MRP.Applications
             show_archive.Add("archive", "archive");
             // The "New" entry depends on Create authorization, so users with only View rights can
             // browse notes but cannot create one.
-            SetMenuAction("View Indirect Material Issue", () => { NavigationService.RequestNavigateData(typeof(IMINListV), DisplayMode.NewTab, null); })
+            SetMenuAction("View Indirect Material Issue", () => { NavigationService.RequestNavigateData(typeof(IMINListV), DisplayMode.View, null); })
                 .SetMenuAction("New Indirect Material Issue", () => { NavigationService.RequestNavigateAction(typeof(IMINEditV), new_query); }, secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.IndirectMaterialIssueNote.Create)))
-                .SetMenuAction("Archive", () => { NavigationService.RequestNavigateData(typeof(IMINListV), DisplayMode.NewTab, show_archive); });
+                .SetMenuAction("Archive", () => { NavigationService.RequestNavigateData(typeof(IMINListV), DisplayMode.View, show_archive); });
             // The whole menu needs both View permission and the feature switch in the MRP
             // configuration; if either is false, the menu is disabled.
             Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.IndirectMaterialIssueNote.View)) && configurationManager.Set<MRPConfiguration>().Get<bool>(x => x.IndirectMaterialIssueNote.Enable);
@@ -55,7 +55,7 @@ namespace Velvolor.MRP.Applications
 
         private void invokeDefault()
         {
-            NavigationService.RequestNavigateData(typeof(IMINListV), DisplayMode.NewTab, null);
+            NavigationService.RequestNavigateData(typeof(IMINListV), DisplayMode.View, null);
         }
     }
 }

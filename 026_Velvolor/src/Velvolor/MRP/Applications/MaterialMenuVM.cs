@@ -27,7 +27,7 @@ namespace Velvolor.MRP.Applications
             // once the menu itself is enabled.
             this.SetMenuAction("View Materials", () =>
                 {
-                    NavigationService.RequestNavigateData(typeof(MaterialListV), Infrastructure.DisplayMode.All, null);
+                    NavigationService.RequestNavigateData(typeof(MaterialListV), Infrastructure.DisplayMode.View, null);
                 }, true)
                  .SetMenuAction("New Material", () =>
                  {
@@ -36,7 +36,7 @@ namespace Velvolor.MRP.Applications
                 .SetMenuSeparator()
                 .SetMenuAction("View Raw Materials", () =>
                     {
-                        NavigationService.RequestNavigateData(typeof(RawMaterialListV), Infrastructure.DisplayMode.All, null);
+                        NavigationService.RequestNavigateData(typeof(RawMaterialListV), Infrastructure.DisplayMode.View, null);
                     }, secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.RawMaterial.View)))
                 .SetMenuAction("New Raw Material", () =>
                 {

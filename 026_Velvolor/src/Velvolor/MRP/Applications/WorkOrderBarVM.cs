@@ -19,12 +19,12 @@ namespace Velvolor.MRP.Applications
             UriQuery query = new UriQuery();
             query.Add("new", "new");
 
-            SetMenuAction("View Work Orders", () => NavigationService.RequestNavigateData(typeof(WorkOrdersV), DisplayMode.New), true)
+            SetMenuAction("View Work Orders", () => NavigationService.RequestNavigateData(typeof(WorkOrdersV), DisplayMode.Edit), true)
            .SetMenuAction(
                 "New Work Order",
                 () => NavigationService.RequestNavigateAction(typeof(WorkOrderEditV), query),
                 secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkOrder.Create))).SetMenuAction("Archive", () =>
-                    NavigationService.RequestNavigateData(typeof(WorkOrderAsyncV), DisplayMode.New), true);
+                    NavigationService.RequestNavigateData(typeof(WorkOrderAsyncV), DisplayMode.Edit), true);
 
 
             Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkOrder.View));

@@ -61,10 +61,10 @@ namespace Grassland.MRP.Common
             // Other template types get no data sets, only the template and name.
             switch (template.Type)
             {
-                case TemplateType.MicrosoftReportingTemplate:
+                case TemplateType.MSReporting:
                     prepareForMSReporting(data, document, viewData);
                     break;
-                case TemplateType.WordTemplate:
+                case TemplateType.Docx:
                     prepareForDocx(data, document, viewData);
                     break;
                 default:

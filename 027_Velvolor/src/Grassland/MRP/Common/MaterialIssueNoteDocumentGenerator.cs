@@ -48,10 +48,10 @@ namespace Grassland.MRP.Common
 			//Fill data according to document type
 			switch (template.Type)
 			{
-				case TemplateType.MS_Reporting:
+				case TemplateType.MSReporting:
 					prepareForMSReporting(data, document, viewData);
 					break;
-				case TemplateType.Filled_DOCX:
+				case TemplateType.Docx:
 					prepareForDocx(data, document, viewData);
 					break;
 			}

@@ -37,8 +37,8 @@ namespace Grassland.MRP.Common
             // with an empty data list.
             switch (template.Type)
             {
-                case TemplateType.MSRDL: prepareForMSReporting(result, document, viewData); break;
-                case TemplateType.DOCX: prepareForDocx(result, document, viewData); break;
+                case TemplateType.MSReporting: prepareForMSReporting(result, document, viewData); break;
+                case TemplateType.Docx: prepareForDocx(result, document, viewData); break;
             }
 
             return result;

@@ -53,10 +53,10 @@ namespace Velvolor.MRP.Common
             // Template types other than these two get no data sets, only the stream and type.
             switch (template.Type)
             {
-                case TemplateType.MicrosoftReporting:
+                case TemplateType.MSReporting:
                     prepareForMSReporting(data, document, viewData);
                     break;
-                case TemplateType.DocX:
+                case TemplateType.Docx:
                     prepareForDocx(data, document, viewData);
                     break;
             }
