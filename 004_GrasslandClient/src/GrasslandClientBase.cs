@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using Grassland.Foundation;
+using Grassland.Host;
 using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
 
@@ -31,6 +34,12 @@ namespace Grassland.Client
         private void UserChanged(string user)
         {
             ChannelFactory = new ChannelFactory<T>(endPoint);
+            // Mono's formatter drops [ServiceKnownType] types on synchronous operations: hand them on.
+            foreach (var operation in ChannelFactory.Endpoint.Contract.Operations.Where(x => x.KnownTypes.Any()))
+            {
+                operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                operation.Behaviors.Add(new UnityServiceHost.KnownTypesSerializerBehavior(operation));
+            }
             if (!string.IsNullOrEmpty(LocalSettingsManager.ServerAddress))
             {
                 var uri = ChannelFactory.Endpoint.Address.Uri;

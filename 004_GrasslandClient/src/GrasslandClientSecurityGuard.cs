@@ -104,6 +104,33 @@ namespace Grassland.Client
             }
         }
 
+        public void ResetPassword(string username)
+        {
+            IGrasslandSecurityCenter client = myChannelFactory.CreateChannel();
+            using (client as IDisposable)
+            {
+                client.ResetPassword(username);
+            }
+        }
+
+        public void UnblockUser(string username)
+        {
+            IGrasslandSecurityCenter client = myChannelFactory.CreateChannel();
+            using (client as IDisposable)
+            {
+                client.UnblockUser(username);
+            }
+        }
+
+        public string[] GetRoles(string username)
+        {
+            IGrasslandSecurityCenter client = myChannelFactory.CreateChannel();
+            using (client as IDisposable)
+            {
+                return client.GetRoles(username);
+            }
+        }
+
         public string Password { get; set; }
         public bool Authenticate(string username, string password)
         {

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.ServiceModel;
 using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Grassland.Host;
 using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Events;
@@ -38,6 +42,70 @@ namespace Grassland.Client
         }
 
         private string assemblyQualifiedName = typeof(TEntity).AssemblyQualifiedName;
+
+        public TEntity GetItemById(int? id, string[] includes = null)
+        {
+            return call(proxy => (TEntity)proxy.GetItemById(assemblyQualifiedName, id, includes));
+        }
+
+        public TEntity GetItem(string id, string[] includes = null)
+        {
+            return call(proxy => (TEntity)proxy.GetItem(assemblyQualifiedName, id, includes));
+        }
+
+        public IEnumerable<TEntity> GetCollection(string query = null, params string[] includes)
+        {
+            return call(proxy => proxy.GetCollection(assemblyQualifiedName, query, includes).Cast<TEntity>().ToList());
+        }
+
+        public IResultSet<TEntity> Query(QueryModel query)
+        {
+            return call(proxy =>
+            {
+                var result = proxy.Query(assemblyQualifiedName, query);
+                return new ResultSet<TEntity>()
+                {
+                    PageSize = result.PageSize,
+                    CurrentPage = result.CurrentPage,
+                    TotalItems = result.TotalItems,
+                    List = result.List == null ? null : result.List.Cast<TEntity>().ToList()
+                };
+            });
+        }
+
+        public TEntity Submit(TEntity model)
+        {
+            return call(proxy => (TEntity)proxy.Submit(assemblyQualifiedName, model));
+        }
+
+        public void Delete(TEntity item)
+        {
+            call(proxy => { proxy.Delete(assemblyQualifiedName, item); return true; });
+        }
+
+        /// <summary>
+        /// One channel per call. A failure aborts the channel and goes through the "GrasslandPolicy";
+        /// when the policy swallows it the call returns null.
+        /// </summary>
+        private TResult call<TResult>(Func<TChannel, TResult> operation)
+        {
+            var proxy = ChannelFactory.CreateChannel();
+            using (proxy as IDisposable)
+            {
+                try
+                {
+                    return operation(proxy);
+                }
+                catch (Exception ex)
+                {
+                    ((ICommunicationObject)proxy).Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
+
+                    return default(TResult);
+                }
+            }
+        }
 
     }
 }

@@ -24,6 +24,12 @@ namespace Grassland.Host
         void AddUserToRole(string username, string[] roles);
 
         [OperationContract]
+        void ResetPassword(string username);
+
+        [OperationContract]
+        void UnblockUser(string username);
+
+        [OperationContract]
         string[] GetRoles(string username);
 
         /// <summary>

@@ -40,6 +40,16 @@ namespace Grassland.Host
             this.SecurityGuard.AddUserToRole(username, roles);
         }
 
+        public void ResetPassword(string username)
+        {
+            this.SecurityGuard.ResetPassword(username);
+        }
+
+        public void UnblockUser(string username)
+        {
+            this.SecurityGuard.UnblockUser(username);
+        }
+
         public string[] GetRoles(string username)
         {
             return this.SecurityGuard.GetRoles(username);

@@ -44,7 +44,7 @@ namespace Grassland.Host
         /// Hands the operation's known types ([ServiceKnownType]) to its serializers: Mono's
         /// formatter drops them on synchronous operations.
         /// </summary>
-        private class KnownTypesSerializerBehavior : DataContractSerializerOperationBehavior
+        public class KnownTypesSerializerBehavior : DataContractSerializerOperationBehavior
         {
             private readonly OperationDescription operation;
 
