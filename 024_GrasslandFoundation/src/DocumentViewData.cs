@@ -28,7 +28,7 @@ namespace Grassland.Foundation
         /// <summary>
         /// The data being shared between the host application and the document viewer.
         /// </summary>
-        public object Data { get; set; }
+        public dynamic Data { get; set; }
 
         /// <summary>
         /// Gets or sets the name of the document.

@@ -12,8 +12,8 @@ namespace Grassland.Foundation
         /// <summary>
         /// id may be null.
         /// </summary>
-        T GetItemById(int? id, string[] includes = null);
-        T GetItem(string id, string[] includes = null);
+        T GetItemById(int? id, params string[] includes);
+        T GetItem(string id, params string[] includes);
         T Submit(T model);
         /// <summary>
         /// Returns a single page together with the total count.

@@ -1,7 +1,7 @@
 using System.ServiceModel;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
-namespace Velvolor.MRP.Common
+namespace Grassland.MRP.Common
 {
 	/// <summary>
 	/// WCF exposes only members marked OperationContract. The call takes the issue note id and

@@ -1,7 +1,7 @@
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
 
-namespace Velvolor.MRP.Common
+namespace Grassland.MRP.Common
 {
     /// <summary>
     /// Root of the permission flags for the manufacturing planning documents, one group per

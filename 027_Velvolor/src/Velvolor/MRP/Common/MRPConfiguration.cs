@@ -1,12 +1,12 @@
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Common
+namespace Grassland.MRP.Common
 {
     /// <summary>
     /// Root of the on/off settings for the manufacturing planning documents, one section per
     /// document type.
     /// </summary>
-    [VelvolorConfigurations]
+    [GrasslandConfigurations]
     public class MRPConfiguration
     {
         /// <summary>

@@ -1,19 +1,19 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-namespace Velvolor.MRP.Common
+namespace Grassland.MRP.Common
 {
     /// <summary>
     /// Produces the data sets a material return note template is filled from, for both report
     /// (MSReporting) and Word (Docx) templates.
     /// </summary>
-    public class MaterialReturnNoteDocumentGenerator : Velvolor.Enterprise.Common.DocumentGenerator<Velvolor.Enterprise.Domain.MaterialReturnNote>
+    public class MaterialReturnNoteDocumentGenerator : Grassland.Enterprise.Common.DocumentGenerator<Grassland.Enterprise.Domain.MaterialReturnNote>
     {
         public override DocumentGenerationData PrepareDataForTemplate(MaterialReturnNote document = null, DocumentTemplate template = null, DocumentViewData viewData = null)
         {
@@ -29,7 +29,7 @@ namespace Velvolor.MRP.Common
             }
             else if (viewData != null && ((IDictionary<string, object>)viewData.Data).ContainsKey("Id") && viewData.Data.Id != null)
             {
-                var service = Container.Resolve<Velvolor.Foundation.IServiceBase<MaterialReturnNote>>();
+                var service = Container.Resolve<Grassland.Foundation.IServiceBase<MaterialReturnNote>>();
                 // Loads the lines with their raw material included, so templates can print the raw
                 // material name of each line.
                 document = service.GetItem((string)viewData.Data.Id.ToString(), "MaterialReturnNoteLines.RawMaterial");

@@ -55,11 +55,11 @@ namespace Grassland.MRP.Services
 
                     // Products without a CurrencyId keep the thread culture's symbol and a rate of
                     // 1.
-                    if (x.ContainsProperty("CurrencyId"))
+                    if (x.Dynamic.ContainsProperty("CurrencyId"))
                     {
                         // Single throws if the id matches no currency that is not deleted, or
                         // matches more than one.
-                        var currency = currencies.Single(y=> y.Id== x.GetProperty<int>("CurrencyId"));
+                        var currency = currencies.Single(y=> y.Id== x.Dynamic.GetProperty<int>("CurrencyId"));
                         currenySymbol = currency.Symbol;
                         currencyRate = currency.Rate;
                         // Cost and price are divided by the rate; for example, a price of 100 at

@@ -4,7 +4,6 @@ using Grassland.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Grassland.Enterprise.Services;
 using Microsoft.Practices.Unity;
 using Grassland.Enterprise.Domain.DTO;
 
@@ -29,7 +28,7 @@ namespace Grassland.MRP.Services
             // RawMaterial must be loaded for this filter; the caller includes it when it fetches
             // the note.
             var productStockValues = model.IndirectMaterialIssueNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.Material) && x.Quantity.HasValue).Select(x =>
-                   new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit,  Serials = x.GetProperty<List<string>>("Serials") })
+                   new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit,  Serials = x.Dynamic.GetProperty<List<string>>("Serials") })
                    .ToList();
 
             productStockValues.ForEach(x =>

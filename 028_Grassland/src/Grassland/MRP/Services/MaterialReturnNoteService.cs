@@ -4,7 +4,6 @@ using Grassland.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Grassland.Enterprise.Services;
 using Microsoft.Practices.Unity;
 using Grassland.Enterprise.Domain.DTO;
 
@@ -53,19 +52,19 @@ namespace Grassland.MRP.Services
             // RawMaterial must be loaded for this filter; the caller includes it along with
             // WorkOrder.
             var productStockValues = model.MaterialReturnNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.Material) && x.Quantity.HasValue).Select(x =>
-                   new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit=x.Unit,  Serials = x.GetProperty<List<string>>("Serials") })
+                   new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit=x.Unit,  Serials = x.Dynamic.GetProperty<List<string>>("Serials") })
                    .ToList();
 
             productStockValues.ForEach(x =>
             {
                 var product = Products.GetItem(x.ProductId.ToString());
 
-                // Unlike the issue notes, this movement sets no ProductId. Each movement is
-                // submitted on its own, so a failure partway through leaves the earlier ones
-                // posted.
+                // Each movement is submitted on its own, so a failure partway through leaves the
+                // earlier ones posted.
                 ProductProcessDTOs.Submit(new ProductProcessDTO()
                 {
                     Type = ProductProcessType.MaterialReturnNoteToStock,
+                    ProductId = x.ProductId,
                     StockUnit = new StockUnit()
                     {
                         Quantity = x.Quantity,

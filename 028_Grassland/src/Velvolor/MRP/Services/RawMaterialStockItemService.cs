@@ -1,15 +1,15 @@
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Services;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 
-namespace Velvolor.MRP.Services
+namespace Grassland.MRP.Services
 {
 	[AutoDataContract]
 	public class RawMaterialStockItemService : IServiceBase<RawMaterialStockItem>, ICollectionService<RawMaterialStockItem>, IDeleteService<RawMaterialStockItem>
@@ -49,11 +49,11 @@ namespace Velvolor.MRP.Services
 					var currencyValue = unitCost ?? 0;
                     var currencyRate = 1.0M;
 
-                    if (VelvolorDynamicHelper.ContainsProperty(x.Dynamic, "CurrencyId"))
+                    if (GrasslandDynamicHelper.ContainsProperty(x.Dynamic, "CurrencyId"))
                     {
                         // Single throws when the referenced currency is deleted or absent from the
                         // loaded list.
-                        var currency = currencies.Single(y => y.Id == VelvolorDynamicHelper.GetProperty<int>(x.Dynamic, "CurrencyId"));
+                        var currency = currencies.Single(y => y.Id == GrasslandDynamicHelper.GetProperty<int>(x.Dynamic, "CurrencyId"));
                         currencySymbol = currency.Symbol;
                         currencyRate = currency.Rate;
                         unitCost = unitCost / currency.Rate;

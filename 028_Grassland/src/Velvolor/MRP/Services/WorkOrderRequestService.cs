@@ -1,13 +1,13 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.EnterpriseData;
-using Velvolor.Services;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.EnterpriseData;
+using Grassland.Services;
 using System.Linq;
 
-namespace Velvolor.MRP.Services
+namespace Grassland.MRP.Services
 {
 	public class WorkOrderRequestService : ServiceBase<WorkOrderRequest>
 	{
-		protected override void SubmitCore(Foundation.IVelvolorDataContext entities, WorkOrderRequest model)
+		protected override void SubmitCore(Foundation.IGrasslandDataContext entities, WorkOrderRequest model)
 		{
 			// Lines are visited in No order and Order is copied from No.
 			model.WorkOrderRequestLines.OrderBy(x=>x.No).ToList().ForEach(x =>

@@ -1,10 +1,10 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Services;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 
-namespace Velvolor.MRP.Services
+namespace Grassland.MRP.Services
 {
 	public class WorkSheetService : ServiceBase<WorkSheet>
 	{
@@ -24,6 +24,7 @@ namespace Velvolor.MRP.Services
             // linked back to this worksheet.
             ProductProcessDTOs.Submit(new ProductProcessDTO
             {
+                Type = ProductProcessType.Produce,
                 ProductId = model.WorkOrder.BillOfMaterial.ProductId.Value,
                 StockUnit = new StockUnit
                 {

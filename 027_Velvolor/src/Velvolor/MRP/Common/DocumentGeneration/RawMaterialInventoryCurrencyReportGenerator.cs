@@ -1,9 +1,8 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.MRP.Common.Localizations;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,7 @@ using System.Linq;
 using System.IO;
 using System.Reflection;
 
-namespace Velvolor.MRP.Common.DocumentGeneration
+namespace Grassland.MRP.Common.DocumentGeneration
 {
     /// <summary>
     /// Builds data for the embedded raw-material inventory currency report, with company name,
@@ -33,7 +32,7 @@ namespace Velvolor.MRP.Common.DocumentGeneration
             // name, or the stream will be null.
             Assembly _assembly = this.GetType().Assembly;
 
-            String _file = "Velvolor.MRP.Common.Reports.RawMaterialInventory-Currency.rdlc";
+            String _file = "Grassland.MRP.Common.Reports.RawMaterialInventory-Currency.rdlc";
             // An empty query model is used, so the report lists stock items without any filtering.
             QueryModel _queryModel = new QueryModel();
 
@@ -48,7 +47,7 @@ namespace Velvolor.MRP.Common.DocumentGeneration
 
             // First() throws when no company profile exists. Only the first profile is used.
             var company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var securityGuard = Container.Resolve<IVelvolorSecurityGuard>();
+            var securityGuard = Container.Resolve<IGrasslandSecurityGuard>();
             var user = securityGuard.CurrentUser;
             data.Parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
             data.Parameters.Add(new Tuple<string, object>("User", user));
