@@ -167,7 +167,7 @@ namespace Grassland.Applications
         /// CornFlowerBlue. Any other color must be a string ColorConverter accepts, or the
         /// conversion throws.
         /// </summary>
-        protected ImageSource generateIcon(string icon, string color)
+        protected object generateIcon(string icon, string color)
         {
             var imgIcon = FontAwesomeIcon.CircleOutline;
             if (!Enum.TryParse(icon, out imgIcon))

@@ -114,8 +114,8 @@ namespace Grassland.Applications
                     // ShowApprove supplies visibility and ApproveCommand becomes the command.
                     if (action.Command as PropertyInfo == null)
                     {
-                        action.Show = GetType().GetProperty("Show" + action.Command.Name.FirstCharToUpper());
-                        var commandName = action.Command.Name.FirstCharToUpper() + "Command";
+                        action.Show = GetType().GetProperty("Show" + GrasslandActionTabAttribute.FirstCharToUpper(action.Command.Name));
+                        var commandName = GrasslandActionTabAttribute.FirstCharToUpper(action.Command.Name) + "Command";
                         // If ApproveCommand does not exist, Command becomes null and the next Name
                         // access throws, which stops wiring for all remaining actions.
                         action.Command = GetType().GetProperty(commandName);
@@ -125,7 +125,7 @@ namespace Grassland.Applications
                     {
                         // Uses the name as it stands now, so for Approve this looks up
                         // SplitApproveCommand.
-                        var commandName = "Split" + action.Command.Name.FirstCharToUpper();
+                        var commandName = "Split" + GrasslandActionTabAttribute.FirstCharToUpper(action.Command.Name);
                         action.SplitCommand = GetType().GetProperty(commandName);
                         action.SplitOptions = GetType().GetProperty(action.Attribute.SplitOptions);
                     }

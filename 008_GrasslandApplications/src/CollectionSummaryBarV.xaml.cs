@@ -108,7 +108,7 @@ namespace Grassland.Applications
             // Items whose value resolves to null add zero; all other values are cast to decimal.
             foreach (object item in this.ItemCollectionView)
             {
-                string propertyPath = PropertyHelper.GetPropertyPath(item, this.SummaryBinding.Path.Path);
+                var propertyPath = PropertyHelper.GetPropertyPath(item, this.SummaryBinding.Path.Path);
                 value = PropertyHelper.RetrieveValueFromPropertyPath(propertyPath, item);
                 sum += value != null ? (decimal)value : 0;
             }

@@ -4,6 +4,7 @@ using System.Linq.Expressions;
 using Grassland.Domain;
 using Grassland.Infrastructure;
 using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using Grassland.Infrastructure.Navigation;
 using Grassland.Services;

@@ -20,6 +20,7 @@ using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.Domain;
 using Grassland.Infrastructure.Utility;
+using BradaFen.Grassland.Infrastructure.Utility;
 using Grassland.Infrastructure.Navigation;
 using Grassland.Applications.Properties;
 

@@ -54,7 +54,7 @@ namespace Grassland.Applications
         {
             if (title == null)
                 title = "Information";
-            var toast = new ToastNotification() { Message = message, Title = title, Type = ToastType.Information };
+            var toast = new ToastNotification() { Message = message, Title = title, Type = ToastType.Info };
             EventAggregator.GetEvent<ShowNotificationEvent>().Publish(toast as Microsoft.Practices.Prism.Interactivity.InteractionRequest.Notification);
         }
 
@@ -134,6 +134,10 @@ namespace Grassland.Applications
             else if (notification is Microsoft.Practices.Prism.Interactivity.InteractionRequest.Confirmation)
             {
                 (notification as Microsoft.Practices.Prism.Interactivity.InteractionRequest.Confirmation).Confirmed = MessageBox.Show(notification.Content.ToString(), notification.Title, MessageBoxButton.OKCancel) == MessageBoxResult.OK;
+            }
+            else if (notification is InteractionDocument)
+            {
+                EventAggregator.GetEvent<DocumentGenerationEvent>().Publish(notification as InteractionDocument);
             }
             else if (notification is Alert)
             {

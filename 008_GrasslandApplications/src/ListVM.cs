@@ -12,6 +12,7 @@ using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Regions;
 using System.Threading.Tasks;
 using Grassland.Infrastructure.Utility;
+using BradaFen.Grassland.Infrastructure.Utility;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Grassland.Foundation.DTO;
 using Grassland.Foundation;
@@ -614,7 +615,7 @@ namespace Grassland.Applications
                     {"id", ((IId)item).Id.ToString()}
                    
                 };
-                NavigationService.RequestAction(ItemActionView, query);
+                NavigationService.RequestContextualMenu(ItemActionView, query);
             }
         }
 
@@ -647,11 +648,11 @@ namespace Grassland.Applications
                    {"ids", String.Join<int>(",",itemsList.OfType<IId>().Select(x=>x.Id)) }
                   
                 };
-                NavigationService.RequestAction(ItemsActionView, query);
+                NavigationService.RequestContextualMenu(ItemsActionView, query);
             }
             else
             {
-                NavigationService.RemoveActionView(ItemsActionView);
+                NavigationService.RemoveContextualMenu(ItemsActionView);
                 
             }
         }

@@ -12,7 +12,7 @@ namespace Grassland.Applications
         /// the content from the record identifier and action. The action text is lowercased in
         /// both.
         /// </summary>
-        public static Notification Convert(object item, object action)
+        public static Notification Convert(this object item, object action)
         {
             var key = ItemIdentifierHelper.GetIdentifier(item);
             var recordTypeDisplay = DisplayNameHelper.GetDisplayName(item.GetType());
@@ -28,7 +28,7 @@ namespace Grassland.Applications
         /// This does the same as the object overload but uses the given text as the action. A null
         /// action throws at ToLowerInvariant.
         /// </summary>
-        public static Notification Convert(object item, string action)
+        public static Notification Convert(this object item, string action)
         {
             var key = ItemIdentifierHelper.GetIdentifier(item);
             var recordTypeDisplay = DisplayNameHelper.GetDisplayName(item.GetType());

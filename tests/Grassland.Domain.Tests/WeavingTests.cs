@@ -39,5 +39,16 @@ namespace Grassland.Domain.Tests
             Assert.Equal(new[] { "Name" }, roleChanges);
             Assert.Equal(new[] { "PropertyNames" }, profileChanges);
         }
+
+        [Fact]
+        public void RaiseChangedProperty_RaisesItselfAndTheNamesItGives()
+        {
+            var access = new Grassland.Domain.DTO.AccessConfigurationDTO();
+            var changes = changesOf(access);
+
+            access.View = true;
+
+            Assert.Equal(new[] { "View", "FullRestrict" }, changes);
+        }
     }
 }

@@ -4,7 +4,7 @@ using System.Windows;
 using Microsoft.Win32;
 using System.IO;
 
-namespace Velvolor.Applications
+namespace Grassland.Applications
 {
     public class DocumentFileViewer
     {

@@ -2,22 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.ViewModel;
 
-namespace Velvolor.Applications
+namespace Grassland.Applications
 {
     /// <summary>
     /// Edit screen that changes only the "Status" property of T. T must declare a public property
     /// with that exact name.
     /// </summary>
-    public class DocumentStatusChangeVM<T>: VelvolorEditVM<T>
-        where T: VelvolorEntity, new()
+    public class DocumentStatusChangeVM<T>: GrasslandEditVM<T>
+        where T: GrasslandEntity, new()
     {
         public DocumentStatusChangeVM()
         {
@@ -62,9 +62,9 @@ namespace Velvolor.Applications
         {
             get
             {
-                if (Model != null && Model is VelvolorDocumentable)
+                if (Model != null && Model is GrasslandDocumentable)
                 {
-                    return "Change Status - " + (Model as VelvolorDocumentable).DocumentId;
+                    return "Change Status - " + (Model as GrasslandDocumentable).DocumentId;
                 }
                 return "Change Status";
             }
@@ -102,7 +102,7 @@ namespace Velvolor.Applications
         {
             if (task.IsFaulted)
             {
-                ExceptionManager.HandleException(task.Exception, "VelvolorPolicy");
+                ExceptionManager.HandleException(task.Exception, "GrasslandPolicy");
                 showSaveError();
                 IsBusy = false;
                 return false;
@@ -120,7 +120,7 @@ namespace Velvolor.Applications
                 modificationChecker.SetOriginal(Model);
 
                 RaisePropertyChanged(() => ViewName);
-                EventService.GetEvent<Velvolor.Infrastructure.Event.RefreshEvent<T>>().Publish(Model);
+                EventService.GetEvent<Grassland.Infrastructure.Event.RefreshEvent<T>>().Publish(Model);
                 IsBusy = false;
                 return true;
             }

@@ -1,4 +1,4 @@
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -11,7 +11,7 @@ using System.Windows.Media;
 using Xceed.Wpf.Toolkit;
 using Color = System.Windows.Media.Color;
 
-namespace Velvolor.Applications
+namespace Grassland.Applications
 {
     /// <summary>
     /// SearchToolbar.xaml 的交互逻辑
@@ -68,10 +68,10 @@ namespace Velvolor.Applications
         {
             get
             {
-                if (Target != null && Target.DataContext is VelvolorCollectionVM)
+                if (Target != null && Target.DataContext is GrasslandCollectionVM)
                 {
 
-                    VelvolorCollectionVM vm = (Target.DataContext as VelvolorCollectionVM);
+                    GrasslandCollectionVM vm = (Target.DataContext as GrasslandCollectionVM);
 
                     // The Filters combo binding and the Refresh button both read this DataContext,
                     // so they work only after this getter has run once.
@@ -107,16 +107,16 @@ namespace Velvolor.Applications
                 ItemCollectionView.Refresh();
             }
 
-            if (Target != null && Target.DataContext is VelvolorCollectionVM)
+            if (Target != null && Target.DataContext is GrasslandCollectionVM)
             {
-                if ((Target.DataContext as VelvolorCollectionVM).Filters == null)
+                if ((Target.DataContext as GrasslandCollectionVM).Filters == null)
                 {
                     // A null Filters hides the whole search area, including the date filter.
                     stpSearch.Visibility = Visibility.Collapsed;
                 }
 
-                (Target.DataContext as VelvolorCollectionVM).CollectionChanged -= SearchToobar_RefreshView;
-                (Target.DataContext as VelvolorCollectionVM).CollectionChanged += SearchToobar_RefreshView;
+                (Target.DataContext as GrasslandCollectionVM).CollectionChanged -= SearchToobar_RefreshView;
+                (Target.DataContext as GrasslandCollectionVM).CollectionChanged += SearchToobar_RefreshView;
 
                 // The date filter is shown only when the view model type declares a property with
                 // this name; its value is not read.
@@ -156,7 +156,7 @@ namespace Velvolor.Applications
         {
             // Uses this control's DataContext, which is set only as a side effect of reading
             // ItemCollectionView.
-            VelvolorCollectionVM vm = DataContext as VelvolorCollectionVM;
+            GrasslandCollectionVM vm = DataContext as GrasslandCollectionVM;
             if (vm != null)
             {
                 vm.Refresh();

@@ -5,11 +5,12 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Velvolor.Applications.Properties;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Applications.Properties;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Utility = BradaFen.Grassland.Infrastructure.Utility;
+using Grassland.Infrastructure.Event;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
@@ -17,9 +18,9 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 
-namespace Velvolor.Applications
+namespace Grassland.Applications
 {
-    public class VelvolorAsyncCollectionVM<T>: VelvolorAsyncCollectionVM ,INavigationAware where T: VelvolorEntity, new()
+    public class GrasslandAsyncCollectionVM<T>: GrasslandAsyncCollectionVM ,INavigationAware where T: GrasslandEntity, new()
     {
         [Dependency]
         public IAsyncCollectionService<T> Controller { get; set; }
@@ -28,17 +29,17 @@ namespace Velvolor.Applications
         public ExceptionManager ExceptionManager { get; set; }
 
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         [Dependency]
         public IEventAggregator EventService { get; set; }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         public IRegionNavigationService NavigationContext { get; set; }
 
-        public VelvolorAsyncCollectionVM(IEventAggregator eventSevice)
+        public GrasslandAsyncCollectionVM(IEventAggregator eventSevice)
         {
             eventSevice.GetEvent<RefreshEvent<T>>().Subscribe(CollectionRefresh);
             CurrentPage = 1;
@@ -386,9 +387,9 @@ namespace Velvolor.Applications
             }
         }
         
-        private IVelvolorSecurityGuard securityGuard;
+        private IGrasslandSecurityGuard securityGuard;
         [Dependency]
-        public IVelvolorSecurityGuard SecurityGuard
+        public IGrasslandSecurityGuard SecurityGuard
         {
             get { return securityGuard; }
             set { securityGuard = value; }
@@ -441,7 +442,7 @@ namespace Velvolor.Applications
                                 string.Format(Resources.Ntfcn_Delete_Title, ItemName));                            
                         }
                     });                       
-                }, "VelvolorPolicy");
+                }, "GrasslandPolicy");
             }
             catch
             {

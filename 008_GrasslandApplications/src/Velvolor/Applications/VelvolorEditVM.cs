@@ -1,18 +1,17 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Security.Principal;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Velvolor.Declarative;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
-using Velvolor.Infrastructure.Interaction;
-using Velvolor.Infrastructure.Navigation;
-using Velvolor.Services;
+using Grassland.Declarative;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
+using Grassland.Infrastructure.Interaction;
+using Grassland.Infrastructure.Navigation;
+using Grassland.Services;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.Prism;
@@ -20,29 +19,29 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
-using Velvolor.Domain;
+using Grassland.Domain;
 
-namespace Velvolor.Applications
+namespace Grassland.Applications
 {
     /// <summary>
     /// Generic base view model for an edit screen. T must have a parameterless constructor because
     /// a new record is created with new T() when no id is passed.
     /// </summary>
-    public class VelvolorEditVM<T> : NotificationObject, IDataErrorInfo, IConfirmNavigationRequest, INavigationAware, IConfirmCloseRequest
-        where T : VelvolorEntity, new()
+    public class GrasslandEditVM<T> : NotificationObject, IDataErrorInfo, IConfirmNavigationRequest, INavigationAware, IConfirmCloseRequest
+        where T : GrasslandEntity, new()
     {
         /// <summary>
         /// Services are set by Unity property injection after construction, so none of them can be
         /// used from a constructor.
         /// </summary>
         [Dependency]
-        public IVelvolorSecurityGuard SecurityGuard { get; set; }
+        public IGrasslandSecurityGuard SecurityGuard { get; set; }
 
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         [Dependency]
         public ValidatorFactory ValidationService { get; set; }
@@ -273,7 +272,7 @@ namespace Velvolor.Applications
                 {
                     if (x.IsFaulted)
                     {
-                        MessageBox.Show(x.Exception.ToString());
+                        InteractionService.Raise(new Alert { Content = x.Exception.ToString() });
                         IsBusy = false;
                     }
                     else
@@ -288,7 +287,7 @@ namespace Velvolor.Applications
             }
             catch (AggregateException e)
             {
-                MessageBox.Show(string.Join(Environment.NewLine, e.InnerExceptions.Select(x => { return x.ToString(); })));
+                InteractionService.Raise(new Alert { Content = string.Join(Environment.NewLine, e.InnerExceptions.Select(x => { return x.ToString(); })) });
             }
         }
 
@@ -305,7 +304,7 @@ namespace Velvolor.Applications
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.ToString());
+                InteractionService.Raise(new Alert { Content = e.ToString() });
             }
             return Model;
         }
@@ -351,7 +350,7 @@ namespace Velvolor.Applications
         {
             if (task.IsFaulted)
             {
-                ExceptionManager.HandleException(task.Exception, "VelvolorPolicy");
+                ExceptionManager.HandleException(task.Exception, "GrasslandPolicy");
                 showSaveError();
                 IsBusy = false;
                 return false;
@@ -361,14 +360,14 @@ namespace Velvolor.Applications
                 if (isNew)
                 {
                     InteractionService.Success(string.Format(
-                        Velvolor.Applications.Properties.Resources.Ntfcn_Create_Content, 
+                        Grassland.Applications.Properties.Resources.Ntfcn_Create_Content, 
                         ItemIdentifier(Model)),
-                        string.Format(Velvolor.Applications.Properties.Resources.Ntfcn_Create_Title, ItemName));
+                        string.Format(Grassland.Applications.Properties.Resources.Ntfcn_Create_Title, ItemName));
                 }
                 else
                 {
-                    InteractionService.Success(string.Format(Velvolor.Applications.Properties.Resources.Ntfcn_Update_Content, ItemIdentifier(Model)),
-                        string.Format(Velvolor.Applications.Properties.Resources.Ntfcn_Update_Title, ItemName));
+                    InteractionService.Success(string.Format(Grassland.Applications.Properties.Resources.Ntfcn_Update_Content, ItemIdentifier(Model)),
+                        string.Format(Grassland.Applications.Properties.Resources.Ntfcn_Update_Title, ItemName));
                 }
 
                 if (Model is IDocumentable && DocumentData != null)
@@ -386,7 +385,7 @@ namespace Velvolor.Applications
                 }
                 catch (Exception e)
                 {
-                    MessageBox.Show(e.ToString());
+                    InteractionService.Raise(new Alert { Content = e.ToString() });
                 }
 
                 IsBusy = false;
@@ -396,7 +395,7 @@ namespace Velvolor.Applications
 
         protected virtual void showSaveError()
         {
-            InteractionService.Error(string.Format(Velvolor.Applications.Properties.Resources.Ntfcn_ErrorCreateUpdateDelete_Content, ItemIdentifier(Model)), Velvolor.Applications.Properties.Resources.Ntfcn_ErrorCreateUpdateDelete_Title);
+            InteractionService.Error(string.Format(Grassland.Applications.Properties.Resources.Ntfcn_ErrorCreateUpdateDelete_Content, ItemIdentifier(Model)), Grassland.Applications.Properties.Resources.Ntfcn_ErrorCreateUpdateDelete_Title);
         }
 
         private DelegateCommand rejectCommand;
@@ -556,9 +555,9 @@ namespace Velvolor.Applications
             Boolean close = true;
             InteractionService.Raise(new ResponseRequest()
             {
-                Title = string.Format(Velvolor.Applications.Properties.Resources.Cfmn_SaveChanges_Title, ItemIdentifier(Model)),
-                Content = string.Format(Velvolor.Applications.Properties.Resources.Cfmn_SaveChanges_Content, ItemIdentifier(Model)),
-                ButtonType = ResponseRequestButtonType.YesNoCancel
+                Title = string.Format(Grassland.Applications.Properties.Resources.Cfmn_SaveChanges_Title, ItemIdentifier(Model)),
+                Content = string.Format(Grassland.Applications.Properties.Resources.Cfmn_SaveChanges_Content, ItemIdentifier(Model)),
+                ButtonType = (int)System.Windows.MessageBoxButton.YesNoCancel
             }, x =>
             {
                 close = RequestCloseProcess(x);

@@ -83,7 +83,13 @@ namespace Grassland.Infrastructure.Navigation
         /// <summary>Shows the view in the action (work) pane.</summary>
         public void RequestNavigateAction(Type view, UriQuery query = null)
         {
-            DataActionManager.Regions[ActionRegion].RequestNavigate(ToUri(Register(view), query), r => { });
+            RequestNavigateAction(Register(view), query);
+        }
+
+        /// <summary>Shows the view registered under that name in the action pane.</summary>
+        public void RequestNavigateAction(string view, UriQuery query = null)
+        {
+            DataActionManager.Regions[ActionRegion].RequestNavigate(ToUri(view, query), r => { });
             ArrangeMain(null);
         }
 
