@@ -1,5 +1,6 @@
 using Grassland.Declarative;
 using Grassland.Foundation;
+using Grassland.Enterprise.Common;
 using System.ComponentModel.DataAnnotations;
 
 namespace ObsaLin.Common
@@ -446,7 +447,7 @@ namespace ObsaLin.Common
         /// With no default attribute, a new credit note starts in the status that has the enum's
         /// zero value.
         /// </summary>
-        public Enterprise.Domain.CreditNoteStatus InitialStatus { get; set; }
+        public Grassland.Enterprise.Domain.CreditNoteStatus InitialStatus { get; set; }
         public bool NegativeValueInSummary { get; set; }
     }
 
@@ -518,11 +519,5 @@ namespace ObsaLin.Common
     public class BarcodePrintingConfiguration
     {
         public string DeviceInfo { get; set; }
-    }
-
-    public class InventoryConfiguration
-    {
-        public bool Enable { get; set; }
-        public bool BasicCosting { get; set; }
     }
 }

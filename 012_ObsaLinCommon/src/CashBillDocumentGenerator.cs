@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Foundation;
-using Velvolor.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
 using Newtonsoft.Json;
 
 namespace ObsaLin.Common
@@ -32,7 +32,7 @@ namespace ObsaLin.Common
                  var repos = Container.Resolve<IServiceBase<CashBill>>();
                  // Receipts and their payment methods are loaded eagerly because the templates
                  // read PaymentMethod from each receipt.
-                 cashBill = repos.GetItem((string)viewData.Data.Id.ToString(), "CashBillLines", "CashBillReceipts.PaymentMethod","SalesOrder");
+                 cashBill = repos.GetItem((string)viewData.Data.Id.ToString(), new[] { "CashBillLines", "CashBillReceipts.PaymentMethod", "SalesOrder" });
              }
              else
              {
@@ -136,7 +136,7 @@ namespace ObsaLin.Common
             data.Data.Add(new System.Tuple<string, object>("DataSet3", new List<object>() { getCompany(cashBill) }));
             data.Data.Add(new System.Tuple<string, object>("DataSet5", cashBill.CashBillReceipts));
 
-            List<Velvolor.Enterprise.Domain.DTO.TaxChargeItem> summary = cashBill.Summary;
+            List<Grassland.Enterprise.Domain.DTO.TaxChargeItem> summary = cashBill.Summary;
 
             data.Data.Add(new System.Tuple<string, object>("DataSet4", summary));
 
@@ -155,7 +155,7 @@ namespace ObsaLin.Common
             data.Data.Add(new System.Tuple<string, object>("Lines", cashBill.CashBillLines.OrderBy(x => x.Order).ToList()));
             data.Data.Add(new System.Tuple<string, object>("Company", new List<object>() { getCompany(cashBill) }));
             data.Data.Add(new System.Tuple<string, object>("Receipts", cashBill.CashBillReceipts));
-            List<Velvolor.Enterprise.Domain.DTO.TaxChargeItem> summary = cashBill.Summary;
+            List<Grassland.Enterprise.Domain.DTO.TaxChargeItem> summary = cashBill.Summary;
 
             data.Data.Add(new System.Tuple<string, object>("Summary", summary));
 
@@ -207,7 +207,7 @@ namespace ObsaLin.Common
 
             // The summary is computed from the sample lines, since a sample bill has no stored
             // summary.
-            List<Velvolor.Enterprise.Domain.DTO.TaxChargeItem> summary = this.SummaryProcessor.GetSummary(cashBill.Currency.ForeignCurrencyId, cashBill.CashBillLines.ToList<ITaxable>());
+            List<Grassland.Enterprise.Domain.DTO.TaxChargeItem> summary = this.SummaryProcessor.GetSummary(cashBill.Currency.ForeignCurrencyId, cashBill.CashBillLines.ToList<ITaxable>());
 
             cashBill.Summary = summary;
 

@@ -38,7 +38,7 @@ namespace ObsaLin.Common
                 var service = Container.Resolve<IServiceBase<CreditNote>>();
                 // The lines are loaded with the note because both template paths read
                 // CreditNoteLines.
-                document = service.GetItem((string)viewData.Data.Id.ToString(), "CreditNoteLines");
+                document = service.GetItem((string)viewData.Data.Id.ToString(), new[] { "CreditNoteLines" });
             }
             else
             {
@@ -67,10 +67,10 @@ namespace ObsaLin.Common
             // Any other template type gets no data sets, only the stream, type and name.
             switch (template.Type)
             {
-                case Foundation.TemplateType.MSReporting:
+                case TemplateType.MSReporting:
                     prepareForMSReporting(data, document, viewData);
                     break;
-                case Foundation.TemplateType.Docx:
+                case TemplateType.Docx:
                     prepareForDocx(data, document, viewData);
                     break;
                 default:

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace ObsaLin.Common
 {
     using Common;
-    using Domain;
-    using Foundation;
-    using Enterprise.Domain.DTO;
+    using Grassland.Domain;
+    using Grassland.Foundation;
+    using Grassland.Enterprise.Domain.DTO;
     using System.ServiceModel;
  
     /// <summary>

@@ -4,9 +4,9 @@ using System.ServiceModel;
 namespace ObsaLin.Common
 {
     using Common;
-    using Domain;
-    using Foundation;
-    using Enterprise.Domain.DTO;
+    using Grassland.Domain;
+    using Grassland.Foundation;
+    using Grassland.Enterprise.Domain.DTO;
 
     /// <summary>
     /// Remote contract for the back order report.

@@ -3,9 +3,9 @@ using System;
 namespace ObsaLin.Common
 {
     using Common;
-    using Domain;
-    using Foundation;
-    using Enterprise.Domain;
+    using Grassland.Domain;
+    using Grassland.Foundation;
+    using Grassland.Enterprise.Domain;
     using System.ServiceModel;
  
     /// <summary>

@@ -3,11 +3,11 @@ using System;
 namespace ObsaLin.Common
 {
     using Common;
-    using Domain;
-    using Foundation;
+    using Grassland.Domain;
+    using Grassland.Foundation;
  
     using System.ServiceModel;
-    using Enterprise.Domain;
+    using Grassland.Enterprise.Domain;
  
     /// <summary>
     /// Remote contract for reading interest records of any entity.

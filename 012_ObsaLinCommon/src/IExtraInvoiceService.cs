@@ -4,8 +4,8 @@ using System.ServiceModel;
 
 namespace ObsaLin.Common
 {
-    using Enterprise.Domain.DTO;
-    using Enterprise.Domain;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Enterprise.Domain;
 
     /// <summary>
     /// Remote contract for open and recurring invoice queries.

@@ -6,8 +6,8 @@ using System.ServiceModel;
 
 namespace ObsaLin.Common
 {
-    using Domain;
-    using Foundation;
+    using Grassland.Domain;
+    using Grassland.Foundation;
 
     /// <summary>
     /// Remote contract for handling receipts and payment reports.

@@ -1,7 +1,7 @@
 using System.ServiceModel;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Domain;
 
 namespace ObsaLin.Common
 {

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
 using ZXing;
 using ZXing.QrCode;
 using Microsoft.Practices.Unity;
@@ -48,7 +48,7 @@ namespace ObsaLin.Common
             else if (viewData != null && ((IDictionary<string, object>)viewData.Data).ContainsKey("Id") && viewData.Data.Id != null)
             {
                 //Get Invoice object if an Id is present in the DocumentViewData
-                var invoiceService = Container.Resolve<Velvolor.Foundation.IServiceBase<Invoice>>();
+                var invoiceService = Container.Resolve<Grassland.Foundation.IServiceBase<Invoice>>();
                 invoice = invoiceService.GetItem(((string)viewData.Data.Id.ToString()), new string[] { "InvoiceLines", "SalesOrders" });
             }
             else
@@ -119,7 +119,7 @@ namespace ObsaLin.Common
             // leave the company details unchanged.
             if (invoice.BranchId.HasValue && invoice.BranchId.Value > 0)
             {
-                var branchService = Container.Resolve<Velvolor.Foundation.IServiceBase<CompanyBranch>>();
+                var branchService = Container.Resolve<Grassland.Foundation.IServiceBase<CompanyBranch>>();
                 var branch = branchService.GetItemById(invoice.BranchId.Value);
                 if (branch != null)
                 {

@@ -7,7 +7,6 @@ using Microsoft.Practices.Unity;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
-using Grassland.Enterprise.Domain.ExtensionMethod;
 using Newtonsoft.Json;
 
 namespace ObsaLin.Common

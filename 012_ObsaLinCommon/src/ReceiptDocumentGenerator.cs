@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
 
@@ -50,7 +50,7 @@ namespace ObsaLin.Common
 
                 // Loads the saved receipt with its ReceiptLines included, since both template
                 // layouts read the lines.
-                document = bs.GetItem((string)viewData.Data.Id.ToString(), "ReceiptLines");
+                document = bs.GetItem((string)viewData.Data.Id.ToString(), new[] { "ReceiptLines" });
             }
             else
             {

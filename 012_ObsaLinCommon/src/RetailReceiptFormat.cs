@@ -8,14 +8,4 @@ namespace ObsaLin.Common
         StandardFormat,
         SeparateSummary
     }
-
-    /// <summary>
-    /// Selects how much inventory functionality is enabled.
-    /// </summary>
-    public enum InventoryConfigurationType
-    {
-        Basic,
-        Advanced,
-        ERP
-    }
 }

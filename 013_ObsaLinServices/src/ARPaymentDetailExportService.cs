@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO.Accounts;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO.Accounts;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 
 namespace ObsaLin.Services
@@ -57,7 +57,7 @@ namespace ObsaLin.Services
                 // The enum cast to int lets Entity Framework translate the comparison. The ToList
                 // here runs the database query, and everything after it runs in memory.
                 var receipts = context.SalesBills
-                    .Where(x => (int)x.Status != (int)DocumentStatus.Deleted && x.Document.Date >= query.StartDate && x.Document.Date <= query.EndDate)
+                    .Where(x => (int)x.Status != (int)SalesBillStatus.Void && x.Document.Date >= query.StartDate && x.Document.Date <= query.EndDate)
                     .SelectMany(x => x.SalesBillReceipts)
                     .ToList();
 

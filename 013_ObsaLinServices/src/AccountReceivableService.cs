@@ -4,12 +4,12 @@ using System.Linq;
 using Microsoft.Practices.Unity;
 
 using ObsaLin.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Declarative;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Declarative;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 
 namespace ObsaLin.Services
 {
@@ -19,7 +19,7 @@ namespace ObsaLin.Services
         public IConfigurationManager ConfigurationManager { get; set; }
 
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
 
         [Dependency]
         public IServiceBase<Customer> Customers { get; set; }
@@ -83,15 +83,15 @@ namespace ObsaLin.Services
             {
                 var query =
                     context.CreateQuery<Invoice>("[Invoices]").Where("it.Audit.Deleted = False")
-                        .Where(x => x.Status != (int)InvoiceStatus.Fulfilled &&
-                                    x.Status != (int)InvoiceStatus.UnDue &&
-                                    x.Status != (int)InvoiceStatus.Closed).Include("InvoiceLines").Include("ReceiptLines.Receipt");
+                        .Where(x => (int)x.Status != (int)InvoiceStatus.Fulfilled &&
+                                    (int)x.Status != (int)InvoiceStatus.UnDue &&
+                                    (int)x.Status != (int)InvoiceStatus.Closed).Include("InvoiceLines").Include("ReceiptLines.Receipt");
                 invoices = query.ToList();
 
                 var cnQuery =
                     context.CreateQuery<CreditNote>("[CreditNotes]").Where("it.Audit.Deleted = False")
-                        .Where(x => x.Status == (int)CreditNoteStatus.NotUsed ||
-                                    x.Status == (int)CreditNoteStatus.PartiallyUsed).Include("ReceiptLines.Receipt");
+                        .Where(x => (int)x.Status == (int)CreditNoteStatus.NotUsed ||
+                                    (int)x.Status == (int)CreditNoteStatus.PartiallyUsed).Include("ReceiptLines.Receipt");
                 creditNotes = cnQuery.ToList();
             }
 
@@ -115,7 +115,7 @@ namespace ObsaLin.Services
                     // Excludes deleted invoices and status codes 5, 0 and 6, and takes the newest
                     // by document date. LastInvoice is then taken from that invoice's own Date, so
                     // it can differ from the date used to choose it.
-                    Invoice lastInvoice = context.Invoices.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && y.Status!=5 && y.Status != 0 && y.Status != 6).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    Invoice lastInvoice = context.Invoices.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && (int)y.Status != 5 && (int)y.Status != 0 && (int)y.Status != 6).OrderByDescending(y => y.Document.Date).FirstOrDefault();
                     if (lastInvoice != null)
                     {
                         lastInvoiceDate = lastInvoice.Date;
@@ -123,7 +123,7 @@ namespace ObsaLin.Services
 
                     // Picks the newest non-deleted receipt whose status is not 1, ordered by
                     // document date; LastPayment takes the receipt's own Date.
-                    Receipt lastReceipt = context.Receipts.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && y.Status != 1).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    Receipt lastReceipt = context.Receipts.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && (int)y.Status != 1).OrderByDescending(y => y.Document.Date).FirstOrDefault();
                     if (lastReceipt != null)
                     {
                         lastPaymentDate = lastReceipt.Date;

@@ -1,15 +1,14 @@
 using System;
 using System.IO;
-using Velvolor.Business.Common;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 
 namespace ObsaLin.Services
 {
     /// <summary>
-    /// Attachments are stored under the current user's Personal folder in the Velvolor/Attachments
+    /// Attachments are stored under the current user's Personal folder in the Grassland/Attachments
     /// subfolder.
     /// </summary>
     public class AttachmentService : ObsaLinService<Attachment>, IAttachmentStreamService
@@ -17,7 +16,7 @@ namespace ObsaLin.Services
         [Dependency]
         public IServiceBase<InterestEntity> Interests { get; set; }
 
-        private string attachmentPath = "Velvolor" + Path.DirectorySeparatorChar + "Attachments";
+        private string attachmentPath = "Grassland" + Path.DirectorySeparatorChar + "Attachments";
 
         public void SaveAttachment(string directoryPath, string name, Stream fileStream)
         {

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Business.Common;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 
 namespace ObsaLin.Services

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 
 namespace ObsaLin.Services
 {

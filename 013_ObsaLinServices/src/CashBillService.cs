@@ -1,10 +1,10 @@
 using AutoMapper;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Services;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace ObsaLin.Services
     public class CashBillService : ServiceBase<CashBill>
     {
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
         [Dependency]
         public ReportSummaryProcessor SummaryProcessor { get; set; }
         [Dependency]
@@ -31,7 +31,7 @@ namespace ObsaLin.Services
         [Dependency]
         public IServiceBase<SalesOrder> SalesOrders { get; set; }
 
-        protected override void SubmitCore(IVelvolorDataContext entities, CashBill model)
+        protected override void SubmitCore(IGrasslandDataContext entities, CashBill model)
         {
             // Lines and receipts are linked to the bill and marked added or modified before the
             // base save; an Id of 0 marks a row not yet stored.
@@ -76,15 +76,15 @@ namespace ObsaLin.Services
                     {
                         // A fresh tax processor is set only when the bill names a tax table that
                         // exists; otherwise the processor keeps whatever it held before.
-                        this.SummaryProcessor.TaxChargeProcessor = new VelvolorTaxChargeProcessor();
+                        this.SummaryProcessor.TaxChargeProcessor = new GrasslandTaxChargeProcessor();
                         this.SummaryProcessor.TaxChargeProcessor.SetSettings(taxTable.Settings);
                     }
                 }
                 var so = model.SalesOrderId != null ? this.SalesOrders.GetItemById(model.SalesOrderId) : null;
-                // A linked sales order's final-amount total is passed as the discount for the
-                // summary; with no linked order no discount is applied.
+                // A linked sales order's final-amount total is passed as the deposit for the
+                // summary; with no linked order no deposit is applied.
                 decimal? discount = so == null ? null : so.Summary.LastOrDefault(x => x.FinalAmount).Total;
-                var items = this.SummaryProcessor.GetSummary(model.Currency.ForeignCurrencyId, model.CashBillLines.ToList<ITaxable>(), discount: discount);
+                var items = this.SummaryProcessor.GetSummary(model.Currency.ForeignCurrencyId, model.CashBillLines.ToList<ITaxable>(), deposit: discount);
                 model.Summary = items;
                 // Uses the final-amount summary row as the bill total; with no such row Last
                 // throws, and a null Total on that row becomes 0.

@@ -1,6 +1,3 @@
-using Grassland.Common;
-using ObsaLin.Domain;
-using ObsaLin.Domain.DTO;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Enterprise.Domain.DTO.Accounts;

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace ObsaLin.Services
 {
-    using Foundation;
+    using Grassland.Foundation;
     using Grassland.Business;
     using Grassland.Enterprise.Common;
     using Grassland.Enterprise.Domain;
@@ -15,7 +15,7 @@ namespace ObsaLin.Services
 
     public partial class CashBookTransactionExportService : IServiceBase<CashBookTransactionExport>, ICollectionService<CashBookTransactionExport>, IDeleteService<CashBookTransactionExport>
     {
-        [global::Microsoft.Practices.Unity.Dependency()]
+        [Dependency()]
         public IConfigurationManager ConfigurationManager
         {
             get;
@@ -116,10 +116,10 @@ namespace ObsaLin.Services
                 ctx.Configuration.LazyLoadingEnabled = true;
                 var list = new List<CashBookTransactionExport>();
                 // Both date bounds are exclusive, so documents dated exactly on StartDate or
-                // EndDate are left out. Only Flagged documents are skipped. One export line is
+                // EndDate are left out. Only void bills are skipped. One export line is
                 // produced per receipt, not per bill.
                 var cashs = ctx.CashBills.Where(
-                            x => (int)x.Status != (int)DocumentStatus.Flagged &&
+                            x => (int)x.Status != (int)CashBillStatus.Canceled &&
                                 x.Document.Date > query.StartDate &&
                                 x.Document.Date < query.EndDate)
                             .SelectMany(x => x.CashBillReceipts).Where(x => x.CashBill != null)
@@ -138,7 +138,7 @@ namespace ObsaLin.Services
                 // POS sales follow the same rules as cash sales and are posted to the same sales
                 // account.
                 var retails = ctx.SalesBills.Where(
-                    x => (int)x.Status != (int)DocumentStatus.Flagged &&
+                    x => (int)x.Status != (int)SalesBillStatus.Void &&
                     x.Document.Date > query.StartDate &&
                     x.Document.Date < query.EndDate)
                     .SelectMany(x => x.SalesBillReceipts).Where(x => x.SalesBill != null)

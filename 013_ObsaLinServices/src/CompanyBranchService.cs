@@ -1,12 +1,12 @@
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Services
 {
-    public class CompanyBranchService : Velvolor.Services.ServiceBase<CompanyBranch>
+    public class CompanyBranchService : Grassland.Services.ServiceBase<CompanyBranch>
     {
         [Dependency]
         public IServiceBase<CompanyProfile> CompanyProfiles { get; set; }
@@ -17,7 +17,7 @@ namespace ObsaLin.Services
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
 
-        protected override void SubmitCore(IVelvolorDataContext entities, CompanyBranch model)
+        protected override void SubmitCore(IGrasslandDataContext entities, CompanyBranch model)
         {
             // if the company branch is new, 
             // add a store for the company and update CompanyBranch.StoreId

@@ -1,5 +1,5 @@
 using System.Web;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Services
 {

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Services
 {
@@ -11,7 +11,7 @@ namespace ObsaLin.Services
     {
         #region dependency
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
 
         [Dependency]
         public IServiceBase<Currency> Currencies { get; set; }
@@ -27,7 +27,7 @@ namespace ObsaLin.Services
 
         #endregion
 
-        protected override void SubmitCore(IVelvolorDataContext entities, CreditNote model)
+        protected override void SubmitCore(IGrasslandDataContext entities, CreditNote model)
         {
             // Each line gets the note's current Id and is marked added or modified by whether it
             // has an Id yet, so new and edited lines are handled in one save.
@@ -66,7 +66,7 @@ namespace ObsaLin.Services
 
                     if (taxTable != null)
                     {
-                        SummaryProcessor.TaxChargeProcessor = new VelvolorTaxChargeProcessor();
+                        SummaryProcessor.TaxChargeProcessor = new GrasslandTaxChargeProcessor();
                         SummaryProcessor.TaxChargeProcessor.SetSettings(taxTable.Settings);
                     }
                 }

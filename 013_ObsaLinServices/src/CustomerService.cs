@@ -6,7 +6,6 @@ namespace ObsaLin.Services
     using global::Grassland.Enterprise.Common;
     using global::Grassland.Enterprise.Domain;
     using global::Grassland.Enterprise.Domain.DTO;
-    using global::Grassland.Enterprise.Services;
     using global::Grassland.Foundation;
     using Microsoft.Practices.Unity;
 

@@ -8,7 +8,6 @@ using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
 using ObsaLin.Common;
 using Grassland.Domain;
-using System.Data.Objects;
 using System.Linq.Expressions;
 
 namespace ObsaLin.Services
@@ -151,7 +150,7 @@ namespace ObsaLin.Services
                 // every date is returned.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status != InvoiceStatus.Cancelled && x.Status != InvoiceStatus.CreditNoteCreated && x.Status != InvoiceStatus.Inventoried)
+                          .Where(x => x.Status != InvoiceStatus.Cancelled && x.Status != InvoiceStatus.CreditNote && x.Status != InvoiceStatus.Returned)
                           .Include("InvoiceLines")
                           .Include("ReceiptLines.Receipt")
                           .ToList();
@@ -159,7 +158,7 @@ namespace ObsaLin.Services
                 // Only confirmed or allocated credit notes count toward the receivable.
                 entitiesC = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status == CreditNoteStatus.Confirmed || x.Status == CreditNoteStatus.Allocated)
+                          .Where(x => x.Status == CreditNoteStatus.Confirmed || x.Status == CreditNoteStatus.Applied)
                           .Include("ReceiptLines.Receipt")
                           .ToList();
             }
@@ -207,14 +206,14 @@ namespace ObsaLin.Services
                 // to have a value equal to the requested id.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status != InvoiceStatus.Cancelled && x.Status != InvoiceStatus.CreditNoteCreated && x.Status != InvoiceStatus.Inventoried)
+                          .Where(x => x.Status != InvoiceStatus.Cancelled && x.Status != InvoiceStatus.CreditNote && x.Status != InvoiceStatus.Returned)
                           .Where(x => x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                           .Include("ReceiptLines.Receipt")
                           .ToList();
 
                 entitiesC = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => (x.Status == CreditNoteStatus.Confirmed || x.Status == CreditNoteStatus.Allocated) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
+                          .Where(x => (x.Status == CreditNoteStatus.Confirmed || x.Status == CreditNoteStatus.Applied) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                           .Include("ReceiptLines.Receipt")
                           .ToList();
             }

@@ -1,6 +1,5 @@
 using Grassland.Foundation;
 using Microsoft.Practices.Unity;
-using Grassland.Security;
 using Grassland.Services;
 using ObsaLin.Common;
 using ObsaLin.Services;

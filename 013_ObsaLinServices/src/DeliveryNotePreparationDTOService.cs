@@ -5,7 +5,6 @@ namespace ObsaLin.Services
     using System.Linq;
     using System.Web;
 
-    using ObsaLin.Common.Services;
     using Grassland.Enterprise.Domain.DTO;
     using Grassland.Enterprise.Domain;
     using Grassland.Foundation;

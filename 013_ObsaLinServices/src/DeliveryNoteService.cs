@@ -15,7 +15,7 @@ namespace ObsaLin.Services
     ///  发货单服务类
     /// </summary>
     public class DeliveryNoteService
-        : ObsaLinService<DeliveryNote>
+        : ObsaLinService<DeliveryNote>, IDeliveryNoteService, IDeliveryNoteStockService
     {
         /// <summary>
         ///  发票的服务接口
@@ -234,6 +234,26 @@ namespace ObsaLin.Services
             }
 
             return rst;
+        }
+
+        /// <summary>
+        /// Delivers what is still owed on an invoice: a delivery note of each line's remaining
+        /// quantity (ordered, less credited and delivered) is saved and posted as Delivered.
+        /// Nothing is made when nothing remains.
+        /// </summary>
+        public void CompleteBackOrder(int invoiceId)
+        {
+            var note = PrepareDeliveryNote(invoiceId);
+            note.DeliveryNoteLines.ToList().ForEach(x =>
+            {
+                x.Quantity = x.QuantityOrdered.GetValueOrDefault() - x.QuantityDelivered.GetValueOrDefault();
+                x.Balance = 0;
+            });
+            if (!note.DeliveryNoteLines.Any(x => x.Quantity > 0))
+                return;
+
+            note = Submit(note);
+            Delivered(note.Id);
         }
 
         /// <summary>

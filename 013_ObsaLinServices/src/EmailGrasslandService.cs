@@ -9,7 +9,6 @@ namespace ObsaLin.Services
     using Grassland.Foundation.MailServices;
     using Microsoft.Practices.Unity;
     using System.ServiceModel;
-    using ObsaLin.Common.Services;
 
 
     public class EmailGrasslandService : IEmailGrasslandService

@@ -1,6 +1,5 @@
 namespace ObsaLin.Services
 {
-    using ObsaLin.Common.Services;
     using Grassland.Enterprise.Domain;
     using Grassland.Foundation;
     

@@ -4,12 +4,12 @@ namespace ObsaLin.Services
     using System.Linq;
     using System.Web;
 
-    using ObsaLin.Common.Services;
+    using ObsaLin.Common;
     using Grassland.Enterprise.Domain;
     using Grassland.Foundation;
     using Microsoft.Practices.Unity;
 
-    public class InterestEntityService : ObsaLinService<InterestEntity>
+    public class InterestEntityService : ObsaLinService<InterestEntity>, IInterestEntityService
     {
       protected override string entitySetName => "InterestEntities";
 

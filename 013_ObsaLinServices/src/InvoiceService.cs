@@ -1,23 +1,22 @@
 using System;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Domain;
-using Velvolor.Domain.Extensions;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Domain;
+using Grassland.Foundation;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 using ObsaLin.Common;
-using Velvolor.Services;
+using Grassland.Services;
 
 
 namespace ObsaLin.Services
 {
-    public class InvoiceService : ObsaLinService<Invoice>
+    public class InvoiceService : ObsaLinService<Invoice>, IInvoiceService
     {
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor
+        public GrasslandCurrencyProcessor CurrencyProcessor
         {
             get;
             set;
@@ -65,7 +64,7 @@ namespace ObsaLin.Services
             set;
         }
 
-        protected override void SubmitCore(IVelvolorDataContext entities, Invoice model)
+        protected override void SubmitCore(IGrasslandDataContext entities, Invoice model)
         {
             // Every line is pointed at this invoice; a line with Id 0 is inserted, any other is
             // updated, so a line keeps its Id across submits.
@@ -126,7 +125,7 @@ namespace ObsaLin.Services
                     // processor SummaryProcessor already holds is used.
                     if (tax != null)
                     {
-                        SummaryProcessor.TaxChargeProcessor = new VelvolorTaxChargeProcessor();
+                        SummaryProcessor.TaxChargeProcessor = new GrasslandTaxChargeProcessor();
                         SummaryProcessor.TaxChargeProcessor.SetSettings(tax.Settings);
                     }
                 }
@@ -182,7 +181,7 @@ namespace ObsaLin.Services
                     var doc = Container.Resolve<IServiceBase<SystemIntegrationDocument>>();
                     doc.Submit(new SystemIntegrationDocument() 
                     { 
-                        Id = VelvolorDynamicHelper.GetProperty<int>(model.Dynamic, "LinkedDocumentId"),
+                        Id = GrasslandDynamicHelper.GetProperty<int>(model.Dynamic, "LinkedDocumentId"),
                         SystemDocumentName = model.Document.DocumentId,
                         Price = model.Currency.Total,
                         PaidBy = model.Audit.UpdatedBy
@@ -274,9 +273,9 @@ namespace ObsaLin.Services
         {
             // The context is disposed when the method returns, so the list is materialised with
             // ToList inside the using block.
-            using (var entities = Container.Resolve<IVelvolorDataContext>(ContainerName))
+            using (var entities = Container.Resolve<IGrasslandDataContext>(ContainerName))
             {
-                var invs = processCollection(entities, null, "InvoiceLines");
+                var invs = processCollection(entities).Include("InvoiceLines");
                 var all = invs.Where(x => x.Status == InvoiceStatus.Recurring).ToList();
                 return all;
             }
@@ -297,7 +296,7 @@ namespace ObsaLin.Services
             // The dynamic data has to be serialised before ApplyChanges, or the added id is not
             // saved.
             rec.Dynamic.Serialize();
-            using (var entities = Container.Resolve<IVelvolorDataContext>(ContainerName))
+            using (var entities = Container.Resolve<IGrasslandDataContext>(ContainerName))
             {
                 entities.ApplyChanges(rec);
                 entities.Save();

@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
-using Velvolor.Foundation;
-using Velvolor.Foundation.MailServices;
+using Grassland.Foundation;
+using Grassland.Foundation.MailServices;
 using System.ServiceModel;
 
 namespace ObsaLin.Services
 {
-    public class OnlineResourceService : IVelvolorOnlineResoucesService
+    public class OnlineResourceService : IGrasslandOnlineResoucesService
     {
-        public List<Velvolor.Foundation.OnlineResourceServices.OnlineResource> RetrieveOnlineResources(string productName, string version, string context)
+        public List<Grassland.Foundation.OnlineResourceServices.OnlineResource> RetrieveOnlineResources(string productName, string version, string context)
         {
             // The endpoint settings come from the configuration entry named "serviceEndPoint".
-            var channelFactory = new ChannelFactory<IVelvolorService>("serviceEndPoint");
+            var channelFactory = new ChannelFactory<IGrasslandService>("serviceEndPoint");
             var client = channelFactory.CreateChannel();
-            List<Velvolor.Foundation.OnlineResourceServices.OnlineResource> result;
+            List<Grassland.Foundation.OnlineResourceServices.OnlineResource> result;
             try
             {
                 using (client as IDisposable)

@@ -1,11 +1,11 @@
 using ObsaLin.Common;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,7 @@ namespace ObsaLin.Services
         public IServiceBase<Currency> Currencies { get; set; }
 
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
 
         /// <summary>
         /// Turns the numeric id into a string, so it goes through the same document-id lookup as
@@ -236,7 +236,7 @@ namespace ObsaLin.Services
         /// Uses the same filtering and ordering as GetCollection, but wraps the result in a result
         /// set. Only the Query text of the model is read.
         /// </summary>
-        public IResultSet<DocumentListItem> Query(Foundation . DTO . QueryModel query)
+        public IResultSet<DocumentListItem> Query(Grassland.Foundation.DTO.QueryModel query)
         {
             var invoiceQueryString = DocumentStatusQuery.GenerateNot(InvoiceStatus.Open, InvoiceStatus.Outstanding, InvoiceStatus.Pending, InvoiceStatus.Disputed);
             var creditNoteQueryString = DocumentStatusQuery.Generate(CreditNoteStatus.Open, CreditNoteStatus.Outstanding);

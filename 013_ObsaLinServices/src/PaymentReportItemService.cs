@@ -1,9 +1,9 @@
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ namespace ObsaLin.Services
         public IServiceBase<Receipt> Receipts { get; set; }
 
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
 
         [Dependency]
         public ReportSummaryProcessor SummaryProcessor { get; set; }
@@ -69,7 +69,7 @@ namespace ObsaLin.Services
         /// <summary>
         /// Only StartDate and EndDate of the query model are used; the text query is ignored.
         /// </summary>
-        public IResultSet<PaymentReportItem> Query(Foundation.DTO.QueryModel query)
+        public IResultSet<PaymentReportItem> Query(Grassland.Foundation.DTO.QueryModel query)
         {
             var rows = this.GetReportItems(query.StartDate, query.EndDate);
             return new ResultSet<PaymentReportItem>()

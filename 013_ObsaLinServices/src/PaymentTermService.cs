@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 
 namespace ObsaLin.Services

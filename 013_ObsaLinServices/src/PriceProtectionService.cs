@@ -6,7 +6,6 @@ using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
 using Grassland.Services;
-using Grassland.Services.Extensions;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -263,7 +262,7 @@ namespace ObsaLin.Services
             throw new NotSupportedException();
         }
 
-        public IResultSet<PriceProtectionItem> Query(Foundation.DTO.QueryModel query)
+        public IResultSet<PriceProtectionItem> Query(Grassland.Foundation.DTO.QueryModel query)
         {
             throw new NotSupportedException();
         }

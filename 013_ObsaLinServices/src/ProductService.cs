@@ -1,10 +1,10 @@
 using System;
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Services;
-using Velvolor.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Services;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace ObsaLin.Services
 {
@@ -21,7 +21,7 @@ namespace ObsaLin.Services
             model.Dynamic.Serialize();
             try
             {
-                using (var entities = Container.Resolve<IVelvolorDataContext>(ContainerName))
+                using (var entities = Container.Resolve<IGrasslandDataContext>(ContainerName))
                 {
                     entities.ApplyChanges(model);
                     entities.Save();
@@ -44,7 +44,7 @@ namespace ObsaLin.Services
             model.Dynamic.Serialize();
             try
             {
-                using (var entities = Container.Resolve<IVelvolorDataContext>(ContainerName))
+                using (var entities = Container.Resolve<IGrasslandDataContext>(ContainerName))
                 {
                     entities.ApplyChanges(model);
                     entities.Save();

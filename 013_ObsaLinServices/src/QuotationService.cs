@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Services;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Services;
+using Grassland.Enterprise.Common;
 using Microsoft.Practices.Unity;
-using Velvolor;
+using Grassland;
 
 
 namespace ObsaLin.Services
@@ -14,7 +14,7 @@ namespace ObsaLin.Services
     public class QuotationService : ObsaLinService<Quotation>
     {
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor
+        public GrasslandCurrencyProcessor CurrencyProcessor
         {
             get;
             set;
@@ -45,7 +45,7 @@ namespace ObsaLin.Services
         /// Lines are linked and marked as added when Id is 0 and as modified otherwise, before the
         /// summary, the same way as in the receipt save.
         /// </summary>
-        protected override void SubmitCore(IVelvolorDataContext entities, Quotation model)
+        protected override void SubmitCore(IGrasslandDataContext entities, Quotation model)
         {
             model.QuotationLines.ToList().ForEach(x =>
             {
@@ -78,7 +78,7 @@ namespace ObsaLin.Services
                     var taxTableVARIABLE = TaxTables.GetItem(model.TaxTableUsedId.Value.ToString());
                     if (taxTableVARIABLE != null)
                     {
-                        SummaryProcessor.TaxChargeProcessor = new VelvolorTaxChargeProcessor();
+                        SummaryProcessor.TaxChargeProcessor = new GrasslandTaxChargeProcessor();
                         SummaryProcessor.TaxChargeProcessor.SetSettings(taxTableVARIABLE.Settings);
                     }
                 }

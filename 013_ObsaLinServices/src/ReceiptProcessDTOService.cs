@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Practices.Unity;
 using Grassland.Business;
 using Grassland.Foundation;
-using Grassland.Foundation.Common;
 using Grassland.Foundation.DTO;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Common;

@@ -1,16 +1,20 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Services;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using ObsaLin.Common;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using AutoMapper;
-using Velvolor;
-using Velvolor.Enterprise.Common;
+using Grassland;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Services
 {
-    public class ReceiptService : ServiceBase<Receipt>
+    public class ReceiptService : ServiceBase<Receipt>, IReceiptService
     {
         /// <summary>
         /// Service method to inject currencies
@@ -28,7 +32,7 @@ namespace ObsaLin.Services
         /// </summary>
         /// <value>The currency processor.</value>
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor
+        public GrasslandCurrencyProcessor CurrencyProcessor
         {
             get;
             set;
@@ -57,10 +61,18 @@ namespace ObsaLin.Services
         }
 
         /// <summary>
+        /// The receipts dated within the range as payment report rows.
+        /// </summary>
+        public IEnumerable<PaymentReportItem> GetReportItems(DateTime start, DateTime end)
+        {
+            return this.Container.Resolve<PaymentReportItemService>().GetReportItems(start, end);
+        }
+
+        /// <summary>
         /// Lines are linked to the receipt and given their state before the summary is built, so a
         /// line with Id 0 is inserted and any other line is updated in the same save.
         /// </summary>
-        protected override void SubmitCore(IVelvolorDataContext entities, Receipt model)
+        protected override void SubmitCore(IGrasslandDataContext entities, Receipt model)
         {
             model.ReceiptLines.ToList().ForEach(x =>
             {

@@ -1,10 +1,10 @@
 using ObsaLin.Common;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Services;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -27,7 +27,7 @@ namespace ObsaLin.Services
         {
             var reportList = new List<ReceivableAgingReportItem>();
             List<Customer> customers;
-            using (var entities = Container.Resolve<IVelvolorDataContext>("ObsaLinData"))
+            using (var entities = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
                 // Only customers with at least one invoice past Draft, Pending or Calculated
                 // appear, so a customer with only credit notes gets no row.
@@ -58,7 +58,7 @@ namespace ObsaLin.Services
             //Minus The Received Sum
             List<Invoice> invoices=new List<Invoice>();
             List<CreditNote> creditNotes = new List<CreditNote>();
-            using (var entities = Container.Resolve<IVelvolorDataContext>("ObsaLinData"))
+            using (var entities = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
                 var invoiceQuery = entities.CreateQuery<Invoice>("[Invoices]").Where("it.Audit.Deleted = False");
                 var creditNoteQuery = entities.CreateQuery<CreditNote>("[CreditNotes]").Where("it.Audit.Deleted = False");

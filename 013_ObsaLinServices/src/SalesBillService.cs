@@ -1,11 +1,10 @@
 using ObsaLin.Common;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Services;
-using Velvolor.Services.Extension;
+using Grassland.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -16,7 +15,7 @@ namespace ObsaLin.Services
     public class SalesBillService : ServiceBase<SalesBill>
     {
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
         [Dependency]
         public IServiceBase<Product> Products { get; set; }
         [Dependency]
@@ -32,7 +31,7 @@ namespace ObsaLin.Services
         [Dependency]
         public IServiceBase<TaxTable> TaxTables { get; set; }
 
-        protected override void SubmitCore(IVelvolorDataContext entities, SalesBill model)
+        protected override void SubmitCore(IGrasslandDataContext entities, SalesBill model)
         {
             base.SubmitCore(entities, model);
 
@@ -60,7 +59,7 @@ namespace ObsaLin.Services
                         // A new tax charge processor is assigned to the shared SummaryProcessor
                         // only when the bill names a tax table that is found; otherwise the
                         // processor's current one is used.
-                        SummaryProcessor.TaxChargeProcessor = new VelvolorTaxChargeProcessor();
+                        SummaryProcessor.TaxChargeProcessor = new GrasslandTaxChargeProcessor();
                         SummaryProcessor.TaxChargeProcessor.SetSettings(taxTable.Settings);
                     }
                 }

@@ -9,7 +9,6 @@ namespace ObsaLin.Services
     using Microsoft.Practices.Unity;
     using Grassland.Enterprise.Domain;
     using Grassland.Services;
-    using Grassland.Extensions;
     using Grassland.Enterprise.Domain.DTO;
     using Grassland.Foundation;
     using System.Linq.Expressions;
@@ -185,7 +184,7 @@ namespace ObsaLin.Services
 
             // The setting is read on every call, so changing it affects the next report without a
             // restart.
-            if (ConfigurationManager.Set<CRM.Common.CRMConfiguration>().Get(x => x.Report.SalesSummaryIncludesSalesOrder))
+            if (ConfigurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.Report.SalesSummaryIncludesSalesOrder))
             {
                 result.AddRange(salesOrderSummaries);
             }
@@ -214,7 +213,7 @@ namespace ObsaLin.Services
         /// the 1st and EndDate of the 8th covers seven full days. Paging is not applied: the whole
         /// list comes back with PageSize 0.
         /// </summary>
-        public Foundation.DTO.IResultSet<SalesSummaryReportItem> Query(Foundation.DTO.QueryModel query)
+        public Grassland.Foundation.DTO.IResultSet<SalesSummaryReportItem> Query(Grassland.Foundation.DTO.QueryModel query)
         {
 
             // Load Payment Method beforehand
@@ -319,7 +318,7 @@ namespace ObsaLin.Services
             // Here sales orders, when enabled, come first in the list, ahead of invoices, while
             // GetCollection puts them last; code that relies on row order sees different results
             // from the two methods.
-            if(ConfigurationManager.Set<CRM.Common.CRMConfiguration>().Get(x => x.Report.SalesSummaryIncludesSalesOrder))
+            if(ConfigurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.Report.SalesSummaryIncludesSalesOrder))
             {
                 result.AddRange(salesOrderSummaries);
             }
@@ -331,7 +330,7 @@ namespace ObsaLin.Services
 
 
             // TotalItems equals the number of rows returned, since no page is cut from the list.
-            return new Foundation.DTO.ResultSet<SalesSummaryReportItem>() { List = result, TotalItems = result.Count, PageSize = 0 };
+            return new Grassland.Foundation.DTO.ResultSet<SalesSummaryReportItem>() { List = result, TotalItems = result.Count, PageSize = 0 };
 
         }
 

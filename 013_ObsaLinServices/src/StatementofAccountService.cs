@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Declarative;
+using Grassland.Domain;
 using ObsaLin.Common;
 
 namespace ObsaLin.Services
@@ -111,7 +111,7 @@ namespace ObsaLin.Services
             var items = new List<CustomerStatementofAccountItem>();
             var invoices = new List<Invoice>();
             var creditNotes = new List<CreditNote>();
-            using (var dataContext = Container.Resolve<IVelvolorDataContext>("ObsaLinData"))
+            using (var dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
                 invoices = dataContext.CreateQuery<Invoice>("[Invoices]")
                     .Where(x => x.Audit.Deleted == false)
@@ -159,7 +159,7 @@ namespace ObsaLin.Services
 		    var items = new List<CustomerStatementofAccountItem>();
             var invoices = new List<Invoice>();
             var creditNotes = new List<CreditNote>();
-            using (var dataContext = Container.Resolve<IVelvolorDataContext>("ObsaLinData"))
+            using (var dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
                 invoices = dataContext.CreateQuery<Invoice>("[Invoices]")
                     .Where(x => x.Audit.Deleted == false)
@@ -195,7 +195,7 @@ namespace ObsaLin.Services
 		{
 		    var customers = new List<Customer>();
 		    var receivableAgingReportItems = new List<ReceivableAgingReportItem>();
-		    using (var dataContext = Container.Resolve<IVelvolorDataContext>("ObsaLinData"))
+		    using (var dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
                 customers = dataContext.CreateQuery<Customer>("[Customers]")
                 .Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Returned && x.Status != InvoiceStatus.None && x.Status != InvoiceStatus.Pending))
@@ -226,7 +226,7 @@ namespace ObsaLin.Services
         {
             var invoices = new List<Invoice>();
             var creditNotes = new List<CreditNote>();
-            using (var dataContext = Container.Resolve<IVelvolorDataContext>("ObsaLinData"))
+            using (var dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
                 var returnedInvoices = dataContext.CreateQuery<Invoice>("[Invoices]").Where(x => x.Audit.Deleted == false);
                 var returnedCreditNotes = dataContext.CreateQuery<CreditNote>("[CreditNotes]").Where(x => x.Audit.Deleted == false);

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace ObsaLin.Services
 {
@@ -12,18 +12,18 @@ namespace ObsaLin.Services
     /// interfaces throws NotImplementedException.
     /// </summary>
     public class StockDetailReportService :
-        IServiceBase<Velvolor.Enterprise.Domain.DTO.StockDetailReportDTO>,
-        ICollectionService<Velvolor.Enterprise.Domain.DTO.StockDetailReportDTO>,
-       IDeleteService<Velvolor.Enterprise.Domain.DTO.StockDetailReportDTO>
+        IServiceBase<Grassland.Enterprise.Domain.DTO.StockDetailReportDTO>,
+        ICollectionService<Grassland.Enterprise.Domain.DTO.StockDetailReportDTO>,
+       IDeleteService<Grassland.Enterprise.Domain.DTO.StockDetailReportDTO>
     {
 
         #region Dependencies
-        [Microsoft.Practices.Unity.Dependency]
-        public IServiceBase<Enterprise.Domain.StockSerial> StockSerials { get; set; }
+        [Dependency]
+        public IServiceBase<Grassland.Enterprise.Domain.StockSerial> StockSerials { get; set; }
         #endregion
 
         #region IReadService Members
-        public Enterprise.Domain.DTO.StockDetailReportDTO GetItem(string id, string[] includes = null)
+        public Grassland.Enterprise.Domain.DTO.StockDetailReportDTO GetItem(string id, string[] includes = null)
         {
             throw new NotImplementedException();
         }
@@ -35,7 +35,7 @@ namespace ObsaLin.Services
 
         public IResultSet<StockDetailReportDTO> Query(QueryModel query)
         {
-            using (var context = new Enterprise.Domain.EnterpriseContext())
+            using (var context = new Grassland.Enterprise.Domain.EnterpriseContext())
             {
                 // Lazy loading and proxies must stay on because the projection below reads
                 // Product, ProductCategory, ParentCategory, Store and Serials from entities
@@ -52,7 +52,7 @@ namespace ObsaLin.Services
                 // Each navigation is guarded by its foreign key, so a stock with no category, no
                 // parent category or no store gets "(none)" as the name instead of touching a null
                 // reference.
-                var result = stocks.Select(x => new Enterprise.Domain.DTO.StockDetailReportDTO
+                var result = stocks.Select(x => new Grassland.Enterprise.Domain.DTO.StockDetailReportDTO
                {
                    Id = x.Id,
                    On = x.Audit.CreatedDate,

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 using System.Web;
 
 namespace ObsaLin.Services
@@ -18,9 +18,9 @@ namespace ObsaLin.Services
     /// read once in the constructor.
     /// </summary>
     public class SystemIntegrationDocumentService : 
-        IServiceBase<Enterprise.Domain.DTO.SystemIntegrationDocument>,
-        ICollectionService<Enterprise.Domain.DTO.SystemIntegrationDocument>,
-       IDeleteService<Enterprise.Domain.DTO.SystemIntegrationDocument>
+        IServiceBase<Grassland.Enterprise.Domain.DTO.SystemIntegrationDocument>,
+        ICollectionService<Grassland.Enterprise.Domain.DTO.SystemIntegrationDocument>,
+       IDeleteService<Grassland.Enterprise.Domain.DTO.SystemIntegrationDocument>
     {
         #region Constructor
         public SystemIntegrationDocumentService(IConfigurationManager configurationManager)
@@ -31,11 +31,11 @@ namespace ObsaLin.Services
         }
         #endregion
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
 
         #region IReadService Members
-        public Enterprise.Domain.DTO.SystemIntegrationDocument GetItem(string id, string[] includes = null)
+        public Grassland.Enterprise.Domain.DTO.SystemIntegrationDocument GetItem(string id, string[] includes = null)
         {
             // Blocking on Result makes this call synchronous, so the caller waits for the full
             // round trip.
@@ -44,7 +44,7 @@ namespace ObsaLin.Services
             // equals the id, ignoring case; zero, several or a failed request all give null.
             if (value.Result !=  null && value.Result.Count == 1 && value.Result.First().Item2.ToLower() == id.ToLower())
             {
-                return new Enterprise.Domain.DTO.SystemIntegrationDocument { Id = value.Result.First().Item1, DocumentName = value.Result.First().Item2 };
+                return new Grassland.Enterprise.Domain.DTO.SystemIntegrationDocument { Id = value.Result.First().Item1, DocumentName = value.Result.First().Item2 };
             }
 
             return null;

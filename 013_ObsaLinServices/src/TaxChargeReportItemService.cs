@@ -17,19 +17,19 @@ namespace ObsaLin.Services
 	{
 		public TaxChargeReportItemService() { }
 
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public ICollectionService<Invoice> Invoices { get; set; }
 
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public ICollectionService<CreditNote> CreditNotes { get; set; }
 
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public ICollectionService<PurchaseOrder> PurchaseOrders { get; set; }
 
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public ICollectionService<CashBill> CashBills { get; set; }
 
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public ICollectionService<SalesBill> SalesBills { get; set; }
 
 		/// <summary>

@@ -1,6 +1,6 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,7 +65,7 @@ namespace ObsaLin.Services
             throw new NotImplementedException();
         }
 
-        public Velvolor.Foundation.DTO.IResultSet<WorkInProgressDocumentSelectionItem> Query(Velvolor.Foundation.DTO.QueryModel query)
+        public Grassland.Foundation.DTO.IResultSet<WorkInProgressDocumentSelectionItem> Query(Grassland.Foundation.DTO.QueryModel query)
         {
             throw new NotImplementedException();
         }

@@ -2,11 +2,11 @@
 | Document Generators: Reporting
 | 结算统计明细表
 ******************************************/
-using Velvolor.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -81,7 +81,7 @@ namespace ObsaLin.Common.DocumentGeneration
             // The company name comes from the first CompanyProfile. First() throws if none exist.
             var branch = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection()
                 .First();
-            var user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             result.Parameters.Add(new Tuple<string, object>("DateRange", viewData.Data.DateRange));
             result.Parameters.Add(new Tuple<string, object>("CompanyName", branch.Name));

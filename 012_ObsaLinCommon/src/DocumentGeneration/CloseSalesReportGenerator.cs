@@ -2,11 +2,11 @@
 | Document Generators: Reporting;
 | 营业统计明细
 ******************************************/
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -55,7 +55,7 @@ namespace ObsaLin.Common.DocumentGeneration
             // First() throws when no CompanyProfile exists.
             var branch = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection()
                 .First();
-            var user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             result.Parameters.Add(new Tuple<string, object>("DateRange", viewData.Data.DateRange));
             result.Parameters.Add(new Tuple<string, object>("CompanyName", branch.Name));

@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 
 namespace ObsaLin.Common.DocumentGeneration
@@ -42,7 +42,7 @@ namespace ObsaLin.Common.DocumentGeneration
             // First() throws when no company profile exists, so at least one must be stored before
             // any report runs.
             var companyProfile = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            string user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            string user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
             documentData.Parameters.Add(new System.Tuple<string, object>("CompanyName", companyProfile.Name));
             documentData.Parameters.Add(new System.Tuple<string, object>("User", user));
             // "DataSet1" and the parameter names must match the names declared in the layout file.

@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 
 namespace ObsaLin.Common.DocumentGeneration
@@ -57,7 +57,7 @@ namespace ObsaLin.Common.DocumentGeneration
 
             #region Report1 DataSource, Parameters
             var companyProfile = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            string user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            string user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
             var customerService = Container.Resolve<IServiceBase<Customer>>();
             // viewData is required. Its Data.Id selects the customer, and a null viewData or a
             // missing customer throws here or on the next line.

@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 
 namespace ObsaLin.Common.DocumentGeneration
@@ -45,7 +45,7 @@ namespace ObsaLin.Common.DocumentGeneration
 
             #region Report1 DataSource, Parameters
             var companyProfile = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            string user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            string user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
             // DateRange is passed as-is for display and does not filter the data; the filtering
             // comes from Start and End in the query.
             documentData.Parameters.Add(new System.Tuple<string, object>("DateRange", viewData.Data.DateRange));

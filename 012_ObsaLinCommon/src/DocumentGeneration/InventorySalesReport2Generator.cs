@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Domain;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System.Reflection;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain.DTO;
 namespace ObsaLin.Common.DocumentGeneration
 {
     /// <summary>
@@ -42,7 +42,7 @@ namespace ObsaLin.Common.DocumentGeneration
             // First throws if no CompanyProfile exists, so at least one must be stored before this
             // report runs.
             var companyProfile = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var userName = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var userName = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
             
             // Parameter names must match those declared in the layout.
             result.Parameters.Add(new Tuple<string,object>("DateRange",viewData.Data.DateRange));

@@ -4,13 +4,13 @@ using System.Linq;
 using System.Resources;
 using System.IO;
 using System.Reflection;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Domain;
-using Velvolor.Foundation.DTO;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Domain;
+using Grassland.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Common.DocumentGeneration
 {
@@ -52,7 +52,7 @@ namespace ObsaLin.Common.DocumentGeneration
 
             // First() throws when no company profile exists.
             var company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
             // These names must match the parameters declared in the report layout.
             result.Parameters.Add(new Tuple<string, object>("DateRange", viewData.Data.DateRange));
             result.Parameters.Add(new Tuple<string, object>("CompanyName", company.Name));

@@ -1,7 +1,7 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ namespace ObsaLin.Common.DocumentGeneration
 
             // Takes the first company profile; an empty collection throws.
             var company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             result.Parameters.Add(new Tuple<string, object>("DateRange", viewData.Data.DateRange));
             result.Parameters.Add(new Tuple<string, Object>("CompanyName", company.Name));

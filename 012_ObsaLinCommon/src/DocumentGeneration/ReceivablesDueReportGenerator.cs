@@ -1,8 +1,8 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -45,7 +45,7 @@ namespace ObsaLin.Common.DocumentGeneration
 			// First() throws when no company profile exists; only the first profile's name is
 			// shown.
 			var company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-			var user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+			var user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
 			result.Parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
 			result.Parameters.Add(new Tuple<string, object>("User", user));

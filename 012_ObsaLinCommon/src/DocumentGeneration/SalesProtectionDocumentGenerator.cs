@@ -33,7 +33,7 @@ namespace ObsaLin.Common.DocumentGeneration
                 var creditNoteService = Container.Resolve<IAsyncServiceBase<CreditNote>>();
                 // The id is turned to a string for the lookup, and the credit note lines are
                 // loaded with the note so the line data sets are filled.
-                document = creditNoteService.GetItem((String)viewData.Data.Id.ToString(), "CreditNoteLines");
+                document = creditNoteService.GetItem((String)viewData.Data.Id.ToString(), new[] { "CreditNoteLines" });
             }
             else
             {

@@ -1,7 +1,7 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -69,7 +69,7 @@ namespace ObsaLin.Common.DocumentGeneration
 
             // Prepare data:
             var company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var currentUser = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var currentUser = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             // Set parameters:
             tpl.Parameters.Add(new Tuple<string, object>("DateRange", viewData.Data.DateRange));

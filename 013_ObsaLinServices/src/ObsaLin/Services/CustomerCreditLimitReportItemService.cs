@@ -1,4 +1,4 @@
-namespace ObsaLin.Services.ObsaLin.Services
+namespace ObsaLin.Services
 {
     using System;
     using System.Collections.Generic;

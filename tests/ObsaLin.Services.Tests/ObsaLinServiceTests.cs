@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Grassland.Business;
+using Grassland.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Services;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using ObsaLin.Common;
+using Xunit;
+
+namespace ObsaLin.Services.Tests
+{
+    [Collection("Database")]
+    public class ObsaLinServiceTests
+    {
+        class NoRecheck : ILicenseManager
+        {
+            public bool Rechecking => false;
+            public void Validate() { }
+            public LicenseValidationResult CheckLicense(bool reload = false) => null;
+            public string GetFeatures(string key) => null;
+        }
+
+        class Guard : IGrasslandAuthenticationManager
+        {
+            public string CurrentUser => "tester";
+        }
+
+        class Machine : ILocalSettingsManager
+        {
+            public double WinLeft { get; set; } public double WinTop { get; set; } public double WinHeight { get; set; }
+            public double WinWidth { get; set; } public int WinState { get; set; } public bool KeepLogIn { get; set; }
+            public string User { get; set; } public string Password { get; set; } public string ServerAddress { get; set; }
+            public string Title { get; set; } public bool IsClient { get; set; } public bool IsServer { get; set; }
+            public bool IsHideWhenMinimized { get; set; } public bool IsStandalone { get; set; } public bool IsSingleUser { get; set; }
+            public bool NoAuthentication { get; set; } public bool ShowOnlineResource { get; set; } public string DataDirectoryPath { get; set; }
+            public string Email { get; set; } public string CompanyName { get; set; } public string ProductCode { get; set; }
+            public DateTime StartDate { get; set; } public string CurrentDataFolder { get; set; }
+            public void Save() { }
+            public void Reset() { }
+        }
+
+        /// <summary>
+        /// The stock posting service (023 GarbeZo.Services) in the tests: it keeps the movements
+        /// the CRM services hand it.
+        /// </summary>
+        class Movements : List<ProductProcessDTO>, IServiceBase<ProductProcessDTO>
+        {
+            public ProductProcessDTO Submit(ProductProcessDTO model) { Add(model); return model; }
+            public ProductProcessDTO GetItemById(int? id, params string[] includes) => throw new NotSupportedException();
+            public ProductProcessDTO GetItem(string id, params string[] includes) => throw new NotSupportedException();
+            public IResultSet<ProductProcessDTO> Query(QueryModel query) => throw new NotSupportedException();
+            public IEnumerable<ProductProcessDTO> GetCollection(string query = null, params string[] includes) => throw new NotSupportedException();
+            public void Delete(ProductProcessDTO item) => throw new NotSupportedException();
+        }
+
+        readonly Movements movements = new Movements();
+        readonly IUnityContainer container = new UnityContainer();
+        readonly GrasslandConfigurationManager settings;
+
+        public ObsaLinServiceTests()
+        {
+            container.RegisterType<IGrasslandDataContext, EnterpriseContext>();
+            container.RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data");
+            container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
+            container.RegisterInstance<ILicenseManager>(new NoRecheck());
+            container.RegisterInstance<IGrasslandAuthenticationManager>(new Guard());
+            container.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
+            // As the server module (036 ObsaLinModule) registers them.
+            container.RegisterType<IServiceBase<Invoice>, InvoiceService>();
+            container.RegisterType<IServiceBase<Receipt>, ReceiptService>();
+            container.RegisterType<IServiceBase<Product>, ProductService>();
+            container.RegisterInstance<IServiceBase<ProductProcessDTO>>(movements);
+            settings = new GrasslandConfigurationManager(container.Resolve<IServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new Machine(), new NoRecheck());
+            container.RegisterInstance<IConfigurationManager>(settings);
+
+            var documents = container.Resolve<GrasslandDocumentService>();
+            if (!documents.CheckDocumentControlExists("Invoice"))
+                documents.AddDocumentControl("Invoice", "Invoice", "INV {0:D5}", "-{0:D2}");
+            if (!documents.CheckDocumentControlExists("Receipt"))
+                documents.AddDocumentControl("Receipt", "Receipt", "RC {0:D5}", "-{0:D2}");
+        }
+
+        T Save<T>(T item) where T : GrasslandEntity, new() => container.Resolve<IServiceBase<T>>().Submit(item);
+
+        TaxTable Gst(string grandFormula = "SUBTOTAL + GST")
+        {
+            var settings = new TaxChargeSettings();
+            settings.TaxComponents.Add(new TaxChargeSetting { VariableName = "SUBTOTAL", ShortName = "Subtotal", Formula = "SUM" });
+            settings.TaxComponents.Add(new TaxChargeSetting { VariableName = "GST", ShortName = "GST 6%", Formula = "ROUND(SUM * 0.06, 2)" });
+            settings.TaxComponents.Add(new TaxChargeSetting { VariableName = "TOTAL", ShortName = "Total", Formula = grandFormula, Grand = true });
+            var table = new TaxTable { Name = "GST" + Guid.NewGuid().ToString("N").Substring(0, 6), Settings = settings };
+            table.Dynamic.Serialize();
+            return Save(table);
+        }
+
+        Invoice NewInvoice(int? taxTableId, Product product = null) => new Invoice
+        {
+            CustomerName = "Walk-in",
+            Status = InvoiceStatus.Open,
+            TaxTableUsedId = taxTableId,
+            InvoiceLines =
+            {
+                new InvoiceLine { Description = "Chair", ProductId = product?.Id, Quantity = 2, UnitValue = 25m, Unit = "PCS" },
+                new InvoiceLine { Description = "Delivery", Quantity = 1, UnitValue = 50m }
+            }
+        };
+
+        [Fact]
+        public void InvoiceSubmit_NumbersTheInvoiceTotalsItThroughItsTaxTableAndDeductsStock()
+        {
+            settings.Set<CRMConfiguration>().Configure(x => x.Inventory.Enable, true);
+            settings.Set<CRMConfiguration>().Configure(x => x.Invoicing.ProcessInventory, true);
+            var chair = Save(new Product { ItemCode = "CHAIR", Name = "Chair", TypicalUnit = "PCS", Type = ProductType.Stockable });
+            var invoices = container.Resolve<InvoiceService>();
+
+            var invoice = invoices.Submit(NewInvoice(Gst().Id, chair));
+
+            Assert.Matches(@"^INV \d{5}$", invoice.DocumentId);
+            Assert.Equal(new[] { "Subtotal", "GST 6%", "Total" }, invoice.Summary.Select(x => x.Name));
+            Assert.Equal(106m, invoice.Currency.Total);
+            var stored = invoices.GetItemById(invoice.Id, "InvoiceLines");
+            Assert.Equal(106m, stored.Currency.Total);
+            Assert.Equal(2, stored.InvoiceLines.Count);
+            // Only the stocked product's line leaves the store.
+            var deducted = movements.Single();
+            Assert.Equal(ProductProcessType.Deduct, deducted.Type);
+            Assert.Equal(chair.Id, deducted.Product.Id);
+            Assert.Equal(2, deducted.StockUnit.Quantity);
+        }
+
+        [Fact]
+        public void InvoiceSubmit_WithAnInvalidTaxFormulaFailsAndSavesNothing()
+        {
+            var invoices = container.Resolve<InvoiceService>();
+            var before = invoices.GetCollection().Count();
+
+            var error = Assert.Throws<ApplicationException>(() => invoices.Submit(NewInvoice(Gst("SUBTOTAL +* GST").Id)));
+
+            Assert.Contains("TOTAL", error.Message);
+            Assert.Equal(before, invoices.GetCollection().Count());
+        }
+
+        [Fact]
+        public void ReceiptProcess_LowersTheInvoiceBalanceAndMarksItPaidOnceListedAsPaid()
+        {
+            var invoice = container.Resolve<InvoiceService>().Submit(NewInvoice(null));
+            var receipts = container.Resolve<ReceiptProcessDTOService>();
+            var balances = container.Resolve<InvoiceListItemService>();
+            decimal Balance() => balances.Query(new QueryModel { Query = "it.Id = " + invoice.Id }).List.Single().Balance;
+            Receipt Pay(decimal value, decimal balance) => new Receipt
+            {
+                CustomerName = "Walk-in",
+                Status = ReceiptStatus.Printed,
+                ReceiptLines = { new ReceiptLine { InvoiceId = invoice.Id, Due = balance + value, PaymentValue = value, Balance = balance } }
+            };
+            Assert.Equal(100m, invoice.Currency.Total);
+
+            var first = receipts.Submit(new ReceiptProcessDTO { Receipt = Pay(60m, 40m), PaidDocumentList = new List<Tuple<int, string>>() }).Receipt;
+
+            Assert.Matches(@"^RC \d{5}$", first.DocumentId);
+            Assert.Equal(60m, first.Currency.Total);
+            Assert.Equal(new[] { "Total", "Balance" }, first.Summary.Select(x => x.Name));
+            Assert.Equal(40m, Balance());
+            Assert.Equal(InvoiceStatus.OutstandingUnpaid, container.Resolve<InvoiceService>().GetItemById(invoice.Id).Status);
+
+            receipts.Submit(new ReceiptProcessDTO { Receipt = Pay(40m, 0m), PaidDocumentList = new List<Tuple<int, string>> { Tuple.Create(invoice.Id, "Invoice") } });
+
+            Assert.Equal(0m, Balance());
+            Assert.Equal(InvoiceStatus.OutstandingPaid, container.Resolve<InvoiceService>().GetItemById(invoice.Id).Status);
+        }
+    }
+}
