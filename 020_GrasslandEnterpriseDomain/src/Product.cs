@@ -80,6 +80,13 @@ namespace Grassland.Enterprise.Domain
         public virtual ICollection<Stock> Stocks { get; set; }
 
         /// <summary>
+        /// The stock movements of this product (the other end of StockTransaction.Product); kept
+        /// off the wire.
+        /// </summary>
+        [IgnoreDataMember]
+        public virtual ICollection<StockTransaction> Transactions { get; set; }
+
+        /// <summary>
         /// The quantity held over all stores (the loaded Stocks).
         /// </summary>
         [NotMapped, IgnoreDataMember]

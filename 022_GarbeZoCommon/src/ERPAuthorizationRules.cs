@@ -1,7 +1,7 @@
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 
 namespace GarbeZo.Common
 {

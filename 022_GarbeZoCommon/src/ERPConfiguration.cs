@@ -1,14 +1,14 @@
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 
 namespace GarbeZo.Common
 {
     /// <summary>
     /// Root of the module's feature switches; each nested object holds the switches for one area.
     /// </summary>
-    [VelvolorConfigurations]
+    [GrasslandConfigurations]
     public class ERPConfiguration
     {
         public bool Enable { get; set; }

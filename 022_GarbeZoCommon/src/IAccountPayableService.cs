@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.ServiceModel;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace GarbeZo.Common
 {

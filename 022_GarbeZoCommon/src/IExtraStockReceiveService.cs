@@ -1,5 +1,5 @@
 using System.ServiceModel;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace GarbeZo.Common
 {

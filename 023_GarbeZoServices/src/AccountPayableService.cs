@@ -2,12 +2,12 @@ using System;
 using GarbeZo.Common;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Services;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
 
 
 
@@ -19,7 +19,7 @@ namespace GarbeZo.Services
         public IServiceBase<Currency> Currencies { get; set; }
 
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
 
         [Dependency]
         public IServiceBase<Vendor> Vendors { get; set; }
@@ -40,7 +40,7 @@ namespace GarbeZo.Services
                     Description = po.DocumentId,
                     Credit = po.Currency.Total,
                     CreatedOn = po.Audit.CreatedDate,
-                    Document = po.GenerateLink()
+                    Document = EntityLinkCreator.GenerateLink(po)
                 }).ToList();
 
             var paymentHistory = purchaseOrders.SelectMany(x => x.PaymentLines)
@@ -52,7 +52,7 @@ namespace GarbeZo.Services
                     Description = x.Payment.DocumentId,
                     Debit = x.LocalPaymentValue,
                     CreatedOn = x.Payment.Audit.CreatedDate,
-                    Document = x.Payment.GenerateLink()
+                    Document = EntityLinkCreator.GenerateLink(x.Payment)
                 }).ToList();
 
             

@@ -32,11 +32,11 @@ namespace GarbeZo.Services
             var code = string.Format(
                 @"
                 using System;
-                using Velvolor.Enterprise.Domain;
-                using Velvolor.Domain;
+                using Grassland.Enterprise.Domain;
+                using Grassland.Domain;
                 using System.Data.Entity;
-                using Velvolor.Foundation;
-                using Velvolor.Declarative;
+                using Grassland.Foundation;
+                using Grassland.Declarative;
                 using System.Linq;
                 using System.Linq.Expressions;
                 using System.Collections.Generic;
@@ -64,11 +64,11 @@ namespace GarbeZo.Services
             options.ReferencedAssemblies.Add("System.dll");
 
             var currentPath = AppDomain.CurrentDomain.BaseDirectory;
-            options.ReferencedAssemblies.Add(Path.Combine(currentPath, "Velvolor.Enterprise.Domain.dll"));
-            options.ReferencedAssemblies.Add(Path.Combine(currentPath, "Velvolor.Domain.dll"));
-            options.ReferencedAssemblies.Add(Path.Combine(currentPath, "Velvolor.Declarative.dll"));
+            options.ReferencedAssemblies.Add(Path.Combine(currentPath, "Grassland.Enterprise.Domain.dll"));
+            options.ReferencedAssemblies.Add(Path.Combine(currentPath, "Grassland.Domain.dll"));
+            options.ReferencedAssemblies.Add(Path.Combine(currentPath, "Grassland.Declarative.dll"));
             options.ReferencedAssemblies.Add(Path.Combine(currentPath, "EntityFramework.dll"));
-            options.ReferencedAssemblies.Add(Path.Combine(currentPath, "Velvolor.Foundation.dll"));
+            options.ReferencedAssemblies.Add(Path.Combine(currentPath, "Grassland.Foundation.dll"));
             options.ReferencedAssemblies.Add("System.Core.dll");
             if (References != null)
             {

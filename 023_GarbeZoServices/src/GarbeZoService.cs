@@ -1,10 +1,8 @@
-using Velvolor.Domain.Search;
-using Velvolor.Foundation;
-using Velvolor.Services;
-using Velvolor.Services.Contract;
+using Grassland.Foundation;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace GarbeZo.Services
 {
@@ -12,7 +10,7 @@ namespace GarbeZo.Services
     /// Base for ERP business services; every derived service reads and writes through the
     /// "GarbeZoData" container.
     /// </summary>
-    public class GarbeZoService<T> : ServiceBase<T> where T : VelvolorEntity, new()
+    public class GarbeZoService<T> : ServiceBase<T> where T : GrasslandEntity, new()
     {
         public GarbeZoService()
         {

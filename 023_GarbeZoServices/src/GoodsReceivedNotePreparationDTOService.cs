@@ -1,15 +1,15 @@
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using GarbeZo.Common;
-using Velvolor.Domain;
+using Grassland.Domain;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Foundation.DTO;
+using Grassland.Foundation.DTO;
 using GarbeZo;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using System;
-using Velvolor.Enterprise.Domain.DTO.QueryModels;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO.QueryModels;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace GarbeZo.Services
 {

@@ -1,12 +1,10 @@
 using System.Linq;
-using Velvolor.Domain;
-using Velvolor.Domain.Search;
-using Velvolor.Foundation;
-using Velvolor.Services;
-using Velvolor.Services.Contract;
+using Grassland.Domain;
+using Grassland.Foundation;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using System.Linq.Expressions;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace GarbeZo.Services
 {
@@ -33,7 +31,7 @@ namespace GarbeZo.Services
             // The note is saved first so the context below can find it by model.Id.
             var qr = base.Submit(model);
           
-            if (ConfigurationManager.Set<CRM.Common.CRMConfiguration>().Get(x => x.SystemIntegration.PurchaseRequisitionIntegration))
+            if (ConfigurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.SystemIntegration.PurchaseRequisitionIntegration))
             {
                 using (var context = new EnterpriseContext())
                 {

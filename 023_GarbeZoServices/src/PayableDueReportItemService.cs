@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Foundation.DTO;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
-using Velvolor.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
+using Grassland.Domain;
 
 namespace GarbeZo.Services
 {
@@ -17,7 +17,7 @@ namespace GarbeZo.Services
         public IServiceBase<Currency> Currencies { get; set; }
 
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
 
         [Dependency]
         public IServiceBase<Vendor> Vendors { get; set; }
@@ -55,7 +55,7 @@ namespace GarbeZo.Services
             {
                 // Only orders not soft-deleted with status 0, 1 or 4 are reported; the list is
                 // materialized before the context closes.
-                invoices = entities.PurchaseOrders.Where(purchaseOrder => !purchaseOrder.Audit.Deleted && (purchaseOrder.Status == 0 ||  purchaseOrder.Status == 1 || purchaseOrder.Status == 4))
+                invoices = entities.PurchaseOrders.Where(purchaseOrder => !purchaseOrder.Audit.Deleted && ((int)purchaseOrder.Status == 0 ||  (int)purchaseOrder.Status == 1 || (int)purchaseOrder.Status == 4))
                     .ToList();
 
                 invoices.ForEach(x =>
@@ -88,14 +88,14 @@ namespace GarbeZo.Services
                     // The latest order is chosen by Document.Date but the reported date is the
                     // order's own Date, and the search covers every order of the vendor, not just
                     // those in the report.
-                    var lastPurchaseOrder = entities.PurchaseOrders.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && y.Status != (int)PurchaseOrderStatus.Cancelled && y.Status != (int)PurchaseOrderStatus.InventoryCreated).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    var lastPurchaseOrder = entities.PurchaseOrders.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)PurchaseOrderStatus.Cancelled && (int)y.Status != (int)PurchaseOrderStatus.InventoryCreated).OrderByDescending(y => y.Document.Date).FirstOrDefault();
 
                     if (lastPurchaseOrder != null)
                     {
                         lastPurchaseOrderDate = lastPurchaseOrder.Date;
                     }
 
-                    var lastPayment = entities.Payments.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && y.Status != (int)PaymentStatus.Cancelled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    var lastPayment = entities.Payments.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)PaymentStatus.Cancelled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
 
                     if (lastPayment != null)
                     {

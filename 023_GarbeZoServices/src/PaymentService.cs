@@ -3,11 +3,11 @@ using Microsoft.Practices.Unity;
 using System.Linq;
 using System.Data.Entity;
 
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation.DTO;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation.DTO;
+using Grassland.Enterprise.Common;
 
 namespace GarbeZo.Services
 {
@@ -17,13 +17,13 @@ namespace GarbeZo.Services
         public IServiceBase<Currency> Currencies { get; set; }
 
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
 
         [Dependency]
         public ReportSummaryProcessor SummaryProcessor { get; set; }
 
 
-        protected override void SubmitCore(IVelvolorDataContext entities, Payment model)
+        protected override void SubmitCore(IGrasslandDataContext entities, Payment model)
         {
             model.PaymentLines.ToList().ForEach(x =>
             {

@@ -6,6 +6,7 @@ using Grassland.Foundation;
 
 using Microsoft.Practices.Unity;
 using GarbeZo.Common;
+using ObsaLin.Common;
 using System.Linq.Expressions;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Domain;
@@ -13,7 +14,7 @@ using Grassland.Domain;
 namespace GarbeZo.Services
 {
     public class ProductService
-        : GarbeZoService<Product>
+        : GarbeZoService<Product>, IProductStockService
     {
         private StockQuantityStoring quantityStoring;
         private bool recordStockTransaction;
@@ -140,12 +141,12 @@ namespace GarbeZo.Services
             // unchanged.
             if (actualquantity.Quantity != null)
             {//process stock take
-                if (this.quantityStoring == StockQuantityStoring.SingleStore)
+                if (this.quantityStoring == StockQuantityStoring.Product)
                 {
                     model.Quantity = actualquantity.Quantity.GetValueOrDefault();
                     model = this.Submit(model);
                 }
-                else if(this.quantityStoring == StockQuantityStoring.MultiStore)
+                else if(this.quantityStoring == StockQuantityStoring.Stock)
                 {
                     // In multi store mode the per store stock gets both expected and actual
                     // counts, and the product row itself is left as loaded.
@@ -161,12 +162,12 @@ namespace GarbeZo.Services
         public virtual Product Purchase(Product model, StockUnit unit, EntityLink documentLink)
         {
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity += unit.Quantity.GetValueOrDefault();
                 model = this.Submit(model);
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 Stocks.Buy(model, unit, documentLink);
             }
@@ -202,14 +203,14 @@ namespace GarbeZo.Services
             else
             {            
                 //update stock
-                if (this.quantityStoring == StockQuantityStoring.SingleStore)
+                if (this.quantityStoring == StockQuantityStoring.Product)
                 {
                     // A null quantity counts as zero, so the sale changes nothing but still
                     // submits the product.
                     model.Quantity -= unit.Quantity.GetValueOrDefault();
                     model = this.Submit(model);
                 }
-                else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+                else if (this.quantityStoring == StockQuantityStoring.Stock)
                 {
                     Stocks.Sell(model, unit, documentLink);
                 }
@@ -233,13 +234,13 @@ namespace GarbeZo.Services
             var model = this.GetItemById(productId);
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity += unit.Quantity.GetValueOrDefault();
 
                 model = this.Submit(model);
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 Stocks.SalesReturn(model, unit, docLink, baseDoc);
             }
@@ -251,13 +252,13 @@ namespace GarbeZo.Services
             EntityLink docLink)
         {
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 // In single store mode there is nothing to reverse per document, so a void makes
                 // no stock change here.
                 return;
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 Stocks.VoidReturn(docLink);               
             }
@@ -272,12 +273,12 @@ namespace GarbeZo.Services
             var model = this.GetItemById(productId);
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity += unit.Quantity.GetValueOrDefault();
                 model = this.Submit(model);
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 Stocks.MaterialReturn(model, unit, docLink);
             }
@@ -292,12 +293,12 @@ namespace GarbeZo.Services
             var model = this.GetItem(productId.ToString());
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity += unit.Quantity.GetValueOrDefault();
                 model = this.Submit(model);
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 Stocks.StockReceive(model, unit, docLink);
             }
@@ -310,12 +311,12 @@ namespace GarbeZo.Services
             var model = this.GetItem(productId.ToString());
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity -= unit.Quantity.GetValueOrDefault();
                 model = this.Submit(model);
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 Stocks.StockIssue(model, unit, docLink);
             }
@@ -329,12 +330,12 @@ namespace GarbeZo.Services
             var model = this.GetItem(materialId.ToString());
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity -= unit.Quantity.GetValueOrDefault();
                 model = this.Submit(model);
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 Stocks.MaterialIssue(model, unit, docLink);
             }
@@ -347,12 +348,12 @@ namespace GarbeZo.Services
             var model = this.GetItem(rawMaterialId.ToString());
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity -= unit.Quantity.GetValueOrDefault();
                 model = this.Submit(model);
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 Stocks.IndirectMaterialIssue(model, unit, docLink);
             }
@@ -366,12 +367,12 @@ namespace GarbeZo.Services
             var model = this.GetItem(productId.ToString());
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity -= unit.Quantity.GetValueOrDefault();
 				model = this.Submit(model);
             }
-            else if(this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if(this.quantityStoring == StockQuantityStoring.Stock)
             {
 				// The destination and transfer line are kept so the matching transfer in can find
 				// this stock later.
@@ -388,7 +389,7 @@ namespace GarbeZo.Services
 		public void ProductStockTransferIn(int stockTransferLineId, EntityLink docLink)
 		{
 			//update stock
-			if (this.quantityStoring == StockQuantityStoring.MultiStore)
+			if (this.quantityStoring == StockQuantityStoring.Stock)
 			{
                 // Every stock held in transfer for the line is received, so a line split across
                 // several stocks is received in full.
@@ -412,12 +413,12 @@ namespace GarbeZo.Services
             var model = this.GetItem(productId.ToString());
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity += unit.Quantity.GetValueOrDefault();
                 model = this.Submit(model);
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 // Produced goods enter stock through the same receive path as a stock receipt.
                 Stocks.StockReceive(model, unit, docLink);
@@ -436,7 +437,7 @@ namespace GarbeZo.Services
             var model = this.GetItem(productId.ToString());
 
             //update stock
-            if (this.quantityStoring == StockQuantityStoring.SingleStore)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 // In single store mode voiding a return adds the quantity back, unlike VoidReturn
                 // which does nothing in that mode.
@@ -445,7 +446,7 @@ namespace GarbeZo.Services
                 model = this.Submit(model);
                 return;
             }
-            else if (this.quantityStoring == StockQuantityStoring.MultiStore)
+            else if (this.quantityStoring == StockQuantityStoring.Stock)
             {
                 // Multi store mode reverses by document link alone, so the product and unit are
                 // not used on this path.

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation.DTO;
-using Velvolor.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation.DTO;
+using Grassland.Enterprise.Domain;
 using System.Data.Entity;
 using Microsoft.Practices.Unity;
 

@@ -1,4 +1,4 @@
-using GL = Velvolor.Enterprise.Domain;
+using GL = Grassland.Enterprise.Domain;
 
 namespace GarbeZo.Services
 {

@@ -1,7 +1,6 @@
 using ObsaLin.Common;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
-using GarbeZo.Services.Helpers;
 using Grassland.Foundation;
 using Microsoft.Practices.ObjectBuilder2;
 using Microsoft.Practices.Unity;

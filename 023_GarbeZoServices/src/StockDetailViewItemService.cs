@@ -10,7 +10,7 @@ namespace GarbeZo.Services
 {
     public class StockDetailViewItemService : IServiceBase<StockDetailViewItem>
     {
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IServiceBase<Stock> Stocks { get; set; }
 
         /// <summary>

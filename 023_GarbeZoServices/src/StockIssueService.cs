@@ -1,17 +1,16 @@
 using System.Collections.Generic;
 using System.Linq;
 using ObsaLin.Common;
-using Velvolor.Domain;
+using Grassland.Domain;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Services;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using System;
 using System.Data.Entity;
-using GarbeZo.Services.Business;
 
 namespace GarbeZo.Services
 {

@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

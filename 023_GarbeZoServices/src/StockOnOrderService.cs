@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Domain.Contracts;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
@@ -93,7 +92,7 @@ namespace GarbeZo.Services
                                 Quantity = z.Quantity,
                                 Unit = z.Unit
                             },
-                            Document = new Domain.EntityLink()
+                            Document = new Grassland.Domain.EntityLink()
                             {
                                 ItemIdentifier = z.PurchaseOrder.Document.DocumentId
                             },

@@ -1,50 +1,50 @@
-using Velvolor.Foundation.DTO;
-using Velvolor.Services;
+using Grassland.Foundation.DTO;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 
 namespace GarbeZo.Services
 {
-    public class StockOnRequestService : Velvolor.Foundation.IServiceBase<Velvolor.Enterprise.Domain.DTO.StockOnRequest>, Velvolor.Foundation.ICollectionService<Velvolor.Enterprise.Domain.DTO.StockOnRequest>, Velvolor.Foundation.IDeleteService<Velvolor.Enterprise.Domain.DTO.StockOnRequest>
+    public class StockOnRequestService : Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.DTO.StockOnRequest>, Grassland.Foundation.ICollectionService<Grassland.Enterprise.Domain.DTO.StockOnRequest>, Grassland.Foundation.IDeleteService<Grassland.Enterprise.Domain.DTO.StockOnRequest>
     {
         [Dependency]
-        public Velvolor.Foundation.IServiceBase<Velvolor.Enterprise.Domain.Material> Materials { get; set; }
+        public Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Material> Materials { get; set; }
 
         [Dependency]
-        public Velvolor.Foundation.IServiceBase<Velvolor.Enterprise.Domain.Product> Products { get; set; }
+        public Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Product> Products { get; set; }
         
 
-        public IEnumerable<Velvolor.Enterprise.Domain.DTO.StockOnRequest> GetCollection(string query = null, string[] includes = null)
+        public IEnumerable<Grassland.Enterprise.Domain.DTO.StockOnRequest> GetCollection(string query = null, string[] includes = null)
         {
             // This service only supports Query. The other operations always throw.
             throw new NotSupportedException();
         }
 
-        public void Delete(Velvolor.Enterprise.Domain.DTO.StockOnRequest item)
+        public void Delete(Grassland.Enterprise.Domain.DTO.StockOnRequest item)
         {
             throw new NotSupportedException();
         }
 
-        public Velvolor.Enterprise.Domain.DTO.StockOnRequest GetItem(string id, string[] includes = null)
+        public Grassland.Enterprise.Domain.DTO.StockOnRequest GetItem(string id, string[] includes = null)
         {
             throw new NotSupportedException();
         }
 
-        public Velvolor.Enterprise.Domain.DTO.StockOnRequest GetItemById(int? id, string[] includes = null)
+        public Grassland.Enterprise.Domain.DTO.StockOnRequest GetItemById(int? id, string[] includes = null)
         {
             throw new NotSupportedException();
         }
 
-        public Velvolor.Foundation.DTO.IResultSet<Velvolor.Enterprise.Domain.DTO.StockOnRequest> Query(Velvolor.Foundation.DTO.QueryModel query)
+        public Grassland.Foundation.DTO.IResultSet<Grassland.Enterprise.Domain.DTO.StockOnRequest> Query(Grassland.Foundation.DTO.QueryModel query)
         {
-            List<Velvolor.Enterprise.Domain.DTO.StockOnRequest> productions;
+            List<Grassland.Enterprise.Domain.DTO.StockOnRequest> productions;
             int totalItems=0;
-            using (var context =  new Velvolor.Enterprise.Domain.EnterpriseContext())
+            using (var context =  new Grassland.Enterprise.Domain.EnterpriseContext())
             {
                 //1. Work Order Lines
                 var workOrders = context.WorkOrders.Where(x=>x.Status== WorkOrderStatus.Active)
@@ -62,16 +62,16 @@ namespace GarbeZo.Services
                 totalItems += workOrders.Count();
 
                 var workOrderLines = workOrders
-                        .Select(x => new Velvolor.Enterprise.Domain.DTO.StockOnRequest
+                        .Select(x => new Grassland.Enterprise.Domain.DTO.StockOnRequest
                         {
                             WorkOrder = x.WorkOrder,
-                            StockUnit = new Enterprise.Domain.DTO.StockUnit
+                            StockUnit = new Grassland.Enterprise.Domain.DTO.StockUnit
                             {
                                 ProductId = x.BillOfMaterialLine.MaterialId.Value,
                                 Quantity = x.Quantity - (
-                                (double?)x.MaterialIssueNoteLines.Where(y=>y.MaterialIssueNote.Status==MaterialNoteStatus.Closed).Sum(y=>y.Quantity)??0) 
+                                (double?)x.MaterialIssueNoteLines.Where(y=>y.MaterialIssueNote.Status==MaterialIssueNoteStatus.Issued).Sum(y=>y.Quantity)??0) 
                                 + (
-                                (double?)x.MaterialReturnNoteLines.Where(y => y.MaterialReturnNote.Status == MaterialNoteStatus.Closed).Sum(y => y.Quantity) ?? 0),
+                                (double?)x.MaterialReturnNoteLines.Where(y => y.MaterialReturnNote.Status == MaterialReturnNoteStatus.Issued).Sum(y => y.Quantity) ?? 0),
                                 Unit = x.Unit
                             },
                             RequestedOn = x.WorkOrder.Audit.CreatedDate
@@ -94,10 +94,10 @@ namespace GarbeZo.Services
                 totalItems += salesOrderLines.Count();
 
                 productions.AddRange(salesOrderLines
-                        .Select(x => new Velvolor.Enterprise.Domain.DTO.StockOnRequest
+                        .Select(x => new Grassland.Enterprise.Domain.DTO.StockOnRequest
                         {
                             SalesOrder = x.SalesOrder,
-                            StockUnit = new Enterprise.Domain.DTO.StockUnit
+                            StockUnit = new Grassland.Enterprise.Domain.DTO.StockUnit
                             {
                                 ProductId = x.ProductId.HasValue? x.ProductId.Value : 0,
                                 Quantity = x.Quantity,
@@ -109,7 +109,7 @@ namespace GarbeZo.Services
                         }).OrderBy(x => x.SalesOrder.Audit.CreatedDate).Take((query.CurrentPage+1)*query.PageSize).ToList());
 
                 // 3. Purchase Request
-                var purchaseRequestLines = context.PurchaseRequisitions.Where(x => x.Status == PurchaseRequestStatus.Approved || x.Status == PurchaseRequestStatus.Close)
+                var purchaseRequestLines = context.PurchaseRequisitions.Where(x => x.Status == PurchaseRequisitionStatus.Approved || x.Status == PurchaseRequisitionStatus.Closed)
                                                                        .SelectMany(x => x.Lines);
                 if (!string.IsNullOrEmpty(query.SearchText))
                 {
@@ -119,11 +119,11 @@ namespace GarbeZo.Services
                 totalItems += purchaseRequestLines.Count();
 
                 productions.AddRange(purchaseRequestLines
-                                        .Select(x => new Velvolor.Enterprise.Domain.DTO.StockOnRequest
+                                        .Select(x => new Grassland.Enterprise.Domain.DTO.StockOnRequest
                         {
                             PurchaseRequisition = x.PurchaseRequisition,
                             PurchaseRequisitionLine = x,
-                            StockUnit = new Enterprise.Domain.DTO.StockUnit
+                            StockUnit = new Grassland.Enterprise.Domain.DTO.StockUnit
                             {
                                 ProductId = x.ProductId.HasValue? x.ProductId.Value : 0,
                                 Quantity = x.Quantity,
@@ -166,7 +166,7 @@ namespace GarbeZo.Services
 
                 
                 //the return set
-                var result = new ResultSet<Velvolor.Enterprise.Domain.DTO.StockOnRequest>();
+                var result = new ResultSet<Grassland.Enterprise.Domain.DTO.StockOnRequest>();
                 result.CurrentPage = query.CurrentPage;
                 // The three sources are merged and sorted by RequestedOn, then the page is cut.
                 // The earlier per-source Take calls keep this correct, since no row past a
@@ -180,7 +180,7 @@ namespace GarbeZo.Services
 
         }
 
-        public Enterprise.Domain.DTO.StockOnRequest Submit(Enterprise.Domain.DTO.StockOnRequest model)
+        public Grassland.Enterprise.Domain.DTO.StockOnRequest Submit(Grassland.Enterprise.Domain.DTO.StockOnRequest model)
         {
             throw new NotSupportedException();
 

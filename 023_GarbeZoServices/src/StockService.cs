@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using GarbeZo.Common;
-using Velvolor.Services;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using GarbeZo.Services;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 
 namespace GarbeZo.Services
 {
@@ -1342,8 +1342,8 @@ namespace GarbeZo.Services
                 if (recordStockTransaction)
                 {
                     // The container is logged as giving up a quantity of 1.
-                    StockTransactions.UnpackFrom(stock, quantity: 1);
-                    StockTransactions.UnpackTo(baseStock);
+                    StockTransactions.UnpackFrom(stock, docLink, quantity: 1);
+                    StockTransactions.UnpackTo(baseStock, docLink);
                 }
             }
         }

@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -70,7 +70,7 @@ namespace GarbeZo.Services
                 TransactionType=x.TransactionType,
                 Unit = x.Unit,
                 UnitCost = x.UnitCost,
-                SellingPrice = VelvolorDynamicHelper.GetProperty<decimal?>(x.Dynamic, "SellingPrice"),
+                SellingPrice = GrasslandDynamicHelper.GetProperty<decimal?>(x.Dynamic, "SellingPrice"),
                 Cost = x.Cost,
                 StoreId = x.StoreId,
                 StockStateId = x.StockStateId,

@@ -2,16 +2,26 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Domain;
-using Velvolor.Services;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Domain;
+using Grassland.Services;
+using Grassland.Foundation;
 
 namespace GarbeZo.Services
 {
     public class StockTransactionService : GarbeZoService<StockTransaction>
     {
         public bool EnableSecondarySerial { get; set; }
+
+        /// <summary>
+        /// The values the entries keep in their dynamic bag (selling price, previous quantity or
+        /// cost, serials) reach the stored Expansion only when serialized before the save.
+        /// </summary>
+        protected override void SubmitCore(IGrasslandDataContext entities, StockTransaction model)
+        {
+            model.Dynamic.Serialize();
+            base.SubmitCore(entities, model);
+        }
 
         #region Sells
 
@@ -42,7 +52,7 @@ namespace GarbeZo.Services
             };
             // The selling price is kept on the dynamic bag, next to the cost, so the entry records
             // both figures.
-            stransaction.Dynamic.SellingPrice = stock.UnitPrice;
+            stransaction.Dynamic.Extension.SellingPrice = stock.UnitPrice;
             // SecondarySerial is assigned only for a non-empty value, so a null or empty argument
             // never overwrites whatever the entity holds by default.
             if (!string.IsNullOrEmpty(secondary)) stransaction.SecondarySerial = secondary;
@@ -287,7 +297,7 @@ namespace GarbeZo.Services
                 Remark = remark,
             };
             if (!string.IsNullOrEmpty(secondary)) stransaction.SecondarySerial = secondary;
-            stransaction.Dynamic.PreviousQuantity = previousQuantity;
+            stransaction.Dynamic.Extension.PreviousQuantity = previousQuantity;
             this.Submit(stransaction);
         }
         #endregion
@@ -311,7 +321,7 @@ namespace GarbeZo.Services
                 Remark = remark,
             };
             if (!string.IsNullOrEmpty(secondary)) stransaction.SecondarySerial = secondary;
-            stransaction.Dynamic.PreviousQuantity = previousQuantity;
+            stransaction.Dynamic.Extension.PreviousQuantity = previousQuantity;
             this.Submit(stransaction);
         }
         #endregion
@@ -331,7 +341,7 @@ namespace GarbeZo.Services
                 Remark = remark,
             };
             if (!string.IsNullOrEmpty(secondary)) stransaction.SecondarySerial = secondary;
-            stransaction.Dynamic.PreviousCost = previousCost;
+            stransaction.Dynamic.Extension.PreviousCost = previousCost;
             this.Submit(stransaction);
         }
         #endregion
@@ -342,7 +352,7 @@ namespace GarbeZo.Services
             var stransaction = new StockTransaction()
             {
                 StockId = stock.Id,
-                TransactionType = StockTransactionType.AdjustQuantity,
+                TransactionType = StockTransactionType.AdjustCost,
                 ProductId = stock.ProductId,
                 Cost = newCost * (decimal)stock.Quantity,
                 UnitCost = newCost,
@@ -351,7 +361,7 @@ namespace GarbeZo.Services
                 Remark = remark,
             };
             if (!string.IsNullOrEmpty(secondary)) stransaction.SecondarySerial = secondary;
-            stransaction.Dynamic.PreviousQuantity = previousCost;
+            stransaction.Dynamic.Extension.PreviousCost = previousCost;
             this.Submit(stransaction);
         }
         #endregion
@@ -361,7 +371,7 @@ namespace GarbeZo.Services
         /// The quantity is recorded as stored on the stock, not negated, unlike the outbound
         /// methods above.
         /// </summary>
-        public void Remove(Stock stock, string remark, string secondary = null)
+        public void Remove(Stock stock, string remark = null, string secondary = null)
         {
             var stransaction = new StockTransaction()
             {
@@ -454,7 +464,7 @@ namespace GarbeZo.Services
                 Remark = remark,
             };
             if (!string.IsNullOrEmpty(secondary)) stransaction.SecondarySerial = secondary;
-            stransaction.Dynamic.ExpectedQuantity = expectedquantity;
+            stransaction.Dynamic.Extension.ExpectedQuantity = expectedquantity;
             this.Submit(stransaction);
         }
         #endregion

@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Practices.Unity;
 using System.Linq;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace GarbeZo.Services
 {
-    public class StockUnitService : IServiceBase<Velvolor.Enterprise.Domain.DTO.StockUnit>,
-        ICollectionService<Velvolor.Enterprise.Domain.DTO.StockUnit>,
-        IDeleteService<Velvolor.Enterprise.Domain.DTO.StockUnit>
+    public class StockUnitService : IServiceBase<Grassland.Enterprise.Domain.DTO.StockUnit>,
+        ICollectionService<Grassland.Enterprise.Domain.DTO.StockUnit>,
+        IDeleteService<Grassland.Enterprise.Domain.DTO.StockUnit>
     {
         [Dependency]
         public IServiceBase<Stock> Stocks { get; set; }
@@ -21,7 +21,7 @@ namespace GarbeZo.Services
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
 
-        public IEnumerable<Enterprise.Domain.DTO.StockUnit> GetCollection(string query = null, string[] includes = null)
+        public IEnumerable<Grassland.Enterprise.Domain.DTO.StockUnit> GetCollection(string query = null, string[] includes = null)
         {
 
             var qs = QueryStringParser.Parse(query);
@@ -50,7 +50,7 @@ namespace GarbeZo.Services
 
             var result = Stocks.GetCollection(realqueryString, includes: new string[] { "Serials" });
 
-            return result.Select(x => new Enterprise.Domain.DTO.StockUnit()
+            return result.Select(x => new Grassland.Enterprise.Domain.DTO.StockUnit()
             {
                 ProductId = x.ProductId,
                 Quantity = x.Quantity,
@@ -98,7 +98,7 @@ namespace GarbeZo.Services
 
             var result = Stocks.GetCollection(realqueryString, includes: new string[] { "Serials" });
 
-            result.Select(x => new Enterprise.Domain.DTO.StockUnit()
+            result.Select(x => new Grassland.Enterprise.Domain.DTO.StockUnit()
             {
                 ProductId = x.ProductId,
                 Quantity = x.Quantity,
@@ -117,7 +117,7 @@ namespace GarbeZo.Services
             throw new NotImplementedException();
         }
 
-        public Foundation.DTO.IResultSet<StockUnit> Query(Foundation.DTO.QueryModel query)
+        public Grassland.Foundation.DTO.IResultSet<StockUnit> Query(Grassland.Foundation.DTO.QueryModel query)
         {
             throw new NotImplementedException();
         }

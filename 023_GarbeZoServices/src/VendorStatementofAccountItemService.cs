@@ -1,8 +1,8 @@
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Services;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Services;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -18,14 +18,14 @@ namespace GarbeZo.Services
         public IServiceBase<Currency> Currencies { get; set; }
 
         [Dependency]
-        public VelvolorCurrencyProcessor CurrencyProcessor { get; set; }
+        public GrasslandCurrencyProcessor CurrencyProcessor { get; set; }
 
         [Dependency]
         public IServiceBase<Vendor> Vendors { get; set; }
 
         private List<VendorStatementOfAccountItem> extractInformation(IEnumerable<PurchaseOrder> purchaseOrders)
         {
-            var resultList = purchaseOrders.Select(po => new Enterprise.Domain.DTO.VendorStatementOfAccountItem() {
+            var resultList = purchaseOrders.Select(po => new Grassland.Enterprise.Domain.DTO.VendorStatementOfAccountItem() {
 
                 Type = "PurchaseOrder",
                 DocumentId = po.DocumentId,
@@ -65,7 +65,7 @@ namespace GarbeZo.Services
                             purchaseOrder.VendorId.HasValue &&
                             purchaseOrder.VendorId.Value == vendorId
                             &&
-                            (purchaseOrder.Status == 0 || purchaseOrder.Status == 1)
+                            ((int)purchaseOrder.Status == 0 || (int)purchaseOrder.Status == 1)
                     ).ToList();
 
                 result.ForEach(x =>
@@ -124,13 +124,13 @@ namespace GarbeZo.Services
             throw new NotImplementedException();
         }
 
-        public Foundation.DTO.IResultSet<VendorStatementOfAccountItem> Query(Foundation.DTO.QueryModel queryModel)
+        public Grassland.Foundation.DTO.IResultSet<VendorStatementOfAccountItem> Query(Grassland.Foundation.DTO.QueryModel queryModel)
         {
             var model = queryModel as VendorStatementofAccountItemQueryModel;
 
             var resultList = GetPayableAccountItems(model.VendorId);
 
-            return new Foundation.DTO.ResultSet<VendorStatementOfAccountItem>()
+            return new Grassland.Foundation.DTO.ResultSet<VendorStatementOfAccountItem>()
             {
                 List = resultList
             };

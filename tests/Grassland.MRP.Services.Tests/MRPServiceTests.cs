@@ -93,7 +93,7 @@ namespace Grassland.MRP.Services.Tests
 
             var issue = Assert.Single(movements);
             Assert.Equal(ProductProcessType.MaterialIssue, issue.Type);
-            Assert.Equal(steel.Id, issue.ProductId);
+            Assert.Equal(steel.Id, issue.MaterialId);
             Assert.Equal(new object[] { 4.0, "KG", store.Id }, new object[] { issue.StockUnit.Quantity, issue.StockUnit.Unit, issue.StockUnit.StoreId });
             Assert.Equal(note.Id, issue.DocLink.LinkedId);
             Assert.StartsWith("MIN 0", issue.DocLink.ItemIdentifier);
@@ -115,7 +115,7 @@ namespace Grassland.MRP.Services.Tests
             Assert.Equal(IndirectMaterialIssueNoteStatus.Processed, indirect.IndirectMaterialIssueNoteProcessed(issued.Id).Status);
 
             Assert.Equal(new[] { ProductProcessType.MaterialReturn, ProductProcessType.IndirectMaterialIssue }, movements.Select(x => x.Type).ToArray());
-            Assert.All(movements, x => Assert.Equal(wire.Id, x.ProductId));
+            Assert.Equal(new[] { wire.Id, wire.Id }, new[] { movements[0].ProductId, movements[1].RawMaterialId });
             Assert.Equal(new double?[] { 1.5, 3 }, movements.Select(x => x.StockUnit.Quantity));
             Assert.Equal(MaterialReturnNoteStatus.Processed, returns.GetItemById(returned.Id).Status);
         }

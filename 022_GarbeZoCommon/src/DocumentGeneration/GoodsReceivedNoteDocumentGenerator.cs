@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace GarbeZo.Common.DocumentGeneration
     /// </summary>
     public class GoodsReceivedNoteDocumentGenerator: DocumentGenerator<GoodsReceivedNote>
     {
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
         public override DocumentGenerationData PrepareDataForTemplate(GoodsReceivedNote document, DocumentTemplate template = null, DocumentViewData viewData = null)
         {

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Reflection;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation.DTO;
-using Velvolor.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation.DTO;
+using Grassland.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
 
 namespace GarbeZo.Common.DocumentGeneration
@@ -37,7 +37,7 @@ namespace GarbeZo.Common.DocumentGeneration
 
             // The first company profile is used; an empty collection throws here.
             var company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
             data.Parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
             data.Parameters.Add(new Tuple<string, object>("User", user));
 

@@ -3,12 +3,12 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace GarbeZo.Common.DocumentGeneration
 {
@@ -33,7 +33,7 @@ namespace GarbeZo.Common.DocumentGeneration
                 data.TemplateStream = ReadFully(reportStream);
 
             var company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var user = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             data.Parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
             data.Parameters.Add(new Tuple<string, object>("User", user));

@@ -1,8 +1,8 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -50,7 +50,7 @@ namespace GarbeZo.Common.DocumentGeneration
             }
 
             var companyProfile = this.Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var currentUser = this.Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var currentUser = this.Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             // Parameter names must match the report parameters declared in the .rdlc; their order
             // in the list does not have to.

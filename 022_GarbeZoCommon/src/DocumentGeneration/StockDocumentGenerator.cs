@@ -1,8 +1,8 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -46,7 +46,7 @@ namespace GarbeZo.Common.DocumentGeneration
 
             // Throws when no company profile exists.
             var companyProfile = this.Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var currentUser = this.Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var currentUser = this.Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             result.Parameters.Add(new Tuple<string, object>("CompanyName", companyProfile.Name));
             result.Parameters.Add(new Tuple<string, object>("User", currentUser));

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
 using System.IO;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
 namespace GarbeZo.Common.DocumentGeneration
 {

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 
 namespace GarbeZo.Common.DocumentGeneration
 {
@@ -51,7 +51,7 @@ namespace GarbeZo.Common.DocumentGeneration
 
 			// First() throws when no company profile exists.
 			CompanyProfile company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-			string loginUserId = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+			string loginUserId = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
 			queryModel.Includes = new string[] { "Product" };
 

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Foundation.DTO;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Foundation.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace GarbeZo.Common.DocumentGeneration
 {
@@ -35,10 +35,10 @@ namespace GarbeZo.Common.DocumentGeneration
             }
 
             // First() throws when no company profile exists.
-            var company = Container.Resolve<IServiceBase<Velvolor.Enterprise.Domain.CompanyProfile>>()
+            var company = Container.Resolve<IServiceBase<Grassland.Enterprise.Domain.CompanyProfile>>()
                 .GetCollection().First();
 
-            var securityGuard = Container.Resolve<IVelvolorSecurityGuard>();
+            var securityGuard = Container.Resolve<IGrasslandSecurityGuard>();
 
 			string loginUserId = securityGuard.CurrentUser;
 

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Domain;
+using Grassland.Domain;
 using System.IO;
 using System.Collections;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity;
 
 namespace GarbeZo.Common.DocumentGeneration

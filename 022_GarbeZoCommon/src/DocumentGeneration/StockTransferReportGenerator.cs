@@ -1,8 +1,8 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
@@ -46,7 +46,7 @@ namespace GarbeZo.Common.DocumentGeneration
             }
             // First() throws when no company profile exists, so at least one must be stored.
             CompanyProfile companyProfile = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection(null).First();
-            string currentUser = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            string currentUser = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             dgData.Parameters.Add(new { DateRange = ((dynamic)viewData.Data).DateRange }.ToTupled("DateRange"));
             dgData.Parameters.Add(new Tuple<string, object>("CompanyName", companyProfile.Name));

@@ -92,11 +92,11 @@ namespace GarbeZo.Services.DTOServices
                 .Select(x => new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
             linesHaveMaterials.ForEach(x => {
                 var product = Products.GetItem(x.ProductId.ToString());
-                // The indirect issue is recorded as an UninStorage movement rather than a
+                // The indirect issue is recorded as an indirect material issue rather than a
                 // work-order issue.
                 ProductProcessDTOs.Submit(new ProductProcessDTO {
-                    Type = ProductProcessType.UninStorage,
-                    ProductId = x.ProductId,
+                    Type = ProductProcessType.IndirectMaterialIssue,
+                    RawMaterialId = x.ProductId,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,
@@ -155,7 +155,7 @@ namespace GarbeZo.Services.DTOServices
                 ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     Type = ProductProcessType.WorkOrderMaterialIssued,
-                    ProductId = x.ProductId,
+                    MaterialId = x.ProductId,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,
@@ -205,11 +205,10 @@ namespace GarbeZo.Services.DTOServices
                 .Select(x => new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
             linesHaveMaterials.ForEach(x => {
                 var product = Products.GetItem(x.ProductId.ToString());
-                // Unlike the issue paths, this movement sets no ProductId, so the returned
-                // material is identified only by the stock unit and the document link.
                 ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     Type = ProductProcessType.WorkOrderMaterialReturned,
+                    ProductId = x.ProductId,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,

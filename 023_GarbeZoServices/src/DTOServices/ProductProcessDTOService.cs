@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation.DTO;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation.DTO;
+using Grassland.Foundation;
 using GarbeZo.Common;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Domain;
 
 namespace GarbeZo.Services.DTOServices
 {
@@ -16,7 +16,7 @@ namespace GarbeZo.Services.DTOServices
     /// and saved. In Stock mode the work goes to StockService, which keeps records per stock lot.
     /// Any other mode value matches neither branch, so nothing happens.
     /// </summary>
-    public class ProductProcessDTOService : IServiceBase<ProductProcessDTO>
+    public partial class ProductProcessDTOService : IServiceBase<ProductProcessDTO>
     {
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace GarbeZo.Services.DTOServices
             // DTO.
             if (actualquantity.Quantity != null)
             {
-                if (this.quantityStoring == StockQuantityStoring.Department)
+                if (this.quantityStoring == StockQuantityStoring.Product)
                 {
                     model.Quantity = actualquantity.Quantity.GetValueOrDefault();
                     model = this.Products.Submit(model);
@@ -189,7 +189,7 @@ namespace GarbeZo.Services.DTOServices
 
         public virtual ProductProcessDTO Purchase(Product model, StockUnit unit, EntityLink documentLink)
         {
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 // A null quantity adds zero. The purchase still saves the product.
                 model.Quantity = model.Quantity + unit.Quantity.GetValueOrDefault();
@@ -220,7 +220,7 @@ namespace GarbeZo.Services.DTOServices
             }
             else
             {
-                if (this.quantityStoring == StockQuantityStoring.Department)
+                if (this.quantityStoring == StockQuantityStoring.Product)
                 {
                     model.Quantity = model.Quantity - unit.Quantity.GetValueOrDefault();
                     model = this.Products.Submit(model);
@@ -240,7 +240,7 @@ namespace GarbeZo.Services.DTOServices
             var model = this.Products.GetItemById(productId);
             // This adds the returned quantity back and saves it. In Stock mode, baseDoc goes on so
             // the return can be tied to the original sale.
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity = model.Quantity + unit.Quantity.GetValueOrDefault();
                 model = this.Products.Submit(model);
@@ -254,7 +254,7 @@ namespace GarbeZo.Services.DTOServices
 
         public void VoidReturn(EntityLink docLink)
         {
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 // Department mode has nothing to undo here, because no per-return record is kept.
                 return;
@@ -270,7 +270,7 @@ namespace GarbeZo.Services.DTOServices
             // Here the product is looked up through GetItem with the id as a string, while other
             // methods use GetItemById.
             var model = this.Products.GetItem(productId.ToString());
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 // In Department mode the quantity goes up by the given amount. In Stock mode only
                 // the document's return records are voided, and the product and unit are not used.
@@ -287,7 +287,7 @@ namespace GarbeZo.Services.DTOServices
         public ProductProcessDTO StockReceive(int productId, StockUnit unit, EntityLink docLink)
         {
             var model = this.Products.GetItem(productId.ToString());
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity = model.Quantity + unit.Quantity.GetValueOrDefault();
                 model = this.Products.Submit(model);
@@ -302,7 +302,7 @@ namespace GarbeZo.Services.DTOServices
         public ProductProcessDTO StockIssue(int productId, StockUnit unit, EntityLink docLink)
         {
             var model = this.Products.GetItem(productId.ToString());
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity = model.Quantity - unit.Quantity.GetValueOrDefault();
                 model = this.Products.Submit(model);
@@ -317,7 +317,7 @@ namespace GarbeZo.Services.DTOServices
         public ProductProcessDTO ProductStockTransferOut(int productId, StockUnit unit, int destinationStoreId, int transferLineId, EntityLink docLink)
         {
             var model = this.Products.GetItem(productId.ToString());
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 // Department mode only lowers the total quantity. The destination store and
                 // transfer line are used in Stock mode only.
@@ -333,7 +333,7 @@ namespace GarbeZo.Services.DTOServices
 
         public void ProductStockTransferIn(int stockTransferLineId, EntityLink docLink)
         {
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 // Department stock account not care about in and out time. 
             }
@@ -355,7 +355,7 @@ namespace GarbeZo.Services.DTOServices
         public ProductProcessDTO MaterialReturn(int productId, StockUnit unit, EntityLink docLink)
         {
             var model = this.Products.GetItemById(productId);
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity = model.Quantity + unit.Quantity.GetValueOrDefault();
                 model = this.Products.Submit(model);
@@ -372,7 +372,7 @@ namespace GarbeZo.Services.DTOServices
         {
             // The lookup uses materialId as the product id. The DTO echoes it back as MaterialId.
             var model = this.Products.GetItem(materialId.ToString());
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity = model.Quantity - unit.Quantity.GetValueOrDefault();
                 model = this.Products.Submit(model);
@@ -387,7 +387,7 @@ namespace GarbeZo.Services.DTOServices
         public ProductProcessDTO IndirectMaterialIssue(int rawMaterialId, StockUnit unit, EntityLink docLink)
         {
             var model = this.Products.GetItem(rawMaterialId.ToString());
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity = model.Quantity - unit.Quantity.GetValueOrDefault();
                 model = this.Products.Submit(model);
@@ -406,7 +406,7 @@ namespace GarbeZo.Services.DTOServices
         public ProductProcessDTO Produce(int productId, StockUnit unit, EntityLink docLink)
         {
             var model = this.Products.GetItem(productId.ToString());
-            if (this.quantityStoring == StockQuantityStoring.Department)
+            if (this.quantityStoring == StockQuantityStoring.Product)
             {
                 model.Quantity = model.Quantity + unit.Quantity.GetValueOrDefault();
                 model = this.Products.Submit(model);

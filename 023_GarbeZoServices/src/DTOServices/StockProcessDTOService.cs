@@ -1,12 +1,12 @@
 namespace GarbeZo.Services.DTOServices
 {
     using ObsaLin.Common;
-    using Velvolor.Domain;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Enterprise.Domain.DTO;
-    using Velvolor.Foundation;
-    using Velvolor.Foundation.DTO;
-    using Velvolor.Services;
+    using Grassland.Domain;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Foundation;
+    using Grassland.Foundation.DTO;
+    using Grassland.Services;
     using Microsoft.Practices.Unity;
     using System;
     using System.Collections.Generic;
@@ -117,7 +117,7 @@ namespace GarbeZo.Services.DTOServices
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     ProductId = x.ProductId,
-                    Type = ProductProcessType.StockTransferIn,
+                    Type = ProductProcessType.StockTransferOut,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,
@@ -166,7 +166,7 @@ namespace GarbeZo.Services.DTOServices
                 // store are not passed on.
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
-                    Type = ProductProcessType.StockTransferOut,
+                    Type = ProductProcessType.StockTransferIn,
                     StockTransferLineId = x.Id,
                     EntityLink = EntityLinkCreator.GenerateLink(stockTransfer)
                 });
@@ -335,7 +335,7 @@ namespace GarbeZo.Services.DTOServices
         /// </summary>
         private GoodsReceivedNote received(GoodsReceivedNote model)
         {
-            model.Status = GoodsReceivedNoteStatus.Completed;
+            model.Status = GoodsReceivedNoteStatus.Received;
             // Every note first sets its purchase order to Received. The check below raises it to
             // Completed only once all quantities are covered.
             model.PurchaseOrder.Status = PurchaseOrderStatus.Received;
@@ -444,7 +444,7 @@ namespace GarbeZo.Services.DTOServices
                     this.ProductProcessDTOs.Submit(new ProductProcessDTO
                     {
                         Product = product,
-                        Type = ProductProcessType.DeliveryNoteOut,
+                        Type = ProductProcessType.Sales,
                         StockUnit = new StockUnit
                         {
                             Quantity = x.Quantity,
@@ -461,7 +461,7 @@ namespace GarbeZo.Services.DTOServices
             model = this.DeliveryNote.Submit(model);
             return new StockProcessDTO
             {
-                Type = Enterprise.Domain.DTO.StockProcessType.DeliveryNoteStockOut,
+                Type = Grassland.Enterprise.Domain.DTO.StockProcessType.DeliveryNoteStockOut,
                 StockDocumentId = model.Id
             };
         }
@@ -498,7 +498,7 @@ namespace GarbeZo.Services.DTOServices
                     this.ProductProcessDTOs.Submit(new ProductProcessDTO
                     {
                         ProductId = x.ProductId,
-                        Type = ProductProcessType.CreditNoteIn,
+                        Type = ProductProcessType.SalesReturn,
                         StockUnit = new StockUnit
                         {
                             Quantity = x.Quantity,

@@ -1,21 +1,21 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation.DTO;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation.DTO;
 using GarbeZo.Common;
-using Velvolor.Domain;
+using Grassland.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain.DTO.QueryModels;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Domain.DTO.QueryModels;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Services
 {
     public class AgingAccountItemForVendorService
-        : IServiceBase<Velvolor.Enterprise.Domain.DTO.AgingAccountItemForVendor>,
-          ICollectionService<Velvolor.Enterprise.Domain.DTO.AgingAccountItemForVendor>,
-          IDeleteService<Velvolor.Enterprise.Domain.DTO.AgingAccountItemForVendor>
+        : IServiceBase<Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor>,
+          ICollectionService<Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor>,
+          IDeleteService<Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor>
     {
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
@@ -33,7 +33,7 @@ namespace ObsaLin.Services
         /// </summary>
         /// <param name="vendorId"></param>
         /// <returns></returns>
-        public Enterprise.Domain.DTO.AgingAccountItemForVendor GetAgingAccount(int? vendorId)
+        public Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor GetAgingAccount(int? vendorId)
         {
             List<PurchaseOrder> allBalances = new List<PurchaseOrder>();
             List<CreditNote> creditNotes = new List<CreditNote>();
@@ -60,7 +60,7 @@ namespace ObsaLin.Services
             /*
              * will populate data from -30 days to -180d with step size 30 
              * */
-            var rtn = new Enterprise.Domain.DTO.AgingAccountItemForVendor();
+            var rtn = new Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor();
             List<decimal> aging = new List<decimal>();
 
             var start = DateTime.Today.AddDays(-30);
@@ -101,33 +101,33 @@ namespace ObsaLin.Services
         /// </summary>
         /// <param name="id">no vendor ID</param>
         /// <returns></returns>
-        public Enterprise.Domain.DTO.AgingAccountItemForVendor GetItem(string id, string[] includes = null)
+        public Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor GetItem(string id, string[] includes = null)
         {
             return GetAgingAccount(int.Parse(id));
         }
 
-        public Enterprise.Domain.DTO.AgingAccountItemForVendor GetItemById(int? id, string[] includes = null)
+        public Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor GetItemById(int? id, string[] includes = null)
         {
           throw new NotImplementedException();
         }
 
-        public IEnumerable<Enterprise.Domain.DTO.AgingAccountItemForVendor> GetCollection(string query = null, string[] includes = null)
+        public IEnumerable<Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor> GetCollection(string query = null, string[] includes = null)
         {
             throw new NotImplementedException();
 
         }
 
-        public void Delete(Enterprise.Domain.DTO.AgingAccountItemForVendor item)
+        public void Delete(Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor item)
         {
             throw new NotImplementedException();
         }
 
-        public Enterprise.Domain.DTO.AgingAccountItemForVendor Submit(Enterprise.Domain.DTO.AgingAccountItemForVendor model)
+        public Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor Submit(Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor model)
         {
             throw new NotImplementedException();
         }
 
-        public IResultSet<Enterprise.Domain.DTO.AgingAccountItemForVendor> Query(QueryModel queryModel)
+        public IResultSet<Grassland.Enterprise.Domain.DTO.AgingAccountItemForVendor> Query(QueryModel queryModel)
         {
             throw new NotImplementedException();
         }

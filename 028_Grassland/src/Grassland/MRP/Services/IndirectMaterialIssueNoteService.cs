@@ -40,7 +40,7 @@ namespace Grassland.MRP.Services
                 ProductProcessDTOs.Submit(new ProductProcessDTO()
                 {
                     Type = ProductProcessType.IndirectIssueNoteToStock,
-                    ProductId = x.ProductId,
+                    RawMaterialId = x.ProductId,
                     StockUnit = new StockUnit()
                     {
                         Quantity = x.Quantity,

@@ -64,7 +64,7 @@ namespace Grassland.MRP.Services
                 ProductProcessDTOs.Submit(new ProductProcessDTO()
                 {
                     Type = ProductProcessType.MaterialIssueNoteToStock,
-                    ProductId = x.ProductId,
+                    MaterialId = x.ProductId,
                     StockUnit = new StockUnit()
                     {
                         Quantity = x.Quantity,

@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using GarbeZo.Common;
+using GarbeZo.Services;
+using GarbeZo.Services.DTOServices;
+using Grassland.Business;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Services;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using ObsaLin.Common;
+using Xunit;
+
+namespace GarbeZo.Services.Tests
+{
+    [Collection("Database")]
+    public class ServiceTests
+    {
+        class NoRecheck : ILicenseManager
+        {
+            public bool Rechecking => false;
+            public void Validate() { }
+            public LicenseValidationResult CheckLicense(bool reload = false) => null;
+            public string GetFeatures(string key) => null;
+        }
+
+        class Guard : IGrasslandAuthenticationManager
+        {
+            public string CurrentUser => "tester";
+        }
+
+        class Machine : ILocalSettingsManager
+        {
+            public double WinLeft { get; set; } public double WinTop { get; set; } public double WinHeight { get; set; }
+            public double WinWidth { get; set; } public int WinState { get; set; } public bool KeepLogIn { get; set; }
+            public string User { get; set; } public string Password { get; set; } public string ServerAddress { get; set; }
+            public string Title { get; set; } public bool IsClient { get; set; } public bool IsServer { get; set; }
+            public bool IsHideWhenMinimized { get; set; } public bool IsStandalone { get; set; } public bool IsSingleUser { get; set; }
+            public bool NoAuthentication { get; set; } public bool ShowOnlineResource { get; set; } public string DataDirectoryPath { get; set; }
+            public string Email { get; set; } public string CompanyName { get; set; } public string ProductCode { get; set; }
+            public DateTime StartDate { get; set; } public string CurrentDataFolder { get; set; }
+            public void Save() { }
+            public void Reset() { }
+        }
+
+        /// <summary>
+        /// The services as a server registers them: enterprise data under the default and the
+        /// "GarbeZoData" names, stock kept per stock row with its transactions recorded.
+        /// </summary>
+        static IUnityContainer Container(Action<IConfigurationManager> configure = null)
+        {
+            var container = new UnityContainer();
+            container.RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data");
+            container.RegisterType<IGrasslandDataContext, EnterpriseContext>();
+            container.RegisterType<IGrasslandDataContext, EnterpriseContext>("GarbeZoData");
+            container.RegisterInstance<ILicenseManager>(new NoRecheck());
+            container.RegisterInstance<IGrasslandAuthenticationManager>(new Guard());
+            container.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
+            container.RegisterType<IServiceBase<PurchaseOrder>, PurchaseOrderService>();
+            container.RegisterType<IServiceBase<GoodsReceivedNote>, GoodsReceivedNoteService>();
+            container.RegisterType<IServiceBase<Product>, ProductService>();
+            container.RegisterType<IServiceBase<ProductProcessDTO>, ProductProcessDTOService>();
+
+            var settings = new GrasslandConfigurationManager(container.Resolve<ServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new Machine(), new NoRecheck());
+            settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Stock);
+            settings.Set<ERPConfiguration>().Configure(x => x.Inventory.RecordStockTransaction, true);
+            configure?.Invoke(settings);
+            container.RegisterInstance<IConfigurationManager>(settings);
+
+            var documents = container.Resolve<GrasslandDocumentService>();
+            if (!documents.CheckDocumentControlExists("PurchaseOrder"))
+                documents.AddDocumentControl("PurchaseOrder", "Purchase Order", "PO {0:D5}", "-{0:D2}");
+            return container;
+        }
+
+        static Store NewStore(IUnityContainer c) => c.Resolve<IServiceBase<Store>>().Submit(new Store { Name = "Main" });
+
+        static Product NewProduct(IUnityContainer c, string code) =>
+            c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = code, Name = code, Type = ProductType.Stock });
+
+        static PurchaseOrder NewOrder(IUnityContainer c, Store store, Product product, double quantity, decimal unitValue, int? requisitionLineId = null)
+        {
+            var order = new PurchaseOrder { VendorName = "Acme", StoreId = store.Id };
+            order.PurchaseOrderLines.Add(new PurchaseOrderLine { ProductId = product.Id, Item = product.ItemCode, Quantity = quantity, UnitValue = unitValue, Unit = "PCS", PurchaseRequisitionLine_Id = requisitionLineId });
+            return c.Resolve<IServiceBase<PurchaseOrder>>().Submit(order);
+        }
+
+        static double OnHand(IUnityContainer c, Product product) =>
+            c.Resolve<StockService>().GetCollection($"it.ProductId = {product.Id}").Sum(x => x.Quantity);
+
+        [Fact]
+        public void PurchaseOrder_IsNumberedTotalledAndReceivedIntoStock()
+        {
+            var c = Container();
+            var store = NewStore(c);
+            var product = NewProduct(c, "PO-ITEM");
+
+            var first = NewOrder(c, store, product, 10, 2.5m);
+            var second = NewOrder(c, store, product, 1, 1m);
+            Assert.Matches(@"^PO \d{5}$", first.DocumentId);
+            Assert.Equal(first.Document.Serial + 1, second.Document.Serial);
+            Assert.Equal(25m, first.Currency.Total);
+
+            c.Resolve<StockProcessDTOService>().Submit(new StockProcessDTO { Type = StockProcessType.PurchaseOrderStockIn, StockDocumentId = first.Id });
+
+            Assert.Equal(PurchaseOrderStatus.Completed, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(first.Id).Status);
+            var stock = Assert.Single(c.Resolve<StockService>().GetCollection($"it.ProductId = {product.Id}"));
+            Assert.Equal(10, stock.Quantity);
+            Assert.Equal(2.5m, stock.UnitCost);
+            Assert.Equal(store.Id, stock.StoreId);
+            var bought = Assert.Single(c.Resolve<StockTransactionService>().GetCollection($"it.ProductId = {product.Id}"));
+            Assert.Equal(StockTransactionType.Buy, bought.TransactionType);
+            Assert.Equal(first.Id, bought.Link.LinkedId);
+        }
+
+        [Fact]
+        public void GoodsReceivedNotes_AddStockAndCompleteTheOrderOnceAllIsReceived()
+        {
+            var c = Container();
+            var store = NewStore(c);
+            var product = NewProduct(c, "GRN-ITEM");
+            var order = NewOrder(c, store, product, 10, 3m);
+            var preparation = c.Resolve<GoodsReceivedNotePreparationDTOService>();
+            var notes = c.Resolve<IServiceBase<GoodsReceivedNote>>();
+            var process = c.Resolve<StockProcessDTOService>();
+
+            void receive(double quantity)
+            {
+                var note = preparation.PrepareGoodsReceivedNote(order.Id);
+                note.StoreId = store.Id;
+                note.GoodsReceivedNoteLines.Single().Quantity = quantity;
+                note = notes.Submit(note);
+                process.Submit(new StockProcessDTO { Type = StockProcessType.GoodsReceivedNoteStockIn, StockDocumentId = note.Id });
+            }
+
+            receive(4);
+            Assert.Equal(PurchaseOrderStatus.Received, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
+            Assert.Equal(4, OnHand(c, product));
+
+            // The next note knows what came before: 4 of 10 received.
+            Assert.Equal(4, preparation.PrepareGoodsReceivedNote(order.Id).GoodsReceivedNoteLines.Single().ReceivedQuantity);
+            receive(6);
+            Assert.Equal(PurchaseOrderStatus.Completed, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
+            Assert.Equal(10, OnHand(c, product));
+        }
+
+        [Fact]
+        public void Selling_TakesTheOldestStockFirstAndFailsBeyondWhatIsHeld()
+        {
+            var c = Container();
+            var store = NewStore(c);
+            var product = NewProduct(c, "FIFO-ITEM");
+            var stocks = c.Resolve<StockService>();
+            stocks.Buy(product, new StockUnit { Quantity = 5, UnitValue = 1m, StoreId = store.Id }, new EntityLink());
+            stocks.Buy(product, new StockUnit { Quantity = 8, UnitValue = 2m, StoreId = store.Id }, new EntityLink());
+
+            stocks.Sell(product, new StockUnit { Quantity = 7, StoreId = store.Id }, new EntityLink());
+            var left = Assert.Single(stocks.GetCollection($"it.ProductId = {product.Id}"));
+            Assert.Equal(6, left.Quantity);
+            Assert.Equal(2m, left.UnitCost);
+
+            var error = Assert.Throws<ApplicationException>(() => stocks.Sell(product, new StockUnit { Quantity = 7, StoreId = store.Id }, new EntityLink()));
+            Assert.Contains("Out of Stock", error.Message);
+            Assert.Throws<ApplicationException>(() => stocks.Sell(product, new StockUnit { Quantity = 1, StoreId = store.Id, Serials = new List<string> { "NO-SUCH" } }, new EntityLink()));
+        }
+
+        [Fact]
+        public async Task PurchaseOrderOfAnIntegratedRequisition_IsReportedToTheServiceSystem()
+        {
+            var listener = new HttpListener();
+            var port = new Random().Next(20000, 40000);
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            try
+            {
+                var c = Container(settings =>
+                {
+                    settings.Set<CRMConfiguration>().Configure(x => x.SystemIntegration.PurchaseRequisitionIntegration, true);
+                    settings.Set<CRMConfiguration>().Configure(x => x.SystemIntegration.ExternalSystemUrl, $"http://127.0.0.1:{port}/");
+                });
+                var requisition = new PurchaseRequisition();
+                requisition.Dynamic.SetProperty("IntegrationId", 7);
+                requisition.Dynamic.Serialize();
+                requisition.Lines.Add(new PurchaseRequisitionLine { Item = "Part", Quantity = 1 });
+                requisition = c.Resolve<IServiceBase<PurchaseRequisition>>().Submit(requisition);
+
+                // The service system answers each call with a JSON string.
+                var path = Task.Run(() =>
+                {
+                    var context = listener.GetContext();
+                    var body = System.Text.Encoding.UTF8.GetBytes("\"ok\"");
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                    return Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
+                });
+                var order = NewOrder(c, NewStore(c), NewProduct(c, "INT-ITEM"), 1, 1m, requisition.Lines.Single().Id);
+
+                Assert.Equal($"/ServiceSystemService/partOrder/7/2/{order.DocumentId}", await path);
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
+    }
+}
