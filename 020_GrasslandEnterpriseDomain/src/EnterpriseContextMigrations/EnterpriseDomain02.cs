@@ -43,6 +43,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
             AddColumn("dbo.StockIssues", "BranchId", c => c.Int(nullable: false));
             AddColumn("dbo.StockReceives", "BranchId", c => c.Int(nullable: false));
             AddColumn("dbo.StockTransfers", "BranchId", c => c.Int(nullable: false));
+            AddColumn("dbo.SelfBilledInvoices", "BranchId", c => c.Int());
             CreateIndex("dbo.CashBills", "BranchId");
             CreateIndex("dbo.Invoices", "BranchId");
             CreateIndex("dbo.CreditNotes", "BranchId");
@@ -112,6 +113,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
             DropIndex("dbo.Invoices", new[] { "BranchId" });
             DropIndex("dbo.CashBills", new[] { "BranchId" });
             DropColumn("dbo.StockTransfers", "BranchId");
+            DropColumn("dbo.SelfBilledInvoices", "BranchId");
             DropColumn("dbo.StockReceives", "BranchId");
             DropColumn("dbo.StockIssues", "BranchId");
             DropColumn("dbo.PurchaseRequisitions", "BranchId");

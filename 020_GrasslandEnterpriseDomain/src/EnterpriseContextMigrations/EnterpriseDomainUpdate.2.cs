@@ -87,7 +87,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations {
                     {
                         Id = c.Int(nullable: false, identity: true),
                         LineNumber = c.Int(nullable: false),
-                        ProductId = c.String(maxLength: 4000),
+                        ProductId = c.Int(),
                         ProductName = c.String(maxLength: 4000),
                         Amount = c.Decimal(nullable: false, precision: 15, scale: 5),
                         UnitPrice = c.Decimal(precision: 15, scale: 5),
@@ -265,7 +265,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations {
                     {
                         Id = c.Int(nullable: false, identity: true),
                         LineNumber = c.Int(nullable: false),
-                        ProductId = c.String(maxLength: 4000),
+                        ProductId = c.Int(),
                         ProductName = c.String(maxLength: 4000),
                         Amount = c.Decimal(nullable: false, precision: 15, scale: 5),
                         UnitPrice = c.Decimal(precision: 15, scale: 5),
