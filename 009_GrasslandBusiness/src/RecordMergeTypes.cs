@@ -5,9 +5,7 @@ namespace Grassland.Business
     /// </summary>
     public enum RecordMergeResult
     {
-        New = 0, Unchanged, Modified, Delete,
-        // Names callers of other releases use for the same results.
-        Identical = Unchanged, ToDelete = Delete, DeleteSuccess = Delete
+        New = 0, Unchanged, Modified, Delete
     }
 
     /// <summary>
@@ -20,9 +18,6 @@ namespace Grassland.Business
         Saved,
         Deleted,
         Error,
-        Warning,
-        // Names callers of other releases use for the same states.
-        SaveSubmitted = Saved, Succeeded = Saved, Completed = Saved, Done = Saved, Inserted = Saved,
-        DeleteSubmitted = Deleted
+        Warning
     }
 }

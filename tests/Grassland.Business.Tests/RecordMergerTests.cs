@@ -39,8 +39,8 @@ namespace Grassland.Business.Tests
 
         protected override void saveItem(Part item, RecordMergeRow<Part> row)
         {
-            if (row.Result == RecordMergeResult.DeleteSuccess) { Deleted.Add(item); row.Status = RecordMergeRowStatus.DeleteSubmitted; }
-            else { Saved.Add(item); row.Status = RecordMergeRowStatus.SaveSubmitted; }
+            if (row.Result == RecordMergeResult.Delete) { Deleted.Add(item); row.Status = RecordMergeRowStatus.Deleted; }
+            else { Saved.Add(item); row.Status = RecordMergeRowStatus.Saved; }
         }
     }
 

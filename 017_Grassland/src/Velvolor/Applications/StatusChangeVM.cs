@@ -2,20 +2,20 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Velvolor.Declarative;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure.Event;
+using Grassland.Declarative;
+using Grassland.Foundation;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity;
 
-namespace Velvolor.Applications
+namespace Grassland.Applications
 {
 
     /// <summary>
     /// Edit view model that sets a record's Status property from a selection list and confirms the
     /// change.
     /// </summary>
-    public class StatusChangeVM<T> : VelvolorEditVM<T> where T : VelvolorEntity, new()
+    public class StatusChangeVM<T> : GrasslandEditVM<T> where T : GrasslandEntity, new()
     {
 
         public StatusChangeVM()
@@ -63,7 +63,7 @@ namespace Velvolor.Applications
             return base.preSave(out isNew);
         }
         /// <summary>
-        /// On failure the error goes through the "VelvolorPolicy" handler; on success the user gets
+        /// On failure the error goes through the "GrasslandPolicy" handler; on success the user gets
         /// a status-specific message, the model becomes the new unmodified baseline, and a refresh
         /// event goes out for T.
         /// </summary>
@@ -72,7 +72,7 @@ namespace Velvolor.Applications
 
             if (task.IsFaulted)
             {
-                ExceptionManager.HandleException(task.Exception, "VelvolorPolicy");
+                ExceptionManager.HandleException(task.Exception, "GrasslandPolicy");
                 showSaveError();
                 IsBusy = false;
                 return false;

@@ -9,7 +9,7 @@ using System.Windows.Media;
 using ObsaLin.Common;
 using System.IO;
 
-namespace ObsaLin.Applications
+namespace Grassland.Enterprise.Applications
 {
     ///<summary>
     /// Attachment view model

@@ -13,20 +13,20 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using Grassland.Foundation;
 using System.IO;
-using BradaFen.Grassland.Infrastructure.Interaction;
+using Grassland.Infrastructure.Interaction;
 using Grassland.Declarative;
 using System.Drawing.Imaging;
 using ObsaLin.Common;
 using System.Diagnostics;
 using System.Threading.Tasks;
 
-namespace ObsaLin.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Holds the attachments of one interest entity, which SetInterest selects by name and id. New
     /// files are staged locally until SaveAttachments uploads them and submits the entity.
     /// </summary>
-    public class AttachmentsVM : NotificationObject
+    public class AttachmentsVM : NotificationObject, IFormExtension
     {
         private ObservableCollection<AttachmentVM> attachmentList;
         private DelegateCommand<AttachmentVM> attachmentCommand;
@@ -78,7 +78,7 @@ namespace ObsaLin.Applications
                     errorMessage = checkError(openFileDialog.FileName);
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
-                    InteractionService.Raise(new BradaFen.Grassland.Infrastructure.Interaction.Alert() { Title = "Attachment not valid", Content = errorMessage });
+                    InteractionService.Raise(new Grassland.Infrastructure.Interaction.Alert() { Title = "Attachment not valid", Content = errorMessage });
                     return;
                 }
                 addAttachment( new string[] { openFileDialog.FileName });
@@ -138,7 +138,7 @@ namespace ObsaLin.Applications
                 
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
-                    InteractionService.Raise(new BradaFen.Grassland.Infrastructure.Interaction.Alert() { Title = "Attachment not valid", Content = errorMessage });
+                    InteractionService.Raise(new Grassland.Infrastructure.Interaction.Alert() { Title = "Attachment not valid", Content = errorMessage });
                     return;
                 }
                     addAttachment(fileNames);
@@ -343,7 +343,7 @@ namespace ObsaLin.Applications
                     Process.Start(path + Path.DirectorySeparatorChar+ AttachmentPath + item.Model.Path);
                 }
             }
-            catch { InteractionService.Raise(new BradaFen.Grassland.Infrastructure.Interaction.Alert() { Title = "Error", Content = "Error in opening the file. Please make sure the file is accessible." }); }
+            catch { InteractionService.Raise(new Grassland.Infrastructure.Interaction.Alert() { Title = "Error", Content = "Error in opening the file. Please make sure the file is accessible." }); }
         }
 
         private bool CanViewDocument(AttachmentVM item)
@@ -404,7 +404,7 @@ namespace ObsaLin.Applications
 
         public InterestEntity Model { get; set; }
 
-        internal void SetInterest(string name, int id)
+        public void SetInterest(string name, int id)
         {
             // The entity reloads only when name or id changes. The comparison uses Model.Id
             // against the given id, while new models set EntityId.
@@ -422,6 +422,29 @@ namespace ObsaLin.Applications
         }
         [Dependency]
         public IInterestEntityService Service { get; set; }
+
+        /// <summary>
+        /// As a form extension, the attachments are those of the edited entity: its type name and
+        /// id; they are saved once the entity is (a new one has its id only then).
+        /// </summary>
+        public string ViewName
+        {
+            get { return "Attachments"; }
+        }
+
+        public void SetModel<T>(T model)
+        {
+            SetInterest(model.GetType().Name, (model as IId)?.Id ?? 0);
+        }
+
+        public void SavingModel<T>(T model)
+        {
+        }
+
+        public void ModelSaved<T>(T model)
+        {
+            SaveAttachments(model.GetType().Name, (model as IId)?.Id ?? 0);
+        }
 
     }
 }

@@ -227,7 +227,7 @@ namespace Grassland.Enterprise.Applications
                 // and new values.
                 var prev = this.IsFound;
                 this.isFound = value;
-                this.OnQuickPropertyChanged(() => prev, () => value, this.IsFound);
+                this.OnQuickPropertyChanged(x => x.IsFound, prev);
             }
         }
         private bool isFound;
@@ -244,7 +244,7 @@ namespace Grassland.Enterprise.Applications
             {
                 var prev = this.IsNotFound;
                 this.isNotFound = value;
-                this.OnQuickPropertyChanged(() => prev, () => value, this.IsNotFound);
+                this.OnQuickPropertyChanged(x => x.IsNotFound, prev);
             }
         }
         private bool isNotFound;
@@ -261,7 +261,7 @@ namespace Grassland.Enterprise.Applications
             {
                 var prev = this.Message;
                 this.message = value;
-                this.OnQuickPropertyChanged(() => prev, () => value, this.Message);
+                this.OnQuickPropertyChanged(x => x.Message, prev);
             }
         }
         private string message;

@@ -32,7 +32,7 @@ namespace Grassland.Enterprise.Applications
             {
                 var prev = this.Model;
                 this.model = value;
-                this.OnQuickPropertyChanged(() => prev, () => value, this.Model);
+                this.OnQuickPropertyChanged(x => x.Model, prev);
             }
         }
         private Product model;
@@ -49,7 +49,7 @@ namespace Grassland.Enterprise.Applications
             {
                 var prev = this.SelectedProduct;
                 this.selectedProduct = value;
-                this.OnQuickPropertyChanged(() => prev, () => value, this.SelectedProduct);
+                this.OnQuickPropertyChanged(x => x.SelectedProduct, prev);
             }
         }
         private Product selectedProduct;

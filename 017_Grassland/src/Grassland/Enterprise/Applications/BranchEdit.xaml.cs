@@ -10,7 +10,7 @@ namespace Grassland.Enterprise.Applications
         public BranchEditV()
         {
             // Marks this view's auto fields with the EF generation type.
-            AutoField.SetFieldType(this, GenerationType.EF);
+            AutoField.SetFieldType(this, GenerationType.Edit);
         }
     }
 }

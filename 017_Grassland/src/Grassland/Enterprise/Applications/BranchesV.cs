@@ -36,7 +36,7 @@ namespace Grassland.Enterprise.Applications
             this
                  .SetColumn(x => x.Id)
                  .SetColumn(x => x.Name)
-                 .SetColumn(x => x.Audit.UpdatedDate, header: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate"));
+                 .SetColumn(x => x.Audit.UpdatedDate, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate"));
 
         }
 

@@ -11,6 +11,7 @@ using Grassland.Domain;
 using System.Windows.Controls;
 using Microsoft.Practices.Unity;
 using Grassland.Infrastructure;
+using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Events;

@@ -1,6 +1,4 @@
-using Grassland.Enterprise.Common.Models;
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Domain.Finance;
 using System.ComponentModel.DataAnnotations.Schema;
 using Grassland.Infrastructure;
 using System.Windows;

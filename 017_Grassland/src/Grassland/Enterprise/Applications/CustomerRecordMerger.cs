@@ -56,14 +56,14 @@ namespace Grassland.Enterprise.Applications
         }
 
         /// <summary>
-        /// Deleted rows get status Deleted, every other row is submitted and marked Done.
+        /// Deleted rows get status Deleted, every other row is submitted and marked Saved.
         /// </summary>
         protected override void saveItem(Customer item, RecordMergeRow<Customer> row)
         {
-            if (row.Result != RecordMergeResult.ToDelete)
+            if (row.Result != RecordMergeResult.Delete)
             {
                 this.Customers.Submit(item);
-                row.Status = RecordMergeRowStatus.Done;
+                row.Status = RecordMergeRowStatus.Saved;
             }
             else
             {

@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using Grassland.Applications;
 using OfficeOpenXml;
 using OfficeOpenXml.Table;
-using Grassland.Infrastructure.Attributes;
 
 namespace Grassland.Enterprise.Applications
 {

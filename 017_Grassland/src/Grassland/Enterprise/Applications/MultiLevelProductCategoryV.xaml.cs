@@ -1,5 +1,3 @@
-using Grassland.Common.Extensions.Integration;
-using Grassland.Common.Extensions.TranslateExtensions;
 using Grassland.Enterprise.Domain.DTO;
 using System.Windows;
 using System.Windows.Controls;

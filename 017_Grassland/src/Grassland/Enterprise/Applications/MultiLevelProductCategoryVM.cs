@@ -1,5 +1,4 @@
 using Grassland.Applications;
-using Grassland.Common.Extensions.Integration;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;

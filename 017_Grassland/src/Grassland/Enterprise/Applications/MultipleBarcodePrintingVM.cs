@@ -3,6 +3,7 @@ using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
 using Grassland.Foundation.ViewModels;
+using Grassland.Infrastructure.Event;
 using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
@@ -21,7 +22,6 @@ using ObsaLin.Common.DocumentGeneration;
 using ZXing.Common;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Grassland.Declarative.Commands;
 using System.Collections.Generic;
 using Grassland.Domain;
 
@@ -51,7 +51,7 @@ namespace Grassland.Enterprise.Applications
         private void accept()
         {
             // The printer name comes from the ERP serial generation print settings.
-            var printerName = ConfigurationManager.Set<ERP.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintSettings.PrinterName);
+            var printerName = ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintSettings.PrinterName);
             var dto = prepareBarcodeSticker(Product);
 
             // The label document is generated once and reused for every copy.
@@ -63,7 +63,7 @@ namespace Grassland.Enterprise.Applications
                     DocumentName = "Test"
                 });
 
-            if (ConfigurationManager.Set<ERP.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintBarcode))
+            if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintBarcode))
             {
                 // Multiple is the number of copies; zero or a negative value prints nothing.
                 for (int i = 0; i < Multiple; i++)

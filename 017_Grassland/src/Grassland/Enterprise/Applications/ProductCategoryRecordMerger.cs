@@ -23,7 +23,7 @@ namespace Grassland.Enterprise.Applications
                 .SetColumn(x => x.Description);
 
             //MultiLevelCategory
-            if (configurationManager.Set<CRM.Common.CRMConfiguration>().Get(x => x.ProductCategory.MultiLevelCategory))
+            if (configurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.ProductCategory.MultiLevelCategory))
             {
                 // The parent column is only present when multi-level categories are enabled, so
                 // sheets differ between configurations.
@@ -58,7 +58,7 @@ namespace Grassland.Enterprise.Applications
             if (row.Result != RecordMergeResult.Delete)
             {
                 ProductCategories.Submit(item);
-                row.Status = RecordMergeRowStatus.Completed;
+                row.Status = RecordMergeRowStatus.Saved;
             }
             else
             {

@@ -5,7 +5,6 @@ using Microsoft.Practices.Prism.ViewModel;
 using Grassland.Applications;
 using Grassland.Declarative;
 using Grassland.Enterprise.Domain;
-using Grassland.Infrastructure.Events;
 using Microsoft.Practices.Unity;
 using Grassland.Infrastructure.Navigation;
 using System.Collections.ObjectModel;
@@ -115,6 +114,11 @@ namespace Grassland.Enterprise.Applications
         {
             this.RaisePropertyChanged(propertyName);
         }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
+        }
     }
 
     [QuickPropertyChanged]
@@ -135,6 +139,11 @@ namespace Grassland.Enterprise.Applications
         public virtual void OnPropertyChanged(string propertyName)
         {
             this.RaisePropertyChanged(propertyName);
+        }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Grassland.Applications;
-using Grassland.Common.Extensions.Integration;
 using ObsaLin.Common;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Grassland.Applications;
 using Grassland.Business;
 using Grassland.Declarative;
-using Grassland.Declarative.Commands;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation.ViewModels;
 using Microsoft.Practices.Prism.Commands;

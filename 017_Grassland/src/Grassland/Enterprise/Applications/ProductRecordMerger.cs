@@ -83,15 +83,15 @@ namespace Grassland.Enterprise.Applications
         protected override void saveItem(Product item, RecordMergeRow<Product> row)
         {            
             // Deletion follows the merge result, not the toDelete flag directly.
-            if (row.Result == RecordMergeResult.DeleteSuccess)
+            if (row.Result == RecordMergeResult.Delete)
             {
                 this.Products.Delete(item);
-                row.Status = RecordMergeRowStatus.DeleteSubmitted;
+                row.Status = RecordMergeRowStatus.Deleted;
             }
             else
             {
                 this.Products.Submit(item);
-                row.Status = RecordMergeRowStatus.SaveSubmitted;
+                row.Status = RecordMergeRowStatus.Saved;
             }
         }
     }

@@ -1,4 +1,3 @@
-using Grassland.Common.Extensions.Integration;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -7,7 +7,7 @@ using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Collection;
+using Grassland.Services;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using System;

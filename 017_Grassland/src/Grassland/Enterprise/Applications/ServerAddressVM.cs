@@ -1,7 +1,6 @@
 using Grassland.Enterprise.Common;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Attributes;
 using Microsoft.Practices.Prism.Regions;
 using System.Net;
 using System.Windows.Media.Imaging;

@@ -1,3 +1,4 @@
+using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
 using System;
 using System.Collections.Generic;
@@ -14,7 +15,6 @@ using Microsoft.Win32;
 using Grassland.Applications;
 using OfficeOpenXml;
 using OfficeOpenXml.Table;
-using Grassland.Infrastructure.Attributes;
 using Grassland.Declarative;
 using GarbeZo.Common;
 

@@ -285,7 +285,7 @@ namespace Grassland.Enterprise.Applications
             {
                 var product = Products.GetItem(x.ProductId.ToString());
                 // A missing expected quantity is recorded as zero.
-                ProductStockService.StockTake(product.Id, x.ExpectedQuantity.GetValueOrDefault(), new StockUnit { Quantity = x.ActualQuantity.Value } , remark: x.Remark);
+                ProductStockService.StockTake(product.Id, x.ExpectedQuantity.GetValueOrDefault(), new StockUnit { Quantity = x.ActualQuantity.Value } , docLink: null, remark: x.Remark);
             });
             NavigationService.RemoveActionView(this);
         }

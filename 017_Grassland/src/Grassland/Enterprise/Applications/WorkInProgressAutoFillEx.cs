@@ -62,7 +62,7 @@ namespace Grassland.Enterprise.Applications
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
         [Dependency]
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        public IUnityContainer Container { get; set; }
 
         private string documentId;
         public string ViewName => "Work In Progress Search";

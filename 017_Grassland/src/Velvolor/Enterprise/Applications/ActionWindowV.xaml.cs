@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     public partial class ActionWindowV : UserControl
     {

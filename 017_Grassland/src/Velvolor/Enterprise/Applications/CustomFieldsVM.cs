@@ -1,14 +1,14 @@
 using ObsaLin.Common;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Field names are read from configuration on every call, so a setting change takes effect the

@@ -1,9 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.BusinessDomain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     [QuickPropertyChanged]
     public class CustomizedOrderEditVM : NotificationObject, IFormExtension
@@ -31,7 +31,7 @@ namespace Velvolor.Enterprise.Applications
         {
             // Stores a plain List copy, so later edits to the collection do not reach the stored
             // value until the next save.
-            VelvolorDynamicHelper.SetProperty(extensible.Dynamic, "CustomizedOrders",this.CustomizedOrders.ToList());
+            GrasslandDynamicHelper.SetProperty(extensible.Dynamic, "CustomizedOrders",this.CustomizedOrders.ToList());
             // Serialization must follow the property write, or the saved data would miss the
             // current list.
             this.extensible.Dynamic.Serialize();
@@ -43,7 +43,7 @@ namespace Velvolor.Enterprise.Applications
 
             // The stored list is copied into a new collection, so edits stay local until
             // SavingModel.
-            var items = VelvolorDynamicHelper.GetProperty<List<CustomizedOrder>>(extensible.Dynamic, "CustomizedOrders");
+            var items = GrasslandDynamicHelper.GetProperty<List<CustomizedOrder>>(extensible.Dynamic, "CustomizedOrders");
 
             if(items!=null)
             {

@@ -3,12 +3,11 @@ using Microsoft.Practices.Prism.Regions;
 using System;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
-using Velvolor.Infrastructure.Enum;
-using Velvolor.Applications;
-using Velvolor.Foundation.DTO;
-using Velvolor.Foundation.ViewModels;
+using Grassland.Applications;
+using Grassland.Foundation.DTO;
+using Grassland.Foundation.ViewModels;
 using System.Linq;
 using System.ComponentModel;
 using System.Windows;
@@ -16,21 +15,20 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using Velvolor.Infrastructure;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
 using System.Collections.Concurrent;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.Infrastructure.Event;
+using Grassland.Infrastructure.Event;
 using ObsaLin.Common;
 using Microsoft.Practices.Prism.ViewModel;
 using GarbeZo.Common;
 using System.Threading;
-using Velvolor.Enterprise.Common.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 { 
     [AutoCommands]
     public class MultiLevelProductCategoryListVM : ListVM<ProductCategoryMultiLevelViewItem>
@@ -176,7 +174,7 @@ namespace Velvolor.Enterprise.Applications
                 ExceptionManager.Process(() =>
                 {
                     InteractionService.Raise(new Confirmation {
-                        Title = string.Format(Velvolor.Applications.Properties.Resources.Msgbox_ConfirmDelete_Title, ItemName),
+                        Title = string.Format(Grassland.Applications.Properties.Resources.Msgbox_ConfirmDelete_Title, ItemName),
                         Content = $"Are you sure to remove {item.Name} and its Child Categories?",
                     }, cf =>
                     {
@@ -185,15 +183,15 @@ namespace Velvolor.Enterprise.Applications
                         if ((cf as Confirmation).Confirmed)
                         {
                             Service.Delete(item);
-                            InteractionService.Success(string.Format(Velvolor.Applications.Properties.Resources.Ntfcn_Delete_Content, item.Name), string.Format(Velvolor.Applications.Properties.Resources.Ntfcn_Delete_Title, ItemName));
+                            InteractionService.Success(string.Format(Grassland.Applications.Properties.Resources.Ntfcn_Delete_Content, item.Name), string.Format(Grassland.Applications.Properties.Resources.Ntfcn_Delete_Title, ItemName));
                             refresh();
                         }
                     });
-                }, "VelvolorPolicy");
+                }, "GrasslandPolicy");
             }
             catch
             {
-                InteractionService.Error(String.Format(Velvolor.Applications.Properties.Resources.Ntfcn_ErrorCreateUpdateDelete_Content, item.Name), Velvolor.Applications.Properties.Resources.Ntfcn_ErrorCreateUpdateDelete_Title);
+                InteractionService.Error(String.Format(Grassland.Applications.Properties.Resources.Ntfcn_ErrorCreateUpdateDelete_Content, item.Name), Grassland.Applications.Properties.Resources.Ntfcn_ErrorCreateUpdateDelete_Title);
             }
         }
 

@@ -1,11 +1,11 @@
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Holds the chosen parent category and a breadcrumb of its ancestors, shown as "Root &gt;
@@ -14,7 +14,7 @@ namespace Velvolor.Enterprise.Applications
     public class ParentProductCategorySelectionVM : NotificationObject
     {
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
         private ProductCategory selectedProductCategory;
         private string categoryTree;
         [Dependency]

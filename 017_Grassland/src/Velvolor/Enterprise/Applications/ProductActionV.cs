@@ -1,13 +1,14 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using System;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Contextual ribbon tab shown for a selected product from the list.
@@ -21,7 +22,7 @@ namespace Velvolor.Enterprise.Applications
     public class ProductActionVM : ActionVM<Product>
     {
         [Dependency]
-        public Velvolor.Foundation.IConfigurationManager ConfigurationManager { get; set; }
+        public Grassland.Foundation.IConfigurationManager ConfigurationManager { get; set; }
 
         [Dependency]
         public IUnityContainer Container { get; set; }
@@ -33,7 +34,7 @@ namespace Velvolor.Enterprise.Applications
         /// With PrintBarcode on, prints straight to the configured printer; otherwise publishes the
         /// document for preview.
         /// </summary>
-        [VelvolorActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", ActionName = "Sticker")]
+        [GrasslandActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", ActionName = "Sticker")]
         [AutoCommand]
         void print()
         {
@@ -59,7 +60,7 @@ namespace Velvolor.Enterprise.Applications
         {
             // An empty or null barcode falls back to the item code, so every sticker has encodable
             // content.
-            Velvolor.Enterprise.Domain.DTO.BarcodeLabelData BarcodeData = new Enterprise.Domain.DTO.BarcodeLabelData()
+            Grassland.Enterprise.Domain.DTO.BarcodeLabelData BarcodeData = new Enterprise.Domain.DTO.BarcodeLabelData()
             {
                 Content = string.IsNullOrEmpty(product.Barcode) ? product.ItemCode : product.Barcode,
                 Date = DateTime.Now,
@@ -99,7 +100,7 @@ namespace Velvolor.Enterprise.Applications
         /// Bulk printing opens a separate work view, passing the current product's id as the
         /// starting point.
         /// </summary>
-        [VelvolorActionTab("printMultiple", GroupName = "View", Icon = "Print", Color = "DarkGray", ActionName = "Bulk Sticker")]
+        [GrasslandActionTab("printMultiple", GroupName = "View", Icon = "Print", Color = "DarkGray", ActionName = "Bulk Sticker")]
         [AutoCommand]
         void printMultiple()
         {

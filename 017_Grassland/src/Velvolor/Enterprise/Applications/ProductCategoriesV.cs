@@ -1,15 +1,15 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using System;
 using System.Windows;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     public class ProductCategoriesV:ListV
     {

@@ -1,8 +1,8 @@
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Interaction logic for ProductCategoryEditV.xaml

@@ -1,12 +1,12 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
@@ -16,13 +16,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Edits one product category. It supports an optional parent category and configuration-driven
     /// form extensions.
     /// </summary>
-    public class ProductCategoryEditVM : VelvolorEditVM<ProductCategory>
+    public class ProductCategoryEditVM : GrasslandEditVM<ProductCategory>
     {
         private List<IFormExtension> formExtensions;
         public ParentProductCategorySelectionVM ParentProductCategorySelection { get; set; }

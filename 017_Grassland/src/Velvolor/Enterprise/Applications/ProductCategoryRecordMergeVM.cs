@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
@@ -12,22 +12,20 @@ using System;
 using Grassland.Dynamics.Controls;
 using System.Windows;
 using System.Windows.Input;
-using Velvolor.Business;
+using Grassland.Business;
 using System.IO;
-using Velvolor.Applications;
+using Grassland.Applications;
 using GarbeZo.Common;
-using Velvolor.Enterprise.RecordMergers;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using System.Windows.Controls;
-using Velvolor.Foundation.ViewModels;
+using Grassland.Foundation.ViewModels;
 using System.Collections.Generic;
 using ObsaLin.Common;
 using System.Diagnostics;
-using Velvolor.Enterprise.Common.Domain;
-using Velvolor.Domain;
+using Grassland.Domain;
 using System.Threading.Tasks;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     [AutoCommands]
     [QuickPropertyChanged]
@@ -36,7 +34,7 @@ namespace Velvolor.Enterprise.Applications
         public ProductCategoryRecordMerger RecordMerger { set; get; } = null;
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { set; get; }
+        public GrasslandInteractionService InteractionService { set; get; }
 
         public List<CollectionColumnViewModel> Collection { set; get; } = null;
 

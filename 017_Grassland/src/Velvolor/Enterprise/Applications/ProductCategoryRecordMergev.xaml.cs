@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
@@ -9,18 +9,16 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using Grassland.Dynamics.Controls;
 using System.Windows;
-using Velvolor.Business;
-using Velvolor.Applications;
+using Grassland.Business;
+using Grassland.Applications;
 using GarbeZo.Common;
-using Velvolor.Enterprise.RecordMergers;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using System.Windows.Controls;
-using Velvolor.Foundation.ViewModels;
+using Grassland.Foundation.ViewModels;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Common.Domain;
-using Velvolor.Domain;
+using Grassland.Domain;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     public partial class ProductCategoryRecordMergeV : UserControl
     {

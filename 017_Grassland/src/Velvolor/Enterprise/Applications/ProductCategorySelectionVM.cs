@@ -1,12 +1,12 @@
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using System.Collections.Generic;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Linq;
-using Velvolor.Domain;
+using Grassland.Domain;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Category picker source keyed by Id. It is loaded on first access.

@@ -1,22 +1,21 @@
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Resources;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using System.Windows;
 using System.Windows.Controls;
 using ObsaLin.Common;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.Enterprise.Common;
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Applications;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     public class ProductCommissionVM : NotificationObject, IFormExtension
     {
@@ -56,7 +55,7 @@ namespace Velvolor.Enterprise.Applications
         /// </summary>
         public void SavingModel<T>(T model)
         {
-            var m = model as Velvolor.Enterprise.Domain.Product;
+            var m = model as Grassland.Enterprise.Domain.Product;
 
             m.Dynamic.SetProperty("CommissionRate", CommissionRate);
             // Stored as a flag: true means absolute, false means percentage.
@@ -66,7 +65,7 @@ namespace Velvolor.Enterprise.Applications
 
         public void SetModel<T>(T model)
         {
-            Model = model as Velvolor.Enterprise.Domain.Product;
+            Model = model as Grassland.Enterprise.Domain.Product;
             // Reads the values back from the dynamic properties; a false flag maps to Percentage,
             // so any type other than Absolute saves and loads as Percentage.
             CommissionRate = Model.Dynamic.GetProperty<double>("CommissionRate");

@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.ViewModel;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Holds the product whose costing is being entered, and raises a change notification when it

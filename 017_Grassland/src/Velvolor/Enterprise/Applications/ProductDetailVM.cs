@@ -1,11 +1,11 @@
-using Velvolor.Applications;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.ViewModel;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Form extension that adds the Duration and MinimumOrder fields to a product, each one only
@@ -21,8 +21,8 @@ namespace Velvolor.Enterprise.Applications
         /// </summary>
         public ProductDetailVM(IConfigurationManager configurationManager)
         {
-            EnableMinimumOrder = configurationManager.SetMasterDataContext().Get<bool>(x => x.Product.Detail.EnableMinimumQuantity);
-            EnableDuration = configurationManager.SetMasterDataContext().Get<bool>(x => x.Product.Field.Duration);
+            EnableMinimumOrder = configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.Detail.EnableMinimumQuantity);
+            EnableDuration = configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.Field.Duration);
         }
         public string ViewName { get { return "Detail"; } }
         public double Duration { get; set; }

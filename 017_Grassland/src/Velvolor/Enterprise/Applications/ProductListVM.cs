@@ -1,19 +1,19 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     [AutoCommands]
     public class ProductListVM : ListVM<Product>
@@ -43,7 +43,7 @@ namespace Velvolor.Enterprise.Applications
             IServiceBase<ProductCategory> productCategories,
             IConfigurationManager configurationManager,
             IServiceBase<Currency> currencies,
-            IVelvolorSecurityGuard secGuard
+            IGrasslandSecurityGuard secGuard
             ) : base(typeof(ProductListV),typeof(ProductActionV))
         {
             ShowBrand = configurationManager.Set<EnterpriseConfiguration>().Get(x => x.Product.Field.Brand);
@@ -70,14 +70,14 @@ namespace Velvolor.Enterprise.Applications
             }
             else
             {
-                SetColumn(x => x.ItemCode, null, true,0, additionalNonBindingColumn: DataGridColumnHelper.GenerateLink("Item Code", "ItemCode", "ViewCommand"));
+                SetColumn(x => x.ItemCode, null, true,0, columnTemplate: DataGridColumnHelper.GenerateLink("Item Code", "ItemCode", "ViewCommand"));
             }
                 
             SetColumn(x => x.Name).SetColumn(x=> x.Description);
 
             if (ShowBrand)
             {
-                SetColumn(x => x.Brand, condition: "ShowBrand", width: 120);
+                SetColumn(x => x.Brand, visibilityPath: "ShowBrand", width: 120);
             }
 
             if (EnableCategory)
@@ -87,22 +87,19 @@ namespace Velvolor.Enterprise.Applications
 
             if (ShowQuantity)
             {
-                SetColumn(x => x.Quantity,condition: "ShowQuantity",width: 100);
+                SetColumn(x => x.Quantity,visibilityPath: "ShowQuantity",width: 100);
             }
             else
             {
-                SetColumn(x => x.StockQuantity, "Quantity", condition: "ShowStockQuantityInProduct", width: 100);
+                SetColumn(x => x.StockQuantity, "Quantity", visibilityPath: "ShowStockQuantityInProduct", width: 100);
             }
 
             // Two Unit Price columns coexist: the plain one shows under NormalPricing, the bound
             // one under MultiCurrencyInPricing, so exactly one is visible at a time.
             SetColumn(x => x.TypicalUnit, "Unit", width: 60)
-                .SetColumn(x => x.UnitPrice, "Unit Price", format: "f2", widthConditionalValues: new object[][]
-                {
-                    new object[]{ "NormalPricing", 60}
-                })
-                .SetColumn("Unit Price", "f2", "MultiCurrencyInPricing", new System.Windows.Data.Binding("Extension.CurrencyUnitPrice"), 120)
-                .SetColumn(x => x.Audit.UpdatedDate, "Last Update", additionalNonBindingColumn: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120.0));
+                .SetColumn(x => x.UnitPrice, "Unit Price", format: "f2", visibilityPath: "NormalPricing", width: 60)
+                .SetColumn<object>(null, "Unit Price", format: "f2", visibilityPath: "MultiCurrencyInPricing", bindingBase: new System.Windows.Data.Binding("Extension.CurrencyUnitPrice"), width: 120)
+                .SetColumn(x => x.Audit.UpdatedDate, "Last Update", columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120.0));
 
             if(EnableCategory)
             {

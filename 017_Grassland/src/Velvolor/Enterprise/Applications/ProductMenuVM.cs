@@ -1,14 +1,15 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 using GarbeZo.Common.DocumentGeneration;
 using ObsaLin.Common;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     [SideBar(Header = "Product", Icon = "Cubes", Color = "#bd3758")]
     public class ProductMenuV : MenuItemV { }
@@ -19,10 +20,10 @@ namespace Velvolor.Enterprise.Applications
     public class ProductMenuVM : MenuItemVM
     {
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
         bool multiLevelCategory;
 
-        public ProductMenuVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        public ProductMenuVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard)
         {
             // Passing true shows View Products for everyone. The other entries depend on a
             // security rule or a configuration switch.
@@ -32,7 +33,7 @@ namespace Velvolor.Enterprise.Applications
                     .SetMenuSeparator()
                 .SetMenuAction("Manage Category", ManageCategory, configurationManager.Set<CRMConfiguration>().Get(x => x.ProductCategory.Enable))
                     .SetMenuSeparator()
-                .SetMenuActionWithName("Product Barcode List", genericReport, configurationManager.SetCrmDataContext().Get(x => x.Barcode.ProductBarcodeList));
+                .SetMenuActionWithName("Product Barcode List", genericReport, configurationManager.Set<CRMConfiguration>().Get(x => x.Barcode.ProductBarcodeList));
             // Read once here, so ManageCategory always opens the list chosen when this menu was
             // built.
             multiLevelCategory = configurationManager.Set<CRMConfiguration>().Get<bool>(x => x.ProductCategory.MultiLevelCategory);

@@ -10,29 +10,19 @@ using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
 
 
-using Velvolor.Foundation;
-using Velvolor.Foundation.Grid;
-using Velvolor.Foundation.Editors.Grid;
+using Grassland.Foundation;
 
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Models;
+using Grassland.Infrastructure;
 
-using Velvolor.Declarative;
-using Velvolor.Declarative.Annotations;
+using Grassland.Declarative;
 
-using Velvolor.Domain;
-using Velvolor.Domain.Enums;
-using Velvolor.Domain.Models;
-using Velvolor.Domain.PrintDynamicModels;
+using Grassland.Domain;
 
-using Velvolor.Business;
-using Velvolor.Business.Process;
-using Velvolor.Business.Configs;
-using Velvolor.Business.Transfer;
+using Grassland.Business;
 
 using Grassland.Dynamics.Controls;
 
-namespace Velvolor.Enterprise.Applications {
+namespace Grassland.Enterprise.Applications {
     /// <summary>
     /// ProductOptionsEditV.xaml 的交互逻辑
     /// </summary>

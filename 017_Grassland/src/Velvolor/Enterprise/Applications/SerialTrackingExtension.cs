@@ -1,9 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Unity;
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     using System;
     using System.Collections.Generic;

@@ -1,15 +1,15 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Collections.Generic;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 using System.ComponentModel;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using System.Runtime.CompilerServices;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Per-line state of the serial extension: whether the line needs serials and whether the

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Interaction logic for SerialTrackingSelectV.xaml

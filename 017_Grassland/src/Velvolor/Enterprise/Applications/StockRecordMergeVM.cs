@@ -1,21 +1,15 @@
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
-    using Velvolor.Applications;
-    using GarbeZo.Applications;
-    using Velvolor.Business;
-    using ObsaLin.Applications;
+    using Grassland.Applications;
+    using Grassland.Business;
     using ObsaLin.Common;
-    using Velvolor.Dynamics.Business;
-    using Velvolor.Enterprise.Applications.Calculation;
-    using Velvolor.Enterprise.Common;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Enterprise.Domain.DTO;
-    using Velvolor.Domain;
-    using Velvolor.Domain.DTO;
-    using GarbeZo.Domain;
-    using Velvolor.Foundation.ViewModels;
-    using Velvolor.Infrastructure;
-    using Velvolor.Infrastructure.Utilities;
+    using Grassland.Enterprise.Common;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Domain;
+    using Grassland.Domain.DTO;
+    using Grassland.Foundation.ViewModels;
+    using Grassland.Infrastructure;
     using Microsoft.Practices.Prism.PubSubEvents;
     using Microsoft.Practices.Prism.ViewModel;
     using Microsoft.Practices.Unity;
@@ -28,9 +22,7 @@ namespace Velvolor.Enterprise.Applications
     using System.Threading.Tasks;
     using System.Windows.Forms;
     using System.IO;
-    using Velvolor.Foundation.Views;
-    using Velvolor.Foundation.Common;
-    using Velvolor.Declarative;
+    using Grassland.Declarative;
     /// <summary>
     /// View model for the stock merge screen: export records to Excel, import them back, show each
     /// row with its error, then merge. The attributes generate the commands and change
@@ -48,7 +40,7 @@ namespace Velvolor.Enterprise.Applications
         public StockRecordMerger RecordMerger { get; set; }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         public List<CollectionColumnViewModel> Collection { get; set; }
 

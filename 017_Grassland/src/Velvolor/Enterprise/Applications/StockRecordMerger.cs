@@ -1,16 +1,16 @@
-using Velvolor.Business;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Business;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using GarbeZo.Common; 
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using System;
 using System.Linq;
 using System.Linq.Expressions;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Imports stock rows from a table, creating a stock record, an optional serial record and a
@@ -82,8 +82,8 @@ namespace Velvolor.Enterprise.Applications
 
         protected override void saveItem(StockImportDTO  item,RecordMergeRow<StockImportDTO> row)
         {
-            // Identical rows are skipped and keep their status.
-            if (row.Result != RecordMergeResult.Identical )
+            // Unchanged rows are skipped and keep their status.
+            if (row.Result != RecordMergeResult.Unchanged )
             {
 
                 var  stock= new Stock();
@@ -91,7 +91,7 @@ namespace Velvolor.Enterprise.Applications
                 var stockTransaction = new StockTransaction();
 
 
-                // A row without an item code saves nothing yet is still marked Inserted.
+                // A row without an item code saves nothing yet is still marked Saved.
                 if (item.ItemCode != null)
                 {
                     var product = Products.GetCollection().Where(x => x.ItemCode ==  item.ItemCode).FirstOrDefault();
@@ -140,7 +140,7 @@ namespace Velvolor.Enterprise.Applications
 
                 }
 
-                row.Status = RecordMergeRowStatus.Inserted;
+                row.Status = RecordMergeRowStatus.Saved;
             }
 
 

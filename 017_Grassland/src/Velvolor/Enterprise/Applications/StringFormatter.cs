@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Multi-binding converter. values[0] is the value to show and values[1] is an optional format

@@ -2,9 +2,9 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// QuickPropertyChanged with RaiseChanged makes InputValue raise PropertyChanged, which

@@ -2,11 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 using System.Collections.Generic;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     public partial class SummaryV : UserControl
     {
@@ -49,10 +49,10 @@ namespace Velvolor.Enterprise.Applications
         /// <summary>
         /// Rate 0.4, symbol SGD, total 245.34.
         /// </summary>
-        public VelvolorCurrency Currency {
+        public GrasslandCurrency Currency {
             get
             {
-                return new VelvolorCurrency()
+                return new GrasslandCurrency()
                 {
                     Rate=0.4m,
                     Symbol="SGD",

@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using Velvolor.Infrastructure;
-using Velvolor.Domain;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Infrastructure;
+using Grassland.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Summary of taxes and charges for a set of taxables, recomputed whenever the tax table,
@@ -119,7 +119,7 @@ namespace Velvolor.Enterprise.Applications
         {
             // A fresh tax charge processor is built for each table change, so settings from the
             // previous table never carry over.
-            SummaryProcessor.TaxChargeProcessor = new VelvolorTaxChargeProcessor();
+            SummaryProcessor.TaxChargeProcessor = new GrasslandTaxChargeProcessor();
             SummaryProcessor.TaxChargeProcessor.SetSettings(taxTable.Settings);
             // The manual input list is rebuilt from the new processor, which discards any values
             // the user typed for the previous table.
@@ -150,8 +150,8 @@ namespace Velvolor.Enterprise.Applications
             }
         }
 
-        VelvolorCurrency currency;
-        public VelvolorCurrency Currency
+        GrasslandCurrency currency;
+        public GrasslandCurrency Currency
         {
             get { return currency; }
             set
@@ -163,14 +163,14 @@ namespace Velvolor.Enterprise.Applications
             }
         }
 
-        VelvolorCurrencyProcessor currencyProcessor;
-        public VelvolorCurrencyProcessor CurrencyProcessor
+        GrasslandCurrencyProcessor currencyProcessor;
+        public GrasslandCurrencyProcessor CurrencyProcessor
         {
             get
             {
                 if (currencyProcessor == null)
                 {
-                    currencyProcessor = new VelvolorCurrencyProcessor();
+                    currencyProcessor = new GrasslandCurrencyProcessor();
                 }
                 return currencyProcessor;
             }

@@ -1,7 +1,7 @@
 using System.Windows.Controls;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
   /// <summary>
   /// TaxTableSelectionV.xaml の相互作用ロジック

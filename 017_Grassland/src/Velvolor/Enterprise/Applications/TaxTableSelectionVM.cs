@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     public class TaxTableSelectionVM: NotificationObject
     {

@@ -4,12 +4,12 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Infrastructure;
-using Velvolor.Foundation;
-using Velvolor.Applications;
+using Grassland.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Applications;
 using ObsaLin.Common;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Interaction logic for UserOverrideW.xaml
@@ -46,7 +46,7 @@ namespace Velvolor.Enterprise.Applications
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         /// <summary>
         /// The view does not bind the PasswordBox to AccessCode, so whatever sets this property

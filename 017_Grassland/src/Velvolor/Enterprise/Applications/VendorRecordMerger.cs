@@ -1,11 +1,11 @@
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Business;
-using Velvolor.Domain;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
+using Grassland.Business;
+using Grassland.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Maps imported vendor rows onto stored vendors: rows without an Id create vendors, rows with
@@ -62,7 +62,7 @@ namespace Velvolor.Enterprise.Applications
             if (row.Result != RecordMergeResult.Delete)
             {
                 Vendors.Submit(item);
-                row.Status = RecordMergeRowStatus.Succeeded;
+                row.Status = RecordMergeRowStatus.Saved;
             }
             else
             {

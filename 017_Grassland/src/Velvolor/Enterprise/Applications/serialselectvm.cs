@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Collections.ObjectModel;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Unity;
 using System.Windows.Input;
-using Velvolor.Enterprise.Common;
-namespace Velvolor.Enterprise.Applications
+using Grassland.Enterprise.Common;
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// View model for choosing which stored serials leave on an issue; SetModelandSelection must
@@ -64,7 +64,7 @@ namespace Velvolor.Enterprise.Applications
         void close()
         {
             // Only checked serials are stored, replacing whatever list was on the line before.
-            Foundation.VelvolorDynamicHelper.SetProperty(model.DynamicStorage, "Serials", this.Serials.Where(x => x.IsSelected).Select(x => x.Serial).ToList());
+            Foundation.GrasslandDynamicHelper.SetProperty(model.DynamicStorage, "Serials", this.Serials.Where(x => x.IsSelected).Select(x => x.Serial).ToList());
             ShowSerialSelect = false;
             model.RefreshSerialRequirement();
             if (this.Closed != null)
@@ -83,7 +83,7 @@ namespace Velvolor.Enterprise.Applications
             // that new view.
             this.Serials = new ObservableCollection<SerialSelectionVM>(serials.Select(x => new SerialSelectionVM{ Serial = x}));
             this.SerialSelect = string.Empty;
-            List<string> serialsRetrieved = Foundation.VelvolorDynamicHelper.GetProperty<List<string>>(model.DynamicStorage,"Serials");
+            List<string> serialsRetrieved = Foundation.GrasslandDynamicHelper.GetProperty<List<string>>(model.DynamicStorage,"Serials");
             if (serialsRetrieved != null)
                 this.Serials.Where(x => serialsRetrieved.Contains(x.Serial)).ToList().ForEach(x => x.IsSelected = true);
             this.SerialSelected = this.Serials.Where(x => x.IsSelected).Count();

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Infrastructure;
 using System.Collections.ObjectModel;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// View model for typing in or generating serials for one document line; SetModel must run
@@ -36,13 +36,13 @@ namespace Velvolor.Enterprise.Applications
         [Dependency]
         public Foundation.IServiceBase<StockSerial> StockSerials { get; set; }
         [Dependency]
-        public Velvolor.Applications.VelvolorInteractionService InteractionService { get; set; }
+        public Grassland.Applications.GrasslandInteractionService InteractionService { get; set; }
         [Dependency]
         public Foundation.IConfigurationManager ConfigurationManager { get; set; }
         [Dependency]
         public Foundation.IServiceBase<Enterprise.Domain.DTO.SerialNumber> SerialNumbers { get; set; }
 
-        public SerialEnterVM(Velvolor.Foundation.IConfigurationManager configurationManager)
+        public SerialEnterVM(Grassland.Foundation.IConfigurationManager configurationManager)
         {
             // Read once at construction, so a configuration change takes effect only for a new
             // instance.
@@ -57,7 +57,7 @@ namespace Velvolor.Enterprise.Applications
             this.SerialToAdd = string.Empty;
             // The chosen serials travel on the line's dynamic storage under "Serials"; a missing
             // entry means none chosen yet.
-            var serialRetrieved = Foundation.VelvolorDynamicHelper.GetProperty<List<string>>(model.DynamicStorage, "Serials"); 
+            var serialRetrieved = Foundation.GrasslandDynamicHelper.GetProperty<List<string>>(model.DynamicStorage, "Serials"); 
             if (serialRetrieved != null)
                 Serials = new ObservableCollection<string>(serialRetrieved);
             else
@@ -199,7 +199,7 @@ namespace Velvolor.Enterprise.Applications
             // Writing back only with a model lets close run even if SetModel was never called.
             if(model != null)
             {
-                Foundation.VelvolorDynamicHelper.SetProperty(model.DynamicStorage, "Serials", Serials.ToList());
+                Foundation.GrasslandDynamicHelper.SetProperty(model.DynamicStorage, "Serials", Serials.ToList());
                 model.RefreshSerialRequirement();
             }
             this.ShowSerialEnter = false;

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Common;
 
-namespace Velvolor.Enterprise.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
     /// Hands out one serial at a time, continuing from the stored latest number and skipping
