@@ -3,7 +3,7 @@ using Microsoft.Practices.Unity;
 using Grassland.Foundation;
 using Grassland.Enterprise.Domain;
 using Grassland.Declarative;
-using ObsaLin.Client;
+using Grassland.Client;
 using System.Linq;
 
 namespace BusinessAPIExtension
@@ -31,7 +31,7 @@ namespace BusinessAPIExtension
         /// 客户资料客户端
         /// </summary>
         [Dependency]
-        public StandardCRMClient<Customer> CustomersClient { get; set; }
+        public StandardClient<Customer> CustomersClient { get; set; }
 
         /// <summary>
         /// 异常管理器

@@ -3,7 +3,7 @@ using Microsoft.Practices.Unity;
 using Grassland.Foundation;
 using Grassland.Enterprise.Domain;
 using Grassland.Declarative;
-using ObsaLin.Client;
+using Grassland.Client;
 using System.Linq;
 
 namespace BusinessAPIExtension
@@ -30,7 +30,7 @@ namespace BusinessAPIExtension
         /// 产品客户端
         /// </summary>
         [Dependency]
-        public StandardCRMClient<Product> ProductsClient { get; set; }
+        public StandardClient<Product> ProductsClient { get; set; }
 
         /// <summary>
         /// 异常管理器

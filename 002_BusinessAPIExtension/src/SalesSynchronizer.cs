@@ -1,6 +1,6 @@
 using BusinessAPI;
 using Grassland;
-using ObsaLin.Client;
+using Grassland.Client;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Services;
@@ -43,19 +43,19 @@ namespace BusinessAPIExtension
         public Grassland.Foundation.IConfigurationManager ConfigurationManager { get; set; }
 
         [Dependency]
-        public StandardCRMClient<CashBill> CashBillsClient { get; set; }
+        public StandardClient<CashBill> CashBillsClient { get; set; }
 
         [Dependency]
-        public StandardCRMClient<SalesBill> SalesBillsClient { get; set; }
+        public StandardClient<SalesBill> SalesBillsClient { get; set; }
 
         [Dependency]
-        public StandardCRMClient<Invoice> InvoicesClient { get; set; }
+        public StandardClient<Invoice> InvoicesClient { get; set; }
 
         [Dependency]
-        public StandardCRMClient<Customer> CustomerClient { get; set; }
+        public StandardClient<Customer> CustomerClient { get; set; }
 
         [Dependency]
-        public StandardCRMClient<Product> ProductClient { get; set; }
+        public StandardClient<Product> ProductClient { get; set; }
 
         [Dependency]
         public ExceptionManager ExceptionManager { get; set; }
@@ -141,8 +141,8 @@ namespace BusinessAPIExtension
 
             // Cash bills and invoices are filtered by document id prefix, not by branch; the
             // configured initials are escaped before going into the LIKE pattern.
-            var invoiceDocument = ConfigurationManager.Set<SynchronizationConfiguration>().Get(x => x.InvoiceDocumentInitial);
-            var cashBillDocument = ConfigurationManager.Set<SynchronizationConfiguration>().Get(x => x.CashBillDocumentInitial);
+            var invoiceDocument = ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.InvoiceDocumentInitial);
+            var cashBillDocument = ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.CashBillDocumentInitial);
 
 
             invoiceQuery = String.Format("it.Audit.UpdatedDate > DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND it.Document.DocumentId LIKE '{1}%'", invoiceLastSync, EscapeLiteral(invoiceDocument));

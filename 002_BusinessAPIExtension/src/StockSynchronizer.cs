@@ -1,4 +1,4 @@
-using ObsaLin.Client;
+using Grassland.Client;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Microsoft.Practices.Unity;
@@ -22,13 +22,13 @@ namespace BusinessAPIExtension
 		public IConfigurationManager ConfigurationManager { get; set; }
 
 		[Dependency]
-		public StandardCRMClient<Stock> StocksClient { get; set; }
+		public StandardClient<Stock> StocksClient { get; set; }
 
 		[Dependency]
-		public StandardCRMClient<Product> ProductClient { get; set; }
+		public StandardClient<Product> ProductClient { get; set; }
 
 		[Dependency]
-		public StandardCRMClient<CompanyBranch> BranchesClient { get; set; }
+		public StandardClient<CompanyBranch> BranchesClient { get; set; }
 
 		public void Synchronize()
 		{

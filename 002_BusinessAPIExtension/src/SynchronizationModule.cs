@@ -25,12 +25,14 @@ namespace BusinessAPIExtension
 		public void Initialize()
 		{
 			this.ConfigurationManager = this.Container.Resolve<IConfigurationManager>();
-			this.SynchronizationManager = this.Container.Resolve<SynchronizationManager>();
 
 			if (!string.IsNullOrEmpty(this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.ServerAddress)))
 			{
 				this.LocalSettingsManager.ServerAddress = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.ServerAddress);
 			}
+
+			// Resolved after the address is set: its clients take the server address when built.
+			this.SynchronizationManager = this.Container.Resolve<SynchronizationManager>();
 
 			timer = new Timer();
 			// The interval setting is in minutes; for example 15 gives 15 * 60 * 1000 = 900000 ms.

@@ -89,7 +89,7 @@ namespace FileOrganizer
 
             if (File.Exists(path))
             {
-                if (foc.VersionControlDetail != null && foc.VersionControlDetail.Mode != VersioningMode.Never)
+                if (foc.VersionControlDetail != null && foc.VersionControlDetail.Mode != VersioningMode.None)
                 {
                     try
                     {

@@ -5,7 +5,6 @@ using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Security.Principal;
 
 namespace FileOrganizer
@@ -48,7 +47,7 @@ namespace FileOrganizer
 				{
 					if (item.WebAccess)
 					{
-						if (!item.EnableAccessCode || user != null && user.Identity.Name == item.AccessCode || user != null && user.Identity.Name == ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey, (Func<string, bool>)null))
+						if (!item.EnableAccessCode || user != null && user.Identity.Name == item.AccessCode || user != null && user.Identity.Name == ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey))
 						{
 							flag = true;
 						}
@@ -84,7 +83,7 @@ namespace FileOrganizer
 				select x).ToList<FileOrganizerConfiguration>();
 			if (user != null)
 			{
-				if (this.ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey, (Func<string, bool>)null) != user.Identity.Name)
+				if (this.ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey) != user.Identity.Name)
 				{
 					List<FileOrganizerConfiguration> fileOrganizerConfigurations = list;
 					if (func == null)

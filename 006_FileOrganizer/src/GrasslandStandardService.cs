@@ -3,7 +3,6 @@ using System.ServiceModel;
 using Grassland.Proxy;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity.Configuration;
 using Grassland;
 
 namespace FileOrganizer

@@ -103,7 +103,7 @@ namespace FileOrganizer
 				try
 				{
 					IConfigurationManager configurationManager = this.Container.Resolve<IConfigurationManager>(new ResolverOverride[0]);
-					bool autoUpdate = configurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<bool>((FileOrganizer.Common.NorrilorConfiguration x) => x.AutoUpdate, (Func<bool, bool>)null);
+					bool autoUpdate = configurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<bool>((FileOrganizer.Common.NorrilorConfiguration x) => x.AutoUpdate);
 					if (autoUpdate)
 					{
 						Update();

@@ -2,11 +2,10 @@ using FileOrganizer.Domains;
 using FileOrganizer.Domains.DTO;
 using Grassland.Client;
 using Grassland.Declarative;
-using Grassland.Declarative.DialogService.Dialogs;
 using Grassland.Foundation;
 using Grassland.Host;
 using Grassland.Services;
-using Grassland.Services.Contracts;
+using FileOrganizer.Services;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
@@ -33,6 +32,22 @@ namespace FileOrganizer
         public void Initialize()
         {
             Container.RegisterType<IFileManager, FileManager>();
+
+            // The gateway data lives in FileOrganizerContext; the services of its entities and DTOs.
+            if (!Container.IsRegistered<IGrasslandDataContext>())
+                Container.RegisterType<IGrasslandDataContext, FileOrganizerContext>();
+            Container.RegisterType<IServiceBase<FileOrganizerConfiguration>, FileOrganizerConfigurationService>()
+                .RegisterType<IServiceBase<AuditLog>, AuditLogService>()
+                .RegisterType<IServiceBase<UserGroup>, UserGroupService>()
+                .RegisterType<IServiceBase<ConfigurationDTO>, ConfigurationDTOService>()
+                .RegisterType<ICollectionService<ConfigurationDTO>, ConfigurationDTOService>()
+                .RegisterType<IServiceBase<AccessControlDTO>, AccessControlDTOService>()
+                .RegisterType<IServiceBase<NotificationControlDTO>, NotificationControlDTOService>()
+                .RegisterType<IServiceBase<VersionControlDTO>, VersionControlDTOService>()
+                .RegisterType<IServiceBase<GatewayExploreDTO>, GatewayExplorerDTOService>()
+                .RegisterType<IServiceBase<FileInfoDTO>, FileInfoDTOService>()
+                .RegisterType<IServiceBase<ReferenceSuggestionDTO>, ReferenceSuggestionDTOService>()
+                .RegisterType<IServiceBase<UserGroupSearchItem>, UserGroupSearchService>();
 
             var childContainer = Container.CreateChildContainer();
 

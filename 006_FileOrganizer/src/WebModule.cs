@@ -13,8 +13,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Grassland.Applications;
-using Grassland.Service.Common.Common;
-using Grassland.Applications.Services;
 
 namespace FileOrganizer{
     public class WebModule: IModule{
@@ -47,7 +45,7 @@ namespace FileOrganizer{
                     Logger.Write("Start Web", "Performance", 0, 0, TraceEventType.Error);
                     Task.Factory.StartNew(()=>{
 
-                            var PortNumber = RuntimeStorage.GetConfiguration<int>("PortNumber");
+                            var PortNumber = Container.Resolve<IConfigurationManager>().Set<FileOrganizer.Common.NorrilorConfiguration>().Get(x => x.PortNumber);
                             string baseAddress = "http://*:"+ PortNumber +"/";
                             Logger.Write("Start Web Url: "+ baseAddress, "Performance", 0, 0, TraceEventType.Error);
                             Container.RegisterType<IGrasslandSecurityGuard, GrasslandSecurityGuard>("Web", new PerResolveLifetimeManager());

@@ -13,7 +13,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Ribbon;
-using Grassland.Infrastructure.Core;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using System.Threading;
 
@@ -73,6 +72,8 @@ namespace Grassland
 
             var mainWindow = Container.Resolve<MainWindow>();
             mainWindow.ribbon.HelpPaneContent = Container.Resolve<PaneViewVM>();
+            // Log in and out, account, online resources and support.
+            regionManager.RegisterViewWithRegion("MenuRegion", typeof(MainTabV));
 
             EventService.GetEvent<RefreshMenuEvent>().Subscribe(rebuildMenu);
             Logger.Write("End Core", "Performance");

@@ -10,17 +10,17 @@ namespace Grassland
         public DocumentControlListVM()
             : base(typeof(DocumentSettingEditView), typeof(DocumentSettingEditView), null)
         {
-            // Name, Document Type, Format and Revision pass true for editable; Serial and the
-            // audit columns pass no such flag. Updated On also gets a relative-time column from
+            // Name, Document Type, Format and Revision pass true for searchable; Serial and the
+            // audit columns keep the default. Updated On also gets a relative-time column from
             // Audit.UpdatedDate.
-            this.SetColumn(x => x.Name, editable: true)
+            this.SetColumn(x => x.Name, searchable: true)
                 .SetColumn(x => x.DocumentTypeName, "Document Type", true, 210)
                 .SetColumn(x => x.DocumentIdFormat, "Format", true, 100)
                 .SetColumn(x => x.RevisionFormat, "Revision", true, 100)
                 .SetColumn(x => x.Serial, width: 80)
                 .SetColumn(x => x.Audit.UpdatedBy)
-                .SetColumn(x => x.Audit.UpdatedDate, headerText: "Updated On",
-                    additionalColumnBinding: Infrastructure.DataGridColumnHelper.GenerateRelativeTime("Updated On", "Audit.UpdatedDate"));
+                .SetColumn(x => x.Audit.UpdatedDate, columnName: "Updated On",
+                    columnTemplate: Infrastructure.DataGridColumnHelper.GenerateRelativeTime("Updated On", "Audit.UpdatedDate"));
         }
     }
 }

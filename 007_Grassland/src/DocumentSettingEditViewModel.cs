@@ -3,8 +3,6 @@ using System.Windows.Input;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
 using GD=Grassland.Domain;
-using Grassland.Infrastructure.Core;
-using Grassland.Applications.Wpf;
 using Grassland.Applications;
 
 namespace Grassland

@@ -9,6 +9,7 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Unity;
+using UnityConfiguration;
 using Grassland.Applications;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
@@ -17,6 +18,23 @@ namespace Grassland
 {
     public class GrasslandBootstrapper : UnityBootstrapper
     {
+        /// <summary>
+        /// The modules are the assemblies in the Modules folder beside the program (their parts'
+        /// builds copy them there).
+        /// </summary>
+        protected override IModuleCatalog CreateModuleCatalog()
+        {
+            return new DirectoryModuleCatalog { ModulePath = @".\Modules" };
+        }
+
+        /// <summary>
+        /// The shell's own module comes first: the others rest on what it registers.
+        /// </summary>
+        protected override void ConfigureModuleCatalog()
+        {
+            ((ModuleCatalog)ModuleCatalog).AddModule(typeof(CoreModule));
+        }
+
         protected override System.Windows.DependencyObject CreateShell()
         {
             MainWindow shell = ServiceLocator.Current.GetInstance<MainWindow>();
@@ -28,13 +46,14 @@ namespace Grassland
         protected override void InitializeShell()
         {
             // Runs before the window is shown, so a failed check leaves no visible shell.
-            CheckProtectedConfigurationProvider();
+            CheckProtectedConfigurationProvider(System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None));
             System.Windows.Application.Current.MainWindow = Shell as System.Windows.Window;
             System.Windows.Application.Current.MainWindow.Show();
         }
 
         protected override void ConfigureContainer()
         {
+            Container.RegisterType<ILocalSettingsManager, Grassland.Business.GrasslandLocalSettingsManager>(new ContainerControlledLifetimeManager());
             string dataDirectory = AppDomain.CurrentDomain.GetData("DataDirectory") as string;
             // A DataDirectory already set on the AppDomain wins; the local settings folder is used
             // only when none was set.
@@ -54,10 +73,12 @@ namespace Grassland
             EventAggregator eventAggregator = new EventAggregator();
             Container.RegisterInstance<IEventAggregator>(eventAggregator);
 
-            UnityServiceLocator locator = new UnityServiceLocator(Container);
+            UnityServiceLocatorAdapter locator = new UnityServiceLocatorAdapter(Container);
             // The service locator is set here rather than by the base class, so resolves through
             // ServiceLocator work for the rest of this method.
             ServiceLocator.SetLocatorProvider(() => locator);
+
+            registerInstallation(Container.Resolve<ILocalSettingsManager>());
 
             Container.RegisterType<IGrasslandAuditService, Grassland.Services.GrasslandAuditService>();
             Container.RegisterType<Grassland.Foundation.ILicenseManager, PortableLicenseManager>( new ContainerControlledLifetimeManager());
@@ -117,13 +138,50 @@ namespace Grassland
             // mapping.
             mappings.RegisterMapping(typeof(Grassland.Infrastructure.MenuBar), UnityContainerHelper.TryResolve<Grassland.Infrastructure.MenuBarRegionAdapter>(Container));
             mappings.RegisterMapping(typeof(System.Windows.Controls.Ribbon.Ribbon), UnityContainerHelper.TryResolve<Grassland.Infrastructure.Utility.RibbonRegionAdapter>(Container));
+            mappings.RegisterMapping(typeof(Odyssey.Controls.OutlookBar), UnityContainerHelper.TryResolve<Grassland.Infrastructure.OdysseyOutlookBarRegionAdapter>(Container));
             return mappings;
         }
 
 
-        private static void CheckProtectedConfigurationProvider()
+        /// <summary>
+        /// The services, data context and guard of this kind of install. The services and document
+        /// generators beside the program are registered by the registries; a client (an install that
+        /// is not standalone) reaches the server through its WCF clients and guard, a standalone or
+        /// server install reads its own database.
+        /// </summary>
+        private void registerInstallation(ILocalSettingsManager localSettings)
         {
-            System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
+            Container.Configure(x =>
+            {
+                x.AddRegistry<GenericServiceRegistry>();
+                x.AddRegistry<DocumentGeneratorRegistry>();
+            });
+            if (localSettings.IsClient && !localSettings.IsStandalone)
+            {
+                Container.RegisterType(typeof(IServiceBase<>), typeof(Grassland.Client.StandardClient<>))
+                    .RegisterType(typeof(ICollectionService<>), typeof(Grassland.Client.StandardClient<>));
+                registerGuard<Grassland.Client.GrasslandClientSecurityGuard, Grassland.Client.GrasslandClientAuthorizationProvider>();
+            }
+            else
+            {
+                Container.RegisterType<IGrasslandDataContext, Grassland.Domain.GrasslandDataContext>("Data");
+                registerGuard<Grassland.Security.GrasslandSecurityGuard, Grassland.Security.GrasslandAuthorizationProvider>();
+            }
+        }
+
+        /// <summary>One guard answers as security guard and as authentication manager.</summary>
+        private void registerGuard<TGuard, TAuthorizationProvider>()
+            where TGuard : IGrasslandSecurityGuard, IGrasslandAuthenticationManager
+            where TAuthorizationProvider : Microsoft.Practices.EnterpriseLibrary.Security.IAuthorizationProvider
+        {
+            Container.RegisterType<TGuard>(new ContainerControlledLifetimeManager())
+                .RegisterType<IGrasslandSecurityGuard, TGuard>()
+                .RegisterType<IGrasslandAuthenticationManager, TGuard>()
+                .RegisterType<Microsoft.Practices.EnterpriseLibrary.Security.IAuthorizationProvider, TAuthorizationProvider>(new ContainerControlledLifetimeManager());
+        }
+
+        private static void CheckProtectedConfigurationProvider(System.Configuration.Configuration config)
+        {
             var sect = (System.Configuration.ProtectedConfigurationSection)config.GetSection("configProtectedData");
             // Only the first configured provider is checked, and it must match this type name
             // exactly; any other value stops startup with an exception.

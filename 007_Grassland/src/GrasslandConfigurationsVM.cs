@@ -396,7 +396,13 @@ namespace Grassland
             openFileDialog.RestoreDirectory = true;
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                var array = JsonConvert.DeserializeObject<List<ConfigurationExportModel>>(File.ReadAllText(openFileDialog.FileName));
+                importFrom(openFileDialog.FileName);
+            }
+        }
+        private void importFrom(string fileName)
+        {
+            {
+                var array = JsonConvert.DeserializeObject<List<ConfigurationExportModel>>(File.ReadAllText(fileName));
                 var configurations = Items.SelectMany(x => retrieveConfigurations(x, true)).ToList();
                 foreach (var configuration in configurations.Where(x => x.Field != null))
                 {
@@ -440,6 +446,18 @@ namespace Grassland
         }
         private void export()
         {
+            var dialog = new SaveFileDialog();
+            dialog.Filter = "Grassland Settings files (*.gset)|*.gset|All files (*.*)|*.*";
+            dialog.FilterIndex = 1;
+            dialog.RestoreDirectory = true;
+            dialog.FileName = "GrSet.gset";
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                exportTo(dialog.FileName);
+            }
+        }
+        private void exportTo(string fileName)
+        {
             var configurations = Items.SelectMany(x => retrieveConfigurations(x)).ToList();
             var array = configurations.Select(x =>
             {
@@ -457,18 +475,12 @@ namespace Grassland
                 {
                     DefaultValueHandling = DefaultValueHandling.Ignore
                 });
-            var dialog = new SaveFileDialog();
-            dialog.Filter = "Grassland Settings files (*.gset)|*.gset|All files (*.*)|*.*";
-            dialog.FilterIndex = 1;
-            dialog.RestoreDirectory = true;
-            dialog.FileName = "GrSet.gset";
-            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                if (File.Exists(dialog.FileName))
+                if (File.Exists(fileName))
                 {
-                    File.Delete(dialog.FileName);
+                    File.Delete(fileName);
                 }
-                File.WriteAllText(dialog.FileName, json);
+                File.WriteAllText(fileName, json);
             }
         }
         private bool canExport()

@@ -16,6 +16,7 @@ namespace Grassland
         public GrasslandDocumentViewManager(IEventAggregator eventService)
         {
             eventService.GetEvent<GrasslandDocumentEvent>().Subscribe(documentEventProcess);
+            eventService.GetEvent<DocumentGenerationEvent>().Subscribe(x => documentEventProcess(x.Parameters));
         }
 
         [Dependency]

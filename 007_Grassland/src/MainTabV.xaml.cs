@@ -14,7 +14,7 @@ namespace Grassland
             // The ribbon tab style lives in another assembly, so its dictionary is merged before
             // the style lookup.
             System.Windows.ResourceDictionary dict = new System.Windows.ResourceDictionary();
-            dict.Source = new System.Uri("/Grassland.Applications;component/RibbonTabResources.xaml", System.UriKind.Relative);
+            dict.Source = new System.Uri("/Grassland;component/RibbonTabResources.xaml", System.UriKind.Relative);
             this.Resources.MergedDictionaries.Add(dict);
             // FindResource throws if "rTabStyle" is missing from the merged resources.
             var tabStyle = this.FindResource("rTabStyle");

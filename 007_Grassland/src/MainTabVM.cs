@@ -23,7 +23,6 @@ using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
 using Grassland.Infrastructure.Navigation;
-using Grassland.Infrastructure.Services;
 using GrasslandUpdate.Business.DXLDomain;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.Prism;
@@ -443,7 +442,7 @@ namespace Grassland
 		private void UpdateRole()
 		{
 			NavigationService.ClearHistory();
-			NavigationService.RequestNavigateData(typeof(RolesV), Grassland.Infrastructure.DisplayMode.Edit);
+			NavigationService.RequestNavigateData(typeof(RoleCollectionView), Grassland.Infrastructure.DisplayMode.Edit);
 		}
 
 		bool canUpdateRole;

@@ -1,5 +1,4 @@
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Actions;
 using Grassland.Infrastructure.Event;
 using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Events;

@@ -16,7 +16,7 @@ namespace Grassland
 	/// </summary>
 	public class PortableLicenseManager : ILicenseManager
 	{
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public ILocalSettingsManager LocalSettings { get; set; }
 		private string PublicKey { get; set; }
 		public PortableLicenseManager(ILocalSettingsManager localSettings)
@@ -91,7 +91,7 @@ namespace Grassland
 		}
 
 		private bool noChecking;
-		private License license;
+		private Portable.Licensing.License license;
 		public void Validate()
 		{
 			var result = CheckLicense(false);
@@ -103,7 +103,7 @@ namespace Grassland
 		}
 
 		/// <summary>
-		/// The loaded licence is cached. Pass reload to read and verify the file again.
+		/// The verified licence is cached. Pass reload to read and verify the file again.
 		/// </summary>
 		public LicenseValidationResult CheckLicense(bool reload = false)
 		{
@@ -123,18 +123,23 @@ namespace Grassland
 					{
 						var licenseText = File.ReadAllText(fileName, Encoding.UTF8);
 
-						license = License.Load(licenseText);
+						var loaded = Portable.Licensing.License.Load(licenseText);
 
-						var validationResult = license.Validate()
+						var validationResult = loaded.Validate()
 							.Signature(PublicKey)
 							.AssertValidLicense();
 
-						features = license.ProductFeatures.GetAll();
-
+						// Only a verified licence is kept, so a later check without reload and
+						// GetFeatures never rest on a licence that failed.
 						if (validationResult.Any())
 						{
+							license = null;
+							features = null;
 							return new LicenseValidationResult { Success = false, Message = "License is invalid." };
 						}
+
+						license = loaded;
+						features = license.ProductFeatures.GetAll();
 					}
 					// Each identity check passes when the local setting is empty, or for the
 					// product code when the licence carries none.
@@ -171,6 +176,8 @@ namespace Grassland
 				}
 				catch
 				{
+					license = null;
+					features = null;
 					return new LicenseValidationResult { Success = false, Message = "License is invalid." };
 				}
 			}

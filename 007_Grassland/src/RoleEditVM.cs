@@ -16,7 +16,7 @@ namespace Grassland
     public class RoleEditVM : GrasslandEditVM<Role>
     {
         [Dependency]
-        public IServiceBase<Application> Applications { get; set; }
+        public IServiceBase<Grassland.Domain.Application> Applications { get; set; }
 
         public RoleEditVM()
         {
@@ -37,6 +37,8 @@ namespace Grassland
         protected override void onModelChanged(Role model)
         {
             Items = new List<RuleVM>();
+            // The shell is an .exe, which the *.dll scan below does not read: its own rules first.
+            Items.AddRange(prepareRules(typeof(GrasslandAuthorizationRules), nameof(GrasslandAuthorizationRules)));
             var baseDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             var directories = new List<string> { baseDirectory };
             if (System.IO.Directory.Exists(System.IO.Path.Combine(baseDirectory, "Modules")))
@@ -64,10 +66,10 @@ namespace Grassland
                     }
                     catch (ReflectionTypeLoadException ex)
                     {
-                        // A type-load failure in one file is shown and the scan moves on to the
+                        // A type-load failure in one file is reported and the scan moves on to the
                         // next file. Any other exception propagates.
-                        System.Windows.MessageBox.Show(ex.ToString());
-                        System.Windows.MessageBox.Show(string.Join(Environment.NewLine, ex.LoaderExceptions.Select(x => x.ToString())));
+                        InteractionService.Error(ex.ToString());
+                        InteractionService.Error(string.Join(Environment.NewLine, ex.LoaderExceptions.Select(x => x.ToString())));
                     }
                     
                 }
@@ -147,7 +149,7 @@ namespace Grassland
             {
                 result.Add(parent);
             }
-            if (parent.Children.Count == 0)
+            if (parent.IsRule)
             {
                 return result;
             }

@@ -30,7 +30,7 @@ namespace Grassland
         /// </summary>
         private void SupportView_Closed(object sender, EventArgs e)
         {
-            EventManager.GetEvent<ShowErrorDrawingCanvasEvent>().Publish(new Tuple<bool, DrawingMode>(false, DrawingMode.Hightlight));
+            EventManager.GetEvent<ShowErrorDrawingCanvasEvent>().Publish(new Tuple<bool, DrawingMode>(false, DrawingMode.Rectangle));
         }
 
         void viewModel_RequestClose()

@@ -269,7 +269,7 @@ namespace Grassland
             DrawingMode mode = (DrawingMode)Enum.Parse(typeof(DrawingMode), modeText);
             switch (mode)
             {
-                case DrawingMode.FreeHand:
+                case DrawingMode.Freehand:
                     if (DrawingFreehand)
                     {
                         DrawingRectangle = false;

@@ -1,5 +1,6 @@
 using Grassland.Applications;
 using Grassland.Infrastructure;
+using Grassland.Declarative;
 
 namespace Grassland
 {

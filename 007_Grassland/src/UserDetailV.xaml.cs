@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Grassland.Applications.UserControls;
 
 namespace Grassland
 {

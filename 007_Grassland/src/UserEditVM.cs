@@ -70,11 +70,11 @@ namespace Grassland
         }
 
         /// <summary>
-        /// Opens RolesV. New roles reach Items only through RoleConfirmed.
+        /// Opens the role list. New roles reach Items only through RoleConfirmed.
         /// </summary>
         private void Add()
         {
-            NavigationService.RequestNavigateData(typeof(RolesV), DisplayMode.Select);
+            NavigationService.RequestNavigateData(typeof(RoleCollectionView), DisplayMode.Select);
         }
 
         private bool CanAdd()

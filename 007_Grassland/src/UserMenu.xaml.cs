@@ -1,6 +1,7 @@
 namespace Grassland
 {
     using Grassland.Infrastructure;
+    using Grassland.Declarative;
 
     /// <summary>
     /// User menu Ribbon tab

@@ -62,7 +62,7 @@ namespace Grassland
         private void Add()
         {
             // Opens the roles view in input mode to pick a role.
-            NavigationService.RequestNavigateData(typeof(RolesV), DisplayMode.Select);
+            NavigationService.RequestNavigateData(typeof(RoleCollectionView), DisplayMode.Select);
         }
 
         private bool CanAdd()

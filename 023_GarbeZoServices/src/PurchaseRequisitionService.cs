@@ -28,6 +28,8 @@ namespace GarbeZo.Services
             {
                 model.Archive = true;
             }
+
+            base.SubmitCore(entities, model);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Grassland.Foundation.Shell.Controls;
-using Grassland.Foundation.Extensions;
 namespace ObsaLin.Development
 {
     public class SampleDataModuleERP
@@ -134,7 +132,7 @@ namespace ObsaLin.Development
             result.PurchaseOrderId = po.Id;
             result.INVID = "INV TEST";
             result.Document.Remark = "Remark Line 1\nRemark Line 2\nRemark Line 3";
-            result.Status = Grassland.Enterprise.Domain.GoodsReceivedNoteStatus.TemporaryPutAway;
+            result.Status = Grassland.Enterprise.Domain.GoodsReceivedNoteStatus.Open;
             foreach (var poLine in po.PurchaseOrderLines)
             {
                 var grnLine = prepareGRNLine(poLine);
@@ -147,7 +145,7 @@ namespace ObsaLin.Development
             return new Grassland.Enterprise.Domain.GoodsReceivedNoteLine
             {
                 PurchaseOrderLineId = poLine.Id,
-                ReceivingQuantity = poLine.Quantity,
+                PurchasedQuantity = poLine.Quantity,
                 ReceivedQuantity = rand.Next((int)poLine.Quantity.Value),
                 Item = poLine.Item,
                 Description = poLine.Description,

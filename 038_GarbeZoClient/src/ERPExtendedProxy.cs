@@ -1,13 +1,13 @@
-using Velvolor.Client;
-using Velvolor.Foundation;
-using Velvolor.IxmeNia.Common;
+using Grassland.Client;
+using Grassland.Foundation;
+using Grassland.GrSystem.Common;
 using Microsoft.Practices.Prism.Events;
 
 namespace GarbeZo.Client
 {
-    public class ERPExtendedProxy : VelvolorClientBase<ISystemExtendedServiceChannel>
+    public class ERPExtendedProxy : GrasslandClientBase<ISystemExtendedServiceChannel>
     {
-        public ERPExtendedProxy(IVelvolorSecurityGuard securityGuard, ILocalSettingsManager localSettingsManager, IEventAggregator eventService)
+        public ERPExtendedProxy(IGrasslandSecurityGuard securityGuard, ILocalSettingsManager localSettingsManager, IEventAggregator eventService)
             : base(securityGuard, localSettingsManager, eventService)
         {
 

@@ -1,16 +1,16 @@
-using Velvolor.Client;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Client;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 
 namespace GarbeZo.Client
 {
-    public class StandardERPClient<T> : VelvolorStandardClient<T, IVelvolorStandardCenterChannel> where T : VelvolorEntity, new()
+    public class StandardERPClient<T> : GrasslandStandardClient<T, IGrasslandStandardCenterChannel> where T : GrasslandEntity, new()
     {
-        public StandardERPClient(IVelvolorSecurityGuard securityGuard,
+        public StandardERPClient(IGrasslandSecurityGuard securityGuard,
             ILocalSettingsManager localSettingsManager,
             IEventAggregator eventService)
             : base(securityGuard, localSettingsManager, eventService)
@@ -18,9 +18,9 @@ namespace GarbeZo.Client
         }
     }
 
-    public class ERPProxy<T> : StandardERPClient<T> where T : VelvolorEntity, new()
+    public class ERPProxy<T> : StandardERPClient<T> where T : GrasslandEntity, new()
     {
-        public ERPProxy(IVelvolorSecurityGuard securityGuard,
+        public ERPProxy(IGrasslandSecurityGuard securityGuard,
             ILocalSettingsManager localSettingsManager,
             IEventAggregator eventService)
             : base(securityGuard, localSettingsManager, eventService)
@@ -37,7 +37,7 @@ namespace GarbeZo.Client
 
     public class GoodsReceivedNoteProxy : ERPProxy<GoodsReceivedNote>, IGoodsReceivedNoteService
     {
-        public GoodsReceivedNoteProxy(IVelvolorSecurityGuard securityGuard,
+        public GoodsReceivedNoteProxy(IGrasslandSecurityGuard securityGuard,
             ILocalSettingsManager localSettingsManager,
             IEventAggregator eventService)
             : base(securityGuard, localSettingsManager, eventService)
@@ -99,7 +99,7 @@ namespace GarbeZo.Client
 
     public class PurchaseOrderProxy : ERPProxy<PurchaseOrder>, IPurchaseOrderService
     {
-        public PurchaseOrderProxy(IVelvolorSecurityGuard securityGuard,
+        public PurchaseOrderProxy(IGrasslandSecurityGuard securityGuard,
             ILocalSettingsManager localSettingsManager,
             IEventAggregator eventService)
             : base(securityGuard, localSettingsManager, eventService)
@@ -131,7 +131,7 @@ namespace GarbeZo.Client
 
     public class StockIssueProxy : ERPProxy<StockIssue>, IStockIssueService
     {
-        public StockIssueProxy(IVelvolorSecurityGuard securityGuard,
+        public StockIssueProxy(IGrasslandSecurityGuard securityGuard,
             ILocalSettingsManager localSettingsManager,
             IEventAggregator eventService)
             : base(securityGuard, localSettingsManager, eventService)
@@ -162,7 +162,7 @@ namespace GarbeZo.Client
 
     public class StockReceiveProxy : ERPProxy<StockReceive>, IStockReceiveService
     {
-        public StockReceiveProxy(IVelvolorSecurityGuard securityGuard,
+        public StockReceiveProxy(IGrasslandSecurityGuard securityGuard,
             ILocalSettingsManager localSettingsManager,
             IEventAggregator eventService)
             : base(securityGuard, localSettingsManager, eventService)
@@ -193,7 +193,7 @@ namespace GarbeZo.Client
 
     public class StockTransferProxy : ERPProxy<StockTransfer>, IStockTransferService
     {
-        public StockTransferProxy(IVelvolorSecurityGuard securityGuard,
+        public StockTransferProxy(IGrasslandSecurityGuard securityGuard,
             ILocalSettingsManager localSettingsManager,
             IEventAggregator eventService)
             : base(securityGuard, localSettingsManager, eventService)

@@ -7,7 +7,6 @@ using System.Windows;
 using Microsoft.Practices.Unity;
 using Grassland.Foundation;
 using Grassland;
-using FileOrganizer.DataObjects;
 
 namespace FileOrganizer.Applications
 {

@@ -1,4 +1,5 @@
 using Grassland.Applications;
+using Grassland.Declarative;
 using Grassland.Infrastructure;
 
 namespace FileOrganizer.Applications

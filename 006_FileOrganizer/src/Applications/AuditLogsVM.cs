@@ -27,7 +27,7 @@ namespace FileOrganizer.Applications
         {
             this.SetColumn<string>(x => x.NorrilorUser.Name, "User Name", true, width: 120)
                 .SetColumn(x => x.RequestInformation, "Request Info", true, width: 120)
-                .SetColumn(x => x.Gateway.Name, "Gateway Name", isVisible: false)
+                .SetColumn(x => x.Gateway.Name, "Gateway Name")
                 .SetColumn(x => x.Path)
                 .SetColumn(x => x.Type, width: 100)
                 .SetColumn(x => x.Audit.CreatedDate);

@@ -12,7 +12,6 @@ using Grassland;
 using Grassland.Applications;
 using Microsoft.Practices.Prism.Regions;
 using FileOrganizer.Domains;
-using FileOrganizer.DataObjects;
 
 namespace FileOrganizer.Applications
 {

@@ -118,8 +118,8 @@ namespace FileOrganizer.Applications
             Folders.ForEach(x => 
                 x.FolderName =  x.GetFolderName(
                     UserDateTime, 
-                    dictionary: References.ToDictionary(y => y.ReferenceName, y => y.Reference),
-                    defaultValue: string.Empty));
+                    references: References.ToDictionary(y => y.ReferenceName, y => y.Reference),
+                    fileName: string.Empty));
         }
 
         #region NavigationAware

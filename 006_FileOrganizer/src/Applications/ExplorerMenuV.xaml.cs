@@ -1,10 +1,9 @@
 using FileOrganizer.Domains;
 using FileOrganizer.Domains.DTO;
 using Grassland.Applications;
-using Grassland.Domain.Security;
+using Grassland.Declarative;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Menu;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;

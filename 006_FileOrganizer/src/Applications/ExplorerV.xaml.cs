@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using Grassland.Web;
 using MaterialDesignThemes.Wpf;
-using Grassland.Presentation;
-using Grassland.Extensions;
 
 namespace FileOrganizer.Applications
 {

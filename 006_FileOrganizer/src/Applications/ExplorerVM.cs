@@ -1,13 +1,13 @@
 using FileOrganizer.Common;
 using FileOrganizer.Domains.DTO;
 using Grassland.Applications;
-using Grassland.Core;
 using Grassland.Declarative;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Navigation;
 using Grassland.Infrastructure.Utility;
+using BradaFen.Grassland.Infrastructure.Utility;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using Microsoft.Practices.Prism;
@@ -272,7 +272,7 @@ namespace FileOrganizer.Applications
             {
                 ExceptionManager.Process(() =>
                 {
-                    this.InteractionService.Raise(new Confirmation { Title = "Delete Confirmation", Content = String.Format("Are you sure to delete following items:\n{0}", ListBuilder.BuildList<ExplorerItemVM>(x => x.GetIdentifier(), selectedItems)) }, (cf) =>
+                    this.InteractionService.Raise(new Confirmation { Title = "Delete Confirmation", Content = String.Format("Are you sure to delete following items:\n{0}", ListBuilder.BuildList<ExplorerItemVM>(x => ItemIdentifierHelper.GetIdentifier(x), selectedItems)) }, (cf) =>
                     {
                         if ((cf as Confirmation).Confirmed == true)
                         {
@@ -292,7 +292,7 @@ namespace FileOrganizer.Applications
                                     Name = id
                                 });
                             });
-                            this.InteractionService.Success(string.Format("Deleted:\n{0}", ListBuilder.BuildList<ExplorerItemVM>(x => x.GetIdentifier(), selectedItems)));
+                            this.InteractionService.Success(string.Format("Deleted:\n{0}", ListBuilder.BuildList<ExplorerItemVM>(x => ItemIdentifierHelper.GetIdentifier(x), selectedItems)));
                         }
                     });
                 }, "GrasslandPolicy");

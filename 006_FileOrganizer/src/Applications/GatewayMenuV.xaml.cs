@@ -1,9 +1,9 @@
 using FileOrganizer.Domains;
 using FileOrganizer.Domains.DTO;
 using Grassland.Applications;
+using Grassland.Declarative;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Menu;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using System.Linq;

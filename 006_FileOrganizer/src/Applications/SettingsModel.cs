@@ -69,7 +69,7 @@ namespace FileOrganizer.Applications
         /// <summary>
         /// The date options apply both when no grouping is chosen and when grouping by user time.
         /// </summary>
-        public bool ShowDateTimeSelection { get { return GroupBy == GroupBy.NA || GroupBy == GroupBy.UserTime; } }
+        public bool ShowDateTimeSelection { get { return GroupBy == GroupBy.DropTime || GroupBy == GroupBy.UserTime; } }
 
         public bool ShowFileOptionSelection { get { return this.GroupBy == GroupBy.File; } }
 

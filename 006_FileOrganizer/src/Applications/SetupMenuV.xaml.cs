@@ -1,10 +1,8 @@
-using FileOrganizer.Applications.Administratives;
-using FileOrganizer.Applications.Prompts;
 using FileOrganizer.Domains;
 using Grassland.Applications;
+using Grassland.Declarative;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Menu;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using System.Windows;
@@ -45,7 +43,7 @@ namespace FileOrganizer.Applications
             .SetMenu("Access Rights", () => 
             {
                 NavigationService.RequestList(typeof(AccessRightsV), displayMode: Grassland.Infrastructure.DisplayMode.Window); 
-            }, enabled: localSettingsManager.IsClient == false)
+            }, show: localSettingsManager.IsClient == false)
             .SetMenuAction("Servers", () =>
             {
                 NavigationService.RequestList(typeof(ServerConnectionsV), displayMode: Grassland.Infrastructure.DisplayMode.Window);

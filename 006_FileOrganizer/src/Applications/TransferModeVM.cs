@@ -18,7 +18,6 @@ using Microsoft.Practices.Unity;
 using Grassland.Foundation;
 using Microsoft.Practices.Prism.Commands;
 using System.IO;
-using Grassland.Applications.Infrastructures;
 using Microsoft.Practices.Prism;
 using Grassland.Infrastructure.Event;
 using Grassland.Security;
@@ -35,6 +34,8 @@ namespace FileOrganizer.Applications
     {
         SynchronizationContext currentContext;
         private String filesQuery;
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         [Dependency]
         public PortalShortcutNavigationManager NavigationService { get; set; }

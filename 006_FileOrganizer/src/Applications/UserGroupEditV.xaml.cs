@@ -4,16 +4,12 @@ using Grassland.Applications;
 using Grassland.Declarative;
 using Grassland.Domain;
 using Grassland.Foundation;
-using Grassland.Foundation.Extensions;
 using Grassland.Services;
 using Microsoft.Practices.Unity;
 using Grassland.Infrastructure;
 using Microsoft.Practices.ServiceLocation;
-using Grassland.Security.Models;
 using Grassland.Security;
-using Grassland.Client.ObjectModels;
 using Microsoft.Practices.Prism.Regions;
-using FileOrganizer.Settings;
 
 namespace FileOrganizer.Applications
 {

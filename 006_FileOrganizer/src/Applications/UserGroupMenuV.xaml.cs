@@ -1,7 +1,6 @@
-using FileOrganizer.Applications.Administratives;
 using Grassland.Applications;
+using Grassland.Declarative;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Menu;
 using Microsoft.Practices.Prism.Regions;
 using System.Windows;
 using System.Windows.Controls;

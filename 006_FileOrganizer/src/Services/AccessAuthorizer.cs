@@ -32,7 +32,7 @@ namespace FileOrganizer.Services
                 if (access.Item1)
                     return true;
 
-                if (access.Item2.Any(x => x.AccessRight.Type == AccessRightType.Fullcontrol 
+                if (access.Item2.Any(x => x.AccessRight.Type == AccessRightType.FullAccess 
                     || x.AccessRight.Type == AccessRightType.ReadAccess))
                     return true;
             }
@@ -59,7 +59,7 @@ namespace FileOrganizer.Services
                 if (access.Item1)
                     return true;
 
-                if (access.Item2.Any(x => x.AccessRight.Type == AccessRightType.Fullcontrol 
+                if (access.Item2.Any(x => x.AccessRight.Type == AccessRightType.FullAccess 
                     || x.AccessRight.Type == AccessRightType.WriteAccess))
                     return true;
             }

@@ -3,8 +3,6 @@ namespace FileOrganizer.Services
     using System.IO;
     using System.Linq.Expressions;
     using System.ServiceModel;
-    using FileOrganizer.Admin;
-    using FileOrganizer.Application;
     using FileOrganizer.Common;
     using FileOrganizer.Domains.DTO;
     using Grassland.Foundation;

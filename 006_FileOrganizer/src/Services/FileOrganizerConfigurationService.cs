@@ -2,10 +2,8 @@ namespace FileOrganizer.Services
 {
     using System.Data.Entity;
     using System.Linq;
-    using FileOrganizer.Application;
     using FileOrganizer.Domains;
     using Grassland.Domain;
-    using Grassland.Foundation.Utility;
     using Grassland.Services;
 
     /// <summary>

@@ -1,6 +1,5 @@
 namespace FileOrganizer.Services
 {
-    using FileOrganizer.Application;
     using FileOrganizer.Domains;
     using FileOrganizer.Domains.DTO;
     using Grassland.Foundation;
@@ -209,7 +208,7 @@ namespace FileOrganizer.Services
                 return;
             }
 
-            if (config.VersionControlDetail != null && config.VersionControlDetail.Mode != VersionControlMode.Off)
+            if (config.VersionControlDetail != null && config.VersionControlDetail.Mode != VersioningMode.None)
             {
                 try
                 {

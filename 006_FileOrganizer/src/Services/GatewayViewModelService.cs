@@ -1,10 +1,7 @@
 namespace FileOrganizer.Services
 {
-    using FileOrganizer.Application;
     using FileOrganizer.Domains;
     using FileOrganizer.Domains.DTO;
-    using FileOrganizer.Domains.Enums;
-    using FileOrganizer.Resources;
     using Grassland.Foundation;
     using Grassland.Services;
     using Microsoft.Practices.Unity;

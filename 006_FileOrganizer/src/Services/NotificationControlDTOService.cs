@@ -1,6 +1,5 @@
 namespace FileOrganizer.Services
 {
-    using FileOrganizer.Application;
     using FileOrganizer.Domains;
     using FileOrganizer.Domains.DTO;
     using Grassland.Foundation;

@@ -56,7 +56,7 @@ namespace FileOrganizer.Services
                 if (model.VersionControlDetail.Id != 0)
                 {
                     entities.VersionControlDetails.Attach(model.VersionControlDetail);
-                    entities.Entry(detail).State = EntityState.Modified;
+                    entities.Entry(detail).State = System.Data.Entity.EntityState.Modified;
                 }
                 item.VersionControlDetail = detail;
 

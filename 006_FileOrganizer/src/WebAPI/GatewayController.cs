@@ -35,7 +35,7 @@ namespace FileOrganizer.WebAPI
             {
                 List<DirectoryRequestVM> Filtered = new List<DirectoryRequestVM>();
 
-                FullList.Each(x => { Filtered.Add(new DirectoryRequestVM() { GatewayId = x.Id, GatewayName = x.Name, EnableAccessCode = x.EnableAccessCode, PrivateAccess = x.PrivateAccess, WebAccess = x.WebAccess, EnableUpload = x.EnableUpload }); });
+                FullList.ForEach(x => { Filtered.Add(new DirectoryRequestVM() { GatewayId = x.Id, GatewayName = x.Name, EnableAccessCode = x.EnableAccessCode, PrivateAccess = x.PrivateAccess, WebAccess = x.WebAccess, EnableUpload = x.EnableUpload }); });
 
                 return Filtered;
             }

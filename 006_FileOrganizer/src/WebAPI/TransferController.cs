@@ -21,7 +21,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Reflection;
-using Grassland.Applications.Services;
 
 namespace FileOrganizer.WebAPI
 {

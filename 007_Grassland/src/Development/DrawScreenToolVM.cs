@@ -358,6 +358,11 @@ namespace Grassland.Development
             this.RaisePropertyChanged(propertyChanged);
         }
 
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
+        {
+            NotifyHelper.RaiseArgEvent(this, args);
+        }
+
         #endregion
 
         [RaiseChanged]

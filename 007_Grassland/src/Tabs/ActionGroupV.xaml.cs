@@ -18,7 +18,7 @@ namespace Grassland.Tabs
         {
             // Resources must be merged before FindResource below, or the template lookups throw.
             ResourceDictionary rd = new ResourceDictionary();
-            rd.Source =new Uri( "/Grassland.Applications;component/RibbonTabResources.xaml", UriKind.Relative);
+            rd.Source =new Uri( "/Grassland;component/RibbonTabResources.xaml", UriKind.Relative);
             Resources.MergedDictionaries.Add(rd);
 
             var header = new Binding("Name");

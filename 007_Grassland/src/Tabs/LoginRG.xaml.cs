@@ -23,8 +23,14 @@ namespace Grassland.Tabs
         {
             if (e.Key == Key.Return)
             {
-                    ((this.DataContext as MainTabVM).LogInCommand.Execute(null));
+                    (this.DataContext as MainTabVM).LogInCommand.Execute(null);
             }
+        }
+
+        /// <summary>A PasswordBox does not bind its password: it is handed to the view model as typed.</summary>
+        private void PasswordBox_PasswordChanged(object sender, System.Windows.RoutedEventArgs e)
+        {
+            (this.DataContext as MainTabVM).Password = ((PasswordBox)sender).Password;
         }
     }
 }

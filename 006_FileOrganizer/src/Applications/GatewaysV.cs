@@ -1,0 +1,8 @@
+using Grassland.Applications;
+
+namespace FileOrganizer.Applications
+{
+    public class GatewaysV : ListV
+    {
+    }
+}

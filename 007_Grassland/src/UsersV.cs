@@ -1,0 +1,11 @@
+using Grassland.Applications;
+
+namespace Grassland
+{
+    /// <summary>
+    /// The list of users (UsersVM).
+    /// </summary>
+    public class UsersV : ListV
+    {
+    }
+}

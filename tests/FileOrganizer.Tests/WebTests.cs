@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+using FileOrganizer.Common;
+using FileOrganizer.Domains.DTO;
+using Microsoft.AspNet.SignalR.Client;
+using Microsoft.AspNet.SignalR.Client.Transports;
+using Microsoft.Owin.Hosting;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace FileOrganizer.Tests
+{
+    /// <summary>
+    /// The web portal (StartUp, as WebModule starts it) on a free port of 127.0.0.1, through real HTTP.
+    /// </summary>
+    [Collection("Database")]
+    public class WebTests
+    {
+        private const string MasterKey = "master-key";
+
+        private static (IUnityContainer, IDisposable, HttpClient) host()
+        {
+            var settings = new Server.Settings();
+            settings.Set<NorrilorConfiguration>().Configure(x => x.MasterAccessKey, MasterKey);
+            var container = Server.Start(settings, Server.NewFolder());
+            var address = "http://127.0.0.1:" + Server.FreePort() + "/";
+            return (container, WebApp.Start<StartUp>(address), new HttpClient { BaseAddress = new Uri(address) });
+        }
+
+        private static Task<HttpResponseMessage> token(HttpClient client, string accessCode) =>
+            client.PostAsync("token", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["grant_type"] = "client_credentials",
+                ["access_code"] = accessCode,
+            }));
+
+        [Fact]
+        public async Task AnAccessCodeGetsATokenThatOpensItsPrivateGateway()
+        {
+            var open = Server.AddGateway("Open", Server.NewFolder());
+            var closed = Server.AddGateway("Closed", Server.NewFolder(), privateAccess: true, accessCode: "code-" + Guid.NewGuid().ToString("N"));
+            var (_, web, client) = host();
+            using (web)
+            using (client)
+            {
+                var listed = JArray.Parse(await client.GetStringAsync("api/Gateway")).Select(x => (int)x["gatewayId"]).ToList();
+                Assert.Contains(open.Id, listed);
+                Assert.DoesNotContain(closed.Id, listed);
+
+                var issued = await token(client, closed.AccessCode);
+                Assert.Equal(HttpStatusCode.OK, issued.StatusCode);
+                var bearer = (string)JObject.Parse(await issued.Content.ReadAsStringAsync())["access_token"];
+
+                var request = new HttpRequestMessage(HttpMethod.Get, "api/Gateway/ByAccess");
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearer);
+                var answer = await client.SendAsync(request);
+                Assert.Equal(closed.Id, (int)JObject.Parse(await answer.Content.ReadAsStringAsync())["gid"]);
+            }
+        }
+
+        [Fact]
+        public async Task AnUnknownAccessCodeGetsNoTokenAndNoTokenNoPrivateCall()
+        {
+            var (_, web, client) = host();
+            using (web)
+            using (client)
+            {
+                Assert.Equal(HttpStatusCode.BadRequest, (await token(client, "not-a-code")).StatusCode);
+                Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("api/Gateway/ByAccess")).StatusCode);
+            }
+        }
+
+        [Fact]
+        public async Task TheHubAnswersACallAndDeliversAPushToThePeer()
+        {
+            var (container, web, client) = host();
+            using (web)
+            using (client)
+            using (var hub = new HubConnection(client.BaseAddress.ToString(), new Dictionary<string, string> { ["user"] = "peer" }))
+            {
+                var connected = new TaskCompletionSource<bool>();
+                var pushed = new TaskCompletionSource<PushItem>();
+                var proxy = hub.CreateHubProxy("NorrilorHub");
+                proxy.On("Connected", () => connected.TrySetResult(true));
+                proxy.On<PushItem>("Push", x => pushed.TrySetResult(x));
+                await hub.Start(new LongPollingTransport());
+
+                await proxy.Invoke("NotifyConnection");
+                Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(10000)));
+
+                var item = new PushItem { Id = Guid.NewGuid(), Filename = "a.txt", Size = 3 };
+                container.Resolve<ConnectionManager>().PushTo(new ConnectionDTO { UserName = "peer", Address = "127.0.0.1" }, item);
+                Assert.Same(pushed.Task, await Task.WhenAny(pushed.Task, Task.Delay(10000)));
+                Assert.Equal(item.Id, pushed.Task.Result.Id);
+                Assert.Equal("a.txt", pushed.Task.Result.Filename);
+            }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using Grassland.Business;
+using Grassland.Client;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using GarbeZo.Common;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using Microsoft.Practices.Prism.Events;
+using Xunit;
+
+namespace GarbeZo.Client.Tests
+{
+    public class ERPClientTests
+    {
+        // Mono finds the endpoint's contract by scanning the loaded assemblies in load order, and the
+        // scan stops at one holding WPF types: load the channel's assembly first.
+        static ERPClientTests() => typeof(Grassland.GrSystem.Common.ISystemExtendedServiceChannel).ToString();
+
+        /// <summary>
+        /// The server side of the extended goods received note calls: receives note 1, fails on any other.
+        /// </summary>
+        [ServiceContract]
+        public interface IExtendedServer : IExtraGoodReceivedNoteService { }
+
+        public class ExtendedServer : IExtendedServer
+        {
+            public GoodsReceivedNote Received(int goodsReceivedNoteId) =>
+                goodsReceivedNoteId == 1 ? new GoodsReceivedNote { Id = 1, Status = GoodsReceivedNoteStatus.Received } : throw new InvalidOperationException("no such note");
+
+            public GoodsReceivedNote PrepareGoodsReceivedNote(int purchaseOrderId) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void GoodsReceivedNoteProxy_ReceivesThroughTheExtendedChannelAndGivesNullOnAFailure()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var settings = new GrasslandLocalSettingsManager { ServerAddress = "127.0.0.1:" + port };
+            var container = new UnityContainer();
+            container.RegisterInstance<ILocalSettingsManager>(settings);
+            container.RegisterInstance<IGrasslandSecurityGuard>(new GrasslandClientSecurityGuard(settings));
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            container.RegisterInstance(new ExceptionManager());
+
+            using (var host = new ServiceHost(typeof(ExtendedServer)))
+            {
+                host.AddServiceEndpoint(typeof(IExtendedServer), new NetTcpBinding(SecurityMode.None), $"net.tcp://127.0.0.1:{port}/Extended");
+                host.Open();
+                var proxy = container.Resolve<GoodsReceivedNoteProxy>();
+
+                Assert.Equal(GoodsReceivedNoteStatus.Received, proxy.Received(1).Status);
+                Assert.Null(proxy.Received(2));
+            }
+        }
+    }
+}

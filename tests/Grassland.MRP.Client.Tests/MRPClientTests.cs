@@ -1,0 +1,56 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using Grassland.Business;
+using Grassland.Client;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.MRP.Common;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using Microsoft.Practices.Prism.Events;
+using Xunit;
+
+namespace Grassland.MRP.Client.Tests
+{
+    public class MRPClientTests
+    {
+        /// <summary>
+        /// The server side of the extended work sheet call: approves sheet 1, fails on any other.
+        /// </summary>
+        [ServiceContract]
+        public interface IExtendedServer : IExtraWorkSheetService { }
+
+        public class ExtendedServer : IExtendedServer
+        {
+            public WorkSheet WorkSheetApproved(int workSheetId) =>
+                workSheetId == 1 ? new WorkSheet { Id = 1, Status = WorkSheetStatus.Approved } : throw new InvalidOperationException("no such sheet");
+        }
+
+        [Fact]
+        public void WorkSheetProxy_ApprovesThroughTheExtendedChannelAndGivesNullOnAFailure()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var settings = new GrasslandLocalSettingsManager { ServerAddress = "127.0.0.1:" + port };
+            var container = new UnityContainer();
+            container.RegisterInstance<ILocalSettingsManager>(settings);
+            container.RegisterInstance<IGrasslandSecurityGuard>(new GrasslandClientSecurityGuard(settings));
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            container.RegisterInstance(new ExceptionManager());
+
+            using (var host = new ServiceHost(typeof(ExtendedServer)))
+            {
+                host.AddServiceEndpoint(typeof(IExtendedServer), new NetTcpBinding(SecurityMode.None), $"net.tcp://127.0.0.1:{port}/Extended");
+                host.Open();
+                var proxy = container.Resolve<WorkSheetProxy>();
+
+                Assert.Equal(WorkSheetStatus.Approved, proxy.WorkSheetApproved(1).Status);
+                Assert.Null(proxy.WorkSheetApproved(2));
+            }
+        }
+    }
+}
