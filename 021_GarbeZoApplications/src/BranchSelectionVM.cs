@@ -1,7 +1,7 @@
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 
 namespace GarbeZo.Applications
 {

@@ -1,11 +1,11 @@
 using GarbeZo.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Services;
-using Velvolor.Utilities;
+using Grassland.Foundation;
+using Grassland.Services;
+using Grassland.Utilities;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Unity;
 using System;
@@ -48,7 +48,7 @@ namespace GarbeZo.Applications
         // 预先创建文档编构操作器
         private void prepareDocumentControl()
         {
-            var DocumentControlService = Container.Resolve<VelvolorDocumentService>();
+            var DocumentControlService = Container.Resolve<GrasslandDocumentService>();
             var DocumentTypes = Enum.GetValues(typeof(ERPDocumentType));
             foreach (var DocumentType in DocumentTypes)
                 if ( DocumentType.GetFormat() != null && !DocumentControlService.CheckDocumentControlExists(DocumentType.ToString()))

@@ -1,18 +1,17 @@
 using GarbeZo.Common.DocumentGeneration;
-using Velvolor.Foundation;
-using Velvolor.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
-using ObsaLin.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using GarbeZo.Common;
 using System.IO;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace GarbeZo.Applications {
     public class ERPDocumentManager : IDocumentViewModule {
@@ -53,7 +52,7 @@ namespace GarbeZo.Applications {
             // Throws when no company profile exists, so every report requires one to be set up
             // first.
             var company = cpService.GetCollection().First();
-            var userName = Container.Resolve<IVelvolorSecurityGuard>().CurrentUser;
+            var userName = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             #endregion
 
@@ -199,7 +198,7 @@ namespace GarbeZo.Applications {
                 // The policy decides whether the error is logged, wrapped or rethrown; when it
                 // swallows the exception the caller receives null, the same as for an unknown
                 // document type.
-                ExceptionManager.HandleException(e, "VelvolorPolicy");
+                ExceptionManager.HandleException(e, "GrasslandPolicy");
             }
             return null;
         }

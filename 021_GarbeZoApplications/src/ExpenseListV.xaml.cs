@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
-using Velvolor.Applications;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Foundation;
 using GarbeZo.Common;
 using ObsaLin.Common;
 

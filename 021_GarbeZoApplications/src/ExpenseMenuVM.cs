@@ -1,6 +1,6 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using GarbeZo.Common;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 
 namespace GarbeZo.Applications
 {

@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Velvolor.Applications;
+using Grassland.Applications;
 
 namespace GarbeZo.Applications
 {
@@ -8,7 +8,7 @@ namespace GarbeZo.Applications
         public ExpenseWorkV()
         {
             // Fields are generated as a create form instead of being declared in markup.
-            Dynamics.Controls.AutoField.SetFieldType(this, Dynamics.Controls.GenerationType.CreateForm);
+            Grassland.Dynamics.Controls.AutoField.SetFieldType(this, Grassland.Dynamics.Controls.GenerationType.Edit);
         }
     }
 }

@@ -1,7 +1,7 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System;
@@ -14,11 +14,11 @@ namespace GarbeZo.Applications
         public ExpenseWorkVM()
             : base()
         {
-            // All four expense fields are registered as required.
-            this.AddField(() => this.Model.SpendOn, Dynamics.Controls.GenerationType.RequiredField, false)
-                .AddField(() => this.Model.Description, Dynamics.Controls.GenerationType.RequiredField, true, 5, 90)
-                .AddField(() => this.Model.Remark, Dynamics.Controls.GenerationType.RequiredField, true, 5, 90)
-                .AddField(() => this.Model.Amount, Dynamics.Controls.GenerationType.RequiredField, true);
+            // All four expense fields are registered as edit fields.
+            this.AddField(() => this.Model.SpendOn, Grassland.Dynamics.Controls.GenerationType.Edit, false)
+                .AddField(() => this.Model.Description, Grassland.Dynamics.Controls.GenerationType.Edit, true, 5, 90)
+                .AddField(() => this.Model.Remark, Grassland.Dynamics.Controls.GenerationType.Edit, true, 5, 90)
+                .AddField(() => this.Model.Amount, Grassland.Dynamics.Controls.GenerationType.Edit, true);
         }
         /// <summary>
         /// A new expense starts dated today.

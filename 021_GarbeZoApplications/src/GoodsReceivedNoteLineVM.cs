@@ -1,7 +1,7 @@
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using GarbeZo.Common;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 
 namespace GarbeZo.Applications
 {

@@ -20,16 +20,16 @@ namespace GarbeZo.Applications
             : base(typeof(GoodsReceivedNoteV), null, typeof(GoodsReceivedNoteActionV))
         {
             // The first column is a 150-wide link on Document.DocumentId that runs ViewCommand.
-            // Status and Last Update stay editable. Supplier Invoice gets width 0.
+            // Supplier Invoice gets width 0.
             SetColumn(x => x.Document.DocumentId, "Goods Received Note", true, 0, null, null, null,
                     DataGridColumnHelper.GenerateLink("Goods Received Note", "Document.DocumentId", "ViewCommand", 150))
-                .SetColumn(x => x.PurchaseOrder.Document.DocumentId, "Purchased Order", read_only: true, width: 120)
-                .SetColumn(x => x.VendorName, "Vendor Name", read_only: true, width: 120)
-                .SetColumn(x => x.INVID, "Supplier Invoice ", read_only: true, width: 0)
-                .SetColumn(x => x.Document.Date, "Date", read_only: true, width: 120)
-                .SetColumn(x => x.Status, "Status", read_only: false, width: 120)
-                .SetColumn(x => x.Audit.CreatedBy, "Created By", read_only: true, width: 120)
-                .SetColumn(x => x.Audit.UpdatedDate, "Last Update", read_only: false, width: 120);
+                .SetColumn(x => x.PurchaseOrder.Document.DocumentId, "Purchased Order", width: 120)
+                .SetColumn(x => x.VendorName, "Vendor Name", width: 120)
+                .SetColumn(x => x.INVID, "Supplier Invoice ", width: 0)
+                .SetColumn(x => x.Document.Date, "Date", width: 120)
+                .SetColumn(x => x.Status, "Status", width: 120)
+                .SetColumn(x => x.Audit.CreatedBy, "Created By", width: 120)
+                .SetColumn(x => x.Audit.UpdatedDate, "Last Update", width: 120);
         }
 
         protected override QueryModel processQuery(QueryModel model)

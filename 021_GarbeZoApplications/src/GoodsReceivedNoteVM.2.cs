@@ -6,11 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Navigation;
-using GarbeZo.Service;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.Applications;
-using Grassland.Infrastructure.Controls;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
@@ -45,7 +43,7 @@ namespace GarbeZo.Applications
         }
         public bool EnableReceivedProcess { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IServiceBase<StockProcessDTO> StockProcessDTOs { get; set; }
 
         [AutoCommand, GrasslandActionTab("Print", GroupName = "View",  Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates")]
@@ -88,14 +86,14 @@ namespace GarbeZo.Applications
             }
         }
         /// <summary>
-        /// Every status other than Completed allows the step.
+        /// Every status other than Received allows the step.
         /// </summary>
         private bool canReceivedProcess()
         {
-            return Model.Status != GoodsReceivedNoteStatus.Completed;
+            return Model.Status != GoodsReceivedNoteStatus.Received;
         }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IServiceBase<DocumentTemplate> DocumentTemplates { get; set; }
 
         List<DocumentTemplate> printTemplates = null;

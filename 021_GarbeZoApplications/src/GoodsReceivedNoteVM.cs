@@ -1,18 +1,18 @@
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Declarative;
 using GarbeZo.Common;
 using Microsoft.Practices.Prism;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Linq;
-using Velvolor.Applications;
+using Grassland.Applications;
 using System.Windows;
 
 namespace GarbeZo.Applications
 {
-    public class GoodsReceivedNoteVM : VelvolorDetailVM<GoodsReceivedNote>
+    public class GoodsReceivedNoteVM : GrasslandDetailVM<GoodsReceivedNote>
     {
         public bool MultiLocation
         {

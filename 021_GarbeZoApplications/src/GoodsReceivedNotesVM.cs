@@ -48,7 +48,7 @@ namespace GarbeZo.Applications
             };
             eventService.GetEvent<RefreshEvent<GoodsReceivedNote>>().Subscribe(GoodsReceivedNoteListRefresh);
 
-            query = DocumentStatusQuery.GenerateNot(GoodsReceivedNoteStatus.Completed, GoodsReceivedNoteStatus.voided);
+            query = DocumentStatusQuery.GenerateNot(GoodsReceivedNoteStatus.Received, GoodsReceivedNoteStatus.Canceled);
 
             includes = new string[] { "CreditNotes" };
 

@@ -1,16 +1,17 @@
+using Grassland.Infrastructure.Event;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using GarbeZo.Common;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using ObsaLin.Common.DocumentGeneration;
-using Velvolor.Enterprise.Applications;
+using Grassland.Enterprise.Applications;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using ZXing;
@@ -45,7 +46,7 @@ namespace GarbeZo.Applications
         }
         
         [AutoCommand]
-        [VelvolorActionTab("MultiPrintBarcode", GroupName = "View", Icon = "Barcode", Color = "DarkGray")]
+        [GrasslandActionTab("MultiPrintBarcode", GroupName = "View", Icon = "Barcode", Color = "DarkGray")]
         private void MultiPrintBarcode()
         {
             // Each id is loaded and handled on its own, so several ids give several separate print
@@ -56,7 +57,7 @@ namespace GarbeZo.Applications
 
                 // Settings are read again on every pass, so each label uses the values current
                 // when it is handled.
-                var printerName = ConfigurationManager.Set<ERP.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintSettings.PrinterName);
+                var printerName = ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintSettings.PrinterName);
 
                 var colourPick = prepareBarcodeSticker(stockTransaction.Serial);
 
@@ -66,7 +67,7 @@ namespace GarbeZo.Applications
                 documentView.DocumentName = "Barcode";
                 var view = new Tuple<DocumentGenerationData, DocumentViewData>(documentView, new DocumentViewData() { DocumentName = "Test" });
 
-                if (ConfigurationManager.Set<ERP.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintBarcode))
+                if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintBarcode))
                 {
                     Container.Resolve<DirectPrintingManager>().PrintingBarCode(documentView, printerName);
                 }

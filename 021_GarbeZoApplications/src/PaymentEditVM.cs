@@ -103,10 +103,10 @@ namespace GarbeZo.Applications
             set { _CurrencyInformation = value; }
         }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public global::Grassland.Foundation.IServiceBase<global::Grassland.Enterprise.Domain.PurchaseOrder> PurchaseOrders { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public global::Grassland.Foundation.IServiceBase<global::Grassland.Enterprise.Domain.Currency> Currencies { get; set; }
 
         protected override void modelCreated(UriQuery query)

@@ -18,10 +18,10 @@ namespace GarbeZo.Applications
         /// </summary>
         public PaymentListVM() : base(typeof(PaymentV), typeof(PaymentEditV), typeof(PaymentActionV))
         {
-            SetColumn(x => x.DocumentId, "Payment", true, columnModel: DataGridColumnHelper.GenerateLink("Payment", "DocumentId", "ViewCommand"))
+            SetColumn(x => x.DocumentId, "Payment", true, columnTemplate: DataGridColumnHelper.GenerateLink("Payment", "DocumentId", "ViewCommand"))
                 .SetColumn(x => x.Date, "Date", true, 100, cellStyle: "rightCellStyle")
                 .SetColumn(x => x.PaidDocumentId, "Document", true)
-                .SetColumn(x => x.VendorName, "Vendor Name", false, columnModel: DataGridColumnHelper.GenerateLink("Vendor Name", "VendorName", "ViewVendorNameCommand", -1))
+                .SetColumn(x => x.VendorName, "Vendor Name", false, columnTemplate: DataGridColumnHelper.GenerateLink("Vendor Name", "VendorName", "ViewVendorNameCommand", -1))
                 .SetColumn(x => x.Status, "Status", true, 100, cellStyle: "centerCellStyle")
                 .SetColumn(x => x.Total, "Total", false, 100, cellStyle: "rightCellStyle", format: "c");
         }

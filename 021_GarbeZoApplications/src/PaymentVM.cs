@@ -1,11 +1,11 @@
 using System.ComponentModel.DataAnnotations;
 using System.Timers;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace GarbeZo.Applications
 {
-    public class PaymentVM : VelvolorDetailVM<PaymentViewItem>
+    public class PaymentVM : GrasslandDetailVM<PaymentViewItem>
     {
         public PaymentVM()
         {

@@ -1,20 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Utilities;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Infrastructure;
+using Grassland.Utilities;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.Applications;
+using Grassland.Applications;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace GarbeZo.Applications
 {
     [QuickPropertyChanged]
-    public class PaymentsAsyncVM : VelvolorAsyncCollectionVM<PaymentViewItem>
+    public class PaymentsAsyncVM : GrasslandAsyncCollectionVM<PaymentViewItem>
     {
         public DateTimeFilterVM DateTimeFilter { get; set; }
 

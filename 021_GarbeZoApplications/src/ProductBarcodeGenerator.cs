@@ -1,10 +1,10 @@
 using ZXing;
 using ZXing.Common;
 using System.Drawing;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using System.IO;
 using System.Drawing.Imaging;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 
 namespace GarbeZo.Applications
 {

@@ -1,11 +1,11 @@
 using System.Data;
 using System.Windows.Media;
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Infrastructure;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Infrastructure;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using GarbeZo.Common;
 
 namespace GarbeZo.Applications
@@ -23,7 +23,7 @@ namespace GarbeZo.Applications
     {
         public bool EnableEdit { get; set; }
 
-        public PurchaseInvoiceActionVM(IVelvolorSecurityGuard secGuard)
+        public PurchaseInvoiceActionVM(IGrasslandSecurityGuard secGuard)
             : base()
         {
             // Update permission is read once, at construction. Later changes to the user's rights
@@ -31,7 +31,7 @@ namespace GarbeZo.Applications
             EnableEdit = secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.PurchaseInvoice.Update));
         }
 
-        [AutoCommand, VelvolorActionTab("ApplyPayment", GroupName = "Operation", Icon="Money", Color="MediumSeaGreen")]
+        [AutoCommand, GrasslandActionTab("ApplyPayment", GroupName = "Operation", Icon="Money", Color="MediumSeaGreen")]
         void ApplyPayment()
         {
             var uri = new Microsoft.Practices.Prism.UriQuery();
@@ -42,7 +42,7 @@ namespace GarbeZo.Applications
             NavigationService.RequestNavigateAction(typeof(PurchaseInvoicePaymentEditV), uri);
         }
 
-        [AutoCommand, VelvolorActionTab("Edit", GroupName = "Edit", Icon = "Edit", Color = "#fa981c")]
+        [AutoCommand, GrasslandActionTab("Edit", GroupName = "Edit", Icon = "Edit", Color = "#fa981c")]
         void Edit()
         {
             var uri = new Microsoft.Practices.Prism.UriQuery();
@@ -60,7 +60,7 @@ namespace GarbeZo.Applications
             return Model.Status != PurchaseInvoiceStatus.Cancelled;
         }
 
-        [AutoCommand, VelvolorActionTab("Cancel", GroupName = "Operation", Icon = "Times", Color = "#ea5238")]
+        [AutoCommand, GrasslandActionTab("Cancel", GroupName = "Operation", Icon = "Times", Color = "#ea5238")]
         void Cancel()
         {
             // Status is set before saving, so the save persists the cancelled state.

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Data;
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Infrastructure;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Infrastructure;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using GarbeZo.Common;
 
 namespace GarbeZo.Applications
@@ -20,7 +20,7 @@ namespace GarbeZo.Applications
 
     public class PurchaseInvoiceBarVM : MenuItemVM
     {
-        public PurchaseInvoiceBarVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        public PurchaseInvoiceBarVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard)
         {
             Items = new List<StandardMenu>(new[]{
                 new StandardMenu("ViewPurchaseInvoices", "View Purchase Invoices"),

@@ -1,9 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure.Event;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
@@ -19,7 +19,7 @@ namespace GarbeZo.Applications
     /// one purchase order.
     /// </summary>
     [QuickPropertyChanged]
-    public class PurchaseInvoiceEditVM : VelvolorEditVM<PurchaseInvoice>
+    public class PurchaseInvoiceEditVM : GrasslandEditVM<PurchaseInvoice>
     {
         [Dependency]
         public PurchaseOrderSearchVM PurchaseOrderSearch { get; set; }

@@ -1,9 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using System.Windows.Input;

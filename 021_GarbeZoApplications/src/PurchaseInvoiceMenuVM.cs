@@ -1,12 +1,13 @@
-using Velvolor.Applications;
+using Grassland.Declarative;
+using Grassland.Applications;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 
 namespace GarbeZo.Applications
 {
-    [SideBar(Domain = typeof(Velvolor.Enterprise.Domain.PurchaseInvoice))]
+    [SideBar(Domain = typeof(Grassland.Enterprise.Domain.PurchaseInvoice))]
     public class PurchaseInvoiceMenuV : MenuItemV
     {
 

@@ -1,9 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
 using System.ComponentModel.DataAnnotations;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Unity;
 
@@ -13,7 +13,7 @@ namespace GarbeZo.Applications {
     /// value. Saving adds a single payment line and can close the invoice.
     /// </summary>
     [QuickPropertyChanged]
-    public class PurchaseInvoicePaymentEditVM : VelvolorEditVM<Payment>, INotifyPropertyChangedAmendment {
+    public class PurchaseInvoicePaymentEditVM : GrasslandEditVM<Payment>, INotifyPropertyChangedAmendment {
         [Dependency]
         public IServiceBase<PurchaseInvoice> PurchaseInvoices { get; set; }
 
@@ -126,7 +126,7 @@ namespace GarbeZo.Applications {
                         currencyUsed = Currencies.GetItemById(po.Currency.ForeignCurrencyId);
                     }
 
-                    var processor = new VelvolorCurrencyProcessor();
+                    var processor = new GrasslandCurrencyProcessor();
                     var poPaymentResult = processor.RetrieveBalance(po, currencyUsed);
 
                     // Foreign invoices format the balance and total with the foreign currency
@@ -217,7 +217,7 @@ namespace GarbeZo.Applications {
                 }
                 Model.Currency.Rate = currencyUsed.Rate;
 
-                var processor = new VelvolorCurrencyProcessor();
+                var processor = new GrasslandCurrencyProcessor();
                 CurrencyInformation = processor.ProcessCurrency(Amount, Model.Currency, currencyUsed);
 
                 this.RaisePropertyChanged(() => Rate);

@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Declarative;
 
 namespace GarbeZo.Applications {
     public partial class PurchaseInvoiceV : UserControl {

@@ -1,17 +1,16 @@
 using System.Windows;
 using Xceed.Wpf.Toolkit;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Applications;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Data.SqlClient;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Foundation.ViewModel;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Foundation.DTO;
-using Velvolor.Declarative;
-using Velvolor.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Enterprise.Applications;
+using Grassland.Foundation.DTO;
+using Grassland.Declarative;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 

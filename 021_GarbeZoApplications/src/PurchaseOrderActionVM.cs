@@ -74,7 +74,7 @@ namespace GarbeZo.Applications
 
         public bool EnablePurchaseInvoice { get; set; }
 
-        [Declarative.GrasslandActionTab("Print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates")]
+        [GrasslandActionTab("Print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates")]
         [AutoCommand]
         void Print()
         {
@@ -117,7 +117,7 @@ namespace GarbeZo.Applications
             }
         }
 
-        [Declarative.GrasslandActionTab("Delivery", GroupName = "Operation", ActionName = "Goods Receive", Icon = "Truck", Color = "DarkKhaki")]
+        [GrasslandActionTab("Delivery", GroupName = "Operation", ActionName = "Goods Receive", Icon = "Truck", Color = "DarkKhaki")]
         [AutoCommand]
         void Delivery()
         {
@@ -148,7 +148,7 @@ namespace GarbeZo.Applications
         }
 
         [AutoCommand]
-        [Declarative.GrasslandActionTab("ApplyPayment", GroupName = "Operation", Icon = "Money", Color = "MediumSeaGreen")]
+        [GrasslandActionTab("ApplyPayment", GroupName = "Operation", Icon = "Money", Color = "MediumSeaGreen")]
         void ApplyPayment()
         {
             var param = new UriQuery();
@@ -172,7 +172,7 @@ namespace GarbeZo.Applications
             return Model.Status != PurchaseOrderStatus.Canceled && Model.Status != PurchaseOrderStatus.Closed;
         }
 
-        [Declarative.GrasslandActionTab("Close", GroupName = "Operation", Icon = "Close", Color = "#ea5238")]
+        [GrasslandActionTab("Close", GroupName = "Operation", Icon = "Close", Color = "#ea5238")]
         [AutoCommand]
         void Close()
         {
@@ -198,7 +198,7 @@ namespace GarbeZo.Applications
         }
 
         [AutoCommand]
-        [Declarative.GrasslandActionTab("changeStatus", GroupName = "Operation", Icon = "FlagCheckered")]
+        [GrasslandActionTab("changeStatus", GroupName = "Operation", Icon = "FlagCheckered")]
         void changeStatus()
         {
             var user = new UriQuery();
@@ -217,7 +217,7 @@ namespace GarbeZo.Applications
             return EnableChangeStatus;
         }
 
-        [Declarative.GrasslandActionTab("View", GroupName = "Edit", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
+        [GrasslandActionTab("View", GroupName = "Edit", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
         [AutoCommand]
         void View()
         {
@@ -227,7 +227,7 @@ namespace GarbeZo.Applications
         }
 
         [AutoCommand]
-        [Declarative.GrasslandActionTab("Edit", GroupName = "Edit", Icon = "Edit", Color = "#fa981c")]
+        [GrasslandActionTab("Edit", GroupName = "Edit", Icon = "Edit", Color = "#fa981c")]
         void Edit()
         {
             var param = new UriQuery();
@@ -255,7 +255,7 @@ namespace GarbeZo.Applications
             return Model.Status != PurchaseOrderStatus.Closed && Model.Status != PurchaseOrderStatus.Canceled;
         }
 
-        [Declarative.GrasslandActionTab("Cancel", GroupName = "Edit", Icon = "Times", Color = "#ea5238")]
+        [GrasslandActionTab("Cancel", GroupName = "Edit", Icon = "Times", Color = "#ea5238")]
         [AutoCommand]
         void Cancel()
         {
@@ -264,7 +264,7 @@ namespace GarbeZo.Applications
         }
 
         [AutoCommand]
-        [Declarative.GrasslandActionTab("issuePurchaseInvoice", GroupName = "Operation", Icon = "File", Color = "Teal")]
+        [GrasslandActionTab("issuePurchaseInvoice", GroupName = "Operation", Icon = "File", Color = "Teal")]
         void issuePurchaseInvoice()
         {
             var param = new UriQuery();

@@ -2,23 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 namespace GarbeZo.Applications
 {
     [AutoCommands]
-    public class PurchaseOrderEditVM : VelvolorEditVM<PurchaseOrder>
+    public class PurchaseOrderEditVM : GrasslandEditVM<PurchaseOrder>
     {
         [Dependency]
         public PurchaseOrderLinesVM PurchaseOrderLines { get; set; }

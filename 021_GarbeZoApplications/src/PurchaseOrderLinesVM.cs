@@ -33,21 +33,21 @@ namespace GarbeZo.Applications
         /// <summary>
         /// 采购项目服务
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IServiceBase<PurchaseItem> PurchaseItems { get; set; }
 
         /// <summary>
         /// 库存产品服务
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IServiceBase<Product> Products { get; set; }
 
         /// <summary>
         /// 导航服务
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public GrasslandNavigationService NavigationService { get; set; }
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
         public bool EnableTaxCode { get; set; }
         private string unitValueFormat;
@@ -62,7 +62,7 @@ namespace GarbeZo.Applications
         private bool usePurchaseItem;
 
         private ProductSearchVM productSearch;
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public ProductSearchVM ProductSearch
         {
             get { return productSearch; }
@@ -737,7 +737,7 @@ namespace GarbeZo.Applications
         }
         #endregion
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public SerialEnterVM SerialEnter { get; set; }
 
         #region 产品串号输入

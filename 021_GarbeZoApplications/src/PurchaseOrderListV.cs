@@ -1,5 +1,5 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 
 namespace GarbeZo.Applications {
     /// <summary>

@@ -10,7 +10,6 @@ using Microsoft.Practices.Prism;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using Utilities;
 
 namespace GarbeZo.Applications
 {
@@ -56,7 +55,7 @@ namespace GarbeZo.Applications
                     .SetColumn(x => x.SupplierInvoice, "Supplier Invoice")
                     .SetColumn(x => x.Status, "Status", true, 100, null, null, null, null, cellStyle: "centerCellStyle")
                     .SetColumn(x => x.Currency.Total, "Total", false, 100, null, null, null, null, "c", cellStyle: "centerCellStyle")
-                    .SetColumn(x => x.Audit.UpdatedDate, "Last Update", true, 0, cellTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120));
+                    .SetColumn(x => x.Audit.UpdatedDate, "Last Update", true, 0, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120));
 
         }
 

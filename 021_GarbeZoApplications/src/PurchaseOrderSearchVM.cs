@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Infrastructure;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Applications;
+using Grassland.Infrastructure;
+using Grassland.Foundation.DTO;
 
 namespace GarbeZo.Applications{
-    public class PurchaseOrderSearchVM : VelvolorEntitySearchVM<PurchaseOrder> {
+    public class PurchaseOrderSearchVM : GrasslandEntitySearchVM<PurchaseOrder> {
         public PurchaseOrderSearchVM()
             : base(typeof(PurchaseOrderListV), null, typeof(PurchaseOrderEditV)) { }
 

@@ -1,12 +1,10 @@
 using Grassland.Applications;
-using ObsaLin.Common;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
-using Grassland.Services.Processing;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;

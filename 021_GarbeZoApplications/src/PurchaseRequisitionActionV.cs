@@ -4,7 +4,6 @@ using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Unity;
-using Utilities;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
 using System.Windows;

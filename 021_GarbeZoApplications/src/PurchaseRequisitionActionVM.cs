@@ -12,7 +12,6 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;
-using Utilities;
 using Microsoft.Practices.Prism;
 
 using Grassland.Infrastructure;

@@ -8,7 +8,6 @@ using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using GarbeZo.Common;
-using Utilities;
 
 
 namespace GarbeZo.Applications

@@ -11,14 +11,13 @@ using Microsoft.Practices.Unity;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using Utilities;
 
 namespace GarbeZo.Applications
 {
     // Edit view model
     public class PurchaseRequisitionEditVM : GrasslandEditVM<PurchaseRequisition>
     {
-        public Enterprise.Applications.ActionWindowVM ActionWindow { get; set; }
+        public Grassland.Enterprise.Applications.ActionWindowVM ActionWindow { get; set; }
 
         private PurchaseRequisitionLinesVM purchaseRequisitionLines;
 
@@ -41,9 +40,9 @@ namespace GarbeZo.Applications
         /// </summary>
         private List<IFormExtension> formExtensions = new List<IFormExtension>();
 
-        public PurchaseRequisitionEditVM(Foundation.IConfigurationManager configurationManager)
+        public PurchaseRequisitionEditVM(Grassland.Foundation.IConfigurationManager configurationManager)
         {
-            ActionWindow = new Enterprise.Applications.ActionWindowVM();
+            ActionWindow = new Grassland.Enterprise.Applications.ActionWindowVM();
             // Asks the base edit model to include "Lines" with the requisition.
             includes = new string[] { "Lines" };
         }

@@ -2,15 +2,15 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Velvolor.Infrastructure;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Applications;
-using Velvolor.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Applications;
+using Grassland.Declarative;
 using Microsoft.Practices.Prism.ViewModel;
 
 namespace GarbeZo.Applications
@@ -48,6 +48,8 @@ namespace GarbeZo.Applications
         {
             this.RaisePropertyChanged(propertyName);
         }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
 
         public IDynamic DynamicStorage {
             get

@@ -6,15 +6,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Applications;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Applications;
 using GarbeZo.Common;
-using Velvolor.Applications;
-using Velvolor.Infrastructure.Navigation;
-using Velvolor.Declarative;
+using Grassland.Applications;
+using Grassland.Infrastructure.Navigation;
+using Grassland.Declarative;
 
 namespace GarbeZo.Applications
 {
@@ -30,9 +30,9 @@ namespace GarbeZo.Applications
         [Dependency]
         public ProductSearchVM ProductSearch { get; set; }
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
         [Dependency]
@@ -45,6 +45,8 @@ namespace GarbeZo.Applications
         {
             this.RaisePropertyChanged(propertyName);
         }
+
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
 
         /// <summary>
         /// Setting the model rebuilds every line view model in Order sequence. Line VMs and

@@ -1,11 +1,11 @@
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
 
 namespace GarbeZo.Applications
 {
-	public class PurchaseRequisitionVM : VelvolorDetailVM<PurchaseRequisition>
+	public class PurchaseRequisitionVM : GrasslandDetailVM<PurchaseRequisition>
 	{
 		public PurchaseRequisitionVM()
 		{

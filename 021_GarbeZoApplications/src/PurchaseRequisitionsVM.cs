@@ -3,11 +3,11 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Unity;
 using System.Windows.Controls;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Applications;
-using Velvolor.Foundation.DTO;
-using Velvolor.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Applications;
+using Grassland.Foundation.DTO;
+using Grassland.Enterprise.Domain;
 using GarbeZo.Common;
 
 namespace GarbeZo.Applications

@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
-using Velvolor.Declarative;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Applications;
+using Grassland.Declarative;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.Applications;
 
 namespace GarbeZo.Applications {
     /// <summary>

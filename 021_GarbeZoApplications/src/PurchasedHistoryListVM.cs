@@ -1,13 +1,13 @@
 using System.Windows;
 using System.Windows.Input;
 using Xceed.Wpf.Toolkit;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using System.Data.SqlClient;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism;
 
 namespace GarbeZo.Applications {
@@ -30,10 +30,10 @@ namespace GarbeZo.Applications {
                 .SetColumn(x => x.Quantity, "Quantity", width: 60)
                 .SetColumn(x => x.PurchaseOrder.VendorName, "Vendor Name")
                 .SetColumn(x => x.PurchaseOrder.Audit.UpdatedDate, "Issue Date")
-                .SetColumn(x => x.PurchaseOrder.Document.DocumentId, "Document", colTemplate: DataGridColumnHelper.GenerateLink("Purchase Order", "PurchaseOrder.Document.DocumentId", "ViewPurchaseOrderCommand"));
+                .SetColumn(x => x.PurchaseOrder.Document.DocumentId, "Document", columnTemplate: DataGridColumnHelper.GenerateLink("Purchase Order", "PurchaseOrder.Document.DocumentId", "ViewPurchaseOrderCommand"));
         }
 
-        protected override Foundation.DTO.QueryModel processQuery(Foundation.DTO.QueryModel model) {
+        protected override Grassland.Foundation.DTO.QueryModel processQuery(Grassland.Foundation.DTO.QueryModel model) {
             var r = base.processQuery(model);
 
             // The columns read through Product and PurchaseOrder, so both are included. This

@@ -1,10 +1,9 @@
 using Aviad.WPF.Controls;
-using Velvolor.Infrastructure;
-using Velvolor.Utilities;
+using Grassland.Infrastructure;
+using Grassland.Utilities;
 using Microsoft.Practices.Unity;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input.Custom;
 
 namespace GarbeZo.Applications
 {

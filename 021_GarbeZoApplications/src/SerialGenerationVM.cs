@@ -1,16 +1,16 @@
-using Velvolor.Applications;
+using Grassland.Infrastructure.Event;
+using Grassland.Applications;
 using ObsaLin.Common.DocumentGeneration;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
-using Velvolor.Utilities.Helpers;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
@@ -30,7 +30,7 @@ namespace GarbeZo.Applications
     public class SerialGenerationVM : NotificationObject, INotifyPropertyChangedAmendment
     {
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
@@ -70,7 +70,7 @@ namespace GarbeZo.Applications
 
         public SerialGenerationVM(IConfigurationManager configurationManager, IServiceBase<StockSerial> stockSerials, IServiceBase<SerialNumber> serialNumbers)
         {
-            var latest = serialNumbers.GetItem();
+            var latest = serialNumbers.GetItem(null);
             if (latest != null)
             {
                 // Continues one past the last recorded serial. With no record, StartFrom stays 0.
@@ -274,5 +274,6 @@ namespace GarbeZo.Applications
         }
 
         public virtual void OnPropertyChanged(string propertyName) { this.RaisePropertyChanged(propertyName); }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
     }
 }

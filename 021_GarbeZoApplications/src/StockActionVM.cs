@@ -191,7 +191,7 @@ namespace GarbeZo.Applications
             // receives both the entity type and its key.
             query.Add("type", Model.GetType().AssemblyQualifiedName);
             query.Add("id", Model.Id.ToString());
-            NavigationService.RequestNavigateAction(typeof(StatusChangeV), query);
+            NavigationService.RequestNavigateAction(typeof(DocumentStatusChangeV), query);
         }
         bool canChangeStatus()
         {

@@ -1,10 +1,9 @@
 using System;
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Utilities.Helpers;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System.ComponentModel.DataAnnotations;
@@ -12,7 +11,7 @@ using System.ComponentModel.DataAnnotations;
 namespace GarbeZo.Applications
 {
     [QuickPropertyChanged]
-    public class StockAdjustmentEditVM : VelvolorEditVM<Stock>, INotifyPropertyChangedAmendment
+    public class StockAdjustmentEditVM : GrasslandEditVM<Stock>, INotifyPropertyChangedAmendment
     {
         [Dependency]
         public IServiceBase<StockTransaction> StockTransactions { get; set; }
@@ -38,6 +37,7 @@ namespace GarbeZo.Applications
         public string Remark { get; set; }
 
         public virtual void OnPropertyChanged(string propertyName) { this.RaisePropertyChanged(propertyName); }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
 
         /// <summary>
         /// Stores the new value on the stock and logs the change as a delta. Cost: 10 to 12.5 at

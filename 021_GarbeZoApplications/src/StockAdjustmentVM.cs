@@ -159,7 +159,7 @@ namespace GarbeZo.Applications
         {
             // Example: a product held at 10 is counted at 12. PreviousQuantity is 10 and
             // StockUnit.Quantity is 12.
-            if (AdjustmentType == StockAdjustmentType.InventoryCount)
+            if (AdjustmentType == StockAdjustmentType.Quantity)
             {
                 ProductProcessDTOs.Submit(new ProductProcessDTO
                 {

@@ -10,7 +10,7 @@ namespace GarbeZo.Applications
     public class StockIssuesListVM : ListVM<StockIssue>
     {
         public StockIssuesListVM()
-            : base(typeof(StockIssueV), actionViewType: typeof(StockIssueActionV))
+            : base(typeof(StockIssueV), actionView: typeof(StockIssueActionV))
         {
             // The document id column is rendered as a link bound to "ViewCommand", 100 wide.
             SetColumn(x => x.Document.DocumentId, null, true, 0, null, null, null, DataGridColumnHelper.GenerateLink("Document", "DocumentId", "ViewCommand", 100))

@@ -1,7 +1,8 @@
+using Grassland.Declarative;
 namespace GarbeZo.Applications
 {
-    using Velvolor.Applications;
-    using Velvolor.Infrastructure;
+    using Grassland.Applications;
+    using Grassland.Infrastructure;
 
     /// <summary>
     /// Stock menu entry shown in the side bar.

@@ -1,17 +1,15 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
 using GarbeZo.Common;
-using GarbeZo.Common.DatabaseAccess;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO;
 using System.Windows;
-using GarbeZo.Application.Dialogue;
 
 namespace GarbeZo.Applications
 {
@@ -26,34 +24,34 @@ namespace GarbeZo.Applications
         /// it.
         /// </summary>
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         /// <summary>
         /// Each visibility flag is computed once, here, so the menu only reflects configuration and
         /// permissions as they are at construction. Entries appear in chain order.
         /// </summary>
-        public StockMenuVM(IConfigurationManager configurationManager,IVelvolorSecurityGuard secGuard)
+        public StockMenuVM(IConfigurationManager configurationManager,IGrasslandSecurityGuard secGuard)
             : base()
         {
-            SetMenuAction("View On Orders",()=>NavigationService.RequestNavigateData(typeof(StockOnOrderListV),DisplayMode.View), secGuard.Authorized(x => x.Stock.View))
-    .                SetMenuAction("View On Requests,", () => NavigationService.RequestNavigateData(typeof(StockOnRequestListV), DisplayMode.View), secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
-                .SetMenuAction("View Stock", () => NavigationService.RequestNavigateData(typeof(StockListV), DisplayMode.View),secGuard.Authorized(x=>x.Stock.View))
-                .SetMenuAction("Serial Search", () => NavigationService.RequestNavigateData(typeof(StockSerialListV), DisplayMode.View), configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x=>x.Product.SerialTracking) && secGuard.Authorized(x => x.Stock.View))
+            SetMenuAction("View On Orders",()=>NavigationService.RequestNavigateData(typeof(StockOnOrderListV),DisplayMode.View), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
+    .                SetMenuAction("View On Requests,", () => NavigationService.RequestNavigateData(typeof(StockOnRequestListV), DisplayMode.View), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View))).SetMenuSeparator()
+                .SetMenuAction("View Stock", () => NavigationService.RequestNavigateData(typeof(StockListV), DisplayMode.View),secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.Stock.View)))
+                .SetMenuAction("Serial Search", () => NavigationService.RequestNavigateData(typeof(StockSerialListV), DisplayMode.View), configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x=>x.Product.SerialTracking) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
                 .SetMenuAction("View Transactions", () => NavigationService.RequestNavigateData(typeof(StockTransactionListV), DisplayMode.View), 
-                configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.RecordStockTransaction) && secGuard.Authorized(x => x.StockTransaction.View))
-                .SetMenuAction("Stock Level Warning", () => NavigationService.RequestList(typeof(StockLevelWarningListV), DisplayMode.View), secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
-                .SetMenuAction("View Stock Receive", () => NavigationService.RequestList(typeof(StockReceiveListV), DisplayMode.View), configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(x => x.Stock.View))
-                .SetMenuAction("Stock Receive", stockReceive,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(x=>x.Stock.CreateStockReceive))
-                .SetMenuActionWithName("Stock Receive Report",genericReport, configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(x => x.Stock.View));
+                configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.RecordStockTransaction) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.StockTransaction.View)))
+                .SetMenuAction("Stock Level Warning", () => NavigationService.RequestList(typeof(StockLevelWarningListV), DisplayMode.View), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View))).SetMenuSeparator()
+                .SetMenuAction("View Stock Receive", () => NavigationService.RequestList(typeof(StockReceiveListV), DisplayMode.View), configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
+                .SetMenuAction("Stock Receive", stockReceive,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.Stock.CreateStockReceive)))
+                .SetMenuActionWithName("Stock Receive Report",genericReport, configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)));
             // The trailing separator depends only on the feature flag, not on permission, so it
             // still appears when the flag is on but the user cannot see the receive entries.
             if (configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockReceiving.Enable))
             {
                 SetMenuSeparator();
             }
-            SetMenuAction("View Stock Issue", () => NavigationService.RequestList(typeof(StockIssuesListV), DisplayMode.View), configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(x=>x.Stock.View))
-                .SetMenuAction("Stock Issue", stockIssue,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(x=>x.Stock.CreateStockIssue))
-                .SetMenuActionWithName("Stock Issue Report", genericReport,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(x=>x.Stock.View));
+            SetMenuAction("View Stock Issue", () => NavigationService.RequestList(typeof(StockIssuesListV), DisplayMode.View), configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.Stock.View)))
+                .SetMenuAction("Stock Issue", stockIssue,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.Stock.CreateStockIssue)))
+                .SetMenuActionWithName("Stock Issue Report", genericReport,configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.Stock.View)));
             // As with receiving, this separator follows only the issuing flag.
             if (configurationManager.Set<ERPConfiguration>().Get<bool>(x=>x.StockIssuing.Enable))
             {
@@ -62,11 +60,11 @@ namespace GarbeZo.Applications
             // Transfers need both multiple locations and transfer enabled; all three transfer
             // entries repeat that pair of flags.
             SetMenuAction("View Stock Transfers", () => NavigationService.RequestNavigateData(typeof(StockTransferListV), DisplayMode.View),
-            configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.StockTransfering.Enable) && secGuard.Authorized(x=>x.Stock.View))
+            configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.StockTransfering.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.Stock.View)))
                 .SetMenuAction("Stock Transfer", stockTransfer,
-                configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.StockTransfering.Enable) && secGuard.Authorized(x=>x.Stock.CreateStockTransfer))
+                configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.StockTransfering.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.Stock.CreateStockTransfer)))
                 .SetMenuActionWithName("Stock Transfer Report", genericReport, 
-                configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.StockTransfering.Enable) && secGuard.Authorized(x=>x.Stock.View));
+                configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.StockTransfering.Enable) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x=>x.Stock.View)));
             // The separator needs the same two flags as the transfer entries above.
             if (configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation))
             {
@@ -75,24 +73,24 @@ namespace GarbeZo.Applications
                 SetMenuSeparator();
                 }
             }
-            SetMenuAction("View Stock Movement Reason", () => NavigationService.RequestList(typeof(StockMovementReasonListV), DisplayMode.View), secGuard.Authorized(x => x.Stock.View))
-    .                           SetMenuAction("New Stock Movement Reason", () => NavigationService.RequestWork(typeof(StockMovementReasonEditV)), secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
-                .SetMenuAction("Stock Take", () => NavigationService.RequestNavigateAction(typeof(StockTakeV)),secGuard.Authorized(x => x.Stock.View)).SetMenuSeparator()
-                .SetMenuActionWithName("Stock Report", genericReport, secGuard.Authorized(x => x.Stock.View))
-                .SetMenuActionWithName("Stock Detail Report", genericReport, secGuard.Authorized(x => x.Stock.View))
-                .SetMenuActionWithName("Stock Transaction Report", genericReport, secGuard.Authorized(x => x.Stock.View))
-                .SetMenuAction("Stock On Hand Report", ()=>NavigationService.RequestWork(typeof(StockOnHandReportConfigurationV)), secGuard.Authorized(x => x.Stock.View))
+            SetMenuAction("View Stock Movement Reason", () => NavigationService.RequestList(typeof(StockMovementReasonListV), DisplayMode.View), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
+    .                           SetMenuAction("New Stock Movement Reason", () => NavigationService.RequestWork(typeof(StockMovementReasonEditV)), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View))).SetMenuSeparator()
+                .SetMenuAction("Stock Take", () => NavigationService.RequestNavigateAction(typeof(StockTakeV)),secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View))).SetMenuSeparator()
+                .SetMenuActionWithName("Stock Report", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
+                .SetMenuActionWithName("Stock Detail Report", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
+                .SetMenuActionWithName("Stock Transaction Report", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
+                .SetMenuAction("Stock On Hand Report", ()=>NavigationService.RequestWork(typeof(StockOnHandReportConfigurationV)), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
                 .SetMenuAction("View Store", () => NavigationService.RequestNavigateData(typeof(StoreListV), DisplayMode.View), 
-                        configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && secGuard.Authorized(x => x.Stock.View))
-                .SetMenuAction("View Stock States", () => NavigationService.RequestNavigateData(typeof(StockStateListV), DisplayMode.View),
-                configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.StockState) && secGuard.Authorized(x => x.Stock.View))
+                        configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
+                .SetMenuAction("View Stock States", () => NavigationService.RequestNavigateData(typeof(StockStatesV), DisplayMode.View),
+                configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.StockState) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
             .SetMenuAction("Serial Generation", () => NavigationService.RequestNavigateAction(typeof(SerialGenerationV)),
-                configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.SerialTracking) && secGuard.Authorized(x => x.Stock.View));
+                configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.SerialTracking) && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)));
 
-            // The whole section is enabled only when quantities are stored as YesAD and the user
+            // The whole section is enabled only when quantities are stored per Stock and the user
             // holds Stock.Enable. Any other storing mode disables it even if individual entries
             // are visible.
-            Enabled = configurationManager.Set<ERPConfiguration>().Get<StockQuantityStoring>(x => x.Inventory.QuantityStoring) == StockQuantityStoring.YesAD && secGuard.Authorized(x => x.Stock.Enable);
+            Enabled = configurationManager.Set<ERPConfiguration>().Get<StockQuantityStoring>(x => x.Inventory.QuantityStoring) == StockQuantityStoring.Stock && secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.Enable));
         }
         /// <summary>
         /// The receive, issue and transfer create actions all pass new=new to their edit view.

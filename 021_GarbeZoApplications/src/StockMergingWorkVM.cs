@@ -1,13 +1,10 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
+using Grassland.Applications;
+using Grassland.Declarative;
 using Grassland.Dynamics.Controls;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using GarbeZo.Commands.Sale;
-using GarbeZo.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Utilities.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using System;
@@ -126,7 +123,7 @@ namespace GarbeZo.Applications
                     Model.StoreName = null;
                     Model.Status = StockStatus.OnHand;
                     Model.LastUpdateDate = DateTime.Today;
-                    TotalCost = 0.ToDecimal();
+                    TotalCost = 0m;
                 }
             }
             else
@@ -142,7 +139,7 @@ namespace GarbeZo.Applications
                 Model.StoreName = null;
                 Model.Status = StockStatus.OnHand;
                 Model.LastUpdateDate = DateTime.Today;
-                TotalCost = 0.ToDecimal();
+                TotalCost = 0m;
             }
         }
 

@@ -15,7 +15,7 @@ namespace GarbeZo.Applications
             : base()
         {
             // Fields that the view model adds are generated as WPF controls for this view.
-            AutoField.SetFieldType(this, GenerationType.WPF);
+            AutoField.SetFieldType(this, GenerationType.Edit);
         }
     }
 

@@ -20,7 +20,7 @@ namespace GarbeZo.Applications
         /// Only an edit view is given, so reasons are changed through StockMovementReasonEditV.
         /// </summary>
         public StockMovementReasonListVM()
-            : base(editViewType: typeof(StockMovementReasonEditV))
+            : base(editView: typeof(StockMovementReasonEditV))
         {
             // Reason and Type have fixed widths; Description gets width -1.
             SetColumn(x => x.Reason, width: 120)

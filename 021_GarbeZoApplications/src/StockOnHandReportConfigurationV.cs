@@ -17,7 +17,7 @@ namespace GarbeZo.Applications
         public StockOnHandReportConfigurationV()
             : base()
         {
-            AutoField.SetFieldType(this, GenerationType.WPF);
+            AutoField.SetFieldType(this, GenerationType.Edit);
         }
     }
 

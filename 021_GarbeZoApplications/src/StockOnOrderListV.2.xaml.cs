@@ -1,11 +1,11 @@
 using System;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain.DTO;
 using Microsoft.Practices.Prism;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
 namespace GarbeZo.Applications
 {
@@ -14,16 +14,16 @@ namespace GarbeZo.Applications
     {
         public StockOnOrderListVM() : base() 
         {
-            SetColumn<DateTime?>(x => x.ExpectedArrival, header: "Expected Arrival")
-            .SetColumn<string>(x => x.ItemCode, header: "ItemCode", width: 100)
+            SetColumn<DateTime?>(x => x.ExpectedArrival, columnName: "Expected Arrival")
+            .SetColumn<string>(x => x.ItemCode, columnName: "ItemCode", width: 100)
             .SetColumn<string>(x => x.Name, width: -1)
-            .SetColumn<double?>(x => x.StockUnit.Quantity, header: "Quantity", format: "f0")
+            .SetColumn<double?>(x => x.StockUnit.Quantity, columnName: "Quantity", format: "f0")
             .SetColumn<string>(x => x.StockUnit.Unit, width: 100)
-            .SetColumn<string>(x => x.PurchaseOrder.Document.DocumentId, header: "Document", width: 100, columnContent: DataGridColumnHelper.GenerateLink(title: "Document", property: "PurchaseOrder.Document.DocumentId", command: "ViewDocumentCommand"));
+            .SetColumn<string>(x => x.PurchaseOrder.Document.DocumentId, columnName: "Document", width: 100, columnTemplate: DataGridColumnHelper.GenerateLink(columnName: "Document", path: "PurchaseOrder.Document.DocumentId", command: "ViewDocumentCommand"));
         }
 
         [Dependency]
-        public VelvolorEntityNavigationService EntityNavigationService { get; set; }
+        public GrasslandEntityNavigationService EntityNavigationService { get; set; }
 
         [AutoCommand]
         void ViewDocument(StockOnOrder item)

@@ -1,9 +1,7 @@
 using System.Windows.Controls;
-using Velvolor.Applications;
-using Velvolor.Utilities.Common;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Infrastructure;
 using System.Windows;
-using GarbeZo.Domain;
 
 namespace GarbeZo.Applications
 {

@@ -1,10 +1,10 @@
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Infrastructure;
-using Velvolor.Declarative;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Infrastructure;
+using Grassland.Declarative;
 
 namespace GarbeZo.Applications
 {

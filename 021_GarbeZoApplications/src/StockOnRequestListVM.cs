@@ -1,17 +1,17 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
+using Grassland.Applications;
+using Grassland.Declarative;
 using Grassland.Dynamics.Controls;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Unity;
 using System.Windows.Input;
 
 namespace GarbeZo.Applications
 {
-    public class StockOnRequestListVM : ListVM<Velvolor.Enterprise.Domain.DTO.StockOnRequest>
+    public class StockOnRequestListVM : ListVM<Grassland.Enterprise.Domain.DTO.StockOnRequest>
     {
         /// Constructor
         public StockOnRequestListVM()
@@ -26,7 +26,7 @@ namespace GarbeZo.Applications
             .SetColumn(x => x.StockUnit.Unit)
             .SetColumn(x => x.StockUnit.UnitValue)
             .SetColumn(x => x.Reference)
-            .SetColumn(x => x.Document.ItemIdentifier, headerObj: DataGridColumnHelper.GenerateLink("Document", "Document.ItemIdentifier", "ViewDocumentCommand"))
+            .SetColumn(x => x.Document.ItemIdentifier, columnTemplate: DataGridColumnHelper.GenerateLink("Document", "Document.ItemIdentifier", "ViewDocumentCommand"))
             ;
         }
 
@@ -35,9 +35,9 @@ namespace GarbeZo.Applications
         /// constructor.
         /// </summary>
         [Dependency]
-        public VelvolorEntityNavigationService EntityNavigationService { get; set; }
+        public GrasslandEntityNavigationService EntityNavigationService { get; set; }
 
-        private DelegateCommand<Velvolor.Enterprise.Domain.DTO.StockOnRequest> viewDocumentCommand;
+        private DelegateCommand<Grassland.Enterprise.Domain.DTO.StockOnRequest> viewDocumentCommand;
         public ICommand ViewDocumentCommand
         {
             get
@@ -45,14 +45,14 @@ namespace GarbeZo.Applications
                 // The command is created once on first read, so every binding gets the same
                 // instance.
                 return viewDocumentCommand ?? (viewDocumentCommand
-                    = new DelegateCommand<Velvolor.Enterprise.Domain.DTO.StockOnRequest>(viewDocument, canViewDocument));
+                    = new DelegateCommand<Grassland.Enterprise.Domain.DTO.StockOnRequest>(viewDocument, canViewDocument));
             }
         }
-        void viewDocument(Velvolor.Enterprise.Domain.DTO.StockOnRequest item)
+        void viewDocument(Grassland.Enterprise.Domain.DTO.StockOnRequest item)
         {
             this.EntityNavigationService.Navigate(item.Document);
         }
-        bool canViewDocument(Velvolor.Enterprise.Domain.DTO.StockOnRequest item)
+        bool canViewDocument(Grassland.Enterprise.Domain.DTO.StockOnRequest item)
         {
             return true;
         }

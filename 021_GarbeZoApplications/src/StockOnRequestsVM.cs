@@ -1,23 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using Velvolor.Applications;
-using Velvolor.Declarative.Events;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Infrastructure.Event;
-using Velvolor.Utilities;
+using Grassland.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Infrastructure.Event;
+using Grassland.Utilities;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 
 namespace GarbeZo.Applications
 {
-    public class StockOnRequestsVM : VelvolorAsyncCollectionVM<StockOnRequest>
+    public class StockOnRequestsVM : GrasslandAsyncCollectionVM<StockOnRequest>
     {
         [Dependency]
-        public VelvolorEntityNavigationService EntityNavigationService { get; set; }
+        public GrasslandEntityNavigationService EntityNavigationService { get; set; }
 
         private DelegateCommand<EntityLink> viewDocumentCommand;
 

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 
 namespace GarbeZo.Applications
 {

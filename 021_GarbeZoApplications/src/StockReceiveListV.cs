@@ -18,7 +18,7 @@ namespace GarbeZo.Applications
     public class StockReceiveListVM : ListVM<StockReceive>
     {
         public StockReceiveListVM()
-            : base(typeof(StockReceiveV), actionViewType: typeof(StockReceiveActionV))
+            : base(typeof(StockReceiveV), actionView: typeof(StockReceiveActionV))
         {
             // The document id column is rendered as a link bound to "ViewCommand", 100 wide.
             SetColumn(x => x.Document.DocumentId, null, true, 0, null, null, null, DataGridColumnHelper.GenerateLink("Document", "DocumentId", "ViewCommand", 100))

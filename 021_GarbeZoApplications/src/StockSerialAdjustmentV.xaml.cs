@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Applications;
+using Grassland.Applications;
 
 namespace GarbeZo.Applications
 {

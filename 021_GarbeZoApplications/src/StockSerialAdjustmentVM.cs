@@ -1,14 +1,14 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 
 using Microsoft.Practices.Prism;
 
 namespace GarbeZo.Applications
 {
-    public class StockSerialAdjustmentVM : VelvolorEditVM<StockSerial>
+    public class StockSerialAdjustmentVM : GrasslandEditVM<StockSerial>
     {
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IServiceBase<Stock> Stocks { get; set; }
 
         public string NewSerial { get; set; }

@@ -1,12 +1,12 @@
 using System.Windows.Input;
 
-using Velvolor.Applications;
-using Velvolor.Declarative;
+using Grassland.Applications;
+using Grassland.Declarative;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
 
 namespace GarbeZo.Applications
 {
@@ -32,12 +32,12 @@ namespace GarbeZo.Applications
             SetColumn(x => x.Stock.Product.ItemCode, "Item", true, 100, cellStyle: "rightCellStyle")
             .SetColumn(x => x.Stock.Product.Name, "Product", true, 100)
             .SetColumn(x => x.Stock.Audit.CreatedDate, "Date", true, 100, format: "dd/MM/yyyy")
-            .SetColumn(x => x.Stock.Link.ItemIdentifier, "Document", false, 100, cellTemplate: DataGridColumnHelper.GenerateLink("Document", "Stock.Link.ItemIdentifier", "ViewDocumentCommand"), cellStyle: "centerCellStyle")
-            .SetColumn(x => x.Stock.Audit.UpdatedDate, "Last Update", true, 0, cellTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Stock.Audit.UpdatedDate"));
+            .SetColumn(x => x.Stock.Link.ItemIdentifier, "Document", false, 100, columnTemplate: DataGridColumnHelper.GenerateLink("Document", "Stock.Link.ItemIdentifier", "ViewDocumentCommand"), cellStyle: "centerCellStyle")
+            .SetColumn(x => x.Stock.Audit.UpdatedDate, "Last Update", true, 0, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Stock.Audit.UpdatedDate"));
         }
 
-        [Microsoft.Practices.Unity.Dependency]
-        public VelvolorEntityNavigationService EntityNavigationService { get; set; }
+        [Dependency]
+        public GrasslandEntityNavigationService EntityNavigationService { get; set; }
 
         private DelegateCommand<StockSerial> viewDocumentCommand;
 

@@ -1,23 +1,23 @@
 using System;
 using System.Collections.Generic;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.Foundation;
-using Velvolor.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
 using Microsoft.Practices.Unity;
 using System.Windows.Input;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using GarbeZo.Common;
 
 namespace GarbeZo.Applications
 {
-    public class StockSerialsAsyncVM : VelvolorAsyncCollectionVM<StockSerial>
+    public class StockSerialsAsyncVM : GrasslandAsyncCollectionVM<StockSerial>
     {
         public bool EnableSecondarySerial { get; set; }
 
         [Dependency]
-        public VelvolorEntityNavigationService EntityNavigationService { get; set; }
+        public GrasslandEntityNavigationService EntityNavigationService { get; set; }
 
         private DelegateCommand<EntityLink> viewDocumentCommand;
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using Grassland.Foundation;
-using GarbeZo.Domain;
 using GarbeZo.Services;
 using Grassland.Declarative;
 using Grassland.Infrastructure;
@@ -13,7 +12,6 @@ using Microsoft.Practices.Prism.Regions;
 using Grassland.Enterprise.Applications;
 using GarbeZo.Common;
 using ObsaLin.Common;
-using GarbeZo.Common.Service;
 using Grassland.Enterprise.Common;
 using Microsoft.Practices.Prism.Interactivity;
 using Grassland.Infrastructure.Interaction;

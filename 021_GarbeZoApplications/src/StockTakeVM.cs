@@ -7,21 +7,21 @@ namespace GarbeZo.Applications
     using System.Reflection;
     using Microsoft.Practices.Unity;
     using System.ComponentModel.DataAnnotations;
-    using Velvolor.Infrastructure;
-    using Velvolor.Infrastructure.Navigation;
-    using Velvolor.Applications;
-    using Velvolor.Declarative;
-    using Velvolor.Domain;
-    using Velvolor.Enterprise.Domain.DTO;
-    using Velvolor.Foundation;
+    using Grassland.Infrastructure;
+    using Grassland.Infrastructure.Navigation;
+    using Grassland.Applications;
+    using Grassland.Declarative;
+    using Grassland.Domain;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Foundation;
     using System.Collections.Generic;
     using Microsoft.Practices.Prism;
     using Microsoft.Practices.Prism.ViewModel;
     using System.Linq;
     using System.Windows.Input;
     using OfficeOpenXml;
-    using Velvolor.Enterprise.Domain;
-    using ERP.Common;
+    using Grassland.Enterprise.Domain;
+    using GarbeZo.Common;
     using System.Linq.Expressions;
 
     /// <summary>
@@ -36,7 +36,7 @@ namespace GarbeZo.Applications
         private Nullable<int> storeId;
 
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         [Dependency]
         public ICollectionService<StockUnit> StockUnits { get; set; }
@@ -115,12 +115,12 @@ namespace GarbeZo.Applications
 
             var result = StockUnits.GetCollection(queryString);
             // Every product gets a row, ordered by ProductId. Rows are only copied into Items when
-            // quantity storing is Update; otherwise Items is left as it was.
+            // quantity storing is Stock; otherwise Items is left as it was.
             var products = (from x in Products.GetCollection()
                             select new StockTakeModel { ProductId = x.Id, ItemCode = x.ItemCode, Name = x.Name, ExpectedQuantity = x.Quantity, UnitCost = Math.Round((decimal)(x.UnitCost == null ? 0 : x.UnitCost), 2, MidpointRounding.AwayFromZero)
                             , SerialTracking = x.Type.HasFlag(ProductType.IsSerialized) }).OrderBy(x => x.ProductId).ToList();
 
-            if(ConfigurationManager.Set<ERPConfiguration>().Get(x => x.Inventory.QuantityStoring) == StockQuantityStoring.Update)
+            if(ConfigurationManager.Set<ERPConfiguration>().Get(x => x.Inventory.QuantityStoring) == StockQuantityStoring.Stock)
             {
                 List<StockTakeModel> stockList = new List<StockTakeModel>();
                 products.ToList().ForEach(x =>
@@ -189,7 +189,7 @@ namespace GarbeZo.Applications
         }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         ICommand exportCommand;
         public ICommand ExportCommand

@@ -1,3 +1,4 @@
+using Grassland.Declarative;
 using Grassland.Applications;
 using Grassland.Domain;
 using Grassland.Dynamics.Controls;

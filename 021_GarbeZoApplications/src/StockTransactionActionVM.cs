@@ -1,15 +1,16 @@
+using Grassland.Infrastructure.Event;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using ObsaLin.Common.DocumentGeneration;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Domain.DTO;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using ZXing;
@@ -31,7 +32,7 @@ namespace GarbeZo.Applications
         public IEventAggregator EventManager { get; set; }
 
         [AutoCommand]
-        [VelvolorActionTab("PrintBarcode", GroupName = "View", Icon = "Barcode", Color = "DarkGray")]
+        [GrasslandActionTab("PrintBarcode", GroupName = "View", Icon = "Barcode", Color = "DarkGray")]
         private void PrintBarcode()
         {
             // Without a selected transaction there is no serial to encode, so nothing is printed
@@ -39,7 +40,7 @@ namespace GarbeZo.Applications
             if (Model == null)
                 return;
 
-            var printerName = ConfigurationManager.Set<ERP.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintSettings.PrinterName);
+            var printerName = ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintSettings.PrinterName);
 
             var colourPick = prepareBarcodeSticker(Model.Serial);
 
@@ -52,7 +53,7 @@ namespace GarbeZo.Applications
             // When the configured flag is set, the label goes straight to the configured printer
             // name; otherwise the same document is published for preview, paired with its view
             // data in the tuple.
-            if (ConfigurationManager.Set<ERP.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintBarcode))
+            if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintBarcode))
             {
                 Container.Resolve<DirectPrintingManager>().PrintingBarCode(documentView, printerName);
             }

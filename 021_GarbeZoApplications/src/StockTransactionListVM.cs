@@ -1,20 +1,19 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Domain;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
-using Velvolor.Utilities;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
+using Grassland.Utilities;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using System;
 using System.Linq.Expressions;
 using System.Windows.Data;
-using System.Windows.Input.Custom;
 
 namespace GarbeZo.Applications
 {
@@ -47,29 +46,29 @@ namespace GarbeZo.Applications
 
             // Audit.CreatedDate appears twice: once as a relative time that cannot be filtered,
             // and once as a filterable "Date" column.
-            SetColumn<int>(x => x.Id, isFilterable: false)
-                .SetColumn(x => x.Product.ItemCode, isFilterable: true)
-                .SetColumn(x => x.Audit.CreatedDate, isFilterable: false, contents: DataGridColumnHelper.GenerateRelativeTime("On", "Audit.CreatedDate", 100))
-                .SetColumn(x => x.Audit.CreatedDate, header: "Date", isFilterable: true)
-                .SetColumn(x => x.Audit.CreatedBy, header: "Done by", isFilterable: true)
-                .SetColumn(x => x.Product.Name, isFilterable: true, width: -1)
-                .SetColumn(x => x.Quantity, isFilterable: true, contentsFormat: "f0", width: 0)
-                .SetColumn(x => x.UnitCost, isFilterable: true, width: 80)
-                .SetColumn(x => x.TransactionType, isFilterable: true, valueDisplayBinding: transactionTypeBinding)
-                .SetColumn(x => x.Store.Name, header: "Store", isFilterable: true, width: 120, bindingPrefix: "MultiLocation")
-                .SetColumn(x => x.Serial, isFilterable: true, bindingPrefix: "EnableSerialTracking");
+            SetColumn<int>(x => x.Id, searchable: false)
+                .SetColumn(x => x.Product.ItemCode, searchable: true)
+                .SetColumn(x => x.Audit.CreatedDate, searchable: false, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("On", "Audit.CreatedDate", 100))
+                .SetColumn(x => x.Audit.CreatedDate, columnName: "Date", searchable: true)
+                .SetColumn(x => x.Audit.CreatedBy, columnName: "Done by", searchable: true)
+                .SetColumn(x => x.Product.Name, searchable: true, width: -1)
+                .SetColumn(x => x.Quantity, searchable: true, format: "f0", width: 0)
+                .SetColumn(x => x.UnitCost, searchable: true, width: 80)
+                .SetColumn(x => x.TransactionType, searchable: true, bindingBase: transactionTypeBinding)
+                .SetColumn(x => x.Store.Name, columnName: "Store", searchable: true, width: 120, visibilityPath: "MultiLocation")
+                .SetColumn(x => x.Serial, searchable: true, visibilityPath: "EnableSerialTracking");
 
             // The Secondary Serial column and its filter are added only when this setting is on.
             if (configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Stock.EnableSecondarySerial))
             {
-                SetColumn(x => x.SecondarySerial, header: "Secondary Serial", isFilterable: false);
+                SetColumn(x => x.SecondarySerial, columnName: "Secondary Serial", searchable: false);
                 // The filter searches the stored Expansion text and matches only values written
                 // exactly as "SecondarySerial":"value". The entered text takes the place of {0}.
                 ListTopBar.Filters.Add(new Tuple<string, string, Type>("Secondary Serial", "it.Dynamic.Expansion LIKE '%\"SecondarySerial\":\"{0}\"%'", typeof(Type)));
             }
 
-            SetColumn(x => x.Link.ItemIdentifier, header: "Document", isFilterable: true, width: 120,
-                contents: DataGridColumnHelper.GenerateLink("Document", "Link.ItemIdentifier", "ViewDocumentCommand"));
+            SetColumn(x => x.Link.ItemIdentifier, columnName: "Document", searchable: true, width: 120,
+                columnTemplate: DataGridColumnHelper.GenerateLink("Document", "Link.ItemIdentifier", "ViewDocumentCommand"));
 
             this.ItemsActionView = typeof(MultiPrintActionV);
         }
@@ -90,7 +89,7 @@ namespace GarbeZo.Applications
         }
 
         [Dependency]
-        public VelvolorEntityNavigationService EntityNavigationService { set; get; }
+        public GrasslandEntityNavigationService EntityNavigationService { set; get; }
 
         [AutoCommand]
         public void ViewDocument(StockTransaction stockTransaction)

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Input;
 using Grassland.Services;
-using Grassland.Services.Processing;
 using Grassland.Foundation;
 
 namespace GarbeZo.Applications
@@ -40,7 +39,7 @@ namespace GarbeZo.Applications
             };
 
             MultiLocation = configurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Inventory.MultipleLocation);
-            EnableSerialTracking = configurationManager.Set<Enterprise.Common.EnterpriseConfiguration>().Get<Boolean>(x => x.Product.SerialTracking);
+            EnableSerialTracking = configurationManager.Set<Grassland.Enterprise.Common.EnterpriseConfiguration>().Get<Boolean>(x => x.Product.SerialTracking);
 
         }
 

@@ -1,8 +1,8 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Utilities;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Utilities;
 
 namespace GarbeZo.Applications
 {
@@ -16,15 +16,15 @@ namespace GarbeZo.Applications
         public StockTransferListVM() : base(typeof(StockTransferV), null, typeof(StockTransferActionV))
         {
             // Clicking the document id runs ViewCommand on that row.
-            this.SetColumn(x => x.Document.DocumentId, isFilterable: true, width: 0, contents: DataGridColumnHelper.GenerateLink("Stock Transfer", "Document.DocumentId", "ViewCommand", 150))
-                .SetColumn(x => x.Document.Date, isFilterable: true, width: 150)
-                .SetColumn(x => x.SourceStore.Name, header: "Source", isFilterable: true, width: -1)
-                .SetColumn(x => x.DestinationStore.Name, header: "Destination", isFilterable: true, width: -1)
-                .SetColumn(x => x.Status, isFilterable: true, width: 150)
-                .SetColumn(x => x.Audit.UpdatedDate, isFilterable: true, contents: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 150));
+            this.SetColumn(x => x.Document.DocumentId, searchable: true, width: 0, columnTemplate: DataGridColumnHelper.GenerateLink("Stock Transfer", "Document.DocumentId", "ViewCommand", 150))
+                .SetColumn(x => x.Document.Date, searchable: true, width: 150)
+                .SetColumn(x => x.SourceStore.Name, columnName: "Source", searchable: true, width: -1)
+                .SetColumn(x => x.DestinationStore.Name, columnName: "Destination", searchable: true, width: -1)
+                .SetColumn(x => x.Status, searchable: true, width: 150)
+                .SetColumn(x => x.Audit.UpdatedDate, searchable: true, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 150));
         }
 
-        protected override Velvolor.Foundation.DTO.QueryModel processQuery(Velvolor.Foundation.DTO.QueryModel model)
+        protected override Grassland.Foundation.DTO.QueryModel processQuery(Grassland.Foundation.DTO.QueryModel model)
         {
             model = base.processQuery(model);
 

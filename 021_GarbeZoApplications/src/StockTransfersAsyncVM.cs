@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
-using Velvolor.Applications;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Utilities;
+using Grassland.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Utilities;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 
 namespace GarbeZo.Applications
 {
-    public class StockTransfersAsyncVM : VelvolorAsyncCollectionVM<StockTransfer>
+    public class StockTransfersAsyncVM : GrasslandAsyncCollectionVM<StockTransfer>
     {
         public DateTimeFilterVM DateTimeFilter { get; set; }
 

@@ -1,27 +1,27 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using Velvolor.Applications;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
+using Grassland.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using GarbeZo.Common;
 
 namespace GarbeZo.Applications
 {
-    public class StocksAsyncVM : VelvolorAsyncCollectionVM<StockDetailViewItem>
+    public class StocksAsyncVM : GrasslandAsyncCollectionVM<StockDetailViewItem>
     {
         public Boolean MultiLocation { get; set; }
 
         [Dependency]
-        public VelvolorEntityNavigationService EntityNavigationService { get; set; }
+        public GrasslandEntityNavigationService EntityNavigationService { get; set; }
 
         private DelegateCommand<EntityLink> viewDocumentCommand;
 

@@ -4,7 +4,6 @@ using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 

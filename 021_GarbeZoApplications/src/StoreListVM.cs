@@ -19,7 +19,7 @@ namespace GarbeZo.Applications
 			// Name renders as a link that runs ViewCommand. Description is added with its extra
 			// settings given positionally.
 			SetColumn<string>(x => x.Name, width: 250.0,
-			element: DataGridColumnHelper.GenerateLink("Name","Name","ViewCommand", 150.0))
+			columnTemplate: DataGridColumnHelper.GenerateLink("Name","Name","ViewCommand", 150.0))
 				.SetColumn<string>(x => x.Description, null, false, -1);
 		}
 		/// <summary>

@@ -10,7 +10,7 @@ namespace GarbeZo.Applications
 		
 		public StoreV()
 		{
-			AutoField.SetFieldType(this, GenerationType.Horizontal);
+			AutoField.SetFieldType(this, GenerationType.Display);
 			// The accept/reject panel is collapsed, so this view shows no confirm or cancel
 			// buttons.
 			acceptRejectPanel.Visibility = Visibility.Collapsed;

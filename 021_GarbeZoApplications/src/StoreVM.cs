@@ -10,9 +10,9 @@ namespace GarbeZo.Applications
     {
         public StoreVM()
         {
-            // Name is shown as a disabled string field. Description uses the default field
+            // Name is shown, not edited. Description uses the default field
             // settings.
-            AddField(() => Model.Name, FieldType.EditString, enabled: false)
+            AddField(() => Model.Name, GenerationType.Display)
                 .AddField(() => Model.Description);
         }
     }

@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using GarbeZo.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Services;
+using Xunit;
+
+namespace GarbeZo.Applications.Tests
+{
+    [Collection("Database")]
+    public class ApplicationsTests
+    {
+        class NoRecheck : ILicenseManager
+        {
+            public bool Rechecking => false;
+            public void Validate() { }
+            public LicenseValidationResult CheckLicense(bool reload = false) => null;
+            public string GetFeatures(string key) => null;
+        }
+
+        class Guard : IGrasslandAuthenticationManager
+        {
+            public string CurrentUser => "tester";
+        }
+
+        /// <summary>Reaches the adjustment's save step, which the accept button runs on a worker.</summary>
+        class Adjustment : StockAdjustmentEditVM
+        {
+            public Stock Save(Stock stock) => saving(stock);
+        }
+
+        static IUnityContainer Container()
+        {
+            var container = new UnityContainer();
+            container.RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data");
+            container.RegisterType<IGrasslandDataContext, EnterpriseContext>();
+            container.RegisterInstance<ILicenseManager>(new NoRecheck());
+            container.RegisterInstance<IGrasslandAuthenticationManager>(new Guard());
+            container.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
+            return container;
+        }
+
+        [Fact]
+        public void ERPDataPreparation_NumbersEachFormattedDocumentTypeOnce()
+        {
+            var c = Container();
+            var module = new ERPDataPreparationModule { Container = c };
+
+            module.Initialize();
+            module.Initialize();
+
+            var controls = c.Resolve<IServiceBase<DocumentControl>>().GetCollection().ToList();
+            var order = controls.Single(x => x.DocumentTypeName == "PurchaseOrder");
+            Assert.Equal("PO {0:D5}", order.DocumentIdFormat);
+            Assert.Equal("Purchase Order", order.Name);
+            Assert.Single(controls, x => x.DocumentTypeName == "GoodsReceivedNote");
+            // Types without a document format get no numbering.
+            Assert.DoesNotContain(controls, x => x.DocumentTypeName == "StockTransfer");
+        }
+
+        [Fact]
+        public void StockAdjustment_StoresTheNewValueAndLogsTheChangeAsADelta()
+        {
+            var c = Container();
+            var product = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "ADJ", Name = "ADJ", Type = ProductType.Stock });
+            var stocks = c.Resolve<IServiceBase<Stock>>();
+            var transactions = c.Resolve<IServiceBase<StockTransaction>>();
+            var stock = stocks.Submit(new Stock { ProductId = product.Id, Quantity = 10, UnitCost = 10m, Unit = "PCS" });
+            var vm = new Adjustment { Service = stocks, StockTransactions = transactions };
+
+            vm.AdjustmentType = StockAdjustmentType.Quantity;
+            vm.NewQuantity = 7;
+            vm.Save(stock);
+            vm.AdjustmentType = StockAdjustmentType.Cost;
+            vm.NewUnitCost = 12.5m;
+            vm.Save(stocks.GetItemById(stock.Id));
+
+            var saved = stocks.GetItemById(stock.Id);
+            Assert.Equal(7, saved.Quantity);
+            Assert.Equal(12.5m, saved.UnitCost);
+            var log = transactions.GetCollection($"it.StockId = {stock.Id}").OrderBy(x => x.Id).ToList();
+            Assert.Equal(StockTransactionType.QuantityAdjusted, log[0].TransactionType);
+            Assert.Equal(-3, log[0].Quantity);
+            Assert.Equal(10m, log[0].UnitCost);
+            Assert.Equal(StockTransactionType.CostAdjusted, log[1].TransactionType);
+            Assert.Equal(2.5m, log[1].UnitCost);
+            Assert.Equal(7, log[1].Quantity);
+
+            // A stock the database refuses (no such product) is not saved, and no change is logged.
+            var orphan = new Stock { ProductId = product.Id + 1000, Quantity = 1, UnitCost = 1m };
+            vm.AdjustmentType = StockAdjustmentType.Quantity;
+            Assert.ThrowsAny<Exception>(() => vm.Save(orphan));
+            Assert.Equal(2, transactions.GetCollection().Count());
+        }
+
+        [Fact]
+        public void GoodsReceivedNoteLine_BalanceAndSerialRequirementFollowTheQuantity()
+        {
+            var line = new GoodsReceivedNoteLine { PurchasedQuantity = 10, ReceivedQuantity = 4, Quantity = 3 };
+            var vm = new GoodsReceivedNoteLineVM(line) { SerialTracking = true };
+            Assert.Equal(3, vm.BalanceQuantity);
+
+            line.Dynamic.SetProperty("Serials", new System.Collections.Generic.List<string> { "S1", "S2" });
+            line.Quantity = 2;
+            Assert.True(vm.SerialEntered);
+            Assert.Equal(4, vm.BalanceQuantity);
+
+            line.Quantity = 3;
+            Assert.True(vm.SerialRequired);
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Data.Entity.Infrastructure;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Xunit;
+
+namespace GarbeZo.Applications.Tests
+{
+    /// <summary>
+    /// Makes the test database (GrasslandConnection in App.config): the GrasslandDataContext
+    /// initializer migrates its part; the enterprise tables are made from EnterpriseContext's model,
+    /// as its migrations lack their model snapshots. Drops the database after the tests.
+    /// </summary>
+    public sealed class DatabaseFixture : IDisposable
+    {
+        public const string Connection = "name=GrasslandConnection";
+
+        public DatabaseFixture()
+        {
+            if (System.Data.Entity.Database.Exists(Connection)) System.Data.Entity.Database.Delete(Connection);
+            using (var context = new GrasslandDataContext()) context.Database.Initialize(false);
+            using (var context = new EnterpriseContext())
+                context.Database.ExecuteSqlCommand(((IObjectContextAdapter)context).ObjectContext.CreateDatabaseScript());
+        }
+
+        public void Dispose() => System.Data.Entity.Database.Delete(Connection);
+    }
+
+    [CollectionDefinition("Database")]
+    public class DatabaseCollection : ICollectionFixture<DatabaseFixture> { }
+}
