@@ -148,7 +148,10 @@ namespace Grassland.Security
         public void ChangePassword(string username, string oldPassword, string newPassword)
         {
             var user = Membership.GetUser(username);
-            user.ChangePassword(oldPassword, newPassword);
+            if (!user.ChangePassword(oldPassword, newPassword))
+            {
+                throw new MembershipPasswordException("The password of " + username + " was not changed.");
+            }
         }
 
         /// <summary>

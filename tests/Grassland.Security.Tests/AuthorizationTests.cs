@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
-using System.Reflection;
 using System.Security.Principal;
 using System.Web.Security;
 using Grassland.Domain;
@@ -25,10 +23,7 @@ namespace Grassland.Security.Tests
 
         static AuthorizationTests()
         {
-            // Mono's Roles reads only a hosted web application's configuration: hand it the
-            // roleManager section of this App.config (elsewhere Roles reads it itself).
-            typeof(Roles).GetField("config", BindingFlags.NonPublic | BindingFlags.Static)
-                ?.SetValue(null, ConfigurationManager.GetSection("system.web/roleManager"));
+            MonoWebConfiguration.Apply();
         }
 
         private static readonly string create = RuleSet<Perm>.Rule(x => x.Sales.Create);

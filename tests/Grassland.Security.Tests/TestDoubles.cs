@@ -8,8 +8,11 @@ using Grassland.Foundation.DTO;
 
 namespace Grassland.Security.Tests
 {
-    /// <summary>The roles of the test users, configured as the role provider in App.config.</summary>
-    public class TestRoleProvider : RoleProvider
+    /// <summary>
+    /// The roles of the authorization tests' users, configured as the role provider in App.config; other
+    /// users' roles are kept by the project's provider on the test database.
+    /// </summary>
+    public class TestRoleProvider : GrasslandRoleProvider
     {
         public static readonly Dictionary<string, string[]> UserRoles = new Dictionary<string, string[]>
         {
@@ -21,17 +24,8 @@ namespace Grassland.Security.Tests
             { "fay", new[] { "Twice" } },
         };
 
-        public override string ApplicationName { get; set; }
-        public override string[] GetRolesForUser(string username) => UserRoles[username];
-        public override void AddUsersToRoles(string[] usernames, string[] roleNames) => throw new NotSupportedException();
-        public override void CreateRole(string roleName) => throw new NotSupportedException();
-        public override bool DeleteRole(string roleName, bool throwOnPopulatedRole) => throw new NotSupportedException();
-        public override string[] FindUsersInRole(string roleName, string usernameToMatch) => throw new NotSupportedException();
-        public override string[] GetAllRoles() => throw new NotSupportedException();
-        public override string[] GetUsersInRole(string roleName) => throw new NotSupportedException();
-        public override bool IsUserInRole(string username, string roleName) => throw new NotSupportedException();
-        public override void RemoveUsersFromRoles(string[] usernames, string[] roleNames) => throw new NotSupportedException();
-        public override bool RoleExists(string roleName) => throw new NotSupportedException();
+        public override string[] GetRolesForUser(string username) =>
+            UserRoles.TryGetValue(username, out var roles) ? roles : base.GetRolesForUser(username);
     }
 
     /// <summary>The stored roles, as the role service returns them.</summary>

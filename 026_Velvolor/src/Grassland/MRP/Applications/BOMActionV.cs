@@ -6,6 +6,7 @@ namespace Grassland.MRP.Applications
     using Grassland.Applications;
     using Grassland.Enterprise.Domain;
     using Grassland.Infrastructure;
+    using Grassland.Declarative;
 
     /// <summary>
     /// Shown as a contextual ribbon tab only while a bill of materials is the active item.

@@ -5,7 +5,6 @@ using Grassland.Enterprise.Applications;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Widgets;
 using Grassland.MRP.Common;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;

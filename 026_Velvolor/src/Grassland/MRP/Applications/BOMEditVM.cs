@@ -12,6 +12,7 @@ using ObsaLin.Common;
 using Grassland.Applications;
 using Grassland.Infrastructure;
 using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
 
 namespace Grassland.MRP.Applications
 {

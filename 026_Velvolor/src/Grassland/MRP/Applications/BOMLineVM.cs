@@ -5,6 +5,7 @@ namespace Grassland.MRP.Applications
     using Grassland.Enterprise.Domain;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.ViewModel;
+    using Grassland.Applications;
 
     [QuickPropertyChanged]
     public class BOMLineVM : ChildLineVM<BillOfMaterialLine>

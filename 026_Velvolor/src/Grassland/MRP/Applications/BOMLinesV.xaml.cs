@@ -1,10 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Grassland.MRP.Applications.Facades;
-using Grassland.MRP.Common.Models;
-using GarbeZo.Common.Models;
-using Grassland.Enterprise.Common.Models;
-using Grassland.Enterprise.Domain.ORM;
 using Microsoft.Practices.Unity;
 using Grassland.Applications;
 using Microsoft.Practices.Prism.Commands;

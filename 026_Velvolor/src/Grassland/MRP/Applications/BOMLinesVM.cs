@@ -11,6 +11,7 @@ namespace Grassland.MRP.Applications
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
+    using Grassland.Applications;
 
     [QuickPropertyChanged]
     public class BOMLinesVM : ChildLinesVM<BOMLineVM>

@@ -32,12 +32,12 @@ namespace Grassland.MRP.Applications
         public BOMListVM()
             : base(typeof(BOMV),typeof(BOMEditV),typeof(BOMActionV))
         {
-            this.SetColumn(x => x.Document.DocumentId, "Document ID", true).SetLink("DocumentId", "Document.DocumentId", "ViewCommand", 150)
+            this.SetColumn(x => x.Document.DocumentId, "Document ID", true, columnTemplate: DataGridColumnHelper.GenerateLink("DocumentId", "Document.DocumentId", "ViewCommand", 150))
                 .SetColumn(x=>x.Document.Date,"Date",width:100)
                 .SetColumn(x=>x.ReferenceID,"Reference Number")
                 .SetColumn(x=>x.Product.ItemCode, "Item Code", width: 100).SetColumn(x => x.Product.Name, "Product Name", width: -1)
                 .SetColumn(x => x.Status, "Status", width: 100, cellStyle: "centerCellStyle")
-            .SetColumn(x => x.Audit.UpdatedDate, "Last Update", width: 120).SetTemplate("DocumentId", DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120));
+            .SetColumn(x => x.Audit.UpdatedDate, "Last Update", width: 120, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120));
 
             
         }

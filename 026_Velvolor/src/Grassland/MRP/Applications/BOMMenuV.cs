@@ -4,6 +4,7 @@ using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Grassland.MRP.Common;
 using Grassland.Enterprise.Domain;
+using Grassland.Declarative;
 
 namespace Grassland.MRP.Applications
 {
@@ -30,13 +31,13 @@ namespace Grassland.MRP.Applications
             // "New BOM" is offered only when Create is authorized.
             SetMenuAction("View BOMs", () => { NavigationService.RequestNavigateData(typeof(BOMListV)); })
                     .SetMenuAction("New BOM", () => { NavigationService.RequestNavigateAction(typeof(BOMEditV), query); } ,
-                        secGuard.Authorized<MRPAuthorizationRules>(x=>x.BillOfMaterial.Create))
+                        secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x=>x.BillOfMaterial.Create)))
                 .SetMenuAction("Archive", () => { NavigationService.RequestNavigateData(typeof(BOMListV), query: archiveB); })
                 .SetMenuSeparator();
 
             // The whole menu needs both View permission and the module's BillOfMaterial.Enable
             // setting.
-            Enabled = secGuard.Authorized<MRPAuthorizationRules>(x => x.BillOfMaterial.View) && configurationManager.Set<MRPConfiguration>().Get<bool>(x => x.BillOfMaterial.Enable);
+            Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.BillOfMaterial.View)) && configurationManager.Set<MRPConfiguration>().Get<bool>(x => x.BillOfMaterial.Enable);
         }
     }
 }

@@ -11,7 +11,6 @@ using Grassland.Enterprise.Common;
 using GarbeZo.Common;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.ControlPatterns;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using Grassland.Business;

@@ -14,8 +14,6 @@ using Grassland.Infrastructure;
 using Grassland.Applications;
 using Grassland.MRP.Common;
 using ObsaLin.Common;
-using Grassland.Infrastructure.ControlPatterns;
-using Grassland.Infrastructure.Interactivity;
 using Grassland.Domain;
 
 namespace Grassland.MRP.Applications

@@ -5,6 +5,7 @@ using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism;
+using Grassland.Declarative;
 
 namespace Grassland.MRP.Applications
 {

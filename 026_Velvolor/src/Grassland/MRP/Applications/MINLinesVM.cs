@@ -17,6 +17,7 @@ using Grassland.Enterprise.Domain.DTO;
 using Grassland.Domain;
 
 using Microsoft.Practices.Prism;
+using Grassland.Applications;
 
 namespace Grassland.MRP.Applications
 {

@@ -25,14 +25,14 @@ namespace Grassland.MRP.Applications
         {
             this.SetColumn<string>(x => x.Document.DocumentId,
                 "Document ID",
-                headerTemplate: DataGridColumnHelper.GenerateLink("DocumentId", "Document.DocumentId", "ViewCommand"))
+                columnTemplate: DataGridColumnHelper.GenerateLink("DocumentId", "Document.DocumentId", "ViewCommand"))
                 .SetColumn<DateTime>(x => x.Document.Date, "Date", false, width: 150)
                 .SetColumn<string>(x => x.WOID, "Work Order")
                 .SetColumn<MaterialIssueNoteStatus>(x => x.Status, "Status", false, width: 150)
                 .SetColumn<DateTime>(x => x.Audit.UpdatedDate,
                     "Last Update",
                     false,
-                    headerTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 150));
+                    columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 150));
         }
 
         bool archive = false;

@@ -2,7 +2,6 @@ using Grassland.Applications;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.MRP.Common;
-using Grassland.Resource;
 using Microsoft.Practices.Prism;
 
 namespace Grassland.MRP.Applications
@@ -26,7 +25,7 @@ namespace Grassland.MRP.Applications
             SetMenuAction("View Material Return", () => NavigationService.RequestNavigateData(typeof(MRNsV), DisplayMode.View)).
                 SetMenuAction("New Material Return", () => NavigationService.RequestNavigateAction(typeof(MRNEditV), query),
                     secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.MaterialReturnNote.Create))).
-                SetMenuAction("Archive", () => NavigationService.RequestNavigateData(typeof(MRNsAsyncV), DisplayMode.View));
+                SetMenuAction("Archive", () => NavigationService.RequestNavigateData(typeof(MRNListV), DisplayMode.View));
             Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.MaterialReturnNote.View));
         }
     }

@@ -32,7 +32,7 @@ namespace Grassland.MRP.Applications
         {
             this.SetColumn<string>(x => x.Document.DocumentId,
                 "Document ID",
-                headerTemplate: DataGridColumnHelper.GenerateLink("DocumentId", "Document.DocumentId", "ViewCommand"))
+                columnTemplate: DataGridColumnHelper.GenerateLink("DocumentId", "Document.DocumentId", "ViewCommand"))
                 .SetColumn<DateTime>(x => x.Document.Date, "Date", false, width: 180)
                 .SetColumn<string>(x => x.WOID, "Work Order")
                 .SetColumn<MaterialReturnNoteStatus>(x => x.Status, "Status", false,
@@ -41,7 +41,7 @@ namespace Grassland.MRP.Applications
                 .SetColumn<DateTime>(x => x.Audit.UpdatedDate,
                     "Last Update",
                     false,
-                    headerTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 180));
+                    columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 180));
         }
 
         bool archive = false;

@@ -1,6 +1,7 @@
 using Grassland.Applications;
 using Grassland.Enterprise.Domain;
 using Grassland.Infrastructure;
+using Grassland.Declarative;
 
 namespace Grassland.MRP.Applications
 {

@@ -1,11 +1,9 @@
 using Grassland.Applications;
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Type;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
 using Grassland.MRP.Common;
-using Grassland.Resource;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Unity;
 using System;

@@ -1,12 +1,9 @@
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Type;
 using Grassland.Applications;
 using ObsaLin.Common;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
 using Grassland.MRP.Common;
-using GarbeZo.Common;
-using Grassland.Resource;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using System;

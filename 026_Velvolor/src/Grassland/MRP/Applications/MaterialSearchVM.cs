@@ -5,6 +5,7 @@ namespace Grassland.MRP.Applications
     using Grassland.Enterprise.Domain;
     using Grassland.Foundation.DTO;
     using Grassland.MRP.Common;
+    using Grassland.Applications;
 
     /// <summary>
     /// Searches materials for picking them on bill of materials lines.

@@ -1,5 +1,4 @@
 using Grassland.Applications;
-using Grassland.Resource;
 using System.Windows;
 using System.Windows.Controls;
 

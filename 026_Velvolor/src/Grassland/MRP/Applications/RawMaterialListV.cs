@@ -33,7 +33,7 @@ namespace Grassland.MRP.Applications
                 .SetColumn<DateTime>(x => x.Audit.UpdatedDate,
                         "Last Update",
                         false,
-                        headerTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120));
+                        columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120));
         }
 
         /// <summary>

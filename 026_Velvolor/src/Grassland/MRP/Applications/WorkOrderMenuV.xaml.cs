@@ -2,6 +2,7 @@ using Grassland.Applications;
 using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows.Controls;
+using Grassland.Declarative;
 
 namespace Grassland.MRP.Applications
 {

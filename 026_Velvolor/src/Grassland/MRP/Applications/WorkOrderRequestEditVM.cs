@@ -12,10 +12,10 @@ using Grassland.Applications;
 using System.Data.Entity;
 using Grassland.Domain;
 using Grassland.Declarative;
-using Grassland.Domain.Utilities;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.EnterpriseData;
 using System.Collections;
+using Microsoft.Practices.Prism;
 
 namespace Grassland.MRP.Applications
 {

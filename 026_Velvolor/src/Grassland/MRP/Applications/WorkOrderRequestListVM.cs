@@ -2,7 +2,6 @@ using Microsoft.Practices.Prism.ViewModel;
 using Grassland.Infrastructure;
 using System;
 using Microsoft.Practices.Prism.Commands;
-using System.Data.Objects;
 using Microsoft.Practices.Prism.Regions;
 using Grassland.Applications;
 using Grassland.Foundation.DTO;
@@ -11,7 +10,6 @@ using Grassland.Enterprise.Domain.EnterpriseData;
 using Grassland.Enterprise.Domain;
 using System.Data.Entity.Utilities;
 using Grassland.MRP.Common;
-using System.Data.Objects.SqlClient;
 using GarbeZo.Common;
 using System.Diagnostics.Contracts;
 using Grassland.Business;
@@ -29,7 +27,7 @@ namespace Grassland.MRP.Applications
         /// </summary>
         bool archive = false;
         public WorkOrderRequestListVM()
-            : base(viewableCommand: typeof(WorkOrderRequestActionV))
+            : base(actionView: typeof(WorkOrderRequestActionV))
         {
             SetColumn(x => x.Document.DocumentId)
              .SetColumn(x => x.Date)

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Grassland.Applications;
 using Grassland.Infrastructure;
+using Grassland.Declarative;
 
 namespace Grassland.MRP.Applications
 {

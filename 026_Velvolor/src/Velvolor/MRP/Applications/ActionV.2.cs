@@ -1,16 +1,16 @@
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain;
-using Velvolor.MRP.Common;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Commands;
-using Velvolor.Enterprise.Applications;
+using Grassland.Enterprise.Applications;
 using Microsoft.Practices.Prism;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Applications;
-using Velvolor.Declarative;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Applications;
+using Grassland.Declarative;
 using System.Windows;
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     [RibbonContextual(Domain = typeof(WorkOrderRequest))]
     public class WorkOrderRequestActionV : ActionV
@@ -22,7 +22,7 @@ namespace Velvolor.MRP.Applications
     [AutoCommands]
     public class WorkOrderRequestActionVM : ActionVM<WorkOrderRequest>
     {
-        [VelvolorActionTab("edit", GroupName = "Operation", Icon = "Edit", Color = "#fa981c"), AutoCommand]
+        [GrasslandActionTab("edit", GroupName = "Operation", Icon = "Edit", Color = "#fa981c"), AutoCommand]
         private void edit()
         {
             // With no selected request, nothing is opened.
@@ -41,7 +41,7 @@ namespace Velvolor.MRP.Applications
             return true;
         }
 
-        [VelvolorActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates"),
+        [GrasslandActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates"),
         AutoCommand]
         private void print()
         {
@@ -54,7 +54,7 @@ namespace Velvolor.MRP.Applications
         /// <summary>
         /// The status change is made in the shared DocumentStatusChangeV, not in this view model.
         /// </summary>
-        [VelvolorActionTab("changeStatus", GroupName = "Edit", Icon = "FlagCheckered"),
+        [GrasslandActionTab("changeStatus", GroupName = "Edit", Icon = "FlagCheckered"),
         AutoCommand]
         private void changeStatus()
         {

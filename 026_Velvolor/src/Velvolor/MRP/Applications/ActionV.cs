@@ -1,17 +1,17 @@
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
-using Velvolor.MRP.Common;
-using Velvolor.Enterprise.Domain.DTO.Material;
-using Velvolor.Foundation;
-using Velvolor.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.MRP.Common;
+using Grassland.Enterprise.Domain.DTO.Material;
+using Grassland.Foundation;
+using Grassland.Declarative;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
 using System;
 
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     [RibbonContextual(Domain = typeof(MaterialReturnNote))]
     public class MRNActionV : ActionV
@@ -31,7 +31,7 @@ namespace Velvolor.MRP.Applications
         [Dependency]
         public IServiceBase<MaterialProcessDTO> MaterialProcessDTOs { get; set; }
 
-        [VelvolorActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates"),
+        [GrasslandActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates"),
         AutoCommand]
         private void print()
         {
@@ -42,7 +42,7 @@ namespace Velvolor.MRP.Applications
             NavigationService.RequestDocument(typeof(MaterialReturnNote), document);
         }
 
-        [VelvolorActionTab("view", GroupName = "View", Icon = "FileTextOutline", Color = "CornFlowerBlue"), AutoCommand]
+        [GrasslandActionTab("view", GroupName = "View", Icon = "FileTextOutline", Color = "CornFlowerBlue"), AutoCommand]
         private void view()
         {
             // With no selected note there is nothing to open, so the command does nothing.
@@ -60,7 +60,7 @@ namespace Velvolor.MRP.Applications
             return true;
         }
 
-        [VelvolorActionTab("process", GroupName = "Operation", Icon = "Flag"), AutoCommand]
+        [GrasslandActionTab("process", GroupName = "Operation", Icon = "Flag"), AutoCommand]
         private void process()
         {
 
@@ -72,7 +72,7 @@ namespace Velvolor.MRP.Applications
                 MaterialReturnNoteId = Model.Id
             });
 
-            this.EventService.GetEvent<Velvolor.Infrastructure.Event.RefreshEvent<MaterialReturnNote>>()
+            this.EventService.GetEvent<Grassland.Infrastructure.Event.RefreshEvent<MaterialReturnNote>>()
                   .Publish(Model);
         }
 
@@ -88,7 +88,7 @@ namespace Velvolor.MRP.Applications
             return Model.Status != MaterialReturnNoteStatus.Completed;
         }
 
-        [VelvolorActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#ea5238"), AutoCommand]
+        [GrasslandActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#ea5238"), AutoCommand]
         private void cancel()
         {
             // Cancelling marks the note Void and saves it through SaveOperation. The note is not

@@ -1,12 +1,13 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Common;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Unity;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// BOMBar主界面
@@ -23,7 +24,7 @@ namespace Velvolor.MRP.Applications
     {
         public BOMBarVM(
             IConfigurationManager configurationManager,
-            IVelvolorSecurityGuard secGuard
+            IGrasslandSecurityGuard secGuard
             )
             : base()
         {

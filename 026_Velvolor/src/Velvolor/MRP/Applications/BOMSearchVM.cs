@@ -1,13 +1,13 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation.DTO;
-using Velvolor.MRP.Common;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation.DTO;
+using Grassland.MRP.Common;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class BOMSearchVM : VelvolorEntitySearchVM<BillOfMaterial>
+    public class BOMSearchVM : GrasslandEntitySearchVM<BillOfMaterial>
     {
         public BOMSearchVM()
             : base(typeof(BOMListV), null, typeof(BOMEditV))

@@ -1,10 +1,10 @@
-using Velvolor.Applications;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
 using ObsaLin.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Common;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
@@ -12,8 +12,9 @@ using Microsoft.Practices.Unity;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     [RibbonContextual(Domain = typeof(BillOfMaterial))]
     public class BOMTabV : StandardTabV<BOMTabVM>
@@ -23,7 +24,7 @@ namespace Velvolor.MRP.Applications
         { }
     }
 
-    public class BOMTabVM : VelvolorMenuVM<BillOfMaterial>
+    public class BOMTabVM : GrasslandMenuVM<BillOfMaterial>
     {
         #region Properties
         DelegateCommand viewCommand;
@@ -48,7 +49,7 @@ namespace Velvolor.MRP.Applications
                 Actions = new List<TabAction>(){
                     new TabAction(){ 
                         Name="Print", 
-                        LargeImage = "/Velvolor.Infrastructure;component/Images/printer.png",
+                        LargeImage = "/Grassland.Infrastructure;component/Images/printer.png",
                         Command = PrintCommand,
                         Split = true,
                         PrintTemplates = PrintTemplates.ToList<object>(),
@@ -56,7 +57,7 @@ namespace Velvolor.MRP.Applications
                     },
                     new TabAction(){ 
                         Name="View", 
-                        LargeImage = "/Velvolor.Infrastructure;component/Images/32x32/column_one.png",
+                        LargeImage = "/Grassland.Infrastructure;component/Images/32x32/column_one.png",
                         Command = ViewCommand
                     }
                 }
@@ -67,12 +68,12 @@ namespace Velvolor.MRP.Applications
                 Actions = new List<TabAction>(){
                     new TabAction(){ 
                         Name="Edit", 
-                        LargeImage = "/Velvolor.Infrastructure;component/Images/pencil.png",
+                        LargeImage = "/Grassland.Infrastructure;component/Images/pencil.png",
                         Command = EditCommand
                     },
                     new TabAction(){ 
                         Name="Discontinue", 
-                        LargeImage = "/Velvolor.Infrastructure;component/Images/document_mark_as_final.png",
+                        LargeImage = "/Grassland.Infrastructure;component/Images/document_mark_as_final.png",
                         Command = DiscontinueCommand
                     }
                  }

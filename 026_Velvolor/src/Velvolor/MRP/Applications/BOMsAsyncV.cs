@@ -1,6 +1,6 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.MRP.Common;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism.Events;
 using System;
 using System.Collections.Generic;
@@ -8,13 +8,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Navigation;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Unity;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using System.ComponentModel;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using System.Security.Policy;
@@ -22,52 +22,8 @@ using System.Security.Policy;
 using System.Linq.Expressions;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class AsyncCollectionVBase : DataGrid
-    {
-
-        private AsyncSearchV searchToolBar;
-        private AsyncCollectionV collectionToolBar;
-
-        public bool EnableSearch { get; set; }
-
-        public bool EnableCollectionBar { get; set; }
-
-        public AsyncCollectionVBase()
-        {
-            if (!DesignerProperties.GetIsInDesignMode(this))
-            {
-                //ItemsSource
-                this.SetBinding(ItemsControl.ItemsSourceProperty, "Items");
-                //SelectCommand
-                this.SetBinding(Selected.CommandProperty, "SelectCommand");
-                //DoubleClick
-                this.SetBinding(SelectedDoubleClick.CommandProperty, "DecideCommand");
-            }
-
-            EnableCollectionBar = true;
-            EnableSearch = true;
-        }
-        static AsyncCollectionVBase()
-        {
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(AsyncCollectionVBase), new FrameworkPropertyMetadata(typeof(AsyncCollectionVBase)));
-        }
-
-        public override void OnApplyTemplate()
-        {
-            base.OnApplyTemplate();
-
-            this.searchToolBar = base.Template.FindName("PART_SeachToolBar", this) as AsyncSearchV;
-            this.collectionToolBar = base.Template.FindName("PART_CollectionToolBar", this) as AsyncCollectionV;
-
-            if (!EnableSearch && searchToolBar != null)
-                searchToolBar.Visibility = System.Windows.Visibility.Collapsed;
-            if (!EnableCollectionBar && collectionToolBar != null)
-                collectionToolBar.Visibility = System.Windows.Visibility.Collapsed;
-        }
-    }
-
     /// <summary>
     /// BOMsAsyncV.xaml 的交互逻辑
     /// </summary>
@@ -80,7 +36,7 @@ namespace Velvolor.MRP.Applications
         }
     }
 
-    public class BOMsAsyncVM : VelvolorAsyncCollectionVM<BillOfMaterial>
+    public class BOMsAsyncVM : GrasslandAsyncCollectionVM<BillOfMaterial>
     {
         public BOMsAsyncVM(IEventAggregator eventService)
             : base(eventService)

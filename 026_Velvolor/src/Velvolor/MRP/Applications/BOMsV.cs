@@ -1,8 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.MRP.Common;
-using Velvolor.Business;
-using Velvolor.Infrastructure;
+using Grassland.MRP.Common;
+using Grassland.Business;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
@@ -14,10 +14,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Navigation;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity; 
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// BOMsV.xaml 的交互逻辑
@@ -31,7 +31,7 @@ namespace Velvolor.MRP.Applications
         }
     }
 
-    public class BOMsVM : VelvolorCollectionVM<BillOfMaterial>
+    public class BOMsVM : GrasslandCollectionVM<BillOfMaterial>
     {
         public BOMsVM(IEventAggregator eventService):
             base(eventService)

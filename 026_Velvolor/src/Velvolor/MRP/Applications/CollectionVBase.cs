@@ -1,9 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Infrastructure;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     public class CollectionVBase : DataGrid
     {

@@ -1,20 +1,19 @@
 using System;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
+using Grassland.Applications;
 using System.Windows.Controls;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.MRP.Common;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Velvolor.Infrastructure.Syntax;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.MRP.Applications.IMIN;
-using Velvolor.Enterprise.Domain.DTO.Material;
+using Grassland.MRP.Applications.IMIN;
+using Grassland.Enterprise.Domain.DTO.Material;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// The ribbon buttons appear in context for issue notes.
@@ -35,7 +34,7 @@ namespace Velvolor.MRP.Applications
         public IServiceBase<MaterialProcessDTO> MaterialProcessDTOs { get; set; }
 
         [AutoCommand]
-        [VelvolorActionTab("print", GroupName = "View", Icon = "Print", Color="DarkGray", SplitOptions = "PrintTemplates")]
+        [GrasslandActionTab("print", GroupName = "View", Icon = "Print", Color="DarkGray", SplitOptions = "PrintTemplates")]
         private void print()
         {
             var view_data = new DocumentViewData();
@@ -46,7 +45,7 @@ namespace Velvolor.MRP.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("view", GroupName = "View", Icon = "FileTextOutline", Color="CornFlowerBlue")]
+        [GrasslandActionTab("view", GroupName = "View", Icon = "FileTextOutline", Color="CornFlowerBlue")]
         private void view()
         {
             if (Model != null)
@@ -62,7 +61,7 @@ namespace Velvolor.MRP.Applications
         private bool canView()
         { return true; }
         [AutoCommand]
-        [VelvolorActionTab("process", GroupName = "Operation", Icon = "Flag")]
+        [GrasslandActionTab("process", GroupName = "Operation", Icon = "Flag")]
         private void process()
         {
              
@@ -87,7 +86,7 @@ namespace Velvolor.MRP.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#ea5238")]
+        [GrasslandActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#ea5238")]
         private void cancel()
         {
             // The status is set and saved straight away, without going through the edit form.

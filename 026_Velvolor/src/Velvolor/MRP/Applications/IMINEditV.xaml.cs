@@ -1,17 +1,16 @@
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
+using Grassland.Applications;
 using System.Windows.Controls;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain;
-using Velvolor.MRP.Common;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Velvolor.Infrastructure.Syntax;
-using Velvolor.MRP.Applications.IMIN;
-using Velvolor.Declarative;
+using Grassland.MRP.Applications.IMIN;
+using Grassland.Declarative;
 using Microsoft.Practices.Prism.Events;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// IMINEditV.xaml 的交互逻辑
@@ -27,7 +26,7 @@ namespace Velvolor.MRP.Applications
     }
 
     [QuickPropertyChanged]
-    public class IMINEditVM : VelvolorEditVM<IndirectMaterialIssueNote>, INotifyPropertyChangedAmendment
+    public class IMINEditVM : GrasslandEditVM<IndirectMaterialIssueNote>, INotifyPropertyChangedAmendment
     {
         [Dependency]
         public IMINLinesVM IMINLines { get; set; }
@@ -60,6 +59,7 @@ namespace Velvolor.MRP.Applications
         {
             RaisePropertyChanged(propertyName);
         }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
 
     }
 }

@@ -1,13 +1,14 @@
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Enterprise.Common;
-using Velvolor.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Common;
+using Grassland.Declarative;
 using Microsoft.Practices.Prism.Events;
+using Grassland.Applications;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Each line looks up the total stock of its material so the note can refuse to issue more than
@@ -81,5 +82,6 @@ namespace Velvolor.MRP.Applications
         {
             RaisePropertyChanged(propertyName);
         }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
     }
 }

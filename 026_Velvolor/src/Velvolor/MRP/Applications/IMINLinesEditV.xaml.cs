@@ -2,20 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
 using System.Windows.Controls;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Interface;
+using Grassland.Infrastructure;
 using System.Collections.ObjectModel;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Infrastructure.Syntax;
-using Velvolor.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Declarative;
 using Microsoft.Practices.Prism.Events;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// IMINLinesEditV.xaml 的交互逻辑
@@ -82,5 +80,6 @@ namespace Velvolor.MRP.Applications
         {
             RaisePropertyChanged(propertyName);
         }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
     }
 }

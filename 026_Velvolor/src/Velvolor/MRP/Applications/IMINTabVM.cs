@@ -1,29 +1,28 @@
 using System.Collections.Generic;
 
-using Velvolor.Business;
-using Velvolor.Domain;
+using Grassland.Business;
+using Grassland.Domain;
 using GarbeZo.Common;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 
 using ObsaLin.Common;
 
-using Velvolor.Specifications;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
 using System.Windows.Input;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.Infrastructure.Event;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Velvolor.MRP.Common;
+using Grassland.MRP.Common;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class IMINTabVM : VelvolorMenuVM<IndirectMaterialIssueNote>
+    public class IMINTabVM : GrasslandMenuVM<IndirectMaterialIssueNote>
     {
         #region services
 
@@ -55,13 +54,13 @@ namespace Velvolor.MRP.Applications
                         new TabAction()
                         {
                             Name = "Print",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/printer.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/printer.png",
                             Command = this.PrintCommand,
                         },
                         new TabAction()
                         {
                             Name = "View",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/32x32/column_one.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/32x32/column_one.png",
                             Command = this.ViewCommand,
                         },
                     },
@@ -74,13 +73,13 @@ namespace Velvolor.MRP.Applications
                         new TabAction()
                         {
                             Name = "Process",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/document_mark_as_final.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/document_mark_as_final.png",
                             Command = this.ProcessCommand,
                         },
                         new TabAction()
                         {
                             Name = "Cancel",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/cross.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/cross.png",
                             Command = this.CancelCommand,
                         },
                     },

@@ -1,17 +1,16 @@
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
+using Grassland.Applications;
 using System.Windows.Controls;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain;
-using Velvolor.MRP.Common;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Velvolor.Infrastructure.Syntax;
-using Velvolor.MRP.Applications.IMIN;
-using Velvolor.Declarative;
-using Velvolor.Foundation;
+using Grassland.MRP.Applications.IMIN;
+using Grassland.Declarative;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.Events;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// IMINV.xaml 的交互逻辑
@@ -35,7 +34,7 @@ namespace Velvolor.MRP.Applications
 
     public class IMINMenuVM : MenuItemVM
     {
-        public IMINMenuVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        public IMINMenuVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard)
         {
             // The "new" and "archive" queries tell the target views to open a blank note or the
             // archived list rather than the normal list.

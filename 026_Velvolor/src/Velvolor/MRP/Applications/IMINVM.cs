@@ -1,9 +1,9 @@
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class IMINVM : Velvolor.Applications.VelvolorDetailVM<IndirectMaterialIssueNote>
+    public class IMINVM : Grassland.Applications.GrasslandDetailVM<IndirectMaterialIssueNote>
     {
         public IMINVM()
         {

@@ -1,6 +1,6 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.MRP.Common;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism.Events;
 using System;
 using System.Collections.Generic;
@@ -8,20 +8,20 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Navigation;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Unity;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using System.Security.Policy;
 
 using System.Linq.Expressions;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// IMINsAsyncV.xaml 的交互逻辑
@@ -35,7 +35,7 @@ namespace Velvolor.MRP.Applications
         }
     }
 
-    public class IMINsAsyncVM : VelvolorAsyncCollectionVM<IndirectMaterialIssueNote>
+    public class IMINsAsyncVM : GrasslandAsyncCollectionVM<IndirectMaterialIssueNote>
     {
         public IMINsAsyncVM(IEventAggregator eventService)
             : base(eventService)

@@ -1,7 +1,7 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Applications;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// IMINsV.xaml 的交互逻辑

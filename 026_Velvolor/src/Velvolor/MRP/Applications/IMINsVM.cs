@@ -1,22 +1,22 @@
 using System;
 using System.Collections.Generic;
-using Velvolor.Domain;
-using Velvolor.Foundation;
+using Grassland.Domain;
+using Grassland.Foundation;
 using ObsaLin.Common;
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
+using Grassland.Applications;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Velvolor.MRP.Common;
+using Grassland.MRP.Common;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class IMINsVM : VelvolorCollectionVM<IndirectMaterialIssueNote>
+    public class IMINsVM : GrasslandCollectionVM<IndirectMaterialIssueNote>
     {
         public IMINsVM(IEventAggregator eventService)
             : base(eventService)

@@ -2,10 +2,10 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Interactivity;
-using Velvolor.Applications;
-using Velvolor.MRP.Common;
+using Grassland.Applications;
+using Grassland.MRP.Common;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Plain list view; behaviour comes from ListV and its view model.

@@ -1,8 +1,9 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    using Velvolor.Applications;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Infrastructure;
+    using Grassland.Applications;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Infrastructure;
+    using Grassland.Declarative;
 
     /// <summary>
     /// Binds this tab to MaterialIssueNote as a contextual ribbon tab.

@@ -1,8 +1,9 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Ties this tab to the indirect material issue note domain type for contextual ribbon display.

@@ -1,25 +1,25 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    using Velvolor.Applications;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Foundation;
-    using Velvolor.Infrastructure;
-    using Velvolor.Infrastructure.Event;
-    using Velvolor.MRP.Common;
+    using Grassland.Applications;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Foundation;
+    using Grassland.Infrastructure;
+    using Grassland.Infrastructure.Event;
+    using Grassland.MRP.Common;
     using System.Collections.Generic;
     using System.Windows.Input;
 
     /// <summary>
     /// Ribbon actions for one material issue note; every command reads this.Model.
     /// </summary>
-    public class MINTabVM : VelvolorMenuVM<MaterialIssueNote>
+    public class MINTabVM : GrasslandMenuVM<MaterialIssueNote>
     {
         private DelegateCommand processCommand;
         private DelegateCommand printCommand;
         private DelegateCommand viewCommand;
         private DelegateCommand cancelCommand;
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IMaterialIssueNoteService MaterialIssueNoteService { get; set; }
 
         public List<TabActionGroup> ActionGroups { get; set; }
@@ -38,13 +38,13 @@ namespace Velvolor.MRP.Applications
                         new TabAction
                         {
                             Name="Print",
-                            LargeImage="/Velvolor.Infrastructure;component/Images/printer.png",
+                            LargeImage="/Grassland.Infrastructure;component/Images/printer.png",
                             Command=PrintCommand
                         },
                         new TabAction
                         {
                             Name="View",
-                            LargeImage="/Velvolor.Infrastructure;component/Images/32x32/column_one.png",
+                            LargeImage="/Grassland.Infrastructure;component/Images/32x32/column_one.png",
                             Command=ViewCommand
                         }
                     }
@@ -57,13 +57,13 @@ namespace Velvolor.MRP.Applications
                         new TabAction
                         {
                             Name="Process",
-                            LargeImage="/Velvolor.Infrastructure;component/Images/document_mark_as_final.png",
+                            LargeImage="/Grassland.Infrastructure;component/Images/document_mark_as_final.png",
                             Command=ProcessCommand
                         },
                         new TabAction
                         {
                             Name="Cancel",
-                            LargeImage="/Velvolor.Infrastructure;component/Images/cross.png",
+                            LargeImage="/Grassland.Infrastructure;component/Images/cross.png",
                             Command=CancelCommand
                         }
                     }

@@ -1,6 +1,6 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// MINsAsyncV.xaml 的交互逻辑

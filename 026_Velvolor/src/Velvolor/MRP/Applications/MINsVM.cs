@@ -1,9 +1,9 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    using Velvolor.Applications;
+    using Grassland.Applications;
     using ObsaLin.Common;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Infrastructure;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Infrastructure;
     using Microsoft.Practices.Prism;
     using Microsoft.Practices.Prism.Events;
     using Microsoft.Practices.Prism.Regions;
@@ -14,7 +14,7 @@ namespace Velvolor.MRP.Applications
     /// List of material issue notes that are still open, with text filters and a contextual ribbon
     /// tab for the selected note.
     /// </summary>
-    public class MINsVM : VelvolorCollectionVM<MaterialIssueNote>
+    public class MINsVM : GrasslandCollectionVM<MaterialIssueNote>
     {
         public MINsVM(IEventAggregator eventService)
             : base(eventService)

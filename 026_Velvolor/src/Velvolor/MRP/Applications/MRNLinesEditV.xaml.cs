@@ -1,13 +1,10 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    using Velvolor;
-    using ObsaLin.Applications;
-    using Velvolor.Declarative;
-    using Velvolor.Enterprise.Applications;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Foundation;
-    using Velvolor.MRP.Applications.I18N;
-    using Velvolor.Validation;
+    using Grassland;
+    using Grassland.Declarative;
+    using Grassland.Enterprise.Applications;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Foundation;
     using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
     using Microsoft.Practices.Unity;
     using System.Windows;

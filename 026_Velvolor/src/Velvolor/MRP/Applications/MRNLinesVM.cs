@@ -1,23 +1,19 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    using Velvolor;
-    using ObsaLin.Applications;
-    using Velvolor.Declarative;
-    using Velvolor.Domain;
-    using Velvolor.Enterprise.Applications;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Enterprise.Domain.DTO;
-    using Velvolor.Foundation;
-    using Velvolor.InfoCenter.Applications;
-    using Velvolor.MRP.Applications.I18N;
-    using Velvolor.Resources;
-    using Velvolor.Validation;
+    using Grassland;
+    using Grassland.Declarative;
+    using Grassland.Domain;
+    using Grassland.Enterprise.Applications;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Foundation;
     using Microsoft.Practices.Unity;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Linq.Expressions;
+    using Grassland.Applications;
 
     [QuickPropertyChanged]
     public class MRNLinesVM: ChildLinesVM<MRNLineVM>

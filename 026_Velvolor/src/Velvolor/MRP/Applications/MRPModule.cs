@@ -1,7 +1,7 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
@@ -9,7 +9,7 @@ using Microsoft.Practices.Unity;
 
 
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     public class MRPModule : IModule
     {
@@ -17,7 +17,7 @@ namespace Velvolor.MRP.Applications
         public IRegionManager RegionManager { get; set; }
 
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
         [Dependency]
         public IUnityContainer Container { get; set; }
         [Dependency]
@@ -39,7 +39,7 @@ namespace Velvolor.MRP.Applications
             // Maps entity type names to the views that open them. The keys are plain strings and
             // must match the names used elsewhere, such as the "MaterialReturnNote" document type
             // set by the return-note print action.
-            Container.Resolve<VelvolorEntityNavigationService>()
+            Container.Resolve<GrasslandEntityNavigationService>()
                 .Register("BillOfMaterial", typeof(BOMV))
                 .Register("WorkOrder", typeof(WorkOrderV))
                 .Register("MaterialIssueNote", typeof(MINV))

@@ -1,14 +1,15 @@
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Infrastructure;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Registers this menu in the sidebar under the Material header with the brick icon.
     /// </summary>
-    [SideBarAttribute(Header = "Material", Logo = "pack://application:,,,/Velvolor.MRP.Applications;component/Images/32/brick.png")]
+    [SideBarAttribute(Header = "Material", Logo = "pack://application:,,,/Grassland.MRP.Applications;component/Images/32/brick.png")]
     public class MaterialBarV : MenuItemV
     {
         public MaterialBarV()

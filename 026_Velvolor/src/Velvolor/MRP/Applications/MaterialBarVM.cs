@@ -1,18 +1,18 @@
-using Velvolor.Applications;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Common;
+using Grassland.Applications;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Unity;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     public class MaterialBarVM : MenuItemVM
     {
-        public MaterialBarVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        public MaterialBarVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard)
         {
             // Both create actions share one query with new=new. The edit views receive that
             // instead of an id.
@@ -25,7 +25,7 @@ namespace Velvolor.MRP.Applications
             // multi-currency pricing is enabled in the enterprise configuration.
             SetMenuAction("View Materials", () => this.NavigationService.RequestNavigateData(typeof(MaterialsV)))
                 .SetMenuAction("New Material", () => this.NavigationService.RequestNavigateAction(typeof(MaterialEditV), query), secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.Material.Create))).SetMenuSeparator()
-                .SetMenuAction("View Raw Materials", () => this.NavigationService.RequestNavigateData(typeof(RawMaterialsV)), secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.RawMaterial.View)))
+                .SetMenuAction("View Raw Materials", () => this.NavigationService.RequestNavigateData(typeof(RawMaterialListV)), secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.RawMaterial.View)))
                 .SetMenuAction("New Raw Material", () => this.NavigationService.RequestNavigateAction(typeof(RawMaterialEditV), query)).SetMenuSeparator()
                 .SetMenuAction("Finished Goods Inventory", () => this.issueFinishedGoodsInventory(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View))).SetMenuAction("Raw Material Inventory", () => this.issueRawMaterialInventory(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
                 .SetMenuAction("Finished Goods Inventory Currency", () => this.issueFinishedGoodsInventoryCurrency(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) || configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing)).SetMenuAction("Raw Material Inventory Currency", () => this.issueRawMaterialInventoryCurrency(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) || configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing));
@@ -41,7 +41,7 @@ namespace Velvolor.MRP.Applications
         /// lambdas read it only when they are invoked.
         /// </summary>
         [Dependency]
-        public Velvolor.Applications.VelvolorInteractionService InteractionService
+        public Grassland.Applications.GrasslandInteractionService InteractionService
         {
             get;
             set;

@@ -1,14 +1,14 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.MRP.Common;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.MRP.Common;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Interaction logic for MaterialEditV.xaml
@@ -26,7 +26,7 @@ namespace Velvolor.MRP.Applications
     /// Item lookup that only returns raw-material products. It uses RawMaterialListV for listing
     /// and RawMaterialEditV for editing.
     /// </summary>
-    public class ItemSearchVM : VelvolorEntitySearchVM<Product>
+    public class ItemSearchVM : GrasslandEntitySearchVM<Product>
     {
         public ItemSearchVM()
             : base(typeof(RawMaterialListV), null, typeof(RawMaterialEditV))
@@ -36,12 +36,12 @@ namespace Velvolor.MRP.Applications
 
         protected override void query(string item)
         {
-            string p = Velvolor.Business.ESQLHelper.FlagQuery.Generate("Type", ProductType.RawMaterial);
+            string p = Grassland.Services.FlagQuery.Generate("Type", ProductType.RawMaterial);
             // Null or empty text sends no query and leaves the previous QueryCollection in place.
             if (!string.IsNullOrEmpty(item))
             {
                 // Returns at most five ItemCode matches, filtered by the raw-material type flag.
-                var query = Service.Query(new Velvolor.Foundation.DTO.QueryModel
+                var query = Service.Query(new Grassland.Foundation.DTO.QueryModel
                 {
                     PageSize = 5,
                     Type = "ItemCode",

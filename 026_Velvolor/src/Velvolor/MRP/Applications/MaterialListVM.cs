@@ -1,14 +1,14 @@
-using Velvolor;
-using Velvolor.Applications;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Applications;
+using Grassland;
+using Grassland.Applications;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Applications;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     [AutoCommands]
     public class MaterialListVM : ListVM<Material>
@@ -21,7 +21,7 @@ namespace Velvolor.MRP.Applications
                 .SetColumn(x => x.Name, "Name", true, -1)
                 .SetColumn(x => x.Product.ItemCode, "Product Item Code", true, 0)
                 .SetColumn(x => x.Product.Name, "Product Name", true, -1)
-                .SetColumn(x => x.Audit.UpdatedDate, "Last Update", false, 0, null, null, null, Velvolor.Infrastructure.DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120d));
+                .SetColumn(x => x.Audit.UpdatedDate, "Last Update", false, 0, null, null, null, Grassland.Infrastructure.DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 120d));
         }
 
         protected override QueryModel processQuery(QueryModel model)

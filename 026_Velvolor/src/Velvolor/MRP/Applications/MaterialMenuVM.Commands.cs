@@ -1,14 +1,14 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.MRP.Common.DocumentGeneration;
+using Grassland.Applications;
+using Grassland.Infrastructure;
+using Grassland.MRP.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.MRP.Common.DocumentGeneration;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     public partial class MaterialMenuVM
     {

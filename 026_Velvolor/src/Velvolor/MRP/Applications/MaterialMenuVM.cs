@@ -1,14 +1,14 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Applications;
-using Velvolor.Foundation;
-using Velvolor.MRP.Common;
+using Grassland.Applications;
+using Grassland.Foundation;
+using Grassland.MRP.Common;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.MRP.Common.DocumentGeneration;
+using Grassland.Enterprise.Common;
+using Grassland.MRP.Common.DocumentGeneration;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     public partial class MaterialMenuVM : MenuItemVM
     {
@@ -16,7 +16,7 @@ namespace Velvolor.MRP.Applications
         /// Builds the menu once, at construction; rights and settings are read here, so changes
         /// after that are not reflected until a new instance is built.
         /// </summary>
-        public MaterialMenuVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard) : base()
+        public MaterialMenuVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard) : base()
         {
             // One query object with "new"="new" is shared by both "New" actions, so the edit views
             // open in create mode.
@@ -55,7 +55,7 @@ namespace Velvolor.MRP.Applications
         /// <summary>
         /// Set by Unity after construction, so it is null inside the constructor.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        [Dependency]
+        public GrasslandInteractionService InteractionService { get; set; }
     }
 }

@@ -3,13 +3,13 @@ using System.Linq;
 using System.Windows;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Declarative;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Edits a material's substitute lines, keeping Lines and Model.Substitutions in step.
@@ -19,7 +19,7 @@ namespace Velvolor.MRP.Applications
     {
         private Material model;
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public ItemSearchVM ItemSearch { get; set; }
 
         public Material Model
@@ -126,6 +126,7 @@ namespace Velvolor.MRP.Applications
 
         void confirmRawMaterial(Product selectedItem)
         {
+            Model.ProductId = selectedItem.Id;
             ItemCode = selectedItem.ItemCode;
             Description = selectedItem.Description;
         }

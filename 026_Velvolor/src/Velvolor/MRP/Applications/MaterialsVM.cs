@@ -1,27 +1,27 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     using System;
     using Microsoft.Practices.Prism;
     using Microsoft.Practices.Prism.Regions;
-    using Velvolor.Infrastructure;
-    using Velvolor.Foundation;
-    using Velvolor.Applications;
-    using Velvolor.Enterprise.Domain;
+    using Grassland.Infrastructure;
+    using Grassland.Foundation;
+    using Grassland.Applications;
+    using Grassland.Enterprise.Domain;
     using ObsaLin.Common;
     using System.Collections.Generic;
     using System.Linq.Expressions;
-    using Velvolor.MRP.Common;
+    using Grassland.MRP.Common;
 
-    public class MaterialsVM : VelvolorCollectionVM<Material>
+    public class MaterialsVM : GrasslandCollectionVM<Material>
     {
         public MaterialsVM(Microsoft.Practices.Prism.Events.IEventAggregator eventService) : base(eventService)
         {
             includes = new string[] { "Product" };
             FilterActions = new List<Tuple<Func<Material, string, bool>, string>>{
-                new Tuple<Func<Material, string, bool>,string>((x,y)=>x.ItemCode.TextFilter(y),"Item Code"),
-                new Tuple<Func<Material, string, bool>,string>((x,y)=>x.Name.TextFilter(y),"Name"),
-                new Tuple<Func<Material, string, bool>,string>((x,y)=>x.Product.ItemCode.TextFilter(y),"Product Item Code"),
-                new Tuple<Func<Material, string, bool>,string>((x,y)=>x.Product.Name.TextFilter(y),"Product Name")
+                new Tuple<Func<Material, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.ItemCode, y),"Item Code"),
+                new Tuple<Func<Material, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.Name, y),"Name"),
+                new Tuple<Func<Material, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.Product.ItemCode, y),"Product Item Code"),
+                new Tuple<Func<Material, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.Product.Name, y),"Product Name")
             };
         }
 

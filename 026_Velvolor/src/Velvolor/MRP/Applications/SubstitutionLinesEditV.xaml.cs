@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Interaction logic for SubstitutionLinesEditV.xaml

@@ -1,20 +1,18 @@
-using Velvolor.Applications;
-using Velvolor.Controls;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using System.ComponentModel.Composition;
+using Grassland.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Ties this ribbon action view to the WorkOrder domain type.
     /// </summary>
-    [RibbonContextual(Domain = typeof(Velvolor.Enterprise.Domain.WorkOrder))]
-    public class WorkOrderActionV : Velvolor.Applications.ActionV
+    [RibbonContextual(Domain = typeof(Grassland.Enterprise.Domain.WorkOrder))]
+    public class WorkOrderActionV : Grassland.Applications.ActionV
     {
         public WorkOrderActionV()
         {

@@ -1,25 +1,22 @@
-using Velvolor.Applications;
-using Velvolor.Controls;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Domain;
 using GarbeZo.Common;
-using Velvolor.Business;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Utilities;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Common;
+using Grassland.Business;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism;
-using System.ComponentModel.Composition;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     [AutoCommands]
-    public class WorkOrderActionVM :  Velvolor.Applications.ActionVM<WorkOrder>
+    public class WorkOrderActionVM :  Grassland.Applications.ActionVM<WorkOrder>
     {
         [AutoCommand]
-        [VelvolorActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates")]
+        [GrasslandActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates")]
         private void print()
         {
             var arg = new DocumentViewData();
@@ -30,7 +27,7 @@ namespace Velvolor.MRP.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("view", GroupName = "View", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
+        [GrasslandActionTab("view", GroupName = "View", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
         private void view()
         {
             // With no selected order, nothing happens.
@@ -49,7 +46,7 @@ namespace Velvolor.MRP.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("edit", GroupName = "Operation", Icon = "Edit", Color = "#fa981c")]
+        [GrasslandActionTab("edit", GroupName = "Operation", Icon = "Edit", Color = "#fa981c")]
         private void edit()
         {
             if (Model != null)
@@ -66,7 +63,7 @@ namespace Velvolor.MRP.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#CD5C5C")]
+        [GrasslandActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#CD5C5C")]
         private void cancel()
         {
             // The status is set before saving so that the stored order carries Canceled.
@@ -87,7 +84,7 @@ namespace Velvolor.MRP.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("close", GroupName = "Operation", Icon = "Flag", Color = "#ea5238")]
+        [GrasslandActionTab("close", GroupName = "Operation", Icon = "Flag", Color = "#ea5238")]
         private void close()
         {
             Model.Status = WorkOrderStatus.Closed;

@@ -1,15 +1,14 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     using System.Windows;
     using System.Windows.Controls;
     using Microsoft.Practices.Prism;
-    using Velvolor.Infrastructure;
-    using Velvolor.Applications;
+    using Grassland.Infrastructure;
+    using Grassland.Applications;
     using Microsoft.Practices.Prism.Regions;
-    using Velvolor.Applications.Interactivity;
     using System.Windows.Interactivity;
-    using Velvolor.Business;
-    using Velvolor.Foundation;
+    using Grassland.Business;
+    using Grassland.Foundation;
 
     /// <summary>
     /// Interaction logic for WorkOrderAsyncV.xaml

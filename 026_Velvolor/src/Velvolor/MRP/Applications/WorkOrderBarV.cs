@@ -1,14 +1,15 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     using System.Windows;
     using System.Windows.Controls;
-    using Velvolor.Infrastructure;
+    using Grassland.Infrastructure;
     using Microsoft.Practices.Prism.Regions;
-    using Velvolor.Applications;
-    using Velvolor.Enterprise.Domain;
+    using Grassland.Applications;
+    using Grassland.Enterprise.Domain;
     using Microsoft.Practices.Prism;
-    using Velvolor.Business;
-    using Velvolor.Foundation;
+    using Grassland.Business;
+    using Grassland.Foundation;
+    using Grassland.Declarative;
 
     [SideBar(Domain = typeof(WorkOrder))]
     public class WorkOrderBarV : MenuItemV

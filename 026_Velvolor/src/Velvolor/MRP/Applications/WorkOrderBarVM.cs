@@ -1,12 +1,12 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism;
-    using Velvolor.Infrastructure;
+    using Grassland.Infrastructure;
     using Microsoft.Practices.Prism.Regions;
-    using Velvolor.Applications;
-    using Velvolor.Foundation;
-    using Velvolor.MRP.Common;
+    using Grassland.Applications;
+    using Grassland.Foundation;
+    using Grassland.MRP.Common;
 
     public class WorkOrderBarVM : MenuItemVM
     {
@@ -14,7 +14,7 @@ namespace Velvolor.MRP.Applications
         /// <summary>
         /// Initializes a new instance of the <see cref="WorkOrderBarVM"/> class.
         /// </summary>
-        public WorkOrderBarVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        public WorkOrderBarVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard)
         {
             UriQuery query = new UriQuery();
             query.Add("new", "new");

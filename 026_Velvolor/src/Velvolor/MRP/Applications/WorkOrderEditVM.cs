@@ -1,16 +1,16 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    using Velvolor.Applications;
+    using Grassland.Applications;
     using ObsaLin.Common;
-    using Velvolor.Declarative;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Foundation;
+    using Grassland.Declarative;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Foundation;
     using Microsoft.Practices.Unity;
     using System.Linq;
     using System.Linq.Expressions;
 
     [QuickPropertyChanged]
-    public class WorkOrderEditVM : VelvolorEditVM<WorkOrder>, INotifyPropertyChangedAmendment
+    public class WorkOrderEditVM : GrasslandEditVM<WorkOrder>, INotifyPropertyChangedAmendment
     {
         [Dependency]
         public BOMSearchVM BOMSearch { get; set; }
@@ -132,5 +132,8 @@ namespace Velvolor.MRP.Applications
 
             return base.preSave(out isNew);
         }
+
+        public virtual void OnPropertyChanged(string propertyName) { RaisePropertyChanged(propertyName); }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
     }
 }

@@ -1,20 +1,18 @@
-using Velvolor.Applications;
-using Velvolor.Controls;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Utilities;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Common;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.MRP.Common;
 using System;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     [QuickPropertyChanged]
-    public class WorkOrderLineVM : ChildLineVM<Velvolor.Enterprise.Domain.WorkOrderLine>, Velvolor.Declarative.INotifyPropertyChangedAmendment
+    public class WorkOrderLineVM : ChildLineVM<Grassland.Enterprise.Domain.WorkOrderLine>, Grassland.Declarative.INotifyPropertyChangedAmendment
     {
-        public WorkOrderLineVM(Velvolor.Enterprise.Domain.WorkOrderLine line)
+        public WorkOrderLineVM(Grassland.Enterprise.Domain.WorkOrderLine line)
             : base(line)
         { }
 
@@ -32,7 +30,7 @@ namespace Velvolor.MRP.Applications
         /// Implemented explicitly, so it is reachable only through an
         /// INotifyPropertyChangedAmendment reference.
         /// </summary>
-        void Velvolor.Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg)
+        void Grassland.Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg)
         {
             NotifyHelper.RaiseArgEvent((INotifyPropertyChangedAmendment)this, arg);
         }

@@ -1,9 +1,10 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    using Velvolor.Declarative;
-    using Velvolor.Enterprise.Domain;
+    using Grassland.Declarative;
+    using Grassland.Enterprise.Domain;
     using System.Collections.ObjectModel;
     using System.Linq;
+    using Grassland.Applications;
 
     [QuickPropertyChanged]
     public class WorkOrderLinesVM : ChildLinesVM<WorkOrderLineVM>, INotifyPropertyChangedAmendment
@@ -82,5 +83,8 @@ namespace Velvolor.MRP.Applications
 
             return wordOrderLine;
         }
+
+        public virtual void OnPropertyChanged(string propertyName) { RaisePropertyChanged(propertyName); }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
     }
 }

@@ -1,10 +1,11 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Declarative;
 
 
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Attribute ties this ribbon tab to the WorkOrder domain as its context.

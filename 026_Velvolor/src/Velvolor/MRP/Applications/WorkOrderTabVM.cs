@@ -1,18 +1,18 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Applications;
-using Velvolor.MRP.Common;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.MRP.Applications;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism;
 using System.Collections.Generic;
 using System.Windows.Input;
 
 
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class WorkOrderTabVM : VelvolorMenuVM<WorkOrder>
+    public class WorkOrderTabVM : GrasslandMenuVM<WorkOrder>
     {
         public List<TabActionGroup> ActionGroups
         {
@@ -35,12 +35,12 @@ namespace Velvolor.MRP.Applications
                     {
                         new TabAction {
                             Name = "Print",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/printer.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/printer.png",
                             Command = PrintCommand
                         },
                         new TabAction {
                             Name = "View",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/32x32/column_one.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/32x32/column_one.png",
                             Command = ViewCommand
                         },
                     }
@@ -51,17 +51,17 @@ namespace Velvolor.MRP.Applications
                     Actions = new List<TabAction> {
                         new TabAction {
                             Name = "Edit",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/pencil.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/pencil.png",
                             Command = EditCommand
                         },
                         new TabAction {
                             Name = "Close",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/document_mark_as_final.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/document_mark_as_final.png",
                              Command = CloseCommand
                         },
                         new TabAction {
                             Name = "Cancel",
-                            LargeImage = "/Velvolor.Infrastructure;component/Images/cross.png",
+                            LargeImage = "/Grassland.Infrastructure;component/Images/cross.png",
                              Command = CancelCommand
                         }
                     }

@@ -1,13 +1,13 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    using Velvolor.Applications;
-    using Velvolor.Declarative;
-    using Velvolor.Enterprise.Domain;
+    using Grassland.Applications;
+    using Grassland.Declarative;
+    using Grassland.Enterprise.Domain;
     using Microsoft.Practices.Prism;
     using System.Linq;
 
     [QuickPropertyChanged]
-    public class WorkOrderVM : VelvolorDetailVM<WorkOrder>, INotifyPropertyChangedAmendment
+    public class WorkOrderVM : GrasslandDetailVM<WorkOrder>, INotifyPropertyChangedAmendment
     {
         public WorkOrderVM()
         {
@@ -32,5 +32,8 @@ namespace Velvolor.MRP.Applications
                 .Where(x => x.Status == WorkSheetStatus.Approved)
                 .Sum(x => x.Quantity);
         }
+
+        public virtual void OnPropertyChanged(string propertyName) { RaisePropertyChanged(propertyName); }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
     }
 }

@@ -1,17 +1,17 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     using System;
     using Microsoft.Practices.Prism;
     using Microsoft.Practices.Prism.Regions;
-    using Velvolor.Infrastructure;
-    using Velvolor.Foundation;
-    using Velvolor.Applications;
-    using Velvolor.Enterprise.Domain;
+    using Grassland.Infrastructure;
+    using Grassland.Foundation;
+    using Grassland.Applications;
+    using Grassland.Enterprise.Domain;
     using ObsaLin.Common;
     using System.Collections.Generic;
-    using Velvolor.MRP.Common;
+    using Grassland.MRP.Common;
 
-    public class WorkOrdersAsyncVM : VelvolorAsyncCollectionVM<WorkOrder>
+    public class WorkOrdersAsyncVM : GrasslandAsyncCollectionVM<WorkOrder>
     {
         public WorkOrdersAsyncVM(Microsoft.Practices.Prism.Events.IEventAggregator eventService) : base(eventService)
         {

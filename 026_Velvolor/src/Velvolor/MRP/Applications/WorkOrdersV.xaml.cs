@@ -1,7 +1,8 @@
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Applications;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Applications;
+using Grassland.Applications;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Interaction logic for WorkOrdersV.xaml

@@ -1,29 +1,29 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     using System;
     using Microsoft.Practices.Prism;
     using Microsoft.Practices.Prism.Regions;
-    using Velvolor.Infrastructure;
-    using Velvolor.Foundation;
-    using Velvolor.Applications;
-    using Velvolor.Enterprise.Domain;
+    using Grassland.Infrastructure;
+    using Grassland.Foundation;
+    using Grassland.Applications;
+    using Grassland.Enterprise.Domain;
     using ObsaLin.Common;
     using System.Collections.Generic;
     using System.Linq.Expressions;
-    using Velvolor.MRP.Common;
+    using Grassland.MRP.Common;
 
-    public class WorkOrdersVM : VelvolorCollectionVM<WorkOrder>
+    public class WorkOrdersVM : GrasslandCollectionVM<WorkOrder>
     {
         
         public WorkOrdersVM(Microsoft.Practices.Prism.Events.IEventAggregator eventService) : base(eventService) 
         {
             query =DocumentStatusQuery.GenerateNot(WorkOrderStatus.Canceled, WorkOrderStatus.Closed);
             FilterActions = new List<Tuple<Func<WorkOrder, string, bool>, string>>{
-                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>x.Document.DocumentId.TextFilter(y), "Document ID"),
-                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>x.ReferenceID.TextFilter(y), "Reference ID"),
-                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>x.BOMID.TextFilter(y), "BOM ID"),
-                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>x.BillOfMaterialReferenceID.TextFilter(y), "BOM Reference ID"),
-                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>x.ProductName.TextFilter(y), "Product Name"),
+                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.Document.DocumentId, y), "Document ID"),
+                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.ReferenceID, y), "Reference ID"),
+                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.BOMID, y), "BOM ID"),
+                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.BillOfMaterialReferenceID, y), "BOM Reference ID"),
+                new Tuple<Func<WorkOrder, string, bool>,string>((x,y)=>FilterHelper.TextFilter(x.ProductName, y), "Product Name"),
                 
             };
         }

@@ -1,8 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Binds this action panel to the ribbon context of WorkSheet domain objects.

@@ -1,17 +1,17 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO.Material;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
-using Velvolor.MRP.Common;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO.Material;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Unity;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
 
     [AutoCommands]
@@ -47,7 +47,7 @@ namespace Velvolor.MRP.Applications
         #endregion
 
         [AutoCommand]
-        [VelvolorActionTab("cancel",
+        [GrasslandActionTab("cancel",
             GroupName = "Operation", Icon = "Close", Color = "#ea5238")]
         private void cancel()
         {
@@ -69,7 +69,7 @@ namespace Velvolor.MRP.Applications
             return this.Model.Status != WorkSheetStatus.Canceled;
         }
 
-        [VelvolorActionTab("approve",
+        [GrasslandActionTab("approve",
             GroupName = "Operation", Icon = "Flag", Color = "Green")]
         [AutoCommand]
         private void approve()

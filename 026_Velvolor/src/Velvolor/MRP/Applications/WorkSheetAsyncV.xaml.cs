@@ -1,14 +1,14 @@
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     using System.Windows;
     using System.Windows.Controls;
-    using Velvolor.Applications;
-    using Velvolor.Infrastructure;
+    using Grassland.Applications;
+    using Grassland.Infrastructure;
     using Microsoft.Practices.Prism.Regions;
     using System.Windows.Interactivity;
     using Microsoft.Practices.Unity;
     using Microsoft.Practices.Prism;
-    using Velvolor.Foundation;
+    using Grassland.Foundation;
 
     /// <summary>
     /// Interaction logic for WorkSheetsAsyncV.xaml

@@ -1,13 +1,14 @@
-using Velvolor.Infrastructure;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
+using Grassland.Applications;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 
 using System.Windows.Controls;
+using Grassland.Declarative;
 
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Registers this menu item as the side-bar entry for WorkSheet.

@@ -1,17 +1,17 @@
-using Velvolor.Applications;
-using Velvolor.Foundation;
-using Velvolor.MRP.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Foundation;
+using Grassland.MRP.Common;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using System;
 using System.Windows.Controls;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     public class WorkSheetBarVM : MenuItemVM
     {
-        public WorkSheetBarVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard) : base()
+        public WorkSheetBarVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard) : base()
         {
             // This one query instance is captured and reused on every click of the new-sheet
             // entry.

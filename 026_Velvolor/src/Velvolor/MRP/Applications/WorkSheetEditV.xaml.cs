@@ -1,16 +1,15 @@
-using Velvolor.Applications;
-using Velvolor.Controls;
+using Grassland.Applications;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// WorkSheetEditV.xaml 的交互逻辑
     /// </summary>
     public partial class WorkSheetEditV : UserControl
     {
-        public WorkSheetEditV(Velvolor.MRP.Applications.WorkSheetEditVM vm)
+        public WorkSheetEditV(Grassland.MRP.Applications.WorkSheetEditVM vm)
         {
             InitializeComponent();
             // The view model passed to the constructor becomes the binding source for the XAML.

@@ -1,18 +1,18 @@
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
-using Velvolor.Applications;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 
 using Microsoft.Practices.Unity;
 
 using System.Linq;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class WorkSheetEditVM : VelvolorEditVM<WorkSheet>
+    public class WorkSheetEditVM : GrasslandEditVM<WorkSheet>
     {
         public WorkSheetEditVM()
         {

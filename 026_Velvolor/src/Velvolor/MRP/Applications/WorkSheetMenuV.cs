@@ -1,22 +1,20 @@
-using Velvolor.Applications;
-using System.ComponentModel.Composition;
+using Grassland.Applications;
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism;
-using Velvolor.Common;
-using Velvolor.Enterprise.Utilities;
-using Velvolor.MRP.Common;
+using Grassland.MRP.Common;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Places this menu item in the sidebar for the WorkSheet domain.
     /// </summary>
-    [SideBar(Domain = typeof(Velvolor.Enterprise.Domain.WorkSheet))]
-    public class WorkSheetMenuV : Velvolor.Applications.MenuItemV
+    [SideBar(Domain = typeof(Grassland.Enterprise.Domain.WorkSheet))]
+    public class WorkSheetMenuV : Grassland.Applications.MenuItemV
     {
         public WorkSheetMenuV()
         {

@@ -1,24 +1,22 @@
-using Velvolor.Common;
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Utilities;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Common;
-using Velvolor.Applications;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Applications;
+using Grassland.Infrastructure;
+using Grassland.MRP.Common;
+using Grassland.Applications;
 
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.ServiceLocation;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class WorkSheetMenuVM : Velvolor.Applications.MenuItemVM
+    public class WorkSheetMenuVM : Grassland.Applications.MenuItemVM
     {
 
-        public WorkSheetMenuVM(IConfigurationManager configurationManager,IVelvolorSecurityGuard secGuard)
+        public WorkSheetMenuVM(IConfigurationManager configurationManager,IGrasslandSecurityGuard secGuard)
         {
 
             // Both queries are built once and reused on every click of their entries.
@@ -44,9 +42,9 @@ namespace Velvolor.MRP.Applications
                  // instead of null.
                  NavigationService.RequestNavigateData(typeof(WorkSheetListV), DisplayMode.Window, archiveW);
              });
-            // The whole menu needs both the WorkSheet.View right and the MaterialReturnNote.Enable
+            // The whole menu needs both the WorkSheet.View right and the WorkSheet.Enable
             // setting. Both are read once, when the menu is constructed.
-            Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkSheet.View)) && configurationManager.Set<MRPConfiguration>().Get<bool>(x => x.MaterialReturnNote.Enable);
+            Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkSheet.View)) && configurationManager.Set<MRPConfiguration>().Get<bool>(x => x.WorkSheet.Enable);
         }
     }
 }

@@ -1,10 +1,11 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using System.Windows.Controls;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Registered as the contextual ribbon tab for WorkSheet items; its buttons come from

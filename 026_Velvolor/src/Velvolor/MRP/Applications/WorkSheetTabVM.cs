@@ -1,23 +1,23 @@
 using Microsoft.Practices.Prism.Regions;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Velvolor.MRP.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure.Interaction;
-using Velvolor.Applications;
+using Grassland.MRP.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure.Interaction;
+using Grassland.Applications;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
-using Velvolor.Infrastructure.Event;
-using Velvolor.Domain;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
+using Grassland.Infrastructure.Event;
+using Grassland.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Contextual tab actions for the single sheet held in Model.
     /// </summary>
-    public class WorkSheetTabVM : VelvolorMenuVM<WorkSheet>
+    public class WorkSheetTabVM : GrasslandMenuVM<WorkSheet>
     {
         [Dependency]
         public IWorkSheetService WorkSheetService { get; set; }
@@ -48,8 +48,8 @@ namespace Velvolor.MRP.Applications
                new TabActionGroup(){Header = "Operation",
                     Actions = new List<TabAction>()
                     {
-                        new TabAction(){Name = "Approve", LargeImage = @"/Velvolor.Infrastructure;component/Images/document_mark_as_final.png", Command =ApproveCommand},
-                        new TabAction(){Name = "Cancel", LargeImage = @"/Velvolor.Infrastructure;component/Images/cross.png", Command =CancelCommand}
+                        new TabAction(){Name = "Approve", LargeImage = @"/Grassland.Infrastructure;component/Images/document_mark_as_final.png", Command =ApproveCommand},
+                        new TabAction(){Name = "Cancel", LargeImage = @"/Grassland.Infrastructure;component/Images/cross.png", Command =CancelCommand}
                     }
                 }
             };

@@ -1,5 +1,5 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
@@ -9,12 +9,12 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using ObsaLin.Common;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     /// <summary>
     /// Archive list holding only cancelled or closed sheets, the opposite of the open list.
     /// </summary>
-    public class WorkSheetsAsyncVM : VelvolorAsyncCollectionVM<WorkSheet>
+    public class WorkSheetsAsyncVM : GrasslandAsyncCollectionVM<WorkSheet>
     {
         public WorkSheetsAsyncVM(IEventAggregator eventService) : base(eventService) {
             // WorkOrder is loaded with each sheet because the Product Name search reads through

@@ -1,8 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using System.Windows.Controls;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
     public partial class WorkSheetsV : CollectionVBase
     {

@@ -1,6 +1,6 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
@@ -9,9 +9,9 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using ObsaLin.Common;
 
-namespace Velvolor.MRP.Applications
+namespace Grassland.MRP.Applications
 {
-    public class WorkSheetsVM : VelvolorCollectionVM<WorkSheet>
+    public class WorkSheetsVM : GrasslandCollectionVM<WorkSheet>
     {
         public WorkSheetsVM(IEventAggregator eventService) : base(eventService) {
             includes = new string[] { "WorkOrder" };

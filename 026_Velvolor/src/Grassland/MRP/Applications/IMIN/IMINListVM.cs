@@ -5,7 +5,6 @@ using Grassland.Foundation.DTO;
 using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.Regions;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Widgets;
 using Grassland.Declarative;
 using ObsaLin.Common;
 
@@ -24,10 +23,10 @@ namespace Grassland.MRP.Applications.IMIN
         {
             // The Document ID cell is a link that runs ViewCommand. Last Update is shown as
             // relative time.
-            this.SetColumn(x => x.Document.DocumentId, "Document ID", true, 0, cellTemplate: DataGridColumnHelper.GenerateLink("DocumentId", "Document.DocumentId", "ViewCommand"))
+            this.SetColumn(x => x.Document.DocumentId, "Document ID", true, 0, columnTemplate: DataGridColumnHelper.GenerateLink("DocumentId", "Document.DocumentId", "ViewCommand"))
                 .SetColumn(x => x.Document.Date, "Date", false, 200)
                 .SetColumn(x => x.Status, "Status", false, 200, cellStyle: "centerCellStyle")
-                .SetColumn(x => x.Audit.UpdatedDate, "Last Update", false, cellTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate"));
+                .SetColumn(x => x.Audit.UpdatedDate, "Last Update", false, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate"));
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)
