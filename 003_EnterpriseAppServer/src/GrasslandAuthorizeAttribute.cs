@@ -7,7 +7,7 @@ namespace Enterprise.AppServer
     {
         protected override bool IsAuthorized(System.Web.Http.Controllers.HttpActionContext actionContext)
         {
-            var localSettingManager = Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<Grassland.Foundation.ILocalSettingsManager>();
+            var localSettingManager = ServiceLocator.Current.GetInstance<Grassland.Foundation.ILocalSettingsManager>();
             //run standlone, no permission required.
             if (localSettingManager.IsStandalone)
             {

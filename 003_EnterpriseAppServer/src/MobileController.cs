@@ -10,6 +10,7 @@ using System.IO;
 using System.Drawing.Imaging;
 using System.Text.RegularExpressions;
 using GarbeZo.Common;
+using Grassland.Declarative;
 using Grassland.Enterprise.Domain.DTO;
 
 namespace Enterprise.AppServer

@@ -8,6 +8,7 @@ using Grassland.Foundation.DTO;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Controllers;
+using System.Web.Http.Routing;
 
 namespace Enterprise.AppServer
 {

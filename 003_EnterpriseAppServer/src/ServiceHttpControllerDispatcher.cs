@@ -39,7 +39,7 @@ namespace Enterprise.AppServer
 
             IHttpController controller = controllerDescriptor.CreateController(request);
 
-            var controllerContext = new HttpControllerContext(_configuration, routeData, request);
+            var controllerContext = new HttpControllerContext(request.GetRequestContext(), request, controllerDescriptor, controller);
             controllerContext.Controller = controller;
             controllerContext.ControllerDescriptor = controllerDescriptor;
             return controller.ExecuteAsync(controllerContext, cancellationToken);

@@ -62,6 +62,7 @@ namespace Enterprise.AppServer
 
             //Enable IOC
             config.DependencyResolver = new UnityResolver(ServiceLocator.Current.GetInstance<IUnityContainer>());
+            config.Filters.Add(new GrasslandAuthorizeAttribute());
             config.MapHttpAttributeRoutes();
             config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{id}", new { id = RouteParameter.Optional });
             config.Routes.MapHttpRoute("DefaultService", "service/{controller}/{id}", new { id = RouteParameter.Optional }, null,

@@ -1,10 +1,10 @@
 using ObsaLin.Common;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
@@ -29,7 +29,7 @@ namespace ObsaLin.Applications
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         [Dependency]
         public IServiceBase<PaymentMethod> PaymentMethods { get; set; }

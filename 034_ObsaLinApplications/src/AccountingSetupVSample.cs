@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Applications
 {

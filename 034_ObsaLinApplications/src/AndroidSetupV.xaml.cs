@@ -1,4 +1,4 @@
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using System.Windows;
 using System.Windows.Controls;
 

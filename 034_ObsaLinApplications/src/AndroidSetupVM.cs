@@ -1,5 +1,5 @@
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
 using Microsoft.Practices.Prism.Regions;
 using System;
 using System.Net;

@@ -1,3 +1,4 @@
+using Grassland.Enterprise.Applications;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,8 +1,8 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
@@ -12,10 +12,10 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
-using Velvolor.Declarative;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Business;
+using Grassland.Declarative;
+using Grassland.Applications;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Business;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using Microsoft.Reporting.WinForms;
@@ -29,7 +29,7 @@ namespace ObsaLin.Applications
     /// A view model for details about any T entity.
     /// </summary>
     /// <typeparam name="T">The type of entity that this view-model can host.</typeparam>
-    public class CRMDocumentEditVM<T> : VelvolorEditVM<T> where T : Velvolor.Foundation.VelvolorEntity, IId, IExtensible, IDocumentable, IEmailSupport, new()
+    public class CRMDocumentEditVM<T> : GrasslandEditVM<T> where T : Grassland.Foundation.GrasslandEntity, IId, IExtensible, IDocumentable, IEmailSupport, new()
     {
         /// <summary>
         /// Display name of T, used as the key for attachments and notes and in user messages.
@@ -274,7 +274,7 @@ namespace ObsaLin.Applications
                         if (preparedEmailPackage != null)
                         {
                             ProgressInformation = "Sending Email...";
-                            var emailService = Container.Resolve<Velvolor.Foundation.IEmailVelvolorService>();
+                            var emailService = Container.Resolve<Grassland.Foundation.IEmailGrasslandService>();
                             emailService.Send(preparedEmailPackage.Item1.Subject, preparedEmailPackage.Item1.Content, Model.SendingEmail, preparedEmailPackage.Item2.Select(x => new Tuple<string, byte[]>(x.FileName, x.Data)).ToList());
                             ProgressInformation = "Email sent.";
                         }
@@ -284,9 +284,9 @@ namespace ObsaLin.Applications
                     {
                         if (x.IsFaulted)
                         {
-                            // The failure is logged through the "VelvolorPolicy" policy before it
+                            // The failure is logged through the "GrasslandPolicy" policy before it
                             // is swallowed and rethrown as a plain failure.
-                            ExceptionManager.HandleException(x.Exception, "VelvolorPolicy");
+                            ExceptionManager.HandleException(x.Exception, "GrasslandPolicy");
                             x.Exception.Handle(ex => { return true; });
                             throw new ApplicationException("Email not sent.");
                         }
@@ -391,7 +391,7 @@ namespace ObsaLin.Applications
                 else
                 {
 
-                    NavigationService.RequestNavigateData(typeof(EmailTemplatesV), Velvolor.Infrastructure.DisplayMode.View, null);
+                    NavigationService.RequestNavigateData(typeof(EmailTemplatesV), Grassland.Infrastructure.DisplayMode.View, null);
                 }
             }
             else
@@ -438,10 +438,10 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Every read of Document replaces doc, and prepareEmail reads the most recent one.
+        /// Every read of DocumentData replaces doc, and prepareEmail reads the most recent one.
         /// </summary>
         protected InteractionDocument doc;
-        protected override InteractionDocument Document
+        protected override DocumentViewData DocumentData
         {
             get
             {
@@ -450,7 +450,7 @@ namespace ObsaLin.Applications
                 doc.Parameters.Data.Id = Model.Id;
                 doc.Parameters.DocumentName = Model.Document.DocumentId;
                 doc.TemplateEnabled = true;
-                return doc;
+                return doc.Parameters;
             }
         }
 

@@ -1,8 +1,7 @@
 using AutoMapper;
-using Velvolor.Applications.AutoMapper;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using System;
 
 namespace ObsaLin.Applications
@@ -11,7 +10,7 @@ namespace ObsaLin.Applications
     /// Maps each sales document type onto one summary row shape, so a report can list them together
     /// and tell them apart by the Type text.
     /// </summary>
-    public class CRMProfile : Profile
+    public class CRMProfile : AutoMapper.Profile
     {
         public class CashBillPaymentResolver : ValueResolver<CashBill, string>
         {

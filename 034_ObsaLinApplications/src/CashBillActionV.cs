@@ -1,4 +1,5 @@
 namespace ObsaLin.Applications {
+    using Grassland.Declarative;
     using Microsoft.Practices.Prism.Commands;
     using Microsoft.Practices.Prism.Regions;
 
@@ -7,14 +8,12 @@ namespace ObsaLin.Applications {
     using Grassland.Applications;
     using Grassland.Domain;
 
-    using Grassland.Services.CRM;
 
     using Grassland.Enterprise.Domain;
     using Grassland.Enterprise.Common;
 
     using ObsaLin.Common;
 
-    using enums = Grassland.Foundation.Enums;
 
     /// <summary>
     /// Shows the ribbon tab labelled "Cash Bill" in gold for this action view.

@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Foundation;
+using Grassland.Declarative;
+using Grassland.Domain;
 using Microsoft.Practices.Prism;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 using ObsaLin.Common;
 
 namespace ObsaLin.Applications
@@ -21,7 +21,7 @@ namespace ObsaLin.Applications
         public CashBillActionVM(
              IConfigurationManager configurationManager,
             IServiceBase<DocumentTemplate> templates,
-            IVelvolorSecurityGuard secGuard
+            IGrasslandSecurityGuard secGuard
             )
         {
             DocumentTemplates = templates;
@@ -77,7 +77,7 @@ namespace ObsaLin.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates")]
+        [GrasslandActionTab("print", GroupName = "View", Icon = "Print", Color = "DarkGray", SplitOptions = "PrintTemplates")]
         private void print()
         {
             var documentData = new DocumentViewData();
@@ -115,7 +115,7 @@ namespace ObsaLin.Applications
             }
         }
 
-        [VelvolorActionTab("changePayment", GroupName = "Operation", Icon = "Money", Color = "MediumSeaGreen")]
+        [GrasslandActionTab("changePayment", GroupName = "Operation", Icon = "Money", Color = "MediumSeaGreen")]
         [AutoCommand]
         private void changePayment()
         {
@@ -156,7 +156,7 @@ namespace ObsaLin.Applications
             return true;
         }
 
-        [VelvolorActionTab("cancel", GroupName = "Operation", Icon = "Times", Color = "#ea5238")]
+        [GrasslandActionTab("cancel", GroupName = "Operation", Icon = "Times", Color = "#ea5238")]
         [AutoCommand]
         private void cancel()
         {
@@ -203,7 +203,7 @@ namespace ObsaLin.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("exchange", GroupName = "Operation", Icon = "Refresh", Color = "#FF71D60B")]
+        [GrasslandActionTab("exchange", GroupName = "Operation", Icon = "Refresh", Color = "#FF71D60B")]
         private void exchange()
         {
             // Two screens open in turn: a new bill that refers to this one, then a credit note

@@ -3,27 +3,26 @@ namespace ObsaLin.Applications {
     using System.Linq;
     using System.Windows.Input;
 
-    using Velvolor.Applications;
+    using Grassland.Applications;
     using ObsaLin.Common;
-    using Velvolor.Domain;
-    using Velvolor.Enterprise.Applications;
-    using Velvolor.Enterprise.Common;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Enterprise.Domain.DTO;
+    using Grassland.Domain;
+    using Grassland.Enterprise.Applications;
+    using Grassland.Enterprise.Common;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Enterprise.Domain.DTO;
     using GarbeZo.Common;
-    using Velvolor.Foundation;
-    using Velvolor.Infrastructure;
+    using Grassland.Foundation;
+    using Grassland.Infrastructure;
 
     using Microsoft.Practices.Prism;
     using Microsoft.Practices.Prism.Regions;
-    using Microsoft.Practices.Prism.UriQueries.Extensions;
     using Microsoft.Practices.Unity;
 
     /// <summary>
     /// Edits only the receipts of a cash bill; lines and summary are shown, and the payment list
     /// holds one row per payment method.
     /// </summary>
-    public class CashBillChangePaymentVM : VelvolorEditVM<CashBill> {
+    public class CashBillChangePaymentVM : GrasslandEditVM<CashBill> {
         public bool ProcessInventory { get; set; }
 
         public bool MultiLocation { get; set; }

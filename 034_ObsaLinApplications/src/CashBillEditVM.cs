@@ -1,31 +1,28 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using System.ComponentModel;
 using System.Windows.Input;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
-using Velvolor.Applications;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
+using Grassland.Applications;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
-using Velvolor.Infrastructure.Service;
 using System.Reactive.Linq;
 using GarbeZo.Common;
 using ObsaLin.Common;
-using Velvolor.Service;
-using ObsaLin.Applications.CashBillService;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Domain.DTO;
 using System.Windows;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Applications
 {
-    public class CashBillEditVM : VelvolorEditVM<CashBill>
+    public class CashBillEditVM : GrasslandEditVM<CashBill>
     {
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
@@ -107,7 +104,7 @@ namespace ObsaLin.Applications
             NavigationService.RequestNavigateAction(typeof(CustomerEditV), query);
         }
 
-        private Velvolor.Enterprise.Domain.Customer selectedCustomer;
+        private Grassland.Enterprise.Domain.Customer selectedCustomer;
 
         public Customer SelectedCustomer
         {
@@ -261,7 +258,7 @@ namespace ObsaLin.Applications
                 var queryLine = CashBillLines.CashBillLines.First(x =>
                                     x.Model.ProductId.HasValue && x.Model.ProductId.Value == item.ProductId);
 
-                if (VelvolorDynamicHelper.ContainsProperty(queryLine.Model.Dynamic, "Serials") && VelvolorDynamicHelper.GetProperty<List<string>>(queryLine.Model.Dynamic, "Serials").Contains(item.Serials.First().Serial))
+                if (GrasslandDynamicHelper.ContainsProperty(queryLine.Model.Dynamic, "Serials") && GrasslandDynamicHelper.GetProperty<List<string>>(queryLine.Model.Dynamic, "Serials").Contains(item.Serials.First().Serial))
                 {
                     return;
                 }
@@ -270,9 +267,9 @@ namespace ObsaLin.Applications
 
                 var serials = default(List<string>);
 
-                if (VelvolorDynamicHelper.ContainsProperty(queryLine.Model.Dynamic, "Serials"))
+                if (GrasslandDynamicHelper.ContainsProperty(queryLine.Model.Dynamic, "Serials"))
                 {
-                    serials = VelvolorDynamicHelper.GetProperty<List<string>>(queryLine.Model.Dynamic, "Serials");
+                    serials = GrasslandDynamicHelper.GetProperty<List<string>>(queryLine.Model.Dynamic, "Serials");
                 }
 
                 if (serials == null)
@@ -285,7 +282,7 @@ namespace ObsaLin.Applications
                     serials.Add(item.Serials.First().Serial);
                 }
 
-                VelvolorDynamicHelper.SetProperty(queryLine.Model.Dynamic, "Serials", serials.ToList());
+                GrasslandDynamicHelper.SetProperty(queryLine.Model.Dynamic, "Serials", serials.ToList());
                 queryLine.RefreshSerialRequirement();
             }
             else
@@ -299,7 +296,7 @@ namespace ObsaLin.Applications
 
                 if (item.Serials.Any())
                 {
-                    VelvolorDynamicHelper.SetProperty(line.Dynamic, "Serials", new List<string>() { item.Serials.First().Serial });
+                    GrasslandDynamicHelper.SetProperty(line.Dynamic, "Serials", new List<string>() { item.Serials.First().Serial });
                 }
 
                 var vm = CashBillLines.AddLine(line);
@@ -629,9 +626,9 @@ namespace ObsaLin.Applications
 
                         if ((product.Type & ProductType.Inventory) == ProductType.Inventory)
                         {
-                            if (VelvolorDynamicHelper.ContainsProperty(item.Dynamic, "Serials"))
+                            if (GrasslandDynamicHelper.ContainsProperty(item.Dynamic, "Serials"))
                             {
-                                items.AddRange(VelvolorDynamicHelper.GetProperty<List<string>>(item.Dynamic, "Serials").Select(x =>
+                                items.AddRange(GrasslandDynamicHelper.GetProperty<List<string>>(item.Dynamic, "Serials").Select(x =>
                             new StockTransactionPreCheckItem
                             {
                                 ProductId = item.ProductId,
@@ -827,7 +824,7 @@ namespace ObsaLin.Applications
 
         private void updateStockQuantity()
         {
-            if (ConfigurationManager.Set<ERPConfiguration>().Get(x => x.Inventory.QuantityStoring) == StockQuantityStoring.ByStock)
+            if (ConfigurationManager.Set<ERPConfiguration>().Get(x => x.Inventory.QuantityStoring) == StockQuantityStoring.Stock)
             {
                 CashBillLines.CashBillLines.ToList().ForEach(x =>
                 {

@@ -1,16 +1,16 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Interaction;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Interaction;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
@@ -55,10 +55,10 @@ namespace ObsaLin.Applications
         public IConfigurationManager ConfigurationManager { get; set; }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         [Dependency]
         public IUnityContainer Container { get; set; }
@@ -214,7 +214,7 @@ namespace ObsaLin.Applications
             // CurrentQuantity as it is. Without a store id the sum covers every store, e.g. 4 and
             // 6 units give 10.
             var quantityStoring = ConfigurationManager.Set<ERPConfiguration>().Get(x => x.Inventory.QuantityStoring);
-            if (quantityStoring == StockQuantityStoring.ByStoreId)
+            if (quantityStoring == StockQuantityStoring.Stock)
             {
                 if (lineVM.Model.ProductId != null)
                 {

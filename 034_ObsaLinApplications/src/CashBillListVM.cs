@@ -18,10 +18,7 @@ namespace ObsaLin.Applications {
     using Grassland.Foundation;
     using Grassland.Foundation.DTO;
     using Grassland.Infrastructure;
-    using Grassland.Infrastructure.ExchangeSession;
 
-    using Grassland.Services.Enterprise;
-    using Grassland.Services.CRM;
 
     [AutoCommands]
     public class CashBillListVM : ListVM<CashBill> {
@@ -31,26 +28,26 @@ namespace ObsaLin.Applications {
         private bool? today;
 
         public CashBillListVM(IConfigurationManager configurationManager)
-            : base(typeof(CashBillV), actionViewType: typeof(CashBillActionV)) {
+            : base(typeof(CashBillV), actionView: typeof(CashBillActionV)) {
             // The list opens bills but offers no manage actions.
             EnableManage = false;
 
             EnableSalesOrder = configurationManager.Set<CRMConfiguration>().Get(x => x.SalesOrder.Enable);
             EnableWorkInProgress = configurationManager.Set<CRMConfiguration>().Get(x => x.CashBill.WorkInProgressAutoFill);
 
-            SetColumn(x => x.Document.DocumentId, "Document", link: DataGridColumnHelper.GenerateLink("Document", "Document.DocumentId", "ViewCommand"))
+            SetColumn(x => x.Document.DocumentId, "Document", columnTemplate: DataGridColumnHelper.GenerateLink("Document", "Document.DocumentId", "ViewCommand"))
                 .SetColumn(x => x.Document.Date, "Date")
-                .SetColumn(x => x.CustomerName, "Customer", link: DataGridColumnHelper.GenerateLink("Customer", "CustomerName", "ViewCustomerCommand", width: -1))
-                .SetColumn(x => x.Currency.Total, "Amount", false, stringFormat: "C");
+                .SetColumn(x => x.CustomerName, "Customer", columnTemplate: DataGridColumnHelper.GenerateLink("Customer", "CustomerName", "ViewCustomerCommand", width: -1))
+                .SetColumn(x => x.Currency.Total, "Amount", false, format: "C");
 
             if (configurationManager.Set<EnterpriseConfiguration>().Get(x => x.Branch.EnableList)) {
                 SetColumn(x => x.Branch.Name, "Branch", width: 150);
             }
 
             if (EnableSalesOrder) {
-                SetColumn(x => x.SalesOrder.Document.DocumentId, "Linked Documents", link: DataGridColumnHelper.GenerateLink("Linked Documents", "SalesOrder.Document.DocumentId", "ViewSalesOrderCommand"))
+                SetColumn(x => x.SalesOrder.Document.DocumentId, "Linked Documents", columnTemplate: DataGridColumnHelper.GenerateLink("Linked Documents", "SalesOrder.Document.DocumentId", "ViewSalesOrderCommand"))
                     .SetColumn(x => x.SalesOrder.Document.Date, "Document Date")
-                    .SetColumn(x => x.SalesOrder.Currency.Total, "Document Amount", false, stringFormat: "C");
+                    .SetColumn(x => x.SalesOrder.Currency.Total, "Document Amount", false, format: "C");
             }
 
             SetColumn(x => x.Status);
@@ -58,14 +55,14 @@ namespace ObsaLin.Applications {
             if (EnableWorkInProgress) {
                 // Bound by path because the service reference lives in the dynamic extension, not
                 // a typed property.
-                SetColumn(bind: new Binding("Extension.WorkInProgressDocument") {
-                }, header: "Service");
+                SetColumn<object>(null, bindingBase: new Binding("Extension.WorkInProgressDocument") {
+                }, columnName: "Service");
                 // The {0} placeholder takes the search text; the same pattern is rebuilt with
                 // quote escaping when the query runs.
                 ListTopBar.Filters.Add(new Tuple<string, string, Type>("Service", "it.Dynamic.Expansion LIKE '%\"WorkInProgressDocument\":\"%{0}%\"%'", typeof(string)));
             }
 
-            SetColumn(x => x.Audit.UpdatedDate, "Last Update", link: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate"));
+            SetColumn(x => x.Audit.UpdatedDate, "Last Update", columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate"));
         }
 
         [AutoCommand]

@@ -1,12 +1,12 @@
 namespace ObsaLin.Applications {
-    using Velvolor.Applications;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Infrastructure;
+    using Grassland.Declarative;
+    using Grassland.Applications;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Infrastructure;
 
-    using Microsoft.Practices.Prism.UriQueries.Extensions;
     using ObsaLin.Common.DocumentGeneration;
-    using Velvolor.Enterprise.Domain.DTO;
-    using Velvolor.Foundation;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Foundation;
 
     /// <summary>
     /// Registers this menu in the side bar for the cash bill domain.

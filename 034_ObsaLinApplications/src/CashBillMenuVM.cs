@@ -1,16 +1,15 @@
 namespace ObsaLin.Applications {
-    using Velvolor.Applications;
+    using Grassland.Applications;
     using ObsaLin.Common;
     using ObsaLin.Common.DocumentGeneration;
-    using Velvolor.Enterprise.Domain.DTO;
-    using Velvolor.Foundation;
-    using Velvolor.Infrastructure;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Foundation;
+    using Grassland.Infrastructure;
 
     using Microsoft.Practices.Prism;
-    using Microsoft.Practices.Prism.UriQueries.Extensions;
 
     public class CashBillMenuVM : MenuItemVM {
-        public CashBillMenuVM( IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard ) {
+        public CashBillMenuVM( IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard ) {
             // Each action shows only when its flag is true; the named actions pass their name to
             // genericReport.
             this.SetMenuAction( "Today Cash Bills", this.viewTodayCashBills )

@@ -1,6 +1,6 @@
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Infrastructure;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Infrastructure;
 using System.Windows;
 using System.Windows.Controls;
 

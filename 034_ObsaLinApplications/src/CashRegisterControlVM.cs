@@ -1,7 +1,7 @@
-using Velvolor.Declarative;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Declarative;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System;
@@ -16,7 +16,7 @@ namespace ObsaLin.Applications
         [Dependency]
         public IUnityContainer Container { get; set; }
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
         [Dependency]
         public ILocalSettingsManager LocalSettingsManager { get; set; }
 
@@ -170,7 +170,6 @@ namespace ObsaLin.Applications
         public decimal Balance { get; set; }
 
 
-        [QuickPropertyChanged]
         public virtual void OnPropertyChanged(string propertyName){
             RaisePropertyChanged(propertyName);
 		}
@@ -190,7 +189,7 @@ namespace ObsaLin.Applications
             // is the register view, or the navigation view.
             if (ConfigurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.Retail.FullScreenRegisterView))
             {
-                Container.Resolve<MainWindow>().OwnedWindows.OfType<FullScreenW>().Where(x => x.Content is SalesRegisterV).ToList().ForEach(x => x.Close());
+                System.Windows.Application.Current.MainWindow.OwnedWindows.OfType<System.Windows.Window>().Where(x => x.Content is SalesRegisterV).ToList().ForEach(x => x.Close());
             }
             else
             {

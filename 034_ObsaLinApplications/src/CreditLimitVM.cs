@@ -1,8 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.ViewModel;
 using System.ComponentModel.DataAnnotations;
 
@@ -14,9 +14,9 @@ namespace ObsaLin.Applications
     /// </summary>
     public class CreditLimitVM : NotificationObject,IFormExtension
     {
-        private IVelvolorSecurityGuard guard;
+        private IGrasslandSecurityGuard guard;
 
-        public CreditLimitVM(IVelvolorSecurityGuard secGuard)
+        public CreditLimitVM(IGrasslandSecurityGuard secGuard)
         {
             guard = secGuard;
             // Checked once at construction; a change in the user's rights later does not update
@@ -46,11 +46,11 @@ namespace ObsaLin.Applications
             {
                 // Reads through the model set by SetModel, so the form must call SetModel with a
                 // Customer before this is bound.
-                return VelvolorDynamicHelper.GetProperty<decimal>(this.model.Dynamic, "CreditLimit");
+                return GrasslandDynamicHelper.GetProperty<decimal>(this.model.Dynamic, "CreditLimit");
             }
             set 
             {
-                VelvolorDynamicHelper.SetProperty(this.model.Dynamic, "CreditLimit", value);
+                GrasslandDynamicHelper.SetProperty(this.model.Dynamic, "CreditLimit", value);
                 RaisePropertyChanged(() => CreditLimit);
             }
         }

@@ -1,5 +1,5 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Applications;
+using Grassland.Applications;
+using Grassland.Enterprise.Applications;
 using System.Collections.Generic;
 
 namespace ObsaLin.Applications

@@ -4,24 +4,22 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Common;
-using Velvolor.Applications;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Enterprise.Applications;
+using Grassland.Foundation;
+using Grassland.Enterprise.Common;
+using Grassland.Applications;
+using Grassland.Infrastructure.Navigation;
 using System.ComponentModel;
-using Velvolor.Services.DTO;
 using System.Windows;
 using System.Windows.Input;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using ObsaLin.Common;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Common.DTO;
 
 namespace ObsaLin.Applications
 {
@@ -34,11 +32,11 @@ namespace ObsaLin.Applications
         [Dependency]
         public IServiceBase<Product> Products { get; set; }
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
         [Dependency]
         public IServiceBase<Customer> Customers { get; set; }
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
         [Dependency]
         public IServiceBase<PriceProtectionItem> PriceProtectionItems { get; set; }
         public bool SerialInDescription { get; set; }
@@ -81,7 +79,7 @@ namespace ObsaLin.Applications
             }
         }
 
-        public Velvolor.Enterprise.Applications.SummaryVM Summary { get; set; }
+        public Grassland.Enterprise.Applications.SummaryVM Summary { get; set; }
 
         public ObservableCollection<CreditNoteLineVM> CreditNoteLines
         {
@@ -97,7 +95,7 @@ namespace ObsaLin.Applications
 
         public bool EnableTaxCode { get; set; }
 
-        public CreditNoteLinesVM(IEventAggregator eventService, Velvolor.Enterprise.Applications.SummaryVM summaryVM, IConfigurationManager configurationManager)
+        public CreditNoteLinesVM(IEventAggregator eventService, Grassland.Enterprise.Applications.SummaryVM summaryVM, IConfigurationManager configurationManager)
         {
             Summary = summaryVM;
             // TaxTableSelection may be absent, in which case no tax table event is hooked and no

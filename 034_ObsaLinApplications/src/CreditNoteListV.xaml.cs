@@ -73,7 +73,7 @@ namespace ObsaLin.Applications
         /// <summary>
         /// 处理查询条件
         /// </summary>
-        protected override Foundation.DTO.QueryModel processQuery(Foundation.DTO.QueryModel model)
+        protected override Grassland.Foundation.DTO.QueryModel processQuery(Grassland.Foundation.DTO.QueryModel model)
         {
             var result = base.processQuery(model);
             if (archive)

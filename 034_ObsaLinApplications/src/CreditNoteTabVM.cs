@@ -2,7 +2,6 @@ using Grassland.Applications;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.ErrorHandler;
 using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;

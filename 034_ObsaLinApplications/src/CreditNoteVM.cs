@@ -13,7 +13,7 @@ using System.Windows.Input;
 
 namespace ObsaLin.Applications
 {
-    using Domain;
+    using Grassland.Domain;
     /// <summary>
     /// Read-only view of a credit note; configuration flags read once at construction switch
     /// optional features on or off.
@@ -21,7 +21,7 @@ namespace ObsaLin.Applications
     public class CreditNoteVM : CRMDocumentViewVM<CreditNote>
     {
         #region Constructors
-        public CreditNoteVM(Enterprise.Applications.SummaryVM summary, IConfigurationManager configurationManager)
+        public CreditNoteVM(Grassland.Enterprise.Applications.SummaryVM summary, IConfigurationManager configurationManager)
         {
             // Asks for the credit note lines to be loaded together with the note.
             this.includes = new[] { "CreditNoteLines" };
@@ -37,7 +37,7 @@ namespace ObsaLin.Applications
         #endregion
 
         #region Properties
-        public Enterprise.Applications.SummaryVM Summary { get; set; }
+        public Grassland.Enterprise.Applications.SummaryVM Summary { get; set; }
         public bool EnableSalesPerson { get; set; }
         #endregion
 
@@ -57,7 +57,7 @@ namespace ObsaLin.Applications
             {
                 var parameter = new UriQuery();
                 parameter.Add("id", item.Value.ToString());
-                NavigationService.RequestNavigateAction(typeof(Enterprise.Applications.ProductEditV), parameter);
+                NavigationService.RequestNavigateAction(typeof(Grassland.Enterprise.Applications.ProductEditV), parameter);
             }
         }
         #endregion

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using Grassland.Applications.Accountants;
 using ObsaLin.Common;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;

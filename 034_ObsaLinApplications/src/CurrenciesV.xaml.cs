@@ -1,7 +1,6 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Utility;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Windows;

@@ -1,10 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Text;
-using Velvolor.Utility;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
@@ -18,7 +16,7 @@ namespace ObsaLin.Applications
     /// <summary>
     /// Lists the currencies. New and edit both open CurrencyEditV, and there is no detail view.
     /// </summary>
-    public class CurrenciesVM : VelvolorCollectionVM<Currency>
+    public class CurrenciesVM : GrasslandCollectionVM<Currency>
     {
         public CurrenciesVM(IEventAggregator eventService)
             : base(eventService)

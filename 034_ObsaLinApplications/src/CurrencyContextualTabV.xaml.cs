@@ -6,7 +6,7 @@ namespace ObsaLin.Applications
     /// <summary>
     /// Interaction logic for CurrencyContextualTabV.xaml
     /// </summary>
-    public partial class CurrencyContextualTabV : Microsoft.Windows.Controls.Ribbon.RibbonContextualTabGroup
+    public partial class CurrencyContextualTabV : System.Windows.Controls.Ribbon.RibbonContextualTabGroup
     {
         /// <summary>
         /// Defined entirely in XAML, and no data context is set here.

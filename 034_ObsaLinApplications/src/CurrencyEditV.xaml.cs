@@ -1,5 +1,5 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.Unity;
 using System.Windows;

@@ -1,9 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Text;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System.ComponentModel.DataAnnotations;
@@ -20,10 +19,10 @@ namespace ObsaLin.Applications
     /// Edits one currency: its display format, symbol and rate against the base currency. Every
     /// successful save also records the rate in the history.
     /// </summary>
-    public class CurrencyEditVM : VelvolorEditVM<Currency>
+    public class CurrencyEditVM : GrasslandEditVM<Currency>
     {
         [Dependency]
-        public IServiceBase<Velvolor.Enterprise.Domain.CurrencyRateHistory> CurrencyRateHistories { get; set; }
+        public IServiceBase<Grassland.Enterprise.Domain.CurrencyRateHistory> CurrencyRateHistories { get; set; }
 
         public CurrencySettingsVM CurrencySettings { get; set; }
 

@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
-using Velvolor.Business;
-using Velvolor.Declarative;
+using Grassland.Business;
+using Grassland.Declarative;
 
 namespace ObsaLin.Applications
 {

@@ -1,5 +1,5 @@
-using Velvolor.Declarative;
-using Microsoft.Windows.Controls.Ribbon;
+using Grassland.Declarative;
+using System.Windows.Controls.Ribbon;
 using System.Windows;
 
 namespace ObsaLin.Applications
@@ -7,7 +7,7 @@ namespace ObsaLin.Applications
     /// <summary>
     /// Interaction logic for CurrencyTabV.xaml
     /// </summary>
-    [RibbonContextual(typeof(InvoiceContextualTabV))]
+    [RibbonContextual(typeof(CurrencyContextualTabV))]
     public partial class CurrencyTabV : RibbonTab
     {
         /// <summary>

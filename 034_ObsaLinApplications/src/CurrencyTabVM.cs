@@ -1,8 +1,7 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Text;
-using Velvolor.Utility;
+using Grassland.Enterprise.Applications;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
@@ -10,7 +9,7 @@ using System.Windows.Input;
 
 namespace ObsaLin.Applications
 {
-    public class CurrencyTabVM : VelvolorMenuVM<Currency>
+    public class CurrencyTabVM : GrasslandMenuVM<Currency>
     {
         private DelegateCommand updateRateCommand;
         public ICommand UpdateRateCommand

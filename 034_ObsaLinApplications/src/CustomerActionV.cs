@@ -1,5 +1,6 @@
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
+using Grassland.Declarative;
+using Grassland.Applications;
+using Grassland.Infrastructure;
 
 namespace ObsaLin.Applications
 {

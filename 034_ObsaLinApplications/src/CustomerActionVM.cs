@@ -1,7 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Foundation;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
 using System;
 
 namespace ObsaLin.Applications
@@ -11,14 +12,14 @@ namespace ObsaLin.Applications
     {
         public bool EnableEdit { get; set; }
 
-        public CustomerActionVM(Foundation.IVelvolorSecurityGuard secGuard)
+        public CustomerActionVM(Grassland.Foundation.IGrasslandSecurityGuard secGuard)
         {
             // Authorization is read once at construction, so a permission change takes effect only
             // for view models created afterwards.
-            EnableEdit = secGuard.Authorized<CRMAuthorizationRules>(x => x.Customer.Update);
+            EnableEdit = secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.Customer.Update));
         }
 
-        [VelvolorActionTab("StatementOfAccount", GroupName = "View", Icon = "Print", Color = "DarkGray")]
+        [GrasslandActionTab("StatementOfAccount", GroupName = "View", Icon = "Print", Color = "DarkGray")]
         [AutoCommand]
         private void StatementOfAccount()
         {
@@ -26,16 +27,16 @@ namespace ObsaLin.Applications
             // nothing.
             if (Model != null)
             {
-                var model = new Foundation.DocumentViewData();
+                var model = new Grassland.Foundation.DocumentViewData();
                 model.Data.Id = this.Model.Id;
                 // The title embeds the current local time in short general format, so each request
                 // gets a distinct, culture-dependent name.
                 model.DocumentName = "Statement of Account: " + Model.Name + " on " + DateTime.Now.ToString("g");
-                NavigationService.RequestDocument(typeof(CRM.Common.DocumentGeneration.CustomerStatementofAccountReportGenerator), model);
+                NavigationService.RequestDocument(typeof(ObsaLin.Common.DocumentGeneration.CustomerStatementofAccountReportGenerator), model);
             }
         }
 
-        [AutoCommand, VelvolorActionTab("View", GroupName = "Operation", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
+        [AutoCommand, GrasslandActionTab("View", GroupName = "Operation", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
         private void View()
         {
             // Unlike StatementOfAccount, this assumes Model is set; a null Model throws here.
@@ -44,7 +45,7 @@ namespace ObsaLin.Applications
             NavigationService.RequestNavigateAction(typeof(CustomerV), arguments);
         }
 
-        [AutoCommand, VelvolorActionTab("Edit", GroupName = "Operation", Icon = "Edit", Color = "#fa981c")]
+        [AutoCommand, GrasslandActionTab("Edit", GroupName = "Operation", Icon = "Edit", Color = "#fa981c")]
         private void Edit()
         {
             Microsoft.Practices.Prism.UriQuery arguments = new Microsoft.Practices.Prism.UriQuery();

@@ -1,8 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.ViewModel;
 
 namespace ObsaLin.Applications
@@ -60,7 +60,6 @@ namespace ObsaLin.Applications
         }
 
         #endregion
-        [QuickPropertyChanged]
         public virtual void OnPropertyChanged(string propertyName){
             RaisePropertyChanged(propertyName);
 		}

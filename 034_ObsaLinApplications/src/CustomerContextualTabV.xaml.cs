@@ -1,11 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Declarative;
-using Velvolor.Applications;
+using Grassland.Declarative;
+using Grassland.Applications;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Applications
 {

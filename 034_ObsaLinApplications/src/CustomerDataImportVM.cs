@@ -1,4 +1,3 @@
-using Grassland.Enterprise.Domain.Service;
 using Grassland.Applications;
 using Microsoft.Practices.Unity;
 using Grassland.Enterprise.Domain;

@@ -1,15 +1,13 @@
 using AutoMapper;
-using Velvolor.ApplicationContracts;
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using ObsaLin.Domain;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
+using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
@@ -23,7 +21,7 @@ using System.Windows;
 
 namespace ObsaLin.Applications
 {
-    public class CustomerEditVM : VelvolorEditVM<Customer>
+    public class CustomerEditVM : GrasslandEditVM<Customer>
     {
         private List<IFormExtension> formExtensions;
 
@@ -31,7 +29,7 @@ namespace ObsaLin.Applications
             IEventAggregator eventService,
             ExtensionRegistry eFR,
              IConfigurationManager configurationManager,
-            IVelvolorSecurityGuard secGuard,
+            IGrasslandSecurityGuard secGuard,
             AttachmentsVM attachments, NoteVM note)
 
         {
@@ -124,7 +122,7 @@ namespace ObsaLin.Applications
         {
             // Falls back to the default term when Model is null or its dynamic data has no
             // PaymentTerm member, so the binding gets a value instead of reading a missing member.
-            get { return Model == null || !VelvolorDynamicHelper.ContainsProperty(Model.Dynamic, "PaymentTerm") ? default(InvoicePaymentTerm) : (InvoicePaymentTerm)Model.Extension.PaymentTerm; }
+            get { return Model == null || !GrasslandDynamicHelper.ContainsProperty(Model.Dynamic, "PaymentTerm") ? default(InvoicePaymentTerm) : (InvoicePaymentTerm)Model.Extension.PaymentTerm; }
             set
             {
                 if (Model != null)
@@ -144,7 +142,7 @@ namespace ObsaLin.Applications
 
         public DateTime? InvoiceTermsDueOnDate
         {
-            get { return Model == null || !VelvolorDynamicHelper.ContainsProperty(Model.Dynamic, "InvoiceTermsDueOnDate") ? null : (DateTime?)Model.Extension.InvoiceTermsDueOnDate; }
+            get { return Model == null || !GrasslandDynamicHelper.ContainsProperty(Model.Dynamic, "InvoiceTermsDueOnDate") ? null : (DateTime?)Model.Extension.InvoiceTermsDueOnDate; }
             set
             {
                 if (Model != null)
@@ -156,7 +154,7 @@ namespace ObsaLin.Applications
         public int InvoiceTermsParameter
         {
             // Reads as 0 when Model is null or the member is absent.
-            get { return Model == null || !VelvolorDynamicHelper.ContainsProperty(Model.Dynamic, "InvoiceTermsParameter") ? 0 : (int)Model.Extension.InvoiceTermsParameter; }
+            get { return Model == null || !GrasslandDynamicHelper.ContainsProperty(Model.Dynamic, "InvoiceTermsParameter") ? 0 : (int)Model.Extension.InvoiceTermsParameter; }
             set
             {
                 if (Model != null)
@@ -167,7 +165,7 @@ namespace ObsaLin.Applications
 
         public string OtherPaymentTerm
         {
-            get { return Model == null || !VelvolorDynamicHelper.ContainsProperty(Model.Dynamic, "OtherPaymentTerm") ? null : (string)Model.Extension.OtherPaymentTerm; }
+            get { return Model == null || !GrasslandDynamicHelper.ContainsProperty(Model.Dynamic, "OtherPaymentTerm") ? null : (string)Model.Extension.OtherPaymentTerm; }
             set
             {
                 if (Model != null)

@@ -1,6 +1,6 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
 using System;
 
 namespace ObsaLin.Applications

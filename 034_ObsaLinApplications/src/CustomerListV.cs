@@ -1,11 +1,11 @@
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Infrastructure;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Unity;
 using System.Windows.Controls;
 using System.Windows;
 using Microsoft.Practices.Prism.Events;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 
 namespace ObsaLin.Applications

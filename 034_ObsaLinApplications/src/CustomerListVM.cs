@@ -1,7 +1,7 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Events;
 using System;
 

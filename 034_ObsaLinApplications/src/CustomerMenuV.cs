@@ -1,4 +1,5 @@
-using Velvolor.Infrastructure;
+using Grassland.Declarative;
+using Grassland.Infrastructure;
 
 namespace ObsaLin.Applications
 {
@@ -6,7 +7,7 @@ namespace ObsaLin.Applications
     /// Places the customer menu in the sidebar under the "Customer" header.
     /// </summary>
     [SideBarAttribute(Header = "Customer", Icon = "Users", Color = "Skyblue")]
-    public class CustomerMenuV : Velvolor.Applications.MenuItemV
+    public class CustomerMenuV : Grassland.Applications.MenuItemV
     {
     }
 }

@@ -1,8 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
@@ -12,7 +12,7 @@ namespace ObsaLin.Applications
     public class CustomerMenuVM : MenuItemVM
     {
 
-        public CustomerMenuVM(IConfigurationManager configuration, IVelvolorSecurityGuard secGuard)
+        public CustomerMenuVM(IConfigurationManager configuration, IGrasslandSecurityGuard secGuard)
         {
 
             // Each menu entry's last argument decides whether it is enabled; "View Customers"
@@ -39,7 +39,7 @@ namespace ObsaLin.Applications
         }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
@@ -55,16 +55,32 @@ namespace ObsaLin.Applications
             // Only "CreditLimitsReport" is handled; any other action name does nothing.
             if (actionName == "CreditLimitsReport")
             {
-                query.Add("targetType", typeof(CRM.Common.DocumentGeneration.CustomerCreditLimitReportGenerator).AssemblyQualifiedName);
+                query.Add("targetType", typeof(ObsaLin.Common.DocumentGeneration.CustomerCreditLimitReportGenerator).AssemblyQualifiedName);
                 query.Add("documentType", actionName);
 
                 DocumentViewData documentData = new DocumentViewData();
                 documentData.DocumentName = actionName;
                 documentData.DocumentType = actionName;
-                NavigationService.RequestDocument(typeof(Enterprise.Domain.DTO.CustomerCreditLimitReportItem), documentData);
+                NavigationService.RequestDocument(typeof(Grassland.Enterprise.Domain.DTO.CustomerCreditLimitReportItem), documentData);
             }
 
 
+        }
+        [Dependency]
+        public IUnityContainer Container { get; set; }
+
+        /// <summary>
+        /// Writes every customer to the Excel file the user picks, in the customer import layout.
+        /// </summary>
+        private void ExportListInExcel(string actionName)
+        {
+            var dialog = new Microsoft.Win32.SaveFileDialog { Filter = "Excel (*.xlsx)|*.xlsx", FileName = "Customers.xlsx" };
+            if (dialog.ShowDialog() != true)
+                return;
+            System.IO.File.Delete(dialog.FileName);
+            var merger = Container.Resolve<Grassland.Enterprise.Applications.CustomerRecordMerger>();
+            merger.FillTable(merger.Customers.GetCollection());
+            merger.Export(new System.IO.FileInfo(dialog.FileName));
         }
     }
 }

@@ -1,9 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using System;
@@ -12,18 +12,18 @@ using System.Linq;
 
 namespace ObsaLin.Applications
 {
-    public class CustomerVM : VelvolorDetailVM<Customer>
+    public class CustomerVM : GrasslandDetailVM<Customer>
     {
-        private List<Enterprise.Domain.DTO.CustomerStatementofAccountItem> statements;
-        private DelegateCommand<Enterprise.Domain.DTO.CustomerStatementofAccountItem> viewCommand;
+        private List<Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItem> statements;
+        private DelegateCommand<Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItem> viewCommand;
 
         [Dependency]
-        public Foundation.IServiceBase<Enterprise.Domain.DTO.CustomerStatementofAccountItem> CustomerStatementofAccountItems { get; set; }
+        public Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItem> CustomerStatementofAccountItems { get; set; }
 
         [Dependency]
-        public Foundation.IServiceBase<Enterprise.Domain.DTO.AgingAccountItem> AgingAccountItems { get; set; }
+        public Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.DTO.AgingAccountItem> AgingAccountItems { get; set; }
 
-        public List<Enterprise.Domain.DTO.CustomerStatementofAccountItem> Statements
+        public List<Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItem> Statements
         {
             get { return statements; }
             set
@@ -37,11 +37,11 @@ namespace ObsaLin.Applications
         {
             get 
             {
-                return viewCommand ?? (viewCommand = new DelegateCommand<Enterprise.Domain.DTO.CustomerStatementofAccountItem>(View, CanView));
+                return viewCommand ?? (viewCommand = new DelegateCommand<Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItem>(View, CanView));
             }
         }
 
-        private void View(Enterprise.Domain.DTO.CustomerStatementofAccountItem item)
+        private void View(Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItem item)
         {
             Microsoft.Practices.Prism.UriQuery arguments = new Microsoft.Practices.Prism.UriQuery();
             arguments.Add("id", item.Id.ToString());
@@ -67,7 +67,7 @@ namespace ObsaLin.Applications
             }
         }
 
-        private bool CanView(Enterprise.Domain.DTO.CustomerStatementofAccountItem item)
+        private bool CanView(Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItem item)
         {
             return true;
         }
@@ -92,7 +92,7 @@ namespace ObsaLin.Applications
             // non-null context throws.
             if (navigationContext == null) { return; }
             // Loads the statement lines for this customer and copies them into a list for binding.
-            Statements = CustomerStatementofAccountItems.Query(new Enterprise.Domain.DTO.CustomerStatementofAccountItemQueryModel
+            Statements = CustomerStatementofAccountItems.Query(new Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItemQueryModel
             {
                 CustomerId = Model.Id,
             }).List.ToList();
@@ -107,8 +107,8 @@ namespace ObsaLin.Applications
             NavigationService.RemoveContextualMenu(typeof(CustomerActionV));
         }
 
-        private Enterprise.Domain.DTO.AgingAccountItem aging;
-        public Enterprise.Domain.DTO.AgingAccountItem Aging
+        private Grassland.Enterprise.Domain.DTO.AgingAccountItem aging;
+        public Grassland.Enterprise.Domain.DTO.AgingAccountItem Aging
         {
             get { return aging; }
             set

@@ -1,5 +1,5 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Applications
 {
@@ -12,22 +12,22 @@ namespace ObsaLin.Applications
         /// <summary>
         /// The security guard is accepted but not consulted, so EnableEdit stays false.
         /// </summary>
-        public CustomersActionVM(Foundation.IVelvolorSecurityGuard secGuard)
+        public CustomersActionVM(Grassland.Foundation.IGrasslandSecurityGuard secGuard)
         {
         }
 
-        [VelvolorActionTab("StatementOfAccount", GroupName = "View", Icon = "Print", Color = "DarkGray")]
+        [GrasslandActionTab("StatementOfAccount", GroupName = "View", Icon = "Print", Color = "DarkGray")]
         [AutoCommand]
         private void StatementOfAccount()
         {
         }
 
-        [AutoCommand, VelvolorActionTab("View", GroupName = "Operation", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
+        [AutoCommand, GrasslandActionTab("View", GroupName = "Operation", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
         private void View()
         {
         }
 
-        [AutoCommand, VelvolorActionTab("Edit", GroupName = "Operation", Icon = "Edit", Color = "#fa981c")]
+        [AutoCommand, GrasslandActionTab("Edit", GroupName = "Operation", Icon = "Edit", Color = "#fa981c")]
         private void Edit()
         {
         }

@@ -1,10 +1,9 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Applications.Communication;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
@@ -14,7 +13,7 @@ using System.Linq;
 
 namespace ObsaLin.Applications
 {
-    public class CustomersVM : VelvolorCollectionVM<Customer>
+    public class CustomersVM : GrasslandCollectionVM<Customer>
     {
         public CustomersVM(IEventAggregator eventService) : base(eventService)
         {
@@ -62,7 +61,7 @@ namespace ObsaLin.Applications
             if (item != null && this.Mode == DisplayMode.View)
             {
                 Microsoft.Practices.Prism.UriQuery q = new Microsoft.Practices.Prism.UriQuery();
-                q.Add(VelvolorEditVM<Customer>.QueryActivityKey, item.Id.ToString());
+                q.Add(GrasslandEditVM<Customer>.QueryActivityKey, item.Id.ToString());
                 this.NavigationService.RequestContextualMenu(typeof(CustomerActionV), q);
             }
         }

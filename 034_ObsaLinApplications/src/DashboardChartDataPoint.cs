@@ -1,7 +1,7 @@
 using System.Windows.Forms;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Applications
 {

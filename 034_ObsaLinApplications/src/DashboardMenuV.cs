@@ -1,3 +1,4 @@
+using Grassland.Declarative;
 using System.Windows.Controls;
 using Grassland.Applications;
 using Grassland.Infrastructure;

@@ -43,7 +43,7 @@ namespace ObsaLin.Applications
                     .SetChildMenuActionWithName("Receivable Aging Report", genericReport)
                     .SetChildMenuActionWithName("Receipt List Report", genericReport)
                     .SetChildMenuActionWithName("Sales Person Performance Report", genericReport, configurationManager.Set<CRMConfiguration>().Get(l => l.SalesPerson.Enable))
-                    .SetChildMenuActionWithName("Sales Person Commission Report", genericReport, configurationManager.Set<Enterprise.Common.EnterpriseConfiguration>().Get(l => l.Product.Commission.Enable) && configurationManager.Set<CRMConfiguration>().Get(l => l.SalesPerson.Enable))
+                    .SetChildMenuActionWithName("Sales Person Commission Report", genericReport, configurationManager.Set<Grassland.Enterprise.Common.EnterpriseConfiguration>().Get(l => l.Product.Commission.Enable) && configurationManager.Set<CRMConfiguration>().Get(l => l.SalesPerson.Enable))
                     .SetChildMenuActionWithName("Tax Report", genericReport)
                     .SetChildMenuActionWithName("Account Transactions", genericReport)
                     .SetChildMenuActionWithName("Receivables Due Report", genericReport)
@@ -126,7 +126,7 @@ namespace ObsaLin.Applications
                 // This branch opens a document view directly. The query parameters built above are
                 // not passed on; only DocumentName and DocumentType reach the view.
                 var data = new DocumentViewData() { DocumentName = actionName, DocumentType = actionName };
-                NavigationService.RequestDocument(typeof(Enterprise.Domain.DTO.AccountDueReportItem), data);
+                NavigationService.RequestDocument(typeof(Grassland.Enterprise.Domain.DTO.AccountDueReportItem), data);
             }
             else if (actionName == "InventorySalesReport")
             {
@@ -160,7 +160,7 @@ namespace ObsaLin.Applications
             }
             else if (actionName == "AccountTransactions")
             {
-                parameters.Add("targetType", typeof(DocumentGeneration.AccountTransactionSettlementReportGenerator).AssemblyQualifiedName);
+                parameters.Add("targetType", typeof(Grassland.Enterprise.Applications.AccountTransactionSettlementReportGenerator).AssemblyQualifiedName);
                 parameters.Add("documentType", actionName);
                 // Unlike the other navigating branches, this one targets
                 // AccountTransactionReportGenerator instead of GenericReportGeneratorV.
@@ -176,7 +176,7 @@ namespace ObsaLin.Applications
                 data.Data.DateRange = "Today " + DateTime.Today.ToString("d");
                 // The document is keyed by SettlementReportItem, not by the generator type written
                 // into the query.
-                NavigationService.RequestDocument(typeof(Enterprise.Domain.DTO.SettlementReportItem), data);
+                NavigationService.RequestDocument(typeof(Grassland.Enterprise.Domain.DTO.SettlementReportItem), data);
             }
             else if (actionName == "ProfitEstimation")
             {
@@ -201,7 +201,7 @@ namespace ObsaLin.Applications
                 parameters.Add("targetType", typeof(DocumentGeneration.ReceivableAgingReportGenerator).AssemblyQualifiedName);
                 parameters.Add("documentType", actionName);
                 var data = new DocumentViewData() { DocumentName = actionName, DocumentType = actionName };
-                NavigationService.RequestDocument(typeof(Enterprise.Domain.DTO.ReceivableAgingReportItem), data);
+                NavigationService.RequestDocument(typeof(Grassland.Enterprise.Domain.DTO.ReceivableAgingReportItem), data);
             }
             else if (actionName == "TaxReport")
             {
@@ -213,12 +213,12 @@ namespace ObsaLin.Applications
             {
                 // This generator comes from the ERP namespace rather than the aliased
                 // DocumentGeneration namespace.
-                parameters.Add("targetType", typeof(ERP.Common.DocumentGeneration.PayablesDueReportGenerator).AssemblyQualifiedName);
+                parameters.Add("targetType", typeof(GarbeZo.Common.DocumentGeneration.PayablesDueReportGenerator).AssemblyQualifiedName);
                 parameters.Add("documentType", actionName);
                 var data = new DocumentViewData() { DocumentName = actionName, DocumentType = actionName };
                 // Here the document request is keyed by the generator type itself, not by a DTO
                 // item type as in the other document branches.
-                NavigationService.RequestDocument(typeof(ERP.Common.DocumentGeneration.PayablesDueReportGenerator), data);
+                NavigationService.RequestDocument(typeof(GarbeZo.Common.DocumentGeneration.PayablesDueReportGenerator), data);
             }
             else if (actionName == "ProfitBySalesPersonReport")
             {

@@ -117,13 +117,15 @@ namespace ObsaLin.Applications
 
 		private void rebuildMenu()
 		{
+			// The shell's menu view (007 Grassland.MenuV); this module cannot reference the shell.
+			var menuV = Type.GetType("Grassland.MenuV, Grassland");
 			// Any existing menu is removed so that a fresh one is registered.
-			var previouMenu = RegionManager.Regions["NavigationRegion"].Views.SingleOrDefault(x => x is MenuV);
+			var previouMenu = RegionManager.Regions["NavigationRegion"].Views.SingleOrDefault(x => menuV.IsInstanceOfType(x));
 			if (previouMenu != null)
 				RegionManager.Regions["NavigationRegion"].Remove(previouMenu);
 
-			if (!RegionManager.Regions["NavigationRegion"].Views.Any(x => x is MenuV))
-				RegionManager.RegisterViewWithRegion("NavigationRegion", typeof(MenuV));
+			if (!RegionManager.Regions["NavigationRegion"].Views.Any(x => menuV.IsInstanceOfType(x)))
+				RegionManager.RegisterViewWithRegion("NavigationRegion", menuV);
 		}
 	}
 }

@@ -5,7 +5,6 @@ using System.Text;
 using Grassland.Applications;
 using Grassland.Declarative;
 using Grassland.Domain;
-using Grassland.Domain.Exceptions;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
@@ -52,7 +51,7 @@ namespace ObsaLin.Applications
 				});
 			}
 
-			EnableDeliveredProcess = configurationManager.Set<CRM.Common.CRMConfiguration>()
+			EnableDeliveredProcess = configurationManager.Set<ObsaLin.Common.CRMConfiguration>()
 												.Get(x => x.Delivering.EnableDeliveredProcess);
 		}
 

@@ -1,12 +1,13 @@
-using Velvolor.Applications;
+using Grassland.Declarative;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using GarbeZo.Common;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using System;
@@ -17,12 +18,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Applications
 {
 
-    public class DeliveryNoteEditVM: VelvolorEditVM<DeliveryNote>
+    public class DeliveryNoteEditVM: GrasslandEditVM<DeliveryNote>
     {
         [Dependency]
         public IServiceBase<DeliveryNotePreparationDTO> DeliveryNotePreparationDTOs { get; set; }
@@ -43,7 +44,7 @@ namespace ObsaLin.Applications
         public IConfigurationSet<ERPConfiguration> Configuration { get; set; }
 
         [Dependency]
-        public Enterprise.Applications.CustomFieldsVM CustomFields { get; set; }
+        public Grassland.Enterprise.Applications.CustomFieldsVM CustomFields { get; set; }
 
         [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
@@ -318,7 +319,7 @@ namespace ObsaLin.Applications
         {
             if (model != null)
             {
-                ((VelvolorStandardEntity)model).PropertyChanged -= model_PropertyChanged;
+                ((GrasslandStandardEntity)model).PropertyChanged -= model_PropertyChanged;
             }
         }
 
@@ -330,7 +331,7 @@ namespace ObsaLin.Applications
             {
                 CustomFields.SetModel(model);
 
-                ((VelvolorStandardEntity)model).PropertyChanged += model_PropertyChanged;
+                ((GrasslandStandardEntity)model).PropertyChanged += model_PropertyChanged;
             }
 
             // Extensions get the current Model and, if they support it, this view model, every
@@ -365,7 +366,7 @@ namespace ObsaLin.Applications
         {
             // Stock figures are filled only in real-time quantity storing; in other modes
             // CurrentQuantity keeps whatever value it already had.
-            if (Configuration.Get<StockQuantityStoring>(x => x.Inventory.QuantityStoring) == StockQuantityStoring.Realtime)
+            if (Configuration.Get<StockQuantityStoring>(x => x.Inventory.QuantityStoring) == StockQuantityStoring.Stock)
             {
                 var lines = DeliveryNoteLines.DeliveryNoteLines.ToList();
                 lines.ForEach(x =>

@@ -1,4 +1,4 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 
 namespace ObsaLin.Applications
 {

@@ -1,17 +1,15 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure.Extensions;
+using Grassland.Applications;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using System.Runtime.CompilerServices;
-using Velvolor.Declarative;
-using Velvolor.Infrastructure.Services;
+using Grassland.Declarative;
 
 namespace ObsaLin.Applications
 {

@@ -2,7 +2,7 @@ using Grassland.Applications;
 using Grassland.Declarative;
 using Grassland.Enterprise.Domain;
 using Grassland.Infrastructure;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Windows.Input;
 
 namespace ObsaLin.Applications

@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Velvolor.Applications;
+using Grassland.Applications;
 
 namespace ObsaLin.Applications
 {

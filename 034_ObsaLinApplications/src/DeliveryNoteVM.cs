@@ -23,7 +23,7 @@ namespace ObsaLin.Applications
 	public class DeliveryNoteVM : GrasslandDetailVM<DeliveryNote>
 	{
 		private DelegateCommand viewInvoiceCommand;
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public CustomFieldsVM CustomFields { get; set; }
 		public DeliveryNoteVM()
 		{

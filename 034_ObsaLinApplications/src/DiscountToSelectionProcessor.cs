@@ -1,5 +1,5 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,7 +23,7 @@ namespace ObsaLin.Applications
         {
             // preprocessing
             mold = EntityCloner.Clone(model);
-            Parameters = VelvolorDynamicHelper.GetProperty<RecurringDocumentParameter>(model.Dynamic, "Recurring");
+            Parameters = GrasslandDynamicHelper.GetProperty<RecurringDocumentParameter>(model.Dynamic, "Recurring");
             // With generate-before on, the horizon is pushed ahead; for example GenerateBefore 5
             // on the 10th allows occurrences up to the 15th.
             targetDate = Parameters.IsGeneratedBefore == true ? DateTime.Today.AddDays(Parameters.GenerateBefore) : DateTime.Today;

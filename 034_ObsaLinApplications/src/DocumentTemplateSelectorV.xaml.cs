@@ -30,10 +30,10 @@ namespace ObsaLin.Applications
     {
         #region Services
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public GrasslandDocumentService DocumentServices { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public GrasslandDocumentControlService DocumentControls { get; set; }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace ObsaLin.Applications
         /// </summary>
         public DocumentTemplateSelectorV View { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public Grassland.Foundation.IServiceBase<Grassland.Domain.DocumentTemplate> DocumentTemplates { get; set; }
 
         #endregion

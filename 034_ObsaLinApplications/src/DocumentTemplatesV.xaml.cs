@@ -1,10 +1,8 @@
-using Lanvaria.Presentation.Composite.Operation;
 using Grassland.Applications;
 using Grassland.Declarative;
 using Grassland.Domain;
 using Grassland.Infrastructure;
 using Grassland.Services;
-using Grassland.Services.Repository;
 using Microsoft.Practices.Prism.Events;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;

@@ -9,10 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using Grassland.Domain;
-using Grassland.Infrastructure.ErrorHandler;
 using Grassland.Infrastructure.Event;
 using Grassland.Services;
-using Grassland.Services.Repository;
 
 namespace ObsaLin.Applications
 {

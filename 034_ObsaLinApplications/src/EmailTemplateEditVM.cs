@@ -1,5 +1,5 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.Regions;
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ namespace ObsaLin.Applications
     /// Edit view model for an e-mail template, exposing the document types and placeholders it may
     /// use.
     /// </summary>
-    public class EmailTemplateEditVM : VelvolorEditVM<EmailTemplate>
+    public class EmailTemplateEditVM : GrasslandEditVM<EmailTemplate>
     {
         private List<Tuple<string, string>> documentList;
         private List<Tuple<string, string>> placeholders;

@@ -10,7 +10,7 @@ namespace ObsaLin.Applications
     {
         public static Tuple<string, string> CompanyName
         {
-            get { return new Tuple<string, string>("@CompanyName", "Velvolor Company"); }
+            get { return new Tuple<string, string>("@CompanyName", "Grassland Company"); }
         }
 
         public static Tuple<string, string> CustomerName

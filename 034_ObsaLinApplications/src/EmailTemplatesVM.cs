@@ -15,9 +15,9 @@ namespace ObsaLin.Applications
             // search text, so a template is found by its name, subject or content.
             FilterActions = new List<Tuple<Func<EmailTemplate, string, bool>, string>>
             {
-                new Tuple<Func<EmailTemplate, string, bool>, string>((x,y)=>Infrastructure.FilterHelper.TextFilter(x.Name, y, true), "Name"),
-                new Tuple<Func<EmailTemplate, string, bool>, string>((x,y)=>Infrastructure.FilterHelper.TextFilter(x.Subject, y, true), "Subject"),
-                new Tuple<Func<EmailTemplate, string, bool>, string>((x,y)=>Infrastructure.FilterHelper.TextFilter(x.Content, y, true), "Content")
+                new Tuple<Func<EmailTemplate, string, bool>, string>((x,y)=>Grassland.Infrastructure.FilterHelper.TextFilter(x.Name, y, true), "Name"),
+                new Tuple<Func<EmailTemplate, string, bool>, string>((x,y)=>Grassland.Infrastructure.FilterHelper.TextFilter(x.Subject, y, true), "Subject"),
+                new Tuple<Func<EmailTemplate, string, bool>, string>((x,y)=>Grassland.Infrastructure.FilterHelper.TextFilter(x.Content, y, true), "Content")
             };
         }
 

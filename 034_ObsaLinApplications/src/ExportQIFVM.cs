@@ -11,19 +11,19 @@ namespace ObsaLin.Applications
 	/// </summary>
 	public class ExportQIFVM : Microsoft.Practices.Prism.ViewModel.NotificationObject , Microsoft.Practices.Prism.Regions.INavigationAware
 	{
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public Grassland.Foundation.IConfigurationManager ConfigurationManager
 		{
 			get;
 			set;
 		}
-		[Microsoft.Practices.Unity.Dependency]
-		public Microsoft.Practices.Unity.IUnityContainer Container
+		[Dependency]
+		public IUnityContainer Container
 		{
 			get;
 			set;
 		}
-		[Microsoft.Practices.Unity.Dependency]
+		[Dependency]
 		public Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.PaymentMethod> PaymentMethods
 		{
 			get;
@@ -285,9 +285,9 @@ namespace ObsaLin.Applications
 				Type = Grassland.Enterprise.Business.Accounting.AccountType.Supplier,
 				Payload = x.TypeName
 			}).ToList();
-			System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.Invoice> invoices = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Invoice>>().GetCollection(filter: filter);
+			System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.Invoice> invoices = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Invoice>>().GetCollection(query: filter);
 			integration.ProcessInvoices(invoices.ToList());
-			System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.Receipt> receipts = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Receipt>>().GetCollection(filter: filter);
+			System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.Receipt> receipts = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Receipt>>().GetCollection(query: filter);
 			// Each payment method is looked up by its Id as a Debit mapping. The projection reads
 			// Name and PayLoadId from the result, so every payment method returned by the service
 			// needs a mapping. This list is assigned before ProcessReceipts runs below.
@@ -301,30 +301,30 @@ namespace ObsaLin.Applications
 			integration.ProcessReceipts(receipts.ToList());
 			if (ConfigurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.CreditNote.Enable))
 			{
-				System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.CreditNote> creditNotes = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.CreditNote>>().GetCollection(filter: filter);
+				System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.CreditNote> creditNotes = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.CreditNote>>().GetCollection(query: filter);
 				integration.ProcessCreditNote(creditNotes.ToList());
 			}
 			if (ConfigurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.Retail.Enable))
 			{
-				System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.SalesBill> salesBills = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.SalesBill>>().GetCollection(filter: filter);
+				System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.SalesBill> salesBills = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.SalesBill>>().GetCollection(query: filter);
 				integration.ProcessRetailSalesBill(salesBills.ToList());
 			}
 			if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.Purchasing.Enable))
 			{
-				System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.PurchaseOrder> purchaseOrders = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.PurchaseOrder>>().GetCollection(filter: filter);
+				System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.PurchaseOrder> purchaseOrders = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.PurchaseOrder>>().GetCollection(query: filter);
 				integration.ProcessPurchaseOrder(purchaseOrders.ToList());
 			}
 			if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.PurchasePayment.Enable))
 			{
-				System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.Payment> payments = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Payment>>().GetCollection(filter: filter);
+				System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.Payment> payments = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Payment>>().GetCollection(query: filter);
 				integration.ProcessPayment(payments.ToList());
 			}
 			if (ConfigurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.Inventory.Enable))
 			{
-				// Stock transactions are exported only when quantity storing is not Lazy and stock
+				// Stock transactions are exported only when quantity is not kept on the product and stock
 				// transactions are recorded. Otherwise the inventory accounts mapped above are set
 				// but receive no data.
-				if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.Inventory.QuantityStoring) != GarbeZo.Common.StockQuantityStoring.Lazy)
+				if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.Inventory.QuantityStoring) != GarbeZo.Common.StockQuantityStoring.Product)
 				{
 					if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.Inventory.RecordStockTransaction))
 					{
@@ -340,7 +340,7 @@ namespace ObsaLin.Applications
 						// their full type names.
 						filter += string.Format("(it.TransactionType = {0} OR it.TransactionType = {1})", "Grassland.Enterprise.Domain.StockTransactionType.Sales", "Grassland.Enterprise.Domain.StockTransactionType.Return");
 						System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.StockTransaction> stockTrans =
-							Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.StockTransaction>>().GetCollection(filter: filter);
+							Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.StockTransaction>>().GetCollection(query: filter);
 						integration.ProcessStockTransactions(stockTrans.ToList());
 					}
 				}

@@ -1,10 +1,10 @@
-using Velvolor.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.BusinessDomain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.ServiceLocation;
@@ -32,10 +32,10 @@ namespace ObsaLin.Applications
 		public IConfigurationManager ConfigurationManager { get; set; }
 
 		[Dependency]
-		public VelvolorNavigationService NavigationService { get; set; }
+		public GrasslandNavigationService NavigationService { get; set; }
 
 		[Dependency]
-		public VelvolorInteractionService InteractionService { get; set; }
+		public GrasslandInteractionService InteractionService { get; set; }
 
 		[Dependency]
 		public IServiceBase<TaxTable> TaxTables { get; set; }

@@ -1,10 +1,10 @@
 namespace ObsaLin.Applications
 {
-    using Velvolor.Applications;
-    using Velvolor.Declarative;
-    using Velvolor.Foundation;
-    using Velvolor.Infrastructure;
-    using Velvolor.Infrastructure.Navigation;
+    using Grassland.Applications;
+    using Grassland.Declarative;
+    using Grassland.Foundation;
+    using Grassland.Infrastructure;
+    using Grassland.Infrastructure.Navigation;
     using Microsoft.Practices.Prism.Regions;
     using Microsoft.Practices.Prism.ViewModel;
     using Microsoft.Practices.Unity;
@@ -32,7 +32,7 @@ namespace ObsaLin.Applications
         /// Gets or sets the interaction service.
         /// </summary>
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         /// <summary>
         /// Gets or sets the unity dependency injection container.
@@ -44,7 +44,7 @@ namespace ObsaLin.Applications
         /// Gets or sets the unity dependency injection navigation service.
         /// </summary>
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         /// <summary>
         /// Gets or sets the document generator type.

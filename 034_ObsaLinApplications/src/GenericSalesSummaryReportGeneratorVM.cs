@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Input;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
@@ -16,17 +16,17 @@ namespace ObsaLin.Applications
         private DelegateCommand acceptCommand;
 
         [Dependency]
-        public Velvolor.Applications.VelvolorInteractionService InteractionService { get; set; }
+        public Grassland.Applications.GrasslandInteractionService InteractionService { get; set; }
         [Dependency]
         public IUnityContainer Container { get; set; }
         [Dependency]
-        public Velvolor.Infrastructure.Navigation.VelvolorNavigationService NavigationService { get; set; }
+        public Grassland.Infrastructure.Navigation.GrasslandNavigationService NavigationService { get; set; }
 
         public Type DocumentGeneratorType { get; set; }
 
         public GenericSalesSummaryReportGeneratorVM()
         {
-            DateTimeFilter = new Velvolor.Infrastructure.DateTimeFilterVM();
+            DateTimeFilter = new Grassland.Infrastructure.DateTimeFilterVM();
             // Both ends start at the same moment, so the period is empty until the user changes
             // it.
             StartTime = DateTime.Now; EndTime = DateTime.Now;
@@ -38,7 +38,7 @@ namespace ObsaLin.Applications
             set { viewName = value; RaisePropertyChanged(() => ViewName); }
         }
 
-        public Velvolor.Infrastructure.DateTimeFilterVM DateTimeFilter { get; set; }
+        public Grassland.Infrastructure.DateTimeFilterVM DateTimeFilter { get; set; }
 
         public string DurationDisplay
         {
@@ -77,7 +77,7 @@ namespace ObsaLin.Applications
 
         private void Accept()
         {
-            Velvolor.Foundation.DocumentViewData olapFilter = new Velvolor.Foundation.DocumentViewData();
+            Grassland.Foundation.DocumentViewData olapFilter = new Grassland.Foundation.DocumentViewData();
             olapFilter.Data.Start = StartTime;
             olapFilter.Data.End = EndTime;
             olapFilter.DocumentName = documentName;
@@ -136,7 +136,7 @@ namespace ObsaLin.Applications
             if (!string.IsNullOrEmpty(temp))
             {
                 documentType = temp;
-                documentName = Velvolor.Declarative.DisplayNameHelper.ToSeparatedWords(temp);
+                documentName = Grassland.Declarative.DisplayNameHelper.ToSeparatedWords(temp);
                 ViewName = documentName;
             }
             // This is an exact, case-sensitive match, and ShowTime is only ever turned on here,

@@ -3,17 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Input;
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
-using Velvolor.Foundation;
-using Velvolor.Declarative;
+using Grassland.Applications;
+using Grassland.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Declarative;
 using Microsoft.Practices.Unity;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Common;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
-using Velvolor.Domain;
+using Grassland.Domain;
 using ObsaLin.Common;
 
 namespace ObsaLin.Applications
@@ -21,7 +21,7 @@ namespace ObsaLin.Applications
     [AutoCommands]
     public class InvoiceActionVM : ActionVM<Invoice>
     {
-        public InvoiceActionVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        public InvoiceActionVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard)
         {
             // When template selection is off, every split action drops its split list and acts as
             // a plain button. This happens in the constructor, so the setting is read once per
@@ -64,7 +64,7 @@ namespace ObsaLin.Applications
 
         List<DocumentTemplate> printTemplates;
 
-        [VelvolorActionTab("Print", SplitOptions = "PrintTemplates", GroupName = "View"
+        [GrasslandActionTab("Print", SplitOptions = "PrintTemplates", GroupName = "View"
             , Icon = "Print", Color = "DarkGray")]
         [AutoCommand]
         void Print()
@@ -148,7 +148,7 @@ namespace ObsaLin.Applications
 
         #region Editing Tasks
 
-        [VelvolorActionTab("ApplyPayment", GroupName = "Operation"
+        [GrasslandActionTab("ApplyPayment", GroupName = "Operation"
             , Icon = "Money", Color = "MediumSeaGreen")]
         [AutoCommand]
         void ApplyPayment()
@@ -156,7 +156,7 @@ namespace ObsaLin.Applications
             UriQuery query = new UriQuery();
             query.Add("new", "new");
             query.Add("invoiceid", Model.Id.ToString());
-            NavigationService.RequestNavigateAction(typeof(PaymentNewV), query);
+            NavigationService.RequestNavigateAction(typeof(PaymentEditV), query);
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace ObsaLin.Applications
             return true;
         }
 
-        [VelvolorActionTab("Close", GroupName = "Operation"
+        [GrasslandActionTab("Close", GroupName = "Operation"
             , Icon = "Flag", Color = "#CD5C5C")]
         [AutoCommand]
         void Close()
@@ -226,7 +226,7 @@ namespace ObsaLin.Applications
             return Model.Status == InvoiceStatus.New || Model.Status == InvoiceStatus.Processed;
         }
 
-        [VelvolorActionTab("Delivery", GroupName = "Operation"
+        [GrasslandActionTab("Delivery", GroupName = "Operation"
             , Icon = "Truck", Color = "DarkKhaki")]
         [AutoCommand]
         void Delivery()
@@ -258,7 +258,7 @@ namespace ObsaLin.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("salesProtection", GroupName = "Operation"
+        [GrasslandActionTab("salesProtection", GroupName = "Operation"
             , Icon = "File", Color = "#FFCC00")]
         void salesProtection()
         {
@@ -279,7 +279,7 @@ namespace ObsaLin.Applications
             return EnableCreateNonSalesReturnCreditNote;
         }
 
-        [VelvolorActionTab("CreditNote", GroupName = "Operation"
+        [GrasslandActionTab("CreditNote", GroupName = "Operation"
             , Icon = "File", Color = "#FFCC00")]
         [AutoCommand]
         void CreditNote()
@@ -319,7 +319,7 @@ namespace ObsaLin.Applications
         #region More
 
         [AutoCommand]
-        [VelvolorActionTab("changeStatus", GroupName = "Operation"
+        [GrasslandActionTab("changeStatus", GroupName = "Operation"
             , Icon = "FlagCheckered")]
         void changeStatus()
         {
@@ -343,7 +343,7 @@ namespace ObsaLin.Applications
 
         #region Edit
         [AutoCommand]
-        [VelvolorActionTab("View", GroupName = "Edit"
+        [GrasslandActionTab("View", GroupName = "Edit"
             , Icon = "FileTextOutline", Color = "CornFlowerBlue")]
         void View()
         {
@@ -353,7 +353,7 @@ namespace ObsaLin.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("Edit", GroupName = "Edit"
+        [GrasslandActionTab("Edit", GroupName = "Edit"
             , Icon = "Edit", Color = "#fa981c")]
         void Edit()
         {
@@ -412,7 +412,7 @@ namespace ObsaLin.Applications
             return true;
         }
 
-        [VelvolorActionTab("Copy", GroupName = "Edit"
+        [GrasslandActionTab("Copy", GroupName = "Edit"
             , Icon = "Copy", Color = "CornFlowerBlue")]
         [AutoCommand]
         void Copy()
@@ -454,7 +454,7 @@ namespace ObsaLin.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("Cancel", GroupName = "Edit"
+        [GrasslandActionTab("Cancel", GroupName = "Edit"
             , Icon = "Times", Color = "#ea5238")]
         void Cancel()
         {
@@ -503,7 +503,7 @@ namespace ObsaLin.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("PrintDeliveryNote", SplitOptions = "PrintDeliveryNoteTemplates", GroupName = "View"
+        [GrasslandActionTab("PrintDeliveryNote", SplitOptions = "PrintDeliveryNoteTemplates", GroupName = "View"
             , Icon = "Print", Color = "DarkGray")]
         void PrintDeliveryNote()
         {

@@ -3,7 +3,6 @@ using Microsoft.Practices.Unity;
 using Grassland.Applications;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
-using Grassland.Infrastructure.Composite;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 

@@ -21,11 +21,10 @@ using Grassland.Foundation.DTO;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
 using Grassland.Infrastructure.Interaction;
-using Grassland.Infrastructure.Validation;
 
 namespace ObsaLin.Applications
 {
-    using Enterprise.Applications;
+    using Grassland.Enterprise.Applications;
     using Microsoft.Practices.Unity;
 
     public class InvoiceEditVM : GrasslandEditVM<Invoice>

@@ -1,4 +1,4 @@
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using System;
 using System.Collections.Generic;
 

@@ -3,18 +3,16 @@ using System.Linq.Expressions;
 using System.Windows;
 using FontAwesome.WPF;
 using Aviad.WPF.Extensions;
-using Velvolor.InterfaceSets;
-using GarbeZo.Common.Domain;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Common;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Applications;
+using Grassland.Enterprise.Applications;
 using GarbeZo.Common;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using Velvolor.Declarative;
-using Velvolor.Applications;
+using Grassland.Declarative;
+using Grassland.Applications;
 
 namespace ObsaLin.Applications
 {
@@ -61,13 +59,13 @@ namespace ObsaLin.Applications
 
 
         public InvoiceLineVM()
-            : this(new Enterprise.Domain.InvoiceLine())
+            : this(new Grassland.Enterprise.Domain.InvoiceLine())
         {
 
         }
 
 
-        public InvoiceLineVM(Enterprise.Domain.InvoiceLine line)
+        public InvoiceLineVM(Grassland.Enterprise.Domain.InvoiceLine line)
         {
             Model = line;
             Model.PropertyChanged += InvoiceLineVM_PropertyChanged;
@@ -84,14 +82,15 @@ namespace ObsaLin.Applications
                 x => x.ViewModel.LinePropertyChanged(this, e.PropertyName));
         }
 
-        public Enterprise.Domain.InvoiceLine Model{get;private set;}
+        public Grassland.Enterprise.Domain.InvoiceLine Model{get;private set;}
 
         public virtual void OnPropertyChanged(string propertyName)
         {
             RaisePropertyChanged(propertyName);
         }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
 
-        public Velvolor.Foundation.IDynamic DynamicStorage
+        public Grassland.Foundation.IDynamic DynamicStorage
         {
             get { return Model == null ? null : Model.Dynamic; }
         }

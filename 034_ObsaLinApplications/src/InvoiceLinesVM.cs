@@ -1,8 +1,8 @@
 using System;
-using Velvolor.Enterprise.Applications;
+using Grassland.Enterprise.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Common;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
@@ -10,15 +10,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Applications;
-using Velvolor.Infrastructure.Communications;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Infrastructure.Navigation;
-using Velvolor.Applications;
+using Grassland.Infrastructure.Navigation;
+using Grassland.Applications;
 
 namespace ObsaLin.Applications
 {
@@ -61,7 +59,7 @@ namespace ObsaLin.Applications
         /// 导航服务
         /// </summary>
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         /// <summary>
         /// 配置管理器
@@ -73,7 +71,7 @@ namespace ObsaLin.Applications
         /// 交互服务
         /// </summary>
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         /// <summary>
         /// DI容器
@@ -231,7 +229,7 @@ namespace ObsaLin.Applications
         /// 税表变更处理
         /// </summary>
         /// <param name="obj"></param>
-        private void TaxTableSelection_TaxTableChanged(Velvolor.Enterprise.Domain.TaxTable obj)
+        private void TaxTableSelection_TaxTableChanged(Grassland.Enterprise.Domain.TaxTable obj)
         {
             UpdateTotal();
         }

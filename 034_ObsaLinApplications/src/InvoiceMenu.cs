@@ -1,33 +1,33 @@
+using Grassland.Declarative;
 using System.Collections.Generic;
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Microsoft.Practices.Prism.Interactivity.DefaultPopupWindows;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows.Controls;
-using Velvolor.Enterprise.Business;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Business;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Applications
 {
     /// <summary>
     /// Registers this view in the side bar for the Invoice domain.
     /// </summary>
-    [SideBar(Domain = typeof(Velvolor.Enterprise.Domain.Invoice))]
+    [SideBar(Domain = typeof(Grassland.Enterprise.Domain.Invoice))]
     public class InvoiceMenuV : MenuItemV
     {
     }
 
     public class InvoiceMenuVM : MenuItemVM
     {
-        public InvoiceMenuVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard)
+        public InvoiceMenuVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard)
         {
             SetMenuAction("View Invoices", () =>
                 {

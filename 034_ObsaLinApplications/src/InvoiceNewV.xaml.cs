@@ -1,12 +1,10 @@
-using ObsaLin.Common.Resource;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Microsoft.Practices.Prism.Interactivity.DefaultPopupWindows;
 namespace ObsaLin.Applications
 {
     /// <summary>

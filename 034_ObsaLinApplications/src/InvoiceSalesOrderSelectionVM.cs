@@ -3,18 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Business;
-using Velvolor.Foundation.DTO;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Business;
+using Grassland.Foundation.DTO;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Applications;
+using Grassland.Enterprise.Applications;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using Velvolor.Domain;
+using Grassland.Domain;
 using AutoMapper;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
 namespace ObsaLin.Applications
 {
@@ -113,7 +113,7 @@ namespace ObsaLin.Applications
         #endregion
     }
 
-    public class InvoiceSalesOrderSearchVM : VelvolorEntitySearchVM<SalesOrder>
+    public class InvoiceSalesOrderSearchVM : GrasslandEntitySearchVM<SalesOrder>
     {
         #region Constructors
 
@@ -140,7 +140,7 @@ namespace ObsaLin.Applications
                     PageSize = 5,
                     Type = "Document.DocumentId",
                     SearchText = item,
-                    AdditionalPredicate = "it.Status != " + Velvolor.Business.ESQLHelper.EnumQuery.GetFullName(SalesOrderStatus.Submitted)
+                    AdditionalPredicate = "it.Status != " + Grassland.Business.ESQLHelper.EnumQuery.GetFullName(SalesOrderStatus.Submitted)
                 });
 
                 QueryCollection = result.List;

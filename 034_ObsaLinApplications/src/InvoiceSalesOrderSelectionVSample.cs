@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq.Expressions;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using System.ComponentModel.DataAnnotations;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Common;
 
 
 namespace ObsaLin.Applications

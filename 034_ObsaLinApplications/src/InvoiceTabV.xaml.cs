@@ -1,5 +1,5 @@
 using Grassland.Declarative;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Windows.Controls;
 namespace ObsaLin.Applications
 {

@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Linq;
 using System.Windows.Input;
-using ObsaLin.Domain;
 using Grassland.Domain;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
@@ -17,7 +16,7 @@ namespace ObsaLin.Applications
     public class InvoiceVM : CRMDocumentViewVM<Invoice>
     {
  
-        public InvoiceVM(Enterprise.Applications.SummaryVM summary, IConfigurationManager configurationManager)
+        public InvoiceVM(Grassland.Enterprise.Applications.SummaryVM summary, IConfigurationManager configurationManager)
         {
             // Related records loaded with the invoice: its lines, each receipt line with its
             // receipt, and the sales orders.
@@ -84,7 +83,7 @@ namespace ObsaLin.Applications
                 return unitValueFormat;
             }
         }
-        public Enterprise.Applications.SummaryVM Summary { set; get; }
+        public Grassland.Enterprise.Applications.SummaryVM Summary { set; get; }
         public override void OnNavigatedTo(Microsoft.Practices.Prism.Regions.NavigationContext navigationContext)
         {
             base.OnNavigatedTo(navigationContext);
@@ -101,7 +100,7 @@ namespace ObsaLin.Applications
                     // Summary takes the invoice currency first because the foreign currency lookup
                     // below reads its id from Summary.Currency.
                     Summary.Currency = Model.Currency;
-                    Summary.SetCurrency(Currencies.GetItem(Summary.Currency.ForeignCurrencyId.ToString(), includePaths: null));
+                    Summary.SetCurrency(Currencies.GetItem(Summary.Currency.ForeignCurrencyId.ToString()));
                     Summary.ShowSummary(Model.Summary);
 
                     // Only recurring templates turn on the schedule settings and pass the stored
@@ -144,7 +143,7 @@ namespace ObsaLin.Applications
             {
                 UriQuery q = new UriQuery();
                 q.Add("id", item.Value.ToString());
-                NavigationService.RequestNavigateAction(typeof(Enterprise.Applications.ProductEditV), q);
+                NavigationService.RequestNavigateAction(typeof(Grassland.Enterprise.Applications.ProductEditV), q);
             }
         }
         DelegateCommand<int> viewPaymentCommand;

@@ -1,11 +1,10 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Applications.Communication;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using System;
@@ -16,7 +15,7 @@ using System.Threading.Tasks;
 
 namespace ObsaLin.Applications
 {
-    public class InvoiceforCustomerVM : VelvolorEditVM<Customer>
+    public class InvoiceforCustomerVM : GrasslandEditVM<Customer>
     {
         string remark;
 

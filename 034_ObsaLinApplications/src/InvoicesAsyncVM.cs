@@ -1,10 +1,9 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Applications.Communication;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using System;
@@ -13,7 +12,7 @@ using System.Windows.Input;
 
 namespace ObsaLin.Applications
 {
-    public class InvoicesAsyncVM : VelvolorAsyncCollectionVM<Invoice>
+    public class InvoicesAsyncVM : GrasslandAsyncCollectionVM<Invoice>
     {
         DelegateCommand<Invoice> viewCustomerCommand;
         public InvoicesAsyncVM(IEventAggregator eventService) : base(eventService)
@@ -50,7 +49,7 @@ namespace ObsaLin.Applications
             if (item != null && this.Mode == DisplayMode.View)
             {
                 Microsoft.Practices.Prism.UriQuery q = new Microsoft.Practices.Prism.UriQuery();
-                q.Add(VelvolorEditVM<Invoice>.QueryActivityKey, item.Id.ToString());
+                q.Add(GrasslandEditVM<Invoice>.QueryActivityKey, item.Id.ToString());
                 this.NavigationService.RequestContextualMenu(typeof(InvoiceActionV), q);
             }
         }
@@ -118,7 +117,7 @@ namespace ObsaLin.Applications
         {
             if (item == null) return;
             Microsoft.Practices.Prism.UriQuery q = new Microsoft.Practices.Prism.UriQuery();
-            q.Add(VelvolorEditVM<Customer>.QueryActivityKey, item.CustomerId.Value.ToString());
+            q.Add(GrasslandEditVM<Customer>.QueryActivityKey, item.CustomerId.Value.ToString());
        
             this.NavigationService.RequestNavigateAction(typeof(CustomerV), q);
         }

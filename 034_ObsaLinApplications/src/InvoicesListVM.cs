@@ -1,19 +1,18 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Infrastructure;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure.Extensions;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using System;
 using System.Runtime.CompilerServices;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 
 namespace ObsaLin.Applications
 {

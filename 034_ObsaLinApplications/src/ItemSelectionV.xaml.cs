@@ -1,6 +1,5 @@
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure.Converter;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.ViewModel;
 
 namespace ObsaLin.Applications

@@ -6,6 +6,7 @@ namespace ObsaLin.Applications
     public enum LastSelectType
     {
         Cart,
-        Item
+        Item,
+        None
     }
 }

@@ -1,4 +1,4 @@
-using Velvolor.Enterprise.Applications;
+using Grassland.Enterprise.Applications;
 
 namespace ObsaLin.Applications
 {

@@ -1,9 +1,9 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.Prism.ViewModel;
@@ -13,7 +13,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Text;
 
 namespace ObsaLin.Applications
 {
@@ -32,7 +31,7 @@ namespace ObsaLin.Applications
     /// Listeners get the chosen currency through ForeignCurrencySelected, or null when foreign
     /// currency is turned off.
     /// </summary>
-    public class MultiCurrencyVM : NotificationObject
+    public class MultiCurrencyVM : NotificationObject, IFormExtension
     {
         /// <summary>
         /// Any Currency refresh reloads the list and moves the selection back to the first entry.
@@ -124,5 +123,13 @@ namespace ObsaLin.Applications
         }
 
         public event Action<Currency> ForeignCurrencySelected;
+
+        public string ViewName { get { return "Currency"; } }
+
+        public void SetModel<T>(T model) { }
+
+        public void SavingModel<T>(T model) { }
+
+        public void ModelSaved<T>(T model) { }
     }
 }

@@ -1,7 +1,7 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
@@ -23,7 +23,7 @@ namespace ObsaLin.Applications
         public IInterestEntityService Service { get; set; }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         public InterestEntity Model { get; set; }
 

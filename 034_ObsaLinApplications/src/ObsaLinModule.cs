@@ -1,10 +1,10 @@
 using AutoMapper;
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
@@ -24,14 +24,14 @@ namespace ObsaLin.Applications
         [Dependency]
         public IRegionManager RegionManager { get; set; }
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
         [Dependency]
         public IUnityContainer Container { get; set; }
         [Dependency]
         public IEventAggregator EventService { get; set; }
 
         [Dependency]
-        public IVelvolorSecurityGuard SecurityGuard { get; set; }
+        public IGrasslandSecurityGuard SecurityGuard { get; set; }
 
         public void Initialize()
         {
@@ -43,7 +43,7 @@ namespace ObsaLin.Applications
             Container.RegisterType<object, DeliveryNoteV>("DeliveryNoteV");
             Container.RegisterType<object, InvoiceV>("InvoiceV");
             Container.RegisterType<object, CreditNoteV>("CreditNoteV");
-            var mapper = Container.Resolve<VelvolorEntityNavigationService>();
+            var mapper = Container.Resolve<GrasslandEntityNavigationService>();
             // This maps each document type to the view that opens it. CreditNote is listed twice
             // with the same view.
             mapper.Register(typeof(DeliveryNote), typeof(DeliveryNoteV))
@@ -64,7 +64,7 @@ namespace ObsaLin.Applications
             RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(InvoiceMenuV));
             RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(ReceiptMenuV));
             RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(CustomerMenuV));
-            RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(Velvolor.Enterprise.Applications.ProductMenuV));
+            RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(Grassland.Enterprise.Applications.ProductMenuV));
             RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(SettingsMenuV));
 
             Mapper.AddProfile<CRMProfile>();
@@ -98,7 +98,7 @@ namespace ObsaLin.Applications
                 Thread.CurrentThread.CurrentUICulture = ruRuDateTimeFormat;
             }
 
-            var taxCharge = Container.Resolve<VelvolorTaxChargeProcessor>();
+            var taxCharge = Container.Resolve<GrasslandTaxChargeProcessor>();
             var taxTableName = Container.Resolve<IConfigurationManager>().Set<EnterpriseConfiguration>().Get(x => x.TaxCharge.DefaultTaxTableName);
             var taxService = Container.Resolve<IServiceBase<TaxTable>>();
             // The default tax table is matched by name, and the first match wins. If none matches,

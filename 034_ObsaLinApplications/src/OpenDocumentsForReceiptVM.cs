@@ -1,8 +1,6 @@
 using ObsaLin.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
-using Grassland.Enterprise.Domain.Service;
-using Grassland.Enterprise.Domain.Service.SalesReceiptService;
 using Grassland.Applications;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;

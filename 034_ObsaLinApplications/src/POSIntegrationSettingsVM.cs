@@ -1,5 +1,4 @@
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Domain.Service;
 using Grassland.POSDevice.Common;
 using Grassland.Applications;
 using Grassland.Infrastructure;

@@ -1,4 +1,4 @@
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 namespace ObsaLin.Applications
 {
     /// <summary>

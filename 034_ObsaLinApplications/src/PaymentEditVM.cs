@@ -3,24 +3,24 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Input;
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
+using Grassland.Applications;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Unity;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
-using Velvolor.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Common;
 using System.ComponentModel.DataAnnotations;
 using System.Collections;
 using ObsaLin.Applications;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Applications;
 using Microsoft.Practices.Prism.Regions;
-using Velvolor.Foundation.DTO;
+using Grassland.Foundation.DTO;
 
 namespace ObsaLin.Applications
 {
@@ -28,7 +28,7 @@ namespace ObsaLin.Applications
     /// Edit view model for a customer payment receipt. Keeps the customer lookup, the payment
     /// lines, the payment method and the currency summary in step with the Receipt being edited.
     /// </summary>
-    public class PaymentEditVM : VelvolorEditVM<Receipt>
+    public class PaymentEditVM : GrasslandEditVM<Receipt>
     {
         #region Services
 
@@ -136,7 +136,7 @@ namespace ObsaLin.Applications
             // The currency is set before the summary is rebuilt, so the totals are recalculated in
             // the chosen currency.
             this.ReceiptLines.Summary.SetCurrency(currencySelected);
-            this.ReceiptLines.Summary.UpdateSummary(this.Model.ReceiptLines);
+            this.ReceiptLines.UpdateTotal();
         }
 
         public bool EnableMultiCurrency { get; set; }

@@ -1,4 +1,4 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Applications;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,3 +1,4 @@
+using Grassland.Declarative;
 using Grassland.Applications;
 using ObsaLin.Common;
 using Grassland.Enterprise.Domain;

@@ -1,7 +1,7 @@
-using Velvolor.Applications;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Declarative;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Events;
 using System;
 
@@ -16,11 +16,11 @@ namespace ObsaLin.Applications
             // Every column is read-only, so the grid only lists methods; changes go through
             // PaymentMethodEditV. The last column has width 0 and shows the update time as a
             // relative-time column titled "Last Update".
-            this.SetColumn(x => x.Name, isReadOnly: true)
-                .SetColumn(x => x.ShortName, width: 180, isReadOnly: true)
-                .SetColumn(x => x.SortOrder, width: 100, isReadOnly: true)
-                .SetColumn(x => x.Description, width: 150, isReadOnly: true)
-                .SetColumn(x => x.Audit.UpdatedDate, isReadOnly: true, width: 0, visibility: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 150));
+            this.SetColumn(x => x.Name)
+                .SetColumn(x => x.ShortName, width: 180)
+                .SetColumn(x => x.SortOrder, width: 100)
+                .SetColumn(x => x.Description, width: 150)
+                .SetColumn(x => x.Audit.UpdatedDate, width: 0, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 150));
         }
 
         /// <summary>

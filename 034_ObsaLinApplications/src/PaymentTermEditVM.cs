@@ -1,7 +1,6 @@
 using Grassland.Applications;
 using Grassland.Foundation;
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Module;
 using Grassland.Infrastructure;
 using Grassland.POSDevice;
 using Microsoft.Practices.Prism.Events;

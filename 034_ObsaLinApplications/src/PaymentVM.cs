@@ -203,7 +203,7 @@ namespace ObsaLin.Applications
                         this.Model.Status = ReceiptStatus.Cancelled;
                         if (this.SaveOperation())
                         {
-                            this.EventService.GetEvent<Infrastructure.Event.RefreshEvent<Invoice>>().Publish(null);
+                            this.EventService.GetEvent<Grassland.Infrastructure.Event.RefreshEvent<Invoice>>().Publish(null);
                         }
                     }
                 });

@@ -134,7 +134,7 @@ namespace ObsaLin.Applications
                         {
                             // Without auto protection the user is only alerted, and the low price
                             // stays on the line.
-                            InteractionService.Raise(new Infrastructure.Interaction.Alert() { Title = "Price Alert", Content = lineVM.Model.Item + "'s Price entered is lowered than Cost!" });
+                            InteractionService.Raise(new Grassland.Infrastructure.Interaction.Alert() { Title = "Price Alert", Content = lineVM.Model.Item + "'s Price entered is lowered than Cost!" });
 
                         }
                     }

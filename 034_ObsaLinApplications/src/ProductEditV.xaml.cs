@@ -32,7 +32,7 @@ namespace ObsaLin.Applications
         /// </summary>
         private void ProductCategoryFocus(object sender, RoutedEventArgs e)
         {
-            NavigationService.RequestNavigateData(typeof(ProductCategoriesV), Infrastructure.DisplayMode.Edit);
+            NavigationService.RequestNavigateData(typeof(ProductCategoriesV), Grassland.Infrastructure.DisplayMode.Edit);
         }
     }
 }

@@ -9,7 +9,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using System.ComponentModel;
 using Grassland.Foundation;
 using Grassland.Applications;
-using Grassland.Applications.Support;
 using ObsaLin.Applications.Properties;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism;

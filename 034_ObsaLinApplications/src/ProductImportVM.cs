@@ -3,7 +3,6 @@ using Grassland.Declarative;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Module;
 using Grassland.POSDevice;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;

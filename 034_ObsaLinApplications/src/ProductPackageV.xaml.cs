@@ -2,20 +2,18 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Seeds.UICommon;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Xceed.Wpf.Toolkit;
-using Velvolor.Infrastructure.Resources;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Declarative;
+using Grassland.Domain;
 
 namespace ObsaLin.Applications
 {
@@ -39,7 +37,7 @@ namespace ObsaLin.Applications
     public class ProductPackageVM : NotificationObject
     {
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         public ObservableCollection<ProductPackageItem> Items { get; set; }
 

@@ -1,19 +1,19 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using Microsoft.Practices.Prism.ViewModel;
 using System;
 using System.Collections.Generic;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
-using Velvolor.Foundation.DTO;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Foundation.DTO;
+using Grassland.Enterprise.Applications;
+using Grassland.Domain;
 
 namespace ObsaLin.Applications
 {
     /// <summary>
     /// Product lookup by item code, showing at most five matches.
     /// </summary>
-    public class ProductSearchVM : VelvolorEntitySearchVM<Product>
+    public class ProductSearchVM : GrasslandEntitySearchVM<Product>
     {
         public ProductSearchVM()
             : base(typeof(ProductListV), null, typeof(ProductEditV))

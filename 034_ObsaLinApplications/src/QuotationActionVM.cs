@@ -3,9 +3,7 @@ using System.Linq;
 using Grassland.Domain;
 using Grassland.Foundation;
 using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
-using Grassland.Extension;
 using Grassland.Enterprise.Applications;
-using GrasslandPointOfSale;
 using Grassland.Enterprise.Common;
 using ObsaLin.Common;
 using Microsoft.Practices.Unity;
@@ -164,7 +162,7 @@ namespace ObsaLin.Applications
             // Needs the invoice create permission. The quotation must not be Invoiced, Rejected or
             // Converted.
             return SecurityGuard.Authorized(RuleSet<CRMAuthorizationRules>
-               .Rule(x => x.Invoice.Create)) && this.Model.Status != Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status != Enterprise.Domain.QuotationStatus.Converted;
+               .Rule(x => x.Invoice.Create)) && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
         }
         #endregion
 
@@ -185,7 +183,7 @@ namespace ObsaLin.Applications
                 // dialog leaves the quotation untouched.
                 if ((cf as Confirmation).Confirmed)
                 {
-                    this.Model.Status = Enterprise.Domain.QuotationStatus.Converted;
+                    this.Model.Status = Grassland.Enterprise.Domain.QuotationStatus.Converted;
                     SaveOperation();
                 }
             });
@@ -195,7 +193,7 @@ namespace ObsaLin.Applications
         public bool canCancel()
         {
             // Blocked by the same statuses as canInvoice: Invoiced, Rejected and Converted.
-            return this.EnableCancel && this.Model.Status != Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status != Enterprise.Domain.QuotationStatus.Converted;
+            return this.EnableCancel && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
         }
         #endregion
 
@@ -221,7 +219,7 @@ namespace ObsaLin.Applications
             }
             // Converted is the only status that blocks editing. Invoiced and Rejected quotations
             // can still be edited with the update permission.
-            if (this.Model.Status == Enterprise.Domain.QuotationStatus.Converted)
+            if (this.Model.Status == Grassland.Enterprise.Domain.QuotationStatus.Converted)
             {
                 return false;
             }
@@ -287,14 +285,14 @@ namespace ObsaLin.Applications
         [GrasslandActionTab("reject", GroupName = "Operation", Icon = "Flag", Color = "#CD5C5C")]
         private void reject()
         {
-            this.Model.Status = Enterprise.Domain.QuotationStatus.Rejected;
+            this.Model.Status = Grassland.Enterprise.Domain.QuotationStatus.Rejected;
             SaveOperation();
         }
         public bool canReject()
         {
             // Reject is allowed only after the Entry stage, and only while the quotation is not
             // Invoiced, Rejected or Converted.
-            return (this.EnableReject && this.Model.Status != Enterprise.Domain.QuotationStatus.Invoiced )&& this.Model.Status != Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status !=  Enterprise.Domain.QuotationStatus.Entry && this.Model.Status != Enterprise.Domain.QuotationStatus.Converted;
+            return (this.EnableReject && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Invoiced )&& this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status !=  Grassland.Enterprise.Domain.QuotationStatus.Draft && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
         }
         #endregion
 
@@ -306,14 +304,14 @@ namespace ObsaLin.Applications
         {
             // Approving moves the quotation to NotInvoiced. That status blocks a second approval
             // but still allows invoicing.
-            this.Model.Status = Enterprise.Domain.QuotationStatus.NotInvoiced;
+            this.Model.Status = Grassland.Enterprise.Domain.QuotationStatus.Approved;
             SaveOperation();
         }
         public bool canApprove()
         {
             // A Rejected quotation can still be approved. Entry, NotInvoiced, Invoiced and
             // Converted cannot.
-            return this.EnableApprove && this.Model.Status != Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Enterprise.Domain.QuotationStatus.NotInvoiced && this.Model.Status != Enterprise.Domain.QuotationStatus.Entry && this.Model.Status != Enterprise.Domain.QuotationStatus.Converted;
+            return this.EnableApprove && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Approved && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Draft && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
         }
         #endregion
     }

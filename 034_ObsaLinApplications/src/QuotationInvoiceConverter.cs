@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Grassland.Enterprise.Domain;
 using Grassland.Domain;
 using Grassland.Foundation;
-using ObsaLin.Domain;
 using Grassland.Enterprise.Applications;
 
 namespace ObsaLin.Applications

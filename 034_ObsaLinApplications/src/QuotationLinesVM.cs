@@ -10,18 +10,18 @@ namespace ObsaLin.Applications
     using System.Windows.Input;
     using ObsaLin.Common;
 
-    using Velvolor.Applications;
-    using Velvolor.Enterprise.Applications;
-    using Velvolor.Enterprise.Common;
-    using Velvolor.Enterprise.Domain;
-    using Velvolor.Enterprise.Domain.DTO;
-    using Velvolor.Foundation;
+    using Grassland.Applications;
+    using Grassland.Enterprise.Applications;
+    using Grassland.Enterprise.Common;
+    using Grassland.Enterprise.Domain;
+    using Grassland.Enterprise.Domain.DTO;
+    using Grassland.Foundation;
 
     using Grassland.Dynamics.Controls;
-    using Velvolor.Foundation.DTO;
-    using Velvolor.Infrastructure;
-    using Velvolor.Infrastructure.Interaction;
-    using Velvolor.Infrastructure.Navigation;
+    using Grassland.Foundation.DTO;
+    using Grassland.Infrastructure;
+    using Grassland.Infrastructure.Interaction;
+    using Grassland.Infrastructure.Navigation;
 
     using Microsoft.Practices.Prism;
     using Microsoft.Practices.Prism.Events;
@@ -53,10 +53,10 @@ namespace ObsaLin.Applications
         public IServiceBase<Product> Products { get; set; }
 
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
 
         [Dependency]
         public IServiceBase<PriceProtectionItem> PriceProtectionItems { get; set; }

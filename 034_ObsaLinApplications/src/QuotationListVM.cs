@@ -33,7 +33,7 @@ namespace ObsaLin.Applications
 			// The Branch column is added only when branch listing is enabled.
 			if (configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Branch.EnableList))
 			{
-				base.SetColumn(x => x.Branch.Name, columnHeader: "Branch", canSort: true, width: 150);
+				base.SetColumn(x => x.Branch.Name, columnName: "Branch", width: 150);
 			}
 
 			base.SetColumn(x => x.Status, null, true, 0)

@@ -1,9 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Practices.Unity;
-using Grassland.Infrastructure.Declarative;
 using Grassland.Declarative;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace ObsaLin.Applications
 {

@@ -6,9 +6,6 @@ using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Grassland.Foundation;
 using Grassland.Enterprise.Domain;
 using Grassland.Applications;
-using Grassland.Infrastructure.Declarative;
-using Grassland.Infrastructure.Composite;
-using Grassland.Infrastructure.Message;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism;
 

@@ -1,7 +1,7 @@
+using Grassland.Declarative;
 using Grassland.Enterprise.Common;
 using Grassland.Foundation;
 using Grassland.Enterprise.Applications;
-using Grassland.Modularity;
 using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;

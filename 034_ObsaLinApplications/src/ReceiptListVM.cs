@@ -22,15 +22,15 @@ namespace ObsaLin.Applications
     public class ReceiptListVM : ListVM<Receipt>
     {
         public ReceiptListVM()
-            : base(typeof(PaymentV), actionViewType: typeof(ReceiptActionV))
+            : base(typeof(PaymentV), actionView: typeof(ReceiptActionV))
         {
             
-            SetColumn(x => x.Document.DocumentId, "Document", fitWidth: 150, link: DataGridColumnHelper.GenerateLink("Document", "Document.DocumentId", "ViewCommand"));
-            SetColumn(x => x.Date, columnName: "Date", fitWidth: 120);
+            SetColumn(x => x.Document.DocumentId, "Document", width: 150, columnTemplate: DataGridColumnHelper.GenerateLink("Document", "Document.DocumentId", "ViewCommand"));
+            SetColumn(x => x.Date, columnName: "Date", width: 120);
             // The link runs ViewCustomerCommand for the clicked receipt.
-            SetColumn(x => x.CustomerName, "Customer", link: DataGridColumnHelper.GenerateLink("Customer", "CustomerName", "ViewCustomerCommand",-1));
-            SetColumn(x => x.Status, fitWidth: 100, hasWidth: false);
-            SetColumn(x => x.Audit.UpdatedDate, "Last Update", hasWidth: false, dataGridColumn: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate",120));
+            SetColumn(x => x.CustomerName, "Customer", columnTemplate: DataGridColumnHelper.GenerateLink("Customer", "CustomerName", "ViewCustomerCommand",-1));
+            SetColumn(x => x.Status, width: 100);
+            SetColumn(x => x.Audit.UpdatedDate, "Last Update", columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate",120));
             this.EnableManage = false;
             
            

@@ -19,12 +19,12 @@ namespace ObsaLin.Applications
 
             // The third argument gates this action on the receipt create right.
             SetMenuAction("New Receipt", newReceipt, 
-                secGuard.Authorized(r =>r.Receipt.Create.Rule()));
+                secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(r => r.Receipt.Create)));
 
             // The whole menu stays disabled unless receipts are switched on in CRM settings and
             // the user holds the receipt view right; create rights alone never enable it.
             Enabled = configurationManager.Set<CRMConfiguration>().Get(x => x.Receipt.Enable)
-                && secGuard.Authorized(r => r.Receipt.View.Rule());
+                && secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(r => r.Receipt.View));
         }
 
         private void newReceipt()
@@ -32,7 +32,7 @@ namespace ObsaLin.Applications
             var queryParameters = new UriQuery();
             // The "new" query flag asks the payment screen to start a blank receipt.
             queryParameters.Add("new", "new");
-            NavigationService.RequestNavigateAction(typeof(PaymentNewV), queryParameters);
+            NavigationService.RequestNavigateAction(typeof(PaymentEditV), queryParameters);
         }
     }
 }

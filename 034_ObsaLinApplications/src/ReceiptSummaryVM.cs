@@ -10,9 +10,7 @@ using Grassland.Enterprise.Common;
 using Microsoft.Practices.Prism.ViewModel;
 using Grassland.Enterprise.Applications;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
-using Grassland.Infrastructure.Interactivity;
 using Microsoft.Practices.Prism.Regions;
-using Grassland.Infrastructure.Regions;
 using Microsoft.Practices.Unity;
 using Grassland.Infrastructure;
 

@@ -8,7 +8,6 @@ using Microsoft.Practices.Unity;
 using Grassland.Foundation;
 using Grassland.Enterprise.Common;
 using System.ServiceModel;
-using Grassland.Enterprise.Business.POS;
 using ObsaLin.Common;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.POSDevice.Common;
@@ -138,7 +137,7 @@ namespace ObsaLin.Applications
 
                 textsToPrint.Add(String.Empty);
 
-                if (this.ConfigurationManager.Set<CRMConfiguration>().Get<RetailReceiptFormat>(x => x.Retail.Receipt.Format) == RetailReceiptFormat.BottomSummary)
+                if (this.ConfigurationManager.Set<CRMConfiguration>().Get<RetailReceiptFormat>(x => x.Retail.Receipt.Format) == RetailReceiptFormat.StandardFormat)
                 {
                     textsToPrint.AddRange(this.textPrinter.Formatter.PrintSummary(salesBill.Summary.Select(x => new Tuple<String, Decimal>(x.Name, x.Total.GetValueOrDefault())).ToList()));
                 }

@@ -14,8 +14,8 @@ namespace ObsaLin.Applications
         /// Unity fills this after the constructor runs, so it is still null while the constructor
         /// sets UseDifferentSymbol.
         /// </summary>
-        [Microsoft.Practices.Unity.Dependency]
-        public Foundation.IConfigurationManager ConfigurationManager { get; set; }
+        [Dependency]
+        public Grassland.Foundation.IConfigurationManager ConfigurationManager { get; set; }
 
         CultureInfo currentCulture { get; set; }
 
@@ -26,7 +26,7 @@ namespace ObsaLin.Applications
 
         public CurrencySettingsVM CurrencySettings { get; set; }
 
-        public RegionalCultureVM(Foundation.IConfigurationManager  configurationManager)
+        public RegionalCultureVM(Grassland.Foundation.IConfigurationManager  configurationManager)
         {
             this.CurrencySettings = new CurrencySettingsVM();
 

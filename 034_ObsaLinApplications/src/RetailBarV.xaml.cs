@@ -10,10 +10,10 @@ using System.Windows.Media;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
-using Velvolor.Enterprise.Domain;
+using Grassland.Applications;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Applications
 {
@@ -117,7 +117,7 @@ namespace ObsaLin.Applications
         }
 
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
         /// <summary>
         /// Raises a settlement report for the half-open day range from midnight today to midnight
         /// tomorrow, so a sale at 23:59 is included and the next midnight is not.

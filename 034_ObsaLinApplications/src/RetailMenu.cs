@@ -1,8 +1,9 @@
-using Velvolor.Applications;
+using Grassland.Declarative;
+using Grassland.Applications;
 using ObsaLin.Applications.Retail;
 using ObsaLin.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Unity;
 using System;
@@ -20,16 +21,16 @@ namespace ObsaLin.Applications
 
     public class RetailMenuVM : MenuItemVM
     {
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public Microsoft.Practices.Prism.Events.IEventAggregator EventService { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
-        public Microsoft.Practices.Unity.IUnityContainer Container { get; set; }
+        [Dependency]
+        public IUnityContainer Container { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public ILocalSettingsManager LocalSettingsManager { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public IConfigurationManager ConfigurationManager { get; set; }
 
         /// <summary>
@@ -108,7 +109,7 @@ namespace ObsaLin.Applications
                 data.DocumentName = actionName;
                 data.DocumentType = actionName;
                 data.Data.DateRange = "Today " + DateTime.Today.ToString("d");
-                this.NavigationService.RequestDocument(typeof (Velvolor.Enterprise.Domain.DTO.SettlementReportItem), data);
+                this.NavigationService.RequestDocument(typeof (Grassland.Enterprise.Domain.DTO.SettlementReportItem), data);
             }
             else
             {
@@ -124,7 +125,7 @@ namespace ObsaLin.Applications
             // aggregator instead of using the navigation service.
             if (ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Retail.FullScreenRegisterView)) // if yes fullscreen view will be loaded.
             {
-                EventService.GetEvent<Velvolor.Infrastructure.Event.ShowFullScreenEvent>().Publish(new Tuple<object, int>(typeof(SalesRegisterV), 0)); 
+                EventService.GetEvent<Grassland.Infrastructure.Event.ShowFullScreenEvent>().Publish(new Tuple<object, int>(typeof(SalesRegisterV), 0)); 
             }
             else
             {
@@ -138,22 +139,22 @@ namespace ObsaLin.Applications
             // The key "today" (or "yesterday" below) picks the date filter in RetailSalesListV.
             // With no key, ViewSales shows all sales.
             query.Add("today", "today");
-            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.View, query);
-            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.MaxDown);
+            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Grassland.Infrastructure.DisplayMode.View, query);
+            this.NavigationService.ArrangeView(Grassland.Infrastructure.Navigation.PaneView.MaxDown);
         }
 
         public void YesterdaySales()
         {
             UriQuery query = new UriQuery();
             query.Add("yesterday", "yesterday");
-            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.View, query);
-            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.MaxDown);
+            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Grassland.Infrastructure.DisplayMode.View, query);
+            this.NavigationService.ArrangeView(Grassland.Infrastructure.Navigation.PaneView.MaxDown);
         }
 
         public void ViewSales()
         {
-            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Velvolor.Infrastructure.DisplayMode.View);
-            this.NavigationService.ArrangeView(Infrastructure.Navigation.PaneView.MaxDown);
+            this.NavigationService.RequestNavigateData(typeof(RetailSalesListV), Grassland.Infrastructure.DisplayMode.View);
+            this.NavigationService.ArrangeView(Grassland.Infrastructure.Navigation.PaneView.MaxDown);
         }
 
         /// <summary>

@@ -1,11 +1,11 @@
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Velvolor.Infrastructure;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
 using ObsaLin.Common;
 
 namespace ObsaLin.Applications
@@ -26,21 +26,21 @@ namespace ObsaLin.Applications
         /// Permission to void is checked once, when the view model is built, not each time the
         /// command runs.
         /// </summary>
-        public RetailSalesActionVM(Velvolor.Foundation.IVelvolorSecurityGuard secGuard)
+        public RetailSalesActionVM(Grassland.Foundation.IGrasslandSecurityGuard secGuard)
         {
-            EnableVoidRetail = secGuard.Authorized(Velvolor.Foundation.RuleSet<Common.CRMAuthorizationRules>.Rule(x => x.Retail.VoidRetail));
+            EnableVoidRetail = secGuard.Authorized(Grassland.Foundation.RuleSet<Common.CRMAuthorizationRules>.Rule(x => x.Retail.VoidRetail));
         }
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Dependency]
         public ReceiptTextPrinter ReceiptTextPrinter { get; set; }
 
-        [Microsoft.Practices.Unity.Dependency]
-        public Velvolor.Foundation.IConfigurationManager ConfigurationManager { get; set; }
+        [Dependency]
+        public Grassland.Foundation.IConfigurationManager ConfigurationManager { get; set; }
 
         public bool EnableVoidRetail { get; set; }
 
         [AutoCommand]
-        [VelvolorActionTab("Void", Color="#ea5238", Icon = "Times", GroupName = "Operation")]
+        [GrasslandActionTab("Void", Color="#ea5238", Icon = "Times", GroupName = "Operation")]
         private void Void()
         {
             // The status is set before saving. If SaveOperation fails, the model stays Cancelled
@@ -51,7 +51,7 @@ namespace ObsaLin.Applications
             {
                 // Publishing null refreshes every SalesBill list, including the sales lists opened
                 // from the menu.
-                this.EventService.GetEvent<Infrastructure.Event.RefreshEvent<SalesBill>>().Publish(null);
+                this.EventService.GetEvent<Grassland.Infrastructure.Event.RefreshEvent<SalesBill>>().Publish(null);
             }
         }
 
@@ -70,7 +70,7 @@ namespace ObsaLin.Applications
         }
 
         [AutoCommand]
-        [VelvolorActionTab("Print", Color = "DarkGray", Icon = "Print", GroupName = "View")]
+        [GrasslandActionTab("Print", Color = "DarkGray", Icon = "Print", GroupName = "View")]
         private void Print()
         {
             // The bill is fetched again with its SalesBillLines, because the bound model may not

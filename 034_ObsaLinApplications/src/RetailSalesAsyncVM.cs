@@ -2,7 +2,6 @@ using Grassland.Applications;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Module;
 using Grassland.POSDevice;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Events;

@@ -1,6 +1,6 @@
 namespace ObsaLin.Applications
 {
-    public class RetailSalesListV:Velvolor.Applications.ListV
+    public class RetailSalesListV:Grassland.Applications.ListV
     {
         /// <summary>
         /// Layout comes entirely from the ListV base class.

@@ -1,11 +1,10 @@
-using ObsaLin.Applications.Foundation;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.Infrastructure;
-using Velvolor.MRP.Common;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.Infrastructure;
+using Grassland.MRP.Common;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using System;
@@ -15,7 +14,7 @@ using System.Windows;
 namespace ObsaLin.Applications
 {
     [AutoCommands]
-    public class RetailSalesListVM : Velvolor.Applications.ListVM<Velvolor.Enterprise.Domain.SalesBill>
+    public class RetailSalesListVM : Grassland.Applications.ListVM<Grassland.Enterprise.Domain.SalesBill>
     {
         private bool? today;
         private bool? yesterday;
@@ -41,7 +40,7 @@ namespace ObsaLin.Applications
                 this.SetColumn<string>(x => x.Branch.Name, "Branch", true, 200);
             }
 
-            this.SetColumn<DateTime>(x => x.Audit.UpdatedDate, "Last Update", true, 0, dataGridColumn: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 200))
+            this.SetColumn<DateTime>(x => x.Audit.UpdatedDate, "Last Update", true, 0, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Last Update", "Audit.UpdatedDate", 200))
                 .SetSummary("Total Sales", items => items.Sum(y => y.Currency.Total).ToString("c"));
         }
         #endregion

@@ -2,14 +2,14 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Velvolor.Declarative;
-using Velvolor.Applications;
+using Grassland.Declarative;
+using Grassland.Applications;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Windows.Input;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Event;
-using Velvolor.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Event;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Applications
 {
@@ -30,7 +30,7 @@ namespace ObsaLin.Applications
     /// <summary>
     /// Ribbon tab for a selected sales bill; Model is the bill currently bound.
     /// </summary>
-    public class RetailSalesTabVM : VelvolorMenuVM<SalesBill> 
+    public class RetailSalesTabVM : GrasslandMenuVM<SalesBill> 
     {
         DelegateCommand voidCommand;
         public ICommand VoidCommand

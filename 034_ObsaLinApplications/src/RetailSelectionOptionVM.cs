@@ -1,6 +1,6 @@
 using System;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.BusinessDomain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
 using System.Windows.Media;
 
 namespace ObsaLin.Applications
@@ -35,7 +35,7 @@ namespace ObsaLin.Applications
         /// <summary>
         /// 折扣 Discount
         /// </summary>
-        public Velvolor.Enterprise.Domain.RetailDiscount Discount { get; set; }
+        public Grassland.Enterprise.Domain.RetailDiscount Discount { get; set; }
 
         /// <summary>
         /// 定制订单 CustomizedOrder

@@ -1,4 +1,4 @@
-using Velvolor.Enterprise.Applications;
+using Grassland.Enterprise.Applications;
 using System.ComponentModel.DataAnnotations;
 namespace ObsaLin.Applications
 {

@@ -1,8 +1,8 @@
 using System.Linq.Expressions;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Applications
 {
@@ -38,6 +38,7 @@ namespace ObsaLin.Applications
         {
             RaisePropertyChanged(propertyName);
         }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
 
         private Product selectedProduct;
         public Product SelectedProduct

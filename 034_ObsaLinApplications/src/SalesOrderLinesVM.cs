@@ -4,14 +4,15 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Input;
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Declarative;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using ObsaLin.Common;
-using Velvolor.Infrastructure;
+using Grassland.Infrastructure;
 
 namespace ObsaLin.Applications
 {
@@ -219,5 +220,6 @@ namespace ObsaLin.Applications
         {
             RaisePropertyChanged(propertyName);
         }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
     }
 }

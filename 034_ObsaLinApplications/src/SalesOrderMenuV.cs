@@ -1,3 +1,4 @@
+using Grassland.Declarative;
 using Grassland.Infrastructure;
 
 namespace ObsaLin.Applications

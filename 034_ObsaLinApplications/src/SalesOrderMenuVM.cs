@@ -16,11 +16,11 @@ namespace ObsaLin.Applications
             // This query flag makes the same list screen show archived orders.
             archiveQuery.Add("archive", "archive");
             SetMenuAction("View Sales Orders", () => NavigationService.RequestList(typeof(SalesOrderListV)), true)
-                .SetMenuAction("New Sales Order", newSalesOrder, secGuard.Authorized(x=>x.CashBill.Create))
+                .SetMenuAction("New Sales Order", newSalesOrder, secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.CashBill.Create)))
                 .SetMenuAction("Archive", () => NavigationService.RequestList(typeof(SalesOrderListV), DisplayMode.View, archiveQuery), true);
             // The whole menu is hidden unless sales orders are enabled in configuration and the
             // user may view them.
-            Enabled = configurationManager.Set<CRMConfiguration>().Get(x => x.SalesOrder.Enable) && secGuard.Authorized(x => x.SalesOrder.View);
+            Enabled = configurationManager.Set<CRMConfiguration>().Get(x => x.SalesOrder.Enable) && secGuard.Authorized(RuleSet<CRMAuthorizationRules>.Rule(x => x.SalesOrder.View));
         }
 
         private void newSalesOrder()

@@ -1,11 +1,11 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using Microsoft.Practices.Prism.ViewModel;
 using System;
 using System.Collections.Generic;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Infrastructure;
-using Velvolor.Foundation.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Applications;
+using Grassland.Infrastructure;
+using Grassland.Foundation.DTO;
 using ObsaLin.Common;
 
 
@@ -14,7 +14,7 @@ namespace ObsaLin.Applications
     /// <summary>
     /// Searches sales orders by document number, open orders only.
     /// </summary>
-    public class SalesOrderSearchVM : VelvolorEntitySearchVM<SalesOrder>
+    public class SalesOrderSearchVM : GrasslandEntitySearchVM<SalesOrder>
     {
         public SalesOrderSearchVM()
             : base(typeof(SalesOrderListV), null, null)

@@ -2,36 +2,32 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Velvolor.Applications;
+using Grassland.Applications;
 using Microsoft.Practices.Prism.Regions;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Foundation.DTO;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Applications;
+using Grassland.Foundation.DTO;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using AutoMapper;
 using Microsoft.Practices.Prism.Logging;
-using Velvolor.Foundation;
-using ObsaLin.Domain;
-using Velvolor.Domain;
+using Grassland.Foundation;
+using Grassland.Domain;
 using Microsoft.Practices.ServiceLocation;
 using System.Windows;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Reactive.Linq;
-using Velvolor.Dynamics.Applications;
-using GarbeZo.Domain.Database;
 using ObsaLin.Common;
 using Aviad.WPF.Controls;
 using GarbeZo.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Declarative;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Interactivity;
 using ObsaLin.Applications;
-using Velvolor.Enterprise.Business;
-using Velvolor.Enterprise.Common.Exception;
+using Grassland.Enterprise.Business;
 using System.Data;
 using Microsoft.Practices.Unity;
 
@@ -118,9 +114,9 @@ namespace ObsaLin.Applications
                 // The archive view shows cancelled and approved orders together; the two status
                 // predicates are joined with OR into a single additional predicate.
                 q.AdditionalPredicate =
-                    DocumentStatusQuery.Generate(SalesOrderStatus.Cancelled) +
+                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Cancelled) +
                     " OR " +
-                    DocumentStatusQuery.Generate(SalesOrderStatus.Approved);
+                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Approved);
             }
             else
             {
@@ -128,7 +124,7 @@ namespace ObsaLin.Applications
                 // The default list shows only drafts, so an order leaves this view as soon as its
                 // status changes.
                 q.AdditionalPredicate =
-                    DocumentStatusQuery.Generate(SalesOrderStatus.Draft);
+                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Draft);
             }
             return q;
         }
@@ -146,10 +142,10 @@ namespace ObsaLin.Applications
     [AutoCommands]
     public class SalesOrderActionVM : ActionVM<SalesOrder>
     {
-        private Velvolor.Infrastructure.DelegateCommand editCommand;
+        private Grassland.Infrastructure.DelegateCommand editCommand;
         private List<DocumentTemplate> printTemplates;
         public SalesOrderActionVM(IConfigurationManager configurationManager, IServiceBase<DocumentTemplate> templates
-            ,IVelvolorSecurityGuard secGuard)
+            ,IGrasslandSecurityGuard secGuard)
             : base()
         {
             DocumentTemplates = templates;
@@ -230,7 +226,7 @@ namespace ObsaLin.Applications
 
         // Custom Methods
 
-        [VelvolorActionTab("print", GroupName = "View", Icon = "Print",Color="DarkGray",SplitOptions="PrintTemplates")]
+        [GrasslandActionTab("print", GroupName = "View", Icon = "Print",Color="DarkGray",SplitOptions="PrintTemplates")]
         [AutoCommand]
         void print()
         {
@@ -263,7 +259,7 @@ namespace ObsaLin.Applications
         }
 
 
-        [AutoCommand, VelvolorActionTab("View", GroupName = "View", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
+        [AutoCommand, GrasslandActionTab("View", GroupName = "View", Icon = "FileTextOutline", Color = "CornFlowerBlue")]
         void View()
         {
             UriQuery param = new UriQuery();
@@ -271,7 +267,7 @@ namespace ObsaLin.Applications
             NavigationService.RequestNavigateAction(typeof(SalesOrderV), param);
         }
 
-        [AutoCommand, VelvolorActionTab("changeStatus", GroupName = "Operation", Icon = "FlagCheckered")]
+        [AutoCommand, GrasslandActionTab("changeStatus", GroupName = "Operation", Icon = "FlagCheckered")]
         void changeStatus()
         {
             var param = new UriQuery();
@@ -308,7 +304,7 @@ namespace ObsaLin.Applications
             return canVoidSameDay ? Model.Audit.CreatedDate > DateTime.Today : true;
         }
 
-        [AutoCommand, VelvolorActionTab("Cancel", GroupName = "Operation", Icon = "Times", Color = "#ea5238")]
+        [AutoCommand, GrasslandActionTab("Cancel", GroupName = "Operation", Icon = "Times", Color = "#ea5238")]
         void Cancel()
         {
             InteractionService.Raise(new Confirmation()
@@ -331,7 +327,7 @@ namespace ObsaLin.Applications
             });
         }
 
-        [AutoCommand, VelvolorActionTab("changePayment", GroupName = "Operation", Icon = "Money", Color = "MediumSeaGreen")]
+        [AutoCommand, GrasslandActionTab("changePayment", GroupName = "Operation", Icon = "Money", Color = "MediumSeaGreen")]
         void changePayment()
         {
             UriQuery param = new UriQuery();

@@ -1,11 +1,11 @@
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
 
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using System.Linq;
 
 namespace ObsaLin.Applications

@@ -1,4 +1,4 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using System.Windows.Controls;
 
 namespace ObsaLin.Applications

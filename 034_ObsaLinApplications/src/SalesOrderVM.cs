@@ -1,11 +1,11 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Domain;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
@@ -16,7 +16,7 @@ using System.Windows.Input;
 
 namespace ObsaLin.Applications
 {
-	public class SalesOrderVM : VelvolorDetailVM<SalesOrder>
+	public class SalesOrderVM : GrasslandDetailVM<SalesOrder>
 	{
 		public SalesOrderVM(SummaryVM summary,IConfigurationManager configurationManager)
 		{

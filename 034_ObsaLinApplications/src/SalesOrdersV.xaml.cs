@@ -1,6 +1,4 @@
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Domain.Service;
-using Grassland.Enterprise.Domain.Service.SalesOrderService;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

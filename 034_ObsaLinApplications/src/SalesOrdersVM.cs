@@ -1,6 +1,5 @@
 using ObsaLin.Common;
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Domain.Service;
 using Grassland.Applications;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;

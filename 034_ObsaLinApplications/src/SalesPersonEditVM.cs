@@ -1,5 +1,4 @@
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Domain.Service;
 using Grassland.Applications;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;

@@ -1,6 +1,6 @@
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System;
@@ -16,13 +16,13 @@ namespace ObsaLin.Applications
         public IServiceBase<SalesPerson> SalesPersons { get; set; }
 
         [Dependency]
-        public IVelvolorSecurityGuard SecurityGuard { get; set; }
+        public IGrasslandSecurityGuard SecurityGuard { get; set; }
 
         /// <summary>
         /// When the configuration asks for it, a sales person named after the current user is
         /// created if none exists yet, so the list below can offer them.
         /// </summary>
-        public SalesPersonSelectionVM(IConfigurationManager configurationManager, IServiceBase<SalesPerson> salesPersons, IVelvolorSecurityGuard securityGuard)
+        public SalesPersonSelectionVM(IConfigurationManager configurationManager, IServiceBase<SalesPerson> salesPersons, IGrasslandSecurityGuard securityGuard)
         {
             if (configurationManager.Set<CRMConfiguration>().Get(x => x.SalesPerson.AutomaticallyCreateUsingUserName))
             {

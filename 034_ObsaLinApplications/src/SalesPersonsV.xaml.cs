@@ -1,5 +1,4 @@
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Domain.Service;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

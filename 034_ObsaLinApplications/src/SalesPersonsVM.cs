@@ -1,5 +1,4 @@
 using Grassland.Enterprise.Domain;
-using Grassland.Enterprise.Domain.Service;
 using System;
 using Grassland.Applications;
 using Microsoft.Practices.Prism.Events;

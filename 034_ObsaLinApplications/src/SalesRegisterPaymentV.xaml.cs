@@ -1,4 +1,4 @@
-using Velvolor.Infrastructure.Utility;
+using Grassland.Infrastructure.Utility;
 using Microsoft.Practices.Prism.Events;
 using System;
 using System.Collections.Generic;
@@ -108,11 +108,11 @@ namespace ObsaLin.Applications
 
         private void currencyTextBox_Loaded(object sender, RoutedEventArgs e)
         {
-            CurrencyTextBoxControl.CurrencyTextBox currencyTextBox = Velvolor.Infrastructure.Utility.UIHelper.FindVisualChild<CurrencyTextBoxControl.CurrencyTextBox>(sender as DependencyObject);
+            CurrencyTextBoxControl.CurrencyTextBox currencyTextBox = Grassland.Infrastructure.Utility.UIHelper.FindVisualChild<CurrencyTextBoxControl.CurrencyTextBox>(sender as DependencyObject);
             // FindVisualChild's result is not checked. A template without a CurrencyTextBox or
             // txtReference throws here.
             currencyTextBox.PreviewKeyDown += new KeyEventHandler(textBox_PreviewKeyDown);
-            TextBox reference = Velvolor.Infrastructure.Utility.UIHelper.FindVisualChild<TextBox>(sender as DependencyObject, "txtReference");
+            TextBox reference = Grassland.Infrastructure.Utility.UIHelper.FindVisualChild<TextBox>(sender as DependencyObject, "txtReference");
             reference.PreviewKeyDown += new KeyEventHandler(referenceTextBox_PreviewKeyDown);
             paymentTextBoxes.Add(new Tuple<CurrencyTextBoxControl.CurrencyTextBox, TextBox>(currencyTextBox, reference));
             textBoxes.Add(currencyTextBox);

@@ -1,12 +1,8 @@
 using AutoMapper;
 using ObsaLin.Common;
 using Grassland.Declarative;
-using Grassland.Enterprise.Common.WorkflowService;
-using Grassland.Enterprise.Common.WorkflowService.Entity;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
-using Grassland.ObsaLin.Domain.Domain;
-using Grassland.System.Applications.ViewModel;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using Microsoft.Practices.Prism.Regions;
@@ -27,7 +23,6 @@ namespace ObsaLin.Applications
     /// <summary>
     /// 销售页面
     /// </summary>
-    [AutoCommands, QuickPropertyChanged]
     public partial class SalesRegisterVM : NotificationObject, INavigationAware, IDisposable
     {
         /// <summary>
@@ -91,7 +86,7 @@ namespace ObsaLin.Applications
         /// </summary>
         private void HandlePaymentMachines(SalesBill salesBill)
         {
-            var paymentMachine = this.vmLocator.Require<IPaymentMachine>(this.paymentMachineTag);
+            var paymentMachine = this.vmLocator.Resolve<IPaymentMachine>(this.paymentMachineTag);
             var machinePayment = paymentMachine.TenderAmount();
             if (machinePayment > 0)
             {
@@ -107,7 +102,7 @@ namespace ObsaLin.Applications
                     paymentMachine.CollectAmount(-Change);
                     var status = paymentMachine.StatusRequest();
 
-                    while (status != PaymentMachineStatus.Done)
+                    while (status != PaymentMachineStatus.PaymentDone)
                     {
                         // Cancelling ends the wait by faulting the task; the continuation treats
                         // that as a quiet stop and not an error.

@@ -1,6 +1,6 @@
 using Microsoft.Practices.Prism.ViewModel;
 using System.Collections.Generic;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Applications
 {

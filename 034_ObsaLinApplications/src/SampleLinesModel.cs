@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Applications
 {

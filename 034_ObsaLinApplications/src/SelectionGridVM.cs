@@ -223,7 +223,7 @@ namespace ObsaLin.Applications
             Mode = SelectionGridMode.ManualInput;
             // InputType is set before DiscountAmountRate is raised so that the measurement is
             // shown as a plain number and not as currency.
-            InputType = CRM.Applications.InputType.Measurement;
+            InputType = ObsaLin.Applications.InputType.Measurement;
             Title = "Measurement";
             base.RaisePropertyChanged(() => DiscountAmountRate);
             DiscountAmountRateText = String.Empty;
@@ -244,7 +244,7 @@ namespace ObsaLin.Applications
             // Each change to Mode clears the key buffer. The final mode is FreeText, which
             // collects the serial as text instead of keypad digits.
             Mode = SelectionGridMode.FreeText;
-            InputType = CRM.Applications.InputType.Text;
+            InputType = ObsaLin.Applications.InputType.Text;
             Title = "Serial";
             FreeText = string.Empty;
             base.RaisePropertyChanged(() => FreeText);
@@ -602,7 +602,7 @@ namespace ObsaLin.Applications
                     // the discount is kept until OK is pressed, when the typed value is used.
                     case RetailDiscountType.ADJUST_AMOUNT:
                         Mode = SelectionGridMode.ManualInput;
-                        InputType = CRM.Applications.InputType.Amount;
+                        InputType = ObsaLin.Applications.InputType.Amount;
                         Title = item.Discount.ShortName;
                         updateManualInputImage(item.Discount.Target);
                         base.RaisePropertyChanged(() => DiscountAmountRate);
@@ -612,7 +612,7 @@ namespace ObsaLin.Applications
                         return;
                     case RetailDiscountType.ADJUST_PERCENTAGE:
                         Mode = SelectionGridMode.ManualInput;
-                        InputType = CRM.Applications.InputType.Percent;
+                        InputType = ObsaLin.Applications.InputType.Percent;
                         Title = item.Discount.ShortName;
                         updateManualInputImage(item.Discount.Target);
                         base.RaisePropertyChanged(() => DiscountAmountRate);
@@ -622,7 +622,7 @@ namespace ObsaLin.Applications
                         return;
                     case RetailDiscountType.ADJUST_PRICE:
                         Mode = SelectionGridMode.ManualInput;
-                        InputType = CRM.Applications.InputType.Amount;
+                        InputType = ObsaLin.Applications.InputType.Amount;
                         Title = item.Discount.ShortName;
                         updateManualInputImage(item.Discount.Target);
                         base.RaisePropertyChanged(() => DiscountAmountRate);

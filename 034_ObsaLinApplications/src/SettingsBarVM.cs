@@ -1,14 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
+using Grassland.Applications;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
-using Velvolor.Applications.Exceptions;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
 
 namespace ObsaLin.Applications
 {

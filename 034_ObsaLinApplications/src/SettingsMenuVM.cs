@@ -1,20 +1,20 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Velvolor.Foundation;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Common;
+using Grassland.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Applications;
+using Grassland.Applications;
+using Grassland.Enterprise.Common;
 using ObsaLin.Common;
 using Microsoft.Practices.Prism;
-using Velvolor.Enterprise.Business;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Enterprise.Business;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
 using GarbeZo.Common;
-using Velvolor.Declarative;
+using Grassland.Declarative;
 using Microsoft.Practices.Unity;
-using Velvolor.MRP.Common;
+using Grassland.MRP.Common;
 
 namespace ObsaLin.Applications
 {
@@ -36,7 +36,7 @@ namespace ObsaLin.Applications
         /// and the report entries are added after the fixed list, so they always come after the
         /// Import entry.
         /// </summary>
-        public SettingsMenuVM(IConfigurationManager configurationManager, IVelvolorSecurityGuard secGuard, IServiceBase<BusinessDynamicReport> busnessDynamicReports)
+        public SettingsMenuVM(IConfigurationManager configurationManager, IGrasslandSecurityGuard secGuard, IServiceBase<BusinessDynamicReport> busnessDynamicReports)
         {
             // This query is created once and shared by every click on "New Sales Person", so it
             // must not be changed after it is built.
@@ -45,7 +45,7 @@ namespace ObsaLin.Applications
 
             SetMenuAction("Configuration", () =>
             {
-                NavigationService.RequestWork(typeof(VelvolorConfigurationsV));
+                NavigationService.RequestWork(Type.GetType("Grassland.GrasslandConfigurationsV, Grassland"));
             }, true)
             .SetMenuAction("General Settings", () =>
             {
@@ -135,7 +135,7 @@ namespace ObsaLin.Applications
                 })
                 .SetChildMenuAction("Email Templates", () =>
                     {
-                        NavigationService.RequestNavigateData(typeof(EmailTemplateListV), DisplayMode.View);
+                        NavigationService.RequestNavigateData(typeof(EmailTemplatesV), DisplayMode.View);
                     })
                 )
             .SetMenuAction("Sales Persons", null, configurationManager.Set<CRMConfiguration>().Get(y => y.SalesPerson.Enable), x =>
@@ -175,7 +175,7 @@ namespace ObsaLin.Applications
                 }, configurationManager.Set<CRMConfiguration>().Get(y => y.ProductCategory.Enable))
                 .SetChildMenuAction("Vendor", () =>
                 {
-                    NavigationService.RequestNavigateAction(typeof(VendorRecordMergeV));
+                    NavigationService.RequestNavigateAction(Type.GetType("GarbeZo.Applications.VendorRecordMergeV, GarbeZo.Applications"));
                 }, configurationManager.Set<ERPConfiguration>().Get(y => y.Purchasing.Enable))
                 .SetChildMenuAction("Stock", () =>
                 {
@@ -316,7 +316,7 @@ namespace ObsaLin.Applications
         }
         private void ViewConfiguration()
         {
-            NavigationService.RequestWork(typeof(VelvolorConfigurationsV));
+            NavigationService.RequestWork(Type.GetType("Grassland.GrasslandConfigurationsV, Grassland"));
         }
 
         private void ExportTransaction()

@@ -1,5 +1,5 @@
 using ObsaLin.Common;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using Grassland.Applications.Accountants;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -10,7 +10,6 @@ using Microsoft.Practices.Unity;
 using Grassland.Infrastructure;
 using ObsaLin.Common;
 using Grassland.Infrastructure.Navigation;
-using Grassland.Applications.Accountants;
 using Grassland.Enterprise.Applications;
 using Microsoft.Practices.Prism;
 

@@ -3,11 +3,11 @@ using System;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Regions;
-using Velvolor.Declarative;
-using Velvolor.Infrastructure;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Declarative;
+using Grassland.Infrastructure;
+using Grassland.Infrastructure.Navigation;
 using ObsaLin.Applications.Retail;
-using Velvolor.Applications;
+using Grassland.Applications;
 
 namespace ObsaLin.Applications
 {
@@ -18,11 +18,11 @@ namespace ObsaLin.Applications
     public class SummarySlipGeneratorVM : NotificationObject, INavigationAware
     {
         [Dependency]
-        public VelvolorInteractionService InteractionService { get; set; }
+        public GrasslandInteractionService InteractionService { get; set; }
         [Dependency]
         public IUnityContainer Container { get; set; }
         [Dependency]
-        public VelvolorNavigationService NavigationService { get; set; }
+        public GrasslandNavigationService NavigationService { get; set; }
 
         public Type DocumentGeneratorType { get; set; }
 

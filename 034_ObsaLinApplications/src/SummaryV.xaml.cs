@@ -1,12 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using Velvolor.Infrastructure;
-using Velvolor.Enterprise.Domain;
+using Grassland.Infrastructure;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Infrastructure.Resources;
 using System.Windows.Controls.Primitives;
-using Velvolor.Infrastructure.Validation;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 
 namespace ObsaLin.Applications

@@ -1,6 +1,7 @@
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System.Collections.Generic;
@@ -10,20 +11,20 @@ namespace ObsaLin.Applications
 {
     public class SummaryVM : NotificationObject
     {
-        private VelvolorCurrency currency;
-        private VelvolorCurrencyProcessor currencyProcessor;
+        private GrasslandCurrency currency;
+        private GrasslandCurrencyProcessor currencyProcessor;
         private List<TaxChargeItem> items;
         private CurrencyProcessResult currencyInformation;
         private List<ITaxable> currentTaxables;
         private Currency foreignCurrency;
 
         [Dependency]
-        public VelvolorTaxChargeProcessor TaxChargeProcessor { get; set; }
+        public GrasslandTaxChargeProcessor TaxChargeProcessor { get; set; }
         
         [Dependency]
         public IUnityContainer Container { get; set; }
         
-        public VelvolorCurrency Currency
+        public GrasslandCurrency Currency
         {
             get { return currency; }
             // Rate reads through Currency, so replacing Currency must also raise the change for
@@ -36,12 +37,12 @@ namespace ObsaLin.Applications
             }
         }
 
-        public VelvolorCurrencyProcessor CurrencyProcessor
+        public GrasslandCurrencyProcessor CurrencyProcessor
         {
             get
             {
                 // Created lazily on first use rather than injected.
-                return currencyProcessor ?? (currencyProcessor = new VelvolorCurrencyProcessor());
+                return currencyProcessor ?? (currencyProcessor = new GrasslandCurrencyProcessor());
             }
         }
 

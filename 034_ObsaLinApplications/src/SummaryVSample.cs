@@ -1,5 +1,5 @@
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
 using System.Collections.Generic;
 
 namespace ObsaLin.Applications
@@ -10,13 +10,13 @@ namespace ObsaLin.Applications
     /// </summary>
     public class SummaryVSample
     {
-        public VelvolorCurrency Currency
+        public GrasslandCurrency Currency
         {
             get
             {
                 // Total works out to 245.34 and Rate to 0.4, both built from doubles through new
                 // decimal(double).
-                return new VelvolorCurrency()
+                return new GrasslandCurrency()
                 {
                     Symbol = "SGD",
                     Total = new decimal(24534D / 100D),

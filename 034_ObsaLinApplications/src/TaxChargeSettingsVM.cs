@@ -1,20 +1,18 @@
-using Velvolor.Declarative;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.BusinessDomain;
+using Grassland.Declarative;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
 using Microsoft.Practices.Prism.PubSubEvents;
 using Microsoft.Practices.Prism.ViewModel;
 using System.Collections.Generic;
 using System;
 using System.Windows.Input;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using System.ComponentModel;
-using Velvolor.Operation.Models;
-using Velvolor.Operation.Modules;
 using System.Text.RegularExpressions;
 using System.Collections.ObjectModel;
-using Velvolor.Enterprise.Applications;
+using Grassland.Enterprise.Applications;
 using System.Linq;
 using System.ComponentModel.DataAnnotations;
 
@@ -44,7 +42,7 @@ namespace ObsaLin.Applications
         public SummaryVM Summary { get; set; }
         public SampleLines SampleLines { get; set; }
 
-        public VelvolorTaxChargeProcessor SampleProcessor = new VelvolorTaxChargeProcessor();
+        public GrasslandTaxChargeProcessor SampleProcessor = new GrasslandTaxChargeProcessor();
 
         public TaxChargeSettingsVM(SummaryVM summary, IConfigurationManager configurationManager)
         {
@@ -64,7 +62,7 @@ namespace ObsaLin.Applications
 
             // The summary needs a currency before UpdateSummary, and UpdateSettings skips the
             // preview without one.
-            Summary.Currency = new VelvolorCurrency();
+            Summary.Currency = new GrasslandCurrency();
             Summary.UpdateSummary(SampleLines.Model.InvoiceLines);
             Summary.TaxTableSelection = null;
         }
@@ -129,13 +127,13 @@ namespace ObsaLin.Applications
             {
                 // Also runs UpdateSettings through the setter, so CurrentSettings becomes the
                 // translateNoTax output rather than the null or empty settings passed in.
-                TaxStructure = TaxStructure.NoTax;
+                TaxStructure = TaxStructure.NoTaxCharge;
                 return;
             }
 
-            if (taxStructure == TaxStructure.NoTax || TaxStructure == TaxStructure.Tier1 || TaxStructure == TaxStructure.Tier2)
+            if (taxStructure == TaxStructure.NoTaxCharge || TaxStructure == TaxStructure.SingleTier || TaxStructure == TaxStructure.TwoTier)
             {
-                if (TaxStructure == TaxStructure.Tier1)
+                if (TaxStructure == TaxStructure.SingleTier)
                 {
                     Match rateMatch = Regex.Match(CurrentSettings.TaxComponents.First(x=>x.VariableName == "TIER1").Formula, @"\* (?<rate>(\d+(\.\d+)?))");
                     double upperRate = 0;
@@ -150,7 +148,7 @@ namespace ObsaLin.Applications
                     StandardRates[1].Rate = upperRate;
                     StandardRates[1].ShortName = CurrentSettings.TaxComponents.First(x => x.VariableName == "TIER1").ShortName;
 
-                    if (TaxStructure == TaxStructure.Tier2 && CurrentSettings.TaxComponents.Count > 1)
+                    if (TaxStructure == TaxStructure.TwoTier && CurrentSettings.TaxComponents.Count > 1)
                     {
                         Match rateUpperMatch = Regex.Match(CurrentSettings.TaxComponents.First(x => x.VariableName == "TIER2").Formula, @" \* (?<rate>(\d+(\.\d+)?))");
                         double lowerRate = 0;
@@ -180,7 +178,7 @@ namespace ObsaLin.Applications
                     // FIVESEN appears only in the five-sen formula written by
                     // processTaxChargeDecoItems, so its presence picks the rounding type.
                     TaxChargeDecoSetting.RoundingType = CurrentSettings.TaxComponents.First(x => x.VariableName == "RND").Formula
-                        .Contains("FIVESEN") ? RoundingType.FiveSen : RoundingType.Others;
+                        .Contains("FIVESEN") ? RoundingType.FiveSen : RoundingType.Normal;
                 }
 
                 // First throws InvalidOperationException if no GTOTAL component exists.
@@ -268,17 +266,17 @@ namespace ObsaLin.Applications
         {
             switch (TaxStructure)
             {
-                case TaxStructure.NoTax:
+                case TaxStructure.NoTaxCharge:
                     CurrentSettings = translateNoTax();
                     SampleProcessor.SetSettings(CurrentSettings);
                     break;
-                case TaxStructure.Tier1:
+                case TaxStructure.SingleTier:
                     CurrentSettings = translateTier1();
                     break;
-                case TaxStructure.Tier2:
+                case TaxStructure.TwoTier:
                     CurrentSettings = translateTier2();
                     break;
-                case TaxStructure.Complex:
+                case TaxStructure.MultiTier:
                     CurrentSettings = translateComplexSettings();
                     break;
             }

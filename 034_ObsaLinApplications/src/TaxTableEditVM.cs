@@ -1,9 +1,9 @@
 using System.Linq;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Declarative;
-using Velvolor.Domain;
+using Grassland.Applications;
+using Grassland.Enterprise.Domain;
+using Grassland.Declarative;
+using Grassland.Domain;
 
 namespace ObsaLin.Applications
 {
@@ -11,7 +11,7 @@ namespace ObsaLin.Applications
     /// Edit screen for one tax table; the tax structure and charge settings are edited through
     /// TaxChargeSettings and copied back onto the model when saving.
     /// </summary>
-    public class TaxTableEditVM : VelvolorEditVM<TaxTable>
+    public class TaxTableEditVM : GrasslandEditVM<TaxTable>
     {
         [Dependency]
         public TaxChargeSettingsVM TaxChargeSettings { get; set; }

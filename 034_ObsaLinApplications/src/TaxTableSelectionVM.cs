@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velvolor.Enterprise.Domain;
+using Grassland.Enterprise.Domain;
 using Microsoft.Practices.Prism.ViewModel;
-using Velvolor.Infrastructure.Navigation;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Unity;
-using Velvolor.Applications;
-using Velvolor.Enterprise.Applications;
-using Velvolor.Enterprise.Common;
-using Velvolor.Foundation;
+using Grassland.Applications;
+using Grassland.Enterprise.Applications;
+using Grassland.Enterprise.Common;
+using Grassland.Foundation;
 
 namespace ObsaLin.Applications
 {

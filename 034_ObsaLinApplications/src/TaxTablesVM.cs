@@ -1,7 +1,7 @@
-using Velvolor.Applications;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Infrastructure;
+using Grassland.Applications;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Infrastructure;
 
 namespace ObsaLin.Applications
 {
@@ -19,8 +19,7 @@ namespace ObsaLin.Applications
             // The summary column takes the width -1, unlike the other columns.
             SetColumn(x => x.TaxSummary, width: -1);
             // Update time is shown read-only as relative time in a fixed 120-wide column.
-            SetColumn(x => x.Audit.UpdatedDate, @readonly: true,
-                componentBody: DataGridColumnHelper.GenerateRelativeTime(header: "Updated On", bindingPath: "Audit.UpdatedDate", width: 120.0));
+            SetColumn(x => x.Audit.UpdatedDate, columnTemplate: DataGridColumnHelper.GenerateRelativeTime(columnName: "Updated On", path: "Audit.UpdatedDate", width: 120.0));
         }
     }
 }

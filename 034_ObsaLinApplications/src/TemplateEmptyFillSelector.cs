@@ -1,4 +1,3 @@
-using ObsaLin.Domain;
 using System.Windows;
 using System.Windows.Controls;
 

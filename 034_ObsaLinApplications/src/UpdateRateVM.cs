@@ -1,10 +1,8 @@
-using Velvolor.Applications;
+using Grassland.Applications;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
-using Velvolor.Text;
-using Velvolor.Utility;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
@@ -20,7 +18,7 @@ namespace ObsaLin.Applications
     /// Updates one currency's rate and keeps the rate it was loaded with, so the old and new rates
     /// can be shown together. Every successful save adds the new rate to the history.
     /// </summary>
-    public class UpdateRateVM : VelvolorEditVM<Currency>
+    public class UpdateRateVM : GrasslandEditVM<Currency>
     {
         [Dependency]
         public IServiceBase<CurrencyRateHistory> CurrencyRateHistories { get; set; }

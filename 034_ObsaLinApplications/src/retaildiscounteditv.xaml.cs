@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Grassland.Applications;
 using ObsaLin.Applications;
-using Grassland.Applications.SDK;
 using Grassland.Enterprise.Domain;
 
 namespace ObsaLin.Applications

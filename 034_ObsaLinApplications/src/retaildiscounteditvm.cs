@@ -1,6 +1,5 @@
 using Microsoft.Practices.Prism.Events;
 using Grassland.Applications;
-using Grassland.Applications.SDK;
 using Grassland.Enterprise.Business;
 using Grassland.Enterprise.Applications;
 using Grassland.Enterprise.Common;
@@ -56,16 +55,16 @@ namespace ObsaLin.Applications
                 // sees the new type before ShowRate and ShowAmount change.
                 switch (type)
                 {
-                    case RetailDiscountType.金额折扣:
+                    case RetailDiscountType.Amount:
                         this.ShowAmount = true;
                         this.ShowRate = false;
                         break;
-                    case RetailDiscountType.百分比折扣:
+                    case RetailDiscountType.Percentage:
                         this.ShowRate = true;
                         this.ShowAmount = false;
                         break;
-                    case RetailDiscountType.批发折扣:
-                    case RetailDiscountType.最小费用:
+                    case RetailDiscountType.AnyAmount:
+                    case RetailDiscountType.AnyPercentage:
                         this.ShowRate = false;
                         this.ShowAmount = false;
                         break;

@@ -1,6 +1,5 @@
 using Grassland.Applications;
 using System.Reactive.Linq;
-using Grassland.Applications.SDK;
 using Grassland.Declarative;
 using Grassland.Enterprise.Domain;
 

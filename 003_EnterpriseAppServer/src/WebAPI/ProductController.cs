@@ -14,9 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
-using Enterprise.AppServer.WebAPI.ViewModels;
-using GarbeZo.Infrastructure;
-using Enterprise.AppServer.WebAPI.Models;
 
 namespace Enterprise.AppServer.WebAPI
 {

@@ -45,7 +45,7 @@ namespace Enterprise.AppServer.WebAPI
             if (queryModel == null) queryModel = new QueryModel();
             if (queryModel.QueryType == "Enum")
             {
-                var typeName = string.Format("MivoNia.Domain.{0}.{1}", queryModel.Type, queryModel.FilterType);
+                var typeName = string.Format("{0}.{1}.{2}", typeof(T).Namespace, queryModel.Type, queryModel.FilterType);
                 queryModel.FilterType = typeName;
             }
             return Service.Query(queryModel);
@@ -83,7 +83,7 @@ namespace Enterprise.AppServer.WebAPI
         [Route("EnumCollection")]
         public object GetEnumCollection(string name)
         {
-            var typeName = string.Format("MivoNia.Domain.{0}", name);
+            var typeName = string.Format("{0}.{1}", typeof(T).Namespace, name);
             foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
             {
                 var type = a.GetType(typeName);

@@ -1,11 +1,10 @@
-using ObsaLin.Applications.Foundation;
 using ObsaLin.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
-using Velvolor.Foundation.DTO;
-using Velvolor.MRP.Common;
-using Velvolor.Services;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using Grassland.MRP.Common;
+using Grassland.Services;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
@@ -119,7 +118,7 @@ namespace ObsaLin.Applications.Retail
                     // Set only after both commands were sent, so every Display method stays a
                     // no-op until this point is reached.
                     initialized = true;
-                }, "VelvolorPolicy");
+                }, "GrasslandPolicy");
             }
             catch { }
         }
@@ -249,7 +248,7 @@ namespace ObsaLin.Applications.Retail
                         var bytes = stringToByteArray(command);
                         serialPort.Write(bytes, 0, bytes.Length);
                     }
-                }, "VelvolorPolicy");
+                }, "GrasslandPolicy");
             }
             catch { }
         }

@@ -11,7 +11,7 @@ namespace ObsaLin.Applications.Retail
         /// codes, leaving out digits and the option character; e.g. "AB" over "ABC1" and "ABD"
         /// gives C and D.
         /// </summary>
-        public static List<string> RetrievePossibleMoves(string currentText, List<Enterprise.Domain.Product> filteredList, string optionCharacter)
+        public static List<string> RetrievePossibleMoves(string currentText, List<Grassland.Enterprise.Domain.Product> filteredList, string optionCharacter)
         {
             return filteredList.Where(x=>!string.IsNullOrEmpty(x.ItemCode)).Where(x => x.ItemCode.StartsWith(currentText)).ToList()
                 .Select(x =>
@@ -40,7 +40,7 @@ namespace ObsaLin.Applications.Retail
         /// Builds the first row of buttons: "123" when any code starts with a digit, then each
         /// distinct letter prefix that comes before the first digit.
         /// </summary>
-        public static List<string> RetrieveStartMoves(List<Enterprise.Domain.Product> filteredList)
+        public static List<string> RetrieveStartMoves(List<Grassland.Enterprise.Domain.Product> filteredList)
         {
             var startMoves = new List<string>();
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using ObsaLin.Common;
-using Grassland.Enterprise.Business.POS;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Microsoft.Practices.ServiceLocation;
@@ -16,8 +15,6 @@ using ObsaLin.Applications;
 using Grassland.Dynamics.Controls;
 using Grassland.Applications;
 using Grassland.Enterprise.Common;
-using Grassland.Enterprise.Domain.POSResults;
-using Grassland.Enterprise.Domain.Services;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 
@@ -460,7 +457,7 @@ namespace ObsaLin.Applications.Retail
                 }
                 else
                 {
-                    Grassland.POSDevice.Common.RawPrinterHelper.WriteToPrinter(printerName, texts);
+                    Grassland.Enterprise.Common.RawPrinterHelper.WriteToPrinter(printerName, texts);
                 }
             }
             catch (EndpointNotFoundException)

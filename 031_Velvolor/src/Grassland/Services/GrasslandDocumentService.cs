@@ -1,8 +1,11 @@
 using Grassland.Domain;
 using Grassland.Foundation;
 using Microsoft.Practices.Unity;
+using Grassland.Declarative;
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace Grassland.Services
 {
@@ -30,6 +33,36 @@ namespace Grassland.Services
                 DocumentIdFormat = documentIdFormat,
                 RevisionFormat = revisionFormat
             });
+        }
+
+        /// <summary>
+        /// Gives each document type of the loaded modules its control when it has none yet: every
+        /// value of a document type enum whose [Document] names an id format (the first-run setup
+        /// calls this before the company wizard).
+        /// </summary>
+        public void PrepareDocumentControls()
+        {
+            var declarative = typeof(DocumentAttribute).Assembly.GetName().Name;
+            var enums = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == declarative))
+                .SelectMany(loadableTypes)
+                .Where(x => x.IsEnum);
+            foreach (var type in enums)
+                foreach (var value in Enum.GetValues(type))
+                    if (value.GetFormat() != null && !this.CheckDocumentControlExists(value.ToString()))
+                        this.AddDocumentControl(value.ToString(), value.GetDisplayName(), value.GetFormat(), value.GetRevisionFormat());
+        }
+
+        private static IEnumerable<Type> loadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(x => x != null);
+            }
         }
 
         /// <summary>

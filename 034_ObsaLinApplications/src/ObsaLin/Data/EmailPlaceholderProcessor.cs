@@ -1,6 +1,6 @@
 using ObsaLin.Applications;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
 using System;
 using System.Linq;

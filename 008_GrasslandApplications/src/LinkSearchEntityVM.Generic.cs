@@ -5,9 +5,9 @@ using System.Linq;
 namespace Grassland.Applications
 {
     /// <summary>
-    /// Link search for one entity type: a code typed into the linked text box is looked up with
-    /// QueryFormat, and the single match is reported through Found, otherwise NotFound. Subclasses
-    /// name the views of the entity, by type or, where the type is null, by view name.
+    /// Link search for one entity type: the typed code is looked up with QueryFormat (or the id
+    /// with FindById); a single match is reported through Found, anything else through NotFound.
+    /// Subclasses name the entity's views; a null view hides that link.
     /// </summary>
     public abstract class LinkSearchEntityVM<T> : LinkSearchEntityVM where T : GrasslandEntity, new()
     {
@@ -19,10 +19,13 @@ namespace Grassland.Applications
         public event Action NotFound;
 
         /// <summary>
-        /// Filter for the typed text, e.g. "it.ItemCode = '{0}'".
+        /// Filter for the typed text, e.g. "it.Document.DocumentId = '{0}'".
         /// </summary>
         public string QueryFormat { get; set; }
 
+        /// <summary>
+        /// View names that subclasses set where their view types are null.
+        /// </summary>
         protected string newView;
         protected string editView;
         protected string collectionView;
@@ -34,21 +37,21 @@ namespace Grassland.Applications
 
         public override void Find(string query)
         {
-            var items = Service.GetCollection(string.Format(QueryFormat, (query ?? string.Empty).Replace("'", "''"))).Take(2).ToList();
-            report(items.Count == 1 ? items[0] : null);
+            var items = this.Service.GetCollection(string.Format(this.QueryFormat, (query ?? string.Empty).Replace("'", "''"))).Take(2).ToList();
+            this.report(items.Count == 1 ? items[0] : null);
         }
 
         public override void FindById(string id)
         {
-            report(Service.GetItem(id));
+            this.report(this.Service.GetItem(id));
         }
 
-        void report(T item)
+        private void report(T item)
         {
             if (item != null)
-                Found?.Invoke(item);
+                this.Found?.Invoke(item);
             else
-                NotFound?.Invoke();
+                this.NotFound?.Invoke();
         }
     }
 }

@@ -1,0 +1,13 @@
+using System.Windows.Controls;
+
+namespace ObsaLin.Applications
+{
+    public partial class SummarySlipGeneratorV : UserControl
+    {
+        public SummarySlipGeneratorV(SummarySlipGeneratorVM vm)
+        {
+            this.InitializeComponent();
+            this.DataContext = vm;
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using System.Net;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using GarbeZo.Services;
+using Xunit;
+
+namespace Enterprise.AppServer.Tests
+{
+    /// <summary>The server's endpoints through real HTTP on 127.0.0.1.</summary>
+    [Collection("AppServer")]
+    public class WebTests
+    {
+        private readonly AppServer server;
+
+        public WebTests(AppServer server)
+        {
+            this.server = server;
+        }
+
+        private Product product(string code, decimal price = 0m) =>
+            server.Container.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = code, Name = code + " name", UnitPrice = price, Type = ProductType.Stock });
+
+        [Fact]
+        public void TheTokenEndpointSignsInAMemberAndOnlyABearerIsServed()
+        {
+            Assert.Equal(HttpStatusCode.OK, server.Token(AppServer.User, AppServer.Password).StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, server.Token(AppServer.User, "wrong").StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, server.Token("nobody", AppServer.Password).StatusCode);
+
+            Assert.Equal(HttpStatusCode.OK, server.Get("api/store").StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, server.Get("api/store", signedIn: false).StatusCode);
+        }
+
+        [Fact]
+        public void AnyEntityIsServedByItsRuntimeServiceController()
+        {
+            var item = product("SVC-1");
+            product("SVC-2");
+
+            Assert.Equal("SVC-1", (string)server.Json($"service/Product/{item.Id}")["itemCode"]);
+
+            var found = server.Json("service/Product/query?queryModel=" + Uri.EscapeDataString("{\"Type\":\"ItemCode\",\"SearchText\":\"SVC-\"}"))["list"];
+            Assert.Equal(new[] { "SVC-1", "SVC-2" }, found.Select(x => (string)x["itemCode"]).OrderBy(x => x));
+
+            // Enums are looked up beside the entity's type.
+            Assert.Equal("Store", (string)server.Json("service/Stock/enumcollection?name=StockType")["1"]);
+
+            Assert.Equal(HttpStatusCode.NotFound, server.Get("service/NoSuchEntity/1").StatusCode);
+        }
+
+        [Fact]
+        public void AProductIsFoundByItsItemCode()
+        {
+            product("API-1", 12.5m);
+
+            var found = server.Json("api/product?itemCode=API-1");
+            Assert.Equal("API-1 name", (string)found["name"]);
+            Assert.Equal(12.5m, (decimal)found["price"]);
+
+            Assert.Equal(HttpStatusCode.BadRequest, server.Get("api/product?itemCode=NO-SUCH").StatusCode);
+        }
+
+        [Fact]
+        public void TheStockReportCoversOneStoreOrAll()
+        {
+            var item = product("STK-1");
+            var stores = server.Container.Resolve<IServiceBase<Store>>();
+            var first = stores.Submit(new Store { Name = "First" });
+            var second = stores.Submit(new Store { Name = "Second" });
+            var stocks = server.Container.Resolve<StockService>();
+            stocks.Buy(item, new StockUnit { Quantity = 3, UnitValue = 1m, StoreId = first.Id }, new EntityLink());
+            stocks.Buy(item, new StockUnit { Quantity = 5, UnitValue = 1m, StoreId = second.Id }, new EntityLink());
+
+            var one = Assert.Single(server.Json($"api/Stock/Report?storeId={second.Id}&productId={item.Id}"));
+            Assert.Equal(5, (double)one["quantity"]);
+            Assert.Equal("Second", (string)one["storeName"]);
+
+            var all = server.Json($"api/Stock/Report?storeId=0&productId={item.Id}");
+            Assert.Equal(8, all.Sum(x => (double)x["quantity"]));
+        }
+    }
+}

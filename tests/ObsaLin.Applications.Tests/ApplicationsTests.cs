@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Grassland.Services;
+using Xunit;
+
+namespace ObsaLin.Applications.Tests
+{
+    /// <summary>
+    /// The first run's data preparation (DataPreparationModule): its module continuation also holds
+    /// the company wizard (WPF), so it cannot run here; the document numbering it prepares can.
+    /// </summary>
+    [Collection("Database")]
+    public class DataPreparationTests
+    {
+        class NoRecheck : ILicenseManager
+        {
+            public bool Rechecking => false;
+            public void Validate() { }
+            public LicenseValidationResult CheckLicense(bool reload = false) => null;
+            public string GetFeatures(string key) => null;
+        }
+
+        class Auth : IGrasslandAuthenticationManager
+        {
+            public string CurrentUser => "tester";
+        }
+
+        readonly IUnityContainer container = new UnityContainer();
+
+        public DataPreparationTests()
+        {
+            container.RegisterType<IGrasslandDataContext, GrasslandDataContext>();
+            container.RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data");
+            container.RegisterInstance<ILicenseManager>(new NoRecheck());
+            container.RegisterInstance<IGrasslandAuthenticationManager>(new Auth());
+            container.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
+        }
+
+        [Fact]
+        public void FirstRun_GivesEachCrmDocumentTypeItsNumberingOnce()
+        {
+            Assert.NotNull(typeof(CRMDocumentType).Assembly);
+            var documents = container.Resolve<GrasslandDocumentService>();
+            documents.PrepareDocumentControls();
+            var controls = container.Resolve<IServiceBase<DocumentControl>>().GetCollection().ToList();
+            var invoice = controls.Single(x => x.DocumentTypeName == "Invoice");
+            Assert.Equal("INV {0:D5}", invoice.DocumentIdFormat);
+            Assert.Equal("-{0:D2}", invoice.RevisionFormat);
+
+            documents.PrepareDocumentControls();
+            Assert.Equal(controls.Count, container.Resolve<IServiceBase<DocumentControl>>().GetCollection().Count());
+        }
+    }
+
+    public class RetailTests
+    {
+        [Fact]
+        public void CartLine_PriceFollowsTheQuantity_TheTotalAddsTheAdjustment()
+        {
+            var line = new CartListItem { UnitPrice = 2.50m, Quantity = 3, PriceAdjust = -1m };
+            Assert.Equal(7.50m, line.Price);
+            Assert.Equal(6.50m, line.Total);
+            line.Quantity = 4;
+            Assert.Equal(10.00m, line.Price);
+        }
+
+        [Fact]
+        public void ReceiptText_ItemLinesAndTheSeparatedSummaryFitThePaperWidth()
+        {
+            var printer = new TextPrinter(24) { Header = { "SHOP" } };
+            Assert.Equal("          SHOP", printer.PrintHeader().Single());
+            Assert.Equal(new[] { "Chair (CH1)", "2 x 25.00       50.00 SR" },
+                printer.Formatter.Print(2, "Chair", 25m, 50m, "CH1", null, null, "SR", null));
+
+            var summary = printer.Formatter.PrintSeparateSummary(new List<Tuple<string, decimal>>
+            {
+                Tuple.Create("Total", 50m), Tuple.Create("Cash", 60m), Tuple.Create("Change", 10m)
+            }, "Change", "{0:F1}");
+            Assert.Equal(new[] { "Total              50.00", "Cash               60.00", new string('-', 24), "Change              10.0" }, summary);
+        }
+    }
+}
