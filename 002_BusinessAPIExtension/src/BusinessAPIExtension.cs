@@ -80,7 +80,7 @@ namespace BusinessAPIExtension
             {
                 StockSerial stockSerial = stockSerials.First();
 
-                if (stockSerial.Stock.Status != StockStatus.Available) return null;
+                if (stockSerial.Stock.Status != StockStatus.Normal) return null;
 
                 return new BusinessAPI.Stock
                 {

@@ -32,6 +32,10 @@ namespace Grassland.Business.MY
             // "OutlookMenuRegion" is shown, so that region name must match the shell's region
             // exactly.
             RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(MalaysiaBarV));
+
+            // The GST return's data (GSTFillingGenerator); this assembly sits in the shell's
+            // Modules folder, where the service registry does not look.
+            Container.RegisterType<IServiceBase<GSTFillingModel>, GSTFillingModelService>();
         }
     }
 }

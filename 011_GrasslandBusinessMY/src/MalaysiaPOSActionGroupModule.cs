@@ -1,4 +1,3 @@
-using Grassland.World;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
@@ -13,7 +12,6 @@ using Grassland.Declarative;
 using ObsaLin.Common;
 using System.Linq.Expressions;
 using Grassland.Infrastructure.Event;
-using ObsaLin.Applications2;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using ObsaLin.Applications.Retail;
 

@@ -9,7 +9,7 @@ namespace Grassland.Business
         {
             /// <summary>
             /// An enum member as Entity SQL names it: the type's full name, a dot and the member,
-            /// e.g. Grassland.Enterprise.Domain.StockTransactionType.SalesOut.
+            /// e.g. Grassland.Enterprise.Domain.StockTransactionType.Sales.
             /// </summary>
             public static string GetFullName(object value)
             {

@@ -85,7 +85,7 @@ namespace ObsaLin.Common
             // Any status other than Printed, Draft, Paid or PartiallyPaid gets its number wrapped
             // so it stands out on the page, for example "*CANCELLED INV-0042*" for a status named
             // Cancelled.
-            if (invoice.Status != InvoiceStatus.Printed && invoice.Status != InvoiceStatus.Draft && invoice.Status != InvoiceStatus.Paid && invoice.Status != InvoiceStatus.PartiallyPaid)
+            if (invoice.Status != InvoiceStatus.Printed && invoice.Status != InvoiceStatus.Draft && invoice.Status != InvoiceStatus.Paid && invoice.Status != InvoiceStatus.PartialPaid)
             {
                 invoice.DocumentId = string.Format("*{0} {1}*", invoice.Status.ToString().ToUpperInvariant(), invoice.DocumentId);
             }

@@ -55,7 +55,7 @@ namespace ObsaLin.Services
                 // are left out. ToList runs the query before the projection, because the tax
                 // helper methods below cannot be translated to SQL by Entity Framework.
                 var invoices = context.Invoices.Where(x => (int)x.Status != (int)PaymentStatus.Void
-                        && (int)x.Status != (int)PaymentStatus.Cancelled
+                        && (int)x.Status != (int)PaymentStatus.Canceled
                         && (int)x.Status != (int)PaymentStatus.Draft
                         && x.Document.Date > query.StartDate
                         && x.Document.Date < query.EndDate).ToList();

@@ -100,7 +100,7 @@ namespace ObsaLin.Services
 
                         // A cancelled invoice still produces its lines, with both amounts zeroed,
                         // so the document number stays in the export.
-                        if (x.Invoice.Status == InvoiceStatus.Cancelled)
+                        if (x.Invoice.Status == InvoiceStatus.Canceled)
                         {
                             item.TaxableAmount = 0.00m;
                             item.Amount = 0.00m;
@@ -138,7 +138,7 @@ namespace ObsaLin.Services
                                 Amount = x.Total.GetValueOrDefault()
                             };
 
-                            if (x.CashBill.Status == CashBillStatus.Cancelled)
+                            if (x.CashBill.Status == CashBillStatus.Canceled)
                             {
                                 item.TaxableAmount = 0.00m;
                                 item.Amount = 0.00m;

@@ -115,7 +115,7 @@ namespace ObsaLin.Services
                     {
                         // 如果是动态合计库存
                         var data = (from x in cb.CashBillLines
-                                    where x.ProductId != null && x.Quantity != null && this.Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.ACCOUNTABLE)
+                                    where x.ProductId != null && x.Quantity != null && this.Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.Physical)
                                     select new
                                     {
                                         ProductId = x.ProductId.Value,
@@ -214,7 +214,7 @@ namespace ObsaLin.Services
                 // Only lines with a product and a quantity whose product has the ACCOUNTABLE flag
                 // move stock; service and free-text lines are skipped.
                 var data = (from x in cashBill.CashBillLines
-                            where x.ProductId != null && x.Quantity != null && this.Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.ACCOUNTABLE)
+                            where x.ProductId != null && x.Quantity != null && this.Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.Physical)
                             select new
                             {
                                 ProductId = x.ProductId.Value,

@@ -150,7 +150,7 @@ namespace ObsaLin.Services
                 // every date is returned.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status != InvoiceStatus.Cancelled && x.Status != InvoiceStatus.CreditNote && x.Status != InvoiceStatus.Returned)
+                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.CreditNote && x.Status != InvoiceStatus.Returned)
                           .Include("InvoiceLines")
                           .Include("ReceiptLines.Receipt")
                           .ToList();
@@ -206,7 +206,7 @@ namespace ObsaLin.Services
                 // to have a value equal to the requested id.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status != InvoiceStatus.Cancelled && x.Status != InvoiceStatus.CreditNote && x.Status != InvoiceStatus.Returned)
+                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.CreditNote && x.Status != InvoiceStatus.Returned)
                           .Where(x => x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                           .Include("ReceiptLines.Receipt")
                           .ToList();

@@ -193,7 +193,7 @@ namespace ObsaLin.Services
             {
                 // Only stocked products with a quantity produce a movement. Service products and
                 // lines with an empty quantity are posted without touching stock.
-                var descLines = rst.DeliveryNoteLines.Where(x=>x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Storage) && x.Quantity.HasValue)
+                var descLines = rst.DeliveryNoteLines.Where(x=>x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                     .Select(x=>new{
                         ProductId = x.ProductId.Value,   
                         Unit = x.Unit,
@@ -278,7 +278,7 @@ namespace ObsaLin.Services
                             if (x.ProductId != null)
                             {
                                 var product = Products.GetItemById(x.ProductId);
-                                if (product.Type.HasFlag(ProductType.Storage))
+                                if (product.Type.HasFlag(ProductType.Physical))
                                 {
                                     return true;
                                 }

@@ -211,11 +211,11 @@ namespace ObsaLin.Services
                         // Perpetual inventory adds each stockable line back to the invoice's
                         // store; any other inventory type sends one Resolve request keyed by the
                         // document link.
-                        if (ConfigurationManager.Set<EnterpriseConfiguration>().Get<InventoryConfigurationType>(x => x.Inventory.Type) == InventoryConfigurationType.PerpetualInventory)
+                        if (ConfigurationManager.Set<EnterpriseConfiguration>().Get<InventoryConfigurationType>(x => x.Inventory.Type) == InventoryConfigurationType.Perpetual)
                         {
                             // Only lines with both a product and a quantity whose product is
                             // Stockable count; any other line has no effect on stock.
-                            var lines = inv.InvoiceLines.Where(x => x.ProductId.HasValue && x.Quantity.HasValue && Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.Stockable))
+                            var lines = inv.InvoiceLines.Where(x => x.ProductId.HasValue && x.Quantity.HasValue && Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.Physical))
                                          .Select(x => new { ProductId = x.ProductId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, UnitPrice = x.UnitValue, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
 
                             lines.ForEach(x =>
@@ -251,7 +251,7 @@ namespace ObsaLin.Services
         {
             if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Inventory.Enable))
             {
-                var lines = invoice.InvoiceLines.Where(x => x.ProductId.HasValue && x.Quantity.HasValue && Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.Stockable))
+                var lines = invoice.InvoiceLines.Where(x => x.ProductId.HasValue && x.Quantity.HasValue && Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.Physical))
                                 .Select(x => new { ProductId = x.ProductId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, UnitPrice = x.UnitValue, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
 
 

@@ -64,7 +64,7 @@ namespace ObsaLin.Services
             // Delivery notes are not filtered by status. Only their date decides whether they are
             // included.
             var queryDelivery = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}')", start, end);
-            var queryCashBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.IsCancelled), start, end);
+            var queryCashBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), start, end);
             var querySalesBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Cancelled), start, end);
             // Voided credit notes are excluded, and so are refunded ones.
             var queryCreditNote = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Void,CreditNoteStatus.Refund), start, end);
@@ -129,7 +129,7 @@ namespace ObsaLin.Services
                                 // found for that serial and product. If none exists, UnitCost
                                 // keeps its default. Quotes in the serial are doubled so that the
                                 // value stays inside the Entity SQL string literal.
-                                var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), deliveryNoteLine.InvoiceLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesOut))).FirstOrDefault();
+                                var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), deliveryNoteLine.InvoiceLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Sales))).FirstOrDefault();
                                 if (stockTransaction != null)
                                     serialItem.UnitCost = stockTransaction.UnitCost.GetValueOrDefault(0);
                             }
@@ -164,7 +164,7 @@ namespace ObsaLin.Services
                         // Cost is looked up by the delivery note as a whole plus the product. If
                         // the same product appears on several lines of one note, every such line
                         // gets the same averaged cost.
-                        var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'DeliveryNote' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", deliveryNoteLine.DeliveryNoteId, deliveryNoteLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesOut)));
+                        var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'DeliveryNote' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", deliveryNoteLine.DeliveryNoteId, deliveryNoteLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Sales)));
                         if (deliveryNoteLine.Quantity.GetValueOrDefault(0) != 0)
                         {
                             // A zero net quantity would divide by zero, so in that case the cost
@@ -217,7 +217,7 @@ namespace ObsaLin.Services
 
                             if (invoiceLine.ProductId != null)
                             {
-                                var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), invoiceLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesOut))).FirstOrDefault();
+                                var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), invoiceLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Sales))).FirstOrDefault();
                                 if (stockTransaction != null)
                                     serialItem.UnitCost = stockTransaction.UnitCost.GetValueOrDefault(0);
                             }
@@ -245,7 +245,7 @@ namespace ObsaLin.Services
                     {
                         // Transactions are matched through the invoice link, because no delivery
                         // note exists to carry them.
-                        var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'Invoice' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", invoiceLine.InvoiceId, invoiceLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesOut)));
+                        var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'Invoice' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", invoiceLine.InvoiceId, invoiceLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Sales)));
                         if (invoiceLine.Quantity.GetValueOrDefault(0) != 0)
                         {
                             if (stockTransactions.Sum(x => x.Quantity.GetValueOrDefault(0)) != 0)
@@ -296,7 +296,7 @@ namespace ObsaLin.Services
 
                                 if (cashBillLine.ProductId != null)
                                 {
-                                    var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), cashBillLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesOut))).FirstOrDefault();
+                                    var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), cashBillLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Sales))).FirstOrDefault();
                                     if (stockTransaction != null)
                                         serialItem.UnitCost = stockTransaction.UnitCost.GetValueOrDefault(0);
                                 }
@@ -324,7 +324,7 @@ namespace ObsaLin.Services
                         {
                             // Cash bill stock movements are linked by cash bill id and product,
                             // the same way as invoices and delivery notes.
-                            var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'CashBill' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", cashBillLine.CashBillId, cashBillLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesOut)));
+                            var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'CashBill' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", cashBillLine.CashBillId, cashBillLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Sales)));
                             if (cashBillLine.Quantity.GetValueOrDefault(0) != 0)
                             {
                                 if (stockTransactions.Sum(x => x.Quantity.GetValueOrDefault(0)) != 0)
@@ -379,7 +379,7 @@ namespace ObsaLin.Services
 
                             if (salesBillLine.ProductId != null)
                             {
-                                var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), salesBillLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesOut))).FirstOrDefault();
+                                var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), salesBillLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Sales))).FirstOrDefault();
                                 if (stockTransaction != null)
                                     serialItem.UnitCost = stockTransaction.UnitCost.GetValueOrDefault(0);
                             }
@@ -405,7 +405,7 @@ namespace ObsaLin.Services
 
                     if (salesBillLine.ProductId != null)
                     {
-                        var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'SalesBill' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", salesBillLine.SalesBillId, salesBillLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesOut)));
+                        var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'SalesBill' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", salesBillLine.SalesBillId, salesBillLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Sales)));
                         if (salesBillLine.Quantity != 0)
                         {
                             if (stockTransactions.Sum(x => x.Quantity.GetValueOrDefault(0)) != 0)
@@ -518,7 +518,7 @@ namespace ObsaLin.Services
 
             // query
             var queryInvoice = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Void), start, end);
-            var queryCashBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.IsCancelled), start, end);
+            var queryCashBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), start, end);
             var querySalesBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Cancelled), start, end);
             var queryCreditNote = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Void, CreditNoteStatus.Refund), start, end);
 

@@ -88,7 +88,7 @@ namespace ObsaLin.Services
                             if (x.ProductId != null && x.Quantity > 0)
                             {
                                 var product = Products.GetItemById(x.ProductId.Value);
-                                if (product.Type.HasFlag(ProductType.Stock))
+                                if (product.Type.HasFlag(ProductType.Physical))
                                     return true;
                             }
                             return false;
@@ -122,7 +122,7 @@ namespace ObsaLin.Services
                     ProductProcessDTOs.Submit(new ProductProcessDTO
                     {
                         Product = product,
-                        Type = ProductProcessType.Sale,
+                        Type = ProductProcessType.Sales,
                         StockUnit = new StockUnit
                         {
                             Quantity = quantity,

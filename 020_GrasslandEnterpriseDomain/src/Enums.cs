@@ -25,24 +25,6 @@ namespace Grassland.Enterprise.Domain
         // Members the callers use under these names.
         Container = 0x400,
         Unrestricted = 0x800,
-        ACCOUNTABLE = Physical,
-        Assembly = Package,
-        Combined = Package,
-        Inventory = Physical,
-        IsPackage = Package,
-        IsSerialized = SerialTracking,
-        NonStockTracking = Service,
-        RawMaterial = Material,
-        SerialControl = SerialTracking,
-        SerialNumber = SerialTracking,
-        SerialTeaceable = SerialTracking,
-        SerialTrackingRequired = SerialTracking,
-        Serialized = SerialTracking,
-        Stock = Physical,
-        StockTracking = Physical,
-        Stockable = Physical,
-        Storage = Physical,
-        Virtual = Service
     }
 
     public enum MaterialIssueNoteStatus
@@ -58,7 +40,6 @@ namespace Grassland.Enterprise.Domain
         Imported,
         Issued,
         Reviewed,
-        Cancelled = Canceled
     }
 
     public enum MaterialReturnNoteStatus
@@ -137,8 +118,6 @@ namespace Grassland.Enterprise.Domain
         VoidedEditable,
         Cancelled = Canceled,
         Draff = Draft,
-        Opened = Open,
-        Voided = Void
     }
 
     /// <summary>
@@ -156,7 +135,6 @@ namespace Grassland.Enterprise.Domain
         Others = 3,
         // Members the callers use under these names.
         Cash,
-        Other = Others
     }
 
     public enum DeliveryNoteStatus
@@ -225,7 +203,6 @@ namespace Grassland.Enterprise.Domain
         Printed,
         Returned,
         Void,
-        Cancelled = Canceled
     }
 
     public enum PaymentStatus
@@ -238,7 +215,6 @@ namespace Grassland.Enterprise.Domain
         Printed,
         Returned,
         Void,
-        Cancelled = Canceled
     }
 
     public interface ITaxable
@@ -281,7 +257,6 @@ namespace Grassland.Enterprise.Domain
         Expired,
         Hold,
         Invoiced,
-        Cancelled = Canceled
     }
 
     public enum QuotationSumType
@@ -395,11 +370,6 @@ namespace Grassland.Enterprise.Domain
         Template,
         UnDue,
         Void,
-        Abandonned = Abandoned,
-        Cancelled = Canceled,
-        PartiallyPaid = PartialPaid,
-        Partially_Paid = PartialPaid,
-        Voided = Void
     }
 
     public enum CashBillStatus
@@ -415,9 +385,6 @@ namespace Grassland.Enterprise.Domain
         Open,
         Returned,
         Void,
-        Cancelled = Canceled,
-        IsCancelled = Canceled,
-        Voided = Void
     }
 
     /// <summary>
@@ -451,9 +418,6 @@ namespace Grassland.Enterprise.Domain
         Submitted,
         Void,
         WaitForApprove,
-        Cancelled = Canceled,
-        Close = Closed,
-        Voided = Void
     }
 
     public enum PurchaseInvoiceStatus
@@ -470,8 +434,6 @@ namespace Grassland.Enterprise.Domain
         Draft,
         Posted,
         Void,
-        Cancelled = Canceled,
-        Close = Closed
     }
 
     public enum CreditNoteType
@@ -504,7 +466,6 @@ namespace Grassland.Enterprise.Domain
         New,
         WaitingForApprove,
         WorkInProgress,
-        Cancelled = Canceled
     }
 
     public enum RecurringFrequency

@@ -26,6 +26,5 @@ namespace Grassland.Enterprise.Domain
         Normal,
         Open,
         Returned,
-        Voided = Void
     }
 }

@@ -28,6 +28,5 @@ namespace Grassland.Enterprise.Domain
         Returned,
         Submitted,
         Voided,
-        Cancelled = Canceled
     }
 }

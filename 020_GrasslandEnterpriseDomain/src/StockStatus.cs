@@ -43,11 +43,5 @@ namespace Grassland.Enterprise.Domain
         [Display(Name = "On Loan")]
         Loan = 16,
         // Members the callers use under these names.
-        Available = Normal,
-        InStock = Normal,
-        NonWorking = Faulty,
-        OnHand = Normal,
-        PartiallyWorking = PartiallyFaulty,
-        PartilyWorking = PartiallyFaulty
     }
 }

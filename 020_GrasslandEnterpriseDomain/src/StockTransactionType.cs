@@ -180,21 +180,5 @@ namespace Grassland.Enterprise.Domain
         SalesIn,
         Stockin,
         Transfer,
-        AdjustCost = CostAdjustment,
-        AdjustQuantity = QuantityAdjustment,
-        Buy = Purchase,
-        CostAdjusted = CostAdjustment,
-        Issue = StockIssue,
-        MergeInto = MergeTo,
-        MergeOutFrom = MergeFrom,
-        Production = Produce,
-        QuantityAdjusted = QuantityAdjustment,
-        Receive = StockReceive,
-        Sale = Sales,
-        SalesOut = Sales,
-        SalesReturn = Return,
-        Sell = Sales,
-        TransferIn = StockTransferIn,
-        TransferOut = StockTransferOut
     }
 }

@@ -21,6 +21,5 @@ namespace Grassland.Enterprise.Domain
         Canceled,
         // Members the callers use under these names.
         Completed,
-        Cancelled = Canceled
     }
 }

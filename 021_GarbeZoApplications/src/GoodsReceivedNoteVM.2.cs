@@ -75,7 +75,7 @@ namespace GarbeZo.Applications
         {
             // The stock step is keyed by this note's Id; the refresh with a null payload follows
             // the submit, so lists reload after it.
-            StockProcessDTOs.Submit(new StockProcessDTO() { Type = StockProcessType.GoodsReceived, StockDocumentId = Model.Id });
+            StockProcessDTOs.Submit(new StockProcessDTO() { Type = StockProcessType.GoodsReceive, StockDocumentId = Model.Id });
             EventService.GetEvent<Grassland.Infrastructure.Event.RefreshEvent<GoodsReceivedNote>>().Publish(null);
         }
         public bool ShowReceivedProcess

@@ -12,7 +12,7 @@ namespace GarbeZo.Applications
         private void Cancel()
         {
             // The status is changed on the model first, and SaveOperation then persists it.
-            Model.Status = PaymentStatus.Cancelled;
+            Model.Status = PaymentStatus.Canceled;
             SaveOperation();
         }
 
@@ -21,7 +21,7 @@ namespace GarbeZo.Applications
         /// </summary>
         private bool canCancel()
         {
-            return Model.Status != PaymentStatus.Cancelled;
+            return Model.Status != PaymentStatus.Canceled;
         }
     }
 }

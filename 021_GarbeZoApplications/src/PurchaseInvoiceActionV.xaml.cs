@@ -57,21 +57,21 @@ namespace GarbeZo.Applications
             if (!EnableEdit)
                 return false;
 
-            return Model.Status != PurchaseInvoiceStatus.Cancelled;
+            return Model.Status != PurchaseInvoiceStatus.Canceled;
         }
 
         [AutoCommand, GrasslandActionTab("Cancel", GroupName = "Operation", Icon = "Times", Color = "#ea5238")]
         void Cancel()
         {
             // Status is set before saving, so the save persists the cancelled state.
-            Model.Status = PurchaseInvoiceStatus.Cancelled;
+            Model.Status = PurchaseInvoiceStatus.Canceled;
             SaveOperation();
         }
 
         bool canCancel()
         {
             // Depends on status only, with no permission check.
-            return Model.Status != PurchaseInvoiceStatus.Cancelled;
+            return Model.Status != PurchaseInvoiceStatus.Canceled;
         }
     }
 }

@@ -151,7 +151,7 @@ namespace GarbeZo.Applications
             {
                 if (ClosePurchaseOrder)
                 {
-                    SelectedPurchaseOrder.Status = PurchaseOrderStatus.Close;
+                    SelectedPurchaseOrder.Status = PurchaseOrderStatus.Closed;
                     PurchaseOrders.Submit(SelectedPurchaseOrder);
                 }
             }

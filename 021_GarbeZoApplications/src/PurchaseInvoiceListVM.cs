@@ -41,7 +41,7 @@ namespace GarbeZo.Applications
             var result = base.processQuery(model);
             if (archive)
             {
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Close) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Void);
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Closed) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Void);
             }
             else
             {

@@ -492,7 +492,7 @@ namespace GarbeZo.Applications
             {
                 StockProcessDTOs.Submit(new StockProcessDTO
                  {
-                     Type = StockProcessType.PurchaseOrder,
+                     Type = StockProcessType.Purchase,
                      StockDocumentId = savedModel.Id
                  });
             }
@@ -503,7 +503,7 @@ namespace GarbeZo.Applications
             {
                 StockProcessDTOs.Submit(new StockProcessDTO
                 {
-                    Type = StockProcessType.PurchaseOrder,
+                    Type = StockProcessType.Purchase,
                     StockDocumentId = savedModel.Id
                 });
 

@@ -87,7 +87,7 @@ namespace GarbeZo.Applications
                 // The two lists split the statuses: archive shows Fulfilled or Cancelled, the
                 // default shows the other four. A status added to neither list never appears in
                 // either view. This overwrites any AdditionalPredicate set by the base query.
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseOrderStatus.Fulfilled) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.Cancelled) ;
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseOrderStatus.Fulfilled) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.Canceled) ;
                
             }
             else

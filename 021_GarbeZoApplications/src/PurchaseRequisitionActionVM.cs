@@ -37,7 +37,7 @@ namespace GarbeZo.Applications
         /// </summary>
         bool canEdit()
         {
-            return Model.Status != PurchaseRequisitionStatus.Cancelled && Model.Status != PurchaseRequisitionStatus.Closed;
+            return Model.Status != PurchaseRequisitionStatus.Canceled && Model.Status != PurchaseRequisitionStatus.Closed;
         }
 
         [GrasslandActionTab("approve", GroupName = "Operation", Icon = "Flag", Color = "LimeGreen")]
@@ -88,7 +88,7 @@ namespace GarbeZo.Applications
             {
                 if ((cf as Confirmation).Confirmed)
                 {
-                    Model.Status = PurchaseRequisitionStatus.Cancelled;
+                    Model.Status = PurchaseRequisitionStatus.Canceled;
                     SaveOperation();
                 }
             });
@@ -105,7 +105,7 @@ namespace GarbeZo.Applications
         bool canClose()
         {
             // Only Cancelled blocks closing, so an already Closed requisition can be closed again.
-            return Model.Status != PurchaseRequisitionStatus.Cancelled;
+            return Model.Status != PurchaseRequisitionStatus.Canceled;
         }
 
     }

@@ -51,7 +51,7 @@ namespace GarbeZo.Applications
                 ProductId = model.ProductId,
                 Unit = model.Unit,
                 Remark = this.Remark,
-                TransactionType = AdjustmentType == StockAdjustmentType.Cost ? StockTransactionType.CostAdjusted : StockTransactionType.QuantityAdjusted,
+                TransactionType = AdjustmentType == StockAdjustmentType.Cost ? StockTransactionType.CostAdjustment : StockTransactionType.QuantityAdjustment,
                 StockId = model.Id,
                 StoreId = model.StoreId,
                 StockStateId = model.StockStateId,

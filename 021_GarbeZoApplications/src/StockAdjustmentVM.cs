@@ -164,7 +164,7 @@ namespace GarbeZo.Applications
                 ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     Product = model,
-                    Type = ProductProcessType.InventoryCount,
+                    Type = ProductProcessType.StockTake,
                     PreviousQuantity = this.CurrentQuantity,
                     StockUnit = new StockUnit { Quantity = model.Quantity },
                     Remark = Remark
@@ -176,7 +176,7 @@ namespace GarbeZo.Applications
                 ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     Product = model,
-                    Type = ProductProcessType.CostAdjustment,
+                    Type = ProductProcessType.AdjustCost,
                     PreviousCost = this.CurrentUnitCost,
                     StockUnit = new StockUnit { UnitValue = model.UnitCost.Value },
                     Remark = Remark

@@ -121,7 +121,7 @@ namespace GarbeZo.Applications
                     Model.On = DateTime.Today;
                     Model.StoreId = null;
                     Model.StoreName = null;
-                    Model.Status = StockStatus.OnHand;
+                    Model.Status = StockStatus.Normal;
                     Model.LastUpdateDate = DateTime.Today;
                     TotalCost = 0m;
                 }
@@ -137,7 +137,7 @@ namespace GarbeZo.Applications
                 Model.On = DateTime.Today;
                 Model.StoreId = null;
                 Model.StoreName = null;
-                Model.Status = StockStatus.OnHand;
+                Model.Status = StockStatus.Normal;
                 Model.LastUpdateDate = DateTime.Today;
                 TotalCost = 0m;
             }
@@ -166,7 +166,7 @@ namespace GarbeZo.Applications
                 stockTransaction.Cost = StockFrom.UnitCost * Convert.ToDecimal(StockFrom.Quantity);
                 stockTransaction.Unit = StockFrom.Unit;
                 stockTransaction.Remark = stockSelect.ProductName + " Merge into = > " + StockFrom.Product.Name;
-                stockTransaction.TransactionType = StockTransactionType.MergeInto;
+                stockTransaction.TransactionType = StockTransactionType.MergeTo;
                 stockTransaction.StockId = StockFrom.Id;
                 stockTransaction.StoreId = StockFrom.StoreId;
                 stockTransaction.StockStateId = StockFrom.StockStateId;
@@ -189,7 +189,7 @@ namespace GarbeZo.Applications
                 stockTransaction.Cost = -(StockSelect.UnitCost * Convert.ToDecimal(StockSelect.Quantity));
                 stockTransaction.Unit = StockSelect.Unit;
                 stockTransaction.Remark = stockSelect.ProductName + " Merge into = > " + StockSelect.Product.Name;
-                stockTransaction.TransactionType = StockTransactionType.MergeOutFrom;
+                stockTransaction.TransactionType = StockTransactionType.MergeFrom;
                 stockTransaction.StockId = StockSelect.Id;
                 stockTransaction.StoreId = StockSelect.StoreId;
                 stockTransaction.StockStateId = StockSelect.StockStateId;

@@ -118,7 +118,7 @@ namespace GarbeZo.Applications
             // quantity storing is Stock; otherwise Items is left as it was.
             var products = (from x in Products.GetCollection()
                             select new StockTakeModel { ProductId = x.Id, ItemCode = x.ItemCode, Name = x.Name, ExpectedQuantity = x.Quantity, UnitCost = Math.Round((decimal)(x.UnitCost == null ? 0 : x.UnitCost), 2, MidpointRounding.AwayFromZero)
-                            , SerialTracking = x.Type.HasFlag(ProductType.IsSerialized) }).OrderBy(x => x.ProductId).ToList();
+                            , SerialTracking = x.Type.HasFlag(ProductType.SerialTracking) }).OrderBy(x => x.ProductId).ToList();
 
             if(ConfigurationManager.Set<ERPConfiguration>().Get(x => x.Inventory.QuantityStoring) == StockQuantityStoring.Stock)
             {

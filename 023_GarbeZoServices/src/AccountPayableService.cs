@@ -162,7 +162,7 @@ namespace GarbeZo.Services
                 var q = entities.CreateQuery<Vendor>("[Vendors]");
                 var query = from vendor in q
 
-                            where vendor.PurchaseOrders.Any(x => x.Status != PurchaseOrderStatus.Closed && x.Status != PurchaseOrderStatus.Cancelled)
+                            where vendor.PurchaseOrders.Any(x => x.Status != PurchaseOrderStatus.Closed && x.Status != PurchaseOrderStatus.Canceled)
                             select vendor;
                 vendors = query.ToList();
 
@@ -198,7 +198,7 @@ namespace GarbeZo.Services
                 // Include loads payments eagerly so the aging sums can run after the context is
                 // disposed.
                 var pos = entities.CreateQuery<PurchaseOrder>("[PurchaseOrders]").Where("it.Audit.Deleted = False")
-                    .Where(x => x.Status != PurchaseOrderStatus.Closed && x.Status != PurchaseOrderStatus.Cancelled)
+                    .Where(x => x.Status != PurchaseOrderStatus.Closed && x.Status != PurchaseOrderStatus.Canceled)
                     .Include("PaymentLines.Payment");
                 if (vendorId.HasValue)
                 {
@@ -312,7 +312,7 @@ namespace GarbeZo.Services
                         var lastPurchaseOrder =
                             entities.PurchaseOrders.Where(
                                 y => y.VendorId == x.Key && !y.Audit.Deleted && y.Status != PurchaseOrderStatus.Closed &&
-                                     y.Status != PurchaseOrderStatus.Cancelled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                                     y.Status != PurchaseOrderStatus.Canceled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
 
                         if (lastPurchaseOrder != null)
                         {
@@ -323,7 +323,7 @@ namespace GarbeZo.Services
                         // Document.Date ordering.
                         var lastPayment =
                            entities.Payments.Where(
-                               y => y.VendorId == x.Key && !y.Audit.Deleted && y.Status != PaymentStatus.Cancelled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                               y => y.VendorId == x.Key && !y.Audit.Deleted && y.Status != PaymentStatus.Canceled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
 
                        if (lastPayment != null)
                        {

@@ -182,7 +182,7 @@ namespace GarbeZo.Services
         public virtual Product Sales(Product  model, StockUnit unit, EntityLink documentLink)
         {
             //check product type is assembly or not
-            if (model.Type.HasFlag(ProductType.Assembly))
+            if (model.Type.HasFlag(ProductType.Package))
             {
                 //call sales action for every packages
                 model.PackageItems.ForEach((x) =>

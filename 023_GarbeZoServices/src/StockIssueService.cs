@@ -36,7 +36,7 @@ namespace GarbeZo.Services
             model.Status = StockIssueStatus.Processed;
             // Lines with no product, a non-stockable product or no quantity are skipped; a
             // document with none of these is still marked processed and saved.
-            var lines = model.StockIssueLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Stockable) && x.Quantity != null).Select(x => new
+            var lines = model.StockIssueLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity != null).Select(x => new
             {
                 ProductId = x.ProductId.Value,
                 Quantity = x.Quantity.Value,

@@ -91,11 +91,11 @@ namespace GarbeZo.Services
                 item.Bought = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.Purchase).Sum(y => y.Quantity);
                 // Outbound quantities are negated so that Sold, PurchaseReturned and Issued come
                 // out as positive counts, as the Previous formula expects.
-                item.Sold = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.Sale).Sum(y => -y.Quantity);
-                item.SalesReturn = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.SalesReturn).Sum(y => y.Quantity);
+                item.Sold = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.Sales).Sum(y => -y.Quantity);
+                item.SalesReturn = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.Return).Sum(y => y.Quantity);
                 item.PurchaseReturned = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.PurchaseReturn).Sum(y => -y.Quantity);
-                item.Received = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.Receive).Sum(y => y.Quantity);
-                item.Issued = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.Issue).Sum(y => -y.Quantity);
+                item.Received = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.StockReceive).Sum(y => y.Quantity);
+                item.Issued = (int?)x.Transactions.Where(y => y.Audit.CreatedDate > query.StartDate && y.TransactionType == StockTransactionType.StockIssue).Sum(y => -y.Quantity);
 
                 item.OnHand = (int)x.Stocks.Sum(y => y.Quantity);
                 // Quantity-weighted average unit cost, with a missing UnitCost counted as 0. For

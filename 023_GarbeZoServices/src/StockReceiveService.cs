@@ -36,7 +36,7 @@ namespace GarbeZo.Services
             model.Status = StockReceiveStatus.Processed;
             // Only lines with a product, the Stockable flag and a quantity are booked; Serials
             // comes from the line's dynamic properties and may be absent.
-            var lines = model.StockReceiveLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Stockable) && x.Quantity != null).Select(x => new
+            var lines = model.StockReceiveLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity != null).Select(x => new
             {
                 ProductId = x.ProductId.Value,
                 Quantity = x.Quantity.Value,

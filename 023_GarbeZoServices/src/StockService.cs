@@ -1248,7 +1248,7 @@ namespace GarbeZo.Services
         public void StockTransferIn(Stock stock, EntityLink docLink)
         {
             // Makes an InTransfer row available as normal stock.
-            stock.Status = StockStatus.InStock;
+            stock.Status = StockStatus.Normal;
             var stock1 = Submit(stock);
 
             if (recordStockTransaction)

@@ -40,7 +40,7 @@ namespace GarbeZo.Services
             var stransaction = new StockTransaction()
             {
                 StockId = stock.Id,
-                TransactionType = StockTransactionType.Sell,
+                TransactionType = StockTransactionType.Sales,
                 ProductId = stock.ProductId,
                 Cost = stock.UnitCost * (decimal)q,
                 UnitCost = stock.UnitCost,
@@ -195,7 +195,7 @@ namespace GarbeZo.Services
             {
                 ProductId = stock.ProductId,
                 Quantity = stock.Quantity,
-                TransactionType = StockTransactionType.Buy,
+                TransactionType = StockTransactionType.Purchase,
                 Link = docLink,
                 Unit = stock.Unit,
                 UnitCost = stock.UnitCost,
@@ -293,7 +293,7 @@ namespace GarbeZo.Services
             {
                 ProductId = product.Id,
                 Quantity = newQuantity,
-                TransactionType = StockTransactionType.AdjustQuantity,
+                TransactionType = StockTransactionType.QuantityAdjustment,
                 Remark = remark,
             };
             if (!string.IsNullOrEmpty(secondary)) stransaction.SecondarySerial = secondary;
@@ -312,7 +312,7 @@ namespace GarbeZo.Services
             var stransaction = new StockTransaction()
             {
                 StockId = stock.Id,
-                TransactionType = StockTransactionType.AdjustQuantity,
+                TransactionType = StockTransactionType.QuantityAdjustment,
                 ProductId = stock.ProductId,
                 Cost = stock.UnitCost * (decimal)newQuantity,
                 UnitCost = stock.UnitCost,
@@ -337,7 +337,7 @@ namespace GarbeZo.Services
             {
                 ProductId = product.Id,
                 UnitCost = newCost,
-                TransactionType = StockTransactionType.AdjustCost,
+                TransactionType = StockTransactionType.CostAdjustment,
                 Remark = remark,
             };
             if (!string.IsNullOrEmpty(secondary)) stransaction.SecondarySerial = secondary;
@@ -352,7 +352,7 @@ namespace GarbeZo.Services
             var stransaction = new StockTransaction()
             {
                 StockId = stock.Id,
-                TransactionType = StockTransactionType.AdjustCost,
+                TransactionType = StockTransactionType.CostAdjustment,
                 ProductId = stock.ProductId,
                 Cost = newCost * (decimal)stock.Quantity,
                 UnitCost = newCost,
@@ -507,7 +507,7 @@ namespace GarbeZo.Services
             {
                 ProductId = stock.ProductId,
                 Quantity = stock.Quantity,
-                TransactionType = StockTransactionType.Receive,
+                TransactionType = StockTransactionType.StockReceive,
                 Link = documentLink,
                 Unit = stock.Unit,
                 UnitCost = stock.UnitCost,
@@ -540,7 +540,7 @@ namespace GarbeZo.Services
             {
                 ProductId = stock.ProductId,
                 Quantity = stock.Quantity,
-                TransactionType = StockTransactionType.Production,
+                TransactionType = StockTransactionType.Produce,
                 Link = documentLink,
                 Unit = stock.Unit,
                 UnitCost = stock.UnitCost,
@@ -573,7 +573,7 @@ namespace GarbeZo.Services
             var stransaction = new StockTransaction()
             {
                 StockId = stock.Id,
-                TransactionType = StockTransactionType.TransferOut,
+                TransactionType = StockTransactionType.StockTransferOut,
                 ProductId = stock.ProductId,
                 Cost = stock.UnitCost * (decimal)q,
                 UnitCost = stock.UnitCost,
@@ -623,7 +623,7 @@ namespace GarbeZo.Services
             {
                 ProductId = stock.ProductId,
                 Quantity = stock.Quantity,
-                TransactionType = StockTransactionType.TransferIn,
+                TransactionType = StockTransactionType.StockTransferIn,
                 Link = documentLink,
                 Unit = stock.Unit,
                 UnitCost = stock.UnitCost,

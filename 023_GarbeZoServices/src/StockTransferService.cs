@@ -35,7 +35,7 @@ namespace GarbeZo.Services
             model.Status = StockTransferStatus.Processed;
             // The line Id is kept because the transfer in looks the movement up by it rather than
             // by product or quantity.
-            var lines = model.StockTransferLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Stockable) && x.Quantity != null).Select(x => new
+            var lines = model.StockTransferLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity != null).Select(x => new
             {
                 x.Id,
                 ProductId = x.ProductId.Value,
@@ -63,7 +63,7 @@ namespace GarbeZo.Services
             model.Status = StockTransferStatus.Processed;
             // Quantity, cost, unit and serials are projected but only Id is passed on, so the
             // amounts come from the transfer out record.
-            var lines = model.StockTransferLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Stockable) && x.Quantity != null).Select(x => new
+            var lines = model.StockTransferLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity != null).Select(x => new
             {
                 x.Id,
                 ProductId = x.ProductId.Value,

@@ -75,13 +75,13 @@ namespace ObsaLin.Applications
             {
                 new AccountName
                 {
-                    Type = AccountItemType.Sales,
+                    Type = AccountItemType.Invoice,
                     Entry = DebitCredit.Debit,
                     Name = "Assets:Accounts Receivable"
                 },
                 new AccountName
                 {
-                    Type = AccountItemType.Sales,
+                    Type = AccountItemType.Invoice,
                     Entry = DebitCredit.Credit,
                     Name = "Sales and CoGS:Sales"
                 }
@@ -142,14 +142,14 @@ namespace ObsaLin.Applications
 
             accounts.Add(new AccountName
             {
-                Type = AccountItemType.AccountReceivablePayment,
+                Type = AccountItemType.Receipt,
                 Entry = DebitCredit.Credit,
                 Name = "Assets:Accounts Receivable"
             });
 
             accounts.Add(new AccountName
             {
-                Type = AccountItemType.AccountReceivablePayment,
+                Type = AccountItemType.Receipt,
                 Entry = DebitCredit.Debit,
                 Name = "Assets:Checking Account"
             });
@@ -158,14 +158,14 @@ namespace ObsaLin.Applications
             {
                 accounts.Add(new AccountName
                 {
-                    Type = AccountItemType.Purchase,
+                    Type = AccountItemType.PurchaseOrder,
                     Entry = DebitCredit.Debit,
                     Name = "Liabilities:Accounts Payable",
                     Negative = true
                 });
                 accounts.Add(new AccountName
                 {
-                    Type = AccountItemType.Purchase,
+                    Type = AccountItemType.PurchaseOrder,
                     Entry = DebitCredit.Credit,
                     Name = "Assets:Inventory",
                     Negative = true
@@ -175,14 +175,14 @@ namespace ObsaLin.Applications
             {
                 accounts.Add(new AccountName
                 {
-                    Type = AccountItemType.AccountPayablePayment,
+                    Type = AccountItemType.Payment,
                     Entry = DebitCredit.Debit,
                     Name = "Assets:Checking Account",
                     Negative = true
                 });
                 accounts.Add(new AccountName
                 {
-                    Type = AccountItemType.AccountPayablePayment,
+                    Type = AccountItemType.Payment,
                     Entry = DebitCredit.Credit,
                     Name = "Liabilities:Accounts Payable",
                     Negative = true
@@ -198,7 +198,7 @@ namespace ObsaLin.Applications
                 });
                 accounts.Add(new AccountName
                 {
-                    Type = AccountItemType.CostOfGoodSold,
+                    Type = AccountItemType.CostOfGoodsSold,
                     Entry = DebitCredit.Debit,
                     Name = "Sales and CoGS:Cost of Goods Sold",
                     Negative = true

@@ -24,13 +24,13 @@ namespace ObsaLin.Applications
                     {
                         // Pairs are grouped by type with the debit first, except
                         // AccountReceivablePayment where money moves from receivable to checking.
-                        Type = AccountItemType.Sales,
+                        Type = AccountItemType.Invoice,
                         Entry = DebitCredit.Debit,
                         Name = "Assets:Accounts Receivable"
                     },
                     new AccountName
                     {
-                        Type = AccountItemType.Sales,
+                        Type = AccountItemType.Invoice,
                         Entry = DebitCredit.Credit,
                         Name = "Income:Sales"
                     },
@@ -72,13 +72,13 @@ namespace ObsaLin.Applications
                     },
                     new AccountName
                     {
-                        Type = AccountItemType.AccountReceivablePayment,
+                        Type = AccountItemType.Receipt,
                         Entry = DebitCredit.Debit,
                         Name = "Assets:Checking Account"
                     },
                     new AccountName
                     {
-                        Type = AccountItemType.AccountReceivablePayment,
+                        Type = AccountItemType.Receipt,
                         Entry = DebitCredit.Credit,
                         Name = "Assets:Accounts Receivable"
                     }

@@ -91,7 +91,7 @@ namespace ObsaLin.Applications
                             // are written to the minute, so seconds on Start or End are dropped; a
                             // range of 2024-01-01 00:00 to 2024-01-31 23:59 takes in documents up
                             // to 23:59:00 on the last day. BETWEEN keeps both ends.
-                            var viewFilter = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(Enterprise.Domain.InvoiceStatus.Cancelled),
+                            var viewFilter = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(Enterprise.Domain.InvoiceStatus.Canceled),
                                 (DateTime)viewData.Data.Start, (DateTime)viewData.Data.End);
                             var invoiceService = Container.Resolve<IInvoiceService>();
                             var collection = invoiceService.GetCollection(viewFilter);

@@ -624,7 +624,7 @@ namespace ObsaLin.Applications
                     {
                         var product = CashBillLines.Products.GetItemById(item.ProductId.Value);
 
-                        if ((product.Type & ProductType.Inventory) == ProductType.Inventory)
+                        if ((product.Type & ProductType.Physical) == ProductType.Physical)
                         {
                             if (GrasslandDynamicHelper.ContainsProperty(item.Dynamic, "Serials"))
                             {
@@ -840,7 +840,7 @@ namespace ObsaLin.Applications
 
                         var product = CashBillLines.Products.GetItemById(x.Model.ProductId.Value);
 
-                        if (ProcessInventory && (product.Type & ProductType.Inventory) == ProductType.Inventory)
+                        if (ProcessInventory && (product.Type & ProductType.Physical) == ProductType.Physical)
                         {
                             var stocktakes = service.GetCollection(query.ToString());
                             x.CurrentQuantity = stocktakes.Sum(y => y.Quantity);

@@ -43,7 +43,7 @@ namespace ObsaLin.Applications
         /// yields null or throws. Lines built here get no ItemChanged or PriceChanged handlers, so
         /// editing them does not relink the product or raise the cost warning.
         /// </summary>
-        public CashBill Model { get { return model; } set { model = value; CashBillLines = new ObservableCollection<CashBillLineVM>((from x in model.CashBillLines select new CashBillLineVM(x)).OrderBy(x => x.Model.Order)); CashBillLines.Where(x => x.Model.ProductId.HasValue).ToList().ForEach(x => { var product = Products.GetItemById(x.Model.ProductId.Value); if (SerialTrackingInCashBill && product.Type.HasFlag(ProductType.Serialized)) { x.SerialTracking = true; x.RefreshSerialRequirement(); } if (autoPriceProtection) { if (Model.CustomerId.HasValue) { autoPriceProtectionMechanism(product.Id, x); } } if (ProcessInventory && product.Type.HasFlag(ProductType.Stock)) { updateStockQuantity(x); } }); model.CashBillReceipts.ToList().ForEach(x => { CashBillReceipts.SingleOrDefault(y => y.PaymentMethodId == x.PaymentMethodId).PaymentDetail = x.PaymentDetail; CashBillReceipts.SingleOrDefault(y => y.PaymentMethodId == x.PaymentMethodId).UnitValue = x.UnitValue; }); Summary.Currency = model.Currency; RaisePropertyChanged(() => Model); } } private CashBill model;
+        public CashBill Model { get { return model; } set { model = value; CashBillLines = new ObservableCollection<CashBillLineVM>((from x in model.CashBillLines select new CashBillLineVM(x)).OrderBy(x => x.Model.Order)); CashBillLines.Where(x => x.Model.ProductId.HasValue).ToList().ForEach(x => { var product = Products.GetItemById(x.Model.ProductId.Value); if (SerialTrackingInCashBill && product.Type.HasFlag(ProductType.SerialTracking)) { x.SerialTracking = true; x.RefreshSerialRequirement(); } if (autoPriceProtection) { if (Model.CustomerId.HasValue) { autoPriceProtectionMechanism(product.Id, x); } } if (ProcessInventory && product.Type.HasFlag(ProductType.Physical)) { updateStockQuantity(x); } }); model.CashBillReceipts.ToList().ForEach(x => { CashBillReceipts.SingleOrDefault(y => y.PaymentMethodId == x.PaymentMethodId).PaymentDetail = x.PaymentDetail; CashBillReceipts.SingleOrDefault(y => y.PaymentMethodId == x.PaymentMethodId).UnitValue = x.UnitValue; }); Summary.Currency = model.Currency; RaisePropertyChanged(() => Model); } } private CashBill model;
 
         [Dependency]
         public IServiceBase<Product> Products { get; set; }
@@ -175,7 +175,7 @@ namespace ObsaLin.Applications
                 container.Model.TaxChargeCode = product.TaxCode;
                 if (SerialTrackingInCashBill)
                 {
-                    container.SerialTracking = product.Type.HasFlag(ProductType.Serialized);
+                    container.SerialTracking = product.Type.HasFlag(ProductType.SerialTracking);
                 }
                 if (autoPriceProtection)
                 {
@@ -184,7 +184,7 @@ namespace ObsaLin.Applications
                         autoPriceProtectionMechanism(product.Id, container);
                     }
                 }
-                if (ProcessInventory && product.Type.HasFlag(ProductType.Stock))
+                if (ProcessInventory && product.Type.HasFlag(ProductType.Physical))
                 {
                     updateStockQuantity(container);
                 }

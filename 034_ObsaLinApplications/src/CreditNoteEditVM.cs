@@ -292,7 +292,7 @@ namespace ObsaLin.Applications
                     foreach (var item in Model.CreditNoteLines.Where(x=>x.ProductId!=null))
                     {
                         var product = CreditNoteLines.Products.GetItemById(item.ProductId.Value);
-                        if (product.Type.HasFlag(ProductType.Inventory))
+                        if (product.Type.HasFlag(ProductType.Physical))
                         {
 
                             if (item.Dynamic.ContainsProperty("Serials"))
@@ -386,7 +386,7 @@ namespace ObsaLin.Applications
             {
                 StockProcessDTOs.Submit(new StockProcessDTO
                 {
-                    Type = StockProcessType.CreditNote,
+                    Type = StockProcessType.CreditNoteReceived,
                     StockDocumentId = Model.Id
                 });
             }

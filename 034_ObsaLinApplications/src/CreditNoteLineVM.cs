@@ -239,7 +239,7 @@ namespace ObsaLin.Applications
             // empty one.
             Model.Unit = string.IsNullOrEmpty(Model.Unit)? product.TypicalUnit  : Model.Unit;
             Model.TaxChargeCode = product.TaxCode;
-            SerialTracking = product.Type.HasFlag(ProductType.SerialTeaceable);
+            SerialTracking = product.Type.HasFlag(ProductType.SerialTracking);
 
         }
 

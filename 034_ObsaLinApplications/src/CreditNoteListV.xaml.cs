@@ -88,7 +88,7 @@ namespace ObsaLin.Applications
             else
             {
                 
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(CreditNoteStatus.Opened);
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(CreditNoteStatus.Open);
             }
             return result;
         }

@@ -53,7 +53,7 @@ namespace ObsaLin.Applications
                 new Tuple<Func<CreditNote, string, bool>, string>((x, y) => {return FilterHelper.TextFilter(x.ReferenceNumber, y, true);}, "Reference Number")
             };
             // The list excludes pending, rejected and voided notes; every other status is shown.
-            this.query = DocumentStatusQuery.GenerateNot(CreditNoteStatus.Pending, CreditNoteStatus.Rejected, CreditNoteStatus.Voided);
+            this.query = DocumentStatusQuery.GenerateNot(CreditNoteStatus.Pending, CreditNoteStatus.Rejected, CreditNoteStatus.Void);
             // Loads the linked invoice with each credit note so the invoice number filter and
             // ViewInvoice can read it.
             this.includes = new string[] { "Invoice" };

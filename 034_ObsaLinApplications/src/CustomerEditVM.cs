@@ -130,7 +130,7 @@ namespace ObsaLin.Applications
                     Model.Extension.PaymentTerm = value;
                     // Choosing Other opens the payment terms window. The term confirmed there
                     // arrives through paymentTermConfirmed and is stored as OtherPaymentTerm.
-                    if (Model.Extension.PaymentTerm == InvoicePaymentTerm.Other)
+                    if (Model.Extension.PaymentTerm == InvoicePaymentTerm.Others)
                     {
                         NavigationService.RequestNavigateData(typeof(PaymentTermsV), DisplayMode.Window);
                     }

@@ -114,7 +114,7 @@ namespace ObsaLin.Applications
 			Model.Status = DeliveryNoteStatus.Delivered;
 			StockProcessDTOs.Submit(new StockProcessDTO
 			{
-				Type = StockProcessType.Deliver,
+				Type = StockProcessType.Delivered,
 				StockDocumentId = Model.Id
 			});
 

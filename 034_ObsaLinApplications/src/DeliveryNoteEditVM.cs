@@ -264,7 +264,7 @@ namespace ObsaLin.Applications
                         var p = DeliveryNoteLines.Products.GetItemById(item.ProductId.Value);
                         // Only products flagged as inventory are sent to the stock pre-check;
                         // other product types never block a save here.
-                        if (p.Type.HasFlag(ProductType.Inventory))
+                        if (p.Type.HasFlag(ProductType.Physical))
                         {
                             if (item.Dynamic.ContainsProperty("Serials"))
                             {
@@ -376,7 +376,7 @@ namespace ObsaLin.Applications
                         var p = Container.Resolve<IServiceBase<Product>>().GetItemById(x.Model.ProductId.Value);
                         // Virtual products get a null CurrentQuantity, which also exempts them
                         // from the quantity check in preSave.
-                        if (p.Type.HasFlag(ProductType.Virtual))
+                        if (p.Type.HasFlag(ProductType.Service))
                         {
                             x.CurrentQuantity = null;
                             return;

@@ -84,7 +84,7 @@ namespace ObsaLin.Applications
 			// The value is copied once per export, so changing the checkbox afterwards does not
 			// affect an export in progress.
 			integration.SplitTransaction = SupportSplitTransaction;
-			Grassland.Enterprise.Common.AccountName cashSalesBillDebitAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.CashSalesBill, Grassland.Enterprise.Common.DebitCredit.Debit);
+			Grassland.Enterprise.Common.AccountName cashSalesBillDebitAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.CashBill, Grassland.Enterprise.Common.DebitCredit.Debit);
 			if (cashSalesBillDebitAccountName != null)
 			{
 				integration.CashBillDebit = new Grassland.Enterprise.Business.Accounting.Account()
@@ -94,7 +94,7 @@ namespace ObsaLin.Applications
 					Type = Grassland.Enterprise.Business.Accounting.AccountType.Others
 				};
 			}
-			Grassland.Enterprise.Common.AccountName cashSalesBillCreditAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.CashSalesBill, Grassland.Enterprise.Common.DebitCredit.Credit);
+			Grassland.Enterprise.Common.AccountName cashSalesBillCreditAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.CashBill, Grassland.Enterprise.Common.DebitCredit.Credit);
 			if (cashSalesBillCreditAccountName != null)
 			{
 				integration.CashBillCredit = new Grassland.Enterprise.Business.Accounting.Account()
@@ -104,7 +104,7 @@ namespace ObsaLin.Applications
 					Type = Grassland.Enterprise.Business.Accounting.AccountType.Others
 				};
 			}
-			Grassland.Enterprise.Common.AccountName invoiceDebitAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.SalesInvoicce, Grassland.Enterprise.Common.DebitCredit.Debit);
+			Grassland.Enterprise.Common.AccountName invoiceDebitAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.Invoice, Grassland.Enterprise.Common.DebitCredit.Debit);
 			if (invoiceDebitAccountName != null)
 			{
 				integration.InvoiceDebit = new Grassland.Enterprise.Business.Accounting.Account()
@@ -114,7 +114,7 @@ namespace ObsaLin.Applications
 					Type = Grassland.Enterprise.Business.Accounting.AccountType.Others
 				};
 			}
-			Grassland.Enterprise.Common.AccountName invoiceCreditAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.SalesInvoicce, Grassland.Enterprise.Common.DebitCredit.Credit);
+			Grassland.Enterprise.Common.AccountName invoiceCreditAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.Invoice, Grassland.Enterprise.Common.DebitCredit.Credit);
 			if (invoiceCreditAccountName != null)
 			{
 				integration.InvoiceCredit = new Grassland.Enterprise.Business.Accounting.Account()
@@ -174,7 +174,7 @@ namespace ObsaLin.Applications
 			}
 			if (ConfigurationManager.Set<ObsaLin.Common.CRMConfiguration>().Get(x => x.Retail.Enable))
 			{
-				Grassland.Enterprise.Common.AccountName retailDebitAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.RetailSales, Grassland.Enterprise.Common.DebitCredit.Debit);
+				Grassland.Enterprise.Common.AccountName retailDebitAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.Retail, Grassland.Enterprise.Common.DebitCredit.Debit);
 				if (retailDebitAccountName != null)
 				{
 					integration.RetailDebit = new Grassland.Enterprise.Business.Accounting.Account()
@@ -184,7 +184,7 @@ namespace ObsaLin.Applications
 						Type = Grassland.Enterprise.Business.Accounting.AccountType.Others
 					};
 				}
-				Grassland.Enterprise.Common.AccountName retailCreditAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.RetailSales, Grassland.Enterprise.Common.DebitCredit.Credit);
+				Grassland.Enterprise.Common.AccountName retailCreditAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.Retail, Grassland.Enterprise.Common.DebitCredit.Credit);
 				if (retailCreditAccountName != null)
 				{
 					integration.RetailCredit = new Grassland.Enterprise.Business.Accounting.Account()
@@ -222,7 +222,7 @@ namespace ObsaLin.Applications
 			}
 			if (ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.PurchasePayment.Enable))
 			{
-				Grassland.Enterprise.Common.AccountName paymentDebitAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.SupplierPayment, Grassland.Enterprise.Common.DebitCredit.Debit);
+				Grassland.Enterprise.Common.AccountName paymentDebitAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.Payment, Grassland.Enterprise.Common.DebitCredit.Debit);
 				if (paymentDebitAccountName != null)
 				{
 					integration.PaymentDebit = new Grassland.Enterprise.Business.Accounting.Account()
@@ -232,7 +232,7 @@ namespace ObsaLin.Applications
 						Type = Grassland.Enterprise.Business.Accounting.AccountType.Supplier
 					};
 				}
-				Grassland.Enterprise.Common.AccountName paymentCreditAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.SupplierPayment, Grassland.Enterprise.Common.DebitCredit.Credit);
+				Grassland.Enterprise.Common.AccountName paymentCreditAccountName = retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.Payment, Grassland.Enterprise.Common.DebitCredit.Credit);
 				if (paymentCreditAccountName != null)
 				{
 					integration.PaymentCredit = new Grassland.Enterprise.Business.Accounting.Account()
@@ -460,7 +460,7 @@ namespace ObsaLin.Applications
 		}
 		private System.Collections.Generic.List<Grassland.Enterprise.Common.AccountName> retrieveTaxAccounts(System.Collections.Generic.List<Grassland.Enterprise.Common.AccountName> accountNames)
 		{
-			return accountNames.Where(x => x.Type == Grassland.Enterprise.Common.AccountItemType.Tax).ToList();
+			return accountNames.Where(x => x.Type == Grassland.Enterprise.Common.AccountItemType.TaxCharge).ToList();
 		}
 
 		public System.Boolean IsNavigationTarget(Microsoft.Practices.Prism.Regions.NavigationContext navigationContext)

@@ -192,7 +192,7 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            if (Model.Status == InvoiceStatus.Cancelled
+            if (Model.Status == InvoiceStatus.Canceled
                 || Model.Status == InvoiceStatus.Closed)
             {
                 return false;
@@ -247,7 +247,7 @@ namespace ObsaLin.Applications
         /// </summary>
         private bool canDelivery()
         {
-            if (Model.Status == InvoiceStatus.Cancelled
+            if (Model.Status == InvoiceStatus.Canceled
                 || Model.Status == InvoiceStatus.Closed
                 || Model.Status == InvoiceStatus.Recurring)
             {
@@ -306,7 +306,7 @@ namespace ObsaLin.Applications
                 return false;
             }
 
-            if (Model.Status == InvoiceStatus.Cancelled)
+            if (Model.Status == InvoiceStatus.Canceled)
             {
                 return false;
             }
@@ -468,7 +468,7 @@ namespace ObsaLin.Applications
             {
                 if ((cf as Confirmation).Confirmed)
                 {
-                    Model.Status = InvoiceStatus.Cancelled;
+                    Model.Status = InvoiceStatus.Canceled;
                     SaveOperation();
                 }
             });

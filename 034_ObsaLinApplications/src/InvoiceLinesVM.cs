@@ -132,7 +132,7 @@ namespace ObsaLin.Applications
                         // Serial tracking is switched on only when the configuration allows it in
                         // invoices and the product type carries the SerialTrackingRequired flag.
                         // The inner check skips lines that have no serial extension attached.
-                        if (SerialTrackingInInvoice && product.Type.HasFlag(ProductType.SerialTrackingRequired))
+                        if (SerialTrackingInInvoice && product.Type.HasFlag(ProductType.SerialTracking))
                         {
                             if (x.Extensions.Any(y => y.ViewModel is SerialTrackingLineExtensionVM))
                             {

@@ -106,7 +106,7 @@ namespace ObsaLin.Applications
 
         void Cancel()
         {
-            Model.Status = InvoiceStatus.Cancelled;
+            Model.Status = InvoiceStatus.Canceled;
             SaveOperation();
         }
 
@@ -226,7 +226,7 @@ namespace ObsaLin.Applications
         /// </summary>
         bool CanEdit()
         {
-            return ((Model.Status != InvoiceStatus.Cancelled)
+            return ((Model.Status != InvoiceStatus.Canceled)
                     && (Model.Status != InvoiceStatus.Closed));
         }
 
@@ -310,7 +310,7 @@ namespace ObsaLin.Applications
         /// </summary>
         bool CanDelivery()
         {
-            return ((Model.Status != InvoiceStatus.Cancelled)
+            return ((Model.Status != InvoiceStatus.Canceled)
                     && (Model.Status != InvoiceStatus.Closed)
                     && (Model.Status != InvoiceStatus.Recurring));
         }
@@ -341,7 +341,7 @@ namespace ObsaLin.Applications
 
         bool CanApplyPayment()
         {
-            return ((Model.Status != InvoiceStatus.Cancelled)
+            return ((Model.Status != InvoiceStatus.Canceled)
                     && (Model.Status != InvoiceStatus.Closed));
         }
 

@@ -80,7 +80,7 @@ namespace ObsaLin.Applications
         {
             var result = base.processQuery(model);
             if (archive)
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(InvoiceStatus.Paid) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Cancelled);
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(InvoiceStatus.Paid) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Canceled);
             else
                 result.AdditionalPredicate = DocumentStatusQuery.Generate(InvoiceStatus.Draft) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Issued) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Sent) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Confirmed);
             // The recurring check runs last, so when both flags are set, recurring replaces the

@@ -50,7 +50,7 @@ namespace ObsaLin.Applications
 
             // Default list excludes Draft and Voided invoices; OnNavigatedTo resets the same query
             // on each visit.
-            this.query = DocumentStatusQuery.GenerateNot(InvoiceStatus.Draft, InvoiceStatus.Voided);
+            this.query = DocumentStatusQuery.GenerateNot(InvoiceStatus.Draft, InvoiceStatus.Void);
             // Loads the CreditNotes relation along with each invoice.
             this.includes = new string[] { "CreditNotes" };
         }
@@ -124,7 +124,7 @@ namespace ObsaLin.Applications
             }
             else
             {
-                this.query = DocumentStatusQuery.GenerateNot(InvoiceStatus.Draft, InvoiceStatus.Voided);
+                this.query = DocumentStatusQuery.GenerateNot(InvoiceStatus.Draft, InvoiceStatus.Void);
             }
 
             // The query must be set before the base call so the load it triggers uses the chosen

@@ -20,7 +20,7 @@ namespace ObsaLin.Applications
                                                             DocumentId = "INV 00401",
                                                             Date = DateTime.Today,
                                                             CustomerName = "Sample Trading Co",
-                                                            Status = InvoiceStatus.Partially_Paid,
+                                                            Status = InvoiceStatus.PartialPaid,
                                                             Total = 100.38M,
                                                             Balance = 19.35M,
                                                             UpdatedDate = DateTime.Now

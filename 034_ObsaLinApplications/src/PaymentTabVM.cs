@@ -36,7 +36,7 @@ namespace ObsaLin.Applications
             if (Model.Status != ReceiptStatus.Pending)
                 return true;
 
-            return (Model.Status != ReceiptStatus.Cancelled);
+            return (Model.Status != ReceiptStatus.Canceled);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace ObsaLin.Applications
         /// </summary>
         void Cancel()
         {
-            Model.Status = ReceiptStatus.Cancelled;
+            Model.Status = ReceiptStatus.Canceled;
 
             if (SaveOperation())
             {

@@ -182,7 +182,7 @@ namespace ObsaLin.Applications
             if (!this.EnableCancel)
                 return false;
 
-            return this.Model.Status != ReceiptStatus.Cancelled;
+            return this.Model.Status != ReceiptStatus.Canceled;
         }
 
         [AutoCommand, GrasslandActionTab("Cancel", GroupName = "Operation", Icon = "Times", Color = "#ea5238")]
@@ -200,7 +200,7 @@ namespace ObsaLin.Applications
                 {
                     if ((cf as Microsoft.Practices.Prism.Interactivity.InteractionRequest.Confirmation).Confirmed)
                     {
-                        this.Model.Status = ReceiptStatus.Cancelled;
+                        this.Model.Status = ReceiptStatus.Canceled;
                         if (this.SaveOperation())
                         {
                             this.EventService.GetEvent<Grassland.Infrastructure.Event.RefreshEvent<Invoice>>().Publish(null);

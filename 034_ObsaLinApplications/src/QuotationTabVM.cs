@@ -59,7 +59,7 @@ namespace ObsaLin.Applications
         /// </summary>
         void Cancel()
         {
-            this.Model.Status = QuotationStatus.Cancelled;
+            this.Model.Status = QuotationStatus.Canceled;
             this.SaveOperation();
         }
 
@@ -114,7 +114,7 @@ namespace ObsaLin.Applications
         /// </summary>
         bool CanEdit()
         {
-            return Model.Status != QuotationStatus.Cancelled;
+            return Model.Status != QuotationStatus.Canceled;
         }
 
         DelegateCommand editCommand;

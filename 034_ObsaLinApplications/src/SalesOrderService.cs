@@ -114,7 +114,7 @@ namespace ObsaLin.Applications
                 // The archive view shows cancelled and approved orders together; the two status
                 // predicates are joined with OR into a single additional predicate.
                 q.AdditionalPredicate =
-                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Cancelled) +
+                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Canceled) +
                     " OR " +
                     ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Approved);
             }
@@ -293,7 +293,7 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            if (Model.Status == SalesOrderStatus.Cancelled)
+            if (Model.Status == SalesOrderStatus.Canceled)
             {
                 return false;
             }
@@ -319,9 +319,9 @@ namespace ObsaLin.Applications
                 {
                     // The status is set before saving so the saved record and the success
                     // notification both show it as cancelled.
-                    Model.Status = SalesOrderStatus.Cancelled;
+                    Model.Status = SalesOrderStatus.Canceled;
                     SaveOperation();
-                    var notif = NotificationExtension.Convert(Model, SalesOrderStatus.Cancelled);
+                    var notif = NotificationExtension.Convert(Model, SalesOrderStatus.Canceled);
                     InteractionService.Success(notif.Content.ToString(), notif.Title.ToString());
                 }
             });
@@ -341,7 +341,7 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            if (Model.Status == SalesOrderStatus.Cancelled)
+            if (Model.Status == SalesOrderStatus.Canceled)
             {
                 return false;
             }

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using Velvolor.Foundation;
+using Grassland.Foundation;
 using Microsoft.Practices.Unity;
-using Velvolor.Domain;
-using Velvolor.Enterprise.Domain;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
 
 namespace ObsaLin
 {
@@ -23,7 +23,7 @@ namespace ObsaLin
         }
 
         [Dependency]
-        public IVelvolorAuthenticationManager AuthenticationManager { get; set; }
+        public IGrasslandAuthenticationManager AuthenticationManager { get; set; }
 
         [Dependency]
         public IServiceBase<User> Users { get; set; }

@@ -93,11 +93,13 @@ namespace Npgsql
             }
         }
 
+        // Ends the other sessions of this login on the database (PostgreSQL ends its own autovacuum
+        // workers there when the database is dropped).
         protected override void DbDeleteDatabase(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
         {
             NpgsqlConnection.ClearAllPools();
             OnServer(connection, commandTimeout,
-                "SELECT pg_terminate_backend(pid) FROM pg_stat_activity WHERE datname = @name AND pid <> pg_backend_pid()",
+                "SELECT pg_terminate_backend(pid) FROM pg_stat_activity WHERE datname = @name AND pid <> pg_backend_pid() AND usename = current_user",
                 c => c.ExecuteNonQuery());
             OnServer(connection, commandTimeout, "DROP DATABASE " + NpgsqlSqlGenerator.Quote(DatabaseName(connection)), c => c.ExecuteNonQuery());
         }

@@ -117,7 +117,7 @@ namespace BusinessAPIExtension.Tests
         {
             var c = Container(new GrasslandLocalSettingsManager());
             var store = c.Resolve<IServiceBase<Store>>().Submit(new Store { Name = "Service" });
-            var product = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "PUMP-1", Name = "Pump", Type = ProductType.Stock });
+            var product = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "PUMP-1", Name = "Pump", Type = ProductType.Physical });
             var stocks = c.Resolve<StockService>();
             Stock newStock(string serial) => stocks.Submit(new Stock
             {

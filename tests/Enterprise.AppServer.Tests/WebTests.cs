@@ -22,7 +22,7 @@ namespace Enterprise.AppServer.Tests
         }
 
         private Product product(string code, decimal price = 0m) =>
-            server.Container.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = code, Name = code + " name", UnitPrice = price, Type = ProductType.Stock });
+            server.Container.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = code, Name = code + " name", UnitPrice = price, Type = ProductType.Physical });
 
         [Fact]
         public void TheTokenEndpointSignsInAMemberAndOnlyABearerIsServed()

@@ -101,7 +101,7 @@ namespace FileOrganizer.Tests
                 "c:System.Windows.Data.BindingExpression>PresentationFramework:System.Windows.Data.BindingExpressionBase " +
                 "e:System.Windows.Data.BindingMode c:System.Windows.Data.BindingOperations " +
                 "c:System.Windows.Data.CollectionViewSource>WindowsBase:System.Windows.DependencyObject " +
-                "i:System.Windows.Data.IValueConverter " +
+                "i:System.Windows.Data.IValueConverter i:System.Windows.Data.IMultiValueConverter " +
                 "c:System.Windows.Data.ListCollectionView>PresentationFramework:System.Windows.Data.CollectionView " +
                 "c:System.Windows.Data.RelativeSource>System.Xaml:System.Windows.Markup.MarkupExtension " +
                 "e:System.Windows.Data.UpdateSourceTrigger " +

@@ -64,7 +64,7 @@ namespace GarbeZo.Applications.Tests
         public void StockAdjustment_StoresTheNewValueAndLogsTheChangeAsADelta()
         {
             var c = Container();
-            var product = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "ADJ", Name = "ADJ", Type = ProductType.Stock });
+            var product = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "ADJ", Name = "ADJ", Type = ProductType.Physical });
             var stocks = c.Resolve<IServiceBase<Stock>>();
             var transactions = c.Resolve<IServiceBase<StockTransaction>>();
             var stock = stocks.Submit(new Stock { ProductId = product.Id, Quantity = 10, UnitCost = 10m, Unit = "PCS" });
@@ -81,10 +81,10 @@ namespace GarbeZo.Applications.Tests
             Assert.Equal(7, saved.Quantity);
             Assert.Equal(12.5m, saved.UnitCost);
             var log = transactions.GetCollection($"it.StockId = {stock.Id}").OrderBy(x => x.Id).ToList();
-            Assert.Equal(StockTransactionType.QuantityAdjusted, log[0].TransactionType);
+            Assert.Equal(StockTransactionType.QuantityAdjustment, log[0].TransactionType);
             Assert.Equal(-3, log[0].Quantity);
             Assert.Equal(10m, log[0].UnitCost);
-            Assert.Equal(StockTransactionType.CostAdjusted, log[1].TransactionType);
+            Assert.Equal(StockTransactionType.CostAdjustment, log[1].TransactionType);
             Assert.Equal(2.5m, log[1].UnitCost);
             Assert.Equal(7, log[1].Quantity);
 

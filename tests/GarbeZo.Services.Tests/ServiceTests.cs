@@ -81,7 +81,7 @@ namespace GarbeZo.Services.Tests
         static Store NewStore(IUnityContainer c) => c.Resolve<IServiceBase<Store>>().Submit(new Store { Name = "Main" });
 
         static Product NewProduct(IUnityContainer c, string code) =>
-            c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = code, Name = code, Type = ProductType.Stock });
+            c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = code, Name = code, Type = ProductType.Physical });
 
         static PurchaseOrder NewOrder(IUnityContainer c, Store store, Product product, double quantity, decimal unitValue, int? requisitionLineId = null)
         {
@@ -106,7 +106,7 @@ namespace GarbeZo.Services.Tests
             Assert.Equal(first.Document.Serial + 1, second.Document.Serial);
             Assert.Equal(25m, first.Currency.Total);
 
-            c.Resolve<StockProcessDTOService>().Submit(new StockProcessDTO { Type = StockProcessType.PurchaseOrderStockIn, StockDocumentId = first.Id });
+            c.Resolve<StockProcessDTOService>().Submit(new StockProcessDTO { Type = StockProcessType.Purchase, StockDocumentId = first.Id });
 
             Assert.Equal(PurchaseOrderStatus.Completed, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(first.Id).Status);
             var stock = Assert.Single(c.Resolve<StockService>().GetCollection($"it.ProductId = {product.Id}"));
@@ -114,7 +114,7 @@ namespace GarbeZo.Services.Tests
             Assert.Equal(2.5m, stock.UnitCost);
             Assert.Equal(store.Id, stock.StoreId);
             var bought = Assert.Single(c.Resolve<StockTransactionService>().GetCollection($"it.ProductId = {product.Id}"));
-            Assert.Equal(StockTransactionType.Buy, bought.TransactionType);
+            Assert.Equal(StockTransactionType.Purchase, bought.TransactionType);
             Assert.Equal(first.Id, bought.Link.LinkedId);
         }
 
@@ -135,7 +135,7 @@ namespace GarbeZo.Services.Tests
                 note.StoreId = store.Id;
                 note.GoodsReceivedNoteLines.Single().Quantity = quantity;
                 note = notes.Submit(note);
-                process.Submit(new StockProcessDTO { Type = StockProcessType.GoodsReceivedNoteStockIn, StockDocumentId = note.Id });
+                process.Submit(new StockProcessDTO { Type = StockProcessType.GoodsReceive, StockDocumentId = note.Id });
             }
 
             receive(4);

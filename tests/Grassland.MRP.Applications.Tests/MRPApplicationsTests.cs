@@ -89,7 +89,7 @@ namespace Grassland.MRP.Applications.Tests
             var woLine = WorkOrderLine(9, 100);
             woLine.BillOfMaterialLine.Material = material;
             woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 40, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Active } });
-            woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 25, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Cancelled } });
+            woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 25, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Canceled } });
             woLine.MaterialReturnNoteLines.Add(new MaterialReturnNoteLine { Quantity = 10, MaterialReturnNote = new MaterialReturnNote { Status = MaterialReturnNoteStatus.Active } });
             var stock = new Stock { new StockUnit { ProductId = 1, Quantity = 5 }, new StockUnit { ProductId = 1, Quantity = 2.5 }, new StockUnit { ProductId = 2 } };
             var lines = new MINLinesVM { WorkOrderLines = new Store<WorkOrderLine> { woLine }, StockUnits = stock, Model = new MaterialIssueNote() };

@@ -117,7 +117,7 @@ namespace ObsaLin.Services.Tests
         {
             settings.Set<CRMConfiguration>().Configure(x => x.Inventory.Enable, true);
             settings.Set<CRMConfiguration>().Configure(x => x.Invoicing.ProcessInventory, true);
-            var chair = Save(new Product { ItemCode = "CHAIR", Name = "Chair", TypicalUnit = "PCS", Type = ProductType.Stockable });
+            var chair = Save(new Product { ItemCode = "CHAIR", Name = "Chair", TypicalUnit = "PCS", Type = ProductType.Physical });
             var invoices = container.Resolve<InvoiceService>();
 
             var invoice = invoices.Submit(NewInvoice(Gst().Id, chair));

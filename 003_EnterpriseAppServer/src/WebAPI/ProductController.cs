@@ -184,7 +184,7 @@ namespace Enterprise.AppServer.WebAPI
                     break;
 
                 case ProductCondition.PartiallyWorking:
-                    serialified.Stock.Status = StockStatus.PartiallyWorking;
+                    serialified.Stock.Status = StockStatus.PartiallyFaulty;
                     break;
 
             }

@@ -68,7 +68,7 @@ namespace Enterprise.AppServer.WebAPI
             }
             ProductProcessDTOs.Submit(new ProductProcessDTO
             {
-                Type = ProductProcessType.TAKE,
+                Type = ProductProcessType.StockTake,
                 ProductId = productId,
                 ExpectedQuantity = expected,
                 ActualQuantity = unit,

@@ -50,7 +50,7 @@ namespace Enterprise.AppServer.WebAPI
                 Name = model.ProductModel,
                 Brand = model.Brand,
                 ProductCategoryId = model.CategoryId,
-                Type = ProductType.Inventory
+                Type = ProductType.Physical
             };
             pd = productService.Submit(pd);
             StockUnit sUnit = new StockUnit()
@@ -77,10 +77,10 @@ namespace Enterprise.AppServer.WebAPI
             switch (model.ProductCondition)
             {
                 case ProductCondition.Faulty:
-                    sSerial2.Stock.Status = StockStatus.NonWorking;
+                    sSerial2.Stock.Status = StockStatus.Faulty;
                     break;
                 case ProductCondition.PartiallyWorking:
-                    sSerial2.Stock.Status = StockStatus.PartilyWorking;
+                    sSerial2.Stock.Status = StockStatus.PartiallyFaulty;
                     break;
             }
             stockService.Submit(sSerial2.Stock);

@@ -16,7 +16,6 @@ using System.Windows.Forms;
 using Grassland.Business.MY.GST.Controllers;
 using System.IO;
 using System.Data.SqlClient;
-using Grassland.Applications.Xls;
 
 
 using GA = Grassland.Business.MY.GST.Applications; 

@@ -107,19 +107,5 @@ namespace Grassland.Enterprise.Domain.DTO
         TRANSFER,
         UninStorage,
         UnpackSale,
-        CostAdjustment = AdjustCost,
-        IndirectIssueNoteToStock = IndirectMaterialIssue,
-        InventoryCount = StockTake,
-        MaterialIssueNoteToStock = MaterialIssue,
-        MaterialReturnNoteToStock = MaterialReturn,
-        PurchaseOrderIn = Purchase,
-        Sale = Sales,
-        StockManualIn = StockReceive,
-        StockManualOut = StockIssue,
-        StockTransferIn = ProductStockTransferIn,
-        StockTransferOut = ProductStockTransferOut,
-        TAKE = StockTake,
-        WorkOrderMaterialIssued = MaterialIssue,
-        WorkOrderMaterialReturned = MaterialReturn
     }
 }

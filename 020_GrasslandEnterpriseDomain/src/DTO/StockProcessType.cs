@@ -48,17 +48,5 @@ namespace Grassland.Enterprise.Domain.DTO
         // Members the callers use under these names.
         Automatic,
         Return,
-        CreditNote = CreditNoteReceived,
-        CreditNoteStockIn = CreditNoteReceived,
-        Deliver = Delivered,
-        DeliveryNoteStockOut = Delivered,
-        GoodsReceived = GoodsReceive,
-        GoodsReceivedNoteStockIn = GoodsReceive,
-        PurchaseOrder = Purchase,
-        PurchaseOrderStockIn = Purchase,
-        StockIssueOut = Issue,
-        StockReceiveIn = Receive,
-        StockTransferIn = TransferIn,
-        StockTransferOut = TransferOut
     }
 }

@@ -52,7 +52,7 @@ namespace GarbeZo.Services.DTOServices
         /// </summary>
         public virtual MaterialProcessDTO Submit(MaterialProcessDTO model)
         {
-            if (model.Type == MaterialProcessType.IndirectMaterialIssueNote)
+            if (model.Type == MaterialProcessType.InDirectMaterialIssueNote)
             {
                 return IndirectMaterialIssueNoteProcessed(model.InDirectMaterialIssueNoteId);
             }
@@ -88,7 +88,7 @@ namespace GarbeZo.Services.DTOServices
             // quantity produce a stock movement; other lines are left alone but still saved with
             // the note. RawMaterial must be loaded, which is why the caller includes
             // "IndirectMaterialIssueNoteLines.RawMaterial".
-            var linesHaveMaterials = model.IndirectMaterialIssueNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.RawMaterial) && x.Quantity.HasValue)
+            var linesHaveMaterials = model.IndirectMaterialIssueNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.Material) && x.Quantity.HasValue)
                 .Select(x => new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
             linesHaveMaterials.ForEach(x => {
                 var product = Products.GetItem(x.ProductId.ToString());
@@ -123,7 +123,7 @@ namespace GarbeZo.Services.DTOServices
             // document.
             return new MaterialProcessDTO
             {
-                Type = MaterialProcessType.IndirectMaterialIssueNote,
+                Type = MaterialProcessType.InDirectMaterialIssueNote,
                 InDirectMaterialIssueNoteId = indirectMaterialIssueNoteId
             };
         }
@@ -146,7 +146,7 @@ namespace GarbeZo.Services.DTOServices
         private MaterialIssueNote processed(MaterialIssueNote model)
         {
             model.Status = MaterialIssueNoteStatus.Issued;
-            var linesHaveMaterials = model.MaterialIssueNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.RawMaterial) && x.Quantity.HasValue)
+            var linesHaveMaterials = model.MaterialIssueNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.Material) && x.Quantity.HasValue)
                 .Select(x => new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
             // Each qualifying line becomes one WorkOrderMaterialIssued movement against the note's
             // store, and its serial numbers are read from the line's dynamic "Serials" property.
@@ -154,7 +154,7 @@ namespace GarbeZo.Services.DTOServices
                 var product = Products.GetItem(x.ProductId.ToString());
                 ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
-                    Type = ProductProcessType.WorkOrderMaterialIssued,
+                    Type = ProductProcessType.MaterialIssue,
                     MaterialId = x.ProductId,
                     StockUnit = new StockUnit
                     {
@@ -201,13 +201,13 @@ namespace GarbeZo.Services.DTOServices
             model.Status = MaterialReturnNoteStatus.Issued;
             // The same line filter applies here, and RawMaterial is loaded through the
             // "MaterialReturnNoteLines.RawMaterial" include.
-            var linesHaveMaterials = model.MaterialReturnNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.RawMaterial) && x.Quantity.HasValue)
+            var linesHaveMaterials = model.MaterialReturnNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.Material) && x.Quantity.HasValue)
                 .Select(x => new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
             linesHaveMaterials.ForEach(x => {
                 var product = Products.GetItem(x.ProductId.ToString());
                 ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
-                    Type = ProductProcessType.WorkOrderMaterialReturned,
+                    Type = ProductProcessType.MaterialReturn,
                     ProductId = x.ProductId,
                     StockUnit = new StockUnit
                     {

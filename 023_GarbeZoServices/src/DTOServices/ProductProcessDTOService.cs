@@ -89,11 +89,11 @@ namespace GarbeZo.Services.DTOServices
             {
                 return this.StockIssue(model.ProductId, model.StockUnit, model.DocLink);
             }
-            else if (model.Type == ProductProcessType.StockTransferOut)
+            else if (model.Type == ProductProcessType.ProductStockTransferOut)
             {
                 return this.ProductStockTransferOut(model.ProductId, model.StockUnit, model.DestinationStoreId, model.TransferLineId, model.DocLink);
             }
-            else if (model.Type == ProductProcessType.StockTransferIn)
+            else if (model.Type == ProductProcessType.ProductStockTransferIn)
             {
                 this.ProductStockTransferIn(model.StockTransferLineId, model.EntityLink);
             }
@@ -208,7 +208,7 @@ namespace GarbeZo.Services.DTOServices
             // the bundle quantity times the item's per-bundle quantity. For example, 3 bundles
             // with an item quantity of 2 sell 6 of that item in the same store. A component that
             // is itself combined is expanded again by this recursion.
-            if (model.Type.HasFlag(ProductType.Combined))
+            if (model.Type.HasFlag(ProductType.Package))
             {
                 model.PackageItems.ForEach(x =>
                 {
@@ -328,7 +328,7 @@ namespace GarbeZo.Services.DTOServices
             {
                 this.Stocks.StockTransferOut(model, unit, destinationStoreId, transferLineId, docLink);
             }
-            return new ProductProcessDTO { Type = ProductProcessType.StockTransferOut, ProductId = productId };
+            return new ProductProcessDTO { Type = ProductProcessType.ProductStockTransferOut, ProductId = productId };
         }
 
         public void ProductStockTransferIn(int stockTransferLineId, EntityLink docLink)

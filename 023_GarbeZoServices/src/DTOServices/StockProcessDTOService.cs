@@ -50,35 +50,35 @@ namespace GarbeZo.Services.DTOServices
         /// </summary>
         public virtual StockProcessDTO Submit(StockProcessDTO model)
         {
-            if (model.Type == StockProcessType.StockTransferOut)
+            if (model.Type == StockProcessType.TransferOut)
             {
                 return this.StockTransferOut(model.StockDocumentId);
             }
-            if (model.Type == StockProcessType.StockTransferIn)
+            if (model.Type == StockProcessType.TransferIn)
             {
                 return this.StockTransferIn(model.StockDocumentId);
             }
-            if (model.Type == StockProcessType.StockIssueOut)
+            if (model.Type == StockProcessType.Issue)
             {
                 return this.StockIssueProcessed(model.StockDocumentId);
             }
-            if (model.Type == StockProcessType.StockReceiveIn)
+            if (model.Type == StockProcessType.Receive)
             {
                 return this.StockReceiveProcessed(model.StockDocumentId);
             }
-            if (model.Type == StockProcessType.PurchaseOrderStockIn)
+            if (model.Type == StockProcessType.Purchase)
             {
                 return this.PurchaseOrderStockReceived(model.StockDocumentId);
             }
-            if (model.Type == StockProcessType.GoodsReceivedNoteStockIn)
+            if (model.Type == StockProcessType.GoodsReceive)
             {
                 return this.GoodsReceived(model.StockDocumentId);
             }
-            if (model.Type == StockProcessType.DeliveryNoteStockOut)
+            if (model.Type == StockProcessType.Delivered)
             {
                 return this.GoodsDeliverd(model.StockDocumentId);
             }
-            if (model.Type == StockProcessType.CreditNoteStockIn)
+            if (model.Type == StockProcessType.CreditNoteReceived)
             {
                 return this.CreditNoteGoodsReturned(model.StockDocumentId);
             }
@@ -99,7 +99,7 @@ namespace GarbeZo.Services.DTOServices
             // Only lines that have a product, a Stock-flagged product type and a quantity are
             // moved. Lines without a product or quantity are skipped silently. x.Product is
             // reached through the "StockTransferLines.Product" include.
-            var lines = stockTransfer.StockTransferLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Stock) && x.Quantity.HasValue)
+            var lines = stockTransfer.StockTransferLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
                 {
                     Id = x.Id,
@@ -117,7 +117,7 @@ namespace GarbeZo.Services.DTOServices
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     ProductId = x.ProductId,
-                    Type = ProductProcessType.StockTransferOut,
+                    Type = ProductProcessType.ProductStockTransferOut,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,
@@ -137,7 +137,7 @@ namespace GarbeZo.Services.DTOServices
             stockTransfer = this.StockTransfers.Submit(stockTransfer);
             return new StockProcessDTO
             {
-                Type= StockProcessType.StockTransferOut,
+                Type= StockProcessType.TransferOut,
                 StockDocumentId = stockTransfer.Id
             };
         }
@@ -149,7 +149,7 @@ namespace GarbeZo.Services.DTOServices
         {
             var stockTransfer = this.StockTransfers.GetItemById(stockTransferId, includes: new[] { "StockTransferLines.Product" });
             stockTransfer.Status = StockTransferStatus.Completed;
-            var lines = stockTransfer.StockTransferLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Stock) && x.Quantity.HasValue)
+            var lines = stockTransfer.StockTransferLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
                 {
                     Id = x.Id,
@@ -166,7 +166,7 @@ namespace GarbeZo.Services.DTOServices
                 // store are not passed on.
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
-                    Type = ProductProcessType.StockTransferIn,
+                    Type = ProductProcessType.ProductStockTransferIn,
                     StockTransferLineId = x.Id,
                     EntityLink = EntityLinkCreator.GenerateLink(stockTransfer)
                 });
@@ -175,7 +175,7 @@ namespace GarbeZo.Services.DTOServices
             stockTransfer = this.StockTransfers.Submit(stockTransfer);
             return new StockProcessDTO
             {
-                Type = StockProcessType.StockTransferIn,
+                Type = StockProcessType.TransferIn,
                 StockDocumentId = stockTransfer.Id
             };
         }
@@ -188,7 +188,7 @@ namespace GarbeZo.Services.DTOServices
         {
             var stockIssue = this.StockIssues.GetItemById(stockIssueId, includes: new[] { "StockIssueLines.Product" });
             stockIssue.Status = StockIssueStatus.Completed;
-            var lines = stockIssue.StockIssueLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Stock) && x.Quantity.HasValue)
+            var lines = stockIssue.StockIssueLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
                 {
                     ProductId = x.ProductId.Value,
@@ -203,7 +203,7 @@ namespace GarbeZo.Services.DTOServices
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     ProductId = x.ProductId,
-                    Type = ProductProcessType.StockManualOut,
+                    Type = ProductProcessType.StockIssue,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,
@@ -219,7 +219,7 @@ namespace GarbeZo.Services.DTOServices
             stockIssue = this.StockIssues.Submit(stockIssue);
             return new StockProcessDTO
             {
-                Type = StockProcessType.StockIssueOut,
+                Type = StockProcessType.Issue,
                 StockDocumentId = stockIssue.Id
             };
         }
@@ -233,7 +233,7 @@ namespace GarbeZo.Services.DTOServices
             var stockReceive = this.StockReceives.GetItemById(stockReceiveId, includes: new[] { "StockReceiveLines.Product" });
             stockReceive.Status = StockReceiveStatus.Completed;
 
-            var lines = stockReceive.StockReceiveLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Stock) && x.Quantity.HasValue)
+            var lines = stockReceive.StockReceiveLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
                 {
                     ProductId = x.ProductId.Value,
@@ -248,7 +248,7 @@ namespace GarbeZo.Services.DTOServices
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     ProductId = x.ProductId,
-                    Type = ProductProcessType.StockManualIn,
+                    Type = ProductProcessType.StockReceive,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,
@@ -264,7 +264,7 @@ namespace GarbeZo.Services.DTOServices
             stockReceive = this.StockReceives.Submit(stockReceive);
             return new StockProcessDTO
             {
-                Type = StockProcessType.StockReceiveIn,
+                Type = StockProcessType.Receive,
                 StockDocumentId = stockReceive.Id
             };
         }
@@ -279,7 +279,7 @@ namespace GarbeZo.Services.DTOServices
             result = this.PurchaseOrders.Submit(result);
             return new StockProcessDTO
             {
-                Type = StockProcessType.PurchaseOrderStockIn,
+                Type = StockProcessType.Purchase,
                 StockDocumentId = result.Id
             };
         }
@@ -292,7 +292,7 @@ namespace GarbeZo.Services.DTOServices
         {
             model.Status = PurchaseOrderStatus.Completed;
 
-            var lines = model.PurchaseOrderLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Stock) && x.Quantity.HasValue)
+            var lines = model.PurchaseOrderLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
                 {
                     ProductId = x.ProductId.Value,
@@ -312,7 +312,7 @@ namespace GarbeZo.Services.DTOServices
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     Product = product,
-                    Type = ProductProcessType.PurchaseOrderIn,
+                    Type = ProductProcessType.Purchase,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,
@@ -347,7 +347,7 @@ namespace GarbeZo.Services.DTOServices
             // that line. The include of GoodsReceivedNoteLines.PurchaseOrderLine in GoodsReceived
             // makes it available here.
             var lines = model.GoodsReceivedNoteLines.Where(
-                x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Stock) && x.Quantity != null && x.PurchaseOrderLine != null)
+                x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity != null && x.PurchaseOrderLine != null)
                 .Select(x => new
                 {
                     ProductId = x.ProductId.Value,
@@ -367,7 +367,7 @@ namespace GarbeZo.Services.DTOServices
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
                 {
                     Product = product,
-                    Type = ProductProcessType.PurchaseOrderIn,
+                    Type = ProductProcessType.Purchase,
                     StockUnit = new StockUnit
                     {
                         Quantity = x.Quantity,
@@ -406,7 +406,7 @@ namespace GarbeZo.Services.DTOServices
 
             return new StockProcessDTO
             {
-                Type = StockProcessType.GoodsReceivedNoteStockIn,
+                Type = StockProcessType.GoodsReceive,
                 StockDocumentId = result.Id
             };
         }
@@ -428,7 +428,7 @@ namespace GarbeZo.Services.DTOServices
             {
                 // The value is read from x.InvoiceLine, which the "DeliveryNoteLines.InvoiceLine"
                 // include loads, so a stock line without an invoice line throws.
-                var lines = model.DeliveryNoteLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Stock) && x.Quantity.HasValue)
+                var lines = model.DeliveryNoteLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                     .Select(x => new
                     {
                         ProductId = x.ProductId.Value,
@@ -461,7 +461,7 @@ namespace GarbeZo.Services.DTOServices
             model = this.DeliveryNote.Submit(model);
             return new StockProcessDTO
             {
-                Type = Grassland.Enterprise.Domain.DTO.StockProcessType.DeliveryNoteStockOut,
+                Type = Grassland.Enterprise.Domain.DTO.StockProcessType.Delivered,
                 StockDocumentId = model.Id
             };
         }
@@ -481,7 +481,7 @@ namespace GarbeZo.Services.DTOServices
             // returned.
             if (this.ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Inventory.Enable))
             {
-                var lines = model.CreditNoteLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Stock) && x.Quantity.HasValue)
+                var lines = model.CreditNoteLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                     .Select(x => new
                     {
                         ProductId = x.ProductId.Value,
@@ -515,7 +515,7 @@ namespace GarbeZo.Services.DTOServices
             model = this.CreditNote.Submit(model);
             return new StockProcessDTO
             {
-                Type = StockProcessType.CreditNoteStockIn,
+                Type = StockProcessType.CreditNoteReceived,
                 StockDocumentId = model.Id
             };
         }

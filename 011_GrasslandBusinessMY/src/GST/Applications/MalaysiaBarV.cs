@@ -1,5 +1,6 @@
 #region Reference
 using Grassland.Applications;
+using Grassland.Declarative;
 using ObsaLin.Applications;
 using Grassland.Foundation;
 using Grassland.Infrastructure;

@@ -27,6 +27,5 @@ namespace Grassland.Enterprise.Domain.DTO.Material
         Issue,
         Return,
         WorkSheetCheck,
-        IndirectMaterialIssueNote = InDirectMaterialIssueNote
     }
 }

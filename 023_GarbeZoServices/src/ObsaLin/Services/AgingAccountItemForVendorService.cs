@@ -44,7 +44,7 @@ namespace ObsaLin.Services
 
                 var purchaseOrder =
                     purchaseOrderfiltered
-                        .Where(x => x.Status != PurchaseOrderStatus.Cancelled && x.Status != PurchaseOrderStatus.Closed)
+                        .Where(x => x.Status != PurchaseOrderStatus.Canceled && x.Status != PurchaseOrderStatus.Closed)
                         .Include("PaymentLines.Payment");
 
                 if (vendorId.HasValue)

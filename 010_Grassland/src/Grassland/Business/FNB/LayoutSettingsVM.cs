@@ -289,7 +289,7 @@ namespace Grassland.Business.FNB
             {
                 // Only the first stored layout is edited. Its OrderPoints are loaded eagerly so
                 // they can be copied into the editable collection.
-                Model = Service.GetCollection(includeProperties: new string[] { "OrderPoints" }).FirstOrDefault();
+                Model = Service.GetCollection(includes: new string[] { "OrderPoints" }).FirstOrDefault();
 
                 if (Model == null) {
 

@@ -26,14 +26,14 @@ namespace Grassland.Business.FNB
                 {
                    // Time left until EndTime. A negative value means it has passed.
                    TimeSpan elapsedTime = model.EndTime.Value - (DateTime) values[1];
-                    if (elapsedTime.TotalMinutes < 0 && model.Status == OrderPointStatus.Occupied)
+                    if (elapsedTime.TotalMinutes < 0 && model.Status == OrderPointStatus.Active)
                     {
                         // This is published on every conversion, so the event repeats each time
                         // the binding refreshes.
                         ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<FNB.Applications.TimeoutEvent>().Publish(model);
                         return "Timeout";
                     }
-                    else if (elapsedTime.TotalMinutes < 5 && model.Status == OrderPointStatus.Occupied)
+                    else if (elapsedTime.TotalMinutes < 5 && model.Status == OrderPointStatus.Active)
                     {
                         ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<FNB.Applications.TimeoutEvent>().Publish(model);                        
                     }

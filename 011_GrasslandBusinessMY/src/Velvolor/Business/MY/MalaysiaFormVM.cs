@@ -1,8 +1,8 @@
 using ObsaLin.Common;
-using Velvolor.Enterprise.Common;
-using Velvolor.Enterprise.Domain;
-using Velvolor.Enterprise.Domain.BusinessDomain;
-using Velvolor.Foundation;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
+using Grassland.Foundation;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System;
@@ -12,17 +12,17 @@ using System.Linq;
 using System.Text;
 using System.Globalization;
 using System.Threading;
-using Velvolor.Business.FNB;
+using Grassland.Business.FNB;
 
-namespace Velvolor.Business.MY
+namespace Grassland.Business.MY
 {
     /// <summary>
     /// View model for the first-run setup screen. Finish applies every choice made here in one
     /// pass: configuration, company profile, tax tables, receipt layout, sample data and the
     /// default administrator.
     /// </summary>
-    [Velvolor.Declarative.QuickPropertyChangedAttribute]
-    public class MalaysiaFormVM : NotificationObject, Velvolor.Declarative.INotifyPropertyChangedAmendment
+    [Grassland.Declarative.QuickPropertyChangedAttribute]
+    public class MalaysiaFormVM : NotificationObject, Grassland.Declarative.INotifyPropertyChangedAmendment
     {
         [Dependency]
         public IUnityContainer Container { get; set; }
@@ -40,43 +40,43 @@ namespace Velvolor.Business.MY
         public ILocalSettingsManager LocalSettingsManager { get; set; }
 
         [Dependency]
-        public IVelvolorSecurityGuard SecurityGuard { get; set; }
+        public IGrasslandSecurityGuard SecurityGuard { get; set; }
 
         /// <summary>
         /// Changing this re-evaluates CanNext, because a tax registration number becomes required.
         /// </summary>
         [UIHint("Radio")]
-        [Velvolor.Declarative.RaiseChanged("CanNext")]
+        [Grassland.Declarative.RaiseChanged("CanNext")]
         public HasGST HasGST { get; set; }
 
-        [Velvolor.Declarative.RaiseChanged()]
+        [Grassland.Declarative.RaiseChanged()]
         [UIHint("Radio")]
         public GSTType GSTType { get; set; }
 
         [Display(Description = "Tax Registration Number")]
         [MaxLength(30)]
-        [Velvolor.Declarative.RaiseChanged("CanNext")]
+        [Grassland.Declarative.RaiseChanged("CanNext")]
         public string GSTRegistrationNumber { get; set; }
 
         [UIHint("Radio")]
-        [Velvolor.Declarative.RaiseChanged("CanNext")]
+        [Grassland.Declarative.RaiseChanged("CanNext")]
         [Display(Name = "Receipt Width")]
         public PrinterType PrinterType { get; set; }
 
         [Display(Name = "Receipt Printer is installed.")]
-        [Velvolor.Declarative.RaiseChanged("CanNext")]
+        [Grassland.Declarative.RaiseChanged("CanNext")]
         public bool HasPrinter { get; set; }
 
         [Display(Name = "Demo Printer")]
-        [Velvolor.Declarative.RaiseChanged("CanNext")]
+        [Grassland.Declarative.RaiseChanged("CanNext")]
         public bool UseDemoPrinter { get; set; }
 
-        [Velvolor.Declarative.RaiseChanged("CanNext")]
+        [Grassland.Declarative.RaiseChanged("CanNext")]
         [MaxLength(100)]
         public string PrinterName { get; set; }
 
         [UIHint("Radio")]
-        [Velvolor.Declarative.RaiseChanged()]
+        [Grassland.Declarative.RaiseChanged()]
         public POSType POSType { get; set; }
 
         /// <summary>
@@ -118,6 +118,7 @@ namespace Velvolor.Business.MY
             if (HasGST == HasGST.Yes)
             {
                 profile.Dynamic.SetProperty("GSTRegistrationNumber", GSTRegistrationNumber);
+                profile.Dynamic.Serialize();
                 // The profile returned by Submit replaces the local copy, and that copy supplies
                 // the header fields below.
                 profile = CompanyProfiles.Submit(profile);
@@ -166,8 +167,8 @@ namespace Velvolor.Business.MY
                 ConfigurationManager.Set<CRMConfiguration>().Configure(x => x.Retail.Receipt.CutPaperAfterPrint, true);
             }
 
-            // The 80MM choice maps to a width of 32. Any other printer type maps to 44.
-            if (PrinterType == PrinterType._80MM)
+            // A 58 mm (Narrow) roll takes 32 characters a line, an 80 mm (Wide) one 44.
+            if (PrinterType == PrinterType.Narrow)
             {
                 ConfigurationManager.Set<CRMConfiguration>().Configure(x => x.Retail.Receipt.Width, 32);
             }
@@ -221,7 +222,7 @@ namespace Velvolor.Business.MY
                 buildTaxTables(TaxRate);
             }
 
-            var processor = Container.Resolve<VelvolorTaxChargeProcessor>();
+            var processor = Container.Resolve<GrasslandTaxChargeProcessor>();
             // The default table name is read back from configuration rather than reused from a
             // local variable. It was set in one of the two branches above, to either "Incl.
             // <TaxName>" or "None".
@@ -474,7 +475,7 @@ namespace Velvolor.Business.MY
             }
         }
 
-        [Velvolor.Declarative.RaiseChanged()]
+        [Grassland.Declarative.RaiseChanged()]
         public string TaxName { get; set; }
 
         /// <summary>
@@ -482,14 +483,14 @@ namespace Velvolor.Business.MY
         /// 0.06.
         /// </summary>
         [Display(Name = "Tax Rate (%)")]
-        [Velvolor.Declarative.RaiseChanged()]
+        [Grassland.Declarative.RaiseChanged()]
         public decimal TaxRate { get; set; }
 
-        [Velvolor.Declarative.RaiseChanged()]
+        [Grassland.Declarative.RaiseChanged()]
         public bool HasServiceCharge { get; set; }
 
         [Display(Name = "Service Charge Rate (%)")]
-        [Velvolor.Declarative.RaiseChanged()]
+        [Grassland.Declarative.RaiseChanged()]
         public decimal ServiceChargeRate { get; set; }
 
         Tuple<string, string, decimal> selectedCountry;
@@ -529,7 +530,7 @@ namespace Velvolor.Business.MY
                 var none = new TaxTable()
                 {
                     Name = "None",
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -539,6 +540,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                none.Dynamic.Serialize();
                 TaxTables.Submit(none);
             }
 
@@ -549,7 +551,7 @@ namespace Velvolor.Business.MY
                 var tableRegular = new TaxTable()
                 {
                     Name = TaxName,
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -561,6 +563,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                tableRegular.Dynamic.Serialize();
                 TaxTables.Submit(tableRegular);
             }
 
@@ -573,7 +576,7 @@ namespace Velvolor.Business.MY
                 var tableIncl = new TaxTable()
                 {
                     Name = string.Format("Incl. {0}", TaxName),
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -584,6 +587,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                tableIncl.Dynamic.Serialize();
                 TaxTables.Submit(tableIncl);
             }
 
@@ -595,7 +599,7 @@ namespace Velvolor.Business.MY
                 var tableInclAdv = new TaxTable()
                 {
                     Name = string.Format("Incl. {0} Adv", TaxName),
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -607,6 +611,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                tableInclAdv.Dynamic.Serialize();
                 TaxTables.Submit(tableInclAdv);
             }
 
@@ -617,7 +622,7 @@ namespace Velvolor.Business.MY
                 var tableTaxAdv = new TaxTable()
                 {
                     Name = string.Format("{0} Adv", TaxName),
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -629,6 +634,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                tableTaxAdv.Dynamic.Serialize();
                 TaxTables.Submit(tableTaxAdv);
             }
 
@@ -651,7 +657,7 @@ namespace Velvolor.Business.MY
                 var none = new TaxTable()
                 {
                     Name = "None",
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -663,6 +669,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                none.Dynamic.Serialize();
                 TaxTables.Submit(none);
             }
 
@@ -673,7 +680,7 @@ namespace Velvolor.Business.MY
                 var tableRegular = new TaxTable()
                 {
                     Name = TaxName,
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -686,6 +693,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                tableRegular.Dynamic.Serialize();
                 TaxTables.Submit(tableRegular);
             }
 
@@ -699,7 +707,7 @@ namespace Velvolor.Business.MY
                 var tableIncl = new TaxTable()
                 {
                     Name = string.Format("Incl. {0}", TaxName),
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -712,6 +720,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                tableIncl.Dynamic.Serialize();
                 TaxTables.Submit(tableIncl);
             }
 
@@ -723,7 +732,7 @@ namespace Velvolor.Business.MY
                 var tableInclAdv = new TaxTable()
                 {
                     Name = string.Format("Incl. {0} Adv", TaxName),
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -737,6 +746,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                tableInclAdv.Dynamic.Serialize();
                 TaxTables.Submit(tableInclAdv);
             }
 
@@ -748,7 +758,7 @@ namespace Velvolor.Business.MY
                 var tableTaxAdv = new TaxTable()
                 {
                     Name = string.Format("{0} Adv", TaxName),
-                    TaxStructure = TaxStructure.MultiTaxSingleSubtotal,
+                    TaxStructure = TaxStructure.MultiTier,
                     Settings = new TaxChargeSettings()
                     {
                         TaxComponents = new List<TaxChargeSetting>()
@@ -762,6 +772,7 @@ namespace Velvolor.Business.MY
                     }
                 };
 
+                tableTaxAdv.Dynamic.Serialize();
                 TaxTables.Submit(tableTaxAdv);
             }
         }
@@ -773,9 +784,9 @@ namespace Velvolor.Business.MY
         /// <summary>
         /// This raises the event args passed in by the declarative notification helper.
         /// </summary>
-        void Velvolor.Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg0)
+        void Grassland.Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg0)
         {
-            Velvolor.Declarative.NotifyHelper.RaiseArgEvent(this, arg0);
+            Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, arg0);
         }
 
         #endregion

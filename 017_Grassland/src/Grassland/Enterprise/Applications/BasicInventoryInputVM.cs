@@ -29,8 +29,8 @@ namespace Grassland.Enterprise.Applications
                 // dictionary of stock type to display label.
                 return stockTypeList ?? (stockTypeList = new Dictionary<ProductType, string>()
                 {
-                    { ProductType.NonStockTracking, "No Stock Tracking" },
-                    { ProductType.StockTracking, "Stock Tracking" }
+                    { ProductType.Service, "No Stock Tracking" },
+                    { ProductType.Physical, "Stock Tracking" }
                 }
                 );
             }

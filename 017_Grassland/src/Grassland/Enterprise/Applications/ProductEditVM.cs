@@ -62,7 +62,7 @@ namespace Grassland.Enterprise.Applications
             }
             if (crmConfig.Get(x => x.Inventory.Enable))
             {
-                if (configurationManager.Set<EnterpriseConfiguration>().Get(x => x.Inventory.Type) == InventoryConfigurationType.BasicInventory)
+                if (configurationManager.Set<EnterpriseConfiguration>().Get(x => x.Inventory.Type) == InventoryConfigurationType.Basic)
                 {
                     BasicInventoryInput = container.Resolve<BasicInventoryInputVM>();
                 }

@@ -76,11 +76,11 @@ namespace Grassland.Enterprise.Applications
                 // product keep ProductId 0.
                 Model.PackageItems = Items.Select(x => new System.Tuple<int, double>(x.ProductId, x.PackageQuantity)).ToList();
                 // Only the package bit is changed; other type flags stay as they are.
-                Model.Type |= ProductType.IsPackage;
+                Model.Type |= ProductType.Package;
             } else
             {
                 Model.PackageItems = new List<System.Tuple<int, double>>();
-                Model.Type &= ~ProductType.IsPackage;
+                Model.Type &= ~ProductType.Package;
             }
         }
 

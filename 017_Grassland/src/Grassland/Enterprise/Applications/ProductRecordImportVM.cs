@@ -104,11 +104,11 @@ namespace Grassland.Enterprise.Applications
                             // always clears the other. Other flags, such as SerialNumber, are
                             // preserved.
                             case "Physical":
-                                product.Type |= ProductType.Stockable;
+                                product.Type |= ProductType.Physical;
                                 product.Type &= ~ProductType.Service;
                                 break;
                             case "Service":
-                                product.Type &= ~ProductType.Stockable;
+                                product.Type &= ~ProductType.Physical;
                                 product.Type |= ProductType.Service;
                                 break;
                         }
@@ -123,10 +123,10 @@ namespace Grassland.Enterprise.Applications
                             // Only the SerialNumber flag is touched here, so the order relative to
                             // the Type column does not matter.
                             case "Yes":
-                                product.Type |= ProductType.SerialNumber;
+                                product.Type |= ProductType.SerialTracking;
                                 break;
                             case "No":
-                                product.Type &= ~ProductType.SerialNumber;
+                                product.Type &= ~ProductType.SerialTracking;
                                 break;
                         }
                     }

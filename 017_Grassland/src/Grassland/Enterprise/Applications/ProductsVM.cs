@@ -77,7 +77,7 @@ public class ProductsVM : GrasslandCollectionVM<Product>
         // is Default.
         if (configurationManager.Set<CRMConfiguration>().Get(x => x.Inventory.Enable))
         {
-            if (configurationManager.Set<EnterpriseConfiguration>().Get(x => x.Inventory.Type) == InventoryConfigurationType.Default)
+            if (configurationManager.Set<EnterpriseConfiguration>().Get(x => x.Inventory.Type) == InventoryConfigurationType.Basic)
             {
                 ShowQuantity = true;
             }

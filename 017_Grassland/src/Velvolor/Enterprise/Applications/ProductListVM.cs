@@ -52,7 +52,7 @@ namespace Grassland.Enterprise.Applications
             {
                 // Stock quantity is shown only when inventory is enabled and tracked by quantity;
                 // otherwise the StockQuantity column below is used instead.
-                if(configurationManager.Set<EnterpriseConfiguration>().Get(x=> x.Inventory.Type) == InventoryConfigurationType.Quantity)
+                if(configurationManager.Set<EnterpriseConfiguration>().Get(x=> x.Inventory.Type) == InventoryConfigurationType.Basic)
                 {
                     ShowQuantity = true;
                 }

@@ -88,7 +88,7 @@ namespace Grassland.Enterprise.Applications
             {
                 var lineProduct = Products.GetItemById(serialTrackingLineExtensionVM.SerialSelect.SelectedProduct.Id);
 
-                if (lineProduct != null && lineProduct.Type.HasFlag(ProductType.SerialControl) && lineProduct.Type.HasFlag(ProductType.Physical))
+                if (lineProduct != null && lineProduct.Type.HasFlag(ProductType.SerialTracking) && lineProduct.Type.HasFlag(ProductType.Physical))
                 {
                     serialTrackingLineExtensionVM.SerialTracking = true;
                 }

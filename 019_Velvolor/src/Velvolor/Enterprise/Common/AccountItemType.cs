@@ -18,15 +18,5 @@ namespace Grassland.Enterprise.Common
         CostOfGoodsSold,
 
         // The names the accounting setup and export screens use for the same items.
-        Sales = Invoice,
-        SalesInvoicce = Invoice,
-        AccountReceivablePayment = Receipt,
-        RetailSales = Retail,
-        CashSalesBill = CashBill,
-        Tax = TaxCharge,
-        Purchase = PurchaseOrder,
-        AccountPayablePayment = Payment,
-        SupplierPayment = Payment,
-        CostOfGoodSold = CostOfGoodsSold,
     }
 }

@@ -12,9 +12,5 @@ namespace Grassland.Enterprise.Common
         // Members the services and product screens compare against.
         Perpetual,
         Instant,
-        PerpetualInventory = Perpetual,
-        Quantity = Basic,
-        Default = Basic,
-        BasicInventory = Basic
     }
 }

@@ -91,7 +91,7 @@ namespace Grassland.MRP.Applications
         void cancel()
         {
             // The status is set before saving, so the saved note carries Cancelled.
-            Model.Status = MaterialIssueNoteStatus.Cancelled;
+            Model.Status = MaterialIssueNoteStatus.Canceled;
             SaveOperation();
         }
 
@@ -101,7 +101,7 @@ namespace Grassland.MRP.Applications
             {
                 return false;
             }
-            return Model.Status != MaterialIssueNoteStatus.Cancelled;
+            return Model.Status != MaterialIssueNoteStatus.Canceled;
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Grassland.MRP.Applications
             if (archive)
             {
                 q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Completed) + " OR " +
-                    DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Cancelled);
+                    DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Canceled);
             }
             else
             {

@@ -53,7 +53,7 @@ namespace Grassland.MRP.Applications
         /// </summary>
         protected override bool preSave(out bool isNew)
         {
-            Model.Type |= ProductType.RawMaterial;
+            Model.Type |= ProductType.Material;
             Model.Type |= ProductType.Physical;
             return base.preSave(out isNew);
         }

@@ -43,7 +43,7 @@ namespace Grassland.MRP.Applications
         {
             var q = base.processQuery(model);
             // Assignment overwrites any additional predicate the base query already carried.
-            q.AdditionalPredicate = Generate(ProductType.RawMaterial);
+            q.AdditionalPredicate = Generate(ProductType.Material);
             return q;
         }
 

@@ -45,10 +45,10 @@ namespace Grassland.MRP.Applications
             // so the two views never overlap.
             if (archive)
                 query.AdditionalPredicate = "it.Status = " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Completed)
-                    + " OR (it.Status = " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Cancelled) + String.Format(")");
+                    + " OR (it.Status = " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Canceled) + String.Format(")");
             else
                 query.AdditionalPredicate = "it.Status != " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Completed)
-                    + " AND (it.Status != " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Cancelled) + String.Format(")");
+                    + " AND (it.Status != " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Canceled) + String.Format(")");
             return query;
         }
 

@@ -156,7 +156,7 @@ namespace Grassland.MRP.Applications
         private void cancel()
         {
             // Cancelling only changes the status locally; SaveOperation is what persists it.
-            this.Model.Status= MaterialIssueNoteStatus.Cancelled;
+            this.Model.Status= MaterialIssueNoteStatus.Canceled;
             this.SaveOperation();
         }
 
@@ -166,7 +166,7 @@ namespace Grassland.MRP.Applications
             // can't be cancelled again.
             if (!this.SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.MaterialIssueNote.Cancel)))
                 return false;
-            return !(this.Model.Status == MaterialIssueNoteStatus.Cancelled);
+            return !(this.Model.Status == MaterialIssueNoteStatus.Canceled);
         }
     }
 }

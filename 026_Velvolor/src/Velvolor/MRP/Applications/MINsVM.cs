@@ -24,7 +24,7 @@ namespace Grassland.MRP.Applications
             this.includes = new string[] { @"WorkOrder" };
             // Hides notes whose status is Cancelled or Finished, so a note drops out of this list
             // once either is reached.
-            this.query = DocumentStatusQuery.GenerateNot(MaterialIssueNoteStatus.Cancelled, MaterialIssueNoteStatus.Finished);
+            this.query = DocumentStatusQuery.GenerateNot(MaterialIssueNoteStatus.Canceled, MaterialIssueNoteStatus.Finished);
             // Each filter pairs a predicate on (note, typed text) with the label shown for it.
             this.FilterActions = new List<Tuple<Func<MaterialIssueNote, string, bool>, string>>
                                      {

@@ -36,7 +36,7 @@ namespace Grassland.MRP.Applications
 
         protected override void query(string item)
         {
-            string p = Grassland.Services.FlagQuery.Generate("Type", ProductType.RawMaterial);
+            string p = Grassland.Services.FlagQuery.Generate("Type", ProductType.Material);
             // Null or empty text sends no query and leaves the previous QueryCollection in place.
             if (!string.IsNullOrEmpty(item))
             {

@@ -39,7 +39,7 @@ namespace Grassland.MRP.Services
                 // earlier movements posted.
                 ProductProcessDTOs.Submit(new ProductProcessDTO()
                 {
-                    Type = ProductProcessType.IndirectIssueNoteToStock,
+                    Type = ProductProcessType.IndirectMaterialIssue,
                     RawMaterialId = x.ProductId,
                     StockUnit = new StockUnit()
                     {

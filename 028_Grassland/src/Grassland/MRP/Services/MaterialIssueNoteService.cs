@@ -63,7 +63,7 @@ namespace Grassland.MRP.Services
                 // earlier movements posted.
                 ProductProcessDTOs.Submit(new ProductProcessDTO()
                 {
-                    Type = ProductProcessType.MaterialIssueNoteToStock,
+                    Type = ProductProcessType.MaterialIssue,
                     MaterialId = x.ProductId,
                     StockUnit = new StockUnit()
                     {

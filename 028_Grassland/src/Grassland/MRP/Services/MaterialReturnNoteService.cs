@@ -63,7 +63,7 @@ namespace Grassland.MRP.Services
                 // earlier ones posted.
                 ProductProcessDTOs.Submit(new ProductProcessDTO()
                 {
-                    Type = ProductProcessType.MaterialReturnNoteToStock,
+                    Type = ProductProcessType.MaterialReturn,
                     ProductId = x.ProductId,
                     StockUnit = new StockUnit()
                     {

@@ -23,7 +23,7 @@ namespace Grassland.MRP.Services
 				// Only products whose type flags include RawMaterial are listed; the ToList before
 				// Select runs the projection in memory, so the helper calls below never reach the
 				// database.
-				var list = entities.Products.Include("Stocks").Where(x => !x.Audit.Deleted && x.Type.HasFlag(ProductType.RawMaterial)).ToList().Select(x =>
+				var list = entities.Products.Include("Stocks").Where(x => !x.Audit.Deleted && x.Type.HasFlag(ProductType.Material)).ToList().Select(x =>
 				{
 					decimal total = 0;
 

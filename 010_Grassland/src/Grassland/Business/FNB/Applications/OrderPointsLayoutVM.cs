@@ -1,13 +1,9 @@
 namespace Grassland.Business.FNB.Applications
 {
     using Grassland.Applications;
-    using CRM.Applications;
-    using CRM.Applications.Retail;
-    using CRM.Common;
+    using ObsaLin.Applications.Retail;
     using Domains;
     using Foundation;
-    using Foundation.Configuration;
-    using Foundation.Extensions;
     using Infrastructure;
     using Microsoft.Practices.Prism.ViewModel;
     using Microsoft.Practices.Unity;
@@ -31,8 +27,9 @@ namespace Grassland.Business.FNB.Applications
 
     /// <summary>
     /// Floor-plan view model. It builds table view models from the stored layout and restores their
-    /// live state from a local file. It moves each table between Available, InUse, Blocked and
-    /// Expired, and calls the outside booking system at start, reminder and end.
+    /// live state from a local file. It moves each table between Open (available), Active (in
+    /// use), Blocked and Pending (expired), and calls the outside booking system at start,
+    /// reminder and end.
     /// </summary>
     public class OrderPointsLayoutVM : NotificationObject, IOrderPointLayout, IDisposable
     {
@@ -189,7 +186,7 @@ namespace Grassland.Business.FNB.Applications
                                                 Top = x.Top,
                                                 Name = x.Name,
                                                 Payload = x.Payload,
-                                                Status = x.NonFunctional ? OrderPointStatus.Blocked : OrderPointStatus.Available,
+                                                Status = x.NonFunctional ? OrderPointStatus.Blocked : OrderPointStatus.Open,
                                             }).ToList());
 
                 if (this.Model.Image != null)
@@ -386,7 +383,7 @@ namespace Grassland.Business.FNB.Applications
 
                 if (this.EnableKTVIntegration == true)
                 {
-                    if (orderPointVM.Status == OrderPointStatus.Expired)
+                    if (orderPointVM.Status == OrderPointStatus.Pending)
                     {
                         return;
                     }
@@ -416,23 +413,23 @@ namespace Grassland.Business.FNB.Applications
                                 Task.Factory.StartNew(() => this.invokeEnd(orderPointVM.Payload));
                             }
 
-                            orderPointVM.Status = OrderPointStatus.Expired;
+                            orderPointVM.Status = OrderPointStatus.Pending;
                             orderPointVM.StartTime = null;
                             orderPointVM.EndTime = null;
                         }
                         else if (this.PayFirst == true) 
                         {
-                            if(orderPointVM.Status != OrderPointStatus.InUse && 
+                            if(orderPointVM.Status != OrderPointStatus.Active && 
                                 !string.IsNullOrEmpty(this.InvokeExternalStart))
                             {
                                 Task.Factory.StartNew(() => this.invokeStart(orderPointVM.Payload));
                             }
 
-                            orderPointVM.Status = OrderPointStatus.InUse;
+                            orderPointVM.Status = OrderPointStatus.Active;
                         }
                         else if (!orderPointVM.ItemsOrdered.Any())
                         {
-                            orderPointVM.Status = OrderPointStatus.Available;
+                            orderPointVM.Status = OrderPointStatus.Open;
                             orderPointVM.StartTime = null;
                             orderPointVM.EndTime = null;
                         }
@@ -444,17 +441,17 @@ namespace Grassland.Business.FNB.Applications
                         // resend it. StartTime is left as it is on this path.
                         if (orderPointVM.ItemsOrdered.Any())
                         {
-                            if (orderPointVM.Status != OrderPointStatus.InUse &&
+                            if (orderPointVM.Status != OrderPointStatus.Active &&
                                 !string.IsNullOrEmpty(this.InvokeExternalStart))
                             {
                                 Task.Factory.StartNew(() => this.invokeStart(orderPointVM.Payload));
                             }
 
-                            orderPointVM.Status = OrderPointStatus.InUse;
+                            orderPointVM.Status = OrderPointStatus.Active;
                         }
                         else
                         {
-                            orderPointVM.Status = OrderPointStatus.Available;
+                            orderPointVM.Status = OrderPointStatus.Open;
                             orderPointVM.StartTime = null;
                         }
                     }
@@ -465,7 +462,7 @@ namespace Grassland.Business.FNB.Applications
                     // afterwards. Clearing all items clears it.
                     if (orderPointVM.ItemsOrdered.Any())
                     {
-                        orderPointVM.Status = OrderPointStatus.InUse;
+                        orderPointVM.Status = OrderPointStatus.Active;
 
                         if (!orderPointVM.StartTime.HasValue)
                         {
@@ -475,7 +472,7 @@ namespace Grassland.Business.FNB.Applications
                     else
                     {
                         orderPointVM.StartTime = null;
-                        orderPointVM.Status = OrderPointStatus.Available;
+                        orderPointVM.Status = OrderPointStatus.Open;
                     }
                 }
             }

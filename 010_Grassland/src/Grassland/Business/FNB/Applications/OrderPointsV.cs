@@ -1,10 +1,6 @@
 namespace Grassland.Business.FNB.Applications
 {
     using System.Linq.Expressions;
-    using CRM.Applications;
-    using CRM.Common;
-    using CRM.Common.Models;
-    using CRM.Common.Views;
     using Domains;
     using Grassland.Applications;
 

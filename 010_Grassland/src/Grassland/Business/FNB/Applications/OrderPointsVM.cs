@@ -1,9 +1,5 @@
 namespace Grassland.Business.FNB.Applications
 {
-    using CRM.Applications;
-    using CRM.Common;
-    using CRM.Common.Models;
-    using CRM.Common.Views;
     using Domains;
     using Grassland.Applications;
     using Grassland.Infrastructure;
@@ -17,7 +13,7 @@ namespace Grassland.Business.FNB.Applications
     /// </summary>
     public class OrderPointsVM : ListVM<OrderPoint>
     {
-        public OrderPointsVM() : base(null, typeof(OrderPointEditV), typeof(OrderPointTabV))
+        public OrderPointsVM() : base(null, typeof(OrderPointEditV))
         {
             this.SetColumn(x => x.Number)
                 .SetColumn(x => x.Name, width: -1)

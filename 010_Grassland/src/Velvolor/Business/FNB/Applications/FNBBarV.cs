@@ -1,10 +1,11 @@
 using System.Windows.Controls;
-using Velvolor.Applications;
+using Grassland.Applications;
+using Grassland.Declarative;
 using ObsaLin.Common;
-using Velvolor.Foundation;
-using Velvolor.Infrastructure;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 
-namespace Velvolor.Business.FNB.Applications
+namespace Grassland.Business.FNB.Applications
 {
     [SideBar(Header = "FNB", Icon = "Cutlery", Color = "#444")]
     public class FNBBarV : MenuItemV

@@ -1,15 +1,15 @@
-using Velvolor.Applications;
-using Velvolor.Business.FNB.Domains;
+using Grassland.Applications;
+using Grassland.Business.FNB.Domains;
 using System.Windows.Controls;
 
-namespace Velvolor.Business.FNB.Applications
+namespace Grassland.Business.FNB.Applications
 {
     public partial class OrderPointEditV : UserControl
     {
         /// <summary>
         /// The container supplies the OrderPoint edit view model, which becomes the binding source.
         /// </summary>
-        public OrderPointEditV(VelvolorEditVM<OrderPoint> vm)
+        public OrderPointEditV(GrasslandEditVM<OrderPoint> vm)
         {
             InitializeComponent();
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Controls;
 using ObsaLin.Applications.Retail;
 
-namespace Velvolor.Business.FNB.Applications
+namespace Grassland.Business.FNB.Applications
 {
     public partial class OrderPointsLayoutV : UserControl, IOrderPointLayout
     {

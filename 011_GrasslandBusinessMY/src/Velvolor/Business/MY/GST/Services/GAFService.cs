@@ -1,13 +1,13 @@
-namespace Velvolor.Business.MY.GST.Services
+namespace Grassland.Business.MY.GST.Services
 {
-  using Velvolor.Business.MY.GST.Domains;
+  using Grassland.Business.MY.GST.Domains;
   using System;
   using System.Collections.Generic;
   using System.Linq;
-  using Velvolor.Foundation;
+  using Grassland.Foundation;
   using Microsoft.Practices.Unity;
-  using Velvolor.Enterprise.Common;
-  using Velvolor.Enterprise.Domain;
+  using Grassland.Enterprise.Common;
+  using Grassland.Enterprise.Domain;
   using ObsaLin.Common;
 
   /// <summary>
@@ -303,13 +303,13 @@ namespace Velvolor.Business.MY.GST.Services
 
     public GAFcontainer GetContainer(string query = null)
     {
-      var purchaOrders = PurchaseOrders.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Voided), "PurchaseOrderLines");
+      var purchaOrders = PurchaseOrders.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Void), "PurchaseOrderLines");
       // Sales bills and cash bills exclude the Open status, while purchase orders, invoices and
       // credit notes exclude Voided.
       var salesBills = SalesBills.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Open), "SalesBillLines", "Customer");
-      var invoice = Invoices.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Voided), "InvoiceLines");
+      var invoice = Invoices.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Void), "InvoiceLines");
       var cashBill = CashBills.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Open), "CashBillLines");
-      var creditNote = CreditNotes.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Voided), "CreditNoteLines");
+      var creditNote = CreditNotes.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Void), "CreditNoteLines");
       // SelectMany yields one entry per document line, so a document with no lines adds nothing.
       var purchase = purchaOrders.SelectMany(x => x.PurchaseOrderLines, (order, purchaseLine) => this.GAFPurchaseItem(order, purchaseLine)).ToList();
       var invoiceSupply = salesBills.SelectMany(x => x.SalesBillLines, (salesBill, line) => this.gafSupplyItem(salesBill, line)).ToList();
@@ -355,7 +355,8 @@ namespace Velvolor.Business.MY.GST.Services
       }
 
       // The footer sums are in local currency and include the negative credit note amounts. The
-      // ledger fields are fixed at zero because no ledger entries are built.
+      // ledger fields are fixed at zero because no ledger entries are built, so the ledger list
+      // is empty.
       var footer = new GAFFooter()
       {
         PurchaseCount = purchase.Count(),
@@ -380,6 +381,7 @@ namespace Velvolor.Business.MY.GST.Services
         Companies = this.GACCompanyList,
         Purchases = purchase,
         Supplies = supply,
+        Ledger = new List<GAFLedger>(),
         Footer = new List<GAFFooter> { footer }
       }; 
 

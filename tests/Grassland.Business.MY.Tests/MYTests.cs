@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Grassland.Business.MY.GST.Controllers;
+using Grassland.Business.MY.GST.Services;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Foundation;
+using Grassland.Foundation.DTO;
+using ObsaLin.Common;
+using Xunit;
+
+namespace Grassland.Business.MY.Tests
+{
+    [Collection("Database")]
+    public class MYTests : Shell
+    {
+        static TaxChargeItem Line(string name, decimal tax, decimal amount) => new TaxChargeItem { Name = name, TaxCode = "SR", Total = tax, Amount = amount };
+
+        [Fact]
+        public void SetupWizard_WritesTheSettingsAndBuildsTheTaxTablesOnce()
+        {
+            var profiles = Container.Resolve<IServiceBase<CompanyProfile>>();
+            var profile = new CompanyProfile { Name = "Kedai Satu", RegistrationNumber = "REG-1", Address = "Jalan 1", Phone = "03-1", Fax = "03-2" };
+            profile.Dynamic.Serialize();
+            profiles.Submit(profile);
+            var form = new MalaysiaFormVM
+            {
+                Container = Container, ConfigurationManager = Settings, CompanyProfiles = profiles,
+                TaxTables = Container.Resolve<IServiceBase<TaxTable>>(), LocalSettingsManager = Container.Resolve<ILocalSettingsManager>(),
+                Products = Container.Resolve<IServiceBase<Product>>(),
+                HasGST = HasGST.Yes, GSTRegistrationNumber = "GST-77", POSType = POSType.Retail, PrinterType = PrinterType.Narrow
+            };
+
+            // What the wizard page's Finish runs (MalaysiaFormV, a view).
+            var finish = typeof(MalaysiaFormVM).GetMethod("Finish", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            finish.Invoke(form, null);
+            finish.Invoke(form, null);
+
+            Assert.Equal(32, Settings.Set<CRMConfiguration>().Get(x => x.Retail.Receipt.Width));
+            Assert.Contains("REG NO: REG-1", Settings.Set<CRMConfiguration>().Get(x => x.Retail.Receipt.Header));
+            Assert.Contains("GST REG NO: GST-77", Settings.Set<CRMConfiguration>().Get(x => x.Retail.Receipt.Header));
+            Assert.True(Settings.Set<MalaysiaBusinessConfiguration>().Get(x => x.GSTEnable));
+            Assert.Equal("Incl. GST", Settings.Set<EnterpriseConfiguration>().Get(x => x.TaxCharge.DefaultTaxTableName));
+            var tables = Container.Resolve<IServiceBase<TaxTable>>().GetCollection().ToList();
+            Assert.Equal(new[] { "GST", "GST Adv", "Incl. GST", "Incl. GST Adv", "None" }, tables.Select(x => x.Name).OrderBy(x => x));
+            Assert.Equal(new[] { "SUM", "SUM * 0.06", "SUM * 1.06" }, tables.Single(x => x.Name == "GST").Settings.TaxComponents.Select(x => x.Formula));
+            Assert.Equal("SUM / 1.06 * 0.06", tables.Single(x => x.Name == "Incl. GST").Settings.TaxComponents[0].Formula);
+            Assert.Equal(tables.Single(x => x.Name == "Incl. GST").Id, Container.Resolve<IRuntimeStorage>().GetConfiguration<int>("DefaultTaxTable"));
+        }
+
+        [Fact]
+        public void GSTReturn_SumsTheConfiguredTaxLinesPerSourceAndCodeInLocalCurrency()
+        {
+            var salesBill = new SalesBill { Currency = new GrasslandCurrency { Rate = 1 }, Summary = new List<TaxChargeItem> { Line("SR @6%", 6, 100), Line("Total", 106, 106) } };
+            var cashBills = Enumerable.Range(0, 2).Select(_ => new CashBill { Summary = new List<TaxChargeItem> { Line("Incl. GST @6%", 0.6m, 10.6m) } });
+            var creditNote = new CreditNote { Summary = new List<TaxChargeItem> { Line("SR @6%", 3, 50) } };
+            var purchase = new PurchaseOrder { Currency = new GrasslandCurrency { Rate = 4 }, Summary = new List<TaxChargeItem> { Line("GST @6%", 1, 10) } };
+            var service = new GSTFillingModelService
+            {
+                ConfigurationManager = Settings,
+                SalesBills = new Documents<SalesBill> { salesBill, new SalesBill { Currency = new GrasslandCurrency() } },
+                CashBills = new Documents<CashBill>(),
+                Invoices = new Documents<Invoice>(),
+                CreditNotes = new Documents<CreditNote> { creditNote },
+                PurchaseOrders = new Documents<PurchaseOrder> { purchase }
+            };
+            ((Documents<CashBill>)service.CashBills).AddRange(cashBills);
+
+            var rows = service.Query(new QueryModel { StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(1) }).List.ToList();
+
+            Assert.Equal(new[] { "Credit Notes", "Cash Sales", "POS", "Purchases" }, rows.Select(x => x.Source));
+            Assert.Equal(new[] { -3m, 1.2m, 6m, 4m }, rows.Select(x => x.TaxAmount));
+            // Inclusive lines carry their tax in the amount.
+            Assert.Equal(new[] { 50m, 20m, 100m, 10m }, rows.Select(x => x.TaxableAmount));
+            Assert.Equal(new[] { TaxChargeType.SR, TaxChargeType.SR, TaxChargeType.SR, TaxChargeType.PR }, rows.Select(x => x.Type).ToArray());
+        }
+
+        [Fact]
+        public void AuditFile_WritesCompanySupplyAndFooterRecords_AnUnwritablePathReportsFailure()
+        {
+            Settings.Set<MalaysiaBusinessConfiguration>().Configure(x => x.CompanyProfile.CompanyGSTNumber, "GST-9");
+            var date = new DateTime(2017, 3, 5);
+            var bill = new SalesBill { DocumentId = "SB-1", Currency = new GrasslandCurrency() };
+            bill.Document.Date = date;
+            bill.SalesBillLines.Add(new SalesBillLine { Quantity = 2, UnitPrice = 5m, TaxChargeCode = "SR" });
+            var note = new CreditNote { DocumentId = "CN-1", CustomerName = "Ali" };
+            note.Document.Date = date;
+            note.CreditNoteLines.Add(new CreditNoteLine { Quantity = 1, UnitValue = 4m, TaxChargeCode = "SR" });
+            var currencies = new Documents<Currency>();
+            var service = new GAFService(new Documents<Product>())
+            {
+                ConfigurationManager = Settings,
+                PurchaseOrders = new Documents<PurchaseOrder>(), SalesBills = new Documents<SalesBill> { bill }, Invoices = new Documents<Invoice>(),
+                CashBills = new Documents<CashBill>(), CreditNotes = new Documents<CreditNote> { note },
+                CompanyProfiles = new Documents<CompanyProfile> { new CompanyProfile { Name = "Kedai Dua" } },
+                Currencies = currencies, SummaryProcessor = new ReportSummaryProcessor(new GrasslandTaxChargeProcessor(), currencies)
+            };
+            var file = Path.GetTempFileName();
+            File.Delete(file);
+
+            Assert.True(new GAFSerializer().WriteBarDelimitedFile(service.GetContainer("it.Id > 0"), file));
+
+            var lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.StartsWith("C|Kedai Dua||GST-9|", lines[0]);
+            Assert.StartsWith("S|(Retail)||5/3/2017|SB-1|1||10.00|0.00|SR|", lines[1]);
+            Assert.StartsWith("S|Ali||5/3/2017|CN-1|1||-4.00|", lines[2]);
+            Assert.Equal("F|0|0.00|0.00|2|6.00|0.00|0|0.00|0.00|0.00|", lines[3]);
+            Assert.Equal(4, lines.Length);
+            Assert.False(new GAFSerializer().WriteBarDelimitedFile(service.GetContainer(), Path.GetTempPath()));
+        }
+    }
+}
