@@ -28,6 +28,8 @@ namespace GarbeZo.Applications
         {
             // Pairs with the closing "Performance" entry to bracket module start-up.
             Logger.Write("Start ERP Module", "Performance");
+            // The ERP services (023) read their data through the context named "GarbeZoData".
+            Container.RegisterType<IGrasslandDataContext, EnterpriseContext>("GarbeZoData");
             
             // All four menus go into the same region, registered in this order.
             RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(ExpenseMenuV));

@@ -39,6 +39,9 @@ namespace ObsaLin.Applications
             // be measured.
             Logger.Write("Start CRM Module", "Performance");
 
+            // The CRM services (013) read their data through the context named "ObsaLinData".
+            Container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
+
             // Named registrations let these views be resolved by name as object.
             Container.RegisterType<object, DeliveryNoteV>("DeliveryNoteV");
             Container.RegisterType<object, InvoiceV>("InvoiceV");
