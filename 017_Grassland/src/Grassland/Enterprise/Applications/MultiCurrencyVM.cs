@@ -1,22 +1,31 @@
 using Grassland.Applications;
+using ObsaLin.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.Prism.ViewModel;
+using Microsoft.Practices.Unity;
 using System;
-using System.Collections.Generic;
 using System.Linq;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
 
-namespace GarbeZo.Applications
+namespace Grassland.Enterprise.Applications
 {
     /// <summary>
-    /// Foreign currency extension of a document form (the view model of 034's MultiCurrencyVM,
-    /// joined to the form as an IFormExtension). It lists all currencies; listeners get the chosen
-    /// currency through ForeignCurrencySelected, or null when foreign currency is turned off.
+    /// Lists all currencies and lets a form switch to one of them as its foreign currency.
+    /// Listeners get the chosen currency through ForeignCurrencySelected, or null when foreign
+    /// currency is turned off.
     /// </summary>
     public class MultiCurrencyVM : NotificationObject, IFormExtension
     {
+        /// <summary>
+        /// Any Currency refresh reloads the list and moves the selection back to the first entry.
+        /// </summary>
         public MultiCurrencyVM(IEventAggregator eventManager)
         {
             //订阅Currency刷新事件
@@ -90,7 +99,7 @@ namespace GarbeZo.Applications
             {
                 enableForeignCurrency = value;
                 RaisePropertyChanged(() => EnableForeignCurrency);
-
+                //如果启用外币 就触发CurrencySelected事件
                 if (EnableForeignCurrency && ForeignCurrencySelected != null)
                 {
                     ForeignCurrencySelected(selectedCurrency);
@@ -105,10 +114,7 @@ namespace GarbeZo.Applications
 
         public event Action<Currency> ForeignCurrencySelected;
 
-        public string ViewName
-        {
-            get { return "Currency"; }
-        }
+        public string ViewName { get { return "Currency"; } }
 
         public void SetModel<T>(T model) { }
 
