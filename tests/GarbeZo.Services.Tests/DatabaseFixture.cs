@@ -9,7 +9,7 @@ namespace GarbeZo.Services.Tests
     /// <summary>
     /// Makes the test database (GrasslandConnection in App.config): the GrasslandDataContext
     /// initializer migrates its part; the enterprise tables are made from EnterpriseContext's model,
-    /// as its migrations lack their model snapshots. Drops the database after the tests.
+    /// not by its migration chain (Grassland.Database.Tests runs that). Drops the database after the tests.
     /// </summary>
     public sealed class DatabaseFixture : IDisposable
     {

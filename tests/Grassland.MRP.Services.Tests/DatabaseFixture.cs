@@ -18,8 +18,8 @@ namespace Grassland.MRP.Services.Tests
         {
             if (System.Data.Entity.Database.Exists(Connection)) System.Data.Entity.Database.Delete(Connection);
             using (var context = new GrasslandDataContext()) context.Database.Initialize(false);
-            // The enterprise migrations lack their model snapshots (.resx), so the enterprise tables
-            // are made from the model on the same database.
+            // The enterprise tables are made from the model on the same database, not by the
+            // enterprise migration chain (Grassland.Database.Tests runs that).
             System.Data.Entity.Database.SetInitializer<EnterpriseContext>(null);
             using (var context = new EnterpriseContext())
                 context.Database.ExecuteSqlCommand(((IObjectContextAdapter)context).ObjectContext.CreateDatabaseScript());

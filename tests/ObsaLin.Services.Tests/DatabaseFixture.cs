@@ -18,7 +18,7 @@ namespace ObsaLin.Services.Tests
         {
             if (System.Data.Entity.Database.Exists(Connection)) System.Data.Entity.Database.Delete(Connection);
             using (var context = new GrasslandDataContext()) context.Database.Initialize(false);
-            // The enterprise migrations lack their model snapshots, so the tables are made from the model;
+            // The tables are made from the model, not by the enterprise migration chain (Grassland.Database.Tests runs that);
             // the CRM context ("ObsaLinData") works on the same tables.
             System.Data.Entity.Database.SetInitializer<EnterpriseContext>(null);
             System.Data.Entity.Database.SetInitializer<CRMContext>(null);
