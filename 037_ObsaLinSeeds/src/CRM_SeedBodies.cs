@@ -11,7 +11,7 @@ namespace ObsaLin.Seeds
     /// The bodies of the CRM_*.xaml workflows, built in code as 030's SeedsStandardF: Logs starts as
     /// a new list, then each seed runs ReplaceA and then ModifyA on the target argument.
     /// </summary>
-    internal static class CRMSeedBody
+    public static class CRMSeedBody
     {
         public static Activity Create(string target, System.Func<ActivityContext, IEnumerable<GrasslandSeed>> seeds)
         {
