@@ -136,7 +136,7 @@ namespace FileOrganizer
 
         private void versioning(VersionControlDetail detail, Dictionary<string, string> payload, string currentFile, string fileName)
         {
-            string filename = Path.GetFileNameWithoutExtension(fileName) + "-" + string.Format("{0:yyyyMMddhhmmss}", DateTime.Now) + Path.GetExtension(fileName);
+            string filename = Path.GetFileNameWithoutExtension(fileName) + "-" + string.Format("{0:yyyyMMddHHmmss}", DateTime.Now) + Path.GetExtension(fileName);
 
             string version = Path.Combine(detail.VersionPath, payload["Path"].ToString());
             if (!isInside(detail.VersionPath, version))

@@ -62,6 +62,12 @@ namespace FileOrganizer
             Container.RegisterType<object, OpenModeV>(typeof(OpenModeV).Name);
             Container.RegisterType<object, TransferModeV>(typeof(TransferModeV).Name);
 
+            RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(GatewayMenuV))
+                .RegisterViewWithRegion("OutlookMenuRegion", typeof(ExplorerMenuV))
+                .RegisterViewWithRegion("OutlookMenuRegion", typeof(SetupMenuV))
+                .RegisterViewWithRegion("OutlookMenuRegion", typeof(AuditLogMenuV))
+                .RegisterViewWithRegion("OutlookMenuRegion", typeof(UserGroupMenuV));
+
             if (!LocalSettingsManager.IsServer)
             {
                 MainTabService mainTabService = Container.Resolve<MainTabService>();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using AutoMapper;
+using FileOrganizer.Common;
 using FileOrganizer.Applications;
 using FileOrganizer.Domains;
 using FileOrganizer.Domains.DTO;
@@ -72,6 +73,108 @@ namespace FileOrganizer.Tests
             var elsewhere = Path.GetTempFileName();
             var download = new FileDownload { FileName = elsewhere, PayLoad = new Dictionary<string, string> { ["GatewayId"] = gateway.Id.ToString(), ["DownloadBy"] = "tester" } };
             Assert.Throws<UnauthorizedAccessException>(() => files.ManageOutgoingFile(download));
+        }
+
+        private static void store(IFileManager files, int gatewayId, string path, string text)
+        {
+            try
+            {
+                files.ManageIncomingFile(upload(gatewayId, path, text));
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // The stored file's rights (Windows ACLs), its last step.
+            }
+        }
+
+        /// <summary>Runs the action with this process's local clock at UTC+hours (the machine's clock is left alone).</summary>
+        private static void inZone(int hours, Action action)
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (hours > 0 ? "-" : "+") + Math.Abs(hours));
+            TimeZoneInfo.ClearCachedData();
+            try { action(); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
+        public void VersionsTwelveHoursApartAreBothKept()
+        {
+            var versions = Server.NewFolder();
+            var gateway = Server.AddGateway("Versioned", Server.NewFolder(), with: x => x.VersionControlDetail = new VersionControlDetail { Mode = VersioningMode.Everytime, VersionPath = versions });
+            var files = Server.Start(new Server.Settings(), Server.NewFolder()).Resolve<IFileManager>();
+            store(files, gateway.Id, "plan.txt", "first");
+
+            // The two versions are taken in one second of one day, at a local hour before noon and twelve hours on.
+            while (DateTime.UtcNow.Millisecond > 100) System.Threading.Thread.Sleep(5);
+            var morning = -Math.Min(DateTime.UtcNow.Hour, 12);
+            inZone(morning, () => store(files, gateway.Id, "plan.txt", "second"));
+            inZone(morning + 12, () => store(files, gateway.Id, "plan.txt", "third"));
+
+            Assert.Equal(new[] { "first", "second" }, Directory.GetFiles(versions).Select(File.ReadAllText).OrderBy(x => x));
+        }
+
+        /// <summary>An SMTP server on 127.0.0.1:25, the port EmailService sends to, that takes one message.</summary>
+        private sealed class Smtp : IDisposable
+        {
+            private readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 25);
+            private readonly System.Threading.Tasks.Task<string> message;
+
+            public Smtp()
+            {
+                listener.Start();
+                message = System.Threading.Tasks.Task.Run(receive);
+            }
+
+            public string Message => message.Wait(10000) ? message.Result : null;
+
+            private async System.Threading.Tasks.Task<string> receive()
+            {
+                using (var client = await listener.AcceptTcpClientAsync())
+                using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+                using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
+                {
+                    var data = new StringBuilder();
+                    writer.WriteLine("220 localhost");
+                    for (var line = reader.ReadLine(); line != null && !line.StartsWith("QUIT"); line = reader.ReadLine())
+                    {
+                        if (line.StartsWith("DATA"))
+                        {
+                            writer.WriteLine("354 end with .");
+                            for (var text = reader.ReadLine(); text != "."; text = reader.ReadLine()) data.Append(text).Append("\r\n");
+                        }
+                        writer.WriteLine("250 ok");
+                    }
+                    writer.WriteLine("221 bye");
+                    return data.ToString();
+                }
+            }
+
+            public void Dispose() => listener.Stop();
+        }
+
+        [Fact]
+        public void ANotificationMailHasTheSubjectAsSubjectAndTheBodyAsBody()
+        {
+            var settings = new Server.Settings();
+            settings.Set<NorrilorConfiguration>().Configure(x => x.Notification.Email.SMTPServer, "127.0.0.1");
+            settings.Set<NorrilorConfiguration>().Configure(x => x.Notification.Email.SendFrom, "gateways@example.com");
+            var logs = Server.Start(settings, Server.NewFolder()).Resolve<IServiceBase<AuditLog>>();
+            var gateway = Server.AddGateway("Mailed", Server.NewFolder(), with: x => x.NotificationControlDetail = new NotificationControlDetail { Type = NotificationType.Email, EmailAddress = "owner@example.com" });
+
+            string mail;
+            using (var smtp = new Smtp())
+            {
+                logs.Submit(new AuditLog { GatewayId = gateway.Id, Path = "a.txt", Type = AuditLogType.Upload });
+                mail = smtp.Message;
+            }
+
+            Assert.Contains("\r\nSubject: File: a.txt in Gateway: Mailed has been Upload by  on ", mail);
+            Assert.EndsWith("\r\n\r\nFile: a.txt in Gateway: Mailed has been Upload\r\n", mail);
         }
 
         [Fact]

@@ -9,7 +9,9 @@ using FileOrganizer.Domains;
 using Grassland.Foundation;
 using Grassland.Security;
 using Microsoft.Practices.EnterpriseLibrary.Security;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Xunit;
 
@@ -108,6 +110,39 @@ namespace FileOrganizer.Tests
             return container;
         }
 
+        class Storage : IRuntimeStorage
+        {
+            private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+            public T GetConfiguration<T>(string propertyName) => values.TryGetValue(propertyName, out var v) && v is T t ? t : default(T);
+            public void Configure<T>(string configurationName, T value) => values[configurationName] = value;
+            public void Remove(string configurationName) => values.Remove(configurationName);
+        }
+
+        /// <summary>The region view registry with no window: a view registered for a region stands there as its type.</summary>
+        public class ViewTypes : RegionViewRegistry
+        {
+            public ViewTypes(IServiceLocator locator) : base(locator) { }
+            protected override object CreateInstance(Type type) => type;
+        }
+
+        /// <summary>
+        /// A server install's screens on the same container: what the shell registers (its regions, the
+        /// work pane's region manager, runtime storage, the guard), then FileOrganizerModule as the shell starts it.
+        /// </summary>
+        public static IUnityContainer Shell(Settings settings, string dataFolder)
+        {
+            var container = Start(settings, dataFolder);
+            var dataAction = new RegionManager();
+            dataAction.Regions.Add(new Region { Name = GrasslandNavigationService.ActionRegion });
+            container.RegisterInstance<IRegionManager>(new RegionManager())
+                .RegisterInstance<IRegionManager>("DataActionManager", dataAction)
+                .RegisterInstance<IRegionViewRegistry>(new ViewTypes(new UnityServiceLocatorAdapter(container)))
+                .RegisterInstance<IRuntimeStorage>(new Storage())
+                .RegisterType<IGrasslandSecurityGuard, GrasslandSecurityGuard>();
+            container.Resolve<FileOrganizerModule>().Initialize();
+            return container;
+        }
+
         public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -124,7 +159,7 @@ namespace FileOrganizer.Tests
             return path;
         }
 
-        public static FileOrganizerConfiguration AddGateway(string name, string folder, bool privateAccess = false, string accessCode = null)
+        public static FileOrganizerConfiguration AddGateway(string name, string folder, bool privateAccess = false, string accessCode = null, Action<FileOrganizerConfiguration> with = null)
         {
             using (var context = new FileOrganizerContext())
             {
@@ -134,10 +169,18 @@ namespace FileOrganizer.Tests
                     EnableAccessCode = accessCode != null, AccessCode = accessCode,
                     Audit = new Grassland.Domain.GrasslandAudit { CreatedBy = "tester", UpdatedBy = "tester" },
                 };
+                with?.Invoke(gateway);
                 context.FileOrganizerConfigurations.Add(gateway);
                 context.SaveChanges();
                 return gateway;
             }
+        }
+
+        /// <summary>A gateway's filing rules: the units chained in order, the first one returned.</summary>
+        public static FileOrganizerGroupUnit Rules(params FileOrganizerGroupUnit[] units)
+        {
+            for (var i = 1; i < units.Length; i++) units[i - 1].Child = units[i];
+            return units[0];
         }
     }
 }

@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using FileOrganizer.Common;
+using FileOrganizer.Domains;
 using FileOrganizer.Domains.DTO;
 using Microsoft.AspNet.SignalR.Client;
 using Microsoft.AspNet.SignalR.Client.Transports;
@@ -27,7 +29,7 @@ namespace FileOrganizer.Tests
         {
             var settings = new Server.Settings();
             settings.Set<NorrilorConfiguration>().Configure(x => x.MasterAccessKey, MasterKey);
-            var container = Server.Start(settings, Server.NewFolder());
+            var container = Server.Shell(settings, Server.NewFolder());
             var address = "http://127.0.0.1:" + Server.FreePort() + "/";
             return (container, WebApp.Start<StartUp>(address), new HttpClient { BaseAddress = new Uri(address) });
         }
@@ -73,6 +75,24 @@ namespace FileOrganizer.Tests
                 Assert.Equal(HttpStatusCode.BadRequest, (await token(client, "not-a-code")).StatusCode);
                 Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("api/Gateway/ByAccess")).StatusCode);
             }
+        }
+
+        [Fact]
+        public async Task AnUploadIsFiledUnderTheFirstLetterOfItsName()
+        {
+            var folder = Server.NewFolder();
+            var gateway = Server.AddGateway("Lettered", folder, with: x => x.FileOrganizerGroupUnit = Server.Rules(new FileOrganizerGroupUnit { GroupBy = GroupBy.File }));
+            var (_, web, client) = host();
+            using (web)
+            using (client)
+            {
+                // The file part as a browser's form sends it: its name quoted.
+                var file = new StringContent("fruit");
+                file.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = "\"file\"", FileName = "\"apple.txt\"" };
+                var form = new MultipartFormDataContent { { new StringContent(gateway.Id.ToString()), "gatewayId" }, file };
+                Assert.Equal(HttpStatusCode.OK, (await client.PostAsync("api/Transfer/upload", form)).StatusCode);
+            }
+            Assert.Equal("fruit", File.ReadAllText(Path.Combine(folder, "a", "apple.txt")));
         }
 
         [Fact]

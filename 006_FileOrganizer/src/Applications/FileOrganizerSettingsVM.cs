@@ -191,6 +191,9 @@ namespace FileOrganizer.Applications
          // An empty or null name stops the save before anything is mapped or submitted.
          if(string.IsNullOrEmpty(Configuration.Name)) {InteractionService.Error("Name can not be empty"); return;}
          var entity=Mapper.Map<FileOrganizerConfiguration>(Configuration);
+         // The screen holds only the name, destination and web access: an edited gateway keeps
+         // its stored access code, privacy and upload setting.
+         if (entity.Id != 0) { entity.AccessCode = Model.AccessCode; entity.EnableAccessCode = Model.EnableAccessCode; entity.PrivateAccess = Model.PrivateAccess; entity.EnableUpload = Model.EnableUpload; }
          var groups=Mapper.Map<List<FileOrganizerGroupUnit>>(Groups);
          FileOrganizerGroupUnit item=null;
          int negativeCount = 0;

@@ -40,6 +40,11 @@ namespace FileOrganizer.Applications
 
         public Dictionary<string, string> References { get; set; }
 
+        /// <summary>
+        /// The time the user gave for the filing, which a time rule of the gateway files by.
+        /// </summary>
+        public DateTime UserTime { get; set; }
+
         public bool Remote
         {
             get
@@ -66,6 +71,7 @@ namespace FileOrganizer.Applications
                     QueryType = ReferenceName,
                     PageSize = 5,
                     References = this.References,
+                    UserTime = this.UserTime,
                     Payload = new Dictionary<string, string>
                     {
                         {"id",GatewayId.ToString()}

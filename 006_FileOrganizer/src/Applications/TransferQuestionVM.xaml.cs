@@ -177,8 +177,9 @@ namespace FileOrganizer.Applications
             // ReferenceName make ToDictionary throw.
             Folders.ForEach(x => x.FolderName = x.GetFolderName(UserDateTime, References.ToDictionary(y => y.ReferenceName, y => y.Reference), string.Empty));
 
-            // Keeps each suggestion search aware of the values typed into the other references.
-            References.ForEach(x => { x.ReferenceSuggestionSearch.References = References.ToDictionary(y => y.ReferenceName, y => y.Reference); });
+            // Keeps each suggestion search aware of the values typed into the other references
+            // and of the user's time.
+            References.ForEach(x => { x.ReferenceSuggestionSearch.References = References.ToDictionary(y => y.ReferenceName, y => y.Reference); x.ReferenceSuggestionSearch.UserTime = UserDateTime; });
 
             var canAccept = Folders.All(x => !string.IsNullOrEmpty(x.FolderName));
         }

@@ -43,7 +43,7 @@ namespace FileOrganizer.Services
                         var Subject = string.Format("File: {0} in Gateway: {1} has been {2} by {3} on {4}", model.Path, gateway.Name, model.Type, username, model.Audit.CreatedDate);
                         var Body = string.Format("File: {0} in Gateway: {1} has been {2}", model.Path, gateway.Name, model.Type);
 
-                        EmailService.SendMail(Subject, Body, gateway.NotificationControlDetail.EmailAddress);
+                        EmailService.SendMail(Body, Subject, gateway.NotificationControlDetail.EmailAddress);
                     }
                 }
                 catch { }

@@ -270,14 +270,14 @@ namespace FileOrganizer.Services
             if (!isDirectory)
             {
                 deleteFilename = Path.GetFileNameWithoutExtension(deletePath) + "-" 
-                    + string.Format("{0:yyyyMMddhhmmss}", DateTime.Now)
+                    + string.Format("{0:yyyyMMddHHmmss}", DateTime.Now)
                     + Path.GetExtension(deletePath);
                 File.Copy(fullPath, Path.Combine(directory, deleteFilename), true);                
             }
             else
             {
                 deleteFilename = Path.GetFileName(deletePath) + "-"
-                   + string.Format("{0:yyyyMMddhhmmss}", DateTime.Now);
+                   + string.Format("{0:yyyyMMddHHmmss}", DateTime.Now);
                 DirectoryCopy(fullPath, Path.Combine(directory, deleteFilename), true);
             }
 

@@ -32,7 +32,7 @@ namespace FileOrganizer.Domains.DTO
                     else return reference.ToString();
 
                 case GroupBy.File:
-                    return (fileName.First()).ToString();
+                    return string.IsNullOrEmpty(fileName) ? null : (fileName.First()).ToString();
 
                 default: return null;
             }

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using FileOrganizer.Applications;
+using FileOrganizer.Domains;
+using Microsoft.Practices.Prism.Regions;
+using Xunit;
+
+namespace FileOrganizer.Tests
+{
+    /// <summary>
+    /// The screens' view models on a server install (Server.Shell: FileOrganizerModule started), navigated
+    /// as the shell navigates them.
+    /// </summary>
+    [Collection("Database")]
+    public class ScreenTests
+    {
+        private static NavigationContext to(string view) => new NavigationContext(null, new Uri(view, UriKind.Relative));
+
+        [Fact]
+        public void TheModulePutsItsMenusIntoTheShellsSideBar()
+        {
+            var container = Server.Shell(new Server.Settings(), Server.NewFolder());
+
+            var sideBar = new Region { Name = "OutlookMenuRegion" };
+            new AutoPopulateRegionBehavior(container.Resolve<IRegionViewRegistry>()) { Region = sideBar }.Attach();
+
+            Assert.Equal(new[] { typeof(GatewayMenuV), typeof(ExplorerMenuV), typeof(SetupMenuV), typeof(AuditLogMenuV), typeof(UserGroupMenuV) }, sideBar.Views);
+        }
+
+        [Fact]
+        public void ARenamedGatewayKeepsItsAccessCodePrivacyAndUploads()
+        {
+            var container = Server.Shell(new Server.Settings(), Server.NewFolder());
+            var gateway = Server.AddGateway("Coded", Server.NewFolder(), privateAccess: true, accessCode: "code-7", with: x => x.EnableUpload = true);
+            var settings = container.Resolve<FileOrganizerSettingsVM>();
+
+            settings.OnNavigatedTo(to("FileOrganizerSettingsV?id=" + gateway.Id));
+            settings.Configuration.Name = "Renamed";
+            settings.AcceptCommand.Execute(null);
+
+            using (var context = new FileOrganizerContext())
+            {
+                var saved = context.FileOrganizerConfigurations.Find(gateway.Id);
+                Assert.Equal(("Renamed", "code-7", true, true, true), (saved.Name, saved.AccessCode, saved.EnableAccessCode, saved.PrivateAccess, saved.EnableUpload));
+            }
+        }
+
+        private static TransferQuestionVM question(IUnityContainer container, FileOrganizerConfiguration gateway)
+        {
+            var vm = container.Resolve<TransferQuestionVM>();
+            vm.OnNavigatedTo(to("TransferQuestionV?id=" + gateway.Id + "&files=report.pdf"));
+            return vm;
+        }
+
+        [Fact]
+        public void TheTransferQuestionPreviewsAFileRuleWithoutAFileName()
+        {
+            var container = Server.Shell(new Server.Settings(), Server.NewFolder());
+            var gateway = Server.AddGateway("ByLetter", Server.NewFolder(), with: x => x.FileOrganizerGroupUnit = Server.Rules(
+                new FileOrganizerGroupUnit { GroupBy = GroupBy.UserTime, Format = "yyyy" }, new FileOrganizerGroupUnit { GroupBy = GroupBy.File }));
+
+            var vm = question(container, gateway);
+            vm.UserDateTime = new DateTime(2024, 3, 15);
+
+            Assert.Equal(new[] { "2024", null }, vm.Folders.Select(x => x.FolderName));
+        }
+
+        [Fact]
+        public void TheTransferQuestionSuggestsReferencesFromTheFolderOfItsTime()
+        {
+            var container = Server.Shell(new Server.Settings(), Server.NewFolder());
+            var folder = Server.NewFolder();
+            foreach (var client in new[] { "ACME", "Acme-Asia", "Cactus", "Zeta" }) Directory.CreateDirectory(Path.Combine(folder, "03", client));
+            var gateway = Server.AddGateway("ByMonth", folder, with: x => x.FileOrganizerGroupUnit = Server.Rules(
+                new FileOrganizerGroupUnit { GroupBy = GroupBy.UserTime, Format = "MM" }, new FileOrganizerGroupUnit { GroupBy = GroupBy.Reference, ReferenceName = "Client" }));
+
+            var vm = question(container, gateway);
+            vm.UserDateTime = new DateTime(2024, 3, 15);
+            var search = vm.References.Single().ReferenceSuggestionSearch;
+            search.QueryCommand.Execute("ac");
+
+            Assert.Equal(new[] { "ACME", "Acme-Asia", "Cactus" }, search.QueryCollection.Select(x => x.Name));
+        }
+    }
+}
