@@ -122,7 +122,18 @@ namespace Grassland.Applications
 				{
 					menuItem.ActionWithName.Invoke( menuItem.ActionName );
 				}
+				else
+				{
+					this.MenuNavigate( menuItem.ActionName );
+				}
 			}
+		}
+
+		/// <summary>
+		/// Runs an entry that carries only its key (the older side bars, XxxBarVM, switch on it).
+		/// </summary>
+		protected virtual void MenuNavigate( string menu )
+		{
 		}
 
 		public bool Enabled { get; set; }

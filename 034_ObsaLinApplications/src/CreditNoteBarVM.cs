@@ -19,7 +19,7 @@ namespace ObsaLin.Applications
         {
             base.OnNavigatedTo(navigationContext);
             // Opening this menu also opens the credit note list in List mode.
-            NavigationService.RequestNavigateData(typeof(CreditNoteListV), Infrastructure.DisplayMode.View);
+            NavigationService.RequestNavigateData(typeof(CreditNoteListV), Grassland.Infrastructure.DisplayMode.View);
         }
     }
 }

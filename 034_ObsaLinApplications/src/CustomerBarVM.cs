@@ -6,7 +6,7 @@ using Microsoft.Practices.Prism;
 
 namespace ObsaLin.Applications
 {
-    public class CustomerBarVM:StandardMenuVM
+    public class CustomerBarVM:MenuItemVM
     {        
         public CustomerBarVM()
         {

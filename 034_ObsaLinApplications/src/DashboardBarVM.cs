@@ -15,20 +15,20 @@ namespace ObsaLin.Applications
     /// The dashboard menu tree. Each Name is the key handled by MenuNavigate; the "Reports" entry
     /// has an empty name and only groups its children.
     /// </summary>
-    public class DashboardBarVM : StandardMenuVM
+    public class DashboardBarVM : MenuItemVM
     {
         public DashboardBarVM()
         {
             base.Items = new List<StandardMenu>() { 
-                new StandardMenu() { Name = "Dashboard",Header="Dashboard"},
-                new StandardMenu() { Name = "",Header="Reports",
+                new StandardMenu() { Name = "Dashboard",DisplayName="Dashboard"},
+                new StandardMenu() { Name = "",DisplayName="Reports",
                     ChildMenus = new List<StandardMenu>{ 
-                        new StandardMenu() { Name = "InvoiceListReport",Header="Invoice List Report"},
-                        new StandardMenu() { Name = "InventorySalesReport",Header="Inventory Sales Report"},
-                        new StandardMenu() { Name = "ItemInquiryReport",Header="Item Inquiry Report"},
-                        new StandardMenu() { Name = "InvoicingTransactionHistoryReport",Header="Invoicing Transaction History Report"},
-                        new StandardMenu() { Name = "ReceivableAgingReport",Header="Receivable Aging Report"},
-                        new StandardMenu() { Name = "ReceiptListReport",Header="Receipt List Report"},
+                        new StandardMenu() { Name = "InvoiceListReport",DisplayName="Invoice List Report"},
+                        new StandardMenu() { Name = "InventorySalesReport",DisplayName="Inventory Sales Report"},
+                        new StandardMenu() { Name = "ItemInquiryReport",DisplayName="Item Inquiry Report"},
+                        new StandardMenu() { Name = "InvoicingTransactionHistoryReport",DisplayName="Invoicing Transaction History Report"},
+                        new StandardMenu() { Name = "ReceivableAgingReport",DisplayName="Receivable Aging Report"},
+                        new StandardMenu() { Name = "ReceiptListReport",DisplayName="Receipt List Report"},
                     }
                 },
             };

@@ -8,7 +8,7 @@ using Microsoft.Practices.Prism;
 
 namespace ObsaLin.Applications
 {
-    public class InvoiceBarVM : StandardMenuVM
+    public class InvoiceBarVM : MenuItemVM
     {
         public InvoiceBarVM()
         {

@@ -328,7 +328,7 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// This opens the receipt form, PaymentNewV, linked to this invoice through the invoiceid
+        /// This opens the receipt form, PaymentEditV, linked to this invoice through the invoiceid
         /// parameter.
         /// </summary>
         void ApplyPayment()
@@ -336,7 +336,7 @@ namespace ObsaLin.Applications
             UriQuery query = new UriQuery();
             query.Add("new", "new");
             query.Add("invoiceid", Model.Id.ToString());
-            NavigationService.RequestNavigateAction(typeof(PaymentNewV), query);
+            NavigationService.RequestNavigateAction(typeof(PaymentEditV), query);
         }
 
         bool CanApplyPayment()

@@ -10,7 +10,7 @@ namespace ObsaLin.Applications
     /// <summary>
     /// A specialized Action that is used to configure dynamic menu (Button Bar) in the PaymentBarV View.
     /// </summary>
-    public class PaymentBarVM : StandardMenuVM
+    public class PaymentBarVM : MenuItemVM
     {
 
 
@@ -40,7 +40,7 @@ namespace ObsaLin.Applications
                     NavigationService.RequestNavigateData(typeof(PaymentsAsyncV), DisplayMode.View);
                     break;
                 case "NewReceipt":
-                    NavigationService.RequestNavigateAction(typeof(PaymentNewV), query);
+                    NavigationService.RequestNavigateAction(typeof(PaymentEditV), query);
                     break;
                 default:
                     break;

@@ -6,6 +6,7 @@ using Grassland.Foundation;
 using Grassland.Infrastructure;
 using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Regions;
 using System;
 using System.Collections.Generic;

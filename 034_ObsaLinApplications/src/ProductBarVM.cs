@@ -2,13 +2,14 @@ using System.Collections.Generic;
 using Microsoft.Practices.Unity;
 using Grassland.Applications;
 using Grassland.Foundation;
+using Grassland.Enterprise.Applications;
 using Grassland.Infrastructure;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 
 namespace ObsaLin.Applications
 {
-    public class ProductBarVM : StandardMenuVM
+    public class ProductBarVM : MenuItemVM
     {
         public ProductBarVM()
         {

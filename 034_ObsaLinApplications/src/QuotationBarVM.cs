@@ -9,7 +9,7 @@ namespace ObsaLin.Applications
     /// <summary>
     /// Side panel menu for quotations; each item key is matched in MenuNavigate.
     /// </summary>
-    public class QuotationBarVM : StandardMenuVM
+    public class QuotationBarVM : MenuItemVM
     {
         public QuotationBarVM() {
             Items = new List<StandardMenu> {

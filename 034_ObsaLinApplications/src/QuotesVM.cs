@@ -26,7 +26,7 @@ namespace ObsaLin.Applications
                 .SetColumn(x => x.CustomerName, null, true, 0, "EnableWorkInProgress", null, null, DataGridColumnHelper.GenerateLink("Customer", "CustomerName", "ViewCustomerCommand", -1))
                 .SetColumn(x => x.Status)
                 .SetColumn<string>(null, "Service", false, 0, null, new Binding("Extension.WorkInProgressDocument"))               
-                .SetColumn(x => x.Audit.UpdatedDate, content: DataGridColumnHelper.GenerateRelativeTime("Updated On", "Audit.UpdatedDate", 120));
+                .SetColumn(x => x.Audit.UpdatedDate, columnTemplate: DataGridColumnHelper.GenerateRelativeTime("Updated On", "Audit.UpdatedDate", 120));
 
             this.EnableWorkInProgress = configurationManager.Set<CRMConfiguration>().Get(x => x.Quotation.WorkInProgressAutoFill);
         }

@@ -58,7 +58,7 @@ namespace ObsaLin.Applications
         #endregion
     }
 
-    public class RetailBarVM : StandardMenuVM
+    public class RetailBarVM : MenuItemVM
     {
         public RetailBarVM()
         {

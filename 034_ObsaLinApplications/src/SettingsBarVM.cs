@@ -11,7 +11,7 @@ using Grassland.Infrastructure.Navigation;
 
 namespace ObsaLin.Applications
 {
-    public class SettingsBarVM : StandardMenuVM
+    public class SettingsBarVM : MenuItemVM
     {
         /// <summary>
         /// Injected by Unity after construction, so it is null inside the constructor.
@@ -79,7 +79,7 @@ namespace ObsaLin.Applications
                     NavigationService.RequestNavigateAction(typeof(DocumentTemplateSelectorV), queries);
                     break;
                 case "NewSettings":
-                    NavigationService.RequestNavigateAction(typeof(CompanyProfileNewV), queries);
+                    NavigationService.RequestNavigateAction(typeof(CompanyProfileEditV), queries);
                     break;
                 case "EmailTemplates":
                     NavigationService.RequestNavigateData(typeof(EmailTemplatesV));

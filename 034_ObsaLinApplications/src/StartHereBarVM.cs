@@ -9,7 +9,7 @@ using System.Windows;
 
 namespace ObsaLin.Applications
 {
-    public class StartHereBarVM : StandardMenuVM
+    public class StartHereBarVM : MenuItemVM
     {
         /// <summary>
         /// Entering the start bar always also navigates the content region to the start view.

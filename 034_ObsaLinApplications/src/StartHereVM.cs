@@ -102,7 +102,7 @@ namespace ObsaLin.Applications
                     break;
 
                 case "AddPayment":
-                    NavigationService.RequestNavigateAction(typeof(PaymentNewV), query);
+                    NavigationService.RequestNavigateAction(typeof(PaymentEditV), query);
                     break;
 
                 case "AddCustomer":
@@ -110,7 +110,7 @@ namespace ObsaLin.Applications
                     break;
 
                 case "AddProduct":
-                    NavigationService.RequestNavigateAction(typeof(Enterprise.Applications.ProductEditV), query);
+                    NavigationService.RequestNavigateAction(typeof(Grassland.Enterprise.Applications.ProductEditV), query);
                     break;
 
                 case "AddRecurringInvoice":
@@ -139,7 +139,7 @@ namespace ObsaLin.Applications
                     break;
 
                 case "Products":
-                    NavigationService.RequestNavigateData(typeof(Enterprise.Applications.ProductsV));
+                    NavigationService.RequestNavigateData(typeof(Grassland.Enterprise.Applications.ProductsV));
                     break;
 
                 case "RecurringInvoices":

@@ -86,6 +86,11 @@ namespace Grassland.Applications
             get { return !isBusy; }
         }
 
+        /// <summary>
+        /// The navigation parameter that names the record to load.
+        /// </summary>
+        public const string QueryActivityKey = "id";
+
         protected string[] includes;
         /// <summary>
         /// Prism reuses this instance only when the "id" parameter matches the loaded model's Id as

@@ -9,7 +9,7 @@ namespace Grassland.Infrastructure
         /// True when the search text is empty or the value contains it (ignoring case when asked);
         /// a null value matches only an empty search.
         /// </summary>
-        public static bool TextFilter(string value, string search, bool ignoreCase = false)
+        public static bool TextFilter(this string value, string search, bool ignoreCase = false)
         {
             if (string.IsNullOrEmpty(search)) return true;
             if (value == null) return false;
