@@ -40,6 +40,8 @@ namespace ObsaLin.Applications
             this.SelectionGrid = container.Resolve<SelectionGridVM>();
             this.CashRegisterControl = container.Resolve<CashRegisterControlVM>();
             this.BarcodeEnterVM = container.Resolve<BarcodeEnterVM>();
+            this.EnableOrderPoint = retail.Get(x => x.Retail.EnableOrderPoint);
+            this.showOrderPoints(container);
         }
 
         /// <summary>

@@ -143,6 +143,29 @@ namespace ObsaLin.Applications
         {
             get; set;
         }
+
+        /// <summary>
+        /// With order points on, the register shows the table map (FNB registers it), keeps the
+        /// map's view model as the "OrderLayout" that the POS order routes read off the window's
+        /// thread, and a table picked on the map brings the items it has ordered into the cart.
+        /// </summary>
+        private void showOrderPoints(IUnityContainer container)
+        {
+            if (!this.EnableOrderPoint)
+                return;
+            this.OrderPointLayout = container.Resolve<IOrderPointLayout>();
+            this.OrderPointVM = (IOrderPointLayout)((FrameworkElement)this.OrderPointLayout).DataContext;
+            container.Resolve<IRuntimeStorage>().Configure("OrderLayout", this.OrderPointVM);
+            this.OrderPointLayout.OrderPointSelected += x =>
+            {
+                this.orderPoint = x;
+                this.cartItems.Clear();
+                foreach (var item in x.ItemsOrdered)
+                    this.cartItems.Add(item);
+                this.refreshTotals();
+            };
+        }
+
         public bool SplitItem { get; set; }
         /// <summary>
         /// A decimal auto-property, so it starts at 0 until it is set.

@@ -5,6 +5,7 @@ using System.Data.Entity.Infrastructure;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Formatting;
 using System.Net.Http.Headers;
 using System.Net.Sockets;
 using System.Reflection;
@@ -23,6 +24,7 @@ using Grassland.Security;
 using Grassland.Services;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.EnterpriseLibrary.Security;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -46,6 +48,8 @@ namespace Enterprise.AppServer.Tests
 
         public AppServer()
         {
+            // EF lists the types of FNB's assembly (the table map's data), which holds views too.
+            FileOrganizer.Tests.WpfShadow.Install();
             MonoWebConfiguration();
             if (System.Data.Entity.Database.Exists(Connection)) System.Data.Entity.Database.Delete(Connection);
             using (var context = new GrasslandDataContext()) context.Database.Initialize(false);
@@ -57,6 +61,7 @@ namespace Enterprise.AppServer.Tests
             c.RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data");
             c.RegisterType<IGrasslandDataContext, EnterpriseContext>();
             c.RegisterType<IGrasslandDataContext, EnterpriseContext>("GarbeZoData");
+            c.RegisterInstance<IEventAggregator>(new EventAggregator());
             c.RegisterInstance<ILicenseManager>(new NoRecheck());
             c.RegisterInstance<IGrasslandAuthenticationManager>(new Tester());
             c.RegisterInstance<ILocalSettingsManager>(new Machine { CurrentDataFolder = Path.Combine(Path.GetTempPath(), "appserver-" + Guid.NewGuid().ToString("N")) });
@@ -73,6 +78,7 @@ namespace Enterprise.AppServer.Tests
             var port = FreePort();
             var storage = new Storage();
             storage.Configure("PortNumber", port);
+            c.RegisterInstance<IRuntimeStorage>(storage);
             // WebModule serves only where an App folder sits beside its assembly.
             Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(typeof(WebModule).Assembly.Location), "App"));
             module = new WebModule { Container = c, RuntimeStorage = storage };
@@ -96,9 +102,14 @@ namespace Enterprise.AppServer.Tests
         private string bearer;
 
         /// <summary>A GET with the user's bearer token (taken once), or with none.</summary>
-        public HttpResponseMessage Get(string path, bool signedIn = true)
+        public HttpResponseMessage Get(string path, bool signedIn = true) => Send(new HttpRequestMessage(HttpMethod.Get, path), signedIn);
+
+        /// <summary>A POST of the body as JSON, with the user's bearer token.</summary>
+        public HttpResponseMessage Post(string path, object body) =>
+            Send(new HttpRequestMessage(HttpMethod.Post, path) { Content = new ObjectContent<object>(body, new JsonMediaTypeFormatter()) }, true);
+
+        private HttpResponseMessage Send(HttpRequestMessage request, bool signedIn)
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, path);
             if (signedIn)
             {
                 bearer = bearer ?? (string)JObject.Parse(Token(User, Password).Content.ReadAsStringAsync().Result)["access_token"];

@@ -6,6 +6,11 @@ using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
 using GarbeZo.Services;
+using Grassland.Business.FNB;
+using Grassland.Business.FNB.Applications;
+using Grassland.Business.FNB.Domains;
+using Microsoft.Practices.Prism.Regions;
+using ObsaLin.Applications.Retail;
 using Xunit;
 
 namespace Enterprise.AppServer.Tests
@@ -81,6 +86,27 @@ namespace Enterprise.AppServer.Tests
 
             var all = server.Json($"api/Stock/Report?storeId=0&productId={item.Id}");
             Assert.Equal(8, all.Sum(x => (double)x["quantity"]));
+        }
+
+        [Fact]
+        public void AnOrderSentOrConfirmedFromTheOrderAppGoesOntoItsTableOnTheTableMap()
+        {
+            // As the shell's bootstrapper registers it, for FNBModule's side bar.
+            server.Container.RegisterInstance<IRegionViewRegistry>(new RegionViewRegistry(CommonServiceLocator.ServiceLocator.Current));
+            new FNBModule { Container = server.Container, RegionManager = new RegionManager() }.Initialize();
+            var layout = new Layout();
+            layout.OrderPoints.Add(new OrderPoint { Number = 7, Name = "T7" });
+            server.Container.Resolve<IServiceBase<Layout>>().Submit(layout);
+            // The map the register shows (the WPF view over it is not made here).
+            var map = server.Container.Resolve<OrderPointsLayoutVM>();
+            map.Dispose();
+
+            Assert.Equal(HttpStatusCode.OK, server.Post("api/POS/Order", new { orderPointId = 7, carts = new[] { new { item = "Tea", unitPrice = 2m, quantity = 3 } } }).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, server.Post("api/POS/Confirm", new { orderPointId = 7, carts = new[] { new { item = "Cake", unitPrice = 4m, quantity = 1 } } }).StatusCode);
+
+            var table = map.RetrieveOrderPoint(7);
+            Assert.Equal(new[] { "Tea", "Cake" }, table.ItemsOrdered.Select(x => x.Item));
+            Assert.Equal(OrderPointStatus.Active, table.Status);
         }
     }
 }

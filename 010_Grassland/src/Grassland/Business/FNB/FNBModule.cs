@@ -6,12 +6,14 @@ using Grassland.Services;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
+using ObsaLin.Applications.Retail;
 
 namespace Grassland.Business.FNB
 {
     /// <summary>
     /// Joins the FNB part to the shell: its data ("FNBData"), the services of layouts and tables,
-    /// and the FNB side bar.
+    /// the FNB side bar, and the live table map the register shows (one map, so one state, for the
+    /// whole program).
     /// </summary>
     public class FNBModule : IModule
     {
@@ -25,7 +27,9 @@ namespace Grassland.Business.FNB
         {
             Container.RegisterType<IGrasslandDataContext, FNBContext>("FNBData")
                 .RegisterType<IServiceBase<Layout>, LayoutService>()
-                .RegisterType<IServiceBase<OrderPoint>, ServiceBase<OrderPoint>>();
+                .RegisterType<IServiceBase<OrderPoint>, ServiceBase<OrderPoint>>()
+                .RegisterType<OrderPointsLayoutVM>(new ContainerControlledLifetimeManager())
+                .RegisterType<IOrderPointLayout, OrderPointsLayoutV>();
 
             RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(FNBBarV));
         }

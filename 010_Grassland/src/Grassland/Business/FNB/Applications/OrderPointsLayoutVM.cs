@@ -1,6 +1,7 @@
 namespace Grassland.Business.FNB.Applications
 {
     using Grassland.Applications;
+    using ObsaLin.Applications;
     using ObsaLin.Applications.Retail;
     using Domains;
     using Foundation;
@@ -29,7 +30,8 @@ namespace Grassland.Business.FNB.Applications
     /// Floor-plan view model. It builds table view models from the stored layout and restores their
     /// live state from a local file. It moves each table between Open (available), Active (in
     /// use), Blocked and Pending (expired), and calls the outside booking system at start,
-    /// reminder and end.
+    /// reminder and end. Orders sent or confirmed from the order app (POSSubmissionEvent,
+    /// POSConfirmEvent) go onto the table they name.
     /// </summary>
     public class OrderPointsLayoutVM : NotificationObject, IOrderPointLayout, IDisposable
     {
@@ -94,6 +96,23 @@ namespace Grassland.Business.FNB.Applications
             // A TimeoutEvent re-runs Refresh for the table it carries, so reminders and expiry
             // happen even when no order changes.
             eventService.GetEvent<TimeoutEvent>().Subscribe(this.timeOut);
+            eventService.GetEvent<POSSubmissionEvent>().Subscribe(this.ordered);
+            eventService.GetEvent<POSConfirmEvent>().Subscribe(this.ordered);
+        }
+
+        /// <summary>
+        /// The carts are added to the items the numbered table has ordered, and the table is
+        /// refreshed.
+        /// </summary>
+        private void ordered(Tuple<List<CartListItem>, int> order)
+        {
+            var orderPoint = this.RetrieveOrderPoint(order.Item2);
+
+            if (orderPoint != null)
+            {
+                order.Item1.ForEach(orderPoint.ItemsOrdered.Add);
+                this.Refresh(orderPoint);
+            }
         }
 
         private void timeOut(OrderPointVM orderPoint)
