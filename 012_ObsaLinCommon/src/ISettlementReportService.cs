@@ -14,7 +14,7 @@ namespace ObsaLin.Common
         /// Branch is optional; includes defaults to null.
         /// </summary>
         [OperationContract]
-        IEnumerable<SettlementReportItem> GetSettlementReport(DateTime start, DateTime end, int? branchId, string[] includes = null);
+        IEnumerable<SettlementReportItem> GetSettlementReport(DateTime start, DateTime end, int? branchId = null, string[] includes = null);
 
         /// <summary>
         /// A payment method id of zero is the default when none is given.

@@ -215,7 +215,7 @@ namespace ObsaLin.Applications
 
             // Placeholders are filled into a clone so the selected template keeps its placeholders
             // for later sends.
-            var template = SelectedTemplate.Clone();
+            var template = EntityCloner.Clone(SelectedTemplate);
             placeholerProcessor.Process(template, Model);
 
 

@@ -91,7 +91,7 @@ namespace ObsaLin.Applications
                             // are written to the minute, so seconds on Start or End are dropped; a
                             // range of 2024-01-01 00:00 to 2024-01-31 23:59 takes in documents up
                             // to 23:59:00 on the last day. BETWEEN keeps both ends.
-                            var viewFilter = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(Enterprise.Domain.InvoiceStatus.Canceled),
+                            var viewFilter = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled),
                                 (DateTime)viewData.Data.Start, (DateTime)viewData.Data.End);
                             var invoiceService = Container.Resolve<IInvoiceService>();
                             var collection = invoiceService.GetCollection(viewFilter);
@@ -383,8 +383,8 @@ namespace ObsaLin.Applications
                             // The one filtered set is split by charge type into sales (DataSet1)
                             // and purchase (DataSet2), which are the two data sets of the tax
                             // layout.
-                            sqlParameters.Add(new Tuple<string, object>("DataSet1", reportData.Where(x => x.Type == TaxChargeType.Sales).ToList()));
-                            sqlParameters.Add(new Tuple<string, object>("DataSet2", reportData.Where(x => x.Type == TaxChargeType.Purchase).ToList()));
+                            sqlParameters.Add(new Tuple<string, object>("DataSet1", reportData.Where(x => x.Type == TaxChargeType.Collected).ToList()));
+                            sqlParameters.Add(new Tuple<string, object>("DataSet2", reportData.Where(x => x.Type == TaxChargeType.Paid).ToList()));
                         }
                         break;
                     case "AccountTransactionReport":
@@ -441,11 +441,11 @@ namespace ObsaLin.Applications
         {
             switch (quo.TotalType)
             {
-                case QuotationSumType.None:
+                case QuotationSumType.NoSum:
                     return Enumerable.Empty<ITaxable>().ToList();
-                case QuotationSumType.Trace:
+                case QuotationSumType.SumAll:
                     return quo.QuotationLines.ToList<ITaxable>();
-                case QuotationSumType.Summary:
+                case QuotationSumType.SumNumberedLine:
                     return quo.QuotationLines
                         .Where(x => x.No != null).ToList<ITaxable>();
                 default:

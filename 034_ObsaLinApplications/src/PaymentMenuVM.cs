@@ -28,7 +28,7 @@ namespace ObsaLin.Applications
         {
             UriQuery query = new UriQuery();
             query.Add("new", "new");
-            NavigationService.RequestNavigateAction(typeof(PaymentNewV),query);
+            NavigationService.RequestNavigateAction(typeof(PaymentEditV),query);
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)
