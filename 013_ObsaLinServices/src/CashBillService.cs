@@ -108,7 +108,7 @@ namespace ObsaLin.Services
             {
                 if (this.ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.CashBill.ReturnStock))
                 {
-                    var cb = this.GetItemById(cashBillId);
+                    var cb = this.GetItemById(cashBillId, "CashBillLines");
                     // Perpetual inventory reverses each stock-tracked line one by one; any other
                     // inventory type sends a single periodic reversal linked to the bill.
                     if (this.ConfigurationManager.Set<EnterpriseConfiguration>().Get(x => x.Inventory.Type) == InventoryConfigurationType.Perpetual)

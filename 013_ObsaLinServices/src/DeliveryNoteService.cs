@@ -266,7 +266,7 @@ namespace ObsaLin.Services
             if (ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Inventory.Enable) == true &&
                 ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Delivering.ReturnStock) == true)
             {
-                var deliveryNote = this.GetItemById(deliveryNoteId);
+                var deliveryNote = this.GetItemById(deliveryNoteId, "DeliveryNoteLines.InvoiceLine");
 
                 // Under perpetual inventory, each stocked line is reversed one by one with the
                 // same quantity, unit, serials and unit value that were used when it was issued.

@@ -206,7 +206,7 @@ namespace ObsaLin.Services
                 {
                     if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ReturnStock))
                     {
-                        var inv = GetItemById(invoiceId);
+                        var inv = GetItemById(invoiceId, "InvoiceLines");
 
                         // Perpetual inventory adds each stockable line back to the invoice's
                         // store; any other inventory type sends one Resolve request keyed by the

@@ -97,8 +97,8 @@ namespace ObsaLin.Services
           model.SalesOrderReceipts);
 
         model.Summary = salesOrderSummary;
-        // A missing total on the final row becomes zero.
-        model.Currency.Total = salesOrderSummary.Last(x => x.FinalAmount).Total.GetValueOrDefault();
+        // The order's total is the tax table's grand total; the summary's final row is the deposit.
+        model.Currency.Total = this.SummaryProcessor.TaxChargeProcessor.RetrieveGrandTotal(model.SalesOrderLines.ToList<ITaxable>());
 
         // A foreign currency id of 0 means no conversion is done.
         if (model.Currency.ForeignCurrencyId != 0)

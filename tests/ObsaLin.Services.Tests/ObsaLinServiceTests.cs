@@ -175,5 +175,63 @@ namespace ObsaLin.Services.Tests
             Assert.Equal(0m, Balance());
             Assert.Equal(InvoiceStatus.OutstandingPaid, container.Resolve<InvoiceService>().GetItemById(invoice.Id).Status);
         }
+
+        [Fact]
+        public void FirstRunNumbering_NumbersSalesOrdersAndTheOtherDocumentsThatCarryAFormat()
+        {
+            // What the first run (034 DataPreparationModule) prepares.
+            container.Resolve<GrasslandDocumentService>().PrepareDocumentControls();
+
+            var order = container.Resolve<SalesOrderService>().Submit(new SalesOrder { CustomerName = "Walk-in", SalesOrderLines = { new SalesOrderLine { Description = "Chair", Quantity = 1, UnitValue = 25m } } });
+
+            Assert.Matches(@"^SO\d{5}$", order.DocumentId);
+            var types = container.Resolve<IServiceBase<DocumentControl>>().GetCollection().Select(x => x.DocumentTypeName);
+            Assert.Subset(new HashSet<string>(types), new HashSet<string> { "Payment", "StockTransfer", "StockIssue", "StockReceive", "BillOfMaterial",
+                "WorkOrder", "WorkSheet", "MaterialIssueNote", "MaterialReturnNote", "IndirectMaterialIssueNote" });
+        }
+
+        [Fact]
+        public void SalesOrderSubmit_TotalsTheOrderThroughItsTaxTable()
+        {
+            var orders = container.Resolve<SalesOrderService>();
+
+            var order = orders.Submit(new SalesOrder { CustomerName = "Walk-in", TaxTableUsedId = Gst().Id, SalesOrderLines = { new SalesOrderLine { Description = "Chair", Quantity = 2, UnitValue = 50m } } });
+
+            Assert.Equal(new[] { "Subtotal", "GST 6%", "Total", "Deposit", "Balance" }, order.Summary.Select(x => x.Name));
+            Assert.Equal(106m, order.Currency.Total);
+            Assert.Equal(106m, orders.GetItemById(order.Id).Currency.Total);
+        }
+
+        [Fact]
+        public void VoidsAndCancels_ReturnTheStockOfTheSavedLines()
+        {
+            var crm = settings.Set<CRMConfiguration>();
+            crm.Configure(x => x.Inventory.Enable, true);
+            crm.Configure(x => x.Invoicing.ProcessInventory, true);
+            crm.Configure(x => x.Invoicing.ReturnStock, true);
+            crm.Configure(x => x.CashBill.ReturnStock, true);
+            crm.Configure(x => x.Delivering.ReturnStock, true);
+            settings.Set<EnterpriseConfiguration>().Configure(x => x.Inventory.Type, InventoryConfigurationType.Perpetual);
+            var chair = Save(new Product { ItemCode = "STOOL", Name = "Stool", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var invoices = container.Resolve<InvoiceService>();
+            var cashBills = container.Resolve<CashBillService>();
+            var notes = container.Resolve<DeliveryNoteService>();
+            var invoice = invoices.Submit(NewInvoice(null, chair));
+            notes.CompleteBackOrder(invoice.Id);
+            var note = notes.GetCollection("it.InvoiceId = " + invoice.Id).Single();
+            var bill = cashBills.Submit(new CashBill { CustomerName = "Walk-in", Status = CashBillStatus.Closed, CashBillLines = { new CashBillLine { Description = "Stool", ProductId = chair.Id, Quantity = 3, UnitValue = 25m, Unit = "PCS" } } });
+            movements.Clear();
+
+            // As the invoice, cash bill and delivery note screens void and cancel.
+            invoice.Status = InvoiceStatus.Void;
+            invoices.Submit(invoice);
+            bill.Status = CashBillStatus.Void;
+            cashBills.Submit(bill);
+            note.Status = DeliveryNoteStatus.Cancelled;
+            notes.Submit(note);
+
+            Assert.Equal(new[] { chair.Id, chair.Id, chair.Id }, movements.Select(x => x.ProductId));
+            Assert.Equal(new double?[] { 2, 3, 2 }, movements.Select(x => x.StockUnit.Quantity));
+        }
     }
 }

@@ -37,20 +37,26 @@ namespace Grassland.Services
 
         /// <summary>
         /// Gives each document type of the loaded modules its control when it has none yet: every
-        /// value of a document type enum whose [Document] names an id format (the first-run setup
-        /// calls this before the company wizard).
+        /// value of a document type enum, and every document entity class, whose [Document] names
+        /// an id format (the first-run setup calls this before the company wizard).
         /// </summary>
         public void PrepareDocumentControls()
         {
             var declarative = typeof(DocumentAttribute).Assembly.GetName().Name;
-            var enums = AppDomain.CurrentDomain.GetAssemblies()
+            var types = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == declarative))
-                .SelectMany(loadableTypes)
-                .Where(x => x.IsEnum);
-            foreach (var type in enums)
+                .SelectMany(loadableTypes).ToList();
+            foreach (var type in types.Where(x => x.IsEnum))
                 foreach (var value in Enum.GetValues(type))
                     if (value.GetFormat() != null && !this.CheckDocumentControlExists(value.ToString()))
                         this.AddDocumentControl(value.ToString(), value.GetDisplayName(), value.GetFormat(), value.GetRevisionFormat());
+            foreach (var type in types.Where(x => x.IsClass && typeof(IDocumentable).IsAssignableFrom(x)))
+            {
+                var document = type.GetCustomAttributes(typeof(DocumentAttribute), false).OfType<DocumentAttribute>().FirstOrDefault();
+                var name = document?.DocumentTypeName ?? type.Name;
+                if (document?.DocumentIdFormat != null && !this.CheckDocumentControlExists(name))
+                    this.AddDocumentControl(name, document.Name ?? type.GetDisplayName(), document.DocumentIdFormat, document.RevisionFormat);
+            }
         }
 
         private static IEnumerable<Type> loadableTypes(Assembly assembly)
