@@ -20,13 +20,18 @@ namespace Grassland.Business.MY.Tests
     {
         static TaxChargeItem Line(string name, decimal tax, decimal amount) => new TaxChargeItem { Name = name, TaxCode = "SR", Total = tax, Amount = amount };
 
-        [Fact]
-        public void SetupWizard_WritesTheSettingsAndBuildsTheTaxTablesOnce()
+        /// <summary>
+        /// What the setup wizard page's Finish runs (MalaysiaFormV, a view), for the company profile saved first.
+        /// </summary>
+        void FinishSetup()
         {
             var profiles = Container.Resolve<IServiceBase<CompanyProfile>>();
-            var profile = new CompanyProfile { Name = "Kedai Satu", RegistrationNumber = "REG-1", Address = "Jalan 1", Phone = "03-1", Fax = "03-2" };
-            profile.Dynamic.Serialize();
-            profiles.Submit(profile);
+            if (!profiles.GetCollection().Any())
+            {
+                var profile = new CompanyProfile { Name = "Kedai Satu", RegistrationNumber = "REG-1", Address = "Jalan 1", Phone = "03-1", Fax = "03-2" };
+                profile.Dynamic.Serialize();
+                profiles.Submit(profile);
+            }
             var form = new MalaysiaFormVM
             {
                 Container = Container, ConfigurationManager = Settings, CompanyProfiles = profiles,
@@ -34,11 +39,14 @@ namespace Grassland.Business.MY.Tests
                 Products = Container.Resolve<IServiceBase<Product>>(),
                 HasGST = HasGST.Yes, GSTRegistrationNumber = "GST-77", POSType = POSType.Retail, PrinterType = PrinterType.Narrow
             };
+            typeof(MalaysiaFormVM).GetMethod("Finish", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, null);
+        }
 
-            // What the wizard page's Finish runs (MalaysiaFormV, a view).
-            var finish = typeof(MalaysiaFormVM).GetMethod("Finish", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            finish.Invoke(form, null);
-            finish.Invoke(form, null);
+        [Fact]
+        public void SetupWizard_WritesTheSettingsAndBuildsTheTaxTablesOnce()
+        {
+            FinishSetup();
+            FinishSetup();
 
             Assert.Equal(32, Settings.Set<CRMConfiguration>().Get(x => x.Retail.Receipt.Width));
             Assert.Contains("REG NO: REG-1", Settings.Set<CRMConfiguration>().Get(x => x.Retail.Receipt.Header));
@@ -112,6 +120,43 @@ namespace Grassland.Business.MY.Tests
             Assert.Equal("F|0|0.00|0.00|2|6.00|0.00|0|0.00|0.00|0.00|", lines[3]);
             Assert.Equal(4, lines.Length);
             Assert.False(new GAFSerializer().WriteBarDelimitedFile(service.GetContainer(), Path.GetTempPath()));
+        }
+
+        [Fact]
+        public void AuditFile_TakesEachDocumentsGSTFromTheTaxTableItUsed()
+        {
+            // The sales services the scan of the program's folder registers, on the context 034's ObsaLinModule names.
+            Container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData")
+                .RegisterType<IServiceBase<Invoice>, ObsaLin.Services.InvoiceService>()
+                .RegisterType<IServiceBase<CashBill>, ObsaLin.Services.CashBillService>();
+            FinishSetup();
+            var tables = Container.Resolve<IServiceBase<TaxTable>>().GetCollection().ToList();
+            // The wizard's table per tax code (SR and ZR lines) and its table on the whole bill.
+            var byCode = tables.Single(x => x.Name == "GST Adv");
+            var whole = tables.Single(x => x.Name == "GST");
+            var date = new DateTime(2017, 4, 7);
+            var invoice = new Invoice { CustomerName = "Ali", Status = InvoiceStatus.Open, TaxTableUsedId = byCode.Id, InvoiceLines =
+            {
+                new InvoiceLine { Description = "Chair", Quantity = 2, UnitValue = 100m, TaxChargeCode = "SR" },
+                new InvoiceLine { Description = "Rice", Quantity = 1, UnitValue = 50m, TaxChargeCode = "ZR" }
+            } };
+            invoice.Document.Date = date;
+            var bill = new CashBill { CustomerName = "Abu", Status = CashBillStatus.Closed, TaxTableUsedId = whole.Id, CashBillLines = { new CashBillLine { Description = "Desk", Quantity = 1, UnitValue = 150m, TaxChargeCode = "SR" } } };
+            bill.Document.Date = date;
+            Assert.Equal(12m, Container.Resolve<IServiceBase<Invoice>>().Submit(invoice).Summary[0].Total);
+            Assert.Equal(9m, Container.Resolve<IServiceBase<CashBill>>().Submit(bill).Summary[1].Total);
+            var file = Path.GetTempFileName();
+            File.Delete(file);
+
+            // What the GST audit file screen (GAFReportGeneratorVM.Accept) writes for the day.
+            var filter = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}')", date, date.AddDays(1));
+            Assert.True(new GAFSerializer().WriteBarDelimitedFile(Container.Resolve<GAFService>().GetContainer(filter), file));
+
+            var records = File.ReadAllLines(file).Select(x => x.Split('|')).ToList();
+            File.Delete(file);
+            Assert.Equal(new[] { "Abu 150.00 9.00 SR", "Ali 200.00 12.00 SR", "Ali 50.00 0.00 ZR" },
+                records.Where(x => x[0] == "S").Select(x => string.Join(" ", x[1], x[7], x[8], x[9])).OrderBy(x => x, StringComparer.Ordinal));
+            Assert.Equal(new[] { "F", "0", "0.00", "0.00", "3", "400.00", "21.00" }, records.Last().Take(7));
         }
     }
 }

@@ -98,6 +98,30 @@ namespace Grassland.Business.MY.GST.Services
 
 
 
+    private readonly Dictionary<int, GrasslandTaxChargeProcessor> taxChargeProcessors = new Dictionary<int, GrasslandTaxChargeProcessor>();
+
+    /// <summary>
+    /// The tax of a document comes from the tax table it used, set up as the document services do;
+    /// a document with no table, or a table not found, keeps the summary processor's.
+    /// </summary>
+    private GrasslandTaxChargeProcessor taxChargeProcessor(int? taxTableUsedId)
+    {
+      if (!taxTableUsedId.HasValue)
+        return SummaryProcessor.TaxChargeProcessor;
+      if (!taxChargeProcessors.ContainsKey(taxTableUsedId.Value))
+      {
+        var tax = TaxTable.GetItem(taxTableUsedId.Value.ToString());
+        var processor = SummaryProcessor.TaxChargeProcessor;
+        if (tax != null)
+        {
+          processor = new GrasslandTaxChargeProcessor();
+          processor.SetSettings(tax.Settings);
+        }
+        taxChargeProcessors[taxTableUsedId.Value] = processor;
+      }
+      return taxChargeProcessors[taxTableUsedId.Value];
+    }
+
     public List<GAFPurchase> GACPurchaseList = new List<GAFPurchase>();
     public List<GAFSupply> GACSupplyList = new List<GAFSupply>();
     /// <summary>
@@ -128,7 +152,7 @@ namespace Grassland.Business.MY.GST.Services
         entry.PurchaseValue = purchaseLine.Total.GetValueOrDefault();
         // Only tax results with codes ZR, SR or GST count towards the GST amount; other charges
         // are left out. An empty result sums to 0.
-        entry.PurchaseValueGSTAmount = SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { purchaseLine }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.PurchaseValueGSTAmount = taxChargeProcessor(purchase.TaxTableUsedId).ProcessTax(new List<ITaxable>() { purchaseLine }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
 
       }
       else
@@ -139,7 +163,7 @@ namespace Grassland.Business.MY.GST.Services
         entry.ForeignCurrencyCode = currency.Name;
         entry.PurchaseForeignCurrencyAmount = purchaseLine.Total.GetValueOrDefault();
         entry.PurchaseCurrencyPurchaseAmountGST =
-          SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { purchaseLine }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+          taxChargeProcessor(purchase.TaxTableUsedId).ProcessTax(new List<ITaxable>() { purchaseLine }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
         // Converts to local currency at the stored rate. For example, a foreign total of 100 at a
         // rate of 4.2 gives 420; the GST amount uses the same rate.
         entry.PurchaseValue = currency.Rate * entry.PurchaseForeignCurrencyAmount;
@@ -177,14 +201,14 @@ namespace Grassland.Business.MY.GST.Services
       if (salesBill.Currency.ForeignCurrencyId == 0)
       {
         entry.SalesValue = line.Total.GetValueOrDefault();
-        entry.SalesValueGSTAmount = SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.SalesValueGSTAmount = taxChargeProcessor(salesBill.TaxTableUsedId).ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
       }
       else
       {
         var currency = Currencies.GetCollection().First(x => x.Id == salesBill.Currency.ForeignCurrencyId);
         entry.ForeignCurrencyCode = currency.Name;
         entry.SalesForeignCurrencyAmount = line.Total.GetValueOrDefault();
-        entry.SalesCurrencySalesAmountGST = SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.SalesCurrencySalesAmountGST = taxChargeProcessor(salesBill.TaxTableUsedId).ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
         entry.SalesValue = currency.Rate * entry.SalesForeignCurrencyAmount;
         entry.SalesValueGSTAmount = currency.Rate * entry.SalesCurrencySalesAmountGST;
       }
@@ -212,14 +236,14 @@ namespace Grassland.Business.MY.GST.Services
       if (cashBill.Currency.ForeignCurrencyId == 0)
       {
         entry.SalesValue = line.Total.GetValueOrDefault();
-        entry.SalesValueGSTAmount = SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.SalesValueGSTAmount = taxChargeProcessor(cashBill.TaxTableUsedId).ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
       }
       else
       {
         var currency = Currencies.GetCollection().First(x => x.Id == cashBill.Currency.ForeignCurrencyId);
         entry.ForeignCurrencyCode = currency.Name;
         entry.SalesForeignCurrencyAmount = line.Total.GetValueOrDefault();
-        entry.SalesCurrencySalesAmountGST = SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.SalesCurrencySalesAmountGST = taxChargeProcessor(cashBill.TaxTableUsedId).ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
         entry.SalesValue = currency.Rate * entry.SalesForeignCurrencyAmount;
         entry.SalesValueGSTAmount = currency.Rate * entry.SalesCurrencySalesAmountGST;
       }
@@ -247,14 +271,14 @@ namespace Grassland.Business.MY.GST.Services
       if (invoice.Currency.ForeignCurrencyId == 0)
       {
         entry.SalesValue = line.Total.GetValueOrDefault();
-        entry.SalesValueGSTAmount = SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.SalesValueGSTAmount = taxChargeProcessor(invoice.TaxTableUsedId).ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
       }
       else
       {
         var currency = Currencies.GetCollection().First(x => x.Id == invoice.Currency.ForeignCurrencyId);
         entry.ForeignCurrencyCode = currency.Name;
         entry.SalesForeignCurrencyAmount = line.Total.GetValueOrDefault();
-        entry.SalesCurrencySalesAmountGST = SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.SalesCurrencySalesAmountGST = taxChargeProcessor(invoice.TaxTableUsedId).ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
         entry.SalesValue = currency.Rate * entry.SalesForeignCurrencyAmount;
         entry.SalesValueGSTAmount = currency.Rate * entry.SalesCurrencySalesAmountGST;
       }
@@ -284,14 +308,14 @@ namespace Grassland.Business.MY.GST.Services
         // Credit notes are negated so that they reduce the supply totals in the footer. For
         // example, a line total of 50 is reported as -50.
         entry.SalesValue = -line.Total.GetValueOrDefault();
-        entry.SalesValueGSTAmount = -SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.SalesValueGSTAmount = -taxChargeProcessor(creditNote.TaxTableUsedId).ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
       }
       else
       {
         var currency = Currencies.GetCollection().First(x => x.Id == creditNote.Currency.ForeignCurrencyId);
         entry.ForeignCurrencyCode = currency.Name;
         entry.SalesForeignCurrencyAmount = -line.Total.GetValueOrDefault();
-        entry.SalesCurrencySalesAmountGST = -SummaryProcessor.TaxChargeProcessor.ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Amount).GetValueOrDefault();
+        entry.SalesCurrencySalesAmountGST = -taxChargeProcessor(creditNote.TaxTableUsedId).ProcessTax(new List<ITaxable>() { line }, null).Where(x => x.TaxCode == "ZR" || x.TaxCode == "SR" || x.TaxCode == "GST").Sum(x => x.Total).GetValueOrDefault();
         // The foreign amount is already negated, so the converted value stays negative. For
         // example, -50 at a rate of 3 gives -150.
         entry.SalesValue = currency.Rate * entry.SalesForeignCurrencyAmount;
