@@ -37,8 +37,8 @@ namespace Grassland.Services
 
         /// <summary>
         /// Gives each document type of the loaded modules its control when it has none yet: every
-        /// value of a document type enum, and every document entity class, whose [Document] names
-        /// an id format (the first-run setup calls this before the company wizard).
+        /// value of a document type enum, and every entity class, whose [Document] names an id
+        /// format (the first-run setup calls this before the company wizard).
         /// </summary>
         public void PrepareDocumentControls()
         {
@@ -50,7 +50,7 @@ namespace Grassland.Services
                 foreach (var value in Enum.GetValues(type))
                     if (value.GetFormat() != null && !this.CheckDocumentControlExists(value.ToString()))
                         this.AddDocumentControl(value.ToString(), value.GetDisplayName(), value.GetFormat(), value.GetRevisionFormat());
-            foreach (var type in types.Where(x => x.IsClass && typeof(IDocumentable).IsAssignableFrom(x)))
+            foreach (var type in types.Where(x => x.IsClass))
             {
                 var document = type.GetCustomAttributes(typeof(DocumentAttribute), false).OfType<DocumentAttribute>().FirstOrDefault();
                 var name = document?.DocumentTypeName ?? type.Name;
