@@ -111,7 +111,7 @@ namespace BusinessAPIExtension
 
         public string PurchaseRequest(BusinessAPI.PurchaseRequest request)
         {
-            var pr = new Grassland.Enterprise.Domain.PurchaseRequisition { Reference = request.Reference, Status = PurchaseRequisitionStatus.WorkInProgress };
+            var pr = new Grassland.Enterprise.Domain.PurchaseRequisition { Reference = request.Reference, Status = PurchaseRequisitionStatus.Open };
             //请求系统编号
             pr.Dynamic.Extension.IntegrationId = request.Id;
             foreach (var item in request.Items)

@@ -88,9 +88,9 @@ namespace Grassland.Business.MY
 
                 // The dataset names must match those declared in the RDLC layout; entries of any
                 // other tax type appear in neither list.
-                docData.Data.Add(new Tuple<string, object>("DataSet1", result.List.Where(x => x.Type == Enterprise.Domain.DTO.TaxChargeType.SR).ToList()));
+                docData.Data.Add(new Tuple<string, object>("DataSet1", result.List.Where(x => x.Type == Enterprise.Domain.DTO.TaxChargeType.Collected).ToList()));
                 
-                docData.Data.Add(new Tuple<string,object>("DataSet2", result.List.Where(x=> x.Type==Enterprise.Domain.DTO.TaxChargeType.PR).ToList()));
+                docData.Data.Add(new Tuple<string,object>("DataSet2", result.List.Where(x=> x.Type==Enterprise.Domain.DTO.TaxChargeType.Paid).ToList()));
 
 
                 return docData;

@@ -48,9 +48,9 @@ namespace Grassland.Business.MY
             // BETWEEN includes both ends. Dates are formatted to the minute, so seconds in
             // StartDate and EndDate are dropped before the comparison.
             var datetime = $"(it.Document.Date BETWEEN DATETIME'{queryModel.StartDate:yyyy-MM-dd HH:mm}' AND DATETIME'{queryModel.EndDate:yyyy-MM-dd HH:mm}')";
-            // Sales bills in the Done status are left out. Each source below excludes its own
+            // Voided sales bills are left out. Each source below excludes its own
             // status set instead.
-            var salesBillKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Done);
+            var salesBillKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Void);
             // The projection changes each Summary item in place and runs only when the sequence is
             // enumerated. That happens at the ToList for the POS models below. Only Total is
             // converted. Amount stays in the document currency.
@@ -69,7 +69,7 @@ namespace Grassland.Business.MY
                 return x.Summary;
             });
 
-            var cashBillKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Done);
+            var cashBillKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled);
             var cashBills = CashBills.GetCollection(cashBillKeyword).Where(x => x.Summary != null).SelectMany(x =>
             {
                 if (x.Currency.Rate != 0)
@@ -83,7 +83,7 @@ namespace Grassland.Business.MY
                 return x.Summary;
             });
 
-            var invoiceKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.BillAndPayment);
+            var invoiceKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled);
             var invoices = Invoices.GetCollection(invoiceKeyword).Where(x => x.Summary != null).SelectMany(x =>
             {
                 if (x.Currency.Rate != 0)
@@ -97,8 +97,8 @@ namespace Grassland.Business.MY
                 return x.Summary;
             });
 
-            // Credit notes are excluded when in either the New or the Posted status.
-            var creditNoteKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.New, CreditNoteStatus.Posted);
+            // Credit notes are excluded when in either the Draft or the Canceled status.
+            var creditNoteKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Draft, CreditNoteStatus.Canceled);
             var creditNotes = CreditNotes.GetCollection(creditNoteKeyword).Where(x => x.Summary != null).SelectMany(x =>
             {
                 if (x.Currency.Rate != 0)
@@ -142,7 +142,7 @@ namespace Grassland.Business.MY
                 Name = x.Key.Name,
                 TaxAmount = x.Sum(y => y.Total.GetValueOrDefault()),
                 TaxCode = x.Key.TaxCode,
-                Type = TaxChargeType.SR,
+                Type = TaxChargeType.Collected,
                 TaxableAmount = x.Sum(y => y.Amount.GetValueOrDefault()) - (inclusiveTaxCodes.Contains(x.Key.Name) ? x.Sum(y => y.Total.GetValueOrDefault()) : 0)
             }).ToList();
 
@@ -152,7 +152,7 @@ namespace Grassland.Business.MY
                 Name = x.First().Name,
                 TaxAmount = x.Sum(y => y.Total.GetValueOrDefault()),
                 TaxCode = x.Key.TaxCode,
-                Type = TaxChargeType.SR,
+                Type = TaxChargeType.Collected,
                 TaxableAmount = x.Sum(y => y.Amount.GetValueOrDefault()) - (inclusiveTaxCodes.Contains(x.Key.Name) ? x.Sum(y => y.Total.GetValueOrDefault()) : 0)
             }).ToList();
 
@@ -162,7 +162,7 @@ namespace Grassland.Business.MY
                 Name = x.First().Name,
                 TaxAmount = x.Sum(y => y.Total.GetValueOrDefault()),
                 TaxCode = x.Key.TaxCode,
-                Type = TaxChargeType.SR,
+                Type = TaxChargeType.Collected,
                 TaxableAmount = x.Sum(y => y.Amount.GetValueOrDefault()) - (inclusiveTaxCodes.Contains(x.Key.Name) ? x.Sum(y => y.Total.GetValueOrDefault()) : 0)
             }).ToList();
 
@@ -172,7 +172,7 @@ namespace Grassland.Business.MY
                 Name = x.Key.Name,
                 TaxAmount = -x.Sum(y => y.Total.GetValueOrDefault()),
                 TaxCode = x.Key.TaxCode,
-                Type = TaxChargeType.SR,
+                Type = TaxChargeType.Collected,
                 TaxableAmount = x.Sum(y => y.Amount.GetValueOrDefault()) - (inclusiveTaxCodes.Contains(x.Key.Name) ? x.Sum(y => y.Total.GetValueOrDefault()) : 0)
             }).ToList();
 
@@ -192,15 +192,15 @@ namespace Grassland.Business.MY
                 return x.Summary;
             });
 
-            // Purchases are matched against input tax codes and typed PR. All the sales sources
-            // use output codes and SR.
+            // Purchases are matched against input tax codes and typed Paid. All the sales sources
+            // use output codes and Collected.
             var purchaseModels = purchaseOrders.Where(x => inputTaxes.Contains(x.Name)).GroupBy(x => new { x.TaxCode, x.Name }).Select(x => new GSTFillingModel
             {
                 Source = "Purchases",
                 Name = x.Key.Name,
                 TaxAmount = x.Sum(y => y.Total.GetValueOrDefault()),
                 TaxCode = x.Key.TaxCode,
-                Type = TaxChargeType.PR,
+                Type = TaxChargeType.Paid,
                 TaxableAmount = x.Sum(y => y.Amount.GetValueOrDefault()) - (inclusiveTaxCodes.Contains(x.Key.Name) ? x.Sum(y => y.Total.GetValueOrDefault()) : 0)
             }).ToList();
 

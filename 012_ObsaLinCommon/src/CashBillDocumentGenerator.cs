@@ -72,7 +72,7 @@ namespace ObsaLin.Common
             data.TemplateStream = template.FileStream;
             data.Type = template.Type;
 
-            if (cashBill.Status != CashBillStatus.Open)
+            if (cashBill.Status != CashBillStatus.Closed)
             {
                 // A bill that is not open is marked in its number, so a closed bill "CB001" prints
                 // as "*CLOSED CB001*". This runs on every call, so calling it twice on the same

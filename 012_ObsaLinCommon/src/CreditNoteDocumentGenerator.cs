@@ -55,12 +55,12 @@ namespace ObsaLin.Common
             data.TemplateStream = template.FileStream;
             data.Type = template.Type;
 
-            if (document.Status != CreditNoteStatus.Submitted &&
-                document.Status != CreditNoteStatus.Void &&
-                document.Status != CreditNoteStatus.Deleted)
+            if (document.Status != CreditNoteStatus.Approved &&
+                document.Status != CreditNoteStatus.Canceled &&
+                document.Status != CreditNoteStatus.Canceled)
             {
-                // Only notes outside Submitted, Void and Deleted are marked. For example,
-                // DocumentId "CN 7" with a status named Open becomes "*OPEN CN 7*".
+                // Only notes outside Approved and Canceled are marked. For example,
+                // DocumentId "CN 7" with a status named Draft becomes "*DRAFT CN 7*".
                 document.DocumentId = string.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
             }
 

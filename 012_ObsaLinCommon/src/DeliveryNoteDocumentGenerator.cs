@@ -80,7 +80,7 @@ namespace ObsaLin.Common
             data.Type = template.Type;
 
             //Additional system required attribute
-            if (document.Status != DeliveryNoteStatus.Created)
+            if (document.Status != DeliveryNoteStatus.Open)
                 document.DocumentId = string.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
 
             // Template Checking

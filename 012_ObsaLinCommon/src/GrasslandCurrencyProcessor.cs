@@ -55,7 +55,7 @@ namespace ObsaLin.Common
             var ipc = new InvoicePaymentProcessResult();
 
             var creditNotes = invoice.CreditNotes;
-            Func<CreditNote, bool> selectorPredicated = (y => y.Status == CreditNoteStatus.Open 
+            Func<CreditNote, bool> selectorPredicated = (y => y.Status == CreditNoteStatus.Approved 
                                                         && !y.Audit.Deleted);
 
             var invoiceTotal = invoice.Currency.Total;
@@ -70,7 +70,7 @@ namespace ObsaLin.Common
                 var foreignCurrencyId = invoice.Currency.ForeignCurrencyId;
                 var invoiceTotalOrig = invoice.Currency.ForeignTotal;
                 var invoiceRate = invoice.Currency.Rate;
-                var creditNotesTotalOrig = invoice.CreditNotes.Where(y => y.Status == CreditNoteStatus.Open
+                var creditNotesTotalOrig = invoice.CreditNotes.Where(y => y.Status == CreditNoteStatus.Approved
                                                                     && !y.Audit.Deleted).Sum(x => x.Currency.ForeignCurrencyId != 0 ? x.Currency.ForeignTotal * x.Currency.Rate / invoiceRate : x.Currency.Total / invoiceRate);
                 var paymentsOrig = invoice.ReceiptLines.Where(y => y.Receipt.Status == default(ReceiptStatus)).Sum(x => x.Receipt.Currency.ForeignCurrencyId == 0 ? x.PaymentValue.GetValueOrDefault() / invoiceRate : x.PaymentValue.GetValueOrDefault() * x.Receipt.Currency.Rate / invoiceRate);
 

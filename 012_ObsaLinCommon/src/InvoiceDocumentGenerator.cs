@@ -82,10 +82,10 @@ namespace ObsaLin.Common
             output.TemplateStream = template.FileStream;
             output.Type = template.Type;
 
-            // Any status other than Printed, Draft, Paid or PartiallyPaid gets its number wrapped
-            // so it stands out on the page, for example "*CANCELLED INV-0042*" for a status named
-            // Cancelled.
-            if (invoice.Status != InvoiceStatus.Printed && invoice.Status != InvoiceStatus.Draft && invoice.Status != InvoiceStatus.Paid && invoice.Status != InvoiceStatus.PartialPaid)
+            // Any status other than Open, Draft, Closed or PartialPaid gets its number wrapped
+            // so it stands out on the page, for example "*CANCELED INV-0042*" for a status named
+            // Canceled.
+            if (invoice.Status != InvoiceStatus.Open && invoice.Status != InvoiceStatus.Draft && invoice.Status != InvoiceStatus.Closed && invoice.Status != InvoiceStatus.PartialPaid)
             {
                 invoice.DocumentId = string.Format("*{0} {1}*", invoice.Status.ToString().ToUpperInvariant(), invoice.DocumentId);
             }

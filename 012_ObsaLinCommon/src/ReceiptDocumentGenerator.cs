@@ -74,10 +74,10 @@ namespace ObsaLin.Common
             gData.TemplateStream = template.FileStream;
             gData.Type = template.Type;
 
-            // Every status except Draft is stamped, uppercased, in front of the number, e.g. Paid
-            // and "RC-0012" give "*PAID RC-0012*". This changes the DocumentId on the object that
+            // Every status except Paid is stamped, uppercased, in front of the number, e.g. Canceled
+            // and "RC-0012" give "*CANCELED RC-0012*". This changes the DocumentId on the object that
             // is rendered.
-            if (document.Status != ReceiptStatus.Draft)
+            if (document.Status != ReceiptStatus.Paid)
             {
                 // Add status header to DocumentId
                 document.DocumentId = string.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);

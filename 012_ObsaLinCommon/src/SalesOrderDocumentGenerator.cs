@@ -65,7 +65,7 @@ namespace ObsaLin.Common
             result.TemplateStream = template.FileStream;
             result.Type = template.Type;
 
-            if(document.Status != SalesOrderStatus.New)
+            if(document.Status != SalesOrderStatus.Open)
             {
                 // A non-new order gets its status stamped into the document id, e.g. "*CANCELLED
                 // SO-0012*", so a printed copy cannot pass for an open order.

@@ -54,9 +54,8 @@ namespace ObsaLin.Services
                 // Both date bounds are exclusive: invoices dated exactly on StartDate or EndDate
                 // are left out. ToList runs the query before the projection, because the tax
                 // helper methods below cannot be translated to SQL by Entity Framework.
-                var invoices = context.Invoices.Where(x => (int)x.Status != (int)PaymentStatus.Void
-                        && (int)x.Status != (int)PaymentStatus.Canceled
-                        && (int)x.Status != (int)PaymentStatus.Draft
+                var invoices = context.Invoices.Where(x => (int)x.Status != (int)InvoiceStatus.Canceled
+                        && (int)x.Status != (int)InvoiceStatus.Draft
                         && x.Document.Date > query.StartDate
                         && x.Document.Date < query.EndDate).ToList();
 

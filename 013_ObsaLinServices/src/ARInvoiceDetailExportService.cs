@@ -149,7 +149,7 @@ namespace ObsaLin.Services
 
                 var list3 = list;
                 list3.AddRange(
-                    context.SalesBills.Where(x => x.Status != SalesBillStatus.Cancelled && x.Document.Date >= query.StartDate && x.Document.Date <= query.EndDate)
+                    context.SalesBills.Where(x => x.Status != SalesBillStatus.Void && x.Document.Date >= query.StartDate && x.Document.Date <= query.EndDate)
                         .OrderBy(x => x.Document.DocumentId)
                         .SelectMany(x => x.SalesBillLines).ToList()
                         .Select(x =>
@@ -173,7 +173,7 @@ namespace ObsaLin.Services
                                 Amount = x.Total.GetValueOrDefault()
                             };
 
-                            if (x.SalesBill.Status == SalesBillStatus.Cancelled)
+                            if (x.SalesBill.Status == SalesBillStatus.Void)
                             {
                                 item.TaxableAmount = 0.00m;
                                 item.Amount = 0.00m;

@@ -83,15 +83,15 @@ namespace ObsaLin.Services
             {
                 var query =
                     context.CreateQuery<Invoice>("[Invoices]").Where("it.Audit.Deleted = False")
-                        .Where(x => (int)x.Status != (int)InvoiceStatus.Fulfilled &&
-                                    (int)x.Status != (int)InvoiceStatus.UnDue &&
+                        .Where(x => (int)x.Status != (int)InvoiceStatus.Canceled &&
+                                    (int)x.Status != (int)InvoiceStatus.Draft &&
                                     (int)x.Status != (int)InvoiceStatus.Closed).Include("InvoiceLines").Include("ReceiptLines.Receipt");
                 invoices = query.ToList();
 
                 var cnQuery =
                     context.CreateQuery<CreditNote>("[CreditNotes]").Where("it.Audit.Deleted = False")
-                        .Where(x => (int)x.Status == (int)CreditNoteStatus.NotUsed ||
-                                    (int)x.Status == (int)CreditNoteStatus.PartiallyUsed).Include("ReceiptLines.Receipt");
+                        .Where(x => (int)x.Status == (int)CreditNoteStatus.Approved ||
+                                    (int)x.Status == (int)CreditNoteStatus.Received).Include("ReceiptLines.Receipt");
                 creditNotes = cnQuery.ToList();
             }
 

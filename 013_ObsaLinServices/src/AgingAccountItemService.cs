@@ -41,8 +41,8 @@ namespace ObsaLin.Services
             {
                 var invs = db.CreateQuery<Invoice>("[Invoices]").Where("it.Audit.Deleted = False");
                 var cns = db.CreateQuery<CreditNote>("[CreditNotes]").Where("it.Audit.Deleted = False");
-                IQueryable<Invoice> invsA = invs.Where(x => x.Status != InvoiceStatus.Completed && x.Status != InvoiceStatus.PaidInFull && x.Status != InvoiceStatus.Abandoned).Include("ReceiptLines.Receipt");
-                IQueryable<CreditNote> cnsA = cns.Where(x => x.Status == CreditNoteStatus.Completed || x.Status == CreditNoteStatus.PaidInFull).Include("ReceiptLines.Receipt");
+                IQueryable<Invoice> invsA = invs.Where(x => x.Status != InvoiceStatus.Closed && x.Status != InvoiceStatus.Closed && x.Status != InvoiceStatus.Canceled).Include("ReceiptLines.Receipt");
+                IQueryable<CreditNote> cnsA = cns.Where(x => x.Status == CreditNoteStatus.Closed || x.Status == CreditNoteStatus.Closed).Include("ReceiptLines.Receipt");
                 // A null customerId covers all customers, including documents with no customer
                 // set.
                 if (customerId != null)
@@ -66,9 +66,9 @@ namespace ObsaLin.Services
                 var creditNotesL = creditNotes.Where(x => x.Document.Date > start);
                 // The ?? applies to the whole difference, so a document whose total or payment sum
                 // is null contributes 0 rather than its partial amount.
-                decimal total = invoicesL.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Completed).Sum(y => y.LocalPaymentValue) ?? 0);
+                decimal total = invoicesL.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
                 // Credit note totals enter negated, so they reduce the balance.
-                total += creditNotesL.Sum(x => -x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Completed).Sum(y => y.LocalPaymentValue) ?? 0);
+                total += creditNotesL.Sum(x => -x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
                 // Removing the documents just summed makes the bands exclusive; without this each
                 // later band would also count every newer document.
                 invoices.RemoveAll(x => x.Document.Date > start);
@@ -76,8 +76,8 @@ namespace ObsaLin.Services
                 totals.Add(total);
             }
             //rest
-            decimal rest = invoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Completed).Sum(y => y.LocalPaymentValue) ?? 0);
-            rest += creditNotes.Sum(x => -x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Completed).Sum(y => y.LocalPaymentValue) ?? 0);
+            decimal rest = invoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
+            rest += creditNotes.Sum(x => -x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
             totals.Add(rest);
 
             item.BelowThirty = totals[0];

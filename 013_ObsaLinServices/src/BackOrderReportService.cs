@@ -28,8 +28,8 @@ namespace ObsaLin.Services
         {
             // Invoices that are converted, fulfilled or deleted are excluded, so they never appear
             // in the report.
-            var excludedStatus = DocumentStatusQuery.GenerateNot(InvoiceStatus.Converted, InvoiceStatus.Fulfilled,
-                InvoiceStatus.Deleted);
+            var excludedStatus = DocumentStatusQuery.GenerateNot(InvoiceStatus.Recurring, InvoiceStatus.Closed,
+                InvoiceStatus.Canceled);
             // The includes load the delivery lines, credit notes and delivery notes that
             // PrepareDeliveryNoteLine reads, avoiding a query per line.
             IEnumerable<Invoice> backOrderInvoices = Invoices.GetCollection(excludedStatus,

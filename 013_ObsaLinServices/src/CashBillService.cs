@@ -129,7 +129,7 @@ namespace ObsaLin.Services
                             var product = this.Products.GetItem(x.ProductId.ToString());
                             this.ProductProcessDTOs.Submit(new ProductProcessDTO
                             {
-                                Type = ProductProcessType.ReverseCashBill,
+                                Type = ProductProcessType.SalesReturn,
                                 ProductId = x.ProductId,
                                 StockUnit = new StockUnit
                                 {
@@ -148,7 +148,7 @@ namespace ObsaLin.Services
                         // 如果是定期盘点
                         this.ProductProcessDTOs.Submit(new ProductProcessDTO
                         {
-                            Type = ProductProcessType.ReverseCashBillPeriodic,
+                            Type = ProductProcessType.VoidReturn,
                             DocLink = EntityLinkCreator.GenerateLink(cb)
                         });
                     }
@@ -161,12 +161,12 @@ namespace ObsaLin.Services
             // longer be told apart afterwards.
             bool isNew = model.Id == 0;
             var result = base.Submit(model);
-            // Saving a bill always marks its linked sales order Complete, on new saves and on
+            // Saving a bill always marks its linked sales order Closed, on new saves and on
             // later edits alike.
             var so = model.SalesOrderId != null ? this.SalesOrders.GetItemById(model.SalesOrderId) : null;
             if (so != null)
             {
-                so.Status = SalesOrderStatus.Complete;
+                so.Status = SalesOrderStatus.Closed;
                 this.SalesOrders.Submit(so);
             }
             if (this.ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.CashBill.ProcessInventory))
@@ -176,9 +176,9 @@ namespace ObsaLin.Services
                 if (isNew)
                     this.deliverCashBill(result);
             }
-            // The void check runs on every save whose status is Void, so saving an already voided
+            // The void check runs on every save whose status is Canceled, so saving an already voided
             // bill again returns its stock again.
-            if (model.Status == CashBillStatus.Void)
+            if (model.Status == CashBillStatus.Canceled)
             {
                 // voidcashbill
                 voidCashBill(model.Id);
@@ -229,7 +229,7 @@ namespace ObsaLin.Services
                     this.ProductProcessDTOs.Submit(new ProductProcessDTO
                     {
                         Product = this.Products.GetItemById(x.ProductId),
-                        Type = ProductProcessType.Outbound,
+                        Type = ProductProcessType.Sales,
                         StockUnit = new StockUnit
                         {
                             Quantity = x.Quantity,

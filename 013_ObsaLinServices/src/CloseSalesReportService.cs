@@ -80,12 +80,12 @@ namespace ObsaLin.Services
             // invoice reached through two normal receipts with zero balance lists its summary
             // lines twice. An unpaid invoice, or one with no summary, gives no rows.
             var InvoicesSum = Receipts
-                .Where(x => x.Status == ReceiptStatus.Normal)
+                .Where(x => x.Status == ReceiptStatus.Paid)
                 .SelectMany(x => x.ReceiptLines)
                 .Where(x => x.Balance == 0m && x.Invoice != null)
                 .Where(x => x.Invoice != null)
                 .Select(x => x.Invoice)
-                .Where(x => x.Status == InvoiceStatus.Paid && x.Summary != null)
+                .Where(x => x.Status == InvoiceStatus.Closed && x.Summary != null)
                 .SelectMany(x => x.Summary, (invoice, item) => new { Document = invoice, Summary = item })
                 .Select(x => new CloseSalesReportItem
                 {
@@ -101,14 +101,14 @@ namespace ObsaLin.Services
                     SummaryItemName = x.Summary.Name,
                     SummaryItemAmount = x.Summary.Amount,
                     SummaryItemValue = x.Summary.Total,
-                    Closed = x.Document.Status == InvoiceStatus.Paid
+                    Closed = x.Document.Status == InvoiceStatus.Closed
                 }).ToList();
 
             // Only sales bills with Normal status are listed, so Closed here is always true; the
             // same holds for cash bills below. For invoices Closed is always true because only
             // Paid invoices get through.
             var OrdersSum = SalesOrders
-                .Where(x => x.Status == SalesBillStatus.Normal && x.Summary != null)
+                .Where(x => x.Status == SalesBillStatus.Paid && x.Summary != null)
                 .SelectMany(x => x.Summary, (salesBill, item) => new { Document = salesBill, Summary = item })
                 .Select(x => new CloseSalesReportItem
                 {
@@ -124,11 +124,11 @@ namespace ObsaLin.Services
                     SummaryItemName = x.Summary.Name,
                     SummaryItemAmount = x.Summary.Amount,
                     SummaryItemValue = x.Summary.Total,
-                    Closed = x.Document.Status == SalesBillStatus.Normal
+                    Closed = x.Document.Status == SalesBillStatus.Paid
                 }).ToList();
 
             var CashBillsSum = CashBills
-                .Where(x => x.Status == CashBillStatus.Normal && x.Summary != null)
+                .Where(x => x.Status == CashBillStatus.Closed && x.Summary != null)
                 .SelectMany(x => x.Summary, (cashBill, item) => new { Document = cashBill, Summary = item })
                 .Select(x => new CloseSalesReportItem
                 {
@@ -146,7 +146,7 @@ namespace ObsaLin.Services
                     SummaryItemName = x.Summary.Name,
                     SummaryItemAmount = x.Summary.Amount,
                     SummaryItemValue = x.Summary.Total,
-                    Closed = x.Document.Status == CashBillStatus.Normal
+                    Closed = x.Document.Status == CashBillStatus.Closed
                 }).ToList();
 
 
@@ -192,12 +192,12 @@ namespace ObsaLin.Services
             // paid invoice falls in the period in which it was received. Both ends are exclusive:
             // a document dated exactly StartDate or EndDate is left out.
             var InvoicesSum = Receipts
-                .Where(x => x.Status == ReceiptStatus.Normal && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
+                .Where(x => x.Status == ReceiptStatus.Paid && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
                 .SelectMany(x => x.ReceiptLines)
                 .Where(x => x.Balance == 0m && x.Invoice != null)
                 .Where(x => x.Invoice != null)
                 .Select(x => x.Invoice)
-                .Where(x => x.Status == InvoiceStatus.Paid && x.Summary != null)
+                .Where(x => x.Status == InvoiceStatus.Closed && x.Summary != null)
                 .SelectMany(x => x.Summary, (invoice, item) => new { Document = invoice, Summary = item })
                 .Select(x => new CloseSalesReportItem
                 {
@@ -213,11 +213,11 @@ namespace ObsaLin.Services
                     SummaryItemName = x.Summary.Name,
                     SummaryItemAmount = x.Summary.Amount,
                     SummaryItemValue = x.Summary.Total,
-                    Closed = x.Document.Status == InvoiceStatus.Paid
+                    Closed = x.Document.Status == InvoiceStatus.Closed
                 }).ToList();
 
             var OrdersSum = SalesOrders
-                .Where(x => x.Status == SalesBillStatus.Normal && x.Summary != null && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
+                .Where(x => x.Status == SalesBillStatus.Paid && x.Summary != null && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
                 .SelectMany(x => x.Summary, (salesBill, item) => new { Document = salesBill, Summary = item })
                 .Select(x => new CloseSalesReportItem
                 {
@@ -233,11 +233,11 @@ namespace ObsaLin.Services
                     SummaryItemName = x.Summary.Name,
                     SummaryItemAmount = x.Summary.Amount,
                     SummaryItemValue = x.Summary.Total,
-                    Closed = x.Document.Status == SalesBillStatus.Normal
+                    Closed = x.Document.Status == SalesBillStatus.Paid
                 }).ToList();
 
             var CashBillsSum = CashBills
-                .Where(x => x.Status == CashBillStatus.Normal && x.Summary != null && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
+                .Where(x => x.Status == CashBillStatus.Closed && x.Summary != null && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
                 .SelectMany(x => x.Summary, (cashBill, item) => new { Document = cashBill, Summary = item })
                 .Select(x => new CloseSalesReportItem
                 {
@@ -255,7 +255,7 @@ namespace ObsaLin.Services
                     SummaryItemName = x.Summary.Name,
                     SummaryItemAmount = x.Summary.Amount,
                     SummaryItemValue = x.Summary.Total,
-                    Closed = x.Document.Status == CashBillStatus.Normal
+                    Closed = x.Document.Status == CashBillStatus.Closed
                 }).ToList();
 
 

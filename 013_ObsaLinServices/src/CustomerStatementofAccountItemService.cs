@@ -42,7 +42,7 @@ namespace ObsaLin.Services
             set;
         }
         /// <summary>
-        /// EnableNonReturnCreditNote = true 时，应收对账表数据结构并未改变，但以上的两个函数所生产的应收对账项目需要区分为 “普通退款单（CreditNoteType == CreditNoteType.CreditNote" 和 ”非退货贷项单 （CreditNoteType == CreditNoteType.NonReturnDebitCreditNote 或者 CreditNoteType == CreditNoteType.SalesProtectionCreditNote）“这两类别.
+        /// EnableNonReturnCreditNote = true 时，应收对账表数据结构并未改变，但以上的两个函数所生产的应收对账项目需要区分为 “普通退款单（CreditNoteType == CreditNoteType.SalesReturn" 和 ”非退货贷项单 （CreditNoteType == CreditNoteType.NonReturnDebitCreditNote 或者 CreditNoteType == CreditNoteType.SalesProtectionCreditNote）“这两类别.
         /// 通过 CreditNote type 来识别需要如何生产应收对账表对象
         /// </summary>
 
@@ -150,7 +150,7 @@ namespace ObsaLin.Services
                 // every date is returned.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.CreditNote && x.Status != InvoiceStatus.Returned)
+                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Canceled)
                           .Include("InvoiceLines")
                           .Include("ReceiptLines.Receipt")
                           .ToList();
@@ -158,7 +158,7 @@ namespace ObsaLin.Services
                 // Only confirmed or allocated credit notes count toward the receivable.
                 entitiesC = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status == CreditNoteStatus.Confirmed || x.Status == CreditNoteStatus.Applied)
+                          .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed)
                           .Include("ReceiptLines.Receipt")
                           .ToList();
             }
@@ -206,14 +206,14 @@ namespace ObsaLin.Services
                 // to have a value equal to the requested id.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.CreditNote && x.Status != InvoiceStatus.Returned)
+                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Canceled)
                           .Where(x => x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                           .Include("ReceiptLines.Receipt")
                           .ToList();
 
                 entitiesC = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => (x.Status == CreditNoteStatus.Confirmed || x.Status == CreditNoteStatus.Applied) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
+                          .Where(x => (x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                           .Include("ReceiptLines.Receipt")
                           .ToList();
             }

@@ -97,7 +97,7 @@ namespace ObsaLin.Services
                 CustomerEmail = invoice.CustomerEmail,
                 InvoiceId = invoice.Id,
                 INVID = invoice.DocumentId,
-                Status = DeliveryNoteStatus.Draft
+                Status = DeliveryNoteStatus.Open
             };
 
             foreach (InvoiceLine invoiceLine in invoice.InvoiceLines)
@@ -140,7 +140,7 @@ namespace ObsaLin.Services
                 // Credits match by product across the whole invoice, so two lines with one product
                 // each lose the full credited amount. Example: lines of 10 and 5 of one product
                 // with 3 credited give 7 and 2.
-                double? creditNoteQuantity = invoiceLine.Invoice.CreditNotes.Where(x => x.Status == CreditNoteStatus.Confirmed || x.Status== CreditNoteStatus.Completed).SelectMany(x => x.CreditNoteLines.Where(y => y.ProductId != null && y.ProductId.Value == invoiceLine.ProductId.Value)).Sum(x => x.Quantity);
+                double? creditNoteQuantity = invoiceLine.Invoice.CreditNotes.Where(x => x.Status == CreditNoteStatus.Approved || x.Status== CreditNoteStatus.Closed).SelectMany(x => x.CreditNoteLines.Where(y => y.ProductId != null && y.ProductId.Value == invoiceLine.ProductId.Value)).Sum(x => x.Quantity);
                 // With no matching credit lines the sum is 0 and the quantity is unchanged; a null
                 // invoiced quantity stays null.
                 deliveryNoteLine.QuantityOrdered = deliveryNoteLine.QuantityOrdered - creditNoteQuantity;
@@ -148,7 +148,7 @@ namespace ObsaLin.Services
             
             // Only delivery notes already confirmed count as delivered, so drafts do not reduce
             // what is still due.
-            deliveryNoteLine.QuantityDelivered = invoiceLine.DeliveryNoteLines.Where(x => x.DeliveryNote.Status == DeliveryNoteStatus.Confirmed).Sum(x => x.Quantity);
+            deliveryNoteLine.QuantityDelivered = invoiceLine.DeliveryNoteLines.Where(x => x.DeliveryNote.Status == DeliveryNoteStatus.Delivered).Sum(x => x.Quantity);
             
             deliveryNoteLine.Item= invoiceLine.Item;
             deliveryNoteLine.Description = invoiceLine.Description;

@@ -108,7 +108,7 @@ namespace ObsaLin.Services
                 CustomerEmail = invoice.CustomerEmail,
                 InvoiceId = invoice.Id,
                 INVID = invoice.DocumentId,
-                Status = DeliveryNoteStatus.UnDelivered,
+                Status = DeliveryNoteStatus.Open,
             };
 
 
@@ -151,10 +151,10 @@ namespace ObsaLin.Services
             if (invoiceLine.ProductId != null)
             {
                 // This sums credit note lines for the same product across every credit note on the
-                // invoice. Only Prepared or Delivered credit notes count. For example, 10 ordered
+                // invoice. Only Approved or Received credit notes count. For example, 10 ordered
                 // minus credit lines of 2 and 1 gives 7.
                 var ql = invoiceLine.Invoice.CreditNotes
-                    .Where(x => x.Status == CreditNoteStatus.Prepared || x.Status == CreditNoteStatus.Delivered)
+                    .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received)
                     .SelectMany(x => x.CreditNoteLines.Where(y => y.ProductId != null && y.ProductId.Value == invoiceLine.ProductId.Value))
                     .Sum(x => x.Quantity);
 
@@ -215,7 +215,7 @@ namespace ObsaLin.Services
                         (
                             new ProductProcessDTO()
                             {
-                                Type = (ProductProcessType.OutStockDelivery),
+                                Type = (ProductProcessType.Sales),
                                 Product = product,
                                 StockUnit = new StockUnit()
                                 {
@@ -305,7 +305,7 @@ namespace ObsaLin.Services
                             (
                                 new ProductProcessDTO()
                                 {
-                                    Type = ProductProcessType.OutStockDeliveryReturn,                                   
+                                    Type = ProductProcessType.SalesReturn,                                   
                                     ProductId = x.ProductId,                                  
                                     StockUnit = new StockUnit()
                                     {
@@ -330,7 +330,7 @@ namespace ObsaLin.Services
                     (
                         new ProductProcessDTO()
                         {
-                            Type = ProductProcessType.OutStockDeliveryCancel,
+                            Type = ProductProcessType.VoidReturn,
                             DocLink = EntityLinkCreator.GenerateLink(deliveryNote)
                         }
                     );

@@ -50,7 +50,7 @@ namespace ObsaLin.Services
             // in start and end are ignored.
             string invoiceQuery = string.Format(
     "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND "
-    + DocumentStatusQuery.GenerateNot(InvoiceStatus.Void), start, end);
+    + DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled), start, end);
 
             // Products are included so that the lines come back with their product data already
             // loaded.
@@ -60,7 +60,7 @@ namespace ObsaLin.Services
             // the other three sources are. Drafts are excluded as well as void notes.
             string creditNoteQuery = string.Format(
                 "it.Audit.CreatedDate BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}' AND "
-                + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Draft, CreditNoteStatus.Void), start, end);
+                + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Draft, CreditNoteStatus.Canceled), start, end);
             var creditNotes = CreditNotes.GetCollection(creditNoteQuery, new[] { "CreditNoteLines" }).ToList();
             string salesBillQuery = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND "
@@ -69,7 +69,7 @@ namespace ObsaLin.Services
             IEnumerable<SalesBill> salesBills = SalesBills.GetCollection(salesBillQuery, new[] { "SalesBillLines.Product", "SalesBillLines.SalesPerson" });
             string cashBillQuery = string.Format(
     "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND "
-    + DocumentStatusQuery.GenerateNot(CashBillStatus.Void), start, end);
+    + DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), start, end);
             IEnumerable<CashBill> cashBills = CashBills.GetCollection(cashBillQuery, new[] { "CashBillLines.Product" });
             // Both settings are read once per report, not once per line.
             var salesPersonPerItem = ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Retail.EnableSalesPersonPerItem);

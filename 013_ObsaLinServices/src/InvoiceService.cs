@@ -158,7 +158,7 @@ namespace ObsaLin.Services
             {
                 deliverInvoice(invoice);
             }
-            else if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ProcessInventory) && !isNew && model.Status == InvoiceStatus.Published)
+            else if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ProcessInventory) && !isNew && model.Status == InvoiceStatus.Open)
             {
                 voidInvoice(model.Id);
                 deliverInvoice(invoice);
@@ -166,7 +166,7 @@ namespace ObsaLin.Services
 
             // A voided invoice returns its stock whether or not it is new; voidInvoice checks the
             // inventory settings on its own.
-            if (model.Status == InvoiceStatus.Void)
+            if (model.Status == InvoiceStatus.Canceled)
             {
                 voidInvoice(model.Id);
             }
@@ -223,7 +223,7 @@ namespace ObsaLin.Services
                                 Product p = Products.GetItem(x.ProductId.ToString());
                                 ProductProcessDTOs.Submit(new ProductProcessDTO()
                                 {
-                                    Type = ProductProcessType.Add,
+                                    Type = ProductProcessType.SalesReturn,
                                     ProductId = x.ProductId,
                                     StockUnit = new StockUnit() { Quantity = x.Quantity, Unit = x.Unit, StoreId = inv.StoreId, Serials = x.Serials, UnitValue = x.UnitPrice },
                                     DocLink = EntityLinkCreator.GenerateLink(inv)
@@ -234,7 +234,7 @@ namespace ObsaLin.Services
                         {
                             ProductProcessDTOs.Submit(new ProductProcessDTO()
                             {
-                                Type = ProductProcessType.Resolve,
+                                Type = ProductProcessType.VoidReturn,
                                 DocLink = EntityLinkCreator.GenerateLink(inv)
                             });
                         }
@@ -260,7 +260,7 @@ namespace ObsaLin.Services
                     Product p = Products.GetItem(x.ProductId.ToString());
                     ProductProcessDTOs.Submit(new ProductProcessDTO()
                     {
-                        Type = ProductProcessType.Deduct,
+                        Type = ProductProcessType.Sales,
                         Product = p,
                         StockUnit = new StockUnit() { Quantity = x.Quantity, Unit = x.Unit, StoreId = invoice.StoreId, Serials = x.Serials, UnitValue = x.UnitPrice },
                         DocLink = EntityLinkCreator.GenerateLink(invoice)

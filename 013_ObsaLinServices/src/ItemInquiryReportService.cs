@@ -37,21 +37,21 @@ namespace ObsaLin.Services
             // The bounds are cut to the minute and BETWEEN includes both ends, so a document
             // stamped in the same minute as end is counted.
             string invoiceQuery = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
-                 DocumentStatusQuery.GenerateNot(InvoiceStatus.Deleted), start, end);
+                 DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled), start, end);
             IEnumerable<Invoice> invoices = Invoices.GetCollection(invoiceQuery, new string[] { "InvoiceLines " });
             // Credit notes are filtered by the creation date in Audit, not by Document.Date as the
             // other documents are, so a credit note dated outside the range can still appear.
             string creditNoteQuery = string.Format("it.Audit.CreatedDate BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}' AND " +
-                DocumentStatusQuery.GenerateNot(CreditNoteStatus.System, CreditNoteStatus.VoidedEditable), start, end);
+                DocumentStatusQuery.GenerateNot(CreditNoteStatus.Draft, CreditNoteStatus.Canceled), start, end);
             // ToList runs the credit note query right away, while invoices, sales bills and cash
             // bills are queried only when the Union below is enumerated.
             IEnumerable<CreditNote> creditNotes = CreditNotes.GetCollection(creditNoteQuery, new string[] { "CreditNoteLines" }).ToList();
             var queryString = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
-                DocumentStatusQuery.GenerateNot(SalesBillStatus.Intermediate), start, end);
+                DocumentStatusQuery.GenerateNot(SalesBillStatus.Void), start, end);
             var salesBills = SalesBills.GetCollection(queryString, new[] {"SalesBillLines.Product"});
             var cashQuery = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
-                 DocumentStatusQuery.GenerateNot(CashBillStatus.Intermediate), start, end);
+                 DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), start, end);
             var cashBills = CashBills.GetCollection(cashQuery, new string[] {"CashBillLines.Product"});
 
             IEnumerable <ItemInquiryReportItem> itemInvoices = invoices.SelectMany(x => x.InvoiceLines.Select(invoiceLine => new ItemInquiryReportItem

@@ -97,7 +97,7 @@ namespace ObsaLin.Services
 
                 // Open and outstanding credit notes linked to the invoice are attached as related
                 // items, each already negated.
-                item.Relateds.AddRange(x.CreditNotes.Where(y => y.Status == CreditNoteStatus.Open || y.Status == CreditNoteStatus.Outstanding).Select(y => this.retrieveDocumentListItem(y)));
+                item.Relateds.AddRange(x.CreditNotes.Where(y => y.Status == CreditNoteStatus.Approved || y.Status == CreditNoteStatus.Received).Select(y => this.retrieveDocumentListItem(y)));
 
                 return item;
             }).ToList();
@@ -119,8 +119,8 @@ namespace ObsaLin.Services
         /// </summary>
         public IEnumerable<DocumentListItem> GetCollection(string query = null, string[] includes = null)
         {
-            var invoiceQueryString = DocumentStatusQuery.GenerateNot(InvoiceStatus.Open, InvoiceStatus.Outstanding, InvoiceStatus.Pending, InvoiceStatus.Disputed);
-            var creditNoteQueryString = DocumentStatusQuery.Generate(CreditNoteStatus.Open, CreditNoteStatus.Outstanding);
+            var invoiceQueryString = "(" + DocumentStatusQuery.Generate(InvoiceStatus.Open, InvoiceStatus.Processed, InvoiceStatus.PartialPaid) + ")";
+            var creditNoteQueryString = "(" + DocumentStatusQuery.Generate(CreditNoteStatus.Approved, CreditNoteStatus.Received) + ")";
             var param = QueryStringParser.Parse(query);
             // Each extra filter is prepended with a trailing AND, so the status clause always
             // stays last and closes the expression.
@@ -167,7 +167,7 @@ namespace ObsaLin.Services
                     item.Balance = processor.LocalBalance.GetValueOrDefault();
                     item.ForeignCurrencyId = processor.ForeignCurrencyId;
 
-                    item.Relateds.AddRange(x.CreditNotes.Where(y => y.Status == CreditNoteStatus.Open).Select(y => this.retrieveDocumentListItem(y)));
+                    item.Relateds.AddRange(x.CreditNotes.Where(y => y.Status == CreditNoteStatus.Approved).Select(y => this.retrieveDocumentListItem(y)));
                     return item;
                 }).ToList();
 
@@ -238,8 +238,8 @@ namespace ObsaLin.Services
         /// </summary>
         public IResultSet<DocumentListItem> Query(Grassland.Foundation.DTO.QueryModel query)
         {
-            var invoiceQueryString = DocumentStatusQuery.GenerateNot(InvoiceStatus.Open, InvoiceStatus.Outstanding, InvoiceStatus.Pending, InvoiceStatus.Disputed);
-            var creditNoteQueryString = DocumentStatusQuery.Generate(CreditNoteStatus.Open, CreditNoteStatus.Outstanding);
+            var invoiceQueryString = "(" + DocumentStatusQuery.Generate(InvoiceStatus.Open, InvoiceStatus.Processed, InvoiceStatus.PartialPaid) + ")";
+            var creditNoteQueryString = "(" + DocumentStatusQuery.Generate(CreditNoteStatus.Approved, CreditNoteStatus.Received) + ")";
             var param = QueryStringParser.Parse(query.Query);
             if (param["query"] != null)
             {
@@ -282,7 +282,7 @@ namespace ObsaLin.Services
                     item.Balance = processor.LocalBalance.GetValueOrDefault();
                     item.ForeignCurrencyId = processor.ForeignCurrencyId;
 
-                    item.Relateds.AddRange(x.CreditNotes.Where(y => y.Status == CreditNoteStatus.Open).Select(y => this.retrieveDocumentListItem(y)));
+                    item.Relateds.AddRange(x.CreditNotes.Where(y => y.Status == CreditNoteStatus.Approved).Select(y => this.retrieveDocumentListItem(y)));
                     return item;
                 }).ToList();
 

@@ -212,7 +212,7 @@ namespace ObsaLin.Services
                             ProductId = x.ProductId.Value,
                             DocumentLink = link,
                             Quantity = x.Quantity.GetValueOrDefault(),
-                            UnitValue = x.CreditNote.Type == CreditNoteType.Return ? x.UnitValue.GetValueOrDefault() : x.CurrentUnitValue.GetValueOrDefault(),
+                            UnitValue = x.CreditNote.Type == CreditNoteType.SalesReturn ? x.UnitValue.GetValueOrDefault() : x.CurrentUnitValue.GetValueOrDefault(),
                             Date = x.CreditNote.Document.Date,
                             CreatedOn = x.CreditNote.Audit.CreatedDate
                         };

@@ -60,14 +60,14 @@ namespace ObsaLin.Services
             var result = new List<ProfitEstimationItem>();
 
             // query
-            var queryInvoice = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Void), start, end);
+            var queryInvoice = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled), start, end);
             // Delivery notes are not filtered by status. Only their date decides whether they are
             // included.
             var queryDelivery = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}')", start, end);
             var queryCashBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), start, end);
-            var querySalesBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Cancelled), start, end);
-            // Voided credit notes are excluded, and so are refunded ones.
-            var queryCreditNote = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Void,CreditNoteStatus.Refund), start, end);
+            var querySalesBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Void), start, end);
+            // Canceled credit notes are excluded, and so are closed ones.
+            var queryCreditNote = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled,CreditNoteStatus.Closed), start, end);
 
             var invoices = Invoices.GetCollection(queryInvoice, new[] { "InvoiceLines", "DeliveryNotes", "InvoiceLines.Product" });
             // Only invoices with no delivery notes are priced from their own lines. Invoices that
@@ -453,9 +453,9 @@ namespace ObsaLin.Services
 
                             if (creditNoteLine.ProductId != null)
                             {
-                                // Returned stock is matched on SalesIn rather than SalesOut,
+                                // Returned stock is matched on Return rather than Sales,
                                 // because a credit brings goods back into stock.
-                                var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), creditNoteLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesIn))).FirstOrDefault();
+                                var stockTransaction = StockTransactions.GetCollection(string.Format("it.Serial = '{0}' AND it.ProductId = {1} AND it.TransactionType = {2}", EscapeQueryValue(serial), creditNoteLine.ProductId.Value, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Return))).FirstOrDefault();
                                 if (stockTransaction != null)
                                     serialItem.UnitCost = stockTransaction.UnitCost.GetValueOrDefault(0);
                             }
@@ -481,7 +481,7 @@ namespace ObsaLin.Services
 
                     if (creditNoteLine.ProductId != null)
                     {
-                        var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'CreditNote' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", creditNoteLine.CreditNoteId, creditNoteLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.SalesIn)));
+                        var stockTransactions = StockTransactions.GetCollection(string.Format("it.Link.TypeName = 'CreditNote' AND it.Link.LinkedId = {0} AND it.ProductId = {1} AND it.TransactionType = {2}", creditNoteLine.CreditNoteId, creditNoteLine.ProductId, ESQLHelper.EnumQuery.GetFullName(StockTransactionType.Return)));
                         if (creditNoteLine.Quantity.GetValueOrDefault(0) != 0)
                         {
                             if (stockTransactions.Sum(x => x.Quantity.GetValueOrDefault(0)) != 0)
@@ -517,10 +517,10 @@ namespace ObsaLin.Services
             var result = new List<ProfitEstimationItem>();
 
             // query
-            var queryInvoice = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Void), start, end);
+            var queryInvoice = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled), start, end);
             var queryCashBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), start, end);
-            var querySalesBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Cancelled), start, end);
-            var queryCreditNote = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Void, CreditNoteStatus.Refund), start, end);
+            var querySalesBill = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Void), start, end);
+            var queryCreditNote = string.Format(@"(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled, CreditNoteStatus.Closed), start, end);
 
             // get the documents
             var invoices = Invoices.GetCollection(queryInvoice, new[] { "InvoiceLines " });

@@ -107,11 +107,11 @@ namespace ObsaLin.Services
             // built from an empty list.
             switch (quo.TotalType)
             {
-                case QuotationSumType.ReferenceOnly:
+                case QuotationSumType.NoSum:
                     return Enumerable.Empty<ITaxable>().ToList();
-                case QuotationSumType.All:
+                case QuotationSumType.SumAll:
                     return quo.QuotationLines.ToList<ITaxable>();
-                case QuotationSumType.OptionalOnly:
+                case QuotationSumType.SumNumberedLine:
                     // Only lines with a non-null No are included.
                     return quo.QuotationLines.Where(x => x.No != null).ToList<ITaxable>();
                 default:

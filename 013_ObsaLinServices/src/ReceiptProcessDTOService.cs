@@ -48,7 +48,7 @@ namespace ObsaLin.Services
                     // a matching id tagged "CreditNote" does not count.
                     if (paidDocumentList.Any(y => x.InvoiceId==y.Item1 && y.Item2=="Invoice"))
                     {
-                        invoice.Status = InvoiceStatus.OutstandingPaid;
+                        invoice.Status = InvoiceStatus.Closed;
 
 
                         // The integration switch is read again for every paid invoice line; the
@@ -62,7 +62,7 @@ namespace ObsaLin.Services
                     {
                         // Any invoice line not in the paid list is set back to unpaid, so a
                         // receipt resubmitted without a document reverts it.
-                        invoice.Status = InvoiceStatus.OutstandingUnpaid;
+                        invoice.Status = InvoiceStatus.PartialPaid;
                     }
 
                     invoices.Submit(invoice);
@@ -79,7 +79,7 @@ namespace ObsaLin.Services
                     // status; they are still submitted either way.
                     if (paidDocumentList.Any(y => x.CreditNoteId == y.Item1 && y.Item2 == "CreditNote"))
                     {
-                        creditNote.Status = CreditNoteStatus.OutstandingPaid;
+                        creditNote.Status = CreditNoteStatus.Closed;
                     }
 
                     creditNotes.Submit(creditNote);

@@ -29,9 +29,9 @@ namespace ObsaLin.Services
             List<Customer> customers;
             using (var entities = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
-                // Only customers with at least one invoice past Draft, Pending or Calculated
+                // Only customers with at least one invoice past Draft or Canceled
                 // appear, so a customer with only credit notes gets no row.
-                customers = entities.CreateQuery<Customer>("[Customers]").Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Pending && x.Status != InvoiceStatus.Calculated)).ToList();
+                customers = entities.CreateQuery<Customer>("[Customers]").Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Canceled)).ToList();
             }
 
             foreach (var customer in customers)
@@ -65,9 +65,9 @@ namespace ObsaLin.Services
 
                 // ReceiptLines.Receipt is included because the receipt status is read after the
                 // context is disposed.
-                var bufferInvoice = invoiceQuery.Where(x => x.Status != InvoiceStatus.Pending && x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Calculated)
+                var bufferInvoice = invoiceQuery.Where(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Canceled)
                     .Include("ReceiptLines.Receipt");
-                var bufferCreditNotes = creditNoteQuery.Where(x => x.Status == CreditNoteStatus.Commit || x.Status == CreditNoteStatus.Accepted)
+                var bufferCreditNotes = creditNoteQuery.Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received)
                     .Include("ReceiptLines.Receipt");
                 // A null customerId ages every customer's documents together.
                 if (customerId != null)
@@ -97,12 +97,12 @@ namespace ObsaLin.Services
                 // Only receipt lines whose receipt is Normal reduce the balance; a null receipt
                 // sum is treated as zero.
                 var balance = invoiceBalances.Sum(x => x.Currency.Total)
-                                - invoiceBalances.Sum(x => x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Normal).Sum(y => y.LocalPaymentValue) ?? 0);
+                                - invoiceBalances.Sum(x => x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
 
                 // Credit notes count negatively: a note of 100 with 40 received adds -100 - 40 =
                 // -140 to the band.
                 balance += creditNoteBalance.Sum(x =>-x.Currency.Total
-                        -x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Normal).Sum(y => y.LocalPaymentValue) ?? 0);
+                        -x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
 
                 // Removing the documents just counted keeps each band exclusive; without this, an
                 // older band would also include every newer document.
@@ -116,9 +116,9 @@ namespace ObsaLin.Services
             // Whatever survived the five passes is dated 150 or more days back and forms the final
             // bucket, so balanceList[5] always exists.
             var aboveBalance = invoices.Sum(x => x.Currency.Total
-                    - x.ReceiptLines.Where(y=>y.Receipt.Status==ReceiptStatus.Normal).Sum(y => y.LocalPaymentValue) ?? 0)
+                    - x.ReceiptLines.Where(y=>y.Receipt.Status==ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0)
                     +creditNotes.Sum(x=>-x.Currency.Total
-                    -x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Normal).Sum(y => y.LocalPaymentValue) ?? 0);
+                    -x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
             balanceList.Add(aboveBalance);
 
             agingReport.BelowThirty = balanceList[0];

@@ -103,7 +103,7 @@ namespace ObsaLin.Services
                     var r = Mapper.Map<SalesSummaryReportItem>(x.Document);
                     // A voided document still yields rows; it is flagged rather than removed, so
                     // its values stay in the list.
-                    r.Canceled = (x.Document.Status == InvoiceStatus.Void);
+                    r.Canceled = (x.Document.Status == InvoiceStatus.Canceled);
                     r.SummaryItemName = x.Summary.Name;
                     // A missing amount or total becomes zero instead of leaving the row out.
                     r.SummaryItemAmount = x.Summary.Amount.GetValueOrDefault();
@@ -136,7 +136,7 @@ namespace ObsaLin.Services
                 // Example: receipts of 10 and 5.5 give "Cash:10.00,Card:5.50". No receipts give an
                 // empty string. Every row of the same cash bill repeats the same text.
                 r.PaymentValue = string.Join(",", x.Document.CashBillReceipts.Select(y => $"{y.PaymentMethodName}:{y.UnitValue.ToString("f2")}").ToArray());
-                r.Canceled = (x.Document.Status == CashBillStatus.Void);
+                r.Canceled = (x.Document.Status == CashBillStatus.Canceled);
                 r.SummaryItemName = x.Summary.Name;
                 r.SummaryItemAmount = x.Summary.Amount.GetValueOrDefault();
                 r.SummaryItemValue = x.Summary.Total.GetValueOrDefault();
@@ -150,7 +150,7 @@ namespace ObsaLin.Services
             var creditNoteSummaries = creditNotes.Where(x => x.Summary != null).SelectMany(x => x.Summary, (creditNote, item) => new { Document = creditNote, Summary = item }).Select(x =>
             {
                 var r = Mapper.Map<SalesSummaryReportItem>(x.Document);
-                r.Canceled = (x.Document.Status == CreditNoteStatus.Void);
+                r.Canceled = (x.Document.Status == CreditNoteStatus.Canceled);
                 r.SummaryItemName = x.Summary.Name;
                 // Credit notes are negated so they reduce totals when rows are summed. Example: a
                 // line with amount 2 and total 30 becomes -2 and -30.
@@ -166,7 +166,7 @@ namespace ObsaLin.Services
             var salesOrderSummaries = salesOrders.Where(x => x.Summary != null).SelectMany(x => x.Summary, (salesOrder, item) => new { Document = salesOrder, Summary = item }).Select(x =>
             {
                 var r = Mapper.Map<SalesSummaryReportItem>(x.Document);
-                r.Canceled = (x.Document.Status == SalesOrderStatus.Voided);
+                r.Canceled = (x.Document.Status == SalesOrderStatus.Canceled);
                 r.SummaryItemName = x.Summary.Name;
                 r.SummaryItemAmount = x.Summary.Amount.GetValueOrDefault();
                 r.SummaryItemValue = x.Summary.Total.GetValueOrDefault();
@@ -237,7 +237,7 @@ namespace ObsaLin.Services
                 x.Summary, (invoice, item) => new { Document = invoice, Summary = item }).Select(x =>
                     {
                         var r = Mapper.Map<SalesSummaryReportItem>(x.Document);
-                        r.Canceled = (x.Document.Status == InvoiceStatus.Void);
+                        r.Canceled = (x.Document.Status == InvoiceStatus.Canceled);
                         r.SummaryItemName = x.Summary.Name;
                         r.SummaryItemAmount = x.Summary.Amount.GetValueOrDefault();
                         r.SummaryItemValue = x.Summary.Total.GetValueOrDefault();
@@ -270,7 +270,7 @@ namespace ObsaLin.Services
             {
                 var r = Mapper.Map<SalesSummaryReportItem>(x.Document);
                 r.PaymentValue = string.Join(",", x.Document.CashBillReceipts.Select(y => $"{y.PaymentMethodName}:{y.UnitValue.ToString("f2")}").ToArray());
-                r.Canceled = (x.Document.Status == CashBillStatus.Void);
+                r.Canceled = (x.Document.Status == CashBillStatus.Canceled);
                 r.SummaryItemName = x.Summary.Name;
                 r.SummaryItemAmount = x.Summary.Amount.GetValueOrDefault();
                 r.SummaryItemValue = x.Summary.Total.GetValueOrDefault();
@@ -287,7 +287,7 @@ namespace ObsaLin.Services
                 new { Document = creditNote, Summary = item }).Select(x =>
             {
                 var r = Mapper.Map<SalesSummaryReportItem>(x.Document);
-                r.Canceled = (x.Document.Status == CreditNoteStatus.Void);
+                r.Canceled = (x.Document.Status == CreditNoteStatus.Canceled);
                 r.SummaryItemName = x.Summary.Name;
                 // The same sign rule as in GetCollection, so both entry points report credit notes
                 // as negative.
@@ -306,7 +306,7 @@ namespace ObsaLin.Services
                 .SelectMany(x => x.Summary, (salesOrder, item) => new { Document = salesOrder, Summary = item }).Select(x =>
             {
                 var r = Mapper.Map<SalesSummaryReportItem>(x.Document);
-                r.Canceled = (x.Document.Status == SalesOrderStatus.Voided);
+                r.Canceled = (x.Document.Status == SalesOrderStatus.Canceled);
                 r.SummaryItemName = x.Summary.Name;
                 r.SummaryItemAmount = x.Summary.Amount.GetValueOrDefault();
                 r.SummaryItemValue = x.Summary.Total.GetValueOrDefault();

@@ -48,24 +48,24 @@ namespace ObsaLin.Services
             // BETWEEN includes both bounds. The text is passed as a query string, and each source
             // gets its own condition because its "returned" status comes from a different enum.
             var commonCondition = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
-                                      DocumentStatusQuery.GenerateNot(SalesBillStatus.Returned),
+                                      DocumentStatusQuery.GenerateNot(SalesBillStatus.Void),
                                       start, end);
             // These bounds are formatted to the minute, and the seconds are cut off, not rounded.
             // A start of 09:00:59 becomes 09:00 and an end of 17:45:30 becomes 17:45, so documents
             // later in that last minute fall outside the range.
             var salesCostCommonCondition = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
-                DocumentStatusQuery.GenerateNot(CashBillStatus.Returned),
+                DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled),
                 start, end);
             var receiptCommonCondition = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
-                DocumentStatusQuery.GenerateNot(ReceiptStatus.Returned), start, end);
+                DocumentStatusQuery.GenerateNot(ReceiptStatus.Canceled), start, end);
             var paymentCommonCondition = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
-                DocumentStatusQuery.GenerateNot(PaymentStatus.Returned), start, end);
+                DocumentStatusQuery.GenerateNot(PaymentStatus.Canceled), start, end);
             var orderCommonCondition = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
-                DocumentStatusQuery.GenerateNot(SalesOrderStatus.Returned), start, end);
+                DocumentStatusQuery.GenerateNot(SalesOrderStatus.Canceled), start, end);
             // A null, zero or negative branch id means all branches. Only a positive id adds the
             // branch clause, and it goes onto all five conditions so every source covers the same
             // branch.
@@ -194,21 +194,21 @@ namespace ObsaLin.Services
             // Here all five conditions format to the second, so an end of 17:45:30 is sent as
             // given.
             var commonCondition = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
-                                      DocumentStatusQuery.GenerateNot(SalesBillStatus.Returned),
+                                      DocumentStatusQuery.GenerateNot(SalesBillStatus.Void),
                                       start, end);
             var salesCostCommonCondition = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
-                DocumentStatusQuery.GenerateNot(CashBillStatus.Returned),
+                DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled),
                 start, end);
             var receiptCommonCondition = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
-                DocumentStatusQuery.GenerateNot(ReceiptStatus.Returned), start, end);
+                DocumentStatusQuery.GenerateNot(ReceiptStatus.Canceled), start, end);
             var paymentCommonCondition = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
-                DocumentStatusQuery.GenerateNot(PaymentStatus.Returned), start, end);
+                DocumentStatusQuery.GenerateNot(PaymentStatus.Canceled), start, end);
             var orderCommonCondition = string.Format(
                 "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
-                DocumentStatusQuery.GenerateNot(SalesOrderStatus.Returned), start, end);
+                DocumentStatusQuery.GenerateNot(SalesOrderStatus.Canceled), start, end);
             if (branchId != null && branchId.Value > 0)
             {
                 commonCondition += string.Format(" AND it.BranchId = {0}", branchId.Value);

@@ -115,14 +115,14 @@ namespace ObsaLin.Services
             {
                 invoices = dataContext.CreateQuery<Invoice>("[Invoices]")
                     .Where(x => x.Audit.Deleted == false)
-                    .Where(x => x.Status != InvoiceStatus.Returned && x.Status != InvoiceStatus.None && x.Status != InvoiceStatus.Pending)                    
+                    .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft)                    
                     .Include("InvoiceLines")
                     .Include("ReceiptLines.Receipt")
                     .ToList();
 
                 creditNotes = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                     .Where(x => x.Audit.Deleted == false)
-                    .Where(x => x.Status == CreditNoteStatus.Issued || x.Status == CreditNoteStatus.Settled)
+                    .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed)
                     .Include("ReceiptLines.Receipt")
                     .ToList();
             }
@@ -163,14 +163,14 @@ namespace ObsaLin.Services
             {
                 invoices = dataContext.CreateQuery<Invoice>("[Invoices]")
                     .Where(x => x.Audit.Deleted == false)
-                    .Where(x => x.Status != InvoiceStatus.Returned && x.Status != InvoiceStatus.None && x.Status != InvoiceStatus.Pending)
+                    .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft)
                     .Where(x => x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                     .Include("ReceiptLines.Receipt")
                     .ToList();
 
                 creditNotes = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                     .Where(x => x.Audit.Deleted == false)
-                    .Where(x => (x.Status == CreditNoteStatus.Issued || x.Status == CreditNoteStatus.Settled) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
+                    .Where(x => (x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                     .Include("ReceiptLines.Receipt")
                     .ToList();
 
@@ -198,7 +198,7 @@ namespace ObsaLin.Services
 		    using (var dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
                 customers = dataContext.CreateQuery<Customer>("[Customers]")
-                .Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Returned && x.Status != InvoiceStatus.None && x.Status != InvoiceStatus.Pending))
+                .Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft))
                 .ToList();  
 		    }
             foreach (var customer in customers)
@@ -230,9 +230,9 @@ namespace ObsaLin.Services
             {
                 var returnedInvoices = dataContext.CreateQuery<Invoice>("[Invoices]").Where(x => x.Audit.Deleted == false);
                 var returnedCreditNotes = dataContext.CreateQuery<CreditNote>("[CreditNotes]").Where(x => x.Audit.Deleted == false);
-                var filteredInvoices = returnedInvoices.Where(x => x.Status != InvoiceStatus.Returned && x.Status != InvoiceStatus.None && x.Status != InvoiceStatus.Pending)
+                var filteredInvoices = returnedInvoices.Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft)
                                                        .Include("ReceiptLines.Receipt");
-                var filteredCreditNotes = returnedCreditNotes.Where(x => x.Status == CreditNoteStatus.Issued || x.Status == CreditNoteStatus.Settled)
+                var filteredCreditNotes = returnedCreditNotes.Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed)
                                                              .Include("ReceiptLines.Receipt");
                 // With no customer id, the bands cover all customers together.
                 if (customerId.HasValue)
@@ -255,11 +255,11 @@ namespace ObsaLin.Services
                 var filterInvoices = invoices.Where(x => x.Document.Date > start);
                 var filterCreditNotes = creditNotes.Where(x => x.Document.Date > start);
                 // An open amount is the document total minus its receipt lines whose receipt is
-                // Cleared. Receipts in any other status do not reduce it.
-                var total = filterInvoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Cleared).Sum(y => y.LocalPaymentValue).GetValueOrDefault());
+                // Paid. Receipts in any other status do not reduce it.
+                var total = filterInvoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue).GetValueOrDefault());
                 // Credit notes count negatively, so a band can come out below zero when credits
                 // outweigh invoices.
-                total += filterCreditNotes.Sum(x => (-x.Currency.Total) - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Cleared).Sum(y => y.LocalPaymentValue).GetValueOrDefault());
+                total += filterCreditNotes.Sum(x => (-x.Currency.Total) - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue).GetValueOrDefault());
                 // Documents already counted are removed, so each band holds only its own 30-day
                 // slice and no document is counted twice. The code after the loop relies on this,
                 // because it sums whatever is left as the oldest band.
@@ -270,8 +270,8 @@ namespace ObsaLin.Services
             }
             // Everything dated on or before today minus 180 days is left here and goes into the
             // oldest band.
-            decimal last = invoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Cleared).Sum(y => y.LocalPaymentValue).GetValueOrDefault()) + 
-                           creditNotes.Sum(x => (-x.Currency.Total) - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Cleared).Sum(y => y.LocalPaymentValue).GetValueOrDefault());
+            decimal last = invoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue).GetValueOrDefault()) + 
+                           creditNotes.Sum(x => (-x.Currency.Total) - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue).GetValueOrDefault());
             runningTotals.Add(last);
 
             // Slot 0 holds the newest band and slot 5 everything older. The list always has

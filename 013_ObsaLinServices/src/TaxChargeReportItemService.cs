@@ -57,7 +57,7 @@ namespace ObsaLin.Services
 				});
 
 			string cashbillQuery = string.Format("{0} AND {1}", query,
-				DocumentStatusQuery.GenerateNot(CashBillStatus.Void));
+				DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled));
 			var cashbillItems = CashBills.GetCollection(cashbillQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
@@ -68,7 +68,7 @@ namespace ObsaLin.Services
 			});
 
 			string invoiceQuery = string.Format("{0} AND {1}", query,
-				DocumentStatusQuery.GenerateNot(InvoiceStatus.Revaluated));
+				DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled));
 			var invoiceItems = Invoices.GetCollection(invoiceQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
@@ -79,7 +79,7 @@ namespace ObsaLin.Services
 			});
 
 			string creditNoteQuery = string.Format("{0} AND {1}", query,
-				DocumentStatusQuery.GenerateNot(CreditNoteStatus.Deleted, CreditNoteStatus.Revaluated));
+				DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled, CreditNoteStatus.Canceled));
 			var creditNoteItems = CreditNotes.GetCollection(creditNoteQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
@@ -94,33 +94,33 @@ namespace ObsaLin.Services
 			var b = taxItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
-					{ Name = x.Key.Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.UTF, TaxableTotal = x.Sum(y=>y.Amount.GetValueOrDefault()) }).ToList();
+					{ Name = x.Key.Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y=>y.Amount.GetValueOrDefault()) }).ToList();
 
 			// Taking the first row's Name gives the same value as the key, since Name is part of
 			// the key.
 			var a = cashbillItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
-					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.UTF, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
+					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
 			var c = invoiceItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
-					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.UTF, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
+					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
 			// Only Total is negated for credit notes; TaxableTotal keeps its sign. Example:
 			// summary totals 5 and 3 give Total -8.
 			var d = creditNoteItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
-					{ Name = x.Key.Name, Total = -x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.UTF, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
+					{ Name = x.Key.Name, Total = -x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 			#endregion
 
 
 			//Purchase Orders
 			#region Purchase Orders
 			string purhcaseOrderQuery = string.Format("{0} AND {1}", query,
-				DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Void));
+				DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Canceled));
 			var taxItem = PurchaseOrders.GetCollection(purhcaseOrderQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
@@ -130,15 +130,15 @@ namespace ObsaLin.Services
 				return x.Summary;
 			});
 
-			// Purchase orders are the only documents reported with type UTC; all sales-side
-			// documents use UTF.
+			// Purchase orders are the only documents reported with type Paid; all sales-side
+			// documents use Collected.
 			var taxChargeItemsForPurchase = taxItem.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				   x => new TaxChargeReportItem()
 				   {
 					   Name = x.Key.Name,
 					   Total = x.Sum(y => y.Total.GetValueOrDefault()),
 					   TaxCode = x.Key.TaxCode,
-					   Type = TaxChargeType.UTC,
+					   Type = TaxChargeType.Paid,
 					   TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault())
 				   }).ToList();
 			#endregion
@@ -199,7 +199,7 @@ namespace ObsaLin.Services
 				});
 
 			string cashbillQuery = string.Format("{0} AND {1}", documentDateQuery,
-				DocumentStatusQuery.GenerateNot(CashBillStatus.Void));
+				DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled));
 			var cashbillItems = CashBills.GetCollection(cashbillQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
@@ -210,7 +210,7 @@ namespace ObsaLin.Services
 			});
 
 			string invoiceQuery = string.Format("{0} AND {1}", documentDateQuery,
-				DocumentStatusQuery.GenerateNot(InvoiceStatus.Revaluated));
+				DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled));
 			var invoiceItems = Invoices.GetCollection(invoiceQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
@@ -221,7 +221,7 @@ namespace ObsaLin.Services
 			});
 
 			string creditNoteQuery = string.Format("{0} AND {1}", documentDateQuery,
-				DocumentStatusQuery.GenerateNot(CreditNoteStatus.Deleted, CreditNoteStatus.Revaluated));
+				DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled, CreditNoteStatus.Canceled));
 			var creditNoteItems = CreditNotes.GetCollection(creditNoteQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
@@ -234,29 +234,29 @@ namespace ObsaLin.Services
 			var b = taxItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
-					{ Name = x.Key.Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.UTF, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
+					{ Name = x.Key.Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
 			var a = cashbillItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
-					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.UTF, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
+					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
 			var c = invoiceItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
-					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.UTF, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
+					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
 			var d = creditNoteItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
-					{ Name = x.Key.Name, Total = -x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.UTF, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
+					{ Name = x.Key.Name, Total = -x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 			#endregion
 
 
 			//Purchase Orders
 			#region Purchase Orders
 			string purchaseOrderQuery = string.Format("{0} AND {1}", documentDateQuery,
-				DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Void));
+				DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Canceled));
 			var taxItem = PurchaseOrders.GetCollection(purchaseOrderQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
@@ -272,7 +272,7 @@ namespace ObsaLin.Services
 					   Name = x.Key.Name,
 					   Total = x.Sum(y => y.Total.GetValueOrDefault()),
 					   TaxCode = x.Key.TaxCode,
-					   Type = TaxChargeType.UTC,
+					   Type = TaxChargeType.Paid,
 					   TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault())
 				   }).ToList();
 			#endregion

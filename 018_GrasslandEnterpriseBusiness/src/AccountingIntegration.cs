@@ -63,9 +63,9 @@ namespace Grassland.Enterprise.Business
             }
                 
 
-            // Void, paid and draft invoices are never exported; an invoice can yield several
+            // Canceled, recurring and draft invoices are never exported; an invoice can yield several
             // transactions when tax is split out.
-            qifExport.AddTransactions(invoices.Where(x => x.Status != InvoiceStatus.Void && x.Status != InvoiceStatus.Paid && x.Status != InvoiceStatus.Draft).SelectMany(x => convertInvoice(x)).ToList());
+            qifExport.AddTransactions(invoices.Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft).SelectMany(x => convertInvoice(x)).ToList());
         }
 
         public void ProcessReceipts(List<Receipt> receipts)
@@ -77,8 +77,8 @@ namespace Grassland.Enterprise.Business
             }
 
 
-            // Only void receipts are skipped; each receipt maps to exactly one transaction.
-            qifExport.AddTransactions(receipts.Where(x => x.Status != ReceiptStatus.Void).Select(x => convertReceipt(x)).ToList());
+            // Only canceled receipts are skipped; each receipt maps to exactly one transaction.
+            qifExport.AddTransactions(receipts.Where(x => x.Status != ReceiptStatus.Canceled).Select(x => convertReceipt(x)).ToList());
         }
 
         public void ProcessCreditNote(List<CreditNote> creditNotes)
@@ -90,8 +90,8 @@ namespace Grassland.Enterprise.Business
             }
 
 
-            // Draft and void credit notes are skipped.
-            qifExport.AddTransactions(creditNotes.Where(x => x.Status != CreditNoteStatus.Draft && x.Status != CreditNoteStatus.Void).SelectMany(x => convertCreditNote(x)).ToList());
+            // Draft and canceled credit notes are skipped.
+            qifExport.AddTransactions(creditNotes.Where(x => x.Status != CreditNoteStatus.Draft && x.Status != CreditNoteStatus.Canceled).SelectMany(x => convertCreditNote(x)).ToList());
         }
 
         public void ProcessPurchaseOrder(List<PurchaseOrder> purchaseOrders)
@@ -103,8 +103,8 @@ namespace Grassland.Enterprise.Business
             }
 
 
-            // Only void purchase orders are skipped.
-            qifExport.AddTransactions(purchaseOrders.Where(x => x.Status != PurchaseOrderStatus.Void).SelectMany(x => convertPurchaseOrder(x)).ToList());
+            // Only canceled purchase orders are skipped.
+            qifExport.AddTransactions(purchaseOrders.Where(x => x.Status != PurchaseOrderStatus.Canceled).SelectMany(x => convertPurchaseOrder(x)).ToList());
         }
 
 
@@ -117,8 +117,8 @@ namespace Grassland.Enterprise.Business
             }
 
 
-            // Only draft payments are skipped.
-            qifExport.AddTransactions(payments.Where(x => x.Status != PaymentStatus.Draft).Select(x => convertPayment(x)).ToList());
+            // Only canceled payments are skipped.
+            qifExport.AddTransactions(payments.Where(x => x.Status != PaymentStatus.Canceled).Select(x => convertPayment(x)).ToList());
         }
 
         public void ProcessRetailSalesBill(List<SalesBill> salesBills)

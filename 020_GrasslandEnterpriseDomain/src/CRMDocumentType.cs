@@ -79,7 +79,5 @@ namespace Grassland.Enterprise.Domain
         /// Carries no Document or Display attribute, unlike the other kinds.
         /// </summary>
         CustomerStatementofAccount = 8,
-        // Members the callers use under these names.
-        StatementofAccount = CustomerStatementofAccount
     }
 }

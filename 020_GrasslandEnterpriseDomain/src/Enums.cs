@@ -21,37 +21,20 @@ namespace Grassland.Enterprise.Domain
         Discontinued = 0x40,
         Material = 0x80,
         Package = 0x100,
-        Label = 0x200,
-        // Members the callers use under these names.
-        Container = 0x400,
-        Unrestricted = 0x800,
+        Label = 0x200
     }
 
     public enum MaterialIssueNoteStatus
     {
         Open,
         Processed,
-        Canceled,
-        // Members the callers use under these names.
-        Active,
-        Approved,
-        Completed,
-        Finished,
-        Imported,
-        Issued,
-        Reviewed,
+        Canceled
     }
 
     public enum MaterialReturnNoteStatus
     {
         Open,Processed,Canceled,
-        // Members the callers use under these names.
-        Active,
-        Completed,
-        Imported,
-        Issued,
-        Normal,
-        Void,
+        // Other spellings the callers use for the same member.
         Cancelled = Canceled
     }
 
@@ -63,8 +46,7 @@ namespace Grassland.Enterprise.Domain
     public enum GoodsReceivedNoteStatus
     {
         Open, Received, Canceled,
-        // Members the callers use under these names.
-        Completed,
+        // Other spellings the callers use for the same member.
         Cancelled = Canceled
     }
 
@@ -81,41 +63,7 @@ namespace Grassland.Enterprise.Domain
     public enum CreditNoteStatus
     {
         Draft, Approved, Received, Closed, Canceled,
-        // Members the callers use under these names.
-        Accepted,
-        Applied,
-        Archive,
-        Commit,
-        Completed,
-        Confirmed,
-        Deleted,
-        Delivered,
-        Generated,
-        Issued,
-        New,
-        Normal,
-        NotUsed,
-        Open,
-        Outstanding,
-        OutstandingPaid,
-        Paid,
-        PaidInFull,
-        PartiallyUsed,
-        Partiallypaid,
-        Pending,
-        Posted,
-        Prepared,
-        Printed,
-        Refund,
-        Rejected,
-        RejectedasInternalUse,
-        Returned,
-        Revaluated,
-        Settled,
-        Submitted,
-        System,
-        Void,
-        VoidedEditable,
+        // Other spellings the callers use for the same member.
         Cancelled = Canceled,
         Draff = Draft,
     }
@@ -133,32 +81,18 @@ namespace Grassland.Enterprise.Domain
         DueOn = 2,
         [Display(Name = "(Others)")]
         Others = 3,
-        // Members the callers use under these names.
-        Cash,
     }
 
     public enum DeliveryNoteStatus
     {
         Open, Delivered, Canceled,
-        // Members the callers use under these names.
-        Completed,
-        Confirmed,
-        Created,
-        Draft,
-        Rejected,
-        UnDelivered,
+        // Other spellings the callers use for the same member.
         Cancelled = Canceled
     }
 
     public enum RetailDiscountTarget
     {
-        Product, Item, Whole,
-        // Members the callers use under these names.
-        BILL,
-        ITEM,
-        Invoice,
-        PRODUCT,
-        ProductStockItem
+        Product, Item, Whole
     }
 
     /// <summary>
@@ -171,13 +105,7 @@ namespace Grassland.Enterprise.Domain
         Percentage,
         AnyAmount=0x2,
         AnyPercentage=0x3,
-        Absolute = 0x4,
-        // Members the callers use under these names.
-        ADJUST_AMOUNT,
-        ADJUST_PERCENTAGE,
-        ADJUST_PRICE,
-        FIXED,
-        RATE
+        Absolute = 0x4
     }
 
     public enum ReasonType
@@ -191,30 +119,13 @@ namespace Grassland.Enterprise.Domain
     public enum ReceiptStatus
     {
         Paid,
-        Canceled,
-        // Members the callers use under these names.
-        AuthorizedAndReceipted,
-        Cleared,
-        Completed,
-        DRAFT,
-        Draft,
-        Normal,
-        Pending,
-        Printed,
-        Returned,
-        Void,
+        Canceled
     }
 
     public enum PaymentStatus
     {
         Paid,
-        Canceled,
-        // Members the callers use under these names.
-        Approved,
-        Draft,
-        Printed,
-        Returned,
-        Void,
+        Canceled
     }
 
     public interface ITaxable
@@ -250,13 +161,7 @@ namespace Grassland.Enterprise.Domain
         Canceled,
         Converted,
         Rejected,
-        Open,
-        // Members the callers use under these names.
-        Closed,
-        Confirmed,
-        Expired,
-        Hold,
-        Invoiced,
+        Open
     }
 
     public enum QuotationSumType
@@ -266,14 +171,7 @@ namespace Grassland.Enterprise.Domain
         [Display(Name = "No Total")]
         NoSum,
         [Display(Name = "Total only Numbered Line(s)")]
-        SumNumberedLine,
-        // Members the callers use under these names.
-        All,
-        Formular,
-        OptionalOnly,
-        ReferenceOnly,
-        Sum,
-        Untaxed
+        SumNumberedLine
     }
 
     public enum QuotationPaymentTerm
@@ -292,13 +190,7 @@ namespace Grassland.Enterprise.Domain
     public enum IndirectMaterialIssueNoteStatus
     {
         Open, Processed, Canceled,
-        // Members the callers use under these names.
-        Active,
-        Completed,
-        Discontinued,
-        Issued,
-        Released,
-        Revise,
+        // Other spellings the callers use for the same member.
         Cancelled = Canceled
     }
 
@@ -333,58 +225,14 @@ namespace Grassland.Enterprise.Domain
         PartialPaid,
         Closed,
         Canceled,
-        Recurring,
-        // Members the callers use under these names.
-        Abandoned,
-        Approved,
-        AwaitingPrinting,
-        BillAndPayment,
-        Calculated,
-        Completed,
-        Confirmed,
-        Converted,
-        CreditNote,
-        Credited,
-        Deleted,
-        Disputed,
-        Entry,
-        Fulfilled,
-        Issued,
-        New,
-        None,
-        Outstanding,
-        OutstandingPaid,
-        OutstandingUnpaid,
-        Paid,
-        PaidInFull,
-        Pending,
-        Pending_Approval,
-        Printed,
-        Published,
-        RecurringTemplate,
-        Returned,
-        Revaluated,
-        Saved,
-        Sent,
-        Submitted,
-        Template,
-        UnDue,
-        Void,
+        Recurring
     }
 
     public enum CashBillStatus
     {
         Closed,
         [Display(Name = "Void")]
-        Canceled,
-        // Members the callers use under these names.
-        Done,
-        Draff,
-        Intermediate,
-        Normal,
-        Open,
-        Returned,
-        Void,
+        Canceled
     }
 
     /// <summary>
@@ -399,25 +247,7 @@ namespace Grassland.Enterprise.Domain
         Canceled,
         Receiving,
         Paid,
-        Draft,
-        // Members the callers use under these names.
-        Approved,
-        Completed,
-        Delivered,
-        Entry,
-        Fulfilled,
-        Fully_Received,
-        InventoryCreated,
-        New,
-        None,
-        OnGoing,
-        Partial_Received,
-        PartiallyFulfilled,
-        Processing,
-        Rejected,
-        Submitted,
-        Void,
-        WaitForApprove,
+        Draft
     }
 
     public enum PurchaseInvoiceStatus
@@ -427,25 +257,13 @@ namespace Grassland.Enterprise.Domain
         Closed,
         Canceled,
         Receiving,
-        Paid,
-        // Members the callers use under these names.
-        Checked,
-        Confirm,
-        Draft,
-        Posted,
-        Void,
+        Paid
     }
 
     public enum CreditNoteType
     {
         SalesReturn,
-        SalesProtection,
-        // Members the callers use under these names.
-        CreditNote,
-        Normal,
-        Product,
-        Return,
-        Solid
+        SalesProtection
     }
 
     /// <summary>
@@ -460,12 +278,7 @@ namespace Grassland.Enterprise.Domain
         Approved,
         Rejected,Purchasing,Purchased,
         Canceled,
-        Closed,
-        // Members the callers use under these names.
-        CounterproposalAccepted,
-        New,
-        WaitingForApprove,
-        WorkInProgress,
+        Closed
     }
 
     public enum RecurringFrequency
@@ -481,21 +294,13 @@ namespace Grassland.Enterprise.Domain
     {
         Period,
         Times,
-        Forever,
-        // Members the callers use under these names.
-        AtPeriod,
-        ForTime
+        Forever
     }
 
     public enum BillOfMaterialStatus
     {
         Open, Discontinued, Canceled,
-        // Members the callers use under these names.
-        Accepted,
-        Completed,
-        Invalid,
-        Processed,
-        Released,
+        // Other spellings the callers use for the same member.
         Cancelled = Canceled
     }
 
@@ -505,10 +310,7 @@ namespace Grassland.Enterprise.Domain
     public enum WorkOrderStatus
     {
         Cancelled, Confirmed, Closed,
-        // Members the callers use under these names.
-        Active,
-        Completed,
-        Draft,
+        // Other spellings the callers use for the same member.
         Canceled = Cancelled
     }
 
@@ -518,11 +320,7 @@ namespace Grassland.Enterprise.Domain
     public enum WorkSheetStatus
     {
         Open, Confirmed, Cancelled, Closed,
-        // Members the callers use under these names.
-        Approved,
-        Completed,
-        Draft,
-        ReportOff,
+        // Other spellings the callers use for the same member.
         Canceled = Cancelled
     }
 

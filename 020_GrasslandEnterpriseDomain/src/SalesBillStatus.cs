@@ -16,15 +16,6 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 已作废
         /// </summary>
-        Void,
-        // Members the callers use under these names.
-        Cancelled,
-        Done,
-        Draff,
-        Effective,
-        Intermediate,
-        Normal,
-        Open,
-        Returned,
+        Void
     }
 }

@@ -18,15 +18,6 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 关闭
         /// </summary>
-        Closed,
-        // Members the callers use under these names.
-        Approved,
-        Complete,
-        Current,
-        Draft,
-        New,
-        Returned,
-        Submitted,
-        Voided,
+        Closed
     }
 }

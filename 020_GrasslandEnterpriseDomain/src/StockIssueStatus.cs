@@ -21,9 +21,6 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 已取消
         /// </summary>
-        Canceled = 2,
-        // Members the callers use under these names.
-        Approved,
-        Completed
+        Canceled = 2
     }
 }

@@ -41,7 +41,6 @@ namespace Grassland.Enterprise.Domain
         /// 借用中
         /// </summary>
         [Display(Name = "On Loan")]
-        Loan = 16,
-        // Members the callers use under these names.
+        Loan = 16
     }
 }

@@ -168,17 +168,6 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 工作单-出借
         /// </summary>
-        Loan,
-        // Members the callers use under these names.
-        Add,
-        Adjustment,
-        Allocation,
-        DirectIssue,
-        MaterialCheckout,
-        Out,
-        RemovePhysically,
-        SalesIn,
-        Stockin,
-        Transfer,
+        Loan
     }
 }

@@ -18,8 +18,6 @@ namespace Grassland.Enterprise.Domain
         /// <summary>
         /// 已取消
         /// </summary>
-        Canceled,
-        // Members the callers use under these names.
-        Completed,
+        Canceled
     }
 }

@@ -66,7 +66,7 @@ namespace GarbeZo.Applications {
                     // so seconds on Start and End are dropped; voided purchase orders are
                     // excluded.
                     string criteria = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
-                            DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Void), 
+                            DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Canceled), 
                         (DateTime)viewData.Data.Start, (DateTime)viewData.Data.End);
                     var dpoProvider = Container.Resolve<IAsyncCollectionService<PurchaseOrder>>();
                     var purchaseOrders = dpoProvider.GetCollection(criteria);

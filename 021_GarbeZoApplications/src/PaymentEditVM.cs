@@ -188,7 +188,7 @@ namespace GarbeZo.Applications
             if (ClosePurchaseOrder)
             {
                 var order = PurchaseOrders.GetItemById(PurchaseOrderId);
-                order.Status = PurchaseOrderStatus.Delivered;
+                order.Status = PurchaseOrderStatus.Closed;
                 PurchaseOrders.Submit(order);
             }
             return payment;

@@ -41,11 +41,11 @@ namespace GarbeZo.Applications
             var result = base.processQuery(model);
             if (archive)
             {
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Closed) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Void);
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Closed) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Canceled);
             }
             else
             {
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Confirm) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Checked) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Draft) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Posted);
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Receiving) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Received) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Open) + " OR " + DocumentStatusQuery.Generate(PurchaseInvoiceStatus.Paid);
             }
 
             if (ListTopBar.SelectedFilter != null && ListTopBar.SelectedFilter.Item1 == "Service")

@@ -441,11 +441,11 @@ namespace GarbeZo.Applications
             // Stores the tax table the summary is using now, before the base save runs.
             Model.TaxTableUsedId = PurchaseOrderLines.Summary.CurrentTaxTableId;
             var success = base.preSave(out isNew);
-            // New orders start in Entry; saving an existing order flags its document for a
+            // New orders start in Open; saving an existing order flags its document for a
             // revision update.
             if (isNew)
             {
-                Model.Status = PurchaseOrderStatus.Entry;
+                Model.Status = PurchaseOrderStatus.Open;
             }
             else
             {
@@ -487,8 +487,8 @@ namespace GarbeZo.Applications
                 serialGenerator.Save();
             }
 
-            // Inventory processing is requested only for orders still in Entry after the save.
-            if (ConfigurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Purchasing.ProcessInventory) && Model.Status == PurchaseOrderStatus.Entry)
+            // Inventory processing is requested only for orders still in Open after the save.
+            if (ConfigurationManager.Set<ERPConfiguration>().Get<bool>(x => x.Purchasing.ProcessInventory) && Model.Status == PurchaseOrderStatus.Open)
             {
                 StockProcessDTOs.Submit(new StockProcessDTO
                  {
@@ -497,9 +497,9 @@ namespace GarbeZo.Applications
                  });
             }
 
-            // Direct purchases in Entry also request inventory processing, independent of the
+            // Direct purchases in Open also request inventory processing, independent of the
             // ProcessInventory setting.
-            if (DirectPurchase && Model.Status == PurchaseOrderStatus.Entry)
+            if (DirectPurchase && Model.Status == PurchaseOrderStatus.Open)
             {
                 StockProcessDTOs.Submit(new StockProcessDTO
                 {
@@ -511,15 +511,15 @@ namespace GarbeZo.Applications
 
             var grEnabled = ConfigurationManager.Set<ERPConfiguration>().Get<bool>(x => x.GoodsReceiving.Enable);
 
-            // Without purchase payments, an Entry order is marked fully received when goods
+            // Without purchase payments, an Open order is marked fully received when goods
             // receiving is off, and a partially received one always is; the model is then
             // submitted again.
             if (!EnablePayment)
             {
-                if ((Model.Status == PurchaseOrderStatus.Entry && !grEnabled) ||
-                    Model.Status == PurchaseOrderStatus.Partial_Received)
+                if ((Model.Status == PurchaseOrderStatus.Open && !grEnabled) ||
+                    Model.Status == PurchaseOrderStatus.Receiving)
                 {
-                    Model.Status = PurchaseOrderStatus.Fully_Received;
+                    Model.Status = PurchaseOrderStatus.Received;
                     Model = this.Service.Submit(Model);
                 }
             }

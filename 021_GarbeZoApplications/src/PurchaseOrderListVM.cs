@@ -84,14 +84,14 @@ namespace GarbeZo.Applications
             var result = base.processQuery(model);
             if (archive)
             {
-                // The two lists split the statuses: archive shows Fulfilled or Cancelled, the
-                // default shows the other four. A status added to neither list never appears in
+                // The two lists split the statuses: archive shows Closed or Canceled, the
+                // default shows Receiving, Received, Open and Draft. A status added to neither list never appears in
                 // either view. This overwrites any AdditionalPredicate set by the base query.
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseOrderStatus.Fulfilled) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.Canceled) ;
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseOrderStatus.Closed) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.Canceled) ;
                
             }
             else
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseOrderStatus.PartiallyFulfilled) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.OnGoing) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.New) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.WaitForApprove); 
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(PurchaseOrderStatus.Receiving) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.Received) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.Open) + " OR " + DocumentStatusQuery.Generate(PurchaseOrderStatus.Draft); 
             return result;
 
         }

@@ -24,7 +24,7 @@ namespace GarbeZo.Applications
         {
             DateTimeFilter = new DateTimeFilterVM();
             
-            query = DocumentStatusQuery.Generate(PurchaseOrderStatus.Approved,PurchaseOrderStatus.Rejected);
+            query = DocumentStatusQuery.Generate(PurchaseOrderStatus.Closed,PurchaseOrderStatus.Canceled);
 
             QueryActions = new List<Tuple<string, string>>()
             {

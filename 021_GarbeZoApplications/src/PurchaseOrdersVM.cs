@@ -49,7 +49,7 @@ namespace GarbeZo.Applications
                 .Subscribe(PurchaseOrderListRefresh);
 
             query = DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Canceled,
-                            PurchaseOrderStatus.Completed);
+                            PurchaseOrderStatus.Received);
         }
 
         private void PurchaseOrderListRefresh(PurchaseOrder item)

@@ -73,8 +73,8 @@ namespace GarbeZo.Applications
 
         bool canCancel()
         {
-            // Cancelling is allowed only from New, WaitingForApprove or Approved.
-            return Model.Status == PurchaseRequisitionStatus.New || Model.Status == PurchaseRequisitionStatus.WaitingForApprove || Model.Status == PurchaseRequisitionStatus.Approved;
+            // Cancelling is allowed only from Draft, Open or Approved.
+            return Model.Status == PurchaseRequisitionStatus.Draft || Model.Status == PurchaseRequisitionStatus.Open || Model.Status == PurchaseRequisitionStatus.Approved;
         }
 
 

@@ -88,7 +88,7 @@ namespace GarbeZo.Services
                     // The latest order is chosen by Document.Date but the reported date is the
                     // order's own Date, and the search covers every order of the vendor, not just
                     // those in the report.
-                    var lastPurchaseOrder = entities.PurchaseOrders.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)PurchaseOrderStatus.Canceled && (int)y.Status != (int)PurchaseOrderStatus.InventoryCreated).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    var lastPurchaseOrder = entities.PurchaseOrders.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)PurchaseOrderStatus.Canceled && (int)y.Status != (int)PurchaseOrderStatus.Draft).OrderByDescending(y => y.Document.Date).FirstOrDefault();
 
                     if (lastPurchaseOrder != null)
                     {

@@ -24,7 +24,7 @@ namespace GarbeZo.Services
             });
             // Only these three statuses set Archive. Any other status leaves Archive unchanged,
             // and never resets it to false.
-            if (model.Status == PurchaseRequisitionStatus.Purchased || model.Status == PurchaseRequisitionStatus.Approved || model.Status == PurchaseRequisitionStatus.CounterproposalAccepted)
+            if (model.Status == PurchaseRequisitionStatus.Purchased || model.Status == PurchaseRequisitionStatus.Approved || model.Status == PurchaseRequisitionStatus.Closed)
             {
                 model.Archive = true;
             }

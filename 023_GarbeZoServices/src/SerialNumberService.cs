@@ -25,7 +25,7 @@ namespace GarbeZo.Services
                 {
                     // Each pass runs a fresh query skipping sodItemIndex rows, so each non-numeric
                     // serial costs one extra round trip.
-                    latest = ctx.StockTransactions.Where(x => (x.TransactionType == StockTransactionType.Adjustment || x.TransactionType == StockTransactionType.Stockin) && !string.IsNullOrEmpty(x.Serial)).OrderByDescending(x => x.Id).Skip(sodItemIndex).FirstOrDefault();
+                    latest = ctx.StockTransactions.Where(x => (x.TransactionType == StockTransactionType.QuantityAdjustment || x.TransactionType == StockTransactionType.Purchase) && !string.IsNullOrEmpty(x.Serial)).OrderByDescending(x => x.Id).Skip(sodItemIndex).FirstOrDefault();
                     if (latest == null)
                     {
                         return new SerialNumber { LatestSerialNumber=0 };

@@ -79,9 +79,9 @@ namespace GarbeZo.Services
 
             var stockLines = PurchaseOrderLines.Query(query);
 
-            // Keeps only lines whose order is Submitted or Processing. This runs in memory on the
+            // Keeps only lines whose order is Open or Receiving. This runs in memory on the
             // page already returned by the line query.
-            var list = stockLines.List.Where(x => x.PurchaseOrder.Status == PurchaseOrderStatus.Submitted || x.PurchaseOrder.Status == PurchaseOrderStatus.Processing)
+            var list = stockLines.List.Where(x => x.PurchaseOrder.Status == PurchaseOrderStatus.Open || x.PurchaseOrder.Status == PurchaseOrderStatus.Receiving)
                         .Select(z => new StockOnOrder()
                         {
                             ExpectedArrival = z.PurchaseOrder.ExpectedArrivalDate,                            

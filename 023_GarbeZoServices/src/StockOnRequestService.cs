@@ -47,7 +47,7 @@ namespace GarbeZo.Services
             using (var context =  new Grassland.Enterprise.Domain.EnterpriseContext())
             {
                 //1. Work Order Lines
-                var workOrders = context.WorkOrders.Where(x=>x.Status== WorkOrderStatus.Active)
+                var workOrders = context.WorkOrders.Where(x=>x.Status== WorkOrderStatus.Confirmed)
                                                    .SelectMany(x => x.WorkOrderLines)
                                                    .Where(x => x.BillOfMaterialLine != null && x.BillOfMaterialLine.MaterialId.HasValue);
                 if (!string.IsNullOrEmpty(query.SearchText))
@@ -69,9 +69,9 @@ namespace GarbeZo.Services
                             {
                                 ProductId = x.BillOfMaterialLine.MaterialId.Value,
                                 Quantity = x.Quantity - (
-                                (double?)x.MaterialIssueNoteLines.Where(y=>y.MaterialIssueNote.Status==MaterialIssueNoteStatus.Issued).Sum(y=>y.Quantity)??0) 
+                                (double?)x.MaterialIssueNoteLines.Where(y=>y.MaterialIssueNote.Status==MaterialIssueNoteStatus.Processed).Sum(y=>y.Quantity)??0) 
                                 + (
-                                (double?)x.MaterialReturnNoteLines.Where(y => y.MaterialReturnNote.Status == MaterialReturnNoteStatus.Issued).Sum(y => y.Quantity) ?? 0),
+                                (double?)x.MaterialReturnNoteLines.Where(y => y.MaterialReturnNote.Status == MaterialReturnNoteStatus.Processed).Sum(y => y.Quantity) ?? 0),
                                 Unit = x.Unit
                             },
                             RequestedOn = x.WorkOrder.Audit.CreatedDate

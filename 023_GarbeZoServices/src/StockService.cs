@@ -324,10 +324,10 @@ namespace GarbeZo.Services
                     StockTransaction tran = null;
                     using (var context = new EnterpriseContext())
                     {
-                        // The most recent Out entry for the serial supplies the cost and the
+                        // The most recent Sales entry for the serial supplies the cost and the
                         // secondary serial.
                         tran = context.StockTransactions.Where(transaction => transaction.Serial == serial &&
-                            transaction.TransactionType == StockTransactionType.Out).OrderByDescending(x => x.Audit.CreatedDate).FirstOrDefault();
+                            transaction.TransactionType == StockTransactionType.Sales).OrderByDescending(x => x.Audit.CreatedDate).FirstOrDefault();
                     }
 
                     if (tran != null)
@@ -400,7 +400,7 @@ namespace GarbeZo.Services
                 tranList = context.StockTransactions
                     .Where(transaction => transaction.Link.LinkedId == docLink.LinkedId
                         && transaction.Link.Name == docLink.Name && transaction.Link.TypeName == docLink.TypeName
-                        && transaction.TransactionType == StockTransactionType.Out)
+                        && transaction.TransactionType == StockTransactionType.Sales)
                     .ToList();
             }
 
@@ -461,7 +461,7 @@ namespace GarbeZo.Services
                     {
                         tran = context.StockTransactions
                             .Where(transaction => transaction.Serial == serial &&
-                                transaction.TransactionType == StockTransactionType.MaterialCheckout)
+                                transaction.TransactionType == StockTransactionType.MaterialIssue)
                             .OrderByDescending(x => x.Audit.CreatedDate).FirstOrDefault();
                     }
 

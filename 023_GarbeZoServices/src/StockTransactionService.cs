@@ -67,7 +67,7 @@ namespace GarbeZo.Services
             var stransaction = new StockTransaction()
             {
                 StockId = stock.Id,
-                TransactionType = StockTransactionType.DirectIssue,
+                TransactionType = StockTransactionType.StockIssue,
                 ProductId = stock.ProductId,
                 Cost = stock.UnitCost * (decimal)q,
                 UnitCost = stock.UnitCost,
@@ -376,7 +376,7 @@ namespace GarbeZo.Services
             var stransaction = new StockTransaction()
             {
                 StockId = stock.Id,
-                TransactionType = StockTransactionType.RemovePhysically,
+                TransactionType = StockTransactionType.Delete,
                 ProductId = stock.ProductId,
                 Cost = stock.UnitCost * (decimal)stock.Quantity,
                 UnitCost = stock.UnitCost,
@@ -400,7 +400,7 @@ namespace GarbeZo.Services
             var stransaction = new StockTransaction()
             {
                 StockId = stock.Id,
-                TransactionType = StockTransactionType.Add,
+                TransactionType = StockTransactionType.Incoming,
                 ProductId = stock.ProductId,
                 Cost = stock.UnitCost * (decimal)stock.Quantity,
                 UnitCost = stock.UnitCost,
@@ -595,7 +595,7 @@ namespace GarbeZo.Services
             {
                 ProductId = stock.ProductId,
                 Quantity = 0,
-                TransactionType = StockTransactionType.Transfer,
+                TransactionType = StockTransactionType.StockInTransfer,
                 Link = docLink,
                 Unit = stock.Unit,
                 UnitCost = stock.UnitCost,

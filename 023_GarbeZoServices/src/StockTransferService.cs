@@ -32,7 +32,7 @@ namespace GarbeZo.Services
         public StockTransfer StockTransferOut(int stockTransferId)
         {
             var model = this.GetItemById(stockTransferId, "StockTransferLines.Product");
-            model.Status = StockTransferStatus.Processed;
+            model.Status = StockTransferStatus.TransferedOut;
             // The line Id is kept because the transfer in looks the movement up by it rather than
             // by product or quantity.
             var lines = model.StockTransferLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity != null).Select(x => new
@@ -58,9 +58,7 @@ namespace GarbeZo.Services
         public StockTransfer StockTransferIn(int stockTransferId)
         {
             var model = this.GetItemById(stockTransferId, "StockTransferLines.Product");
-            // Both halves set the same Processed status, so the status alone does not tell whether
-            // stock has arrived.
-            model.Status = StockTransferStatus.Processed;
+            model.Status = StockTransferStatus.TransferedIn;
             // Quantity, cost, unit and serials are projected but only Id is passed on, so the
             // amounts come from the transfer out record.
             var lines = model.StockTransferLines.Where(x => x.ProductId != null && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity != null).Select(x => new

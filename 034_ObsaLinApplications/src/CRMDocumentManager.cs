@@ -383,8 +383,8 @@ namespace ObsaLin.Applications
                             // The one filtered set is split by charge type into sales (DataSet1)
                             // and purchase (DataSet2), which are the two data sets of the tax
                             // layout.
-                            sqlParameters.Add(new Tuple<string, object>("DataSet1", reportData.Where(x => x.Type == TaxChargeType.Sales).ToList()));
-                            sqlParameters.Add(new Tuple<string, object>("DataSet2", reportData.Where(x => x.Type == TaxChargeType.Purchase).ToList()));
+                            sqlParameters.Add(new Tuple<string, object>("DataSet1", reportData.Where(x => x.Type == TaxChargeType.Collected).ToList()));
+                            sqlParameters.Add(new Tuple<string, object>("DataSet2", reportData.Where(x => x.Type == TaxChargeType.Paid).ToList()));
                         }
                         break;
                     case "AccountTransactionReport":
@@ -441,11 +441,11 @@ namespace ObsaLin.Applications
         {
             switch (quo.TotalType)
             {
-                case QuotationSumType.None:
+                case QuotationSumType.NoSum:
                     return Enumerable.Empty<ITaxable>().ToList();
-                case QuotationSumType.Trace:
+                case QuotationSumType.SumAll:
                     return quo.QuotationLines.ToList<ITaxable>();
-                case QuotationSumType.Summary:
+                case QuotationSumType.SumNumberedLine:
                     return quo.QuotationLines
                         .Where(x => x.No != null).ToList<ITaxable>();
                 default:

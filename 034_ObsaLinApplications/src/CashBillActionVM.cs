@@ -134,7 +134,7 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            if (Model.Status == CashBillStatus.Void)
+            if (Model.Status == CashBillStatus.Canceled)
             {
                 return false;
             }
@@ -167,11 +167,11 @@ namespace ObsaLin.Applications
                 if ((cf as Confirmation).Confirmed)
                 {
                     // Status is set before saving so the saved record carries the void state.
-                    Model.Status = CashBillStatus.Void;
+                    Model.Status = CashBillStatus.Canceled;
                     SaveOperation();
                     // The completion message is built from the bill's new status and shown only
                     // after the save call.
-                    var p = (Model as object).Convert(CashBillStatus.Void);
+                    var p = (Model as object).Convert(CashBillStatus.Canceled);
                     InteractionService.Info(p.Content.ToString(), p.Title);
                 }
             });
@@ -182,7 +182,7 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            if (Model.Status == CashBillStatus.Void)
+            if (Model.Status == CashBillStatus.Canceled)
             {
                 return false;
             }
@@ -230,7 +230,7 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            if (Model.Status == CashBillStatus.Void)
+            if (Model.Status == CashBillStatus.Canceled)
             {
                 return false;
             }

@@ -650,7 +650,7 @@ namespace ObsaLin.Applications
                     var result = StockTransactionPreCheckDTOs.Submit(new StockTransactionPreCheckDTO()
                     {
                         StoreId = Model.StoreId,
-                        Direction = StockTransactionPreCheckDirection.DEDUCT,
+                        Direction = StockTransactionPreCheckDirection.Out,
                         Items = items
                     });
 

@@ -97,8 +97,8 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            // Cancelled and Completed notes are final and cannot be edited.
-            return Model.Status !=CreditNoteStatus.Cancelled && Model.Status != CreditNoteStatus.Completed;
+            // Cancelled and Closed notes are final and cannot be edited.
+            return Model.Status !=CreditNoteStatus.Cancelled && Model.Status != CreditNoteStatus.Closed;
         }
         #endregion
 
@@ -111,8 +111,8 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            // Only Normal or Approved notes can be cancelled; Received notes cannot.
-            return Model.Status == CreditNoteStatus.Normal || Model.Status == CreditNoteStatus.Approved;
+            // Only Draft or Approved notes can be cancelled; Received notes cannot.
+            return Model.Status == CreditNoteStatus.Draft || Model.Status == CreditNoteStatus.Approved;
         }
 
         [GrasslandActionTab("cancel", GroupName = "Edit", Icon = "Times", Color = "#ea5238")]
@@ -151,7 +151,7 @@ namespace ObsaLin.Applications
             // updated only when one is present.
             if (this.Model.Invoice != null)
             {
-                this.Model.Invoice.Status = InvoiceStatus.CreditNote;
+                this.Model.Invoice.Status = InvoiceStatus.Processed;
             }
             if (SaveOperation())
             {
@@ -169,7 +169,7 @@ namespace ObsaLin.Applications
             }
             // Only SalesProtection notes go through approval; Normal notes go through receiving
             // instead.
-            return this.Model.Status == CreditNoteStatus.Normal && this.Model.Type == CreditNoteType.SalesProtection;
+            return this.Model.Status == CreditNoteStatus.Draft && this.Model.Type == CreditNoteType.SalesProtection;
         }
         #endregion
 
@@ -181,7 +181,7 @@ namespace ObsaLin.Applications
             this.Model.Status = CreditNoteStatus.Received;
             // The stock return is submitted before the status is saved, and the result of the save
             // is not checked.
-            StockProcessDTOs.Submit(new StockProcessDTO { Type = StockProcessType.Return, StockDocumentId = Model.Id });
+            StockProcessDTOs.Submit(new StockProcessDTO { Type = StockProcessType.CreditNoteReceived, StockDocumentId = Model.Id });
             SaveOperation();
         }
 
@@ -191,8 +191,8 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            // Receiving applies only to Normal notes, and only once.
-            return this.Model.Status != CreditNoteStatus.Received && this.Model.Type == CreditNoteType.Normal;
+            // Receiving applies only to SalesReturn notes, and only once.
+            return this.Model.Status != CreditNoteStatus.Received && this.Model.Type == CreditNoteType.SalesReturn;
         }
         #endregion
 
@@ -236,7 +236,7 @@ namespace ObsaLin.Applications
                 // not reload them.
                 if (printTemplates == null)
                 {
-                    if (Model.Type == CreditNoteType.Normal)
+                    if (Model.Type == CreditNoteType.SalesReturn)
                     {
                         printTemplates = DocumentTemplates.GetCollection("it.DocumentType = 'CreditNote'").ToList();
                     }

@@ -198,7 +198,7 @@ namespace ObsaLin.Applications
                     // The lines VM is bound to the current model only if it has no model yet.
                     CreditNoteLines.Model = Model;
                 }
-                CreditNoteType type = CreditNoteType.CreditNote;
+                CreditNoteType type = CreditNoteType.SalesReturn;
 
                 if (navigationContext.Parameters["salesProtection"] != null)
                 {
@@ -352,7 +352,7 @@ namespace ObsaLin.Applications
             {
                 // Only credit notes need a store. Sales-protection notes are exempt, and they also
                 // have MultiLocation switched off.
-                if (!Model.StoreId.HasValue && Model.Type == CreditNoteType.CreditNote)
+                if (!Model.StoreId.HasValue && Model.Type == CreditNoteType.SalesReturn)
                 {
                     isNew = false;
                     this.InteractionService.Error(string.Format("Please select a Store"),
@@ -382,7 +382,7 @@ namespace ObsaLin.Applications
             var result = base.saving(model);
             // Stock is processed directly only when the received process is disabled, the status
             // is Open and the note is a credit note. Otherwise no stock process is submitted here.
-            if(!ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x=>x.CreditNote.EnableReceivedProcess)&&model.Status==CreditNoteStatus.Open&& Model.Type == CreditNoteType.CreditNote)
+            if(!ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x=>x.CreditNote.EnableReceivedProcess)&&model.Status==CreditNoteStatus.Approved&& Model.Type == CreditNoteType.SalesReturn)
             {
                 StockProcessDTOs.Submit(new StockProcessDTO
                 {
@@ -398,7 +398,7 @@ namespace ObsaLin.Applications
             get
             {
                 DocumentViewData result = new DocumentViewData();
-                if (Model.Type == CreditNoteType.CreditNote)
+                if (Model.Type == CreditNoteType.SalesReturn)
                 {
                     result.DocumentType = Model.Document.DocumentTypeName;
                 }
@@ -493,7 +493,7 @@ namespace ObsaLin.Applications
             bool isNew;
             var valid = preSave(out isNew);
             // A draft is saved as Open without a revision update, whatever preSave set.
-            Model.Status = CreditNoteStatus.Open;
+            Model.Status = CreditNoteStatus.Draft;
             Model.Document.UpdateRevision = false;
             if (!valid)
                 return;

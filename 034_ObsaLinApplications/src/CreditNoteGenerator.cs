@@ -54,7 +54,7 @@ namespace ObsaLin.Applications
 
                 // A Normal credit note carries the original unit price; any other type stores it
                 // as PreviousUnitValue and leaves UnitValue unset for a new price to be entered.
-                if (cr.Type == CreditNoteType.Normal)
+                if (cr.Type == CreditNoteType.SalesReturn)
                 {
                     crl.UnitValue = itemLine.UnitValue;
                 }
@@ -100,7 +100,7 @@ namespace ObsaLin.Applications
             cr.SalesPersonName = item.SalesPersonName;
             cr.TaxTableUsedId = item.TaxTableUsedId;
             // A cash bill always yields a Normal credit note, so unit prices are always copied.
-            cr.Type = CreditNoteType.Normal;
+            cr.Type = CreditNoteType.SalesReturn;
             foreach (var itemLine in item.CashBillLines)
             {
                 var crl = new CreditNoteLine();

@@ -215,9 +215,9 @@ namespace ObsaLin.Applications
             // price-protection flag are read from it.
             Model.Description = product.Name + Environment.NewLine + product.Description;
             Model.Item = product.ItemCode;
-            // A Solid note takes the catalogue price as the line price; other types keep it as the
+            // A SalesReturn note takes the catalogue price as the line price; other types keep it as the
             // previous price instead.
-            if (LinesVM.Model.Type == CreditNoteType.Solid)
+            if (LinesVM.Model.Type == CreditNoteType.SalesReturn)
             {
                 Model.UnitValue = product.UnitPrice;
             }
@@ -253,7 +253,7 @@ namespace ObsaLin.Applications
             var previousPrices = LinesVM.PriceProtectionItems.GetCollection(search.ToString());
             if (previousPrices.Any())
             {
-                if (LinesVM.Model.Type == CreditNoteType.Solid)
+                if (LinesVM.Model.Type == CreditNoteType.SalesReturn)
                 {
                     // The newest earlier price wins: the history is sorted by CreatedOn, latest
                     // first.

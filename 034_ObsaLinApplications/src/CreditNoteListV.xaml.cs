@@ -79,16 +79,16 @@ namespace ObsaLin.Applications
             if (archive)
             {
                 // Archive lists every finished or non-open status; the normal list shows only
-                // Opened notes. Each status condition is joined with OR.
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(CreditNoteStatus.Issued) + " OR " +
-                    DocumentStatusQuery.Generate(CreditNoteStatus.Void) + " OR " +
-                    DocumentStatusQuery.Generate(CreditNoteStatus.Refund) + " OR " +
+                // Approved notes. Each status condition is joined with OR.
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(CreditNoteStatus.Received) + " OR " +
+                    DocumentStatusQuery.Generate(CreditNoteStatus.Canceled) + " OR " +
+                    DocumentStatusQuery.Generate(CreditNoteStatus.Closed) + " OR " +
                     DocumentStatusQuery.Generate(CreditNoteStatus.Draft);
             }
             else
             {
                 
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(CreditNoteStatus.Open);
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(CreditNoteStatus.Approved);
             }
             return result;
         }

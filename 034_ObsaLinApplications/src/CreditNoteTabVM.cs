@@ -87,12 +87,12 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Paid and Cancelled notes cannot be edited. This reads Model without a null check, so it
+        /// Closed and Cancelled notes cannot be edited. This reads Model without a null check, so it
         /// needs a selected note.
         /// </summary>
         private bool CanEdit()
         {
-            return Model.Status != CreditNoteStatus.Cancelled && Model.Status != CreditNoteStatus.Paid;
+            return Model.Status != CreditNoteStatus.Cancelled && Model.Status != CreditNoteStatus.Closed;
         }
 
         /// <summary>
@@ -144,12 +144,12 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Only Draft or Posted notes can be cancelled, so cancelling twice or cancelling a Paid
+        /// Only Draft or Approved notes can be cancelled, so cancelling twice or cancelling a Closed
         /// note is blocked.
         /// </summary>
         private bool CanCancel()
         {
-            return Model.Status == CreditNoteStatus.Draft || Model.Status == CreditNoteStatus.Posted;
+            return Model.Status == CreditNoteStatus.Draft || Model.Status == CreditNoteStatus.Approved;
         }
 
         /// <summary>
@@ -180,13 +180,13 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Posts the note and marks its invoice Credited in the same save. The refresh event only
+        /// Approves the note and marks its invoice Processed in the same save. The refresh event only
         /// fires when the save succeeds.
         /// </summary>
         private void Approve()
         {
-            Model.Status = CreditNoteStatus.Posted;
-            Model.Invoice.Status = InvoiceStatus.Credited;
+            Model.Status = CreditNoteStatus.Approved;
+            Model.Invoice.Status = InvoiceStatus.Processed;
             if (SaveOperation())
             {
                 EventService.GetEvent<RefreshEvent<Invoice>>().Publish(Model.Invoice);

@@ -24,9 +24,9 @@ namespace ObsaLin.Applications
             : base(eventService)
         {
             query = DocumentStatusQuery.Generate(
-                   CreditNoteStatus.Generated,
-                   CreditNoteStatus.Paid,
-                   CreditNoteStatus.Partiallypaid);
+                   CreditNoteStatus.Approved,
+                   CreditNoteStatus.Closed,
+                   CreditNoteStatus.Received);
 
             QueryActions = new List<Tuple<string, string>>
             {
@@ -138,7 +138,7 @@ namespace ObsaLin.Applications
             UriQuery param = new UriQuery();
             param.Add("id", item.Id.ToString());
 
-            if (item.Type == CreditNoteType.Product)
+            if (item.Type == CreditNoteType.SalesReturn)
             {
                 NavigationService.RequestNavigateAction(ItemDetailView, param);
             }
@@ -153,7 +153,7 @@ namespace ObsaLin.Applications
             UriQuery param = new UriQuery();
             param.Add("id", item.Id.ToString());
 
-            if (item.Type == CreditNoteType.Product)
+            if (item.Type == CreditNoteType.SalesReturn)
             {
                 NavigationService.RequestNavigateAction(ItemEditView, param);
             }

@@ -53,7 +53,7 @@ namespace ObsaLin.Applications
                 new Tuple<Func<CreditNote, string, bool>, string>((x, y) => {return FilterHelper.TextFilter(x.ReferenceNumber, y, true);}, "Reference Number")
             };
             // The list excludes pending, rejected and voided notes; every other status is shown.
-            this.query = DocumentStatusQuery.GenerateNot(CreditNoteStatus.Pending, CreditNoteStatus.Rejected, CreditNoteStatus.Void);
+            this.query = DocumentStatusQuery.GenerateNot(CreditNoteStatus.Draft, CreditNoteStatus.Canceled, CreditNoteStatus.Canceled);
             // Loads the linked invoice with each credit note so the invoice number filter and
             // ViewInvoice can read it.
             this.includes = new string[] { "Invoice" };
@@ -158,7 +158,7 @@ namespace ObsaLin.Applications
             query.Add("id", item.Id.ToString());
             // Only normal credit notes use the standard views; every other type opens the
             // price-protection screen, for both view and edit.
-            if (item.Type == CreditNoteType.Normal)
+            if (item.Type == CreditNoteType.SalesReturn)
                 this.NavigationService.RequestNavigateAction(this.ItemDetailView, query);
             else
                 this.NavigationService.RequestNavigateAction(typeof(SalesProtectionV), query);
@@ -169,7 +169,7 @@ namespace ObsaLin.Applications
             UriQuery query = new UriQuery();
             // Unlike View, there is no null check here, so a null item throws.
             query.Add("id", item.Id.ToString());
-            if (item.Type == CreditNoteType.Normal)
+            if (item.Type == CreditNoteType.SalesReturn)
                 this.NavigationService.RequestNavigateAction(this.ItemEditView, query);
             else
                 this.NavigationService.RequestNavigateAction(typeof(SalesProtectionV), query);

@@ -109,7 +109,7 @@ namespace ObsaLin.Applications
             if (this.Model != null)
             {
                 var interact = new InteractionDocument();
-                interact.Parameters.DocumentType = CRMDocumentType.StatementofAccount.ToString();
+                interact.Parameters.DocumentType = CRMDocumentType.CustomerStatementofAccount.ToString();
                 interact.Parameters.Data.Id = this.Model.Id;
                 interact.Parameters.DocumentName = "Statement of Account: " + Model.Name + " on " + DateTime.Now.ToString("g");
                 this.InteractionService.Raise(interact);

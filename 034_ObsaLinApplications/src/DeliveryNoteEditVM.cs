@@ -289,7 +289,7 @@ namespace ObsaLin.Applications
                     var m = StockTransactionPreCheckDTOs.Submit(new StockTransactionPreCheckDTO
                     {
                         StoreId = Model.StoreId,
-                        Direction = StockTransactionPreCheckDirection.Outgoing,
+                        Direction = StockTransactionPreCheckDirection.Out,
                         Items = items,
                     });
 
@@ -412,11 +412,11 @@ namespace ObsaLin.Applications
             // id already being on Model.
             if (!ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Delivering.EnableDeliveredProcess))
             {
-                if (model.Status == DeliveryNoteStatus.Draft)
+                if (model.Status == DeliveryNoteStatus.Open)
                 {
                     StockProcessDTOs.Submit(new StockProcessDTO
                     {
-                        Type = StockProcessType.Automatic,
+                        Type = StockProcessType.Delivered,
                         StockDocumentId = Model.Id,
                     });
                 }

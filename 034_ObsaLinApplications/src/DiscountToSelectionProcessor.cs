@@ -45,9 +45,9 @@ namespace ObsaLin.Applications
             // target needs no change here unless it needs its own icon.
             switch (target)
             {
-                case RetailDiscountTarget.Invoice: return images["receipt_invoice"];
+                case RetailDiscountTarget.Whole: return images["receipt_invoice"];
                 case RetailDiscountTarget.Product: return images["bricks"];
-                case RetailDiscountTarget.ProductStockItem: return images["brick"];
+                case RetailDiscountTarget.Item: return images["brick"];
             }
             return images["brick"];
         }

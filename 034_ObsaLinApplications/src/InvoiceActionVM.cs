@@ -223,7 +223,7 @@ namespace ObsaLin.Applications
                 return false;
             }
 
-            return Model.Status == InvoiceStatus.New || Model.Status == InvoiceStatus.Processed;
+            return Model.Status == InvoiceStatus.Open || Model.Status == InvoiceStatus.Processed;
         }
 
         [GrasslandActionTab("Delivery", GroupName = "Operation"
@@ -384,7 +384,7 @@ namespace ObsaLin.Applications
             if (!AllowEditAfterDelivery)
             {
                 // With no delivery notes, the count is 0 and editing is not blocked here.
-                var dns = Model.DeliveryNotes.Where(x => x.Status != DeliveryNoteStatus.Rejected).Count();
+                var dns = Model.DeliveryNotes.Where(x => x.Status != DeliveryNoteStatus.Canceled).Count();
                 if (dns > 0)
                 {
                     return false;
@@ -404,7 +404,7 @@ namespace ObsaLin.Applications
                 }
             }
 
-            if (Model.Status != InvoiceStatus.New)
+            if (Model.Status != InvoiceStatus.Open)
             {
                 return false;
             }
@@ -442,13 +442,13 @@ namespace ObsaLin.Applications
 
             // Any() on an empty collection is false, so an invoice without credit notes passes
             // this check.
-            HasValidCreditNote = Model.CreditNotes.Any(x => x.Status != CreditNoteStatus.RejectedasInternalUse);
+            HasValidCreditNote = Model.CreditNotes.Any(x => x.Status != CreditNoteStatus.Canceled);
             if (HasValidCreditNote)
             {
                 return false;
             }
 
-            return Model.Status == InvoiceStatus.New 
+            return Model.Status == InvoiceStatus.Open 
                 || Model.Status == InvoiceStatus.Processed
                 || Model.Status == InvoiceStatus.Recurring;
         }
@@ -495,11 +495,11 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Only New invoices can be moved to Processed.
+        /// Only Open invoices can be moved to Processed.
         /// </summary>
         bool CanProcess()
         {
-            return Model.Status == InvoiceStatus.New;
+            return Model.Status == InvoiceStatus.Open;
         }
 
         [AutoCommand]

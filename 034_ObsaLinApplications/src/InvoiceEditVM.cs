@@ -433,9 +433,9 @@ namespace ObsaLin.Applications
             Model.CustomerPhone = string.Empty;
             Model.CustomerEmail = string.Empty;
             Model.ShipTo = string.Empty;
-            // Clearing the customer resets the payment term to Cash.
-            Model.PaymentTerm = InvoicePaymentTerm.Cash;
-            Term = InvoicePaymentTerm.Cash;
+            // Clearing the customer resets the payment term to COD.
+            Model.PaymentTerm = InvoicePaymentTerm.COD;
+            Term = InvoicePaymentTerm.COD;
         }
 
         private bool limitReached;
@@ -489,13 +489,13 @@ namespace ObsaLin.Applications
         {
             get
             {
-                // Without a model the term reads as Cash, and a set changes only the property
+                // Without a model the term reads as COD, and a set changes only the property
                 // notification.
                 if (Model != null)
                 {
                     return Model.PaymentTerm;
                 }
-                return InvoicePaymentTerm.Cash;
+                return InvoicePaymentTerm.COD;
             }
             set
             {
@@ -658,9 +658,9 @@ namespace ObsaLin.Applications
             // below depend on its result.
             var flag = base.preSave(out isNew);
 
-            // A new invoice is saved with status Saved. Edits to any invoice that is not a draft
+            // A new invoice is saved with status Open. Edits to any invoice that is not a draft
             // bump the document revision.
-            if (IsNew) Model.Status = InvoiceStatus.Saved;
+            if (IsNew) Model.Status = InvoiceStatus.Open;
             else if (Model.Status != InvoiceStatus.Draft)
                 Model.Document.UpdateRevision = true;
 
@@ -687,7 +687,7 @@ namespace ObsaLin.Applications
             get
             {
                 // A completed invoice never issues a delivery note, whatever the stored flag says.
-                if (Model.Status == InvoiceStatus.Completed)
+                if (Model.Status == InvoiceStatus.Closed)
                 {
                     return false;
                 }
@@ -865,7 +865,7 @@ namespace ObsaLin.Applications
                 if (isNew)
                 {
                     var quotation = Quotations.GetItemById(Model.QuotationId.Value);
-                    quotation.Status = QuotationStatus.Invoiced;
+                    quotation.Status = QuotationStatus.Converted;
                     Quotations.Submit(quotation);
                 }
             }

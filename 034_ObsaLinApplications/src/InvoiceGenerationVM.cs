@@ -108,7 +108,7 @@ namespace ObsaLin.Applications
             DocumentGenerationVM item = (e.Argument as DocumentGenerationVM);
 
             item.Model.EntityHandler.MarkAsAdded();
-            item.Model.Status = InvoiceStatus.Entry;
+            item.Model.Status = InvoiceStatus.Open;
             item.Model.Id = 0;
             item.Model.Document.Revision = 0;
             item.Model.Document.Serial = 0;

@@ -133,14 +133,14 @@ namespace ObsaLin.Applications
         {
             if (!string.IsNullOrEmpty(item))
             {
-                // Returns at most 5 matches by document id and leaves out orders in Submitted
+                // Returns at most 5 matches by document id and leaves out orders in Closed
                 // status.
                 var result = Service.Query(new QueryModel()
                 {
                     PageSize = 5,
                     Type = "Document.DocumentId",
                     SearchText = item,
-                    AdditionalPredicate = "it.Status != " + Grassland.Business.ESQLHelper.EnumQuery.GetFullName(SalesOrderStatus.Submitted)
+                    AdditionalPredicate = "it.Status != " + Grassland.Business.ESQLHelper.EnumQuery.GetFullName(SalesOrderStatus.Closed)
                 });
 
                 QueryCollection = result.List;

@@ -48,7 +48,7 @@ namespace ObsaLin.Applications
 
         bool CanProcess()
         {
-            return Model.Status == InvoiceStatus.Pending;
+            return Model.Status == InvoiceStatus.Open;
         }
 
 
@@ -71,12 +71,12 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Closing is allowed from Pending or Processed; Recurring, Cancelled and Closed cannot be
+        /// Closing is allowed from Open or Processed; Recurring, Cancelled and Closed cannot be
         /// closed.
         /// </summary>
         bool CanClose()
         {
-            return ((Model.Status == InvoiceStatus.Pending)
+            return ((Model.Status == InvoiceStatus.Open)
                     || (Model.Status == InvoiceStatus.Processed));
         }
 
@@ -94,12 +94,12 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Cancel is allowed from Pending, Processed or Recurring, but not from Closed or
+        /// Cancel is allowed from Open, Processed or Recurring, but not from Closed or
         /// Cancelled.
         /// </summary>
         bool CanCancel()
         {
-            return ((Model.Status == InvoiceStatus.Pending)
+            return ((Model.Status == InvoiceStatus.Open)
                     || (Model.Status == InvoiceStatus.Processed)
                     || (Model.Status == InvoiceStatus.Recurring));
         }

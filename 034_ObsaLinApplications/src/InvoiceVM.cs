@@ -105,7 +105,7 @@ namespace ObsaLin.Applications
 
                     // Only recurring templates turn on the schedule settings and pass the stored
                     // recurring parameters to RecurringInvoice.
-                    if (Model.Status == InvoiceStatus.RecurringTemplate)
+                    if (Model.Status == InvoiceStatus.Recurring)
                     {
                         EnableRecurring = true;
                         RecurringInvoice.SetParameters(Model.Extension.Recurring);

@@ -19,7 +19,7 @@ namespace ObsaLin.Applications
         {
             get
             {
-                return new Invoice { Status = InvoiceStatus.Submitted };
+                return new Invoice { Status = InvoiceStatus.Open };
             }
         }
     }

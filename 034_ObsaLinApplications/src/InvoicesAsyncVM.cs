@@ -18,7 +18,7 @@ namespace ObsaLin.Applications
         public InvoicesAsyncVM(IEventAggregator eventService) : base(eventService)
         {
             this.DateTimeFilter = new DateTimeFilterVM();
-            query = CRM.Common.DocumentStatusQuery.Generate(InvoiceStatus.Pending_Approval, InvoiceStatus.Approved);
+            query = CRM.Common.DocumentStatusQuery.Generate(InvoiceStatus.Draft, InvoiceStatus.Open);
 
             this.QueryActions = new List<Tuple<string, string>>()
             {

@@ -73,16 +73,16 @@ namespace ObsaLin.Applications
         private bool archive;
         private bool recurring;
         /// <summary>
-        /// Open lists show Draft, Issued, Sent and Confirmed invoices; archived lists show Paid and
-        /// Cancelled ones.
+        /// Open lists show Draft, Open, Processed and PartialPaid invoices; archived lists show Closed
+        /// and Canceled ones.
         /// </summary>
         protected override QueryModel processQuery(QueryModel model)
         {
             var result = base.processQuery(model);
             if (archive)
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(InvoiceStatus.Paid) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Canceled);
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(InvoiceStatus.Closed) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Canceled);
             else
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(InvoiceStatus.Draft) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Issued) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Sent) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Confirmed);
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(InvoiceStatus.Draft) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Open) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.Processed) + " OR " + DocumentStatusQuery.Generate(InvoiceStatus.PartialPaid);
             // The recurring check runs last, so when both flags are set, recurring replaces the
             // archive or open filter.
             if (recurring)

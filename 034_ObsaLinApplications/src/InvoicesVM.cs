@@ -48,9 +48,9 @@ namespace ObsaLin.Applications
             // not used.
             eventService.GetEvent<RefreshEvent<Invoice>>().Subscribe(this.InvoiceListRefresh);
 
-            // Default list excludes Draft and Voided invoices; OnNavigatedTo resets the same query
+            // Default list excludes Draft and Canceled invoices; OnNavigatedTo resets the same query
             // on each visit.
-            this.query = DocumentStatusQuery.GenerateNot(InvoiceStatus.Draft, InvoiceStatus.Void);
+            this.query = DocumentStatusQuery.GenerateNot(InvoiceStatus.Draft, InvoiceStatus.Canceled);
             // Loads the CreditNotes relation along with each invoice.
             this.includes = new string[] { "CreditNotes" };
         }
@@ -124,7 +124,7 @@ namespace ObsaLin.Applications
             }
             else
             {
-                this.query = DocumentStatusQuery.GenerateNot(InvoiceStatus.Draft, InvoiceStatus.Void);
+                this.query = DocumentStatusQuery.GenerateNot(InvoiceStatus.Draft, InvoiceStatus.Canceled);
             }
 
             // The query must be set before the base call so the load it triggers uses the chosen

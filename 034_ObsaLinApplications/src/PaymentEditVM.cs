@@ -455,12 +455,12 @@ namespace ObsaLin.Applications
                 }
             }
 
-            // New receipts start as DRAFT. Saving an existing one marks its document for a
+            // New receipts start as Paid. Saving an existing one marks its document for a
             // revision update. IsNew is read after the base preSave, so the base call may set it.
             var result = base.preSave(out isNew);
             if (this.IsNew)
             {
-                this.Model.Status = ReceiptStatus.DRAFT;
+                this.Model.Status = ReceiptStatus.Paid;
             }
             else
             {

@@ -27,13 +27,13 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// For any status other than Pending this returns true, Cancelled included, so a receipt
-        /// that is already cancelled can be cancelled again. For Pending the second test is also
+        /// For any status other than Paid this returns true, Cancelled included, so a receipt
+        /// that is already cancelled can be cancelled again. For Paid the second test is also
         /// true, so the result is always true.
         /// </summary>
         bool CanCancel()
         {
-            if (Model.Status != ReceiptStatus.Pending)
+            if (Model.Status != ReceiptStatus.Paid)
                 return true;
 
             return (Model.Status != ReceiptStatus.Canceled);

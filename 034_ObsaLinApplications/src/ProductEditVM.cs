@@ -140,7 +140,7 @@ namespace ObsaLin.Applications
         public IServiceBase<ProductCategory> ProductCategories { get; set; }
 
         /// <summary>
-        /// Shown as "Track Stock": true maps to StockType.Triggered, false to StockType.Manual, so
+        /// Shown as "Track Stock": true maps to StockType.Store, false to StockType.Standard, so
         /// any other stock type reads as false.
         /// </summary>
         [DisplayName("Track Stock")]
@@ -148,12 +148,12 @@ namespace ObsaLin.Applications
         {
             get
             {
-                return Model.Type == StockType.Triggered;
+                return Model.Type == StockType.Store;
             }
             set
             {
-                if (value) { Model.Type = StockType.Triggered; }
-                else { Model.Type = StockType.Manual; }
+                if (value) { Model.Type = StockType.Store; }
+                else { Model.Type = StockType.Standard; }
             }
         }
     }

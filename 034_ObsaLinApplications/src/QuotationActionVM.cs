@@ -159,10 +159,10 @@ namespace ObsaLin.Applications
         /// </summary>
         /// <returns></returns>
         public bool canInvoice() {
-            // Needs the invoice create permission. The quotation must not be Invoiced, Rejected or
+            // Needs the invoice create permission. The quotation must not be Rejected or
             // Converted.
             return SecurityGuard.Authorized(RuleSet<CRMAuthorizationRules>
-               .Rule(x => x.Invoice.Create)) && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
+               .Rule(x => x.Invoice.Create)) && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
         }
         #endregion
 
@@ -192,8 +192,8 @@ namespace ObsaLin.Applications
 
         public bool canCancel()
         {
-            // Blocked by the same statuses as canInvoice: Invoiced, Rejected and Converted.
-            return this.EnableCancel && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
+            // Blocked by the same statuses as canInvoice: Rejected and Converted.
+            return this.EnableCancel && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
         }
         #endregion
 
@@ -291,8 +291,8 @@ namespace ObsaLin.Applications
         public bool canReject()
         {
             // Reject is allowed only after the Entry stage, and only while the quotation is not
-            // Invoiced, Rejected or Converted.
-            return (this.EnableReject && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Invoiced )&& this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status !=  Grassland.Enterprise.Domain.QuotationStatus.Draft && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
+            // Rejected or Converted.
+            return (this.EnableReject && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted )&& this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Rejected && this.Model.Status !=  Grassland.Enterprise.Domain.QuotationStatus.Draft && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
         }
         #endregion
 
@@ -311,7 +311,7 @@ namespace ObsaLin.Applications
         {
             // A Rejected quotation can still be approved. Entry, NotInvoiced, Invoiced and
             // Converted cannot.
-            return this.EnableApprove && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Invoiced && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Approved && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Draft && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
+            return this.EnableApprove && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Approved && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Draft && this.Model.Status != Grassland.Enterprise.Domain.QuotationStatus.Converted;
         }
         #endregion
     }

@@ -491,7 +491,7 @@ namespace ObsaLin.Applications
                 }
                 else
                 {
-                    return QuotationSumType.Untaxed;
+                    return QuotationSumType.SumAll;
                 }
             }
             set
@@ -509,18 +509,18 @@ namespace ObsaLin.Applications
 
         public void UpdateTotal()
         {
-            // Formular totals are built from no lines. Untaxed uses every line, extras included.
-            // Sum uses numbered lines only. Any other TotalType leaves the summary unchanged.
+            // NoSum totals are built from no lines. SumAll uses every line, extras included.
+            // SumNumberedLine uses numbered lines only. Any other TotalType leaves the summary unchanged.
             // Model must be set.
             switch (Model.TotalType)
             {
-                case QuotationSumType.Formular:
+                case QuotationSumType.NoSum:
                     Summary.UpdateSummary(new List<ITaxable>());
                     break;
-                case QuotationSumType.Untaxed:
+                case QuotationSumType.SumAll:
                     Summary.UpdateSummary(Model.QuotationLines.ToList());
                     break;
-                case QuotationSumType.Sum:
+                case QuotationSumType.SumNumberedLine:
                     Summary.UpdateSummary(Model.QuotationLines.Where(x => x.No != null).ToList());
                     break;
             }

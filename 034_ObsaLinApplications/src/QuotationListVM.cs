@@ -84,18 +84,18 @@ namespace ObsaLin.Applications
 			QueryModel result = base.processQuery(model);
 			// Branch is loaded so the Branch column can show its name.
 			result.Includes = new[] { "Branch" };
-			// Archived view shows Closed, Converted or Expired quotations. Active view shows
-			// Draft, Confirmed or Approved ones.
+			// Archived view shows Canceled, Converted or Rejected quotations. Active view shows
+			// Draft, Open or Approved ones.
 			if (archive)
 			{
-				result.AdditionalPredicate = DocumentStatusQuery.Generate(QuotationStatus.Closed)
+				result.AdditionalPredicate = DocumentStatusQuery.Generate(QuotationStatus.Canceled)
 						   + " OR " + DocumentStatusQuery.Generate(QuotationStatus.Converted)
-						   + " OR " + DocumentStatusQuery.Generate(QuotationStatus.Expired);
+						   + " OR " + DocumentStatusQuery.Generate(QuotationStatus.Rejected);
 			}
 			else
 			{
 				result.AdditionalPredicate = DocumentStatusQuery.Generate(QuotationStatus.Draft)
-						   + " OR " + DocumentStatusQuery.Generate(QuotationStatus.Confirmed)
+						   + " OR " + DocumentStatusQuery.Generate(QuotationStatus.Open)
 						   + " OR " + DocumentStatusQuery.Generate(QuotationStatus.Approved);
 			}
 			// The search text goes through the Service template only when that filter is the one

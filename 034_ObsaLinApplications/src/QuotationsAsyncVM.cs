@@ -24,8 +24,8 @@ namespace ObsaLin.Applications
         public QuotationsAsyncVM(IEventAggregator eventService, IConfigurationManager configurationManager)
             : base(eventService)
         {
-            // Unlike QuotationsVM, this uses Generate rather than GenerateNot for the Hold status.
-            query = DocumentStatusQuery.Generate(QuotationStatus.Hold);
+            // Unlike QuotationsVM, this uses Generate rather than GenerateNot for the Canceled status.
+            query = DocumentStatusQuery.Generate(QuotationStatus.Canceled);
 
             // The Service filter here follows the cash bill autofill setting, not the quotation
             // one.

@@ -44,8 +44,8 @@ namespace ObsaLin.Applications
             {Tuple.Create<Func<Quotation,string,bool>,string>((x,y)=>x.CustomerName.TextFilter(y),"Customer") },
         };
 
-            // Lists every quotation whose status is not Hold.
-            query = DocumentStatusQuery.GenerateNot(QuotationStatus.Hold);
+            // Lists every quotation whose status is not Canceled.
+            query = DocumentStatusQuery.GenerateNot(QuotationStatus.Canceled);
 
             // The Service filter appears only when work-in-progress autofill is turned on for
             // quotations.

@@ -38,7 +38,7 @@ namespace ObsaLin.Applications
                 enableRecurring = value;
                 if (this.invoice != null && enableRecurring)
                 {
-                    this.invoice.Status = InvoiceStatus.Template;
+                    this.invoice.Status = InvoiceStatus.Recurring;
                 }
                 RaisePropertyChanged(() => EnableRecurring);
             }
@@ -118,10 +118,10 @@ namespace ObsaLin.Applications
         {
             switch (GenerateMode)
             {
-                case RecurringGenerateMode.AtPeriod:
+                case RecurringGenerateMode.Period:
                     generatePeriodMode();
                     break;
-                case RecurringGenerateMode.ForTime:
+                case RecurringGenerateMode.Times:
                     generateTimesMode();
                     break;
                 case RecurringGenerateMode.Forever:
@@ -277,7 +277,7 @@ namespace ObsaLin.Applications
         {
             if (this.EnableRecurring)
             {
-                (model as Invoice).Status = InvoiceStatus.Template;
+                (model as Invoice).Status = InvoiceStatus.Recurring;
 
                 (model as Invoice).Extension.Recurring = RetrieveParameters();
             }
@@ -291,7 +291,7 @@ namespace ObsaLin.Applications
         {
             this.invoice = model as Invoice;
             // Reopening an invoice turns recurring on exactly when it was saved as a template.
-            this.EnableRecurring = (model as Invoice).Status == InvoiceStatus.Template;
+            this.EnableRecurring = (model as Invoice).Status == InvoiceStatus.Recurring;
         }
 
         public string ViewName

@@ -43,9 +43,9 @@ namespace ObsaLin.Applications
         [GrasslandActionTab("Void", Color="#ea5238", Icon = "Times", GroupName = "Operation")]
         private void Void()
         {
-            // The status is set before saving. If SaveOperation fails, the model stays Cancelled
+            // The status is set before saving. If SaveOperation fails, the model stays Void
             // in memory and no refresh is published.
-            this.Model.Status = SalesBillStatus.Cancelled;
+            this.Model.Status = SalesBillStatus.Void;
 
             if (this.SaveOperation())
             {
@@ -66,7 +66,7 @@ namespace ObsaLin.Applications
                 return false;
             }
 
-            return this.Model.Status != SalesBillStatus.Cancelled;
+            return this.Model.Status != SalesBillStatus.Void;
         }
 
         [AutoCommand]

@@ -323,7 +323,7 @@ namespace ObsaLin.Applications
             var r = base.preSave(out isNew);
             if (IsNew)
             {
-                Model.Status = SalesOrderStatus.New;
+                Model.Status = SalesOrderStatus.Open;
             }
             foreach (var item in Model.SalesOrderLines)
             {

@@ -116,7 +116,7 @@ namespace ObsaLin.Applications
                 q.AdditionalPredicate =
                     ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Canceled) +
                     " OR " +
-                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Approved);
+                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Closed);
             }
             else
             {
@@ -124,7 +124,7 @@ namespace ObsaLin.Applications
                 // The default list shows only drafts, so an order leaves this view as soon as its
                 // status changes.
                 q.AdditionalPredicate =
-                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Draft);
+                    ObsaLin.Common.DocumentStatusQuery.Generate(SalesOrderStatus.Open);
             }
             return q;
         }

@@ -22,7 +22,7 @@ namespace ObsaLin.Applications
         {
             this.DateTimeFilter = new DateTimeFilterVM();
 
-            this.query = DocumentStatusQuery.GenerateNot(SalesOrderStatus.Current);
+            this.query = DocumentStatusQuery.GenerateNot(SalesOrderStatus.Open);
 
             QueryActions = new List<Tuple<string, string>>()
             {

@@ -39,7 +39,7 @@ namespace ObsaLin.Applications
  
             };
 
-            this.query = DocumentStatusQuery.Generate(SalesOrderStatus.Current);
+            this.query = DocumentStatusQuery.Generate(SalesOrderStatus.Open);
         }
 
         public override Type ItemDetailView

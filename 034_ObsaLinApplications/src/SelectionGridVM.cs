@@ -205,7 +205,7 @@ namespace ObsaLin.Applications
             // the retail configuration.
             if (!EnableWholeBillDiscount)
             {
-                discountOptions.RemoveAll(x => x.Discount.Target == RetailDiscountTarget.BILL);
+                discountOptions.RemoveAll(x => x.Discount.Target == RetailDiscountTarget.Whole);
             }
             // A new view always starts on the first page, and the paging flags are raised so the
             // buttons match it.
@@ -281,8 +281,8 @@ namespace ObsaLin.Applications
         {
             switch (target)
             {
-                case RetailDiscountTarget.PRODUCT:
-                case RetailDiscountTarget.ITEM:
+                case RetailDiscountTarget.Product:
+                case RetailDiscountTarget.Item:
                     return false;
             }
             return true;
@@ -600,7 +600,7 @@ namespace ObsaLin.Applications
                 {
                     // Manual discounts are not applied here. The mode switches to keypad input and
                     // the discount is kept until OK is pressed, when the typed value is used.
-                    case RetailDiscountType.ADJUST_AMOUNT:
+                    case RetailDiscountType.AnyAmount:
                         Mode = SelectionGridMode.ManualInput;
                         InputType = ObsaLin.Applications.InputType.Amount;
                         Title = item.Discount.ShortName;
@@ -610,7 +610,7 @@ namespace ObsaLin.Applications
                         Machine.SmartMov.clearKeys();
                         manualInputDiscount = item.Discount;
                         return;
-                    case RetailDiscountType.ADJUST_PERCENTAGE:
+                    case RetailDiscountType.AnyPercentage:
                         Mode = SelectionGridMode.ManualInput;
                         InputType = ObsaLin.Applications.InputType.Percent;
                         Title = item.Discount.ShortName;
@@ -620,7 +620,7 @@ namespace ObsaLin.Applications
                         Machine.SmartMov.clearKeys();
                         manualInputDiscount = item.Discount;
                         return;
-                    case RetailDiscountType.ADJUST_PRICE:
+                    case RetailDiscountType.Absolute:
                         Mode = SelectionGridMode.ManualInput;
                         InputType = ObsaLin.Applications.InputType.Amount;
                         Title = item.Discount.ShortName;
@@ -677,13 +677,13 @@ namespace ObsaLin.Applications
                 return;
             switch (discount.Target)
             {
-                case RetailDiscountTarget.ITEM:
+                case RetailDiscountTarget.Item:
                     processItemDiscount(discount);
                     break;
-                case RetailDiscountTarget.PRODUCT:
+                case RetailDiscountTarget.Product:
                     processProductDiscount(discount);
                     break;
-                case RetailDiscountTarget.BILL:
+                case RetailDiscountTarget.Whole:
                     processWholeDiscount(discount);
                     break;
             }
@@ -757,21 +757,21 @@ namespace ObsaLin.Applications
             var beforeTax = currentCartItems.Sum(x => x.PriceAdjust + x.UnitPrice * x.Quantity);
             switch (discount.Type)
             {
-                case RetailDiscountType.FIXED:
+                case RetailDiscountType.Amount:
                     addItemExtra(selectedItem, discount.PrintFormat);
                     if (selectedItem.Quantity == 0)
                         selectedItem.PriceAdjust += -(discount.Amount);
                     else
                         selectedItem.PriceAdjust += -(discount.Amount * selectedItem.Quantity);
                     break;
-                case RetailDiscountType.RATE:
+                case RetailDiscountType.Percentage:
                     addItemExtra(selectedItem, discount.PrintFormat);
                     if (selectedItem.Quantity == 0)
                         selectedItem.PriceAdjust += -(beforeTax) * (decimal)discount.Rate / 100;
                     else
                         selectedItem.PriceAdjust += -(selectedItem.Price) * (decimal)discount.Rate / 100;
                     break;
-                case RetailDiscountType.ADJUST_AMOUNT:
+                case RetailDiscountType.AnyAmount:
                     double amount = 0;
                     double.TryParse(discountAmountRateText, out amount);
                     // The note shows the formatted amount, for example as currency, through the
@@ -782,7 +782,7 @@ namespace ObsaLin.Applications
                     else
                         selectedItem.PriceAdjust += -(decimal)amount;
                     break;
-                case RetailDiscountType.ADJUST_PRICE:
+                case RetailDiscountType.Absolute:
                     double amount2 = 0;
                     double.TryParse(discountAmountRateText, out amount2);
                     // The typed value replaces the unit price, and Price is recomputed. No note is
@@ -790,7 +790,7 @@ namespace ObsaLin.Applications
                     selectedItem.UnitPrice = (decimal)amount2;
                     selectedItem.Price = selectedItem.UnitPrice * selectedItem.Quantity;
                     break;
-                case RetailDiscountType.ADJUST_PERCENTAGE:
+                case RetailDiscountType.AnyPercentage:
                     double rate = 0;
                     double.TryParse(discountAmountRateText, out rate);
                     // The note receives the raw percentage. For example, typing 15 on a line
@@ -820,13 +820,13 @@ namespace ObsaLin.Applications
             // keeps the previous image.
             switch (target)
             {
-                case RetailDiscountTarget.BILL:
+                case RetailDiscountTarget.Whole:
                     ManualInputImage = images["receipt_invoice"];
                     return;
-                case RetailDiscountTarget.ITEM:
+                case RetailDiscountTarget.Item:
                     ManualInputImage = images["brick"];
                     return;
-                case RetailDiscountTarget.PRODUCT:
+                case RetailDiscountTarget.Product:
                     ManualInputImage = images["bricks"];
                     return;
             }

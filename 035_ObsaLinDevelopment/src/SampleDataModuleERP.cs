@@ -83,7 +83,7 @@ namespace ObsaLin.Development
             result.VendorPhone = vendor.PhonePrimary;
 
             result.Document.Remark = "Remark Line 1\nRemark Line 2\nRemark Line 3";
-            result.Status = Grassland.Enterprise.Domain.PurchaseOrderStatus.New;
+            result.Status = Grassland.Enterprise.Domain.PurchaseOrderStatus.Open;
 
             // rand.Next(5) gives 0 to 4 lines, so an order may have no lines at all, and a note
             // made from such an order then has no lines either.

@@ -104,7 +104,7 @@ namespace BusinessAPIExtension.Tests
                 Assert.Matches(@"^PU \d{5}$", documentId);
                 var saved = c.Resolve<IServiceBase<PurchaseRequisition>>().GetCollection($"it.Document.DocumentId = '{documentId}'", "Lines").Single();
                 Assert.Equal("Job 7", saved.Reference);
-                Assert.Equal(PurchaseRequisitionStatus.WorkInProgress, saved.Status);
+                Assert.Equal(PurchaseRequisitionStatus.Open, saved.Status);
                 Assert.Equal(42, saved.Dynamic.GetProperty<int>("IntegrationId"));
                 var line = Assert.Single(saved.Lines);
                 Assert.Equal("Pump", line.Item);

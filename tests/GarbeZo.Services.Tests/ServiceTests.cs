@@ -108,7 +108,7 @@ namespace GarbeZo.Services.Tests
 
             c.Resolve<StockProcessDTOService>().Submit(new StockProcessDTO { Type = StockProcessType.Purchase, StockDocumentId = first.Id });
 
-            Assert.Equal(PurchaseOrderStatus.Completed, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(first.Id).Status);
+            Assert.Equal(PurchaseOrderStatus.Received, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(first.Id).Status);
             var stock = Assert.Single(c.Resolve<StockService>().GetCollection($"it.ProductId = {product.Id}"));
             Assert.Equal(10, stock.Quantity);
             Assert.Equal(2.5m, stock.UnitCost);
@@ -139,13 +139,13 @@ namespace GarbeZo.Services.Tests
             }
 
             receive(4);
-            Assert.Equal(PurchaseOrderStatus.Received, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
+            Assert.Equal(PurchaseOrderStatus.Receiving, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
             Assert.Equal(4, OnHand(c, product));
 
             // The next note knows what came before: 4 of 10 received.
             Assert.Equal(4, preparation.PrepareGoodsReceivedNote(order.Id).GoodsReceivedNoteLines.Single().ReceivedQuantity);
             receive(6);
-            Assert.Equal(PurchaseOrderStatus.Completed, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
+            Assert.Equal(PurchaseOrderStatus.Received, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
             Assert.Equal(10, OnHand(c, product));
         }
 

@@ -28,7 +28,7 @@ namespace Grassland.Enterprise.Business.Tests
             };
         }
 
-        private static Invoice invoice(string id, decimal total, decimal tax, InvoiceStatus status = InvoiceStatus.Printed)
+        private static Invoice invoice(string id, decimal total, decimal tax, InvoiceStatus status = InvoiceStatus.Open)
         {
             var invoice = new Invoice { CustomerName = "Ace", Date = day, Status = status, Currency = new GrasslandCurrency { Total = total } };
             invoice.Document.DocumentId = id;
@@ -38,7 +38,7 @@ namespace Grassland.Enterprise.Business.Tests
 
         private static Receipt receipt(string id, decimal total, int? paymentMethod)
         {
-            var receipt = new Receipt { CustomerName = "Ace", Date = day, Status = ReceiptStatus.Printed, PaymentMethodId = paymentMethod, Currency = new GrasslandCurrency { Total = total } };
+            var receipt = new Receipt { CustomerName = "Ace", Date = day, Status = ReceiptStatus.Paid, PaymentMethodId = paymentMethod, Currency = new GrasslandCurrency { Total = total } };
             receipt.Document.DocumentId = id;
             return receipt;
         }
@@ -47,7 +47,7 @@ namespace Grassland.Enterprise.Business.Tests
         public void InvoicesAndReceiptsBecomeOneQifRegisterPerAccount()
         {
             var accounting = integration(false);
-            accounting.ProcessInvoices(new List<Invoice> { invoice("INV-1", 106m, 6m), invoice("INV-2", 50m, 0m, InvoiceStatus.Void) });
+            accounting.ProcessInvoices(new List<Invoice> { invoice("INV-1", 106m, 6m), invoice("INV-2", 50m, 0m, InvoiceStatus.Canceled) });
             accounting.ProcessReceipts(new List<Receipt> { receipt("RCP-1", 60m, 7), receipt("RCP-2", 46m, null) });
 
             var receivable = "!Account\r\nNAssets:Accounts Receivable\r\nTBank\r\n^\r\n!Type:Bank\r\n" +

@@ -90,14 +90,14 @@ namespace Grassland.Enterprise.Common.Tests
         {
             // 100 in currency 2 at 4.2 is 420 locally.
             var invoice = new Invoice { Currency = new GrasslandCurrency { Total = 420m, ForeignTotal = 100m, Rate = rate, ForeignCurrencyId = 2 } };
-            invoice.ReceiptLines.Add(new ReceiptLine { PaymentValue = 210m, Receipt = receipt(ReceiptStatus.Printed, 0, 0m) });
-            invoice.ReceiptLines.Add(new ReceiptLine { PaymentValue = 20m, Receipt = receipt(ReceiptStatus.Printed, 2, 2.1m) });
-            invoice.ReceiptLines.Add(new ReceiptLine { PaymentValue = 100m, Receipt = receipt(ReceiptStatus.Draft, 0, 0m) });
+            invoice.ReceiptLines.Add(new ReceiptLine { PaymentValue = 210m, Receipt = receipt(ReceiptStatus.Paid, 0, 0m) });
+            invoice.ReceiptLines.Add(new ReceiptLine { PaymentValue = 20m, Receipt = receipt(ReceiptStatus.Paid, 2, 2.1m) });
+            invoice.ReceiptLines.Add(new ReceiptLine { PaymentValue = 100m, Receipt = receipt(ReceiptStatus.Canceled, 0, 0m) });
             return invoice;
         }
 
         [Fact]
-        public void RetrieveBalance_OfAnInvoicePaidInPartCountsPrintedReceiptsAtTheInvoiceRate()
+        public void RetrieveBalance_OfAnInvoicePaidInPartCountsPaidReceiptsAtTheInvoiceRate()
         {
             var result = new GrasslandCurrencyProcessor().RetrieveBalance(invoice(4.2m));
 

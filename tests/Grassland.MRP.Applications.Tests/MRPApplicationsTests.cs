@@ -53,9 +53,9 @@ namespace Grassland.MRP.Applications.Tests
         public void WorkOrder_ProducedCountsApprovedWorkSheetsOnly()
         {
             var order = new WorkOrder { Id = 3 };
-            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Approved, Quantity = 10 });
-            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Approved, Quantity = 5 });
-            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.ReportOff, Quantity = 7 });
+            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Confirmed, Quantity = 10 });
+            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Confirmed, Quantity = 5 });
+            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Closed, Quantity = 7 });
             var vm = new WorkOrderVM { Service = new Store<WorkOrder> { order } };
 
             vm.OnNavigatedTo(Open("WorkOrderV?id=3"));
@@ -67,9 +67,9 @@ namespace Grassland.MRP.Applications.Tests
         public void WorkSheetEdit_PickingAWorkOrderCountsItsReportedOffSheetsAndTheBalance()
         {
             var order = new WorkOrder { Id = 4, Quantity = 100 };
-            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.ReportOff, Quantity = 30 });
-            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.ReportOff, Quantity = 20 });
-            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Approved, Quantity = 40 });
+            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Closed, Quantity = 30 });
+            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Closed, Quantity = 20 });
+            order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Confirmed, Quantity = 40 });
             var edit = new WorkSheetEditVM { Service = new Store<WorkSheet>(), WOSearch = Search.WorkOrders(new Store<WorkOrder> { order }) };
             edit.OnNavigatedTo(Open("WorkSheetEditV"));
 
@@ -80,7 +80,7 @@ namespace Grassland.MRP.Applications.Tests
         }
 
         [Fact]
-        public void MINLines_BalanceLeavesOutActiveIssuesAndReturns_AndTheLineOffersItsMaterialThenSubstitutesWithStock()
+        public void MINLines_BalanceLeavesOutProcessedIssuesAndReturns_AndTheLineOffersItsMaterialThenSubstitutesWithStock()
         {
             var main = new Product { Id = 1, Name = "Steel" };
             var substitute = new Product { Id = 2, Name = "Alloy" };
@@ -88,9 +88,9 @@ namespace Grassland.MRP.Applications.Tests
             material.Substitutions.Add(new MaterialSubstitution { Product = substitute });
             var woLine = WorkOrderLine(9, 100);
             woLine.BillOfMaterialLine.Material = material;
-            woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 40, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Active } });
+            woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 40, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Processed } });
             woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 25, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Canceled } });
-            woLine.MaterialReturnNoteLines.Add(new MaterialReturnNoteLine { Quantity = 10, MaterialReturnNote = new MaterialReturnNote { Status = MaterialReturnNoteStatus.Active } });
+            woLine.MaterialReturnNoteLines.Add(new MaterialReturnNoteLine { Quantity = 10, MaterialReturnNote = new MaterialReturnNote { Status = MaterialReturnNoteStatus.Processed } });
             var stock = new Stock { new StockUnit { ProductId = 1, Quantity = 5 }, new StockUnit { ProductId = 1, Quantity = 2.5 }, new StockUnit { ProductId = 2 } };
             var lines = new MINLinesVM { WorkOrderLines = new Store<WorkOrderLine> { woLine }, StockUnits = stock, Model = new MaterialIssueNote() };
 
@@ -128,11 +128,11 @@ namespace Grassland.MRP.Applications.Tests
         }
 
         [Fact]
-        public void MRNLines_IssuedCountsReviewedIssueNotesOnly_AndRemoveKeepsTheNoteInStep()
+        public void MRNLines_IssuedCountsProcessedIssueNotesOnly_AndRemoveKeepsTheNoteInStep()
         {
             var woLine = WorkOrderLine(6, 12);
-            woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 8, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Reviewed } });
-            woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 3, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Active } });
+            woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 8, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Processed } });
+            woLine.MaterialIssueNoteLines.Add(new MaterialIssueNoteLine { Quantity = 3, MaterialIssueNote = new MaterialIssueNote { Status = MaterialIssueNoteStatus.Open } });
             var note = new MaterialReturnNote();
             var lines = new MRNLinesVM { Model = note };
 

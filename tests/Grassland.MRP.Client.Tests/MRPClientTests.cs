@@ -24,7 +24,7 @@ namespace Grassland.MRP.Client.Tests
         public class ExtendedServer : IExtendedServer
         {
             public WorkSheet WorkSheetApproved(int workSheetId) =>
-                workSheetId == 1 ? new WorkSheet { Id = 1, Status = WorkSheetStatus.Approved } : throw new InvalidOperationException("no such sheet");
+                workSheetId == 1 ? new WorkSheet { Id = 1, Status = WorkSheetStatus.Confirmed } : throw new InvalidOperationException("no such sheet");
         }
 
         [Fact]
@@ -48,7 +48,7 @@ namespace Grassland.MRP.Client.Tests
                 host.Open();
                 var proxy = container.Resolve<WorkSheetProxy>();
 
-                Assert.Equal(WorkSheetStatus.Approved, proxy.WorkSheetApproved(1).Status);
+                Assert.Equal(WorkSheetStatus.Confirmed, proxy.WorkSheetApproved(1).Status);
                 Assert.Null(proxy.WorkSheetApproved(2));
             }
         }

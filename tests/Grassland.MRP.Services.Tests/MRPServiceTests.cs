@@ -136,7 +136,7 @@ namespace Grassland.MRP.Services.Tests
             Assert.Equal(ProductProcessType.Produce, produced.Type);
             Assert.Equal(chair.Id, produced.ProductId);
             Assert.Equal(new object[] { 7.0, "PCS", store.Id }, new object[] { produced.StockUnit.Quantity, produced.StockUnit.Unit, produced.StockUnit.StoreId });
-            Assert.All(new[] { sheet, bare }, x => Assert.Equal(WorkSheetStatus.Completed, sheets.GetItemById(x.Id).Status));
+            Assert.All(new[] { sheet, bare }, x => Assert.Equal(WorkSheetStatus.Closed, sheets.GetItemById(x.Id).Status));
         }
 
         [Fact]
@@ -162,7 +162,7 @@ namespace Grassland.MRP.Services.Tests
             var euro = Save(new Currency { Name = "Euro", Symbol = "E", Rate = 2m });
             var iron = Material("IRON");
             var foreign = Material("FOREIGN");
-            var box = Save(new Product { ItemCode = "BOX", Name = "Box", Type = ProductType.Container });
+            var box = Save(new Product { ItemCode = "BOX", Name = "Box", Type = ProductType.Material });
             var desk = Save(new Product { ItemCode = "DESK", Name = "Desk", Type = ProductType.Physical, UnitPrice = 100m });
             foreign.Dynamic.SetProperty("CurrencyId", euro.Id);
             foreign.Dynamic.Serialize();

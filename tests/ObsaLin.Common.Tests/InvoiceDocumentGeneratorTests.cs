@@ -63,7 +63,7 @@ namespace ObsaLin.Common.Tests
             Add(new CompanyBranch { Id = 3, Name = "Branch North" });
             var serialized = new InvoiceLine { Id = 1, Order = 1, Description = "Drill" };
             serialized.Dynamic.SetProperty("Serials", new List<string> { "S-1", "S-2" });
-            var invoice = Add(new Invoice { Id = 7, Status = InvoiceStatus.Void, BranchId = 3, InvoiceLines = { serialized, new InvoiceLine { Id = 2, Order = 0, Description = "Bits" } } });
+            var invoice = Add(new Invoice { Id = 7, Status = InvoiceStatus.Canceled, BranchId = 3, InvoiceLines = { serialized, new InvoiceLine { Id = 2, Order = 0, Description = "Bits" } } });
             invoice.Document.DocumentId = "INV 00007";
             var view = new DocumentViewData { DocumentName = "Invoice INV 00007" };
             view.Data.Id = 7;

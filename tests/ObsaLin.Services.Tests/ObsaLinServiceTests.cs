@@ -130,7 +130,7 @@ namespace ObsaLin.Services.Tests
             Assert.Equal(2, stored.InvoiceLines.Count);
             // Only the stocked product's line leaves the store.
             var deducted = movements.Single();
-            Assert.Equal(ProductProcessType.Deduct, deducted.Type);
+            Assert.Equal(ProductProcessType.Sales, deducted.Type);
             Assert.Equal(chair.Id, deducted.Product.Id);
             Assert.Equal(2, deducted.StockUnit.Quantity);
         }
@@ -157,7 +157,7 @@ namespace ObsaLin.Services.Tests
             Receipt Pay(decimal value, decimal balance) => new Receipt
             {
                 CustomerName = "Walk-in",
-                Status = ReceiptStatus.Printed,
+                Status = ReceiptStatus.Paid,
                 ReceiptLines = { new ReceiptLine { InvoiceId = invoice.Id, Due = balance + value, PaymentValue = value, Balance = balance } }
             };
             Assert.Equal(100m, invoice.Currency.Total);
@@ -168,12 +168,12 @@ namespace ObsaLin.Services.Tests
             Assert.Equal(60m, first.Currency.Total);
             Assert.Equal(new[] { "Total", "Balance" }, first.Summary.Select(x => x.Name));
             Assert.Equal(40m, Balance());
-            Assert.Equal(InvoiceStatus.OutstandingUnpaid, container.Resolve<InvoiceService>().GetItemById(invoice.Id).Status);
+            Assert.Equal(InvoiceStatus.PartialPaid, container.Resolve<InvoiceService>().GetItemById(invoice.Id).Status);
 
             receipts.Submit(new ReceiptProcessDTO { Receipt = Pay(40m, 0m), PaidDocumentList = new List<Tuple<int, string>> { Tuple.Create(invoice.Id, "Invoice") } });
 
             Assert.Equal(0m, Balance());
-            Assert.Equal(InvoiceStatus.OutstandingPaid, container.Resolve<InvoiceService>().GetItemById(invoice.Id).Status);
+            Assert.Equal(InvoiceStatus.Closed, container.Resolve<InvoiceService>().GetItemById(invoice.Id).Status);
         }
     }
 }

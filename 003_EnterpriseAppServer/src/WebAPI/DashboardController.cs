@@ -36,9 +36,9 @@ namespace Enterprise.AppServer.WebAPI
                     DateTime = y.First().Document.Date,
                     BillIdStart = y.OrderBy(z => z.Document.DocumentId).First().Document.DocumentId,
                     BillIdEnd = y.OrderBy(z => z.Document.DocumentId).Last().Document.DocumentId,
-                    Total = y.Where(z=>z.Status == SalesBillStatus.Effective).Sum(z=>z.Currency.Total),
+                    Total = y.Where(z=>z.Status == SalesBillStatus.Paid).Sum(z=>z.Currency.Total),
                     Orders = y.Count(),
-                    Customers = y.Where(z => z.Status == SalesBillStatus.Cancelled).Count(),
+                    Customers = y.Where(z => z.Status == SalesBillStatus.Void).Count(),
                     AverageOrder = y.Sum(z=>z.Currency.Total) / y.Count()
                 }).ToList()
             }).ToList();

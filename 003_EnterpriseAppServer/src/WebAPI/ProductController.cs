@@ -163,7 +163,7 @@ namespace Enterprise.AppServer.WebAPI
             processService.Submit(new ProductProcessDTO
             {
                 Product = product,
-                Type = ProductProcessType.TRANSFER,
+                Type = ProductProcessType.Purchase,
                 StockUnit = unit,
                 DocLink = new EntityLink
                 {

@@ -68,7 +68,7 @@ namespace Enterprise.AppServer.WebAPI
             productProcessService.Submit(new ProductProcessDTO
             {
                 Product = pd,
-                Type = ProductProcessType.Receiving,
+                Type = ProductProcessType.Purchase,
                 StockUnit = sUnit,
                 DocLink = new Grassland.Domain.EntityLink { EntityType = "Purchase", ItemIdentifier = model.PurchaseOrderNumber, LinkedId = model.PurchaseOrderId, Name = "Purchase", TypeName = "Purchase" }
             });

@@ -51,7 +51,7 @@ namespace ObsaLin.Common.DocumentGeneration
 
             // Only returned and archived notes keep their plain number; any other status is
             // stamped on the printed id, e.g. status Draft and id CN 7 give "*DRAFT CN 7*".
-            if (document.Status != CreditNoteStatus.Returned && document.Status != CreditNoteStatus.Archive)
+            if (document.Status != CreditNoteStatus.Received && document.Status != CreditNoteStatus.Closed)
             {
                 document.DocumentId = String.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
             }

@@ -79,8 +79,8 @@ namespace ObsaLin.Common.DocumentGeneration
       data.Parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
       data.Parameters.Add(new Tuple<string, object>("User", user));
       // Items are split by Type into two datasets; items of any other type appear in neither.
-      data.Data.Add(new Tuple<string, object>("DataSet1", taxCharges.Where( x => x.Type == TaxChargeType.TAX).ToList() ));
-      data.Data.Add(new Tuple<string, object>("DataSet2", taxCharges.Where(x => x.Type == TaxChargeType.SERVICE_CHARGE).ToList()));
+      data.Data.Add(new Tuple<string, object>("DataSet1", taxCharges.Where( x => x.Type == TaxChargeType.Collected).ToList() ));
+      data.Data.Add(new Tuple<string, object>("DataSet2", taxCharges.Where(x => x.Type == TaxChargeType.Paid).ToList()));
 
       return data;
     }

@@ -90,22 +90,6 @@ namespace Grassland.Enterprise.Domain.DTO
         /// <summary>
         /// 拆包业务
         /// </summary>
-        Unpack,
-        // Members the callers use under these names.
-        Add,
-        CreditNoteIn,
-        Deduct,
-        DeliveryNoteOut,
-        OutStockDelivery,
-        OutStockDeliveryCancel,
-        OutStockDeliveryReturn,
-        Outbound,
-        Receiving,
-        Resolve,
-        ReverseCashBill,
-        ReverseCashBillPeriodic,
-        TRANSFER,
-        UninStorage,
-        UnpackSale,
+        Unpack
     }
 }

@@ -44,9 +44,6 @@ namespace Grassland.Enterprise.Domain.DTO
         /// <summary>
         /// 购入退回
         /// </summary>
-        CreditNoteReceived,
-        // Members the callers use under these names.
-        Automatic,
-        Return,
+        CreditNoteReceived
     }
 }

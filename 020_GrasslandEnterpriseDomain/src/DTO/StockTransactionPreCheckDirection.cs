@@ -13,9 +13,6 @@ namespace Grassland.Enterprise.Domain.DTO
         /// <summary>
         /// 出口检查
         /// </summary>
-        Out,
-        // Members the callers use under these names.
-        DEDUCT,
-        Outgoing
+        Out
     }
 }

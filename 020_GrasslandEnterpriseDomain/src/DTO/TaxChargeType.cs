@@ -10,13 +10,6 @@ namespace Grassland.Enterprise.Domain.DTO
         /// <summary>
         /// Paid is one; this enum is distinct from the status enums that also have a Paid member.
         /// </summary>
-        Paid,
-        // Members the callers use under these names.
-        PR,
-        SERVICE_CHARGE,
-        SR,
-        TAX,
-        UTC,
-        UTF
+        Paid
     }
 }

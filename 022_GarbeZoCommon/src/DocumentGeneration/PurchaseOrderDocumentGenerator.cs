@@ -85,7 +85,7 @@ namespace GarbeZo.Common.DocumentGeneration
             // Non-default status is marked in the printed number, e.g. status Cancelled and number
             // PO-001 give "*CANCELLED PO-001*". This runs after any serial step and before the
             // data sets are built, so both template kinds see the marked number.
-            if (document.Status != PurchaseOrderStatus.None)
+            if (document.Status != PurchaseOrderStatus.Open)
                 document.DocumentId = String.Format(
                         "*{0} {1}*",
                         document.Status.ToString().ToUpperInvariant(),

@@ -40,7 +40,7 @@ namespace GarbeZo.Common.DocumentGeneration
                 EndDate = (DateTime)viewData.Data.End,
                 Type = "Document.Date",
                 QueryType = "DateTime",
-                AdditionalPredicate = DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Void)
+                AdditionalPredicate = DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Canceled)
             };
 
             using (var stream = assembly.GetManifestResourceStream(path))

@@ -80,7 +80,7 @@ namespace GarbeZo.Common.DocumentGeneration
             // Unapproved documents show their status in the number, so a draft numbered 0042
             // prints as "*DRAFT 0042*". This changes the document in memory, so it must run after
             // the serial lines are added and before the data sets are filled.
-            if (document.Status != StockIssueStatus.Approved)
+            if (document.Status != StockIssueStatus.Processed)
                 document.DocumentId = $"*{document.Status.ToString().ToUpperInvariant()} {document.DocumentId}*";
 
             switch (template.Type)

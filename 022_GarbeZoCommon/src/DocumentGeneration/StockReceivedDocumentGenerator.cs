@@ -83,7 +83,7 @@ namespace GarbeZo.Common.DocumentGeneration
 
             // Unfinished receipts show their status in the number. For example, status Draft with
             // number "SR-5" becomes "*DRAFT SR-5*".
-            if (document.Status != StockReceiveStatus.Final)
+            if (document.Status != StockReceiveStatus.Processed)
             {
                 document.DocumentId = string.Format("*{0} {1}*",
                     document.Status.ToString().ToUpperInvariant(), document.DocumentId);

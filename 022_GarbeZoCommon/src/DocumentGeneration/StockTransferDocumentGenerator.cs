@@ -63,9 +63,9 @@ namespace GarbeZo.Common.DocumentGeneration
 				}
 			});
 
-			// Any status other than Verified is stamped onto the printed number, so a draft cannot
+			// Any status other than TransferedIn is stamped onto the printed number, so a draft cannot
 			// pass as final.
-			if (document.Status != StockTransferStatus.Verified)
+			if (document.Status != StockTransferStatus.TransferedIn)
 			{
 				document.DocumentId = String.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
 			}

@@ -83,7 +83,7 @@ namespace GarbeZo.Services.DTOServices
 
         private IndirectMaterialIssueNote processed(IndirectMaterialIssueNote model)
         {
-            model.Status = IndirectMaterialIssueNoteStatus.Issued;
+            model.Status = IndirectMaterialIssueNoteStatus.Processed;
             // Only lines with a raw-material id, a product typed with the RawMaterial flag, and a
             // quantity produce a stock movement; other lines are left alone but still saved with
             // the note. RawMaterial must be loaded, which is why the caller includes
@@ -145,7 +145,7 @@ namespace GarbeZo.Services.DTOServices
 
         private MaterialIssueNote processed(MaterialIssueNote model)
         {
-            model.Status = MaterialIssueNoteStatus.Issued;
+            model.Status = MaterialIssueNoteStatus.Processed;
             var linesHaveMaterials = model.MaterialIssueNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.Material) && x.Quantity.HasValue)
                 .Select(x => new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
             // Each qualifying line becomes one WorkOrderMaterialIssued movement against the note's
@@ -198,7 +198,7 @@ namespace GarbeZo.Services.DTOServices
 
         private MaterialReturnNote processed(MaterialReturnNote model)
         {
-            model.Status = MaterialReturnNoteStatus.Issued;
+            model.Status = MaterialReturnNoteStatus.Processed;
             // The same line filter applies here, and RawMaterial is loaded through the
             // "MaterialReturnNoteLines.RawMaterial" include.
             var linesHaveMaterials = model.MaterialReturnNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.Material) && x.Quantity.HasValue)
@@ -238,7 +238,7 @@ namespace GarbeZo.Services.DTOServices
 
         private WorkSheet approved(WorkSheet model)
         {
-            model.Status = WorkSheetStatus.Approved;
+            model.Status = WorkSheetStatus.Confirmed;
             // A bill of material without a product still marks the worksheet approved but records
             // no stock movement.
             if (model.WorkOrder.BillOfMaterial.ProductId == null)

@@ -113,7 +113,7 @@ namespace GarbeZo.Services.DTOServices
             {
                 return this.Produce(model.ProductId, model.StockUnit, model.DocLink);
             }
-            else if (model.Type == ProductProcessType.UnpackSale)
+            else if (model.Type == ProductProcessType.Unpack)
             {
                 this.Unpack(model.Stock, model.DocLink);
             }

@@ -88,13 +88,13 @@ namespace GarbeZo.Services.DTOServices
         }
 
         /// <summary>
-        /// Moves a transfer to InProgress and submits one product process per eligible line, from
+        /// Moves a transfer to TransferedOut and submits one product process per eligible line, from
         /// SourceStoreId toward DestinationStoreId.
         /// </summary>
         public StockProcessDTO StockTransferOut(int stockTransferId)
         {
             var stockTransfer = this.StockTransfers.GetItemById(stockTransferId, includes: new[] { "StockTransferLines.Product" });
-            stockTransfer.Status = StockTransferStatus.InProgress;
+            stockTransfer.Status = StockTransferStatus.TransferedOut;
 
             // Only lines that have a product, a Stock-flagged product type and a quantity are
             // moved. Lines without a product or quantity are skipped silently. x.Product is
@@ -143,12 +143,12 @@ namespace GarbeZo.Services.DTOServices
         }
 
         /// <summary>
-        /// Marks a transfer Completed and submits one product process per eligible transfer line.
+        /// Marks a transfer TransferedIn and submits one product process per eligible transfer line.
         /// </summary>
         public StockProcessDTO StockTransferIn(int stockTransferId)
         {
             var stockTransfer = this.StockTransfers.GetItemById(stockTransferId, includes: new[] { "StockTransferLines.Product" });
-            stockTransfer.Status = StockTransferStatus.Completed;
+            stockTransfer.Status = StockTransferStatus.TransferedIn;
             var lines = stockTransfer.StockTransferLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
                 {
@@ -181,13 +181,13 @@ namespace GarbeZo.Services.DTOServices
         }
 
         /// <summary>
-        /// Marks a stock issue Completed and records each eligible line as a manual stock-out from
+        /// Marks a stock issue Processed and records each eligible line as a manual stock-out from
         /// the issue's store.
         /// </summary>
         public StockProcessDTO StockIssueProcessed(int stockIssueId)
         {
             var stockIssue = this.StockIssues.GetItemById(stockIssueId, includes: new[] { "StockIssueLines.Product" });
-            stockIssue.Status = StockIssueStatus.Completed;
+            stockIssue.Status = StockIssueStatus.Processed;
             var lines = stockIssue.StockIssueLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
                 {
@@ -225,13 +225,13 @@ namespace GarbeZo.Services.DTOServices
         }
 
         /// <summary>
-        /// Marks a stock receipt Completed and records each eligible line as a manual stock-in to
+        /// Marks a stock receipt Processed and records each eligible line as a manual stock-in to
         /// the receipt's store.
         /// </summary>
         public StockProcessDTO StockReceiveProcessed(int stockReceiveId)
         {
             var stockReceive = this.StockReceives.GetItemById(stockReceiveId, includes: new[] { "StockReceiveLines.Product" });
-            stockReceive.Status = StockReceiveStatus.Completed;
+            stockReceive.Status = StockReceiveStatus.Processed;
 
             var lines = stockReceive.StockReceiveLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
@@ -285,12 +285,12 @@ namespace GarbeZo.Services.DTOServices
         }
 
         /// <summary>
-        /// Sets the order to Completed and records an intake for each stock line at the converted
+        /// Sets the order to Received and records an intake for each stock line at the converted
         /// cost. It does not save the order, which is left to the caller.
         /// </summary>
         private PurchaseOrder received(PurchaseOrder model)
         {
-            model.Status = PurchaseOrderStatus.Completed;
+            model.Status = PurchaseOrderStatus.Received;
 
             var lines = model.PurchaseOrderLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
                 .Select(x => new
@@ -330,15 +330,15 @@ namespace GarbeZo.Services.DTOServices
 
         /// <summary>
         /// Completes the note and records an intake for its lines into the note's store, then
-        /// decides whether the purchase order is Received or Completed. It does not save the note,
+        /// decides whether the purchase order is Receiving or Received. It does not save the note,
         /// which is left to the caller.
         /// </summary>
         private GoodsReceivedNote received(GoodsReceivedNote model)
         {
             model.Status = GoodsReceivedNoteStatus.Received;
-            // Every note first sets its purchase order to Received. The check below raises it to
-            // Completed only once all quantities are covered.
-            model.PurchaseOrder.Status = PurchaseOrderStatus.Received;
+            // Every note first sets its purchase order to Receiving. The check below raises it to
+            // Received only once all quantities are covered.
+            model.PurchaseOrder.Status = PurchaseOrderStatus.Receiving;
             // The purchase order is a navigation property, so it is marked as modified explicitly.
             // This way its status change is saved together with the note when the note is
             // submitted.
@@ -380,16 +380,16 @@ namespace GarbeZo.Services.DTOServices
                 });
             });
 
-            // The purchase order is completed only when every note line satisfies ReceivedQuantity
+            // The purchase order is received only when every note line satisfies ReceivedQuantity
             // + Quantity == PurchasedQuantity, with nulls read as 0. For example, 6 already
             // received plus 4 on this note against 10 purchased matches, but 6 + 3 against 10
-            // leaves the order at Received. All() also counts lines the stock filter above
-            // skipped. It returns true for a note with no lines, so an empty note completes the
-            // order.
+            // leaves the order at Receiving. All() also counts lines the stock filter above
+            // skipped. It returns true for a note with no lines, so an empty note receives the
+            // whole order.
             var received = model.GoodsReceivedNoteLines.All(x => x.ReceivedQuantity.GetValueOrDefault() + x.Quantity.GetValueOrDefault() == x.PurchasedQuantity.GetValueOrDefault());
             if (received)
             {
-                model.PurchaseOrder.Status = PurchaseOrderStatus.Completed;
+                model.PurchaseOrder.Status = PurchaseOrderStatus.Received;
             }
 
             return model;
@@ -418,10 +418,10 @@ namespace GarbeZo.Services.DTOServices
         private StockProcessDTO GoodsDeliverd(int invoiceId)
         {
             var model = this.DeliveryNote.GetItemById(invoiceId, includes: new[] { "DeliveryNoteLines.Product", "DeliveryNoteLines.InvoiceLine" });
-            model.Status = DeliveryNoteStatus.Completed;
+            model.Status = DeliveryNoteStatus.Delivered;
 
             // Delivery notes record stock movements only when inventory is enabled in
-            // CRMConfiguration. With it off, the note is still marked Completed and saved. The
+            // CRMConfiguration. With it off, the note is still marked Delivered and saved. The
             // transfer, issue, receipt, purchase order and goods received paths do not read this
             // flag.
             if (this.ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Inventory.Enable))

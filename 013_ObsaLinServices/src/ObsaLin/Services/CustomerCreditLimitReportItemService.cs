@@ -38,9 +38,9 @@ namespace ObsaLin.Services
             {
                 var query = dataContext.CreateQuery<Customer>("[Customers]");
 
-                // Only customers with at least one invoice outside AwaitingPrinting, Printed and
+                // Only customers with at least one invoice outside Draft, Canceled and
                 // Closed get a row; the rest are left out.
-                customerList = query.Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.AwaitingPrinting && x.Status != InvoiceStatus.Printed && x.Status != InvoiceStatus.Closed))
+                customerList = query.Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Closed))
                     .ToList();
             }
 
@@ -86,13 +86,13 @@ namespace ObsaLin.Services
                     // context is disposed.
                     var invoicesIncludings = "ReceiptLines.Receipt";
                     var openInvoices = invoicesQuery
-                        .Where(x => x.Status != InvoiceStatus.AwaitingPrinting && x.Status != InvoiceStatus.Closed && x.Status != InvoiceStatus.Printed)
+                        .Where(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Closed && x.Status != InvoiceStatus.Canceled)
                         .Include(invoicesIncludings);
 
 
                     var creditNotesIncludings = "ReceiptLines.Receipt";
                     var clearedCreditNotes = creditNotesQuery
-                        .Where(x => x.Status == CreditNoteStatus.Printed || x.Status == CreditNoteStatus.Applied)
+                        .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed)
                         .Include(creditNotesIncludings);
 
                     // With no customer given, the filter is skipped and all customers' documents
@@ -131,10 +131,10 @@ namespace ObsaLin.Services
                 var openInvoices = allOpenInvoices.Where(x => x.Document.Date > start);
                 var clearedCreditNotes = allOpenCreditNotes.Where(x => x.Document.Date > start);
                 // Credit notes count negative: a credit note whose total is 200 with nothing
-                // receipted lowers the band by 200. Only receipts in AuthorizedAndReceipted status
+                // receipted lowers the band by 200. Only receipts in Paid status
                 // reduce a balance.
-                var targetSum = openInvoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.AuthorizedAndReceipted).Sum(y => y.LocalPaymentValue) ?? 0) +
-                    clearedCreditNotes.Sum(x => -x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.AuthorizedAndReceipted).Sum(y => y.LocalPaymentValue) ?? 0);
+                var targetSum = openInvoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0) +
+                    clearedCreditNotes.Sum(x => -x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
 
                 // Documents summed into this band must leave the lists here, or the next, wider
                 // cutoff would count them again.
@@ -148,8 +148,8 @@ namespace ObsaLin.Services
             }
 
             // Documents dated on or before the 150-day cutoff are all that remain after the loop.
-            var currentSum = allOpenInvoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.AuthorizedAndReceipted).Sum(y => y.LocalPaymentValue) ?? 0) +
-                allOpenCreditNotes.Sum(x => -x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.AuthorizedAndReceipted).Sum(y => y.LocalPaymentValue) ?? 0);
+            var currentSum = allOpenInvoices.Sum(x => x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0) +
+                allOpenCreditNotes.Sum(x => -x.Currency.Total - x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
 
             dateRanges.Add(currentSum);
 

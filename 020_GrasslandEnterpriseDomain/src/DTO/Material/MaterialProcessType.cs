@@ -21,11 +21,6 @@ namespace Grassland.Enterprise.Domain.DTO.Material
         /// <summary>
         /// 工作单
         /// </summary>
-        WorkSheet,
-        // Members the callers use under these names.
-        IndirectMaterialIssueNoteProcessDTO,
-        Issue,
-        Return,
-        WorkSheetCheck,
+        WorkSheet
     }
 }

@@ -69,7 +69,7 @@ namespace ObsaLin.Services
                 var tempPOs = allBalances.Where(x => x.Document.Date > start);
 
                 var amountInPeriod =
-                    tempPOs.Sum(x => x.Currency.Total - x.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Approved).Sum(y => y.LocalPaymentValue ?? 0));
+                    tempPOs.Sum(x => x.Currency.Total - x.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Paid).Sum(y => y.LocalPaymentValue ?? 0));
 
                 allBalances.RemoveAll(x => x.Document.Date > start);
 
@@ -79,7 +79,7 @@ namespace ObsaLin.Services
             }
 
             var amountAboveOneFiftyDays =
-                allBalances.Sum(x => x.Currency.Total - x.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Approved).Sum(y => y.LocalPaymentValue ?? 0));
+                allBalances.Sum(x => x.Currency.Total - x.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Paid).Sum(y => y.LocalPaymentValue ?? 0));
 
             //above 150d
             aging.Add(amountAboveOneFiftyDays);

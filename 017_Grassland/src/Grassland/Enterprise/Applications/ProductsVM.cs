@@ -38,8 +38,8 @@ public class ProductsVM : GrasslandCollectionVM<Product>
     public ProductsVM(IEventAggregator eventService, IServiceBase<ProductCategory> productCategories, IConfigurationManager configurationManager, IServiceBase<Currency> currencies)
         : base(eventService)
     {
-        // Base query excludes products whose Type flag includes Unrestricted.
-        query = FlagQuery.GenerateNot($"{nameof(Product.Type)}", ProductType.Unrestricted);
+        // Base query excludes products whose Type flag includes Material.
+        query = FlagQuery.GenerateNot($"{nameof(Product.Type)}", ProductType.Material);
 
         // Each filter pairs a predicate over a product and the typed text with the label shown in
         // the filter picker.

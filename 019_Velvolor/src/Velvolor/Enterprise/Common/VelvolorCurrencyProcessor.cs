@@ -67,7 +67,7 @@ namespace Grassland.Enterprise.Common
         }
 
         /// <summary>
-        /// Only receipts with Printed status count toward payment. The local balance is the local
+        /// Only receipts with Paid status count toward payment. The local balance is the local
         /// total minus local payments, and it can go negative when a document is overpaid.
         /// </summary>
         public InvoicePaymentProcessResult RetrieveBalance(Invoice invoice, Currency currencyUsed = null)
@@ -75,7 +75,7 @@ namespace Grassland.Enterprise.Common
             var result = new InvoicePaymentProcessResult();
 
             var localInv = invoice.Currency.Total;
-            var localPay = invoice.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Printed).Sum(x => x.LocalPaymentValue);
+            var localPay = invoice.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(x => x.LocalPaymentValue);
 
             result.LocalBalance = localInv - localPay;
 
@@ -88,7 +88,7 @@ namespace Grassland.Enterprise.Common
 
                 var foreignInv = invoice.Currency.ForeignTotal;
 
-                var foreignPay = invoice.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Printed).Sum(
+                var foreignPay = invoice.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(
                     x =>
                     {
                         // Each payment is converted into the invoice's currency at the invoice
@@ -123,7 +123,7 @@ namespace Grassland.Enterprise.Common
 
             var localInv = creditNote.Currency.Total;
             var localPay = creditNote.ReceiptLines
-                .Where(y => y.Receipt.Status == ReceiptStatus.Printed)
+                .Where(y => y.Receipt.Status == ReceiptStatus.Paid)
                 .Sum(x => x.LocalPaymentValue);
 
             result.LocalBalance = localInv - localPay;
@@ -136,7 +136,7 @@ namespace Grassland.Enterprise.Common
                 var foreignInv = creditNote.Currency.ForeignTotal;
 
                 var foreignPay = creditNote.ReceiptLines
-                    .Where(y => y.Receipt.Status == ReceiptStatus.Printed)
+                    .Where(y => y.Receipt.Status == ReceiptStatus.Paid)
                     .Sum(
                     x =>
                     {
@@ -159,7 +159,7 @@ namespace Grassland.Enterprise.Common
         }
 
         /// <summary>
-        /// Same rules applied to purchase orders, but using payment lines with Printed payment
+        /// Same rules applied to purchase orders, but using payment lines with Paid payment
         /// status.
         /// </summary>
         public PurchaseOrderPaymentProcessResult RetrieveBalance(PurchaseOrder purchaseOrder, Currency currencyUsed = null)
@@ -167,7 +167,7 @@ namespace Grassland.Enterprise.Common
             var result = new PurchaseOrderPaymentProcessResult();
 
             var localInv = purchaseOrder.Currency.Total;
-            var localPay = purchaseOrder.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Printed).Sum(x => x.LocalPaymentValue);
+            var localPay = purchaseOrder.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Paid).Sum(x => x.LocalPaymentValue);
 
             result.LocalBalance = localInv - localPay;
 
@@ -178,7 +178,7 @@ namespace Grassland.Enterprise.Common
 
                 var foreignInv = purchaseOrder.Currency.ForeignTotal;
 
-                var foreignPay = purchaseOrder.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Printed).Sum(
+                var foreignPay = purchaseOrder.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Paid).Sum(
                     x =>
                     {
                         if (x.Payment.Currency.ForeignCurrencyId == 0)
@@ -207,7 +207,7 @@ namespace Grassland.Enterprise.Common
             var result = new PurchaseInvoicePaymentProcessResult();
 
             var localInv = purchaseInvoice.Currency.Total;
-            var localPay = purchaseInvoice.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Printed).Sum(x => x.LocalPaymentValue);
+            var localPay = purchaseInvoice.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Paid).Sum(x => x.LocalPaymentValue);
 
             result.LocalBalance = localInv - localPay;
 
@@ -218,7 +218,7 @@ namespace Grassland.Enterprise.Common
 
                 var foreignInv = purchaseInvoice.Currency.ForeignTotal;
 
-                var foreignPay = purchaseInvoice.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Printed).Sum(
+                var foreignPay = purchaseInvoice.PaymentLines.Where(y => y.Payment.Status == PaymentStatus.Paid).Sum(
                     x =>
                     {
                         if (x.Payment.Currency.ForeignCurrencyId == 0)

@@ -11,8 +11,5 @@ namespace Grassland.Enterprise.Domain
     Standard = 0x00,
     Store = 0x01,
     Unique = 0x02,
-      // Members the callers use under these names.
-      Manual = 0x4,
-      Triggered = 0x8
   }
 }

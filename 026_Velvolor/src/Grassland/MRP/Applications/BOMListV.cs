@@ -71,14 +71,14 @@ namespace Grassland.MRP.Applications
 
             if (archive)
             {
-                // The archive shows bills that are Completed or Cancelled. The default list shows
-                // only Accepted bills.
-                model.AdditionalPredicate = DocumentStatusQuery.Generate(BillOfMaterialStatus.Completed) + " OR " +
+                // The archive shows bills that are Discontinued or Canceled. The default list shows
+                // only Open bills.
+                model.AdditionalPredicate = DocumentStatusQuery.Generate(BillOfMaterialStatus.Discontinued) + " OR " +
                                        DocumentStatusQuery.Generate(BillOfMaterialStatus.Cancelled);
             }
             else
             {
-                model.AdditionalPredicate = DocumentStatusQuery.Generate(BillOfMaterialStatus.Accepted);
+                model.AdditionalPredicate = DocumentStatusQuery.Generate(BillOfMaterialStatus.Open);
             }
 
             return model;

@@ -67,7 +67,7 @@ namespace Grassland.MRP.Applications
             // reload the note after the submit.
             MaterialProcessDTOs.Submit(new MaterialProcessDTO
             {
-                Type = MaterialProcessType.Issue,
+                Type = MaterialProcessType.MaterialIssueNote,
                 MaterialIssueNoteId = Model.Id
             });
             EventService.GetEvent<RefreshEvent<MaterialIssueNote>>().Publish(Model);

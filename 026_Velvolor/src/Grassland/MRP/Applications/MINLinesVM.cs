@@ -90,11 +90,11 @@ namespace Grassland.MRP.Applications
             vm.Model.ItemCode = woLine.ItemCode;
             vm.Model.Name = woLine.Name;
             vm.Model.Unit = woLine.Unit;
-            // Balance is required quantity less active issues less active returns; 100 required,
-            // 40 issued and 10 returned gives 50. Non-active notes are ignored. The result can go
+            // Balance is required quantity less processed issues less processed returns; 100 required,
+            // 40 issued and 10 returned gives 50. Other notes are ignored. The result can go
             // below zero.
-            vm.Model.QuantityBalance = woLine.Quantity  - woLine.MaterialIssueNoteLines.Where(x => x.MaterialIssueNote.Status == MaterialIssueNoteStatus.Active).Sum(x => x.Quantity)
-                - woLine.MaterialReturnNoteLines.Where(x=>x.MaterialReturnNote.Status== MaterialReturnNoteStatus.Active).Sum(x=>x.Quantity);
+            vm.Model.QuantityBalance = woLine.Quantity  - woLine.MaterialIssueNoteLines.Where(x => x.MaterialIssueNote.Status == MaterialIssueNoteStatus.Processed).Sum(x => x.Quantity)
+                - woLine.MaterialReturnNoteLines.Where(x=>x.MaterialReturnNote.Status== MaterialReturnNoteStatus.Processed).Sum(x=>x.Quantity);
             vm.Model.QuantityRequired = woLine.Quantity;
             // Quantity defaults to the whole balance.
             vm.Model.Quantity = vm.Model.QuantityBalance;

@@ -68,12 +68,12 @@ namespace Grassland.MRP.Applications
             var q = base.processQuery(model);
             if (archive)
             {
-                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Completed) + " OR " +
+                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Processed) + " OR " +
                     DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Canceled);
             }
             else
             {
-                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Imported);
+                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialIssueNoteStatus.Open);
             }
             return q;
         }

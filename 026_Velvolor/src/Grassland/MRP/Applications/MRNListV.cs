@@ -77,12 +77,12 @@ namespace Grassland.MRP.Applications
             var q = base.processQuery(model);
             if (archive)
             {
-                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialReturnNoteStatus.Completed) + " OR " +
+                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialReturnNoteStatus.Processed) + " OR " +
                     DocumentStatusQuery.Generate(MaterialReturnNoteStatus.Cancelled);
             }
             else
             {
-                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialReturnNoteStatus.Imported);
+                q.AdditionalPredicate = DocumentStatusQuery.Generate(MaterialReturnNoteStatus.Open);
             }
             return q;
         }

@@ -52,13 +52,13 @@ namespace Grassland.MRP.Applications
             var ret = base.processQuery(model);
             if(archive)
             {
-                ret.AdditionalPredicate = DocumentStatusQuery.Generate(WorkOrderStatus.Canceled) + " OR " + DocumentStatusQuery.Generate(WorkOrderStatus.Completed);
+                ret.AdditionalPredicate = DocumentStatusQuery.Generate(WorkOrderStatus.Canceled) + " OR " + DocumentStatusQuery.Generate(WorkOrderStatus.Closed);
             }
             else
             {
-                // Only Draft orders show here, so a status other than these three appears in
+                // Only Confirmed orders show here, so a status other than these three appears in
                 // neither list.
-                ret.AdditionalPredicate = DocumentStatusQuery.Generate(WorkOrderStatus.Draft);
+                ret.AdditionalPredicate = DocumentStatusQuery.Generate(WorkOrderStatus.Confirmed);
             }
             return ret;
         }

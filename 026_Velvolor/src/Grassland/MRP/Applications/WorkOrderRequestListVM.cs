@@ -41,13 +41,13 @@ namespace Grassland.MRP.Applications
              // Replaces any includes set by the base query with just Customer.
              query.Includes = new string[] { "Customer" };
 
-            // Archive shows Completed or Cancelled requests; otherwise both statuses are excluded,
+            // Archive shows Closed or Canceled requests; otherwise both statuses are excluded,
             // so the two views never overlap.
             if (archive)
-                query.AdditionalPredicate = "it.Status = " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Completed)
+                query.AdditionalPredicate = "it.Status = " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Closed)
                     + " OR (it.Status = " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Canceled) + String.Format(")");
             else
-                query.AdditionalPredicate = "it.Status != " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Completed)
+                query.AdditionalPredicate = "it.Status != " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Closed)
                     + " AND (it.Status != " + ESQLHelper.EnumQuery.GetFullName(WorkOrderRequestStatus.Canceled) + String.Format(")");
             return query;
         }

@@ -52,13 +52,13 @@ namespace Grassland.MRP.Applications
             ret.Includes = new string[] { "WorkOrder" };
             if (archive)
             {
-                // Archive mode shows Canceled or Completed sheets; otherwise only Draft sheets are
+                // Archive mode shows Canceled or Closed sheets; otherwise only Open sheets are
                 // shown.
-                ret.AdditionalPredicate = DocumentStatusQuery.Generate(WorkSheetStatus.Canceled) + " OR " + DocumentStatusQuery.Generate(WorkSheetStatus.Completed);
+                ret.AdditionalPredicate = DocumentStatusQuery.Generate(WorkSheetStatus.Canceled) + " OR " + DocumentStatusQuery.Generate(WorkSheetStatus.Closed);
             }
             else
             {
-                ret.AdditionalPredicate = DocumentStatusQuery.Generate(WorkSheetStatus.Draft);
+                ret.AdditionalPredicate = DocumentStatusQuery.Generate(WorkSheetStatus.Open);
             }
             return ret;
         }

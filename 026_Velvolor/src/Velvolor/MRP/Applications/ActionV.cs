@@ -68,7 +68,7 @@ namespace Grassland.MRP.Applications
             // Submit so that views of this note can reload.
             MaterialProcessDTOs.Submit(new MaterialProcessDTO
             {
-                Type = MaterialProcessType.Return,
+                Type = MaterialProcessType.MaterialReturnNote,
                 MaterialReturnNoteId = Model.Id
             });
 
@@ -84,16 +84,16 @@ namespace Grassland.MRP.Applications
             if (!this.SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>
                 .Rule(x => x.MaterialReturnNote.Process))) return false;
 
-            // Only Completed blocks processing. A Void note still passes this check.
-            return Model.Status != MaterialReturnNoteStatus.Completed;
+            // Only Processed blocks processing. A Canceled note still passes this check.
+            return Model.Status != MaterialReturnNoteStatus.Processed;
         }
 
         [GrasslandActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#ea5238"), AutoCommand]
         private void cancel()
         {
-            // Cancelling marks the note Void and saves it through SaveOperation. The note is not
+            // Cancelling marks the note Canceled and saves it through SaveOperation. The note is not
             // deleted.
-            Model.Status = MaterialReturnNoteStatus.Void;
+            Model.Status = MaterialReturnNoteStatus.Canceled;
             SaveOperation();
         }
         private bool canCancel()
@@ -102,8 +102,8 @@ namespace Grassland.MRP.Applications
             if (!this.SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>
                 .Rule(x => x.MaterialReturnNote.Cancel))) return false;
 
-            // A note that is already Void cannot be cancelled again. A Completed note still can.
-            return Model.Status != MaterialReturnNoteStatus.Void;
+            // A note that is already Canceled cannot be cancelled again. A Processed note still can.
+            return Model.Status != MaterialReturnNoteStatus.Canceled;
         }
     }
 }

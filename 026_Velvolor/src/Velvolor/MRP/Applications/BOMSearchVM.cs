@@ -17,8 +17,8 @@ namespace Grassland.MRP.Applications
 
         protected override void query(string item)
         {
-            // Bills with status Invalid are always excluded.
-            string otherStatus = DocumentStatusQuery.GenerateNot(BillOfMaterialStatus.Invalid);
+            // Bills with status Canceled are always excluded.
+            string otherStatus = DocumentStatusQuery.GenerateNot(BillOfMaterialStatus.Canceled);
 
             // Empty search text leaves the previous results in place. Otherwise at most 5 matches
             // on the document id are shown.

@@ -41,7 +41,7 @@ namespace Grassland.MRP.Applications
         public BOMsAsyncVM(IEventAggregator eventService)
             : base(eventService)
         {
-            query = DocumentStatusQuery.Generate(BillOfMaterialStatus.Discontinued, BillOfMaterialStatus.Released);
+            query = DocumentStatusQuery.Generate(BillOfMaterialStatus.Discontinued, BillOfMaterialStatus.Canceled);
 
             includes = new string[]{
                 "Product"

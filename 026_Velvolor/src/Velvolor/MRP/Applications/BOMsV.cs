@@ -40,7 +40,7 @@ namespace Grassland.MRP.Applications
 				"Product" 
 			};
 
-            query = DocumentStatusQuery.GenerateNot(BillOfMaterialStatus.Released, BillOfMaterialStatus.Discontinued);
+            query = DocumentStatusQuery.GenerateNot(BillOfMaterialStatus.Canceled, BillOfMaterialStatus.Discontinued);
             FilterActions = new List<Tuple<Func<BillOfMaterial, string, bool>, string>>()
 			{
                 new Tuple<Func<BillOfMaterial,string,bool>, string>((x,y) => FilterHelper.TextFilter(x.DocumentId,y,true),"Document ID"),

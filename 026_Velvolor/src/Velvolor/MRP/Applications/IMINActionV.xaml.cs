@@ -69,20 +69,20 @@ namespace Grassland.MRP.Applications
             // reload the changed status.
             MaterialProcessDTOs.Submit(new MaterialProcessDTO()
             {
-                Type = MaterialProcessType.IndirectMaterialIssueNoteProcessDTO,
+                Type = MaterialProcessType.InDirectMaterialIssueNote,
                 InDirectMaterialIssueNoteId = Model.Id,
             });
             EventService.GetEvent<RefreshEvent<IndirectMaterialIssueNote>>().Publish(Model);
         }
         /// <summary>
-        /// This needs Process permission and a model. Only Completed notes are excluded, so a
+        /// This needs Process permission and a model. Only Processed notes are excluded, so a
         /// Cancelled note can still be processed.
         /// </summary>
         private bool canProcess()
         {
             if (!SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.IndirectMaterialIssueNote.Process))) return false;
             if (Model == null) return false;
-            return Model.Status != IndirectMaterialIssueNoteStatus.Completed;
+            return Model.Status != IndirectMaterialIssueNoteStatus.Processed;
         }
 
         [AutoCommand]

@@ -40,7 +40,7 @@ namespace Grassland.MRP.Applications
         public IMINsAsyncVM(IEventAggregator eventService)
             : base(eventService)
         {
-            query = DocumentStatusQuery.Generate(IndirectMaterialIssueNoteStatus.Released, IndirectMaterialIssueNoteStatus.Discontinued);
+            query = DocumentStatusQuery.Generate(IndirectMaterialIssueNoteStatus.Processed, IndirectMaterialIssueNoteStatus.Canceled);
             this.QueryActions = new List<Tuple<string, string>>()
             {
                 new Tuple<string, string>("it.Document.DocumentId LIKE '%{0}%'", "BOM No")

@@ -17,7 +17,7 @@ namespace Grassland.MRP.Applications
         public MINsAsyncVM(IEventAggregator eventService)
             : base(eventService)
         {
-            query = DocumentStatusQuery.GenerateNot(MaterialIssueNoteStatus.Canceled, MaterialIssueNoteStatus.Finished);
+            query = DocumentStatusQuery.GenerateNot(MaterialIssueNoteStatus.Canceled, MaterialIssueNoteStatus.Processed);
             this.QueryActions = new List<Tuple<string, string>>()
             {
                 new Tuple<string, string>("it.Document.DocumentId LIKE '%{0}%'", "Document ID"),

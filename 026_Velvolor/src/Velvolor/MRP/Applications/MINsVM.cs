@@ -22,9 +22,9 @@ namespace Grassland.MRP.Applications
             // The product-name filter reads x.WorkOrder, so the work order has to be loaded with
             // each note.
             this.includes = new string[] { @"WorkOrder" };
-            // Hides notes whose status is Cancelled or Finished, so a note drops out of this list
+            // Hides notes whose status is Canceled or Processed, so a note drops out of this list
             // once either is reached.
-            this.query = DocumentStatusQuery.GenerateNot(MaterialIssueNoteStatus.Canceled, MaterialIssueNoteStatus.Finished);
+            this.query = DocumentStatusQuery.GenerateNot(MaterialIssueNoteStatus.Canceled, MaterialIssueNoteStatus.Processed);
             // Each filter pairs a predicate on (note, typed text) with the label shown for it.
             this.FilterActions = new List<Tuple<Func<MaterialIssueNote, string, bool>, string>>
                                      {

@@ -70,8 +70,8 @@ namespace Grassland.MRP.Applications
             vm.Model.ItemCode = woLine.ItemCode;
             vm.Model.Name = woLine.Name;
             vm.Model.Unit = woLine.Unit;
-            // Counts only lines of reviewed issue notes; with none, Sum yields 0.
-            vm.Model.QuantityIssued = woLine.MaterialIssueNoteLines.Where(x => x.MaterialIssueNote.Status == MaterialIssueNoteStatus.Reviewed).Sum(x => x.Quantity);
+            // Counts only lines of processed issue notes; with none, Sum yields 0.
+            vm.Model.QuantityIssued = woLine.MaterialIssueNoteLines.Where(x => x.MaterialIssueNote.Status == MaterialIssueNoteStatus.Processed).Sum(x => x.Quantity);
             vm.Model.QuantityRequired = woLine.Quantity;
             vm.Model.WorkOrderLineId = woLine.Id;
             vm.Model.WorkOrderLine = woLine;

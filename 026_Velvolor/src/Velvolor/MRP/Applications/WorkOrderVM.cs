@@ -26,10 +26,10 @@ namespace Grassland.MRP.Applications
 
         protected override void modelRetrieved(UriQuery query)
         {
-            // Only approved worksheets count, and with none the total is 0. Approved 10 and 5 plus
-            // an unapproved 7 give 15.
+            // Only confirmed worksheets count, and with none the total is 0. Confirmed 10 and 5 plus
+            // an unconfirmed 7 give 15.
             QuantityProduced = Model.WorkSheets
-                .Where(x => x.Status == WorkSheetStatus.Approved)
+                .Where(x => x.Status == WorkSheetStatus.Confirmed)
                 .Sum(x => x.Quantity);
         }
 

@@ -76,7 +76,7 @@ namespace Grassland.MRP.Applications
         {
             this.MaterialProcessDTOs.Submit(new MaterialProcessDTO()
             {
-                Type = MaterialProcessType.WorkSheetCheck,
+                Type = MaterialProcessType.WorkSheet,
                 WorkSheetId = this.Model.Id
             });
 
@@ -94,7 +94,7 @@ namespace Grassland.MRP.Applications
                 return false;
             }
 
-            return this.Model.Status != WorkSheetStatus.Approved;
+            return this.Model.Status != WorkSheetStatus.Confirmed;
         }
     }
 }

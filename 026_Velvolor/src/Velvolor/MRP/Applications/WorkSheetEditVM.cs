@@ -36,10 +36,10 @@ namespace Grassland.MRP.Applications
             // With no work order chosen, the model's quantities stay as they were.
             if (SelectedWorkOrder != null)
             {
-                // Reloads the chosen order with its sheets and counts only ReportOff sheets.
-                // Example: ordered 100, reported-off sheets of 30 and 20 give produced 50, balance
+                // Reloads the chosen order with its sheets and counts only Closed sheets.
+                // Example: ordered 100, closed sheets of 30 and 20 give produced 50, balance
                 // 50.
-                this.Model.QuantityProduced = WOSearch.Service.GetItemById(selectedWorkOrder.Id, "WorkSheets").WorkSheets.Where(x => x.Status == WorkSheetStatus.ReportOff).Sum(x => x.Quantity);
+                this.Model.QuantityProduced = WOSearch.Service.GetItemById(selectedWorkOrder.Id, "WorkSheets").WorkSheets.Where(x => x.Status == WorkSheetStatus.Closed).Sum(x => x.Quantity);
                 this.Model.QuantityBalance = selectedWorkOrder.Quantity - this.Model.QuantityProduced;
             }
         }

@@ -53,9 +53,9 @@ namespace Grassland.MRP.Common
             data.TemplateStream = template.FileStream;
             data.Type = template.Type;
 
-            // A note that is not Completed gets its status in its id, e.g. "*DRAFT IM-0005*". This
+            // A note that is not Processed gets its status in its id, e.g. "*DRAFT IM-0005*". This
             // changes the loaded object itself.
-            if (document.Status != IndirectMaterialIssueNoteStatus.Completed)
+            if (document.Status != IndirectMaterialIssueNoteStatus.Processed)
                 document.DocumentId = string.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
 
             // Other template types get no data sets, only the template and name.

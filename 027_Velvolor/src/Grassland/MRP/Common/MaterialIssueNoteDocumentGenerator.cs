@@ -42,7 +42,7 @@ namespace Grassland.MRP.Common
 			// Runs after the source is chosen, so previews, saved notes and samples are all
 			// marked. Example: a Draft note "MIN-0005" prints as "*DRAFT MIN-0005*". Only the
 			// in-memory object is changed here, nothing in this method saves it.
-			if (document.Status != MaterialIssueNoteStatus.Approved)
+			if (document.Status != MaterialIssueNoteStatus.Processed)
 				document.DocumentId = string.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
 
 			//Fill data according to document type

@@ -27,10 +27,10 @@ namespace Grassland.MRP.Common
             if (template == null) template = docCtrl.Template;
             result.TemplateStream = template.FileStream;
             result.Type = template.Type;
-            // Non-draft orders get their status wrapped around the number, e.g. a Completed order
-            // 0042 prints as "*COMPLETED 0042*". This changes the order object itself, so a
+            // Non-confirmed orders get their status wrapped around the number, e.g. a Closed order
+            // 0042 prints as "*CLOSED 0042*". This changes the order object itself, so a
             // preview model carries the prefix afterwards.
-            if (document.Status != WorkOrderStatus.Draft)
+            if (document.Status != WorkOrderStatus.Confirmed)
                 document.DocumentId = string.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
 
             // Only the two template types below receive data; any other type returns the stream

@@ -47,7 +47,7 @@ namespace Grassland.MRP.Common
             // Any bill that is not processed has its status stamped into the printed id, e.g.
             // status Draft and id "BOM-7" give "*DRAFT BOM-7*". The change is made on the bill
             // object itself, so a previewed or loaded bill keeps the new id after this call.
-            if (document.Status != BillOfMaterialStatus.Processed)
+            if (document.Status != BillOfMaterialStatus.Open)
                 document.DocumentId = string.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
 
             // Template types other than these two get no data sets, only the stream and type.

@@ -52,7 +52,7 @@ namespace Grassland.MRP.Common
             // Non-normal notes get their status in the number, e.g. a cancelled note "MRN-7"
             // prints as "*CANCELLED MRN-7*". This changes the loaded object itself, so running it
             // twice on the same instance marks the number twice.
-            if (document.Status != MaterialReturnNoteStatus.Normal)
+            if (document.Status != MaterialReturnNoteStatus.Processed)
                 document.DocumentId = string.Format("*{0} {1}*", document.Status.ToString().ToUpperInvariant(), document.DocumentId);
 
             switch (template.Type)

@@ -28,7 +28,7 @@ namespace Grassland.MRP.Services
 
                 // ToList runs the query first so the projection below, which uses dynamic
                 // properties, runs in memory.
-                result = entities.Products.Include("Stocks").Where(x => !x.Audit.Deleted && !x.Type.HasFlag(ProductType.Container)).ToList().Select(x =>
+                result = entities.Products.Include("Stocks").Where(x => !x.Audit.Deleted && !x.Type.HasFlag(ProductType.Material)).ToList().Select(x =>
                 {
                     var stockValue = 0m;
 

@@ -13,7 +13,7 @@ namespace Grassland.MRP.Services
 
 		private WorkSheet approved(WorkSheet model)
 		{
-			model.Status = WorkSheetStatus.Completed;
+			model.Status = WorkSheetStatus.Closed;
             // Without a product on the bill of material the status changes but no stock is posted.
             if(!model.WorkOrder.BillOfMaterial.ProductId.HasValue)
             {

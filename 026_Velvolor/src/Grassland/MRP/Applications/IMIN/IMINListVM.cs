@@ -53,13 +53,13 @@ namespace Grassland.MRP.Applications.IMIN
 
             if (this.archive)
             {
-                // The archived list shows notes in Revise or Completed. The active list shows only
-                // notes in Active.
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(new object[] { IndirectMaterialIssueNoteStatus.Revise }) + " OR " + DocumentStatusQuery.Generate(new object[] { IndirectMaterialIssueNoteStatus.Completed });
+                // The archived list shows notes in Canceled or Processed. The active list shows only
+                // notes in Open.
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(new object[] { IndirectMaterialIssueNoteStatus.Canceled }) + " OR " + DocumentStatusQuery.Generate(new object[] { IndirectMaterialIssueNoteStatus.Processed });
             }
             else
             {
-                result.AdditionalPredicate = DocumentStatusQuery.Generate(new object[] { IndirectMaterialIssueNoteStatus.Active });
+                result.AdditionalPredicate = DocumentStatusQuery.Generate(new object[] { IndirectMaterialIssueNoteStatus.Open });
             }
 
             return result;

@@ -303,13 +303,12 @@ namespace Grassland.Business.MY.GST.Services
 
     public GAFcontainer GetContainer(string query = null)
     {
-      var purchaOrders = PurchaseOrders.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Void), "PurchaseOrderLines");
-      // Sales bills and cash bills exclude the Open status, while purchase orders, invoices and
-      // credit notes exclude Voided.
-      var salesBills = SalesBills.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Open), "SalesBillLines", "Customer");
-      var invoice = Invoices.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Void), "InvoiceLines");
-      var cashBill = CashBills.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Open), "CashBillLines");
-      var creditNote = CreditNotes.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Void), "CreditNoteLines");
+      var purchaOrders = PurchaseOrders.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Canceled), "PurchaseOrderLines");
+      // Voided and cancelled documents are left out.
+      var salesBills = SalesBills.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Void), "SalesBillLines", "Customer");
+      var invoice = Invoices.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled), "InvoiceLines");
+      var cashBill = CashBills.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), "CashBillLines");
+      var creditNote = CreditNotes.GetCollection(query + " AND " + DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled), "CreditNoteLines");
       // SelectMany yields one entry per document line, so a document with no lines adds nothing.
       var purchase = purchaOrders.SelectMany(x => x.PurchaseOrderLines, (order, purchaseLine) => this.GAFPurchaseItem(order, purchaseLine)).ToList();
       var invoiceSupply = salesBills.SelectMany(x => x.SalesBillLines, (salesBill, line) => this.gafSupplyItem(salesBill, line)).ToList();
