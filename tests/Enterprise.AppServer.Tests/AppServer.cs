@@ -64,6 +64,7 @@ namespace Enterprise.AppServer.Tests
             c.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
             c.RegisterType(typeof(ICollectionService<>), typeof(ServiceBase<>));
             c.RegisterType<IServiceBase<Product>, ProductService>();
+            c.RegisterType<IServiceBase<ProductProcessDTO>, GarbeZo.Services.DTOServices.ProductProcessDTOService>();
             c.RegisterType<ICollectionService<StockDetailViewItem>, StockDetailViewItemService>();
             var settings = new GrasslandConfigurationManager(c.Resolve<ServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new Machine(), new NoRecheck());
             settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Stock);
@@ -96,9 +97,14 @@ namespace Enterprise.AppServer.Tests
         private string bearer;
 
         /// <summary>A GET with the user's bearer token (taken once), or with none.</summary>
-        public HttpResponseMessage Get(string path, bool signedIn = true)
+        public HttpResponseMessage Get(string path, bool signedIn = true) => Send(new HttpRequestMessage(HttpMethod.Get, path), signedIn);
+
+        /// <summary>A POST of the body as JSON, with the user's bearer token.</summary>
+        public HttpResponseMessage Post(string path, object body) =>
+            Send(new HttpRequestMessage(HttpMethod.Post, path) { Content = new StringContent(JObject.FromObject(body).ToString(), System.Text.Encoding.UTF8, "application/json") }, true);
+
+        private HttpResponseMessage Send(HttpRequestMessage request, bool signedIn)
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, path);
             if (signedIn)
             {
                 bearer = bearer ?? (string)JObject.Parse(Token(User, Password).Content.ReadAsStringAsync().Result)["access_token"];

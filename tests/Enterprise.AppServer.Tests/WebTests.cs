@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
@@ -62,6 +63,28 @@ namespace Enterprise.AppServer.Tests
             Assert.Equal(12.5m, (decimal)found["price"]);
 
             Assert.Equal(HttpStatusCode.BadRequest, server.Get("api/product?itemCode=NO-SUCH").StatusCode);
+        }
+
+        [Fact]
+        public void TransferRoutes_TakeTheProductInUnderItsSerialInItsCondition()
+        {
+            var store = server.Container.Resolve<IServiceBase<Store>>().Submit(new Store { Name = "Transfers" });
+            var serials = server.Container.Resolve<IServiceBase<StockSerial>>();
+            StockSerial moved(HttpResponseMessage response, string serial)
+            {
+                Assert.True(response.StatusCode == HttpStatusCode.OK, response.Content.ReadAsStringAsync().Result);
+                return serials.GetCollection($"it.Serial = '{serial}'", "Stock").Single();
+            }
+
+            var fresh = moved(server.Post("api/transfer/Transfer", new { ProductModel = "TR-MODEL", InternalSerialNumber = "TR-SN-1", Serial = "TR-EXT-1", CostPrice = 40m, ProductCondition = "Faulty", StoreId = store.Id, PurchaseOrderNumber = "PO-7", PurchaseOrderId = 7 }), "TR-SN-1");
+            Assert.Equal(StockStatus.Faulty, fresh.Stock.Status);
+            Assert.Equal(store.Id, fresh.Stock.StoreId);
+            Assert.Equal("TR-MODEL", server.Container.Resolve<IServiceBase<Product>>().GetItemById(fresh.Stock.ProductId).ItemCode);
+
+            var known = product("TR-KNOWN");
+            var added = moved(server.Post("api/product/Transfer", new { Id = known.Id, InternalSerialNumber = "TR-SN-2", Serial = "TR-EXT-2", CostPrice = 5m, ProductCondition = "PartiallyWorking", StoreId = store.Id, PurchaseOrderNumber = "PO-8", PurchaseOrderId = 8 }), "TR-SN-2");
+            Assert.Equal(StockStatus.PartiallyFaulty, added.Stock.Status);
+            Assert.Equal(known.Id, added.Stock.ProductId);
         }
 
         [Fact]

@@ -150,6 +150,27 @@ namespace GarbeZo.Services.Tests
         }
 
         [Fact]
+        public void Unpack_OpensOneContainerIntoItsBaseUnitsAtItsShareOfTheCost()
+        {
+            var c = Container();
+            var store = NewStore(c);
+            var piece = NewProduct(c, "PIECE");
+            var box = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "BOX-12", Name = "BOX-12", Type = ProductType.Physical, BaseProductId = piece.Id, BaseProductMultiple = 12 });
+            var stocks = c.Resolve<StockService>();
+            stocks.Buy(box, new StockUnit { Quantity = 2, UnitValue = 24m, StoreId = store.Id }, new EntityLink());
+
+            // What the stock screen's Unpack (021 StockActionVM) sends.
+            var held = stocks.GetCollection($"it.ProductId = {box.Id}").Single();
+            c.Resolve<IServiceBase<ProductProcessDTO>>().Submit(new ProductProcessDTO { Type = ProductProcessType.Unpack, Stock = held, DocLink = null });
+
+            Assert.Equal(1, OnHand(c, box));
+            var pieces = Assert.Single(stocks.GetCollection($"it.ProductId = {piece.Id}"));
+            Assert.Equal(12, pieces.Quantity);
+            Assert.Equal(2m, pieces.UnitCost);
+            Assert.Equal(store.Id, pieces.StoreId);
+        }
+
+        [Fact]
         public void Selling_TakesTheOldestStockFirstAndFailsBeyondWhatIsHeld()
         {
             var c = Container();

@@ -113,5 +113,38 @@ namespace Grassland.Business.MY.Tests
             Assert.Equal(4, lines.Length);
             Assert.False(new GAFSerializer().WriteBarDelimitedFile(service.GetContainer(), Path.GetTempPath()));
         }
+
+        [Fact]
+        public void AuditFile_LeavesOutACancelledInvoice()
+        {
+            var invoices = Container.Resolve<IServiceBase<Invoice>>();
+            void Save(string customer, InvoiceStatus status)
+            {
+                var invoice = new Invoice { CustomerName = customer, Status = status, Currency = new GrasslandCurrency() };
+                invoice.Document.Date = new DateTime(2017, 3, 6);
+                invoice.InvoiceLines.Add(new InvoiceLine { Quantity = 1, UnitValue = 8m, TaxChargeCode = "SR" });
+                invoices.Submit(invoice);
+            }
+            Save("Open Buyer", InvoiceStatus.Open);
+            // What the invoice screen's Cancel (034 InvoiceActionVM) leaves.
+            Save("Cancelled Buyer", InvoiceStatus.Canceled);
+            var currencies = new Documents<Currency>();
+            var service = new GAFService(new Documents<Product>())
+            {
+                ConfigurationManager = Settings,
+                PurchaseOrders = new Documents<PurchaseOrder>(), SalesBills = new Documents<SalesBill>(), Invoices = invoices,
+                CashBills = new Documents<CashBill>(), CreditNotes = new Documents<CreditNote>(),
+                CompanyProfiles = new Documents<CompanyProfile> { new CompanyProfile { Name = "Kedai Tiga" } },
+                Currencies = currencies, SummaryProcessor = new ReportSummaryProcessor(new GrasslandTaxChargeProcessor(), currencies)
+            };
+            var file = Path.GetTempFileName();
+
+            Assert.True(new GAFSerializer().WriteBarDelimitedFile(service.GetContainer("it.Id > 0"), file));
+
+            var lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.Contains(lines, x => x.StartsWith("S|Open Buyer|"));
+            Assert.DoesNotContain(lines, x => x.Contains("Cancelled Buyer"));
+        }
     }
 }

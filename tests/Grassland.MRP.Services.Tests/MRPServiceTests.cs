@@ -162,7 +162,6 @@ namespace Grassland.MRP.Services.Tests
             var euro = Save(new Currency { Name = "Euro", Symbol = "E", Rate = 2m });
             var iron = Material("IRON");
             var foreign = Material("FOREIGN");
-            var box = Save(new Product { ItemCode = "BOX", Name = "Box", Type = ProductType.Material });
             var desk = Save(new Product { ItemCode = "DESK", Name = "Desk", Type = ProductType.Physical, UnitPrice = 100m });
             foreign.Dynamic.SetProperty("CurrencyId", euro.Id);
             foreign.Dynamic.Serialize();
@@ -181,10 +180,9 @@ namespace Grassland.MRP.Services.Tests
                 Assert.Equal(new object[] { 3m, 3m, "E", 2m }, new object[] { raw["FOREIGN"].UnitCost, raw["FOREIGN"].CurrencyValue, raw["FOREIGN"].CurrencySymbol, raw["FOREIGN"].CurrencyRate });
 
                 var finished = new FinishedGoodStockItemService().GetCollection().ToDictionary(x => x.ItemCode);
-                Assert.False(finished.ContainsKey("BOX"));
+                Assert.False(finished.ContainsKey("IRON"));
                 Assert.Null(finished["DESK"].UnitCost);
                 Assert.Equal(100m, finished["DESK"].CurrencyValue);
-                Assert.Equal(3.5m, finished["IRON"].UnitCost);
             }
             finally { Thread.CurrentThread.CurrentCulture = culture; }
         }

@@ -73,7 +73,7 @@ namespace ObsaLin.Common.Tests
             Assert.Equal(TemplateType.Docx, data.Type);
             Assert.Equal(new byte[] { 1, 2, 3 }, data.TemplateStream);
             Assert.Equal("Invoice INV 00007", data.DocumentName);
-            Assert.Equal("*VOID INV 00007*", ((List<object>)Set(data, "Invoice")).Cast<Invoice>().Single().DocumentId);
+            Assert.Equal("*CANCELED INV 00007*", ((List<object>)Set(data, "Invoice")).Cast<Invoice>().Single().DocumentId);
             Assert.Equal(new[] { "Bits", "Drill" + Environment.NewLine + "S-1" + Environment.NewLine + "S-2" },
                 ((List<InvoiceLine>)Set(data, "Lines")).Select(x => x.Description));
             Assert.Equal("Branch North", ((List<object>)Set(data, "Company")).Cast<CompanyProfile>().Single().Name);

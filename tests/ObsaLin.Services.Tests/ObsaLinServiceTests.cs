@@ -10,6 +10,9 @@ using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
 using Grassland.Services;
+using GarbeZo.Common;
+using GarbeZo.Services;
+using GarbeZo.Services.DTOServices;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using ObsaLin.Common;
 using Xunit;
@@ -85,6 +88,8 @@ namespace ObsaLin.Services.Tests
                 documents.AddDocumentControl("Invoice", "Invoice", "INV {0:D5}", "-{0:D2}");
             if (!documents.CheckDocumentControlExists("Receipt"))
                 documents.AddDocumentControl("Receipt", "Receipt", "RC {0:D5}", "-{0:D2}");
+            if (!documents.CheckDocumentControlExists("Quotation"))
+                documents.AddDocumentControl("Quotation", "Quotation", "QUO {0:D5}", "-{0:D2}");
         }
 
         T Save<T>(T item) where T : GrasslandEntity, new() => container.Resolve<IServiceBase<T>>().Submit(item);
@@ -136,6 +141,58 @@ namespace ObsaLin.Services.Tests
         }
 
         [Fact]
+        public void InvoiceSale_TakesItsLinesFromStock_AndItsCancelPutsThemBack()
+        {
+            // 023's stock posting in place of the recorder: stock kept per stock row, its
+            // movements recorded.
+            container.RegisterType<IGrasslandDataContext, EnterpriseContext>("GarbeZoData");
+            container.RegisterType<IServiceBase<ProductProcessDTO>, ProductProcessDTOService>();
+            settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Stock);
+            settings.Set<ERPConfiguration>().Configure(x => x.Inventory.RecordStockTransaction, true);
+            settings.Set<CRMConfiguration>().Configure(x => x.Inventory.Enable, true);
+            settings.Set<CRMConfiguration>().Configure(x => x.Invoicing.ProcessInventory, true);
+            settings.Set<CRMConfiguration>().Configure(x => x.Invoicing.ReturnStock, true);
+            var store = Save(new Store { Name = "Front" });
+            var chair = Save(new Product { ItemCode = "STOCK-CHAIR", Name = "Chair", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var stocks = container.Resolve<StockService>();
+            stocks.Buy(chair, new StockUnit { Quantity = 10, UnitValue = 10m, StoreId = store.Id }, new EntityLink());
+            double OnHand() => stocks.GetCollection($"it.ProductId = {chair.Id}").Sum(x => x.Quantity);
+            var invoices = container.Resolve<InvoiceService>();
+            var sale = NewInvoice(null, chair);
+            sale.StoreId = store.Id;
+
+            var invoice = invoices.Submit(sale);
+            Assert.Equal(8, OnHand());
+
+            // What the invoice screen's Cancel (034 InvoiceActionVM) saves.
+            var cancelled = invoices.GetItemById(invoice.Id, "InvoiceLines");
+            cancelled.Status = InvoiceStatus.Canceled;
+            invoices.Submit(cancelled);
+            Assert.Equal(10, OnHand());
+        }
+
+        [Fact]
+        public void QuotationSubmit_TotalsTheLinesItsTotalTypeCounts()
+        {
+            var quotations = container.Resolve<QuotationService>();
+            var tax = Gst().Id;
+            Quotation Quote(QuotationSumType type) => quotations.Submit(new Quotation
+            {
+                CustomerName = "Walk-in",
+                TotalType = type,
+                TaxTableUsedId = tax,
+                QuotationLines =
+                {
+                    new QuotationLine { No = 1, Description = "Chair", Quantity = 2, UnitValue = 25m },
+                    new QuotationLine { Description = "Cushion (optional)", Quantity = 1, UnitValue = 50m }
+                }
+            });
+
+            Assert.Equal(106m, Quote(QuotationSumType.SumAll).Currency.Total);
+            Assert.Equal(53m, Quote(QuotationSumType.SumNumberedLine).Currency.Total);
+        }
+
+        [Fact]
         public void InvoiceSubmit_WithAnInvalidTaxFormulaFailsAndSavesNothing()
         {
             var invoices = container.Resolve<InvoiceService>();
@@ -154,6 +211,7 @@ namespace ObsaLin.Services.Tests
             var receipts = container.Resolve<ReceiptProcessDTOService>();
             var balances = container.Resolve<InvoiceListItemService>();
             decimal Balance() => balances.Query(new QueryModel { Query = "it.Id = " + invoice.Id }).List.Single().Balance;
+            // A receipt as the receipt screen (034 PaymentEditVM) saves a new one.
             Receipt Pay(decimal value, decimal balance) => new Receipt
             {
                 CustomerName = "Walk-in",
