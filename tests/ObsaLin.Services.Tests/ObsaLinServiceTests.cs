@@ -193,6 +193,27 @@ namespace ObsaLin.Services.Tests
         }
 
         [Fact]
+        public void OpenDocumentsForReceipt_OfferTheCustomersInvoicesStillOwed()
+        {
+            var customer = Save(new Customer { Name = "Owing Ltd" });
+            var invoices = container.Resolve<InvoiceService>();
+            var statuses = new[] { InvoiceStatus.Draft, InvoiceStatus.Open, InvoiceStatus.Processed, InvoiceStatus.PartialPaid, InvoiceStatus.Closed, InvoiceStatus.Canceled, InvoiceStatus.Recurring };
+            var saved = statuses.ToDictionary(status =>
+            {
+                var invoice = NewInvoice(null);
+                invoice.CustomerId = customer.Id;
+                invoice.Status = status;
+                return invoices.Submit(invoice).Id;
+            }, status => status);
+
+            // What the receipt screen's document search (034 PaymentLinesVM) asks for.
+            var offered = container.Resolve<OpenDocumentForReceiptService>().GetCollection($"?query=&customerId={customer.Id}");
+
+            Assert.Equal(new[] { InvoiceStatus.Open, InvoiceStatus.Processed, InvoiceStatus.PartialPaid },
+                offered.Where(x => x.DocumentType == "Invoice").Select(x => saved[x.Id]).OrderBy(x => x).ToArray());
+        }
+
+        [Fact]
         public void InvoiceSubmit_WithAnInvalidTaxFormulaFailsAndSavesNothing()
         {
             var invoices = container.Resolve<InvoiceService>();
