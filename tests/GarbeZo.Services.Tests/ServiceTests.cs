@@ -108,7 +108,7 @@ namespace GarbeZo.Services.Tests
 
             c.Resolve<StockProcessDTOService>().Submit(new StockProcessDTO { Type = StockProcessType.Purchase, StockDocumentId = first.Id });
 
-            Assert.Equal(PurchaseOrderStatus.Completed, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(first.Id).Status);
+            Assert.Equal(PurchaseOrderStatus.Received, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(first.Id).Status);
             var stock = Assert.Single(c.Resolve<StockService>().GetCollection($"it.ProductId = {product.Id}"));
             Assert.Equal(10, stock.Quantity);
             Assert.Equal(2.5m, stock.UnitCost);
@@ -139,14 +139,35 @@ namespace GarbeZo.Services.Tests
             }
 
             receive(4);
-            Assert.Equal(PurchaseOrderStatus.Received, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
+            Assert.Equal(PurchaseOrderStatus.Receiving, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
             Assert.Equal(4, OnHand(c, product));
 
             // The next note knows what came before: 4 of 10 received.
             Assert.Equal(4, preparation.PrepareGoodsReceivedNote(order.Id).GoodsReceivedNoteLines.Single().ReceivedQuantity);
             receive(6);
-            Assert.Equal(PurchaseOrderStatus.Completed, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
+            Assert.Equal(PurchaseOrderStatus.Received, c.Resolve<IServiceBase<PurchaseOrder>>().GetItemById(order.Id).Status);
             Assert.Equal(10, OnHand(c, product));
+        }
+
+        [Fact]
+        public void Unpack_OpensOneContainerIntoItsBaseUnitsAtItsShareOfTheCost()
+        {
+            var c = Container();
+            var store = NewStore(c);
+            var piece = NewProduct(c, "PIECE");
+            var box = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "BOX-12", Name = "BOX-12", Type = ProductType.Physical, BaseProductId = piece.Id, BaseProductMultiple = 12 });
+            var stocks = c.Resolve<StockService>();
+            stocks.Buy(box, new StockUnit { Quantity = 2, UnitValue = 24m, StoreId = store.Id }, new EntityLink());
+
+            // What the stock screen's Unpack (021 StockActionVM) sends.
+            var held = stocks.GetCollection($"it.ProductId = {box.Id}").Single();
+            c.Resolve<IServiceBase<ProductProcessDTO>>().Submit(new ProductProcessDTO { Type = ProductProcessType.Unpack, Stock = held, DocLink = null });
+
+            Assert.Equal(1, OnHand(c, box));
+            var pieces = Assert.Single(stocks.GetCollection($"it.ProductId = {piece.Id}"));
+            Assert.Equal(12, pieces.Quantity);
+            Assert.Equal(2m, pieces.UnitCost);
+            Assert.Equal(store.Id, pieces.StoreId);
         }
 
         [Fact]

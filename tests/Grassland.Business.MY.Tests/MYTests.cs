@@ -84,7 +84,7 @@ namespace Grassland.Business.MY.Tests
             Assert.Equal(new[] { -3m, 1.2m, 6m, 4m }, rows.Select(x => x.TaxAmount));
             // Inclusive lines carry their tax in the amount.
             Assert.Equal(new[] { 50m, 20m, 100m, 10m }, rows.Select(x => x.TaxableAmount));
-            Assert.Equal(new[] { TaxChargeType.SR, TaxChargeType.SR, TaxChargeType.SR, TaxChargeType.PR }, rows.Select(x => x.Type).ToArray());
+            Assert.Equal(new[] { TaxChargeType.Collected, TaxChargeType.Collected, TaxChargeType.Collected, TaxChargeType.Paid }, rows.Select(x => x.Type).ToArray());
         }
 
         [Fact]
@@ -157,6 +157,39 @@ namespace Grassland.Business.MY.Tests
             Assert.Equal(new[] { "Abu 150.00 9.00 SR", "Ali 200.00 12.00 SR", "Ali 50.00 0.00 ZR" },
                 records.Where(x => x[0] == "S").Select(x => string.Join(" ", x[1], x[7], x[8], x[9])).OrderBy(x => x, StringComparer.Ordinal));
             Assert.Equal(new[] { "F", "0", "0.00", "0.00", "3", "400.00", "21.00" }, records.Last().Take(7));
+        }
+
+        [Fact]
+        public void AuditFile_LeavesOutACancelledInvoice()
+        {
+            var invoices = Container.Resolve<IServiceBase<Invoice>>();
+            void Save(string customer, InvoiceStatus status)
+            {
+                var invoice = new Invoice { CustomerName = customer, Status = status, Currency = new GrasslandCurrency() };
+                invoice.Document.Date = new DateTime(2017, 3, 6);
+                invoice.InvoiceLines.Add(new InvoiceLine { Quantity = 1, UnitValue = 8m, TaxChargeCode = "SR" });
+                invoices.Submit(invoice);
+            }
+            Save("Open Buyer", InvoiceStatus.Open);
+            // What the invoice screen's Cancel (034 InvoiceActionVM) leaves.
+            Save("Cancelled Buyer", InvoiceStatus.Canceled);
+            var currencies = new Documents<Currency>();
+            var service = new GAFService(new Documents<Product>())
+            {
+                ConfigurationManager = Settings,
+                PurchaseOrders = new Documents<PurchaseOrder>(), SalesBills = new Documents<SalesBill>(), Invoices = invoices,
+                CashBills = new Documents<CashBill>(), CreditNotes = new Documents<CreditNote>(),
+                CompanyProfiles = new Documents<CompanyProfile> { new CompanyProfile { Name = "Kedai Tiga" } },
+                Currencies = currencies, SummaryProcessor = new ReportSummaryProcessor(new GrasslandTaxChargeProcessor(), currencies)
+            };
+            var file = Path.GetTempFileName();
+
+            Assert.True(new GAFSerializer().WriteBarDelimitedFile(service.GetContainer("it.Id > 0"), file));
+
+            var lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.Contains(lines, x => x.StartsWith("S|Open Buyer|"));
+            Assert.DoesNotContain(lines, x => x.Contains("Cancelled Buyer"));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace ObsaLin.Common.Tests
             Add(new CompanyBranch { Id = 3, Name = "Branch North" });
             var serialized = new InvoiceLine { Id = 1, Order = 1, Description = "Drill" };
             serialized.Dynamic.SetProperty("Serials", new List<string> { "S-1", "S-2" });
-            var invoice = Add(new Invoice { Id = 7, Status = InvoiceStatus.Void, BranchId = 3, InvoiceLines = { serialized, new InvoiceLine { Id = 2, Order = 0, Description = "Bits" } } });
+            var invoice = Add(new Invoice { Id = 7, Status = InvoiceStatus.Canceled, BranchId = 3, InvoiceLines = { serialized, new InvoiceLine { Id = 2, Order = 0, Description = "Bits" } } });
             invoice.Document.DocumentId = "INV 00007";
             var view = new DocumentViewData { DocumentName = "Invoice INV 00007" };
             view.Data.Id = 7;
@@ -73,7 +73,7 @@ namespace ObsaLin.Common.Tests
             Assert.Equal(TemplateType.Docx, data.Type);
             Assert.Equal(new byte[] { 1, 2, 3 }, data.TemplateStream);
             Assert.Equal("Invoice INV 00007", data.DocumentName);
-            Assert.Equal("*VOID INV 00007*", ((List<object>)Set(data, "Invoice")).Cast<Invoice>().Single().DocumentId);
+            Assert.Equal("*CANCELED INV 00007*", ((List<object>)Set(data, "Invoice")).Cast<Invoice>().Single().DocumentId);
             Assert.Equal(new[] { "Bits", "Drill" + Environment.NewLine + "S-1" + Environment.NewLine + "S-2" },
                 ((List<InvoiceLine>)Set(data, "Lines")).Select(x => x.Description));
             Assert.Equal("Branch North", ((List<object>)Set(data, "Company")).Cast<CompanyProfile>().Single().Name);
