@@ -366,13 +366,8 @@ namespace GarbeZo.Services
         {
             var model = this.GetItem(productId.ToString());
 
-            //update stock
-            if (this.quantityStoring == StockQuantityStoring.Product)
-            {
-                model.Quantity -= unit.Quantity.GetValueOrDefault();
-				model = this.Submit(model);
-            }
-            else if(this.quantityStoring == StockQuantityStoring.Stock)
+            //update stock; in single store mode the one total stays as it is
+            if(this.quantityStoring == StockQuantityStoring.Stock)
             {
 				// The destination and transfer line are kept so the matching transfer in can find
 				// this stock later.
@@ -383,8 +378,8 @@ namespace GarbeZo.Services
         }
 
 		/// <summary>
-		/// Only multi store mode moves stock in; in single store mode the transfer out already
-		/// changed the one total.
+		/// Only multi store mode moves stock in; in single store mode a transfer leaves the one
+		/// total as it is.
 		/// </summary>
 		public void ProductStockTransferIn(int stockTransferLineId, EntityLink docLink)
 		{

@@ -85,6 +85,7 @@ namespace GarbeZo.Services
                 model.PurchaseInvoiceLines.ToList().ForEach(x => x.Dynamic.Serialize());
                 model.Dynamic.Serialize();
             }
+            base.SubmitCore(entities, model);
         }
 
     }

@@ -245,6 +245,11 @@ namespace GarbeZo.Services
                 // Default First-In-First-Out (FIFO)
                 var md = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
+                // Refused before any row is saved or deleted when the rows hold too little.
+                if (md > sortedList.Sum(x => x.Quantity))
+                {
+                    throw new ApplicationException($"Out of Stock: {model.Id}");
+                }
                 foreach (var stock in sortedList)
                 {
                     // The loop stops once the request is met, so newer rows are not touched.
@@ -286,13 +291,6 @@ namespace GarbeZo.Services
                     {
                         Delete(stock);
                     }
-                }
-
-                if (md > 0)
-                {
-                    // Raised only after the loop, when every available row has already been
-                    // submitted or deleted.
-                    throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
             }
         }
@@ -694,6 +692,11 @@ namespace GarbeZo.Services
                 // Default First-In-First-Out (FIFO)
                 var md = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
+                // Refused before any row is saved or deleted when the rows hold too little.
+                if (md > sortedList.Sum(x => x.Quantity))
+                {
+                    throw new ApplicationException($"Out of Stock: {model.Id}");
+                }
                 foreach (var stock in sortedList)
                 {
                     if (md == 0)
@@ -724,12 +727,6 @@ namespace GarbeZo.Services
                     {
                         Delete(stock);
                     }
-                }
-
-                if (md > 0)
-                {
-                    // Raised only after the rows above have been saved or deleted.
-                    throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
             }
         }
@@ -788,6 +785,11 @@ namespace GarbeZo.Services
                 // Default First-In-First-Out (FIFO)
                 var md = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
+                // Refused before any row is saved or deleted when the rows hold too little.
+                if (md > sortedList.Sum(x => x.Quantity))
+                {
+                    throw new ApplicationException($"Out of Stock: {model.Id}");
+                }
                 foreach (var stock in sortedList)
                 {
                     if (md == 0)
@@ -818,11 +820,6 @@ namespace GarbeZo.Services
                     {
                         Delete(stock);
                     }
-                }
-
-                if (md > 0)
-                {
-                    throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
             }
         }
@@ -881,6 +878,11 @@ namespace GarbeZo.Services
                 // Default First-In-First-Out (FIFO)
                 var md = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
+                // Refused before any row is saved or deleted when the rows hold too little.
+                if (md > sortedList.Sum(x => x.Quantity))
+                {
+                    throw new ApplicationException($"Out of Stock: {model.Id}");
+                }
                 foreach (var stock in sortedList)
                 {
                     if (md == 0)
@@ -911,11 +913,6 @@ namespace GarbeZo.Services
                     {
                         Delete(stock);
                     }
-                }
-
-                if (md > 0)
-                {
-                    throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
             }
         }
@@ -1003,6 +1000,11 @@ namespace GarbeZo.Services
                 // Default First-In-First-Out (FIFO)
                 var md = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
+                // Refused before any row is saved or deleted when the rows hold too little.
+                if (md > sortedList.Sum(x => x.Quantity))
+                {
+                    throw new ApplicationException($"Out of Stock: {model.Id}");
+                }
                 foreach (var stock in sortedList)
                 {
                     if (md == 0)
@@ -1054,12 +1056,6 @@ namespace GarbeZo.Services
                 if (recordStockTransaction)
                 {
                     StockTransactions.Transfer(stock1, docLink);
-                }
-
-                // This check runs after the destination row has already been submitted.
-                if (md > 0)
-                {
-                    throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
             }
         }

@@ -65,6 +65,8 @@ namespace GarbeZo.Services.Tests
             container.RegisterType<IServiceBase<GoodsReceivedNote>, GoodsReceivedNoteService>();
             container.RegisterType<IServiceBase<Product>, ProductService>();
             container.RegisterType<IServiceBase<ProductProcessDTO>, ProductProcessDTOService>();
+            container.RegisterType<IServiceBase<PurchaseInvoice>, PurchaseInvoiceService>();
+            container.RegisterType<IProductStockService, ProductService>();
 
             var settings = new GrasslandConfigurationManager(container.Resolve<ServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new Machine(), new NoRecheck());
             settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Stock);
@@ -166,7 +168,75 @@ namespace GarbeZo.Services.Tests
 
             var error = Assert.Throws<ApplicationException>(() => stocks.Sell(product, new StockUnit { Quantity = 7, StoreId = store.Id }, new EntityLink()));
             Assert.Contains("Out of Stock", error.Message);
+            Assert.Equal(6, OnHand(c, product));
             Assert.Throws<ApplicationException>(() => stocks.Sell(product, new StockUnit { Quantity = 1, StoreId = store.Id, Serials = new List<string> { "NO-SUCH" } }, new EntityLink()));
+        }
+
+        static StockTransfer NewTransfer(IUnityContainer c, Store from, Store to, Product product, double quantity)
+        {
+            var transfer = new StockTransfer { SourceStoreId = from.Id, DestinationStoreId = to.Id };
+            transfer.StockTransferLines.Add(new StockTransferLine { ProductId = product.Id, Item = product.ItemCode, Quantity = quantity, Unit = "PCS" });
+            return c.Resolve<IServiceBase<StockTransfer>>().Submit(transfer);
+        }
+
+        [Fact]
+        public void PurchaseInvoice_IsSavedWithItsLinesAndTotal()
+        {
+            var invoices = Container().Resolve<IServiceBase<PurchaseInvoice>>();
+            var invoice = new PurchaseInvoice { VendorName = "Acme" };
+            invoice.PurchaseInvoiceLines.Add(new PurchaseInvoiceLine { Item = "Bolt", Quantity = 4, UnitValue = 2.5m });
+
+            invoice = invoices.Submit(invoice);
+
+            var saved = invoices.GetItemById(invoice.Id, "PurchaseInvoiceLines");
+            Assert.Equal(10m, saved.Currency.Total);
+            Assert.Equal("Bolt", Assert.Single(saved.PurchaseInvoiceLines).Item);
+        }
+
+        [Fact]
+        public void TransferBetweenStores_KeepsTheProductTotalWhenQuantitiesAreKeptOnTheProduct()
+        {
+            var c = Container(settings => settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Product));
+            var from = NewStore(c);
+            var to = NewStore(c);
+            var product = NewProduct(c, "MOVE-ITEM");
+            product.Quantity = 10;
+            c.Resolve<IServiceBase<Product>>().Submit(product);
+
+            // As the generic service carries it, and as the transfer screen asks for it.
+            var process = c.Resolve<StockProcessDTOService>();
+            var first = NewTransfer(c, from, to, product, 4);
+            process.Submit(new StockProcessDTO { Type = StockProcessType.TransferOut, StockDocumentId = first.Id });
+            process.Submit(new StockProcessDTO { Type = StockProcessType.TransferIn, StockDocumentId = first.Id });
+            var transfers = c.Resolve<StockTransferService>();
+            var second = NewTransfer(c, from, to, product, 3);
+            transfers.StockTransferOut(second.Id);
+            transfers.StockTransferIn(second.Id);
+
+            Assert.Equal(10, c.Resolve<IServiceBase<Product>>().GetItemById(product.Id).Quantity);
+        }
+
+        [Fact]
+        public void RefusedIssueOrTransfer_LeavesTheStockAsItWas()
+        {
+            var c = Container();
+            var store = NewStore(c);
+            var product = NewProduct(c, "SHORT-ITEM");
+            c.Resolve<StockService>().Buy(product, new StockUnit { Quantity = 5, UnitValue = 1m, StoreId = store.Id }, new EntityLink());
+
+            var transfer = NewTransfer(c, store, NewStore(c), product, 7);
+            Assert.Throws<ApplicationException>(() => c.Resolve<StockProcessDTOService>().Submit(new StockProcessDTO { Type = StockProcessType.TransferOut, StockDocumentId = transfer.Id }));
+            Assert.Throws<ApplicationException>(() => c.Resolve<IServiceBase<ProductProcessDTO>>().Submit(new ProductProcessDTO
+            {
+                Type = ProductProcessType.MaterialIssue,
+                MaterialId = product.Id,
+                StockUnit = new StockUnit { Quantity = 6, StoreId = store.Id },
+                DocLink = new EntityLink()
+            }));
+
+            var stock = Assert.Single(c.Resolve<StockService>().GetCollection($"it.ProductId = {product.Id}"));
+            Assert.Equal(5, stock.Quantity);
+            Assert.Equal(store.Id, stock.StoreId);
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace GarbeZo.Services.DTOServices
             }
             if (model.Type == ProductProcessType.StockTake)
             {
-                return this.StockTake(model.ProductId, model.ExpectedQuantity, model.StockUnit, model.DocLink, model.Remark);
+                return this.StockTake(model.ProductId, model.ExpectedQuantity, model.ActualQuantity ?? model.StockUnit, model.DocLink, model.Remark);
             }
             if (model.Type == ProductProcessType.Purchase)
             {
@@ -319,10 +319,8 @@ namespace GarbeZo.Services.DTOServices
             var model = this.Products.GetItem(productId.ToString());
             if (this.quantityStoring == StockQuantityStoring.Product)
             {
-                // Department mode only lowers the total quantity. The destination store and
-                // transfer line are used in Stock mode only.
-                model.Quantity = model.Quantity - unit.Quantity.GetValueOrDefault();
-                model = this.Products.Submit(model);
+                // Department mode keeps one total for all stores, so a transfer leaves it as it
+                // is. The destination store and transfer line are used in Stock mode only.
             }
             else if (this.quantityStoring == StockQuantityStoring.Stock)
             {

@@ -4,7 +4,9 @@ using Grassland.Foundation.DTO;
 using Microsoft.Practices.Unity;
 using System;
 using System.Collections.Generic;
+using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Core.Objects;
+using System.Data.Entity.Infrastructure;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
@@ -41,11 +43,12 @@ namespace Grassland.Services
         protected string ContainerName { get; set; }
 
         /// <summary>
-        /// The entity set T is stored in; services of irregular plurals override it.
+        /// The entity set T is stored in; services of irregular plurals override it. Null leaves
+        /// the name to the data context (see entitySet).
         /// </summary>
         protected virtual string entitySetName
         {
-            get { return typeof(T).Name + "s"; }
+            get { return null; }
         }
 
         /// <summary>
@@ -63,7 +66,7 @@ namespace Grassland.Services
             using (var entities = this.createContext())
             {
                 // Deleted records stay reachable by id, so links to them still resolve.
-                var source = include(entities.CreateQuery<T>("[" + this.entitySetName + "]"), includes);
+                var source = include(entities.CreateQuery<T>("[" + this.entitySet(entities) + "]"), includes);
 
                 return source.Where(idEquals(id)).FirstOrDefault();
             }
@@ -221,7 +224,7 @@ namespace Grassland.Services
         /// </summary>
         protected virtual IQueryable<T> processCollection(IGrasslandDataContext entities)
         {
-            var source = entities.CreateQuery<T>("[" + this.entitySetName + "]");
+            var source = entities.CreateQuery<T>("[" + this.entitySet(entities) + "]");
 
             if (typeof(IAuditable).IsAssignableFrom(typeof(T)))
                 source = source.Where("it.Audit.Deleted = False");
@@ -269,6 +272,21 @@ namespace Grassland.Services
 
                 return Tuple.Create(total, (IEnumerable<T>)source.ToList());
             }
+        }
+
+        /// <summary>
+        /// entitySetName, else the set of T in an Entity Framework context's model (e.g.
+        /// "ProductCategories"), else the type name with an s.
+        /// </summary>
+        private string entitySet(IGrasslandDataContext entities)
+        {
+            var adapter = entities as IObjectContextAdapter;
+            if (this.entitySetName != null || adapter == null)
+                return this.entitySetName ?? typeof(T).Name + "s";
+
+            var objectContext = adapter.ObjectContext;
+            var container = objectContext.MetadataWorkspace.GetEntityContainer(objectContext.DefaultContainerName, DataSpace.CSpace);
+            return container.BaseEntitySets.FirstOrDefault(x => x.ElementType.Name == typeof(T).Name)?.Name ?? typeof(T).Name + "s";
         }
 
         private IGrasslandDataContext createContext()

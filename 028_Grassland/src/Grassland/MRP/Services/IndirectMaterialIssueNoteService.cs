@@ -1,5 +1,6 @@
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
+using Grassland.MRP.Common;
 using Grassland.Services;
 using System;
 using System.Collections.Generic;
@@ -9,7 +10,7 @@ using Grassland.Enterprise.Domain.DTO;
 
 namespace Grassland.MRP.Services
 {
-    public class IndirectMaterialIssueNoteService : ServiceBase<IndirectMaterialIssueNote>
+    public class IndirectMaterialIssueNoteService : ServiceBase<IndirectMaterialIssueNote>, IIndirectMaterialIssueNoteService
     {
         [Dependency ]
         public IServiceBase<Product> Products { get; set; }

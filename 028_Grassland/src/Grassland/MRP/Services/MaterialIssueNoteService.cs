@@ -1,5 +1,6 @@
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
+using Grassland.MRP.Common;
 using Grassland.Services;
 using System;
 using System.Collections.Generic;
@@ -9,7 +10,7 @@ using Grassland.Enterprise.Domain.DTO;
 
 namespace Grassland.MRP.Services
 {
-    public class MaterialIssueNoteService : ServiceBase<MaterialIssueNote>
+    public class MaterialIssueNoteService : ServiceBase<MaterialIssueNote>, IMaterialIssueNoteService
     {
         [Dependency]
         public IServiceBase<Product> Products { get; set; }

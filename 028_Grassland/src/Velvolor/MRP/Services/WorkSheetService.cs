@@ -1,12 +1,13 @@
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
+using Grassland.MRP.Common;
 using Grassland.Services;
 using Microsoft.Practices.Unity;
 
 namespace Grassland.MRP.Services
 {
-	public class WorkSheetService : ServiceBase<WorkSheet>
+	public class WorkSheetService : ServiceBase<WorkSheet>, IWorkSheetService
 	{
 		[Dependency]
 		public IServiceBase<ProductProcessDTO> ProductProcessDTOs { get; set; }
