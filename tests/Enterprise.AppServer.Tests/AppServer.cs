@@ -64,6 +64,7 @@ namespace Enterprise.AppServer.Tests
             c.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
             c.RegisterType(typeof(ICollectionService<>), typeof(ServiceBase<>));
             c.RegisterType<IServiceBase<Product>, ProductService>();
+            c.RegisterType<IServiceBase<ProductProcessDTO>, GarbeZo.Services.DTOServices.ProductProcessDTOService>();
             c.RegisterType<ICollectionService<StockDetailViewItem>, StockDetailViewItemService>();
             var settings = new GrasslandConfigurationManager(c.Resolve<ServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new Machine(), new NoRecheck());
             settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Stock);

@@ -82,5 +82,29 @@ namespace Enterprise.AppServer.Tests
             var all = server.Json($"api/Stock/Report?storeId=0&productId={item.Id}");
             Assert.Equal(8, all.Sum(x => (double)x["quantity"]));
         }
+
+        [Fact]
+        public void AStockTakeConfirmSetsTheStockToTheCount()
+        {
+            var item = product("TAKE-1");
+            var store = server.Container.Resolve<IServiceBase<Store>>().Submit(new Store { Name = "Counted" });
+            server.Container.Resolve<StockService>().Buy(item, new StockUnit { Quantity = 5, UnitValue = 1m, StoreId = store.Id }, new EntityLink());
+
+            Assert.Equal(HttpStatusCode.OK, server.Get($"api/Stock/StockTakeConfirm?productId={item.Id}&expected=5&actual=3&remark=counted&serial=").StatusCode);
+
+            Assert.Equal(3, server.Container.Resolve<StockService>().GetCollection($"it.ProductId = {item.Id}").Sum(x => x.Quantity));
+        }
+
+        [Fact]
+        public void CategoriesAndCurrenciesAreListed()
+        {
+            var categories = server.Container.Resolve<IServiceBase<ProductCategory>>();
+            var drinks = categories.Submit(new ProductCategory { Name = "Drinks" });
+            categories.Submit(new ProductCategory { Name = "Tea", ParentCategory_Id = drinks.Id });
+            server.Container.Resolve<IServiceBase<Currency>>().Submit(new Currency { Name = "Euro", Symbol = "EUR", Rate = 1.1m });
+
+            Assert.Contains("Drinks > Tea", server.Json("api/Category").Select(x => (string)x["name"]));
+            Assert.Contains("Euro", server.Container.Resolve<IServiceBase<Currency>>().GetCollection().Select(x => x.Name));
+        }
     }
 }

@@ -172,6 +172,41 @@ namespace Grassland.MRP.Applications.Tests
             Assert.Equal("", line.Model.Name);
         }
 
+        class Machine : Grassland.Foundation.ILocalSettingsManager
+        {
+            public double WinLeft { get; set; } public double WinTop { get; set; } public double WinHeight { get; set; }
+            public double WinWidth { get; set; } public int WinState { get; set; } public bool KeepLogIn { get; set; }
+            public string User { get; set; } public string Password { get; set; } public string ServerAddress { get; set; }
+            public string Title { get; set; } public bool IsClient { get; set; } public bool IsServer { get; set; }
+            public bool IsHideWhenMinimized { get; set; } public bool IsStandalone { get; set; } = true; public bool IsSingleUser { get; set; }
+            public bool NoAuthentication { get; set; } public bool ShowOnlineResource { get; set; } public string DataDirectoryPath { get; set; }
+            public string Email { get; set; } public string CompanyName { get; set; } public string ProductCode { get; set; }
+            public DateTime StartDate { get; set; } public string CurrentDataFolder { get; set; }
+            public void Save() { }
+            public void Reset() { }
+        }
+
+        /// <summary>
+        /// A standalone install: the tab's service is 028's, as MRPModule registers it. Initialize
+        /// also names the WPF menu views, which Mono cannot load, so only its service part is run.
+        /// </summary>
+        [Fact]
+        public void MINTab_GetsTheMaterialIssueNoteServiceTheModuleRegisters()
+        {
+            var c = new UnityContainer();
+            c.RegisterInstance<IRegionManager>(new RegionManager())
+                .RegisterInstance<Microsoft.Practices.Prism.Events.IEventAggregator>(new Microsoft.Practices.Prism.Events.EventAggregator())
+                .RegisterInstance<Grassland.Foundation.ILocalSettingsManager>(new Machine())
+                .RegisterFactory<Grassland.Foundation.IGrasslandSecurityGuard>(_ => null)
+                .RegisterFactory<Grassland.Foundation.ILicenseManager>(_ => null)
+                .RegisterFactory<Grassland.Foundation.IGrasslandAuthenticationManager>(_ => null)
+                .RegisterType(typeof(Grassland.Foundation.IServiceBase<>), typeof(Grassland.Services.ServiceBase<>));
+            var module = c.Resolve<MRPModule>();
+            typeof(MRPModule).GetMethod("registerServices", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(module, null);
+
+            Assert.IsType<Grassland.MRP.Services.MaterialIssueNoteService>(c.Resolve<MINTabVM>().MaterialIssueNoteService);
+        }
+
         [Fact]
         public void MaterialSubstitutions_PickingAProductSetsTheSubstitute_RemoveDropsItFromTheMaterial()
         {
