@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Forms.Integration;
 using Grassland.Applications;
@@ -8,8 +9,8 @@ using Microsoft.Reporting.WinForms;
 namespace Grassland
 {
     /// <summary>
-    /// A window previewing a generated report (.rdl/.rdlc): the template with the data sets the
-    /// document generator prepared.
+    /// A window previewing a generated report (.rdl/.rdlc): the template with the data sets and
+    /// parameters the document generator prepared.
     /// </summary>
     public class GrasslandDocumentViewer : Window
     {
@@ -32,6 +33,7 @@ namespace Grassland
             Title = viewData.DocumentName ?? data.DocumentName;
             preview.Viewer.LocalReport.LoadReportDefinition(new MemoryStream(data.TemplateStream));
             data.Data.ForEach(x => preview.Viewer.LocalReport.DataSources.Add(new ReportDataSource(x.Item1, x.Item2)));
+            preview.Viewer.LocalReport.SetParameters(data.Parameters.Select(x => new ReportParameter(x.Item1, x.Item2 == null ? null : x.Item2.ToString())));
             preview.Viewer.RefreshReport();
         }
     }

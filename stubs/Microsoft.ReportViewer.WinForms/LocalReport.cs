@@ -1,7 +1,8 @@
-// Stand-in for Microsoft ReportViewer's LocalReport: a plain renderer. It reads the report
-// definition's data set names, subreports and page size, checks that every data set has a data
-// source, asks SubreportProcessing for each subreport's data, and renders the title and the rows of
-// each data source as text lines: as PDF pages ("PDF") or as page images ("Image", EMF or PNG).
+// Stand-in for Microsoft ReportViewer's LocalReport: a plain renderer. It renders from the report
+// definition: the report's own text boxes (literal text, and the values of the parameters they name),
+// then each data set the definition declares, as a table of the fields it names filled from the data
+// source of that name; it asks SubreportProcessing for each subreport's data. Lines go to PDF pages
+// ("PDF") or page images ("Image", EMF or PNG), sized by the definition's page.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ namespace Microsoft.Reporting.WinForms
     {
         private XDocument definition;
         private string displayName;
+        private readonly Dictionary<string, string> parameters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public LocalReport()
         {
@@ -42,6 +44,12 @@ namespace Microsoft.Reporting.WinForms
         public void LoadReportDefinition(Stream report)
         {
             definition = XDocument.Load(report);
+        }
+
+        public void SetParameters(IEnumerable<ReportParameter> values)
+        {
+            foreach (var value in values)
+                parameters[value.Name] = value.Values.FirstOrDefault();
         }
 
         public ReportPageSettings GetDefaultPageSettings()
@@ -101,7 +109,7 @@ namespace Microsoft.Reporting.WinForms
             }
         }
 
-        /// <summary>The text of the report: its name, then each data set's columns and rows, then each subreport's.</summary>
+        /// <summary>The text of the report: its name, its text boxes outside the tables, each data set's fields and rows, then each subreport's.</summary>
         internal List<string> Lines()
         {
             if (definition == null)
@@ -109,17 +117,23 @@ namespace Microsoft.Reporting.WinForms
                     new InvalidOperationException("The report definition for report '" + DisplayName + "' has not been specified."));
 
             var lines = new List<string> { DisplayName };
-            var names = Elements("DataSet").Select(d => (string)d.Attribute("Name")).Where(n => n != null).ToList();
-            foreach (var name in names)
+            foreach (var textbox in Elements("Textbox").Where(t => !t.Ancestors().Any(a => a.Name.LocalName == "Tablix")))
             {
+                var text = TextboxText(textbox);
+                if (text != null) lines.Add(text);
+            }
+            foreach (var dataSet in Elements("DataSet"))
+            {
+                var name = (string)dataSet.Attribute("Name");
                 var source = DataSources[name];
                 if (source == null)
                     throw new LocalProcessingException("An error occurred during local report processing.",
                         new InvalidOperationException("A data source instance has not been supplied for the data source '" + name + "'."));
-                AddRows(lines, source);
+                var fields = dataSet.Descendants().Where(e => e.Name.LocalName == "Field")
+                    .Select(f => new { Name = (string)f.Attribute("Name"), DataField = f.Elements().Where(e => e.Name.LocalName == "DataField").Select(e => e.Value).FirstOrDefault() })
+                    .ToList();
+                AddRows(lines, name, fields.Select(f => f.Name).ToList(), fields.Select(f => f.DataField ?? f.Name).ToList(), source.Value);
             }
-            foreach (var source in DataSources.Where(d => !names.Contains(d.Name, StringComparer.OrdinalIgnoreCase)))
-                AddRows(lines, source);
 
             foreach (var subreport in Elements("Subreport"))
             {
@@ -129,34 +143,63 @@ namespace Microsoft.Reporting.WinForms
                 lines.Add(string.Empty);
                 lines.Add("Subreport " + reportName);
                 foreach (var source in args.DataSources)
-                    AddRows(lines, source);
+                {
+                    var first = Rows(source.Value).FirstOrDefault(r => r != null);
+                    var columns = first is DataRow ? ((DataRow)first).Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList()
+                        : first == null ? new List<string>() : TypeDescriptor.GetProperties(first).Cast<PropertyDescriptor>().Select(p => p.Name).ToList();
+                    AddRows(lines, source.Name, columns, columns, source.Value);
+                }
             }
             return lines;
         }
 
-        private static void AddRows(List<string> lines, ReportDataSource source)
+        /// <summary>A text box's literal text, or the value of the parameter it names (=Parameters!Name.Value); null for other expressions.</summary>
+        private string TextboxText(XElement textbox)
+        {
+            var values = textbox.Descendants().Where(e => e.Name.LocalName == "Value" && e.Parent.Name.LocalName == "TextRun").Select(e => e.Value).ToList();
+            if (values.Count == 0) return null;
+            var parts = new List<string>();
+            foreach (var value in values)
+            {
+                if (!value.StartsWith("=")) { parts.Add(value); continue; }
+                var expression = value.Substring(1).Trim();
+                if (!expression.StartsWith("Parameters!") || !expression.EndsWith(".Value")) return null;
+                parts.Add(ParameterValue(expression.Substring("Parameters!".Length, expression.Length - "Parameters!".Length - ".Value".Length)));
+            }
+            return string.Concat(parts);
+        }
+
+        /// <summary>The value set for a parameter, else its default value in the definition.</summary>
+        private string ParameterValue(string name)
+        {
+            string value;
+            if (parameters.TryGetValue(name, out value)) return value ?? string.Empty;
+            return Elements("ReportParameter").Where(p => (string)p.Attribute("Name") == name)
+                .SelectMany(p => p.Descendants().Where(e => e.Name.LocalName == "Value")).Select(e => e.Value).FirstOrDefault() ?? string.Empty;
+        }
+
+        private static List<object> Rows(object value)
+        {
+            if (value is DataTable) return ((DataTable)value).Rows.Cast<object>().ToList();
+            return value is IEnumerable && !(value is string) ? ((IEnumerable)value).Cast<object>().ToList() : new List<object> { value };
+        }
+
+        private static void AddRows(List<string> lines, string name, List<string> headers, List<string> dataFields, object value)
         {
             lines.Add(string.Empty);
-            lines.Add(source.Name);
-            var table = source.Value as DataTable;
-            if (table != null)
-            {
-                lines.Add(string.Join(" | ", table.Columns.Cast<DataColumn>().Select(c => c.ColumnName)));
-                lines.AddRange(table.Rows.Cast<DataRow>().Select(r => string.Join(" | ", r.ItemArray.Select(Text))));
-                return;
-            }
-            var rows = source.Value is IEnumerable && !(source.Value is string)
-                ? ((IEnumerable)source.Value).Cast<object>().ToList()
-                : new List<object> { source.Value };
-            var first = rows.FirstOrDefault(r => r != null);
-            if (first == null || first is string || first.GetType().IsPrimitive)
-            {
-                lines.AddRange(rows.Select(Text));
-                return;
-            }
-            var properties = TypeDescriptor.GetProperties(first).Cast<PropertyDescriptor>().ToList();
-            lines.Add(string.Join(" | ", properties.Select(p => p.Name)));
-            lines.AddRange(rows.Select(r => string.Join(" | ", properties.Select(p => r == null ? string.Empty : Text(p.GetValue(r))))));
+            lines.Add(name);
+            lines.Add(string.Join(" | ", headers));
+            foreach (var row in Rows(value))
+                lines.Add(string.Join(" | ", dataFields.Select(field => Text(FieldValue(row, field)))));
+        }
+
+        private static object FieldValue(object row, string field)
+        {
+            var dataRow = row as DataRow;
+            if (dataRow != null) return dataRow.Table.Columns.Contains(field) ? dataRow[field] : null;
+            if (row == null) return null;
+            var property = TypeDescriptor.GetProperties(row).Find(field, false);
+            return property == null ? null : property.GetValue(row);
         }
 
         private static string Text(object value)

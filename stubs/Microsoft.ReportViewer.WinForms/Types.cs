@@ -1,5 +1,5 @@
-// Stand-in for Microsoft ReportViewer (Microsoft.Reporting.WinForms): the data source, event, warning
-// and settings types the project's report code uses.
+// Stand-in for Microsoft ReportViewer (Microsoft.Reporting.WinForms): the data source, parameter, event,
+// warning and settings types the project's report code uses.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -50,6 +50,21 @@ namespace Microsoft.Reporting.WinForms
         {
             get { return this.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase)); }
         }
+    }
+
+    public sealed class ReportParameter
+    {
+        public ReportParameter(string name, string value) : this(name, new[] { value }) { }
+
+        public ReportParameter(string name, string[] values)
+        {
+            Name = name;
+            Values = new List<string>(values);
+        }
+
+        public string Name { get; set; }
+
+        public IList<string> Values { get; private set; }
     }
 
     public delegate Stream CreateStreamCallback(string name, string extension, Encoding encoding, string mimeType, bool willSeek);

@@ -13,7 +13,9 @@ using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
 using Grassland.Services;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using GarbeZo.Common.DocumentGeneration;
 using ObsaLin.Common;
+using ObsaLin.Services.Tests;
 using Xunit;
 
 namespace GarbeZo.Services.Tests
@@ -92,6 +94,27 @@ namespace GarbeZo.Services.Tests
 
         static double OnHand(IUnityContainer c, Product product) =>
             c.Resolve<StockService>().GetCollection($"it.ProductId = {product.Id}").Sum(x => x.Quantity);
+
+        [Fact]
+        public void StockReport_ShowsEachStockRowWithItsProductStoreAndQuantity()
+        {
+            var c = Container();
+            c.RegisterInstance<IGrasslandSecurityGuard>(new Clerk());
+            c.RegisterType<IServiceBase<StockDetailViewItem>, StockDetailViewItemService>();
+            if (!c.Resolve<IServiceBase<CompanyProfile>>().GetCollection().Any())
+                c.Resolve<IServiceBase<CompanyProfile>>().Submit(new CompanyProfile { Name = "GarbeZo Supplies" });
+            var store = c.Resolve<IServiceBase<Store>>().Submit(new Store { Name = "Report Store" });
+            var order = NewOrder(c, store, NewProduct(c, "RPT-ITEM"), 12, 2.5m);
+            c.Resolve<StockProcessDTOService>().Submit(new StockProcessDTO { Type = StockProcessType.Purchase, StockDocumentId = order.Id });
+            // What the stock menu (021 StockMenuVM) asks for: the document of StockDetailViewItem.
+            var view = new DocumentViewData { DocumentName = "StockReport", DocumentType = "StockReport" };
+
+            var page = Viewer.Show(c.Resolve<StockDocumentGenerator>().PrepareData(null, view));
+
+            Assert.Equal(new[] { "Stock Report", c.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First().Name, "tester" }, page.Skip(1).Take(3));
+            var row = Assert.Single(page, x => x.Contains("| RPT-ITEM |"));
+            Assert.Contains("| 12 | " + store.Id + " | Report Store |", row);
+        }
 
         [Fact]
         public void PurchaseOrder_IsNumberedTotalledAndReceivedIntoStock()

@@ -10,7 +10,9 @@ using Grassland.Enterprise.Domain.BusinessDomain;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
+using Grassland.Services;
 using ObsaLin.Common;
+using ObsaLin.Services.Tests;
 using Xunit;
 
 namespace Grassland.Business.MY.Tests
@@ -77,6 +79,38 @@ namespace Grassland.Business.MY.Tests
             // Inclusive lines carry their tax in the amount.
             Assert.Equal(new[] { 50m, 20m, 100m, 10m }, rows.Select(x => x.TaxableAmount));
             Assert.Equal(new[] { TaxChargeType.SR, TaxChargeType.SR, TaxChargeType.SR, TaxChargeType.PR }, rows.Select(x => x.Type).ToArray());
+        }
+
+        [Fact]
+        public void GSTFillingReport_ShowsThePeriodsOutputTaxAndInputTaxInTheirTables()
+        {
+            Container.RegisterInstance<IGrasslandSecurityGuard>(new Clerk())
+                .RegisterType(typeof(ICollectionService<>), typeof(ServiceBase<>))
+                // As MYGSTModule registers it.
+                .RegisterType<IServiceBase<GSTFillingModel>, GSTFillingModelService>();
+            var profiles = Container.Resolve<IServiceBase<CompanyProfile>>();
+            if (!profiles.GetCollection().Any())
+                profiles.Submit(new CompanyProfile { Name = "Kedai Tiga" });
+            var bill = new CashBill { Summary = new List<TaxChargeItem> { Line("SR @6%", 6, 100) } };
+            bill.Dynamic.Serialize();
+            Container.Resolve<IServiceBase<CashBill>>().Submit(bill);
+            var order = new PurchaseOrder { VendorName = "Pembekal", Summary = new List<TaxChargeItem> { Line("GST @6%", 2, 40) } };
+            order.Dynamic.Serialize();
+            Container.Resolve<IServiceBase<PurchaseOrder>>().Submit(order);
+            // What the report screen (034 GenericReportGeneratorV, opened from the GST side bar) hands the generator.
+            var view = new DocumentViewData { DocumentName = "GST Filling", DocumentType = "GST Filling" };
+            view.Data.Start = DateTime.Today;
+            view.Data.End = DateTime.Today.AddDays(1);
+            view.Data.DateRange = "Today";
+
+            var page = Viewer.Show(Container.Resolve<GSTFillingGenerator>().PrepareData(null, view)).ToList();
+
+            Assert.Equal(new[] { "GST Filling", profiles.GetCollection().First().Name, "Today", "tester" }, page.Skip(1).Take(4));
+            var output = page.IndexOf("DataSet1");
+            var input = page.IndexOf("DataSet2");
+            Assert.Equal("Source | Name | TaxableAmount | TaxCode | TaxAmount | Type", page[output + 1]);
+            Assert.Matches(@"^Cash Sales \| SR @6% \| 100(\.0)? \| SR \| 6(\.0)? \| SR$", Assert.Single(page.Skip(output + 2).Take(input - output - 3)));
+            Assert.Matches(@"^Purchases \| GST @6% \| 40(\.0)? \| SR \| 2(\.0)? \| PR$", Assert.Single(page.Skip(input + 2)));
         }
 
         [Fact]

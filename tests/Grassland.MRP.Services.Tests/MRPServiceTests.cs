@@ -10,6 +10,8 @@ using Grassland.Enterprise.Domain.EnterpriseData;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
 using Grassland.Services;
+using Grassland.MRP.Common.DocumentGeneration;
+using ObsaLin.Services.Tests;
 using Xunit;
 
 namespace Grassland.MRP.Services.Tests
@@ -100,6 +102,27 @@ namespace Grassland.MRP.Services.Tests
             var stored = notes.GetItemById(processed.Id, "MaterialIssueNoteLines");
             Assert.Equal(MaterialIssueNoteStatus.Processed, stored.Status);
             Assert.Equal(3, stored.MaterialIssueNoteLines.Count);
+        }
+
+        [Fact]
+        public void FinishedGoodInventoryReport_ShowsEachProductWithItsStockQuantity()
+        {
+            container.RegisterInstance<IGrasslandSecurityGuard>(new Clerk());
+            container.RegisterType<IServiceBase<FinishedGoodStockItem>, FinishedGoodStockItemService>();
+            if (!container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().Any())
+                Save(new CompanyProfile { Name = "Grassland Works" });
+            var chair = Save(new Product { ItemCode = "FG-CHAIR", Name = "Chair", TypicalUnit = "PCS", Type = ProductType.Physical });
+            Save(new Stock { ProductId = chair.Id, Quantity = 3, UnitCost = 10m, Unit = "PCS" });
+            Save(new Stock { ProductId = chair.Id, Quantity = 4, UnitCost = 10m, Unit = "PCS" });
+            // What the material menu (026 MaterialMenuVM) asks for.
+            var view = new DocumentViewData { DocumentName = "FinishedGoodsInventory", DocumentType = "FinishedGoodsInventory" };
+
+            var page = Viewer.Show(container.Resolve<FinishedGoodInventoryReportGenerator>().PrepareData(null, view));
+
+            Assert.Equal(new[] { "Finished Good Inventory", container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First().Name, "tester" }, page.Skip(1).Take(3));
+            var row = Assert.Single(page, x => x.Contains("| FG-CHAIR |"));
+            Assert.StartsWith(chair.Id + " | FG-CHAIR | Chair | PCS | ", row);
+            Assert.Contains(" | 7 | ", row);
         }
 
         [Fact]

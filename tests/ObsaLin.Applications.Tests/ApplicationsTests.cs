@@ -4,7 +4,12 @@ using System.Linq;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
+using Grassland.Business;
 using Grassland.Services;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using ObsaLin.Common;
+using ObsaLin.Services;
+using ObsaLin.Services.Tests;
 using Xunit;
 
 namespace ObsaLin.Applications.Tests
@@ -53,6 +58,31 @@ namespace ObsaLin.Applications.Tests
 
             documents.PrepareDocumentControls();
             Assert.Equal(controls.Count, container.Resolve<IServiceBase<DocumentControl>>().GetCollection().Count());
+        }
+
+        [Fact]
+        public void FreshInstall_PrintsAnInvoiceWithTheLayoutItsDocumentTypeWasGiven()
+        {
+            container.RegisterType<IGrasslandDataContext, EnterpriseContext>();
+            container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
+            container.RegisterType<IServiceBase<Invoice>, InvoiceService>();
+            container.RegisterInstance<IConfigurationManager>(new GrasslandConfigurationManager(
+                container.Resolve<IServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new GrasslandLocalSettingsManager(), new NoRecheck()));
+            container.Resolve<GrasslandDocumentService>().PrepareDocumentControls();
+            var invoice = container.Resolve<IServiceBase<Invoice>>().Submit(new Invoice
+            {
+                CustomerName = "First Customer",
+                InvoiceLines = { new InvoiceLine { No = 1, Description = "Chair", Quantity = 2, UnitValue = 25m } }
+            });
+            // What the invoice's Print (InvoiceActionVM) asks for.
+            var view = new DocumentViewData { DocumentName = invoice.DocumentId };
+            view.Data.Id = invoice.Id;
+
+            var page = Viewer.Show(container.Resolve<InvoiceDocumentGenerator>().PrepareData(null, view));
+
+            Assert.Equal("Invoice", page[1]);
+            Assert.Contains(page, x => x.Contains("| First Customer |") && x.Contains("| " + invoice.DocumentId + " |"));
+            Assert.Contains(page, x => x.Contains("| Chair |"));
         }
     }
 

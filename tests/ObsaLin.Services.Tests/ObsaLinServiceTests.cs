@@ -12,6 +12,7 @@ using Grassland.Foundation.DTO;
 using Grassland.Services;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using ObsaLin.Common;
+using ObsaLin.Common.DocumentGeneration;
 using Xunit;
 
 namespace ObsaLin.Services.Tests
@@ -174,6 +175,28 @@ namespace ObsaLin.Services.Tests
 
             Assert.Equal(0m, Balance());
             Assert.Equal(InvoiceStatus.OutstandingPaid, container.Resolve<InvoiceService>().GetItemById(invoice.Id).Status);
+        }
+    
+
+        [Fact]
+        public void InvoiceListReport_ShowsTheInvoicesOfTheRangeUnderTheCompanyAndUser()
+        {
+            container.RegisterInstance<IGrasslandSecurityGuard>(new Clerk());
+            if (!container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().Any())
+                Save(new CompanyProfile { Name = "Obsa Trading" });
+            var company = container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First().Name;
+            var invoice = container.Resolve<InvoiceService>().Submit(NewInvoice(Gst().Id));
+            // What the report screen (034 GenericReportGeneratorVM) hands the generator.
+            var view = new DocumentViewData { DocumentName = "Invoice List", DocumentType = "Invoice List" };
+            view.Data.Start = DateTime.Today;
+            view.Data.End = DateTime.Today.AddDays(1);
+            view.Data.DateRange = "Today";
+
+            var page = Viewer.Show(container.Resolve<InvoiceListReportGenerator>().PrepareData(null, view));
+
+            Assert.Equal(new[] { "Invoice List Report", company, "Today", "tester" }, page.Skip(1).Take(4));
+            var row = Assert.Single(page, x => x.Contains(invoice.DocumentId));
+            Assert.Contains("| Walk-in |", row);
         }
     }
 }

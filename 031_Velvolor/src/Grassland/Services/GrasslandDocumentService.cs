@@ -4,6 +4,7 @@ using Microsoft.Practices.Unity;
 using Grassland.Declarative;
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 
@@ -19,11 +20,19 @@ namespace Grassland.Services
         [Dependency]
         public IServiceBase<DocumentControl> DocumentControls { get; set; }
 
+        [Dependency]
+        public IServiceBase<DocumentTemplate> DocumentTemplates { get; set; }
+
         public bool CheckDocumentControlExists(string documentTypeName)
         {
             return this.getDocumentControl(documentTypeName) != null;
         }
 
+        /// <summary>
+        /// The new control prints with the layout shipped for its type (Documents\&lt;type&gt;.rdlc beside
+        /// the program) when there is one: stored as the type's template, as the template screen
+        /// stores an uploaded file.
+        /// </summary>
         public void AddDocumentControl(string documentTypeName, string name, string documentIdFormat, string revisionFormat)
         {
             this.DocumentControls.Submit(new DocumentControl()
@@ -31,8 +40,23 @@ namespace Grassland.Services
                 DocumentTypeName = documentTypeName,
                 Name = name,
                 DocumentIdFormat = documentIdFormat,
-                RevisionFormat = revisionFormat
+                RevisionFormat = revisionFormat,
+                TemplateId = this.addShippedTemplate(documentTypeName)
             });
+        }
+
+        private int? addShippedTemplate(string documentTypeName)
+        {
+            var file = Path.Combine("Documents", documentTypeName + ".rdlc");
+            if (!File.Exists(file))
+                return null;
+            return this.DocumentTemplates.Submit(new DocumentTemplate
+            {
+                Filename = Path.GetFileName(file),
+                DocumentType = documentTypeName,
+                FileStream = File.ReadAllBytes(file),
+                UpdatedDate = DateTime.Now
+            }).Id;
         }
 
         /// <summary>
