@@ -15,6 +15,7 @@ using GarbeZo.Services;
 using GarbeZo.Services.DTOServices;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using ObsaLin.Common;
+using ObsaLin.Common.DocumentGeneration;
 using Xunit;
 
 namespace ObsaLin.Services.Tests
@@ -311,6 +312,28 @@ namespace ObsaLin.Services.Tests
 
             Assert.Equal(new[] { chair.Id, chair.Id, chair.Id }, movements.Select(x => x.ProductId));
             Assert.Equal(new double?[] { 2, 3, 2 }, movements.Select(x => x.StockUnit.Quantity));
+        }
+    
+
+        [Fact]
+        public void InvoiceListReport_ShowsTheInvoicesOfTheRangeUnderTheCompanyAndUser()
+        {
+            container.RegisterInstance<IGrasslandSecurityGuard>(new Clerk());
+            if (!container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().Any())
+                Save(new CompanyProfile { Name = "Obsa Trading" });
+            var company = container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First().Name;
+            var invoice = container.Resolve<InvoiceService>().Submit(NewInvoice(Gst().Id));
+            // What the report screen (034 GenericReportGeneratorVM) hands the generator.
+            var view = new DocumentViewData { DocumentName = "Invoice List", DocumentType = "Invoice List" };
+            view.Data.Start = DateTime.Today;
+            view.Data.End = DateTime.Today.AddDays(1);
+            view.Data.DateRange = "Today";
+
+            var page = Viewer.Show(container.Resolve<InvoiceListReportGenerator>().PrepareData(null, view));
+
+            Assert.Equal(new[] { "Invoice List Report", company, "Today", "tester" }, page.Skip(1).Take(4));
+            var row = Assert.Single(page, x => x.Contains(invoice.DocumentId));
+            Assert.Contains("| Walk-in |", row);
         }
     }
 }
