@@ -33,11 +33,12 @@ namespace ObsaLin.Services
 
         protected override void SubmitCore(IGrasslandDataContext entities, SalesBill model)
         {
-            base.SubmitCore(entities, model);
-
-            // The summary is computed after the base submit, so the totals are set on the model
-            // only after the base processing has run.
+            // The summary and the total are made before the save; the summary lives in Dynamic,
+            // so Dynamic is serialized for it to be stored.
             prepareSummary(model);
+            model.Dynamic.Serialize();
+
+            base.SubmitCore(entities, model);
 
             // Stock is deducted only when both Retail.ProcessInventory and Inventory.Enable are
             // on; deductProduct checks the second flag.
@@ -47,8 +48,8 @@ namespace ObsaLin.Services
 
         private void prepareSummary(SalesBill model)
         {
-            // An existing summary is kept as is, so resubmitting a bill does not recompute its tax
-            // or totals.
+            // An existing summary (the register's: the total, then the payments) is kept as is, so
+            // resubmitting a bill does not recompute its tax; the bill's total is its final row.
             if (model.Summary == null)
             {
                 if (model.TaxTableUsedId != null)
@@ -75,6 +76,8 @@ namespace ObsaLin.Services
                     CurrencyProcessor.ProcessCurrency(model.Currency.Total, model.Currency, foreignCurrency);
                 }
             }
+            else
+                model.Currency.Total = model.Summary.Last(x => x.FinalAmount).Total.GetValueOrDefault();
         }
 
         private void deductProduct(SalesBill salesBill)

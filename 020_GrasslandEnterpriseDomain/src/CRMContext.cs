@@ -21,6 +21,12 @@ namespace Grassland.Enterprise.Domain
             .WithRequired(x => x.Invoice)
             .HasForeignKey(x => x.InvoiceId)
             .WillCascadeOnDelete(false);
+
+            // The category tree, mapped as EnterpriseContext maps it (the two share the tables).
+            modelBuilder.Entity<ProductCategory>()
+            .HasMany(x => x.ChildCategories)
+            .WithOptional(x => x.ParentCategory)
+            .HasForeignKey(x => x.ParentCategory_Id);
         }
     
         public DbSet<Customer> Customers { get; set; }

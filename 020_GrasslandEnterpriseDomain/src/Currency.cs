@@ -53,7 +53,10 @@ namespace Grassland.Enterprise.Domain
             {
                 // CurrencyFormat is read as an XML-serialised NumberFormatInfo only on first
                 // access and cached; later edits to CurrencyFormat are not picked up by the same
-                // instance. A null or malformed CurrencyFormat makes this getter throw.
+                // instance. A malformed CurrencyFormat makes this getter throw. A new currency (no
+                // CurrencyFormat yet) is in the current culture's format, as its editor starts it.
+                if (CurrencyFormat == null)
+                    return global::System.Globalization.CultureInfo.CurrentCulture.NumberFormat;
                 if (numberFormat == null)
                 {
                     var serializer = new global::System.Xml.Serialization.XmlSerializer(typeof(global::System.Globalization.NumberFormatInfo));

@@ -102,6 +102,8 @@ namespace ObsaLin.Applications
             }
 
             var taxCharge = Container.Resolve<GrasslandTaxChargeProcessor>();
+            // The processor set up here is the one the screens ask for (the register's receipt printer).
+            Container.RegisterInstance<IGrasslandTaxChargeProcessor>(taxCharge);
             var taxTableName = Container.Resolve<IConfigurationManager>().Set<EnterpriseConfiguration>().Get(x => x.TaxCharge.DefaultTaxTableName);
             var taxService = Container.Resolve<IServiceBase<TaxTable>>();
             // The default tax table is matched by name, and the first match wins. If none matches,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Windows.Data;
 using Grassland.Declarative;
 using Grassland.Enterprise.Domain;
@@ -34,8 +35,8 @@ namespace ObsaLin.Applications
                 .Select(x => new SalesPaymentVM { PaymentMethodId = x.Id, PaymentMethodName = x.Name }).ToList();
             var retail = configurationManager.Set<CRMConfiguration>();
             this.EnableCategoryPrinter = retail.Get(x => x.Retail.Category1Printer.Enable) || retail.Get(x => x.Retail.Category2Printer.Enable);
-            this.slipPrinters = new[] { retail.Get(x => x.Retail.Category1Printer), retail.Get(x => x.Retail.Category2Printer) }
-                .Where(x => x != null && x.Enable).Select(x => container.Resolve<SlipPrinter>().Configure(x)).ToList();
+            this.slipPrinters = new Expression<Func<CRMConfiguration, CategoryPrinterConfiguration>>[] { x => x.Retail.Category1Printer, x => x.Retail.Category2Printer }
+                .Select(x => container.Resolve<SlipPrinter>().Configure(x)).Where(x => x.Enable).ToList();
             this.Machine = new SmartMovStateMachine(configurationManager);
             this.SelectionGrid = container.Resolve<SelectionGridVM>();
             this.CashRegisterControl = container.Resolve<CashRegisterControlVM>();
@@ -176,7 +177,7 @@ namespace ObsaLin.Applications
         /// </summary>
         private SalesBill submitPayment()
         {
-            var salesBill = new SalesBill { Summary = new List<TaxChargeItem> { new TaxChargeItem { Name = "Total", Total = this.Total, FinalAmount = true } } };
+            var salesBill = new SalesBill { Currency = new GrasslandCurrency(), Summary = new List<TaxChargeItem> { new TaxChargeItem { Name = "Total", Total = this.Total, FinalAmount = true } } };
             salesBill.Document.Date = DateTime.Now;
             this.HandlePaymentCommit(salesBill);
             var saved = this.SalesBillService.Submit(salesBill);

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
@@ -22,6 +24,23 @@ namespace ObsaLin.Applications
         public int Width { get; set; }
 
         public List<string> CategoryNames { get; set; }
+
+        [Dependency]
+        public IConfigurationManager ConfigurationManager { get; set; }
+
+        public bool Enable { get; set; }
+
+        /// <summary>
+        /// Takes the settings of one category printer (x =&gt; x.Retail.Category1Printer...) setting by
+        /// setting, as the configuration manager keeps them (with their defaults).
+        /// </summary>
+        public SlipPrinter Configure(Expression<Func<CRMConfiguration, CategoryPrinterConfiguration>> printer)
+        {
+            var settings = this.ConfigurationManager.Set<CRMConfiguration>();
+            T leaf<T>(string name) => settings.Get(Expression.Lambda<Func<CRMConfiguration, T>>(Expression.Property(printer.Body, name), printer.Parameters));
+            this.Enable = leaf<bool>("Enable");
+            return this.Configure(new CategoryPrinterConfiguration { PrinterName = leaf<string>("PrinterName"), Width = leaf<int>("Width"), CategoryNames = leaf<string>("CategoryNames") });
+        }
 
         public SlipPrinter Configure(CategoryPrinterConfiguration configuration)
         {

@@ -76,6 +76,14 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
+        /// A stored discount is edited in its own type.
+        /// </summary>
+        protected override void modelRetrieved(Microsoft.Practices.Prism.UriQuery query)
+        {
+            this.Type = this.Model.Type;
+        }
+
+        /// <summary>
         /// Type is edited on the view model, so it has to be copied into Model before the base save
         /// runs, or the chosen type would not be stored.
         /// </summary>

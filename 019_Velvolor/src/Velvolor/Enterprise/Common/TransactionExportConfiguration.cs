@@ -9,10 +9,13 @@ namespace Grassland.Enterprise.Common
         public bool Enable { get; set; }
 
         /// <summary>
-        /// Kept as a string of tax ids; this class does not parse or check it.
+        /// Kept as a string of tax ids; this class does not parse or check it. Unset, it is an
+        /// empty list (the export services split it when they are made).
         /// </summary>
+        [DefaultConfiguration("\"\"")]
         public string InclusiveTaxIds { get; set; }
 
+        [DefaultConfiguration("\"\"")]
         public string ExclusiveTaxIds { get; set; }
 
         public bool EnableCustomerCode { get; set; }

@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using System.Threading;
+using Grassland.Business;
+using Grassland.Domain;
+using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
+using Grassland.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO.Accounts;
+using Grassland.Foundation;
+using Grassland.Services;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.Regions;
+using ObsaLin.Common;
+using ObsaLin.Services;
+using Xunit;
+
+namespace ObsaLin.Applications.Tests
+{
+    /// <summary>
+    /// The point of sale and the sales settings, through the view models and services their screens
+    /// resolve. The container holds what the shell registers, and what ObsaLinModule.Initialize and
+    /// the shell's GenericServiceRegistry give the CRM screens: Initialize names WPF views and cannot
+    /// run here, so its "ObsaLinData" line is repeated, and the services the registry finds beside the
+    /// program are registered by hand. The register itself (SalesRegisterVM) builds its keypad's
+    /// images in its constructor (WPF), so its dependencies and the services of its Pay are tested.
+    /// </summary>
+    [Collection("Database")]
+    public class PointOfSaleTests
+    {
+        class NoRecheck : ILicenseManager
+        {
+            public bool Rechecking => false;
+            public void Validate() { }
+            public LicenseValidationResult CheckLicense(bool reload = false) => null;
+            public string GetFeatures(string key) => null;
+        }
+
+        class Guard : IGrasslandSecurityGuard, IGrasslandAuthenticationManager
+        {
+            public string CurrentUser => "cashier";
+            public bool Authorized(string rule) => true;
+            public void AddUserToRole(string username, string[] roles) { }
+            public bool Authenticate(string username, string password) => true;
+            public void ChangePassword(string username, string oldPassword, string newPassword) { }
+            public bool CreateUser(string username, string password, string email = null) => true;
+            public void Logout() { }
+            public void ResetPassword(string username) { }
+            public void UnblockUser(string username) { }
+            public event Action UserChanged { add { } remove { } }
+            public event Action UserLogOff { add { } remove { } }
+            public event Action UserLogOn { add { } remove { } }
+            public IPrincipal UserPrincipal { get; set; }
+            public bool ValidateUser(string username, string password) => true;
+            public string Password { get; set; }
+            public string[] GetRoles(string username) => new string[0];
+        }
+
+        /// <summary>Runs posted continuations on the calling thread, as the window's thread would.</summary>
+        class InlineContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => d(state);
+        }
+
+        readonly IUnityContainer container = new UnityContainer();
+        readonly GrasslandConfigurationManager settings;
+
+        public PointOfSaleTests()
+        {
+            var guard = new Guard();
+            container.RegisterInstance<IEventAggregator>(new EventAggregator())
+                .RegisterInstance<IRegionManager>(new RegionManager())
+                .RegisterInstance<ILicenseManager>(new NoRecheck())
+                .RegisterInstance<IGrasslandSecurityGuard>(guard)
+                .RegisterInstance<IGrasslandAuthenticationManager>(guard)
+                .RegisterInstance(new ExceptionManager())
+                .RegisterInstance<IRuntimeStorage>(new Grassland.RuntimeStorage())
+                .RegisterType<IGrasslandDataContext, EnterpriseContext>()
+                .RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data")
+                .RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
+            // ObsaLinModule.Initialize, line 43.
+            container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
+            // Found beside the program by the shell's GenericServiceRegistry.
+            container.RegisterType<IServiceBase<SalesBill>, SalesBillService>()
+                .RegisterType<IServiceBase<Product>, ObsaLin.Services.ProductService>()
+                .RegisterType<IServiceBase<ARExport>, ARExportService>()
+                .RegisterType<IServiceBase<CashBookExport>, CashBookExportService>()
+                .RegisterType<IServiceBase<CashBookTransactionExport>, CashBookTransactionExportService>()
+                .RegisterType<IServiceBase<DetailInvoiceTransactionExport>, ARInvoiceDetailExportService>()
+                .RegisterType<IServiceBase<DetailPaymentTransactionExport>, ARPaymentDetailExportService>();
+            settings = new GrasslandConfigurationManager(container.Resolve<IServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new GrasslandLocalSettingsManager(), new NoRecheck());
+            container.RegisterInstance<IConfigurationManager>(settings);
+        }
+
+        T Save<T>(T item) where T : GrasslandEntity, new() => container.Resolve<IServiceBase<T>>().Submit(item);
+
+        static NavigationContext Open(string uri) => new NavigationContext(null, new Uri(uri, UriKind.Relative));
+
+        [Fact]
+        public void AtLogOn_TheRegistersReceiptPrinterAndTheSalesActionsResolve_WithTheDefaultTaxTable()
+        {
+            var taxes = new TaxChargeSettings();
+            taxes.TaxComponents.Add(new TaxChargeSetting { VariableName = "TOTAL", ShortName = "Grand Total", Formula = "SUM", Grand = true });
+            var table = new TaxTable { Name = "Retail" + Guid.NewGuid().ToString("N"), Settings = taxes };
+            table.Dynamic.Serialize();
+            Save(table);
+            settings.Set<Grassland.Enterprise.Common.EnterpriseConfiguration>().Configure(x => x.TaxCharge.DefaultTaxTableName, table.Name);
+
+            // The module's UserLogOn handler, as the guard raises it (Initialize subscribes it).
+            typeof(ObsaLinModule).GetMethod("SecurityGuard_UserLogOn", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(new ObsaLinModule { Container = container }, null);
+
+            var printer = container.Resolve<RetailSalesActionVM>().ReceiptTextPrinter;
+            Assert.Equal("Grand Total", printer.TaxChargeProcessor.ProcessTax(new List<ITaxable> { new SalesBillLine { Quantity = 1, UnitPrice = 2m } }).Single().Name);
+            Assert.NotNull(container.Resolve<SlipPrinter>());
+        }
+
+        [Fact]
+        public void APaidBill_IsStoredWithItsTotalAndItsSummary()
+        {
+            // As the register's Pay builds it: 2 x 4.50 + 3.00, paid 10 cash and 2 card.
+            var bill = new SalesBill
+            {
+                Currency = new GrasslandCurrency(),
+                Summary = new List<TaxChargeItem>
+                {
+                    new TaxChargeItem { Name = "Total", Total = 12m, FinalAmount = true },
+                    new TaxChargeItem { Name = "Cash", Total = 10m },
+                    new TaxChargeItem { Name = "Card", Total = 2m }
+                },
+                SalesBillLines = { new SalesBillLine { Quantity = 2, UnitPrice = 4.50m }, new SalesBillLine { Quantity = 1, UnitPrice = 3m } }
+            };
+
+            container.Resolve<IServiceBase<SalesBill>>().Submit(bill);
+
+            var stored = container.Resolve<IServiceBase<SalesBill>>().GetItemById(bill.Id);
+            Assert.Equal(12m, stored.Currency.Total);
+            Assert.Equal(new[] { "Total 12", "Cash 10", "Card 2" }, stored.Summary.Select(x => x.Name + " " + x.Total.Value.ToString("0.##")));
+        }
+
+        [Fact]
+        public void ACategoryPrinter_IsReadSettingBySetting_WithItsDefaults()
+        {
+            // As the settings screen stores them.
+            var retail = settings.Set<CRMConfiguration>();
+            retail.Configure(x => x.Retail.Category1Printer.Enable, true);
+            retail.Configure(x => x.Retail.Category1Printer.PrinterName, "KITCHEN");
+            retail.Configure(x => x.Retail.Category1Printer.CategoryNames, "Drinks, Desserts");
+
+            var printer = container.Resolve<SlipPrinter>().Configure(x => x.Retail.Category1Printer);
+
+            Assert.True(printer.Enable);
+            Assert.Equal("KITCHEN", printer.PrinterName);
+            Assert.Equal(32, printer.Width);
+            Assert.Equal(new[] { "Drinks", "Desserts" }, printer.CategoryNames);
+            Assert.False(container.Resolve<SlipPrinter>().Configure(x => x.Retail.Category2Printer).Enable);
+        }
+
+        [Fact]
+        public void AKitchenSlip_ReadsTheProductsCategoriesOnTheSalesContext()
+        {
+            var drinks = Save(new ProductCategory { Name = "Drinks" });
+            var products = container.Resolve<ServiceBase<Product>>();
+            var tea = products.Submit(new Product { ItemCode = "TEA", Name = "Tea", ProductCategoryId = drinks.Id });
+            var rice = products.Submit(new Product { ItemCode = "RICE", Name = "Rice" });
+            var printer = container.Resolve<SlipPrinter>().Configure(new CategoryPrinterConfiguration { Width = 20, CategoryNames = "Drinks" });
+
+            var slip = printer.Slip(new[]
+            {
+                new CartListItem { ProductId = tea.Id, Item = "Tea", Quantity = 2 },
+                new CartListItem { ProductId = rice.Id, Item = "Rice", Quantity = 1 }
+            }, "SB 00001");
+
+            Assert.Equal(new[] { "Order       SB 00001", new string('-', 20), "Tea                2" }, slip);
+        }
+
+        [Fact]
+        public void ADiscountEdited_KeepsItsType()
+        {
+            var discount = Save(new RetailDiscount { Name = "Ten", Type = RetailDiscountType.Percentage, Rate = 10 });
+            var editor = container.Resolve<RetailDiscountEditVM>();
+            editor.OnNavigatedTo(Open("RetailDiscountEditV?id=" + discount.Id));
+            Assert.Equal(RetailDiscountType.Percentage, editor.Type);
+
+            editor.Model.Name = "Ten off";
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            editor.SaveCommand.Execute(null);
+            var stored = container.Resolve<IServiceBase<RetailDiscount>>();
+            for (var i = 0; i < 100 && stored.GetItemById(discount.Id).Name != "Ten off"; i++) Thread.Sleep(50);
+
+            Assert.Equal(RetailDiscountType.Percentage, stored.GetItemById(discount.Id).Type);
+        }
+
+        [Fact]
+        public void ANewCurrency_OpensInTheCurrentFormat()
+        {
+            var editor = container.Resolve<CurrencyEditVM>();
+            editor.OnNavigatedTo(Open("CurrencyEditV"));
+
+            Assert.Equal(123456789.ToString("c", CultureInfo.CurrentCulture.NumberFormat), editor.Model.SampleFormat);
+        }
+
+        [Fact]
+        public void TransactionExport_Resolves()
+        {
+            Assert.NotNull(container.Resolve<TransactionExportVM>());
+        }
+    }
+}
