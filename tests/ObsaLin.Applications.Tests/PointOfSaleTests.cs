@@ -27,8 +27,9 @@ namespace ObsaLin.Applications.Tests
     /// resolve. The container holds what the shell registers, and what ObsaLinModule.Initialize and
     /// the shell's GenericServiceRegistry give the CRM screens: Initialize names WPF views and cannot
     /// run here, so its "ObsaLinData" line is repeated, and the services the registry finds beside the
-    /// program are registered by hand. The register itself (SalesRegisterVM) builds its keypad's
-    /// images in its constructor (WPF), so its dependencies and the services of its Pay are tested.
+    /// program are registered by hand. The register itself (SalesRegisterVM), its selection grid and
+    /// cash-register keypads hold WPF images (PresentationCore) and cannot be built here, so its other
+    /// dependencies and the services of its Pay are tested.
     /// </summary>
     [Collection("Database")]
     public class PointOfSaleTests
@@ -83,7 +84,7 @@ namespace ObsaLin.Applications.Tests
                 .RegisterType<IGrasslandDataContext, EnterpriseContext>()
                 .RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data")
                 .RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
-            // ObsaLinModule.Initialize, line 43.
+            // ObsaLinModule.Initialize's own line.
             container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
             // Found beside the program by the shell's GenericServiceRegistry.
             container.RegisterType<IServiceBase<SalesBill>, SalesBillService>()
@@ -118,6 +119,8 @@ namespace ObsaLin.Applications.Tests
             var printer = container.Resolve<RetailSalesActionVM>().ReceiptTextPrinter;
             Assert.Equal("Grand Total", printer.TaxChargeProcessor.ProcessTax(new List<ITaxable> { new SalesBillLine { Quantity = 1, UnitPrice = 2m } }).Single().Name);
             Assert.NotNull(container.Resolve<SlipPrinter>());
+            Assert.NotNull(container.Resolve<BarcodeEnterVM>());
+            Assert.NotNull(container.Resolve<IServiceBase<SettlementReportItem>>());
         }
 
         [Fact]
@@ -188,8 +191,10 @@ namespace ObsaLin.Applications.Tests
             Assert.Equal(RetailDiscountType.Percentage, editor.Type);
 
             editor.Model.Name = "Ten off";
+            var window = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new InlineContext());
             editor.SaveCommand.Execute(null);
+            SynchronizationContext.SetSynchronizationContext(window);
             var stored = container.Resolve<IServiceBase<RetailDiscount>>();
             for (var i = 0; i < 100 && stored.GetItemById(discount.Id).Name != "Ten off"; i++) Thread.Sleep(50);
 
