@@ -117,8 +117,8 @@ namespace Grassland.Business.MY.Tests
             var output = page.IndexOf("DataSet1");
             var input = page.IndexOf("DataSet2");
             Assert.Equal("Source | Name | TaxableAmount | TaxCode | TaxAmount | Type", page[output + 1]);
-            Assert.Matches(@"^Cash Sales \| SR @6% \| 100(\.0)? \| SR \| 6(\.0)? \| SR$", Assert.Single(page.Skip(output + 2).Take(input - output - 3)));
-            Assert.Matches(@"^Purchases \| GST @6% \| 40(\.0)? \| SR \| 2(\.0)? \| PR$", Assert.Single(page.Skip(input + 2)));
+            Assert.Matches(@"^Cash Sales \| SR @6% \| 100(\.0)? \| SR \| 6(\.0)? \| Collected$", Assert.Single(page.Skip(output + 2).Take(input - output - 3)));
+            Assert.Matches(@"^Purchases \| GST @6% \| 40(\.0)? \| SR \| 2(\.0)? \| Paid$", Assert.Single(page.Skip(input + 2)));
         }
 
         [Fact]
