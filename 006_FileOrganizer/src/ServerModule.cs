@@ -33,9 +33,9 @@ namespace FileOrganizer
         {
             Container.RegisterType<IFileManager, FileManager>();
 
-            // The gateway data lives in FileOrganizerContext; the services of its entities and DTOs.
-            if (!Container.IsRegistered<IGrasslandDataContext>())
-                Container.RegisterType<IGrasslandDataContext, FileOrganizerContext>();
+            // The gateway data lives in FileOrganizerContext, which its entities name; the services
+            // of its entities and DTOs.
+            Container.RegisterType<IGrasslandDataContext, FileOrganizerContext>("FileOrganizerData");
             Container.RegisterType<IServiceBase<FileOrganizerConfiguration>, FileOrganizerConfigurationService>()
                 .RegisterType<IServiceBase<AuditLog>, AuditLogService>()
                 .RegisterType<IServiceBase<UserGroup>, UserGroupService>()

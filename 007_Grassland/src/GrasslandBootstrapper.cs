@@ -81,6 +81,9 @@ namespace Grassland
             registerInstallation(Container.Resolve<ILocalSettingsManager>());
 
             Container.RegisterType<IGrasslandAuditService, Grassland.Services.GrasslandAuditService>();
+            // The support screen's contact and the mail it sends (SupportViewModel, GrasslandSupportService).
+            Container.RegisterType<ISupportContactService, GrasslandSupportContactService>()
+                .RegisterType<IEmailGrasslandService, EmailGrasslandService>();
             Container.RegisterType<Grassland.Foundation.ILicenseManager, PortableLicenseManager>( new ContainerControlledLifetimeManager());
             Container.RegisterType<Grassland.Foundation.IConfigurationManager, Grassland.Business.GrasslandConfigurationManager>(new ContainerControlledLifetimeManager());
             // Validator and exception services come from the Enterprise Library container and are
@@ -164,7 +167,14 @@ namespace Grassland
             }
             else
             {
-                Container.RegisterType<IGrasslandDataContext, Grassland.Domain.GrasslandDataContext>("Data");
+                // An entity without a service of its own gets the generic one, whichever generic
+                // service the scan found last; one without [DataContextName] reads the enterprise data.
+                Container.RegisterType(typeof(IServiceBase<>), typeof(Grassland.Services.ServiceBase<>))
+                    .RegisterType(typeof(ICollectionService<>), typeof(Grassland.Services.ServiceBase<>))
+                    .RegisterType(typeof(IAsyncCollectionService<>), typeof(Grassland.Services.ServiceBase<>))
+                    .RegisterType(typeof(IAsyncServiceBase<>), typeof(Grassland.Services.ServiceBase<>));
+                Container.RegisterType<IGrasslandDataContext, Grassland.Domain.GrasslandDataContext>("Data")
+                    .RegisterType<IGrasslandDataContext, Grassland.Enterprise.Domain.EnterpriseContext>();
                 registerGuard<Grassland.Security.GrasslandSecurityGuard, Grassland.Security.GrasslandAuthorizationProvider>();
             }
         }

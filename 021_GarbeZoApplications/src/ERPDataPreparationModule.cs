@@ -42,6 +42,8 @@ namespace GarbeZo.Applications
         /// </summary>
         public void Initialize()
         {
+            // The stock posting of the stock receive, issue and transfer services (023 ProductService).
+            Container.RegisterType<ObsaLin.Common.IProductStockService, GarbeZo.Services.ProductService>();
             prepareDocumentControl();
         }
 

@@ -29,7 +29,7 @@ namespace Grassland.Tests
         private static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
 
         /// <summary>The bootstrapper's steps before the shell, called as Run calls them.</summary>
-        private class Bootstrapper : GrasslandBootstrapper
+        internal class Bootstrapper : GrasslandBootstrapper
         {
             public IModuleCatalog Catalog => ModuleCatalog;
 

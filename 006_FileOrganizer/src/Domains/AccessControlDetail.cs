@@ -9,6 +9,7 @@ namespace FileOrganizer.Domains
     /// user, a group or both, while the access right is required.
     /// </summary>
     [DataContract, AutoNotifyPropertyChanged, AutoDataContract]
+    [DataContextName(Name = "FileOrganizerData")]
     public class AccessControlDetail : GrasslandStandardEntity
     {
         [DataMember]

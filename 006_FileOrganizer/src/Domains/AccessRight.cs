@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 namespace FileOrganizer.Domains
 {
     [DataContract, AutoNotifyPropertyChanged, AutoDataContract]
+    [DataContextName(Name = "FileOrganizerData")]
     public class AccessRight : GrasslandAuditable
     {
         /// <summary>

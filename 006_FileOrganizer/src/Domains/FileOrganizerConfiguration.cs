@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 namespace FileOrganizer.Domains
 {
     [AutoDataContract, AutoNotifyPropertyChanged]
+    [DataContextName(Name = "FileOrganizerData")]
     public class FileOrganizerConfiguration : GrasslandAuditable
     {
         /// <summary>

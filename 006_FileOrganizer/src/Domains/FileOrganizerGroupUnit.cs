@@ -13,6 +13,7 @@ namespace FileOrganizer.Domains
     [DataContract]
     [AutoNotifyPropertyChanged]
     [AutoDataContract]
+    [DataContextName(Name = "FileOrganizerData")]
     public class FileOrganizerGroupUnit : GrasslandStandardEntity
     {
         [DataMember]

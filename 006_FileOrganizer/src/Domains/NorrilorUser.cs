@@ -7,6 +7,7 @@ namespace FileOrganizer.Domains
     [AutoNotifyPropertyChanged]
     [AutoDataContract]
     [DataContract]
+    [DataContextName(Name = "FileOrganizerData")]
     public class NorrilorUser : GrasslandAuditable
     {
         /// <summary>

@@ -10,6 +10,7 @@ namespace FileOrganizer.Domains
     [AutoNotifyPropertyChanged]
     [AutoDataContract]
     [DataContract]
+    [DataContextName(Name = "FileOrganizerData")]
     public class NotificationControlDetail : GrasslandStandardEntity
     {
         [DataMember]

@@ -10,6 +10,7 @@ namespace FileOrganizer.Domains
     [AutoDataContract]
     [KnownType(typeof(NorrilorUser))]
     [DataContract]
+    [DataContextName(Name = "FileOrganizerData")]
     public class UserGroup : GrasslandAuditable
     {
         [DataMember]

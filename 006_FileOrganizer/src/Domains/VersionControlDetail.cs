@@ -7,6 +7,7 @@ namespace FileOrganizer.Domains
     [AutoDataContract]
     [AutoNotifyPropertyChanged]
     [DataContract]
+    [DataContextName(Name = "FileOrganizerData")]
     public class VersionControlDetail : GrasslandStandardEntity
     {
         [DataMember]

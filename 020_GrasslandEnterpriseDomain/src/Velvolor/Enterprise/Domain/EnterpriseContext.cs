@@ -174,4 +174,20 @@ namespace Grassland.Enterprise.Domain
     public class EnterpriseContextInitializer : MigrateDatabaseToLatestVersion<EnterpriseContext, Grassland.Enterprise.Domain.EnterpriseContextMigrations.Configuration>
     {
     }
+
+    /// <summary>
+    /// The initializer of a context over part of the enterprise tables (CRMContext, ERPContext): it
+    /// makes no tables of its own, but has the enterprise context's initializer build the whole
+    /// schema in the same database.
+    /// </summary>
+    public class EnterpriseSchemaInitializer : IDatabaseInitializer<DbContext>
+    {
+        public void InitializeDatabase(DbContext context)
+        {
+            using (var enterprise = new EnterpriseContext())
+            {
+                enterprise.Database.Initialize(false);
+            }
+        }
+    }
 }
