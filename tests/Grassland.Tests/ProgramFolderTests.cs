@@ -37,11 +37,12 @@ namespace Grassland.Tests
             var run = (ProgramRun)domain.CreateInstanceFromAndUnwrap(Path.Combine(tests, "Grassland.Tests.dll"), typeof(ProgramRun).FullName);
             try
             {
-                var seen = run.Run(Machine.InNewFolder().CurrentDataFolder);
-
+                var seen = run.Start(Machine.InNewFolder().CurrentDataFolder);
                 Assert.True(File.Exists(Path.Combine(Program, "GrasslandUpdater.exe")));
                 Assert.Equal(new[] { Program.TrimEnd('/', '\\') }, seen["web hosts' folder"].Split('\n').Distinct());
                 Assert.Equal("", seen["modules failed"]);
+
+                seen = run.UseServices();
                 Assert.Equal("GrasslandConfigurationManager True", seen["configuration"]);
                 Assert.Equal("Managers", seen["roles"]);
                 Assert.Equal("StockReceiveService Processed", seen["stock receive"]);
@@ -66,7 +67,10 @@ namespace Grassland.Tests
             public override void Post(SendOrPostCallback d, object state) { }
         }
 
-        public Dictionary<string, string> Run(string dataFolder)
+        private IUnityContainer container;
+
+        /// <summary>Builds the container as the bootstrapper does and runs the modules.</summary>
+        public Dictionary<string, string> Start(string dataFolder)
         {
             var seen = new Dictionary<string, string>();
             FileOrganizer.Tests.WpfShadow.Install();
@@ -74,7 +78,7 @@ namespace Grassland.Tests
             SynchronizationContext.SetSynchronizationContext(new NoDispatcher());
             var bootstrapper = new ShellTests.Bootstrapper();
             bootstrapper.Configure();
-            var container = bootstrapper.Container;
+            container = bootstrapper.Container;
 
             bootstrapper.Catalog.Initialize();
             var initializer = container.Resolve<IModuleInitializer>();
@@ -114,13 +118,32 @@ namespace Grassland.Tests
             // The web hosts look for App beside their assembly; their StartUp serves .\App beside the program.
             seen["web hosts' folder"] = string.Join("\n", bootstrapper.Catalog.Modules.Where(x => x.ModuleName == "WebModule")
                 .Select(x => Path.GetDirectoryName(Type.GetType(x.ModuleType).Assembly.Location)));
+            return seen;
+        }
 
+        /// <summary>Runs the services the screens call, on the empty database.</summary>
+        public Dictionary<string, string> UseServices()
+        {
+            try
+            {
+                return useServices();
+            }
+            catch (Exception e)
+            {
+                // Unity's exceptions do not cross AppDomains.
+                throw new InvalidOperationException(e.ToString());
+            }
+        }
+
+        private Dictionary<string, string> useServices()
+        {
+            var seen = new Dictionary<string, string>();
             // The CRM context first: its first use builds the whole enterprise schema.
             seen["each context"] = string.Join(", ",
-                RoundTrip(container, new Customer { Name = "Ann" }).Name,
-                RoundTrip(container, new Vendor { Name = "Vendor Co" }).Name,
-                RoundTrip(container, new Layout { ImageType = "Hall" }).ImageType,
-                RoundTrip(container, new ServerConnection { ServerName = "Main office" }).ServerName);
+                RoundTrip(new Customer { Name = "Ann" }).Name,
+                RoundTrip(new Vendor { Name = "Vendor Co" }).Name,
+                RoundTrip(new Layout { ImageType = "Hall" }).ImageType,
+                RoundTrip(new ServerConnection { ServerName = "Main office" }).ServerName);
 
             var configuration = container.Resolve<IConfigurationManager>();
             configuration.Set<GrasslandConfiguration>().Configure(x => x.DataPreparation, true);
@@ -149,7 +172,7 @@ namespace Grassland.Tests
         }
 
         /// <summary>Saves the item through its service and reads it back.</summary>
-        private static T RoundTrip<T>(IUnityContainer container, T item) where T : GrasslandEntity, IId, new()
+        private T RoundTrip<T>(T item) where T : GrasslandEntity, IId, new()
         {
             var service = container.Resolve<IServiceBase<T>>();
             return service.GetItemById(service.Submit(item).Id);
