@@ -11,6 +11,12 @@ namespace Grassland.Client
     public class GrasslandClientAuthorizationProvider : Microsoft.Practices.EnterpriseLibrary.Security.IAuthorizationProvider
     {
         private ChannelFactory<IGrasslandSecurityCenter> myChannelFactory = new ChannelFactory<IGrasslandSecurityCenter>("securityEndPoint");
+
+        static GrasslandClientAuthorizationProvider()
+        {
+            ContractTypes.Register(typeof(IGrasslandSecurityCenter));
+        }
+
         public GrasslandClientAuthorizationProvider(ILocalSettingsManager localSettings)
         {
             if (!string.IsNullOrEmpty(localSettings.ServerAddress))

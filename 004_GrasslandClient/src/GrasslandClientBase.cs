@@ -22,6 +22,12 @@ namespace Grassland.Client
         public IGrasslandSecurityGuard SecurityGuard { get; set; }
         public ILocalSettingsManager LocalSettingsManager { get; set; }
         public ChannelFactory<T> ChannelFactory;
+
+        static GrasslandClientBase()
+        {
+            ContractTypes.Register(typeof(T));
+        }
+
         public GrasslandClientBase(IGrasslandSecurityGuard securityGuard, ILocalSettingsManager localSettingsManager, IEventAggregator eventService)
         {
             SecurityGuard = securityGuard;

@@ -13,6 +13,12 @@ namespace Grassland.Client
     public class GrasslandClientSecurityGuard : IGrasslandSecurityGuard, IGrasslandAuthenticationManager
     {
         private ChannelFactory<IGrasslandSecurityCenter> myChannelFactory = new ChannelFactory<IGrasslandSecurityCenter>("securityEndPoint");
+
+        static GrasslandClientSecurityGuard()
+        {
+            ContractTypes.Register(typeof(IGrasslandSecurityCenter));
+        }
+
         public GrasslandClientSecurityGuard(ILocalSettingsManager localSettings)
         {
             if (!string.IsNullOrEmpty(localSettings.ServerAddress))

@@ -129,9 +129,16 @@ namespace FileOrganizer
             string dest = Path.Combine(foc.DestinationPath, fileMessage.PayLoad["Path"].ToString());
             File.Move(Path.Combine(workspace, "Uploads", fileMessage.Filename), dest);
 
-            FileSecurity fSecurity = File.GetAccessControl(dest);
-            fSecurity.SetAccessRuleProtection(false, false);
-            File.SetAccessControl(dest, fSecurity);
+            try
+            {
+                FileSecurity fSecurity = File.GetAccessControl(dest);
+                fSecurity.SetAccessRuleProtection(false, false);
+                File.SetAccessControl(dest, fSecurity);
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // No access control lists here (Mono): the file keeps the permissions it was given.
+            }
         }
 
         private void versioning(VersionControlDetail detail, Dictionary<string, string> payload, string currentFile, string fileName)

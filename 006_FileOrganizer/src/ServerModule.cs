@@ -6,9 +6,11 @@ using Grassland.Foundation;
 using Grassland.Host;
 using Grassland.Services;
 using FileOrganizer.Services;
+using Microsoft.Practices.EnterpriseLibrary.Logging;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
+using System;
 using System.Windows;
 
 namespace FileOrganizer
@@ -31,6 +33,13 @@ namespace FileOrganizer
         public IRegionManager RegionManager { get; set; }
         public void Initialize()
         {
+            // A client install reaches the server's services instead (the bootstrapper's own branch).
+            var localSettings = Container.Resolve<ILocalSettingsManager>();
+            if (localSettings.IsClient && !localSettings.IsStandalone) return;
+
+            // The hosted gateway services copy their entities by FileOrganizer's maps.
+            AutoMapper.Mapper.AddProfile<FileOrganizerProfile>();
+
             Container.RegisterType<IFileManager, FileManager>();
 
             // The gateway data lives in FileOrganizerContext; the services of its entities and DTOs.
@@ -72,9 +81,14 @@ namespace FileOrganizer
                 host4 = new UnityServiceHost(typeof(GrasslandStreamService));
                 host4.Container = childContainer;
                 host4.Open();
-
-                // These registrations sit after the hosts open, so if any host fails to open they
-                // are skipped along with the rest.
+            }
+            catch (Exception exception)
+            {
+                Logger.Write(exception.ToString(), "Error");
+            }
+            finally
+            {
+                // Registered whether or not every host opened.
                 Container.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>))
                 .RegisterType(typeof(ICollectionService<>), typeof(ServiceBase<>))
                 .RegisterType(typeof(IAsyncCollectionService<>), typeof(ServiceBase<>))
@@ -82,7 +96,6 @@ namespace FileOrganizer
 
                 Container.RegisterType<IGrasslandStreamService, GrasslandStreamService>();
             }
-            catch { }
         }
 
         /// <summary>

@@ -1,7 +1,10 @@
 using Grassland.Client;
 using Grassland.Foundation;
 using Grassland.Host;
+using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
+using System;
 using System.IO;
 
 namespace FileOrganizer
@@ -14,6 +17,9 @@ namespace FileOrganizer
         {
         }
 
+        [Dependency]
+        public ExceptionManager ExceptionManager { get; set; }
+
         protected override string endPoint => "streamEndPoint";
 
         public Stream DownloadFile(FileDownload fileDownload)
@@ -23,8 +29,11 @@ namespace FileOrganizer
             {
                 return channel.DownloadFile(fileDownload);
             }
-            catch
+            catch (Exception ex)
             {
+                // As the other clients: through the "GrasslandPolicy", null when it swallows the error.
+                if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                    throw;
                 return null;
             }
         }
@@ -36,9 +45,10 @@ namespace FileOrganizer
             {
                 channel.TransferFileWithMessageContract(fileStream);
             }
-            catch
+            catch (Exception ex)
             {
-
+                if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                    throw;
             }
         }
 

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Configuration;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 
@@ -28,6 +30,12 @@ namespace Grassland.Host
             if (this.Description.Behaviors.Find<UnityServiceBehavior>() == null)
                 this.Description.Behaviors.Add(new UnityServiceBehavior(this));
 
+            // Mono drops the listenUri of a configured endpoint: it is taken from the configuration here.
+            var service = ((ServicesSection)ConfigurationManager.GetSection("system.serviceModel/services")).Services[this.Description.ServiceType.FullName];
+            foreach (var element in service == null ? new ServiceEndpointElement[0] : service.Endpoints.Cast<ServiceEndpointElement>().Where(x => x.ListenUri != null))
+                foreach (var endpoint in this.Description.Endpoints.Where(x => x.Address.Uri == element.Address))
+                    endpoint.ListenUri = element.ListenUri;
+
             foreach (var operation in this.Description.Endpoints.SelectMany(x => x.Contract.Operations))
             {
                 if (operation.Behaviors.Find<KnownTypesSerializerBehavior>() == null)
@@ -38,6 +46,29 @@ namespace Grassland.Host
             }
 
             base.OnOpening();
+        }
+
+        /// <summary>
+        /// An endpoint that listens (listenUri) on another port than its address names is reached at
+        /// its address through SharedPort.
+        /// </summary>
+        protected override void OnOpened()
+        {
+            base.OnOpened();
+            foreach (var endpoint in this.sharingPort())
+                SharedPort.Add(endpoint.Address.Uri, endpoint.ListenUri);
+        }
+
+        protected override void OnClosed()
+        {
+            foreach (var endpoint in this.sharingPort())
+                SharedPort.Remove(endpoint.Address.Uri);
+            base.OnClosed();
+        }
+
+        private IEnumerable<ServiceEndpoint> sharingPort()
+        {
+            return this.Description.Endpoints.Where(x => x.ListenUri.Port != x.Address.Uri.Port).ToList();
         }
 
         /// <summary>

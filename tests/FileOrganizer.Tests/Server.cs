@@ -103,9 +103,8 @@ namespace FileOrganizer.Tests
             container.RegisterSingleton<WebAccessMonitor>();
             container.RegisterFactory<IAuthorizationProvider>(_ => null);
             container.RegisterType<IGrasslandSecurityGuard, GrasslandSecurityGuard>("Web", new PerResolveLifetimeManager());
+            // Its hosts do not open here (no WCF endpoints are configured); its services are registered still.
             new ServerModule { Container = container }.Initialize();
-            // The services the hosts would register once open (no WCF endpoints are configured here).
-            container.RegisterType(typeof(IServiceBase<>), typeof(Grassland.Services.ServiceBase<>));
             CommonServiceLocator.ServiceLocator.SetLocatorProvider(() => new UnityServiceLocatorAdapter(container));
             return container;
         }

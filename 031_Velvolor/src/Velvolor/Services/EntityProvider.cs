@@ -19,7 +19,9 @@ namespace Grassland.Services
         {
             if (knownTypes == null)
             {
-                knownTypes = AppDomain.CurrentDomain.GetAssemblies()
+                // Assemblies made in memory are left out: under Mono, listing the types of a dynamic
+                // one stops the process (some show as not dynamic, with no file).
+                knownTypes = AppDomain.CurrentDomain.GetAssemblies().Where(assembly => !assembly.IsDynamic && assembly.Location != string.Empty)
                     .SelectMany(assembly =>
                     {
                         // GetExportedTypes can throw for some assemblies, such as dynamic ones;
@@ -27,9 +29,9 @@ namespace Grassland.Services
                         try
                         {
                             
-                            var list = assembly.GetExportedTypes().Where(e => e.IsSubclassOf(typeof(GrasslandEntity))).ToList();
+                            var list = exportedTypes(assembly).Where(e => e.IsSubclassOf(typeof(GrasslandEntity))).ToList();
 
-                            var dto = assembly.GetExportedTypes().Where(e => e.IsSubclassOf(typeof(QueryModel))).ToList();
+                            var dto = exportedTypes(assembly).Where(e => e.IsSubclassOf(typeof(QueryModel))).ToList();
 
                             list.AddRange(dto);
 
@@ -57,6 +59,22 @@ namespace Grassland.Services
         public static IEnumerable<Type> GetTypes(System.Reflection.ICustomAttributeProvider provider)
         {
             return GetTypes();
+        }
+
+        /// <summary>
+        /// Under Mono an assembly holding a type that cannot be loaded there (a WPF type) throws
+        /// instead; its other types still count.
+        /// </summary>
+        private static IEnumerable<Type> exportedTypes(System.Reflection.Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetExportedTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException exception)
+            {
+                return exception.Types.Where(x => x != null);
+            }
         }
 
         static bool IsBaseType(Type t, Type baseType)

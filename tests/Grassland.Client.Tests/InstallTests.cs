@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Configuration;
+using System.Text;
+using BusinessAPI;
+using FileOrganizer;
+using FileOrganizer.Domains;
+using Grassland.Domain;
+using Grassland.Foundation;
+using Npgsql;
+using Xunit;
+
+namespace Grassland.Client.Tests
+{
+    /// <summary>
+    /// A server install (006 ServerModule and 002 BusinessAPIExtensionModule from its Modules) and a
+    /// client install pointed at it, as README's start notes set them up, on a database of the tests
+    /// dropped after them.
+    /// </summary>
+    public sealed class Installs : IDisposable
+    {
+        public readonly string Gateways = Path.Combine(Path.GetTempPath(), "gateways-" + Guid.NewGuid().ToString("N"));
+        public readonly Install Server;
+        public readonly Install Client;
+
+        public Installs()
+        {
+            Directory.CreateDirectory(Gateways);
+            dropDatabase();
+            Server = new Install("server", new[] { "IsServer=True", "IsStandalone=False", "DataDirectoryPath=" + Path.Combine(Gateways, "data") }, true,
+                "BusinessAPIExtensionModule", "ServerModule");
+            Client = new Install("client", new[] { "IsClient=True", "IsStandalone=False", "ServerAddress=127.0.0.1:8520" }, false, "ServerModule");
+        }
+
+        public void Dispose()
+        {
+            Client.Dispose();
+            Server.Dispose();
+            dropDatabase();
+        }
+
+        /// <summary>The first value the query gives on the server's database.</summary>
+        public static object Query(string sql, int id) => run(Install.Database, sql, id);
+
+        private static void dropDatabase() => run("postgres", "DROP DATABASE IF EXISTS " + Install.Database + " WITH (FORCE)", 0);
+
+        private static object run(string database, string sql, int id)
+        {
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=grassland;Password=grassland;Pooling=false;Database=" + database))
+            using (var command = new NpgsqlCommand(sql, connection))
+            {
+                command.Parameters.AddWithValue("id", id);
+                connection.Open();
+                return command.ExecuteScalar();
+            }
+        }
+    }
+
+    /// <summary>
+    /// The client install's calls through 004's clients and guard, as its bootstrapper registers
+    /// them, to the hosts the server install opens; each result computed from the server's database.
+    /// </summary>
+    public class InstallTests : IClassFixture<Installs>
+    {
+        private readonly Installs installs;
+
+        public InstallTests(Installs installs)
+        {
+            this.installs = installs;
+        }
+
+        [Fact]
+        public void LogIn_ThroughTheClientGuard_TakesTheRightPasswordOnly()
+        {
+            Assert.Equal("GrasslandClientSecurityGuard True False True clerk", installs.Client.Run(c =>
+            {
+                var guard = c.Resolve<IGrasslandSecurityGuard>();
+                return string.Join(" ", guard.GetType().Name, guard.CreateUser("clerk", "Secret-1", "clerk@example.com"),
+                    guard.Authenticate("clerk", "wrong"), guard.Authenticate("clerk", "Secret-1"), guard.CurrentUser);
+            }));
+        }
+
+        [Fact]
+        public void Crud_OnAGateway_GoesThroughTheStandardClient_ToTheServersDatabase()
+        {
+            var id = installs.Client.Run((c, folder) =>
+            {
+                var gateways = c.Resolve<IServiceBase<FileOrganizerConfiguration>>();
+                if (!(gateways is StandardClient<FileOrganizerConfiguration>)) throw new InvalidOperationException(gateways.GetType().FullName);
+                var gateway = gateways.Submit(new FileOrganizerConfiguration { Name = "Invoices", DestinationPath = folder, Audit = new GrasslandAudit { CreatedBy = "clerk", UpdatedBy = "clerk" } });
+                return gateway.Id;
+            }, installs.Gateways);
+            Assert.NotEqual(0, id);
+
+            Assert.Equal("Invoices " + installs.Gateways, Installs.Query("SELECT \"Name\" || ' ' || \"DestinationPath\" FROM dbo.\"FileOrganizerConfigurations\" WHERE \"Id\" = @id", id));
+
+            Assert.Equal("Invoices 1 0 3", installs.Client.Run((c, key) =>
+            {
+                var gateways = c.Resolve<IServiceBase<FileOrganizerConfiguration>>();
+                var gateway = gateways.GetItemById(key);
+                var listed = gateways.GetCollection().Count(x => x.Id == key);
+                // The access rights the server's gateway schema was seeded with (FileOrganizerContext's initializer).
+                var rights = c.Resolve<IServiceBase<AccessRight>>().GetCollection().Count();
+                ((IDeleteService<FileOrganizerConfiguration>)gateways).Delete(gateway);
+                return gateway.Name + " " + listed + " " + gateways.GetCollection().Count(x => x.Id == key) + " " + rights;
+            }, id));
+            // An audited record is deleted by its flag.
+            Assert.Equal(true, Installs.Query("SELECT \"Audit_Deleted\" FROM dbo.\"FileOrganizerConfigurations\" WHERE \"Id\" = @id", id));
+        }
+
+        [Fact]
+        public void AFileStreamedUp_ArrivesUnderTheServersGateway_AndComesBack()
+        {
+            var text = "Invoice 17, paid.";
+            var arrived = installs.Client.Run((c, arguments) =>
+            {
+                var gateway = c.Resolve<IServiceBase<FileOrganizerConfiguration>>().Submit(new FileOrganizerConfiguration
+                {
+                    Name = "Uploads", DestinationPath = arguments[0], Audit = new GrasslandAudit { CreatedBy = "clerk", UpdatedBy = "clerk" }
+                });
+                var streams = c.Resolve<StreamProxy>();
+                streams.TransferFileWithMessageContract(new FileUploadMessage
+                {
+                    Filename = "note.txt",
+                    PayLoad = new Dictionary<string, string> { { "GatewayId", gateway.Id.ToString() }, { "Path", Path.Combine("2026", "note.txt") }, { "UploadBy", "clerk" } },
+                    FileByteStream = new MemoryStream(Encoding.UTF8.GetBytes(arguments[1]))
+                });
+                var download = streams.DownloadFile(new FileDownload
+                {
+                    FileName = Path.Combine(arguments[0], "2026", "note.txt"),
+                    PayLoad = new Dictionary<string, string> { { "GatewayId", gateway.Id.ToString() }, { "DownloadBy", "clerk" } }
+                });
+                using (var reader = new StreamReader(download))
+                    arguments[1] = reader.ReadToEnd();
+                // A file outside the gateway is refused, and the refusal reaches the caller.
+                try
+                {
+                    streams.DownloadFile(new FileDownload
+                    {
+                        FileName = Path.Combine(arguments[0], "..", "elsewhere.txt"),
+                        PayLoad = new Dictionary<string, string> { { "GatewayId", gateway.Id.ToString() }, { "DownloadBy", "clerk" } }
+                    });
+                    return arguments[1] + " | not refused";
+                }
+                catch (FaultException)
+                {
+                    return arguments[1] + " | refused";
+                }
+            }, new[] { installs.Gateways, text });
+
+            Assert.Equal(text, File.ReadAllText(Path.Combine(installs.Gateways, "2026", "note.txt")));
+            Assert.Equal(text + " | refused", arrived);
+        }
+
+        /// <summary>
+        /// At the address of its endpoint in the server's configuration. (Its calls over the enterprise
+        /// data wait for the enterprise context and schema of the server install, issue 15.)
+        /// </summary>
+        [Fact]
+        public void BusinessAPIService_AnswersAtItsConfiguredEndpoint()
+        {
+            var address = installs.Server.Run(c => ((ServicesSection)ConfigurationManager.GetSection("system.serviceModel/services"))
+                .Services["BusinessAPIExtension.BusinessAPIService"].Endpoints[0].Address.ToString());
+            var factory = new ChannelFactory<IBusinessAPI>(new NetTcpBinding(SecurityMode.None), address);
+            factory.CreateChannel().StockWorkInProgress(null, "SL-17", 17);
+            factory.Close();
+        }
+    }
+}

@@ -1,0 +1,139 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using Microsoft.Practices.Prism.Modularity;
+
+namespace Grassland.Client.Tests
+{
+    /// <summary>
+    /// One install of the program: a copy of the shell's build folder (Grassland.exe, its Modules) with
+    /// the shipped Grassland.exe.config plus the local settings README's start notes give that kind of
+    /// install, on a database of the tests, run in an application domain of its own; the bootstrapper
+    /// sets up its container, then the named modules of its catalog are initialized.
+    /// A server's domain gets FileOrganizer.Tests' shadows of the WPF types (Entity Framework lists every
+    /// type of FileOrganizer.dll, which holds its data context and its views) and starts Grassland.exe, so
+    /// that it is the domain's entry assembly whose configuration Mono's System.Web reads (the window
+    /// itself cannot be made under Mono).
+    /// </summary>
+    public sealed class Install : IDisposable
+    {
+        public const string Database = "grassland_install_tests";
+
+        public static readonly string ShellFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+            "../../../../../007_Grassland/bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48"));
+
+        public readonly string Folder;
+        private readonly AppDomain domain;
+        private readonly Program program;
+
+        /// <param name="settings">The local settings, as name=value pairs.</param>
+        public Install(string name, string[] settings, bool server, params string[] modules)
+        {
+            Folder = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
+            foreach (var file in Directory.GetFiles(ShellFolder, "*", SearchOption.AllDirectories).Where(x => !x.EndsWith(".log")))
+            {
+                var copy = Path.Combine(Folder, file.Substring(ShellFolder.Length).TrimStart('/'));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            var configuration = Path.Combine(Folder, "Grassland.exe.config");
+            File.WriteAllText(configuration, File.ReadAllText(configuration)
+                .Replace("Database=grassland;", "Database=" + Database + ";")
+                .Replace("</configuration>", "<userSettings><ObsaLin.Properties.Settings>"
+                    + string.Concat(settings.Select(x => x.Split('=')).Select(x => "<setting name=\"" + x[0] + "\" serializeAs=\"String\"><value>" + x[1] + "</value></setting>"))
+                    + "</ObsaLin.Properties.Settings></userSettings></configuration>"));
+
+            domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = Folder, ConfigurationFile = configuration });
+            // The tests' assembly (the jobs come from it) joins the folder, so the program's assemblies answer its references.
+            File.Copy(typeof(Program).Assembly.Location, Path.Combine(Folder, Path.GetFileName(typeof(Program).Assembly.Location)));
+            program = (Program)domain.CreateInstanceAndUnwrap(typeof(Program).Assembly.FullName, typeof(Program).FullName);
+            program.Prepare(server);
+            try
+            {
+                if (server)
+                    domain.ExecuteAssembly(Path.Combine(Folder, "Grassland.exe"));
+            }
+            catch (Exception)
+            {
+                // The WPF application: no window under Mono.
+            }
+            program.Start(modules);
+        }
+
+        /// <summary>Runs the job in the install, on its container; the job is a lambda that captures nothing.</summary>
+        public TResult Run<TResult>(Func<IUnityContainer, TResult> job) => program.Run(job);
+
+        public TResult Run<TArgument, TResult>(Func<IUnityContainer, TArgument, TResult> job, TArgument argument) => program.Run(job, argument);
+
+        public void Dispose()
+        {
+            AppDomain.Unload(domain);
+            Directory.Delete(Folder, true);
+        }
+
+        /// <summary>The program in its domain.</summary>
+        public class Program : MarshalByRefObject
+        {
+            private IUnityContainer container;
+
+            private class Bootstrapper : GrasslandBootstrapper
+            {
+                public IModuleCatalog Catalog => ModuleCatalog;
+
+                public void Configure()
+                {
+                    Logger = CreateLogger();
+                    ModuleCatalog = CreateModuleCatalog();
+                    ConfigureModuleCatalog();
+                    Container = CreateContainer();
+                    ConfigureContainer();
+                    ConfigureServiceLocator();
+                }
+            }
+
+            /// <summary>For a server, the shadows of the WPF types.</summary>
+            public void Prepare(bool server)
+            {
+                if (server)
+                    FileOrganizer.Tests.WpfShadow.Install();
+            }
+
+            public void Start(string[] modules) => inside(() =>
+            {
+                // Mono's settings provider leaves the userSettings of Grassland.exe.config unread (.NET
+                // reads them): the section's values are given to the settings here.
+                var settings = (ApplicationSettingsBase)Type.GetType("ObsaLin.Properties.Settings, Grassland.Business").GetProperty("Default").GetValue(null);
+                foreach (SettingElement setting in ((ClientSettingsSection)ConfigurationManager.GetSection("userSettings/ObsaLin.Properties.Settings")).Settings)
+                    settings[setting.Name] = Convert.ChangeType(setting.Value.ValueXml.InnerText, settings.Properties[setting.Name].PropertyType);
+                var bootstrapper = new Bootstrapper();
+                bootstrapper.Configure();
+                container = bootstrapper.Container;
+                bootstrapper.Catalog.Initialize();
+                var initializer = container.Resolve<IModuleInitializer>();
+                foreach (var module in bootstrapper.Catalog.Modules.Where(x => modules.Contains(x.ModuleName)))
+                    initializer.Initialize(module);
+                return true;
+            });
+
+            public TResult Run<TResult>(Func<IUnityContainer, TResult> job) => inside(() => job(container));
+
+            public TResult Run<TArgument, TResult>(Func<IUnityContainer, TArgument, TResult> job, TArgument argument) => inside(() => job(container, argument));
+
+            /// <summary>An exception leaves the domain as its text (not every exception type can cross).</summary>
+            private static TResult inside<TResult>(Func<TResult> job)
+            {
+                try
+                {
+                    return job();
+                }
+                catch (Exception e)
+                {
+                    throw new InvalidOperationException(e.ToString());
+                }
+            }
+
+            public override object InitializeLifetimeService() => null;
+        }
+    }
+}
