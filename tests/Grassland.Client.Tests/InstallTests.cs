@@ -33,6 +33,10 @@ namespace Grassland.Client.Tests
             dropDatabase();
             Server = new Install("server", new[] { "IsServer=True", "IsStandalone=False", "DataDirectoryPath=" + Path.Combine(Gateways, "data") }, true,
                 "BusinessAPIExtensionModule", "ServerModule");
+            // The server's administrator makes the clerk's login on the server's own screens, on the
+            // thread that opened its hosts.
+            if (!Server.Run(c => c.Resolve<IGrasslandSecurityGuard>().CreateUser("clerk", "Secret-1", "clerk@example.com")))
+                throw new InvalidOperationException("The server's guard made no login.");
             Client = new Install("client", new[] { "IsClient=True", "IsStandalone=False", "ServerAddress=127.0.0.1:8520" }, false, "ServerModule");
         }
 
@@ -76,11 +80,10 @@ namespace Grassland.Client.Tests
         [Fact]
         public void LogIn_ThroughTheClientGuard_TakesTheRightPasswordOnly()
         {
-            Assert.Equal("GrasslandClientSecurityGuard True False True clerk", installs.Client.Run(c =>
+            Assert.Equal("GrasslandClientSecurityGuard False True clerk", installs.Client.Run(c =>
             {
                 var guard = c.Resolve<IGrasslandSecurityGuard>();
-                return string.Join(" ", guard.GetType().Name, guard.CreateUser("clerk", "Secret-1", "clerk@example.com"),
-                    guard.Authenticate("clerk", "wrong"), guard.Authenticate("clerk", "Secret-1"), guard.CurrentUser);
+                return string.Join(" ", guard.GetType().Name, guard.Authenticate("clerk", "wrong"), guard.Authenticate("clerk", "Secret-1"), guard.CurrentUser);
             }));
         }
 
