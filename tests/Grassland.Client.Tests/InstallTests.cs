@@ -33,10 +33,10 @@ namespace Grassland.Client.Tests
             dropDatabase();
             Server = new Install("server", new[] { "IsServer=True", "IsStandalone=False", "DataDirectoryPath=" + Path.Combine(Gateways, "data") }, true,
                 "BusinessAPIExtensionModule", "ServerModule");
-            // The server's administrator makes the clerk's login on the server's own screens, on the
-            // thread that opened its hosts.
-            if (!Server.Run(c => c.Resolve<IGrasslandSecurityGuard>().CreateUser("clerk", "Secret-1", "clerk@example.com")))
-                throw new InvalidOperationException("The server's guard made no login.");
+            // The server's own screens read its data on the thread that opened its hosts: the access
+            // rights its gateway schema was seeded with (FileOrganizerContext's initializer).
+            if (Server.Run(c => c.Resolve<IServiceBase<AccessRight>>().GetCollection().Count()) != 3)
+                throw new InvalidOperationException("The server's gateway access rights are not there.");
             Client = new Install("client", new[] { "IsClient=True", "IsStandalone=False", "ServerAddress=127.0.0.1:8520" }, false, "ServerModule");
         }
 
@@ -80,10 +80,11 @@ namespace Grassland.Client.Tests
         [Fact]
         public void LogIn_ThroughTheClientGuard_TakesTheRightPasswordOnly()
         {
-            Assert.Equal("GrasslandClientSecurityGuard False True clerk", installs.Client.Run(c =>
+            Assert.Equal("GrasslandClientSecurityGuard True False True clerk", installs.Client.Run(c =>
             {
                 var guard = c.Resolve<IGrasslandSecurityGuard>();
-                return string.Join(" ", guard.GetType().Name, guard.Authenticate("clerk", "wrong"), guard.Authenticate("clerk", "Secret-1"), guard.CurrentUser);
+                return string.Join(" ", guard.GetType().Name, guard.CreateUser("clerk", "Secret-1", "clerk@example.com"),
+                    guard.Authenticate("clerk", "wrong"), guard.Authenticate("clerk", "Secret-1"), guard.CurrentUser);
             }));
         }
 
@@ -101,15 +102,13 @@ namespace Grassland.Client.Tests
 
             Assert.Equal("Invoices " + installs.Gateways, Installs.Query("SELECT \"Name\" || ' ' || \"DestinationPath\" FROM dbo.\"FileOrganizerConfigurations\" WHERE \"Id\" = @id", id));
 
-            Assert.Equal("Invoices 1 0 3", installs.Client.Run((c, key) =>
+            Assert.Equal("Invoices 1 0", installs.Client.Run((c, key) =>
             {
                 var gateways = c.Resolve<IServiceBase<FileOrganizerConfiguration>>();
                 var gateway = gateways.GetItemById(key);
                 var listed = gateways.GetCollection().Count(x => x.Id == key);
-                // The access rights the server's gateway schema was seeded with (FileOrganizerContext's initializer).
-                var rights = c.Resolve<IServiceBase<AccessRight>>().GetCollection().Count();
                 ((IDeleteService<FileOrganizerConfiguration>)gateways).Delete(gateway);
-                return gateway.Name + " " + listed + " " + gateways.GetCollection().Count(x => x.Id == key) + " " + rights;
+                return gateway.Name + " " + listed + " " + gateways.GetCollection().Count(x => x.Id == key);
             }, id));
             // An audited record is deleted by its flag.
             Assert.Equal(true, Installs.Query("SELECT \"Audit_Deleted\" FROM dbo.\"FileOrganizerConfigurations\" WHERE \"Id\" = @id", id));

@@ -13,7 +13,7 @@ namespace Grassland.Client.Tests
     /// sets up its container, then the named modules of its catalog are initialized.
     /// A server's domain gets FileOrganizer.Tests' shadows of the WPF types (Entity Framework lists every
     /// type of FileOrganizer.dll, which holds its data context and its views) and starts Grassland.exe, so
-    /// that it is the domain's entry assembly whose configuration Mono's System.Web reads (the window
+    /// that it is the domain's entry assembly, whose configuration Mono's System.Web reads (the window
     /// itself cannot be made under Mono).
     /// </summary>
     public sealed class Install : IDisposable
