@@ -159,6 +159,20 @@ namespace Grassland.Client.Tests
         }
 
         /// <summary>
+        /// A second server install on this machine cannot open its hosts (the first holds their
+        /// ports): it logs why, and its own screens still get their services.
+        /// </summary>
+        [Fact]
+        public void ASecondServer_WhoseHostsCannotOpen_LogsWhy_AndStillServesItsOwnScreens()
+        {
+            using (var second = new Install("second", new[] { "IsServer=True", "IsStandalone=False" }, true, "ServerModule"))
+            {
+                Assert.Equal(3, second.Run(c => c.Resolve<IServiceBase<AccessRight>>().GetCollection().Count()));
+                Assert.Contains("System.Net.Sockets.SocketException", File.ReadAllText(Path.Combine(second.Folder, "error.log")));
+            }
+        }
+
+        /// <summary>
         /// At the address of its endpoint in the server's configuration. (Its calls over the enterprise
         /// data wait for the enterprise context and schema of the server install, issue 15.)
         /// </summary>

@@ -19,9 +19,7 @@ namespace Grassland.Services
         {
             if (knownTypes == null)
             {
-                // Assemblies made in memory are left out: under Mono, listing the types of a dynamic
-                // one stops the process (some show as not dynamic, with no file).
-                knownTypes = AppDomain.CurrentDomain.GetAssemblies().Where(assembly => !assembly.IsDynamic && assembly.Location != string.Empty)
+                knownTypes = AppDomain.CurrentDomain.GetAssemblies()
                     .SelectMany(assembly =>
                     {
                         // GetExportedTypes can throw for some assemblies, such as dynamic ones;
