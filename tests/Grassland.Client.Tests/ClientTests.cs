@@ -28,7 +28,9 @@ namespace Grassland.Client.Tests
         public string Text { get; set; }
     }
 
-    // One class: the tests share the settings' ServerAddress, so they run one after another.
+    // One class: the tests share the settings' ServerAddress, so they run one after another; and apart
+    // from the installs' hosts (InstallTests).
+    [Collection("Hosts")]
     public class ClientTests
     {
         private readonly GrasslandLocalSettingsManager settings = new GrasslandLocalSettingsManager();

@@ -45,6 +45,7 @@ namespace Grassland.Client.Tests
             Client.Dispose();
             Server.Dispose();
             dropDatabase();
+            Directory.Delete(Gateways, true);
         }
 
         /// <summary>The first value the query gives on the server's database.</summary>
@@ -68,6 +69,7 @@ namespace Grassland.Client.Tests
     /// The client install's calls through 004's clients and guard, as its bootstrapper registers
     /// them, to the hosts the server install opens; each result computed from the server's database.
     /// </summary>
+    [Collection("Hosts")]
     public class InstallTests : IClassFixture<Installs>
     {
         private readonly Installs installs;
