@@ -33,7 +33,7 @@ namespace Grassland.Client.Tests
             Folder = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
             foreach (var file in Directory.GetFiles(ShellFolder, "*", SearchOption.AllDirectories).Where(x => !x.EndsWith(".log")))
             {
-                var copy = Path.Combine(Folder, file.Substring(ShellFolder.Length).TrimStart('/'));
+                var copy = Path.Combine(Folder, file.Substring(ShellFolder.Length).TrimStart(Path.DirectorySeparatorChar));
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
