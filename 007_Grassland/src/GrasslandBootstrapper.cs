@@ -147,26 +147,26 @@ namespace Grassland
 
 
         /// <summary>
-        /// The services, data context and guard of this kind of install. The services and document
-        /// generators beside the program are registered by the registries; a client (an install that
+        /// The services, data context and guard of this kind of install. The document generators beside
+        /// the program are registered by their registry, the services beside it on a standalone or
+        /// server install only; a client (an install that
         /// is not standalone) reaches the server through its WCF clients and guard, a standalone or
         /// server install reads its own database.
         /// </summary>
         private void registerInstallation(ILocalSettingsManager localSettings)
         {
-            Container.Configure(x =>
-            {
-                x.AddRegistry<GenericServiceRegistry>();
-                x.AddRegistry<DocumentGeneratorRegistry>();
-            });
+            Container.Configure(x => x.AddRegistry<DocumentGeneratorRegistry>());
             if (localSettings.IsClient && !localSettings.IsStandalone)
             {
+                // Every entity's service is the server's: the services beside the program read a local
+                // database, so they are not scanned here.
                 Container.RegisterType(typeof(IServiceBase<>), typeof(Grassland.Client.StandardClient<>))
                     .RegisterType(typeof(ICollectionService<>), typeof(Grassland.Client.StandardClient<>));
                 registerGuard<Grassland.Client.GrasslandClientSecurityGuard, Grassland.Client.GrasslandClientAuthorizationProvider>();
             }
             else
             {
+                Container.Configure(x => x.AddRegistry<GenericServiceRegistry>());
                 // An entity without a service of its own gets the generic one, whichever generic
                 // service the scan found last; one without [DataContextName] reads the enterprise data.
                 Container.RegisterType(typeof(IServiceBase<>), typeof(Grassland.Services.ServiceBase<>))
