@@ -1,14 +1,17 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Configuration;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
+using System.Threading;
 
 namespace Grassland.Host
 {
@@ -57,10 +60,40 @@ namespace Grassland.Host
             base.OnOpened();
             foreach (var endpoint in this.sharingPort())
                 SharedPort.Add(endpoint.Address.Uri, endpoint.ListenUri);
+            var listeners = this.ChannelDispatchers.Select(x => x.Listener).ToList();
+            acceptWatch = new Timer(_ => listeners.ForEach(wakeAccept), null, 1000, 1000);
+        }
+
+        /// <summary>
+        /// Mono's net.tcp listener queues a connection and signals the wait of the accept in progress;
+        /// one that arrives just as an accept starts waiting is queued unsignalled, and its caller waits
+        /// until that accept times out (the binding's receive timeout, ten minutes). While the host is
+        /// open, a queued connection wakes the wait each second.
+        /// </summary>
+        private Timer acceptWatch;
+
+        private static void wakeAccept(IChannelListener listener)
+        {
+            var fields = listener.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
+            var queued = fields.FirstOrDefault(x => x.Name == "accepted_clients")?.GetValue(listener) as ICollection;
+            var waits = fields.FirstOrDefault(x => x.Name == "accept_handles")?.GetValue(listener) as IList<ManualResetEvent>;
+            try
+            {
+                if (queued != null && waits != null && queued.Count > 0 && waits.Count > 0)
+                    waits[0].Set();
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                // The wait ended meanwhile.
+            }
+            // A listener that wraps the transport's (transactions, security).
+            foreach (var inner in fields.Select(x => x.GetValue(listener)).OfType<IChannelListener>())
+                wakeAccept(inner);
         }
 
         protected override void OnClosed()
         {
+            acceptWatch?.Dispose();
             foreach (var endpoint in this.sharingPort())
                 SharedPort.Remove(endpoint.Address.Uri);
             base.OnClosed();
