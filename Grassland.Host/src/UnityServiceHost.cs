@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Configuration;
@@ -11,7 +10,6 @@ using System.ServiceModel.Channels;
 using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
-using System.Threading;
 
 namespace Grassland.Host
 {
@@ -60,40 +58,36 @@ namespace Grassland.Host
             base.OnOpened();
             foreach (var endpoint in this.sharingPort())
                 SharedPort.Add(endpoint.Address.Uri, endpoint.ListenUri);
-            var listeners = this.ChannelDispatchers.Select(x => x.Listener).ToList();
-            acceptWatch = new Timer(_ => listeners.ForEach(wakeAccept), null, 1000, 1000);
+            foreach (var dispatcher in this.ChannelDispatchers)
+                keepNoAcceptedChannels(dispatcher.Listener);
         }
 
         /// <summary>
-        /// Mono's net.tcp listener queues a connection and signals the wait of the accept in progress;
-        /// one that arrives just as an accept starts waiting is queued unsignalled, and its caller waits
-        /// until that accept times out (the binding's receive timeout, ten minutes). While the host is
-        /// open, a queued connection wakes the wait each second.
+        /// Mono's net.tcp listener lists the channels it accepted until they have closed, and reads
+        /// the remote address of each as it accepts the next connection: a channel whose connection
+        /// has just been closed or aborted makes that throw, and the new connection is lost with its
+        /// caller waiting. The list is kept empty here (in a listener that wraps the transport's too);
+        /// each channel's own receive loop closes it.
         /// </summary>
-        private Timer acceptWatch;
-
-        private static void wakeAccept(IChannelListener listener)
+        private static void keepNoAcceptedChannels(IChannelListener listener)
         {
             var fields = listener.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
-            var queued = fields.FirstOrDefault(x => x.Name == "accepted_clients")?.GetValue(listener) as ICollection;
-            var waits = fields.FirstOrDefault(x => x.Name == "accept_handles")?.GetValue(listener) as IList<ManualResetEvent>;
-            try
-            {
-                if (queued != null && waits != null && queued.Count > 0 && waits.Count > 0)
-                    waits[0].Set();
-            }
-            catch (ArgumentOutOfRangeException)
-            {
-                // The wait ended meanwhile.
-            }
-            // A listener that wraps the transport's (transactions, security).
+            var accepted = fields.FirstOrDefault(x => x.Name == "accepted_channels");
+            if (accepted != null)
+                accepted.SetValue(listener, Activator.CreateInstance(typeof(Unlisted<>).MakeGenericType(accepted.FieldType.GetGenericArguments())));
             foreach (var inner in fields.Select(x => x.GetValue(listener)).OfType<IChannelListener>())
-                wakeAccept(inner);
+                keepNoAcceptedChannels(inner);
+        }
+
+        private class Unlisted<T> : SynchronizedCollection<T>
+        {
+            protected override void InsertItem(int index, T item)
+            {
+            }
         }
 
         protected override void OnClosed()
         {
-            acceptWatch?.Dispose();
             foreach (var endpoint in this.sharingPort())
                 SharedPort.Remove(endpoint.Address.Uri);
             base.OnClosed();

@@ -175,17 +175,28 @@ namespace Grassland.Client.Tests
         }
 
         /// <summary>
-        /// At the address of its endpoint in the server's configuration. (Its calls over the enterprise
-        /// data wait for the enterprise context and schema of the server install, issue 15.)
+        /// At the address of its endpoint in the server's configuration: a purchase request is saved
+        /// in the server's database.
         /// </summary>
         [Fact]
         public void BusinessAPIService_AnswersAtItsConfiguredEndpoint()
         {
             var address = installs.Server.Run(c => ((ServicesSection)ConfigurationManager.GetSection("system.serviceModel/services"))
                 .Services["BusinessAPIExtension.BusinessAPIService"].Endpoints[0].Address.ToString());
+            // GarbeZoModule names WPF views, which do not load under Mono; its data-context line
+            // (021_GarbeZoApplications/src/GarbeZoModule.cs:32), which the ERP services read through:
+            installs.Server.Run(c => c.RegisterType<IGrasslandDataContext, Grassland.Enterprise.Domain.EnterpriseContext>("GarbeZoData") != null);
             var factory = new ChannelFactory<IBusinessAPI>(new NetTcpBinding(SecurityMode.None), address);
-            factory.CreateChannel().StockWorkInProgress(null, "SL-17", 17);
+            var request = new PurchaseRequest { Id = 17, Reference = "SL-17" };
+            request.Items.Add(new PurchaseRequestItem { ItemName = "Pump", Quantity = 2, UnitPrice = 15m });
+            var documentId = factory.CreateChannel().PurchaseRequest(request);
             factory.Close();
+
+            Assert.Equal("SL-17 Pump " + documentId, installs.Server.Run((c, id) =>
+            {
+                var saved = c.Resolve<IServiceBase<Grassland.Enterprise.Domain.PurchaseRequisition>>().GetCollection(null, "Lines").Single(x => x.Reference == "SL-17");
+                return saved.Reference + " " + saved.Lines.Single().Item + " " + saved.Document.DocumentId;
+            }, documentId));
         }
     }
 }
