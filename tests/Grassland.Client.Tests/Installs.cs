@@ -77,21 +77,6 @@ namespace Grassland.Client.Tests
         {
             private IUnityContainer container;
 
-            private class Bootstrapper : GrasslandBootstrapper
-            {
-                public IModuleCatalog Catalog => ModuleCatalog;
-
-                public void Configure()
-                {
-                    Logger = CreateLogger();
-                    ModuleCatalog = CreateModuleCatalog();
-                    ConfigureModuleCatalog();
-                    Container = CreateContainer();
-                    ConfigureContainer();
-                    ConfigureServiceLocator();
-                }
-            }
-
             /// <summary>For a server, the shadows of the WPF types.</summary>
             public void Prepare(bool server)
             {
@@ -106,7 +91,7 @@ namespace Grassland.Client.Tests
                 var settings = (ApplicationSettingsBase)Type.GetType("ObsaLin.Properties.Settings, Grassland.Business").GetProperty("Default").GetValue(null);
                 foreach (SettingElement setting in ((ClientSettingsSection)ConfigurationManager.GetSection("userSettings/ObsaLin.Properties.Settings")).Settings)
                     settings[setting.Name] = Convert.ChangeType(setting.Value.ValueXml.InnerText, settings.Properties[setting.Name].PropertyType);
-                var bootstrapper = new Bootstrapper();
+                var bootstrapper = new Grassland.Tests.ShellBootstrapper();
                 bootstrapper.Configure();
                 container = bootstrapper.Container;
                 bootstrapper.Catalog.Initialize();

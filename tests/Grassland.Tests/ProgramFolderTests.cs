@@ -76,7 +76,7 @@ namespace Grassland.Tests
             FileOrganizer.Tests.WpfShadow.Install();
             AppDomain.CurrentDomain.SetData("DataDirectory", dataFolder);
             SynchronizationContext.SetSynchronizationContext(new NoDispatcher());
-            var bootstrapper = new ShellTests.Bootstrapper();
+            var bootstrapper = new ShellBootstrapper();
             bootstrapper.Configure();
             container = bootstrapper.Container;
 

@@ -28,22 +28,6 @@ namespace Grassland.Tests
     {
         private static readonly string Folder = AppDomain.CurrentDomain.BaseDirectory;
 
-        /// <summary>The bootstrapper's steps before the shell, called as Run calls them.</summary>
-        internal class Bootstrapper : GrasslandBootstrapper
-        {
-            public IModuleCatalog Catalog => ModuleCatalog;
-
-            public void Configure()
-            {
-                Logger = CreateLogger();
-                ModuleCatalog = CreateModuleCatalog();
-                ConfigureModuleCatalog();
-                Container = CreateContainer();
-                ConfigureContainer();
-                ConfigureServiceLocator();
-            }
-        }
-
         /// <summary>Calls a private method of the target (a type, for a static one).</summary>
         private static object Call(object target, string method, params object[] arguments)
         {
@@ -112,7 +96,7 @@ namespace Grassland.Tests
             try
             {
                 AppDomain.CurrentDomain.SetData("DataDirectory", Machine.InNewFolder().CurrentDataFolder);
-                var bootstrapper = new Bootstrapper();
+                var bootstrapper = new ShellBootstrapper();
                 bootstrapper.Configure();
                 var container = bootstrapper.Container;
 
