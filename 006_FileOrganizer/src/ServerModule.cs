@@ -37,9 +37,6 @@ namespace FileOrganizer
             var localSettings = Container.Resolve<ILocalSettingsManager>();
             if (localSettings.IsClient && !localSettings.IsStandalone) return;
 
-            // The hosted gateway services copy their entities by FileOrganizer's maps.
-            AutoMapper.Mapper.AddProfile<FileOrganizerProfile>();
-
             Container.RegisterType<IFileManager, FileManager>();
 
             // The gateway data lives in FileOrganizerContext, which its entities name; the services

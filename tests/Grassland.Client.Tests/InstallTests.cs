@@ -183,9 +183,6 @@ namespace Grassland.Client.Tests
         {
             var address = installs.Server.Run(c => ((ServicesSection)ConfigurationManager.GetSection("system.serviceModel/services"))
                 .Services["BusinessAPIExtension.BusinessAPIService"].Endpoints[0].Address.ToString());
-            // GarbeZoModule names WPF views, which do not load under Mono; its data-context line
-            // (021_GarbeZoApplications/src/GarbeZoModule.cs:32), which the ERP services read through:
-            installs.Server.Run(c => c.RegisterType<IGrasslandDataContext, Grassland.Enterprise.Domain.EnterpriseContext>("GarbeZoData") != null);
             var factory = new ChannelFactory<IBusinessAPI>(new NetTcpBinding(SecurityMode.None), address);
             var request = new PurchaseRequest { Id = 17, Reference = "SL-17" };
             request.Items.Add(new PurchaseRequestItem { ItemName = "Pump", Quantity = 2, UnitPrice = 15m });

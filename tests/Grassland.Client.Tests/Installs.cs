@@ -95,6 +95,11 @@ namespace Grassland.Client.Tests
                 bootstrapper.Configure();
                 container = bootstrapper.Container;
                 bootstrapper.Catalog.Initialize();
+                // Modules whose Initialize names WPF views, which do not load under Mono; their lines
+                // that the server's services rest on: 006_FileOrganizer/src/FileOrganizerModule.cs:57
+                // and 021_GarbeZoApplications/src/GarbeZoModule.cs:32.
+                AutoMapper.Mapper.AddProfile<FileOrganizer.FileOrganizerProfile>();
+                container.RegisterType<Grassland.Foundation.IGrasslandDataContext, Grassland.Enterprise.Domain.EnterpriseContext>("GarbeZoData");
                 var initializer = container.Resolve<IModuleInitializer>();
                 foreach (var module in bootstrapper.Catalog.Modules.Where(x => modules.Contains(x.ModuleName)))
                     initializer.Initialize(module);
