@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Owin;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -59,6 +60,8 @@ namespace Enterprise.AppServer
             config.Formatters.JsonFormatter.SupportedMediaTypes.Add(new MediaTypeHeaderValue("text/html"));
             config.Formatters.JsonFormatter.SerializerSettings.ContractResolver = new CamelCasePropertyNamesContractResolver();
             config.Formatters.JsonFormatter.SerializerSettings.PreserveReferencesHandling = PreserveReferencesHandling.None;
+            // A saved document's lines point back to it: that reference is left out of the answer.
+            config.Formatters.JsonFormatter.SerializerSettings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
 
             //Enable IOC
             config.DependencyResolver = new UnityResolver(ServiceLocator.Current.GetInstance<IUnityContainer>());
@@ -70,6 +73,7 @@ namespace Enterprise.AppServer
 
             config.Services.Replace(typeof(IHttpControllerSelector), new ServiceControllerSelector(config));
             config.Services.Replace(typeof(IHttpActionSelector), new ServiceActionSelector());
+            config.Services.Replace(typeof(IAssembliesResolver), new OwnAssembliesResolver());
 
             appBuilder.UseWebApi(config);
             config.EnsureInitialized();
@@ -81,6 +85,18 @@ namespace Enterprise.AppServer
                 : base()
             {
                 this.Mappings.Add(".apk", "application/octet-stream");
+            }
+        }
+
+        /// <summary>
+        /// The controllers of this assembly only: FileOrganizer's web host runs in the same program,
+        /// with controllers of the same names (Transfer).
+        /// </summary>
+        public class OwnAssembliesResolver : IAssembliesResolver
+        {
+            public ICollection<Assembly> GetAssemblies()
+            {
+                return new[] { typeof(StartUp).Assembly };
             }
         }
 

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Http.Headers;
 using System.Reflection;
 using System.Web.Http;
+using System.Web.Http.Dispatcher;
 using Microsoft.AspNet.SignalR;
 using Microsoft.Owin;
 using Microsoft.Owin.Cors;
@@ -68,6 +70,7 @@ namespace FileOrganizer
             config.Formatters.JsonFormatter.SerializerSettings.ContractResolver = new CamelCasePropertyNamesContractResolver();
             config.Formatters.JsonFormatter.SerializerSettings.PreserveReferencesHandling = PreserveReferencesHandling.None;
             config.DependencyResolver = new UnityResolver(ServiceLocator.Current.GetInstance<IUnityContainer>());
+            config.Services.Replace(typeof(IAssembliesResolver), new OwnAssembliesResolver());
 
             config.MapHttpAttributeRoutes();
 
@@ -91,6 +94,18 @@ namespace FileOrganizer
             appBuilder.UseWebApi(config);
             appBuilder.MapSignalR();
             config.EnsureInitialized();
+        }
+
+        /// <summary>
+        /// The controllers of this assembly only: the enterprise application server's web host runs
+        /// in the same program, with controllers of the same names (Transfer).
+        /// </summary>
+        public class OwnAssembliesResolver : IAssembliesResolver
+        {
+            public ICollection<Assembly> GetAssemblies()
+            {
+                return new[] { typeof(StartUp).Assembly };
+            }
         }
 
         /// <summary>

@@ -50,6 +50,8 @@ namespace Enterprise.AppServer.Tests
         {
             // EF lists the types of FNB's assembly (the table map's data), which holds views too.
             FileOrganizer.Tests.WpfShadow.Install();
+            // The program loads both web hosts' assemblies (006's beside 003's, beside Grassland.exe).
+            Assembly.Load("FileOrganizer");
             MonoWebConfiguration();
             if (System.Data.Entity.Database.Exists(Connection)) System.Data.Entity.Database.Delete(Connection);
             using (var context = new GrasslandDataContext()) context.Database.Initialize(false);
@@ -71,6 +73,9 @@ namespace Enterprise.AppServer.Tests
             c.RegisterType<IServiceBase<Product>, ProductService>();
             c.RegisterType<IServiceBase<ProductProcessDTO>, GarbeZo.Services.DTOServices.ProductProcessDTOService>();
             c.RegisterType<ICollectionService<StockDetailViewItem>, StockDetailViewItemService>();
+            // The CRM module's context and the invoice service beside the program, as a server install has them.
+            c.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
+            c.RegisterType<IServiceBase<Invoice>, ObsaLin.Services.InvoiceService>();
             var settings = new GrasslandConfigurationManager(c.Resolve<ServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new Machine(), new NoRecheck());
             settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Stock);
             c.RegisterInstance<IConfigurationManager>(settings);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Reflection;
 using System.Threading.Tasks;
 using FileOrganizer.Common;
 using FileOrganizer.Domains;
@@ -30,6 +31,8 @@ namespace FileOrganizer.Tests
             var settings = new Server.Settings();
             settings.Set<NorrilorConfiguration>().Configure(x => x.MasterAccessKey, MasterKey);
             var container = Server.Shell(settings, Server.NewFolder());
+            // The program loads both web hosts' assemblies (003's beside 006's, beside Grassland.exe).
+            Assembly.Load("Enterprise.AppServer");
             var address = "http://127.0.0.1:" + Server.FreePort() + "/";
             return (container, WebApp.Start<StartUp>(address), new HttpClient { BaseAddress = new Uri(address) });
         }
@@ -78,7 +81,7 @@ namespace FileOrganizer.Tests
         }
 
         [Fact]
-        public async Task AnUploadIsFiledUnderTheFirstLetterOfItsName()
+        public async Task AnUploadIsFiledUnderTheFirstLetterOfItsName_AndDownloadsBack()
         {
             var folder = Server.NewFolder();
             var gateway = Server.AddGateway("Lettered", folder, with: x => x.FileOrganizerGroupUnit = Server.Rules(new FileOrganizerGroupUnit { GroupBy = GroupBy.File }));
@@ -91,6 +94,7 @@ namespace FileOrganizer.Tests
                 file.Headers.ContentDisposition = new ContentDispositionHeaderValue("form-data") { Name = "\"file\"", FileName = "\"apple.txt\"" };
                 var form = new MultipartFormDataContent { { new StringContent(gateway.Id.ToString()), "gatewayId" }, file };
                 Assert.Equal(HttpStatusCode.OK, (await client.PostAsync("api/Transfer/upload", form)).StatusCode);
+                Assert.Equal("fruit", await client.GetStringAsync($"api/Transfer?gatewayId={gateway.Id}&path=a%2Fapple.txt&download=true"));
             }
             Assert.Equal("fruit", File.ReadAllText(Path.Combine(folder, "a", "apple.txt")));
         }
