@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ServiceModel;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Enterprise.Domain;
@@ -18,6 +19,13 @@ namespace ObsaLin.Common
         Product AdjustCost(Product model, decimal previousCost, StockUnit newCost, string remark);
         [OperationContract]
         Product StockTake(int productId, double expectedquantity, StockUnit actualquantity, EntityLink docLink, string remark);
+
+        /// <summary>
+        /// Refuses a document before any of its lines is posted, when its lines together ask a
+        /// store for more than it holds.
+        /// </summary>
+        [OperationContract]
+        void CheckStock(List<StockUnit> units);
 
         [OperationContract]
         Product Purchase(Product model, StockUnit unit, EntityLink docLink);

@@ -160,6 +160,9 @@ namespace ObsaLin.Services
             // Taken before the base save, since that save can set the Id and newness could no
             // longer be told apart afterwards.
             bool isNew = model.Id == 0;
+            // A new bill the stock check refuses is not stored.
+            if (this.ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.CashBill.ProcessInventory) && isNew)
+                this.deliverCashBill(model, check: true);
             var result = base.Submit(model);
             // Saving a bill always marks its linked sales order Closed, on new saves and on
             // later edits alike.
@@ -205,9 +208,10 @@ namespace ObsaLin.Services
 
         /// <summary>
         /// Books an outbound stock movement for each stock-tracked line, taking it from the bill's
-        /// store at the line's unit value and carrying its serials.
+        /// store at the line's unit value and carrying its serials. With check, the lines are only
+        /// checked against the stock, all together.
         /// </summary>
-        private void deliverCashBill(CashBill cashBill)
+        private void deliverCashBill(CashBill cashBill, bool check = false)
         {
             if (this.ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Inventory.Enable))
             {
@@ -223,6 +227,11 @@ namespace ObsaLin.Services
                                 UnitPrice = x.UnitValue,
                                 Serials = x.Dynamic.GetProperty<List<string>>("Serials")
                             }).ToList();
+                if (check)
+                {
+                    this.Container.Resolve<IProductStockService>().CheckStock(data.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = cashBill.StoreId, Serials = x.Serials }).ToList());
+                    return;
+                }
                 data.ForEach(x =>
                 {
                     var product = this.Products.GetItem(x.ProductId.ToString());

@@ -151,6 +151,12 @@ namespace ObsaLin.Services
             // as new.
             bool isNew = model.Id == 0;
 
+            // A new invoice the stock check refuses is not stored.
+            if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ProcessInventory) && isNew)
+            {
+                deliverInvoice(model, check: true);
+            }
+
             var invoice = base.Submit(model);
 
             //Process Inventory
@@ -245,15 +251,21 @@ namespace ObsaLin.Services
 
         /// <summary>
         /// Deducts stock from the invoice's store line by line. Each request carries the invoice
-        /// link so a later void can be matched to it.
+        /// link so a later void can be matched to it. With check, nothing is deducted: the lines
+        /// are only checked against the stock, all together.
         /// </summary>
-        private void deliverInvoice(Invoice invoice)
+        private void deliverInvoice(Invoice invoice, bool check = false)
         {
             if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Inventory.Enable))
             {
                 var lines = invoice.InvoiceLines.Where(x => x.ProductId.HasValue && x.Quantity.HasValue && Products.GetItemById(x.ProductId.Value).Type.HasFlag(ProductType.Physical))
                                 .Select(x => new { ProductId = x.ProductId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, UnitPrice = x.UnitValue, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
 
+                if (check)
+                {
+                    Container.Resolve<IProductStockService>().CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = invoice.StoreId, Serials = x.Serials }).ToList());
+                    return;
+                }
 
                 lines.ForEach(x =>
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Grassland.Services;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
@@ -158,6 +159,23 @@ namespace GarbeZo.Services
             return model;
         }
 
+
+        /// <summary>
+        /// Only multi store mode refuses a sale or issue; a package asks for its items.
+        /// </summary>
+        public void CheckStock(List<StockUnit> units)
+        {
+            if (this.quantityStoring == StockQuantityStoring.Stock)
+                Stocks.CheckStock(units.SelectMany(items));
+        }
+
+        IEnumerable<StockUnit> items(StockUnit unit)
+        {
+            var model = this.GetItemById(unit.ProductId);
+            return model.Type.HasFlag(ProductType.Package)
+                ? model.PackageItems.SelectMany(x => items(new StockUnit { ProductId = x.Item1, Quantity = unit.Quantity * x.Item2, StoreId = unit.StoreId }))
+                : new[] { unit };
+        }
 
         public virtual Product Purchase(Product model, StockUnit unit, EntityLink documentLink)
         {

@@ -45,7 +45,8 @@ namespace GarbeZo.Services
                 Serials = x.Dynamic.GetProperty<List<string>>("Serials")
             }).ToList();
             // Every line is booked before Submit, so a failing stock call leaves the status change
-            // unsaved.
+            // unsaved; a refused document books none.
+            ProductStockService.CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = model.StoreId, Serials = x.Serials }).ToList());
             lines.ForEach(x => ProductStockService.StockIssue(x.ProductId, new StockUnit { Quantity = x.Quantity, UnitValue = x.UnitCost, Unit = x.Unit, StoreId = model.StoreId, Serials = x.Serials }, EntityLinkCreator.GenerateLink(model)));
             model = this.Submit(model);
             return model;

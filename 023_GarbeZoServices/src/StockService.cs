@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Data.Entity.Core.Objects;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
@@ -918,6 +919,24 @@ namespace GarbeZo.Services
         }
 
         /// <summary>
+        /// Refuses a whole document before any of its lines is posted: its lines without serials
+        /// are added up per product and store and weighed against the rows, as each line is.
+        /// </summary>
+        public void CheckStock(IEnumerable<StockUnit> units)
+        {
+            foreach (var line in units.Where(x => x.Serials == null || !x.Serials.Any()).GroupBy(x => new { x.ProductId, x.StoreId }))
+            {
+                var rows = line.Key.StoreId == null
+                    ? getQueryCollection("it.ProductId = @product", null, null, null, new ObjectParameter("product", line.Key.ProductId))
+                    : getQueryCollection("it.ProductId = @product AND it.StoreId = @store", null, null, null, new ObjectParameter("product", line.Key.ProductId), new ObjectParameter("store", line.Key.StoreId.Value));
+                if (line.Sum(x => x.Quantity.GetValueOrDefault()) > rows.Sum(x => x.Quantity))
+                {
+                    throw new ApplicationException($"Out of Stock: {line.Key.ProductId}");
+                }
+            }
+        }
+
+        /// <summary>
         /// Takes stock out of the source store and creates a matching InTransfer row at the
         /// destination. StockTransferIn later turns it into stock.
         /// </summary>
@@ -1066,6 +1085,8 @@ namespace GarbeZo.Services
         /// </summary>
         public void StockTake(Product model, StockUnit expected, StockUnit actual, EntityLink documentLink, string remark)
         {
+            // A stock take confirmed from the screen or the web route has no document.
+            documentLink = documentLink ?? new EntityLink();
             List<Stock> stockList;
             #region "Query"
             // Nothing to do when both counts are zero or null.

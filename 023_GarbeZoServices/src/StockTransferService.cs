@@ -44,6 +44,7 @@ namespace GarbeZo.Services
                 Unit = x.Unit,
                 Serials = x.Dynamic.GetProperty<List<string>>("Serials")
             }).ToList();
+            ProductStockService.CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = model.SourceStoreId, Serials = x.Serials }).ToList());
             // DestinationStoreId.Value throws if the destination is unset; this happens inside the
             // first booked line, before anything is submitted.
             lines.ForEach(x => ProductStockService.ProductStockTransferOut(x.ProductId, new StockUnit { Quantity = x.Quantity, UnitValue = x.UnitCost, Unit = x.Unit, StoreId = model.SourceStoreId, Serials = x.Serials }, model.DestinationStoreId.Value, x.Id, EntityLinkCreator.GenerateLink(model)));

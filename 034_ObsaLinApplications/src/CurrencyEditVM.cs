@@ -3,6 +3,7 @@ using ObsaLin.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Grassland.Infrastructure;
+using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using System.ComponentModel.DataAnnotations;
@@ -32,6 +33,12 @@ namespace ObsaLin.Applications
             CurrencySettings = new CurrencySettingsVM();
             CurrencySettings.EnableAdvancedSettings = true;
             CurrencySettings.ShowAdvancedSettings = false;
+        }
+
+        protected override void modelRetrieved(UriQuery query)
+        {
+            // A stored currency is edited in its own format, not the culture's.
+            CurrencySettings.SetCultureNumberInfo(Model.NumberFormat);
         }
 
         public string OneCurrency

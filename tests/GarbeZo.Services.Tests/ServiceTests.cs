@@ -224,6 +224,20 @@ namespace GarbeZo.Services.Tests
         }
 
         [Fact]
+        public void StockTakeConfirm_SetsTheCountedQuantityAndRecordsIt()
+        {
+            var c = Container();
+            var bolts = NewProduct(c, "TAKE-BOLT");
+            c.Resolve<StockService>().Buy(bolts, new StockUnit { Quantity = 60, UnitValue = 1m, StoreId = NewStore(c).Id }, new EntityLink());
+
+            // As the stock take screen (017 StockTakeVM.Accept) confirms a count: no document link.
+            c.Resolve<IProductStockService>().StockTake(bolts.Id, 60, new StockUnit { Quantity = 58 }, null, "counted");
+
+            Assert.Equal(58, OnHand(c, bolts));
+            Assert.Contains(c.Resolve<IServiceBase<StockTransaction>>().GetCollection($"it.ProductId = {bolts.Id}"), x => x.TransactionType == StockTransactionType.StockTakeMissing && x.Quantity == -2);
+        }
+
+        [Fact]
         public void PurchaseInvoice_IsSavedWithItsLinesAndTotal()
         {
             var invoices = Container().Resolve<IServiceBase<PurchaseInvoice>>();

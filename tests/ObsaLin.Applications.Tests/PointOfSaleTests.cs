@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Principal;
 using System.Threading;
+using System.Xml.Serialization;
 using Grassland.Business;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
@@ -208,6 +210,32 @@ namespace ObsaLin.Applications.Tests
             editor.OnNavigatedTo(Open("CurrencyEditV"));
 
             Assert.Equal(123456789.ToString("c", CultureInfo.CurrentCulture.NumberFormat), editor.Model.SampleFormat);
+        }
+
+        [Fact]
+        public void AStoredCurrency_IsEditedInItsOwnFormat()
+        {
+            var format = (NumberFormatInfo)CultureInfo.CurrentCulture.NumberFormat.Clone();
+            format.CurrencySymbol = "US$";
+            var usd = new Currency { Name = "USD", Symbol = "US$", Rate = 4.5m };
+            using (var text = new StringWriter())
+            {
+                new XmlSerializer(typeof(NumberFormatInfo)).Serialize(text, format);
+                usd.CurrencyFormat = text.ToString();
+            }
+            usd = Save(usd);
+            var editor = container.Resolve<CurrencyEditVM>();
+            editor.OnNavigatedTo(Open("CurrencyEditV?id=" + usd.Id));
+
+            editor.Model.Rate = 4.60m;
+            var window = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            editor.SaveCommand.Execute(null);
+            SynchronizationContext.SetSynchronizationContext(window);
+            var stored = container.Resolve<IServiceBase<Currency>>();
+            for (var i = 0; i < 100 && stored.GetItemById(usd.Id).Rate != 4.60m; i++) Thread.Sleep(50);
+
+            Assert.Equal("US$", stored.GetItemById(usd.Id).Symbol);
         }
 
         [Fact]

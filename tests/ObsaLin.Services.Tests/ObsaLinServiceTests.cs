@@ -81,6 +81,8 @@ namespace ObsaLin.Services.Tests
             container.RegisterType<IServiceBase<Receipt>, ReceiptService>();
             container.RegisterType<IServiceBase<Product>, ProductService>();
             container.RegisterInstance<IServiceBase<ProductProcessDTO>>(movements);
+            // As 021's ERPDataPreparationModule registers it.
+            container.RegisterType<IProductStockService, GarbeZo.Services.ProductService>();
             settings = new GrasslandConfigurationManager(container.Resolve<IServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new Machine(), new NoRecheck());
             container.RegisterInstance<IConfigurationManager>(settings);
 
@@ -141,11 +143,12 @@ namespace ObsaLin.Services.Tests
             Assert.Equal(2, deducted.StockUnit.Quantity);
         }
 
-        [Fact]
-        public void InvoiceSale_TakesItsLinesFromStock_AndItsCancelPutsThemBack()
+        /// <summary>
+        /// 023's stock posting in place of the recorder: stock kept per stock row, its movements
+        /// recorded.
+        /// </summary>
+        void KeepStockPerStore()
         {
-            // 023's stock posting in place of the recorder: stock kept per stock row, its
-            // movements recorded.
             container.RegisterType<IGrasslandDataContext, EnterpriseContext>("GarbeZoData");
             container.RegisterType<IServiceBase<ProductProcessDTO>, ProductProcessDTOService>();
             settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Stock);
@@ -153,6 +156,12 @@ namespace ObsaLin.Services.Tests
             settings.Set<CRMConfiguration>().Configure(x => x.Inventory.Enable, true);
             settings.Set<CRMConfiguration>().Configure(x => x.Invoicing.ProcessInventory, true);
             settings.Set<CRMConfiguration>().Configure(x => x.Invoicing.ReturnStock, true);
+        }
+
+        [Fact]
+        public void InvoiceSale_TakesItsLinesFromStock_AndItsCancelPutsThemBack()
+        {
+            KeepStockPerStore();
             var store = Save(new Store { Name = "Front" });
             var chair = Save(new Product { ItemCode = "STOCK-CHAIR", Name = "Chair", TypicalUnit = "PCS", Type = ProductType.Physical });
             var stocks = container.Resolve<StockService>();
@@ -170,6 +179,37 @@ namespace ObsaLin.Services.Tests
             cancelled.Status = InvoiceStatus.Canceled;
             invoices.Submit(cancelled);
             Assert.Equal(10, OnHand());
+        }
+
+        [Fact]
+        public void ARefusedTransferOrSale_LeavesTheStockAndTheStoredDocumentsAsTheyWere()
+        {
+            KeepStockPerStore();
+            var from = Save(new Store { Name = "Store 1" });
+            var to = Save(new Store { Name = "Store 2" });
+            var nuts = Save(new Product { ItemCode = "NUT", Name = "Nut", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var desks = Save(new Product { ItemCode = "DESK", Name = "Desk", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var stocks = container.Resolve<StockService>();
+            stocks.Buy(nuts, new StockUnit { Quantity = 35, UnitValue = 1m, StoreId = from.Id }, new EntityLink());
+            stocks.Buy(desks, new StockUnit { Quantity = 4, UnitValue = 100m, StoreId = from.Id }, new EntityLink());
+            var transfer = Save(new StockTransfer { SourceStoreId = from.Id, DestinationStoreId = to.Id, StockTransferLines =
+            {
+                new StockTransferLine { ProductId = nuts.Id, Item = "NUT", Quantity = 5, Unit = "PCS" },
+                new StockTransferLine { ProductId = desks.Id, Item = "DESK", Quantity = 9999, Unit = "PCS" }
+            } });
+            var invoices = container.Resolve<InvoiceService>();
+            var sale = NewInvoice(null, desks);
+            sale.StoreId = from.Id;
+            sale.InvoiceLines.First().Quantity = 50;
+            var stored = invoices.GetCollection().Count();
+
+            Assert.Contains("Out of Stock", Assert.Throws<ApplicationException>(() => container.Resolve<StockTransferService>().StockTransferOut(transfer.Id)).Message);
+            Assert.Contains("Out of Stock", Assert.Throws<ApplicationException>(() => invoices.Submit(sale)).Message);
+
+            Assert.Equal(new[] { 35.0, 4.0 }, new[] { nuts, desks }.Select(x => stocks.GetCollection($"it.ProductId = {x.Id}").Single(y => y.StoreId == from.Id).Quantity));
+            Assert.Empty(stocks.GetCollection($"it.StoreId = {to.Id}"));
+            Assert.Single(container.Resolve<IServiceBase<StockTransaction>>().GetCollection($"it.ProductId = {nuts.Id}"));
+            Assert.Equal(stored, invoices.GetCollection().Count());
         }
 
         [Fact]

@@ -110,6 +110,7 @@ namespace GarbeZo.Services.DTOServices
                     Serials = x.Dynamic.GetProperty<List<string>>("Serials")
                 }).ToList();
 
+            this.Container.Resolve<IProductStockService>().CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = stockTransfer.SourceStoreId, Serials = x.Serials }).ToList());
             lines.ForEach(x =>
             {
                 // DestinationStoreId.Value throws if the transfer has no destination store. Each
@@ -198,6 +199,7 @@ namespace GarbeZo.Services.DTOServices
                     Serials = x.Dynamic.GetProperty<List<string>>("Serials")
                 }).ToList();
 
+            this.Container.Resolve<IProductStockService>().CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = stockIssue.StoreId, Serials = x.Serials }).ToList());
             lines.ForEach(x =>
             {
                 this.ProductProcessDTOs.Submit(new ProductProcessDTO
@@ -438,6 +440,7 @@ namespace GarbeZo.Services.DTOServices
                         Serials = x.Dynamic.GetProperty<List<string>>("Serials")
                     }).ToList();
 
+                this.Container.Resolve<IProductStockService>().CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = model.StoreId, Serials = x.Serials }).ToList());
                 lines.ForEach(x =>
                 {
                     var product = this.Products.GetItem(x.ProductId.ToString());
