@@ -183,6 +183,10 @@ namespace ObsaLin.Services
             var rst = GetItem(deliveryNoteId.ToString(),"DeliveryNoteLines.Product","DeliveryNoteLines.InvoiceLine");
 
             rst.Status = DeliveryNoteStatus.Delivered;
+            // A note the stock check refuses is not saved Delivered.
+            if (ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Inventory.Enable) == true)
+                Container.Resolve<IProductStockService>().CheckStock(rst.DeliveryNoteLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
+                    .Select(x => new StockUnit { ProductId = x.ProductId.Value, Quantity = x.Quantity, StoreId = rst.StoreId, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList());
             // The note is saved as Delivered before stock is issued. Because the status is not
             // Canceled, Submit does not run the cancel path here.
             rst = Submit(rst);

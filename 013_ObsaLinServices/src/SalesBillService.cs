@@ -38,6 +38,9 @@ namespace ObsaLin.Services
             prepareSummary(model);
             model.Dynamic.Serialize();
 
+            // A bill the stock check refuses is not stored.
+            if(ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x=>x.Retail.ProcessInventory))
+                deductProduct(model, check: true);
             base.SubmitCore(entities, model);
 
             // Stock is deducted only when both Retail.ProcessInventory and Inventory.Enable are
@@ -80,7 +83,11 @@ namespace ObsaLin.Services
                 model.Currency.Total = model.Summary.Last(x => x.FinalAmount).Total.GetValueOrDefault();
         }
 
-        private void deductProduct(SalesBill salesBill)
+        /// <summary>
+        /// With check, nothing is deducted: the lines are only checked against the stock, all
+        /// together.
+        /// </summary>
+        private void deductProduct(SalesBill salesBill, bool check = false)
         {
             if(ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x=>x.Inventory.Enable))
             {
@@ -106,6 +113,7 @@ namespace ObsaLin.Services
                 })
                 .ToList();
                  
+                var units = new List<StockUnit>();
                 productPackages.ForEach(x =>
                 {
                     int? storeId = null;
@@ -122,6 +130,11 @@ namespace ObsaLin.Services
                     if (x.ContinuousQuantity != 0)
                         quantity = x.ContinuousQuantity;
 
+                    if (check)
+                    {
+                        units.Add(new StockUnit { ProductId = x.ProductId, Quantity = quantity, StoreId = storeId, Serials = x.Serials });
+                        return;
+                    }
                     ProductProcessDTOs.Submit(new ProductProcessDTO
                     {
                         Product = product,
@@ -136,6 +149,8 @@ namespace ObsaLin.Services
                         DocLink = EntityLinkCreator.GenerateLink(salesBill)
                     });
                 });
+                if (check)
+                    Container.Resolve<IProductStockService>().CheckStock(units);
             }
         }
     }

@@ -57,6 +57,10 @@ namespace Grassland.MRP.Services.Tests
             container.RegisterInstance<IGrasslandAuthenticationManager>(new Guard());
             container.RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
             container.RegisterInstance<IServiceBase<ProductProcessDTO>>(movements);
+            // As 021's ERPDataPreparationModule registers it, with the settings it reads.
+            container.RegisterType<ObsaLin.Common.IProductStockService, GarbeZo.Services.ProductService>();
+            container.RegisterInstance<IConfigurationManager>(new Grassland.Business.GrasslandConfigurationManager(container.Resolve<IServiceBase<ConfigurationSetting>>(),
+                new Microsoft.Practices.EnterpriseLibrary.ExceptionHandling.ExceptionManager(), new Grassland.Business.GrasslandLocalSettingsManager(), new NoRecheck()));
         }
 
         T Save<T>(T item) where T : GrasslandEntity, new() => container.Resolve<IServiceBase<T>>().Submit(item);

@@ -7,6 +7,7 @@ using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.BusinessDomain;
 using Grassland.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO.Material;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
 using Grassland.Services;
@@ -182,7 +183,7 @@ namespace ObsaLin.Services.Tests
         }
 
         [Fact]
-        public void ARefusedTransferOrSale_LeavesTheStockAndTheStoredDocumentsAsTheyWere()
+        public void ARefusedDocument_LeavesTheStockAndTheStoredDocumentsAsTheyWere()
         {
             KeepStockPerStore();
             var from = Save(new Store { Name = "Store 1" });
@@ -206,10 +207,41 @@ namespace ObsaLin.Services.Tests
             Assert.Contains("Out of Stock", Assert.Throws<ApplicationException>(() => container.Resolve<StockTransferService>().StockTransferOut(transfer.Id)).Message);
             Assert.Contains("Out of Stock", Assert.Throws<ApplicationException>(() => invoices.Submit(sale)).Message);
 
-            Assert.Equal(new[] { 35.0, 4.0 }, new[] { nuts, desks }.Select(x => stocks.GetCollection($"it.ProductId = {x.Id}").Single(y => y.StoreId == from.Id).Quantity));
+            // The other documents posted line by line: a delivery note posted Delivered, a
+            // register's sales bill, a material issue note whose two lines together ask too much.
+            settings.Set<CRMConfiguration>().Configure(x => x.Invoicing.ProcessInventory, false);
+            settings.Set<CRMConfiguration>().Configure(x => x.Retail.ProcessInventory, true);
+            var owed = invoices.Submit(new Invoice { CustomerName = "Walk-in", Status = InvoiceStatus.Open, InvoiceLines =
+            {
+                new InvoiceLine { ProductId = nuts.Id, Quantity = 5, UnitValue = 1m, Unit = "PCS" },
+                new InvoiceLine { ProductId = desks.Id, Quantity = 50, UnitValue = 100m, Unit = "PCS" }
+            } });
+            var notes = container.Resolve<DeliveryNoteService>();
+            Assert.Contains("Out of Stock", Assert.Throws<ApplicationException>(() => notes.CompleteBackOrder(owed.Id)).Message);
+            var bills = container.Resolve<SalesBillService>();
+            var billed = bills.GetCollection().Count();
+            Assert.Contains("Out of Stock", Assert.Throws<ApplicationException>(() => bills.Submit(new SalesBill
+            {
+                Currency = new GrasslandCurrency(),
+                Summary = new List<TaxChargeItem> { new TaxChargeItem { Name = "Total", Total = 5005m, FinalAmount = true } },
+                SalesBillLines = { new SalesBillLine { ProductId = nuts.Id, Quantity = 5, UnitPrice = 1m }, new SalesBillLine { ProductId = desks.Id, Quantity = 50, UnitPrice = 100m } }
+            })).Message);
+            var steel = Save(new Product { ItemCode = "STEEL", Name = "Steel", TypicalUnit = "KG", Type = ProductType.Material });
+            stocks.Buy(steel, new StockUnit { Quantity = 10, UnitValue = 1m, StoreId = from.Id }, new EntityLink());
+            var materials = container.Resolve<MaterialProcessDTOService>();
+            var issue = materials.Submit(new MaterialIssueNote { WorkOrderId = Save(new WorkOrder { BillOfMaterialId = Save(new BillOfMaterial { ReferenceID = "BOM" }).Id, Quantity = 1 }).Id, StoreId = from.Id, MaterialIssueNoteLines =
+            {
+                new MaterialIssueNoteLine { No = 1, RawMaterialId = steel.Id, Quantity = 4, Unit = "KG" },
+                new MaterialIssueNoteLine { No = 2, RawMaterialId = steel.Id, Quantity = 7, Unit = "KG" }
+            } });
+            Assert.Contains("Out of Stock", Assert.Throws<ApplicationException>(() => materials.Submit(new MaterialProcessDTO { Type = MaterialProcessType.MaterialIssueNote, MaterialIssueNoteId = issue.Id })).Message);
+
+            Assert.Equal(DeliveryNoteStatus.Open, notes.GetCollection("it.InvoiceId = " + owed.Id).Single().Status);
+            Assert.Equal(billed, bills.GetCollection().Count());
+            Assert.Equal(new[] { 35.0, 4.0, 10.0 }, new[] { nuts, desks, steel }.Select(x => stocks.GetCollection($"it.ProductId = {x.Id}").Single(y => y.StoreId == from.Id).Quantity));
             Assert.Empty(stocks.GetCollection($"it.StoreId = {to.Id}"));
             Assert.Single(container.Resolve<IServiceBase<StockTransaction>>().GetCollection($"it.ProductId = {nuts.Id}"));
-            Assert.Equal(stored, invoices.GetCollection().Count());
+            Assert.Equal(stored, invoices.GetCollection().Count(x => x.Id != owed.Id));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using Grassland.Foundation;
 using Grassland.Foundation.DTO;
 using Grassland.Services;
 using Microsoft.Practices.Unity;
+using ObsaLin.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +31,9 @@ namespace GarbeZo.Services.DTOServices
 
         [Dependency]
         public IServiceBase<WorkSheet> WorkSheets { get; set; }
+
+        [Dependency]
+        public IUnityContainer Container { get; set; }
 
         public MaterialProcessDTO GetItem(string id, string[] includes = null)
         {
@@ -90,6 +94,7 @@ namespace GarbeZo.Services.DTOServices
             // "IndirectMaterialIssueNoteLines.RawMaterial".
             var linesHaveMaterials = model.IndirectMaterialIssueNoteLines.Where(x => x.RawMaterialId.HasValue && x.RawMaterial.Type.HasFlag(ProductType.Material) && x.Quantity.HasValue)
                 .Select(x => new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
+            this.Container.Resolve<IProductStockService>().CheckStock(linesHaveMaterials.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = model.StoreId, Serials = x.Serials }).ToList());
             linesHaveMaterials.ForEach(x => {
                 var product = Products.GetItem(x.ProductId.ToString());
                 // The indirect issue is recorded as an indirect material issue rather than a
@@ -114,9 +119,8 @@ namespace GarbeZo.Services.DTOServices
         public MaterialProcessDTO IndirectMaterialIssueNoteProcessed(int indirectMaterialIssueNoteId)
         {
             var m = IndirectMaterialIssueNotes.GetItemById(indirectMaterialIssueNoteId, new[] { "IndirectMaterialIssueNoteLines.RawMaterial" });
-            // Stock movements are submitted line by line before the note itself is saved, so a
-            // failure part way through leaves earlier movements recorded and the note not yet
-            // marked Issued.
+            // Stock movements are submitted line by line before the note itself is saved; a note
+            // the stock check refuses posts none and is not marked Issued.
             var m1 = processed(m);
             m1 = IndirectMaterialIssueNotes.Submit(m1);
             // The result echoes only the type and the id that was passed in, not the saved
@@ -150,6 +154,7 @@ namespace GarbeZo.Services.DTOServices
                 .Select(x => new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit = x.Unit, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList();
             // Each qualifying line becomes one WorkOrderMaterialIssued movement against the note's
             // store, and its serial numbers are read from the line's dynamic "Serials" property.
+            this.Container.Resolve<IProductStockService>().CheckStock(linesHaveMaterials.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = model.StoreId, Serials = x.Serials }).ToList());
             linesHaveMaterials.ForEach(x => {
                 var product = Products.GetItem(x.ProductId.ToString());
                 ProductProcessDTOs.Submit(new ProductProcessDTO

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using Grassland.Enterprise.Domain.DTO;
+using ObsaLin.Common;
 
 namespace Grassland.MRP.Services
 {
@@ -56,12 +57,12 @@ namespace Grassland.MRP.Services
                    new { ProductId = x.RawMaterialId.Value, Quantity = x.Quantity.Value, Unit=x.Unit,  Serials = x.Dynamic.GetProperty<List<string>>("Serials") })
                    .ToList();
 
+            Container.Resolve<IProductStockService>().CheckStock(productStockValues.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = model.StoreId, Serials = x.Serials }).ToList());
             productStockValues.ForEach(x =>
             {
                 var product = Products.GetItem(x.ProductId.ToString());
 
-                // Each movement is submitted on its own, so a failure partway through leaves the
-                // earlier movements posted.
+                // Each movement is submitted on its own; a note the stock check refuses posts none.
                 ProductProcessDTOs.Submit(new ProductProcessDTO()
                 {
                     Type = ProductProcessType.MaterialIssue,
