@@ -17,7 +17,7 @@ namespace Grassland.Client
     /// Inherit this class if you want to implementation a simple standard business entity service.
     /// </summary>
     public class GrasslandStandardClient<TEntity, TChannel> : GrasslandClientBase<TChannel>,
-        IServiceBase<TEntity>, ICollectionService<TEntity>, IDeleteService<TEntity>
+        IServiceBase<TEntity>, ICollectionService<TEntity>, IDeleteService<TEntity>, IAsyncServiceBase<TEntity>
         where TEntity : GrasslandEntity, new()
         where TChannel : IGrasslandCenter
     {
@@ -56,6 +56,16 @@ namespace Grassland.Client
         public IEnumerable<TEntity> GetCollection(string query = null, params string[] includes)
         {
             return call(proxy => proxy.GetCollection(assemblyQualifiedName, query, includes).Cast<TEntity>().ToList());
+        }
+
+        public IEnumerable<TEntity> GetAsyncCollection(int startIndex, int size, string query = null, string[] includes = null)
+        {
+            return call(proxy => proxy.GetAsyncCollection(assemblyQualifiedName, startIndex, size, query, includes).Cast<TEntity>().ToList());
+        }
+
+        public int GetAsyncCollectionCount(string query = null)
+        {
+            return call(proxy => proxy.GetAsyncCollectionCount(assemblyQualifiedName, query));
         }
 
         public IResultSet<TEntity> Query(QueryModel query)

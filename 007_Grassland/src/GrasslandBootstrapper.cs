@@ -161,7 +161,9 @@ namespace Grassland
                 // Every entity's service is the server's: the services beside the program read a local
                 // database, so they are not scanned here.
                 Container.RegisterType(typeof(IServiceBase<>), typeof(Grassland.Client.StandardClient<>))
-                    .RegisterType(typeof(ICollectionService<>), typeof(Grassland.Client.StandardClient<>));
+                    .RegisterType(typeof(ICollectionService<>), typeof(Grassland.Client.StandardClient<>))
+                    .RegisterType(typeof(IAsyncCollectionService<>), typeof(Grassland.Client.StandardClient<>))
+                    .RegisterType(typeof(IAsyncServiceBase<>), typeof(Grassland.Client.StandardClient<>));
                 registerGuard<Grassland.Client.GrasslandClientSecurityGuard, Grassland.Client.GrasslandClientAuthorizationProvider>();
             }
             else

@@ -29,6 +29,13 @@ namespace Grassland.Enterprise.Domain
         StockIssue = 3,
         StockReceive = 4,
         // Members the callers use under these names.
-        BillOfMaterial = 5
+        BillOfMaterial = 5,
+
+        [Document(
+            DocumentIdFormat = "PR {0:D5}",
+            RevisionFormat = "-{0:D2}"
+        )]
+        [Display(Name = "Purchase Requisition")]
+        PurchaseRequisition = 6
     }
 }

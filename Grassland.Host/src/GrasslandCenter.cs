@@ -51,6 +51,18 @@ namespace Grassland.Host
             };
         }
 
+        public List<GrasslandEntity> GetAsyncCollection(string typeName, int startIndex, int size, string query, string[] includes)
+        {
+            var items = (IEnumerable)this.call(typeof(IAsyncCollectionService<>), typeName, "GetAsyncCollection", startIndex, size, query, includes);
+
+            return items.Cast<GrasslandEntity>().ToList();
+        }
+
+        public int GetAsyncCollectionCount(string typeName, string query)
+        {
+            return (int)this.call(typeof(IAsyncCollectionService<>), typeName, "GetAsyncCollectionCount", query);
+        }
+
         public GrasslandEntity Submit(string typeName, GrasslandEntity model)
         {
             return (GrasslandEntity)this.call(typeof(IServiceBase<>), typeName, "Submit", model);

@@ -29,6 +29,12 @@ namespace Grassland.Host
         ResultSet<GrasslandEntity> Query(string typeName, QueryModel query);
 
         [OperationContract]
+        List<GrasslandEntity> GetAsyncCollection(string typeName, int startIndex, int size, string query, string[] includes);
+
+        [OperationContract]
+        int GetAsyncCollectionCount(string typeName, string query);
+
+        [OperationContract]
         GrasslandEntity Submit(string typeName, GrasslandEntity model);
 
         [OperationContract]

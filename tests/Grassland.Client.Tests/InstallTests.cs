@@ -17,7 +17,7 @@ using Xunit;
 namespace Grassland.Client.Tests
 {
     /// <summary>
-    /// A server install (006 ServerModule and 002 BusinessAPIExtensionModule from its Modules) and a
+    /// A server install (every module of its Modules that initializes under Mono) and a
     /// client install pointed at it, as README's start notes set them up, on a database of the tests
     /// dropped after them.
     /// </summary>
@@ -31,13 +31,12 @@ namespace Grassland.Client.Tests
         {
             Directory.CreateDirectory(Gateways);
             dropDatabase();
-            Server = new Install("server", new[] { "IsServer=True", "IsStandalone=False", "DataDirectoryPath=" + Path.Combine(Gateways, "data") }, true,
-                "BusinessAPIExtensionModule", "ServerModule");
+            Server = new Install("server", new[] { "IsServer=True", "IsStandalone=False", "DataDirectoryPath=" + Path.Combine(Gateways, "data") }, true);
             // The server's own screens read its data on the thread that opened its hosts: the access
             // rights its gateway schema was seeded with (FileOrganizerContext's initializer).
             if (Server.Run(c => c.Resolve<IServiceBase<AccessRight>>().GetCollection().Count()) != 3)
                 throw new InvalidOperationException("The server's gateway access rights are not there.");
-            Client = new Install("client", new[] { "IsClient=True", "IsStandalone=False", "ServerAddress=127.0.0.1:8520" }, false, "ServerModule");
+            Client = new Install("client", new[] { "IsClient=True", "IsStandalone=False", "ServerAddress=127.0.0.1:8520" }, false);
         }
 
         public void Dispose()
@@ -116,10 +115,34 @@ namespace Grassland.Client.Tests
             Assert.Equal(true, Installs.Query("SELECT \"Audit_Deleted\" FROM dbo.\"FileOrganizerConfigurations\" WHERE \"Id\" = @id", id));
         }
 
+        /// <summary>
+        /// 021's document manager, built by the client's container: its report reads the company
+        /// profile and the purchase orders through the paged services, from the server.
+        /// </summary>
+        [Fact]
+        public void ADocumentManager_OnTheClient_ReadsItsReportFromTheServer()
+        {
+            Assert.Equal("Northwind 0 1", installs.Client.Run(c =>
+            {
+                c.Resolve<IServiceBase<Grassland.Enterprise.Domain.CompanyProfile>>().Submit(new Grassland.Enterprise.Domain.CompanyProfile { Name = "Northwind" });
+                IDictionary<string, object> data = new System.Dynamic.ExpandoObject();
+                data["Start"] = DateTime.Today.AddDays(-1);
+                data["End"] = DateTime.Today.AddDays(1);
+                data["DateRange"] = "today";
+                var view = new DocumentViewData { DocumentType = "PurchaseOrderListReport", Data = data };
+                var manager = (IDocumentViewModule)c.Resolve(Type.GetType("GarbeZo.Applications.ERPDocumentManager, GarbeZo.Applications", true));
+                var report = manager.GetReportData(view);
+                // The parameters open with the company's name; the one data set holds the orders.
+                return report.Item3[0].Item2 + " " + ((System.Collections.ICollection)report.Item2[0].Item2).Count
+                    + " " + c.Resolve<IAsyncServiceBase<Grassland.Enterprise.Domain.CompanyProfile>>().GetAsyncCollectionCount();
+            }));
+        }
+
         [Fact]
         public void AFileStreamedUp_ArrivesUnderTheServersGateway_AndComesBack()
         {
-            var text = "Invoice 17, paid.";
+            // Over 100 kB, past the 8 KB a binding reads by default.
+            var text = string.Concat(Enumerable.Repeat("Invoice 17, paid.\n", 6000));
             var arrived = installs.Client.Run((c, arguments) =>
             {
                 var gateway = c.Resolve<IServiceBase<FileOrganizerConfiguration>>().Submit(new FileOrganizerConfiguration
@@ -167,7 +190,7 @@ namespace Grassland.Client.Tests
         [Fact]
         public void ASecondServer_WhoseHostsCannotOpen_LogsWhy_AndStillServesItsOwnScreens()
         {
-            using (var second = new Install("second", new[] { "IsServer=True", "IsStandalone=False" }, true, "ServerModule"))
+            using (var second = new Install("second", new[] { "IsServer=True", "IsStandalone=False" }, true))
             {
                 Assert.Equal(3, second.Run(c => c.Resolve<IServiceBase<AccessRight>>().GetCollection().Count()));
                 Assert.Contains("System.Net.Sockets.SocketException", File.ReadAllText(Path.Combine(second.Folder, "error.log")));
@@ -176,7 +199,7 @@ namespace Grassland.Client.Tests
 
         /// <summary>
         /// At the address of its endpoint in the server's configuration: a purchase request is saved
-        /// in the server's database.
+        /// in the server's database, and answered with its document number.
         /// </summary>
         [Fact]
         public void BusinessAPIService_AnswersAtItsConfiguredEndpoint()
@@ -189,6 +212,7 @@ namespace Grassland.Client.Tests
             var documentId = factory.CreateChannel().PurchaseRequest(request);
             factory.Close();
 
+            Assert.Matches(@"^PR \d{5}$", documentId);
             Assert.Equal("SL-17 Pump " + documentId, installs.Server.Run((c, id) =>
             {
                 var saved = c.Resolve<IServiceBase<Grassland.Enterprise.Domain.PurchaseRequisition>>().GetCollection(null, "Lines").Single(x => x.Reference == "SL-17");

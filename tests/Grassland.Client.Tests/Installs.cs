@@ -10,15 +10,19 @@ namespace Grassland.Client.Tests
     /// One install of the program: a copy of the shell's build folder (Grassland.exe, its Modules) with
     /// the shipped Grassland.exe.config plus the local settings README's start notes give that kind of
     /// install, on a database of the tests, run in an application domain of its own; the bootstrapper
-    /// sets up its container, then the named modules of its catalog are initialized.
-    /// A server's domain gets FileOrganizer.Tests' shadows of the WPF types (Entity Framework lists every
-    /// type of FileOrganizer.dll, which holds its data context and its views) and starts Grassland.exe, so
-    /// that it is the domain's entry assembly, whose configuration Mono's System.Web reads (the window
-    /// itself cannot be made under Mono).
+    /// sets up its container, then every module of its catalog is initialized, in the catalog's order,
+    /// but those README names as not initializing under Mono.
+    /// Its domain gets FileOrganizer.Tests' shadows of the WPF types (Entity Framework lists every type of
+    /// FileOrganizer.dll, which holds its data context and its views; the modules name their views). A
+    /// server starts Grassland.exe, so that it is the domain's entry assembly, whose configuration Mono's
+    /// System.Web reads (the window itself cannot be made under Mono).
     /// </summary>
     public sealed class Install : IDisposable
     {
         public const string Database = "grassland_install_tests";
+
+        /// <summary>The modules README names as not initializing under Mono (they build the window's views or regions).</summary>
+        private static readonly string[] notUnderMono = { "Grassland.CoreModule", "FileOrganizer.WebModule", "Grassland.Business.MY.POSModule" };
 
         public static readonly string ShellFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
             "../../../../../007_Grassland/bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48"));
@@ -28,7 +32,7 @@ namespace Grassland.Client.Tests
         private readonly Program program;
 
         /// <param name="settings">The local settings, as name=value pairs.</param>
-        public Install(string name, string[] settings, bool server, params string[] modules)
+        public Install(string name, string[] settings, bool server)
         {
             Folder = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
             foreach (var file in Directory.GetFiles(ShellFolder, "*", SearchOption.AllDirectories).Where(x => !x.EndsWith(".log")))
@@ -48,7 +52,7 @@ namespace Grassland.Client.Tests
             // The tests' assembly (the jobs come from it) joins the folder, so the program's assemblies answer its references.
             File.Copy(typeof(Program).Assembly.Location, Path.Combine(Folder, Path.GetFileName(typeof(Program).Assembly.Location)));
             program = (Program)domain.CreateInstanceAndUnwrap(typeof(Program).Assembly.FullName, typeof(Program).FullName);
-            program.Prepare(server);
+            program.Prepare();
             try
             {
                 if (server)
@@ -58,7 +62,8 @@ namespace Grassland.Client.Tests
             {
                 // The WPF application: no window under Mono.
             }
-            program.Start(modules);
+            // On a client, FileOrganizerModule adds its ribbon shortcut, a view.
+            program.Start(server ? notUnderMono : notUnderMono.Concat(new[] { "FileOrganizer.FileOrganizerModule" }).ToArray());
         }
 
         /// <summary>Runs the job in the install, on its container; the job is a lambda that captures nothing.</summary>
@@ -77,14 +82,10 @@ namespace Grassland.Client.Tests
         {
             private IUnityContainer container;
 
-            /// <summary>For a server, the shadows of the WPF types.</summary>
-            public void Prepare(bool server)
-            {
-                if (server)
-                    FileOrganizer.Tests.WpfShadow.Install();
-            }
+            /// <summary>The shadows of the WPF types.</summary>
+            public void Prepare() => FileOrganizer.Tests.WpfShadow.Install();
 
-            public void Start(string[] modules) => inside(() =>
+            public void Start(string[] skipped) => inside(() =>
             {
                 // Mono's settings provider leaves the userSettings of Grassland.exe.config unread (.NET
                 // reads them): the section's values are given to the settings here.
@@ -95,13 +96,8 @@ namespace Grassland.Client.Tests
                 bootstrapper.Configure();
                 container = bootstrapper.Container;
                 bootstrapper.Catalog.Initialize();
-                // Modules whose Initialize names WPF views, which do not load under Mono; their lines
-                // that the server's services rest on: 006_FileOrganizer/src/FileOrganizerModule.cs:57
-                // and 021_GarbeZoApplications/src/GarbeZoModule.cs:32.
-                AutoMapper.Mapper.AddProfile<FileOrganizer.FileOrganizerProfile>();
-                container.RegisterType<Grassland.Foundation.IGrasslandDataContext, Grassland.Enterprise.Domain.EnterpriseContext>("GarbeZoData");
                 var initializer = container.Resolve<IModuleInitializer>();
-                foreach (var module in bootstrapper.Catalog.Modules.Where(x => modules.Contains(x.ModuleName)))
+                foreach (var module in bootstrapper.Catalog.Modules.Where(x => !skipped.Contains(x.ModuleType.Split(',')[0])))
                     initializer.Initialize(module);
                 return true;
             });
