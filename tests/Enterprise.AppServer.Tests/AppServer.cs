@@ -73,9 +73,6 @@ namespace Enterprise.AppServer.Tests
             c.RegisterType<IServiceBase<Product>, ProductService>();
             c.RegisterType<IServiceBase<ProductProcessDTO>, GarbeZo.Services.DTOServices.ProductProcessDTOService>();
             c.RegisterType<ICollectionService<StockDetailViewItem>, StockDetailViewItemService>();
-            // The CRM module's context and the invoice service beside the program, as a server install has them.
-            c.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
-            c.RegisterType<IServiceBase<Invoice>, ObsaLin.Services.InvoiceService>();
             var settings = new GrasslandConfigurationManager(c.Resolve<ServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new Machine(), new NoRecheck());
             settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Stock);
             c.RegisterInstance<IConfigurationManager>(settings);

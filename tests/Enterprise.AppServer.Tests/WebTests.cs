@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Threading.Tasks;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
@@ -12,7 +11,6 @@ using Grassland.Business.FNB;
 using Grassland.Business.FNB.Applications;
 using Grassland.Business.FNB.Domains;
 using Microsoft.Practices.Prism.Regions;
-using Newtonsoft.Json.Linq;
 using ObsaLin.Applications.Retail;
 using Xunit;
 
@@ -92,18 +90,6 @@ namespace Enterprise.AppServer.Tests
             var added = moved(server.Post("api/product/Transfer", new { Id = known.Id, InternalSerialNumber = "TR-SN-2", Serial = "TR-EXT-2", CostPrice = 5m, ProductCondition = "PartiallyWorking", StoreId = store.Id, PurchaseOrderNumber = "PO-8", PurchaseOrderId = 8 }), "TR-SN-2");
             Assert.Equal(StockStatus.PartiallyFaulty, added.Stock.Status);
             Assert.Equal(known.Id, added.Stock.ProductId);
-        }
-
-        [Fact]
-        public async Task AnInvoiceWithLinesIsSavedAndAnsweredWithItsLinesAndTotal()
-        {
-            var response = server.Post("service/Invoice", new { invoiceLines = new[] { new { item = "Tea", unitValue = 12.75m, quantity = 2 }, new { item = "Cake", unitValue = 17m, quantity = 3 } } });
-            var body = await response.Content.ReadAsStringAsync();
-            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
-
-            var invoice = JObject.Parse(body);
-            Assert.Equal(new[] { "Tea", "Cake" }, invoice["invoiceLines"].Select(x => (string)x["item"]));
-            Assert.Equal(76.5m, (decimal)invoice["currency"]["total"]);
         }
 
         [Fact]

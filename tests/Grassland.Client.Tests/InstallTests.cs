@@ -3,14 +3,20 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.ServiceModel;
 using System.ServiceModel.Configuration;
 using System.Text;
+using System.Threading;
 using BusinessAPI;
 using FileOrganizer;
 using FileOrganizer.Domains;
 using Grassland.Domain;
 using Grassland.Foundation;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Npgsql;
 using Xunit;
 
@@ -218,6 +224,67 @@ namespace Grassland.Client.Tests
                 var saved = c.Resolve<IServiceBase<Grassland.Enterprise.Domain.PurchaseRequisition>>().GetCollection(null, "Lines").Single(x => x.Reference == "SL-17");
                 return saved.Reference + " " + saved.Lines.Single().Item + " " + saved.Document.DocumentId;
             }, documentId));
+        }
+
+        /// <summary>
+        /// 003's route on its web host in the server install, beside 006's assembly (its own Transfer
+        /// controller): the product is taken in under its serial in its condition, on a server whose
+        /// settings keep quantities by stock (serials are kept only so).
+        /// </summary>
+        [Fact]
+        public void TheAppServersTransferRoute_TakesTheProductIn()
+        {
+            var storeId = installs.Server.Run(c =>
+            {
+                c.Resolve<IConfigurationManager>().Set<GarbeZo.Common.ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, GarbeZo.Common.StockQuantityStoring.Stock);
+                return c.Resolve<IServiceBase<Grassland.Enterprise.Domain.Store>>().Submit(new Grassland.Enterprise.Domain.Store { Name = "Transfers" }).Id;
+            });
+            var (status, body) = postToAppServer("api/transfer/Transfer", new { ProductModel = "TR-MODEL", InternalSerialNumber = "TR-SN-1", Serial = "TR-EXT-1", CostPrice = 40m, ProductCondition = "Faulty", StoreId = storeId, PurchaseOrderNumber = "PO-7", PurchaseOrderId = 7 });
+            Assert.True(status == HttpStatusCode.OK, body);
+
+            Assert.Equal("TR-MODEL Faulty " + storeId, installs.Server.Run(c =>
+            {
+                var stock = c.Resolve<IServiceBase<Grassland.Enterprise.Domain.StockSerial>>().GetCollection("it.Serial = 'TR-SN-1'", "Stock").Single().Stock;
+                return c.Resolve<IServiceBase<Grassland.Enterprise.Domain.Product>>().GetItemById(stock.ProductId).ItemCode + " " + stock.Status + " " + stock.StoreId;
+            }));
+        }
+
+        [Fact]
+        public void AnInvoiceWithTwoLines_PostedToTheAppServer_IsAnsweredSavedWithItsLinesAndTotal()
+        {
+            var (status, body) = postToAppServer("service/Invoice", new { invoiceLines = new[] { new { item = "Tea", unitValue = 12.75m, quantity = 2 }, new { item = "Cake", unitValue = 17m, quantity = 3 } } });
+            Assert.True(status == HttpStatusCode.OK, body);
+
+            var invoice = JObject.Parse(body);
+            Assert.NotEqual(0, (int)invoice["id"]);
+            Assert.Equal(new[] { "Tea", "Cake" }, invoice["invoiceLines"].Select(x => (string)x["item"]));
+            Assert.Equal(76.5m, (decimal)invoice["currency"]["total"]);
+        }
+
+        /// <summary>
+        /// The body as JSON to 003's web host of the server install (its WebModule, on 11995), with the
+        /// bearer token /token gives a user of the server.
+        /// </summary>
+        private (HttpStatusCode, string) postToAppServer(string path, object body)
+        {
+            installs.Server.Run(c => c.Resolve<IGrasslandSecurityGuard>().CreateUser("webclerk", "Secret-2", "webclerk@example.com"));
+            using (var client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:11995/") })
+            {
+                HttpResponseMessage token = null;
+                // WebModule opens its host on a task of its own.
+                for (var tries = 0; token == null; tries++)
+                    try
+                    {
+                        token = client.PostAsync("token", new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = "webclerk", ["password"] = "Secret-2" })).Result;
+                    }
+                    catch (AggregateException) when (tries < 100)
+                    {
+                        Thread.Sleep(300);
+                    }
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(token.Content.ReadAsStringAsync().Result)["access_token"]);
+                var response = client.PostAsync(path, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")).Result;
+                return (response.StatusCode, response.Content.ReadAsStringAsync().Result);
+            }
         }
     }
 }

@@ -9,9 +9,10 @@ namespace Grassland.Client.Tests
     /// <summary>
     /// One install of the program: a copy of the shell's build folder (Grassland.exe, its Modules) with
     /// the shipped Grassland.exe.config plus the local settings README's start notes give that kind of
-    /// install, on a database of the tests, run in an application domain of its own; the bootstrapper
-    /// sets up its container, then every module of its catalog is initialized, in the catalog's order,
-    /// but those README names as not initializing under Mono.
+    /// install (on a server also the App folder they make beside the program), on a database of the
+    /// tests, run in an application domain of its own; the bootstrapper sets up its container, then every
+    /// module of its catalog is initialized, in the catalog's order, but those README names as not
+    /// initializing under Mono.
     /// Its domain gets FileOrganizer.Tests' shadows of the WPF types (Entity Framework lists every type of
     /// FileOrganizer.dll, which holds its data context and its views; the modules name their views). A
     /// server starts Grassland.exe, so that it is the domain's entry assembly, whose configuration Mono's
@@ -48,6 +49,8 @@ namespace Grassland.Client.Tests
                     + string.Concat(settings.Select(x => x.Split('=')).Select(x => "<setting name=\"" + x[0] + "\" serializeAs=\"String\"><value>" + x[1] + "</value></setting>"))
                     + "</ObsaLin.Properties.Settings></userSettings></configuration>"));
 
+            if (server)
+                Directory.CreateDirectory(Path.Combine(Folder, "App"));
             domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = Folder, ConfigurationFile = configuration });
             // The tests' assembly (the jobs come from it) joins the folder, so the program's assemblies answer its references.
             File.Copy(typeof(Program).Assembly.Location, Path.Combine(Folder, Path.GetFileName(typeof(Program).Assembly.Location)));
