@@ -42,7 +42,9 @@ namespace Grassland.MRP.Client.Tests
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             container.RegisterInstance(new ExceptionManager());
 
-            using (var host = new ServiceHost(typeof(ExtendedServer)))
+            // The program serves its channels through UnityServiceHost (Mono's net.tcp listener loses a
+            // connection after a closed one under a plain ServiceHost).
+            using (var host = new Grassland.Host.UnityServiceHost(typeof(ExtendedServer)) { Container = container })
             {
                 host.AddServiceEndpoint(typeof(IExtendedServer), new NetTcpBinding(SecurityMode.None), $"net.tcp://127.0.0.1:{port}/Extended");
                 host.Open();
