@@ -183,30 +183,31 @@ namespace ObsaLin.Services
             var rst = GetItem(deliveryNoteId.ToString(),"DeliveryNoteLines.Product","DeliveryNoteLines.InvoiceLine");
 
             rst.Status = DeliveryNoteStatus.Delivered;
+
+            // Stock is issued only when inventory is explicitly enabled. A null setting counts as
+            // off.
+            var issueStock = ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Inventory.Enable) == true;
+            // Only stocked products with a quantity produce a movement. Service products and
+            // lines with an empty quantity are posted without touching stock.
+            var descLines = rst.DeliveryNoteLines.Where(x=>issueStock && x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
+                .Select(x=>new{
+                    ProductId = x.ProductId.Value,   
+                    Unit = x.Unit,
+                    Quantity = x.Quantity.Value,
+                    Serials = x.Dynamic.GetProperty<List<string>>("Serials"),
+                    UnitPrice =x.InvoiceLine.UnitValue
+                })
+                .ToList();
             // A note the stock check refuses is not saved Delivered.
-            if (ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Inventory.Enable) == true)
-                Container.Resolve<IProductStockService>().CheckStock(rst.DeliveryNoteLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
-                    .Select(x => new StockUnit { ProductId = x.ProductId.Value, Quantity = x.Quantity, StoreId = rst.StoreId, Serials = x.Dynamic.GetProperty<List<string>>("Serials") }).ToList());
+            if (issueStock)
+                Container.Resolve<IProductStockService>().CheckStock(descLines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = rst.StoreId, Serials = x.Serials }).ToList());
+
             // The note is saved as Delivered before stock is issued. Because the status is not
             // Canceled, Submit does not run the cancel path here.
             rst = Submit(rst);
 
-            // Stock is issued only when inventory is explicitly enabled. A null setting counts as
-            // off.
-            if (ConfigurationManager.Set<CRMConfiguration>().Get(x => x.Inventory.Enable) == true)
+            if (issueStock)
             {
-                // Only stocked products with a quantity produce a movement. Service products and
-                // lines with an empty quantity are posted without touching stock.
-                var descLines = rst.DeliveryNoteLines.Where(x=>x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
-                    .Select(x=>new{
-                        ProductId = x.ProductId.Value,   
-                        Unit = x.Unit,
-                        Quantity = x.Quantity.Value,
-                        Serials = x.Dynamic.GetProperty<List<string>>("Serials"),
-                        UnitPrice =x.InvoiceLine.UnitValue
-                    })
-                    .ToList();
-
                 descLines.ForEach
                 (
                     x =>
