@@ -56,7 +56,9 @@ namespace Grassland.Client.Tests
         /// <summary>The first value the query gives on the server's database.</summary>
         public static object Query(string sql, int id) => run(Install.Database, sql, id);
 
-        private static void dropDatabase() => run("postgres", "DROP DATABASE IF EXISTS " + Install.Database + " WITH (FORCE)", 0);
+        private static void dropDatabase() => DropDatabase(Install.Database);
+
+        public static void DropDatabase(string database) => run("postgres", "DROP DATABASE IF EXISTS " + database + " WITH (FORCE)", 0);
 
         private static object run(string database, string sql, int id)
         {

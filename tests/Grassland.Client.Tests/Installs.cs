@@ -33,7 +33,8 @@ namespace Grassland.Client.Tests
         private readonly Program program;
 
         /// <param name="settings">The local settings, as name=value pairs.</param>
-        public Install(string name, string[] settings, bool server)
+        /// <param name="database">The database of the install (the server's, by default).</param>
+        public Install(string name, string[] settings, bool server, string database = Database)
         {
             Folder = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
             foreach (var file in Directory.GetFiles(ShellFolder, "*", SearchOption.AllDirectories).Where(x => !x.EndsWith(".log")))
@@ -44,7 +45,7 @@ namespace Grassland.Client.Tests
             }
             var configuration = Path.Combine(Folder, "Grassland.exe.config");
             File.WriteAllText(configuration, File.ReadAllText(configuration)
-                .Replace("Database=grassland;", "Database=" + Database + ";")
+                .Replace("Database=grassland;", "Database=" + database + ";")
                 .Replace("</configuration>", "<userSettings><ObsaLin.Properties.Settings>"
                     + string.Concat(settings.Select(x => x.Split('=')).Select(x => "<setting name=\"" + x[0] + "\" serializeAs=\"String\"><value>" + x[1] + "</value></setting>"))
                     + "</ObsaLin.Properties.Settings></userSettings></configuration>"));
@@ -95,6 +96,8 @@ namespace Grassland.Client.Tests
                 var settings = (ApplicationSettingsBase)Type.GetType("ObsaLin.Properties.Settings, Grassland.Business").GetProperty("Default").GetValue(null);
                 foreach (SettingElement setting in ((ClientSettingsSection)ConfigurationManager.GetSection("userSettings/ObsaLin.Properties.Settings")).Settings)
                     settings[setting.Name] = Convert.ChangeType(setting.Value.ValueXml.InnerText, settings.Properties[setting.Name].PropertyType);
+                // Started from its folder, as README's start notes say (the first run reads Documents\ there).
+                Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 var bootstrapper = new Grassland.Tests.ShellBootstrapper();
                 bootstrapper.Configure();
                 container = bootstrapper.Container;

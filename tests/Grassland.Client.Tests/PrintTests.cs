@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Grassland.Foundation;
+using Grassland.Infrastructure.Event;
+using Grassland.Services;
+using Microsoft.Practices.Prism.Events;
+using Microsoft.Reporting.WinForms;
+using Xunit;
+
+namespace Grassland.Client.Tests
+{
+    /// <summary>
+    /// A fresh standalone install (the shipped Grassland.exe.config as is: IsStandalone True), on a
+    /// database of its own dropped after it, after its first run: the document controls, each with the
+    /// layout its type ships, as the first-run setup (034 DataPreparationModule) prepares them before its
+    /// company wizard (a window).
+    /// </summary>
+    public sealed class Standalone : IDisposable
+    {
+        private readonly string database = "grassland_standalone_" + Guid.NewGuid().ToString("N");
+        public readonly Install Program;
+
+        public Standalone()
+        {
+            Program = new Install("standalone", new string[0], false, database);
+            Program.Run(c => { c.Resolve<GrasslandDocumentService>().PrepareDocumentControls(); return true; });
+        }
+
+        public void Dispose()
+        {
+            Program.Dispose();
+            Installs.DropDatabase(database);
+        }
+    }
+
+    /// <summary>
+    /// Printing as the screens print: the action view's or menu's call, through the shell's document view
+    /// manager and the generator it resolves, to what the shell's document viewer shows.
+    /// </summary>
+    [Collection("Hosts")]
+    public partial class PrintTests : IClassFixture<Standalone>
+    {
+        private readonly Install standalone;
+
+        public PrintTests(Standalone standalone)
+        {
+            this.standalone = standalone.Program;
+        }
+
+        /// <summary>
+        /// Runs the print in the install and returns the text lines of each document the shell's
+        /// viewer (007 GrasslandDocumentViewer, a WPF window, opened by MainWindow on
+        /// ShowTemplatedDocumentEvent) is given: its layout loaded with the data sets and parameters,
+        /// rendered here to PDF.
+        /// </summary>
+        public static string[][] Printed(IUnityContainer container, Action print)
+        {
+            var shown = new List<DocumentGenerationData>();
+            var show = container.Resolve<IEventAggregator>().GetEvent<ShowTemplatedDocumentEvent>();
+            var token = show.Subscribe(x => shown.Add(x.Item1), ThreadOption.PublisherThread, true);
+            try
+            {
+                print();
+            }
+            finally
+            {
+                show.Unsubscribe(token);
+            }
+            return shown.Select(render).ToArray();
+        }
+
+        private static string[] render(DocumentGenerationData data)
+        {
+            var report = new LocalReport();
+            report.LoadReportDefinition(new MemoryStream(data.TemplateStream));
+            data.Data.ForEach(x => report.DataSources.Add(new ReportDataSource(x.Item1, x.Item2)));
+            report.SetParameters(data.Parameters.Select(x => new ReportParameter(x.Item1, x.Item2 == null ? null : x.Item2.ToString())));
+            var pdf = Encoding.GetEncoding(1252).GetString(report.Render("PDF", null, out _, out _, out _, out _, out _));
+            return Regex.Matches(pdf, @"\(((?:\\.|[^\\)])*)\) Tj").Cast<Match>().Select(x => Regex.Replace(x.Groups[1].Value, @"\\(.)", "$1")).ToArray();
+        }
+    }
+}
