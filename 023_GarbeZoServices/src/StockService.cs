@@ -920,18 +920,34 @@ namespace GarbeZo.Services
 
         /// <summary>
         /// Refuses a whole document before any of its lines is posted: its lines without serials
-        /// are added up per product and store and weighed against the rows, as each line is.
+        /// are added up per product and store and weighed against the rows, as each line is; each
+        /// serial of the others must be on that product's rows in that store, as the posting finds
+        /// it (a sale with unrestricted checkout takes serials the rows do not hold).
         /// </summary>
         public void CheckStock(IEnumerable<StockUnit> units)
         {
+            IEnumerable<Stock> rows(int product, int? store, params string[] includes) => store == null
+                ? getQueryCollection("it.ProductId = @product", includes, null, null, new ObjectParameter("product", product))
+                : getQueryCollection("it.ProductId = @product AND it.StoreId = @store", includes, null, null, new ObjectParameter("product", product), new ObjectParameter("store", store.Value));
             foreach (var line in units.Where(x => x.Serials == null || !x.Serials.Any()).GroupBy(x => new { x.ProductId, x.StoreId }))
             {
-                var rows = line.Key.StoreId == null
-                    ? getQueryCollection("it.ProductId = @product", null, null, null, new ObjectParameter("product", line.Key.ProductId))
-                    : getQueryCollection("it.ProductId = @product AND it.StoreId = @store", null, null, null, new ObjectParameter("product", line.Key.ProductId), new ObjectParameter("store", line.Key.StoreId.Value));
-                if (line.Sum(x => x.Quantity.GetValueOrDefault()) > rows.Sum(x => x.Quantity))
+                if (line.Sum(x => x.Quantity.GetValueOrDefault()) > rows(line.Key.ProductId, line.Key.StoreId).Sum(x => x.Quantity))
                 {
                     throw new ApplicationException($"Out of Stock: {line.Key.ProductId}");
+                }
+            }
+
+            if (ConfigurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Serial.UnrestrictedCheckout))
+            {
+                return;
+            }
+            foreach (var line in units.Where(x => x.Serials != null && x.Serials.Any()))
+            {
+                var list = rows(line.ProductId, line.StoreId, "Serials");
+                var serial = line.Serials.FirstOrDefault(s => !list.Any(x => x.Serials.Any(y => y.Serial == s)));
+                if (serial != null)
+                {
+                    throw new ApplicationException("Can not find Stock with particular serial: " + serial);
                 }
             }
         }

@@ -231,10 +231,10 @@ namespace Grassland.Client.Tests
         /// <summary>
         /// 003's route on its web host in the server install, beside 006's assembly (its own Transfer
         /// controller): the product is taken in under its serial in its condition, on a server whose
-        /// settings keep quantities by stock (serials are kept only so).
+        /// settings keep quantities by stock (serials are kept only so); its external serial is taken once.
         /// </summary>
         [Fact]
-        public void TheAppServersTransferRoute_TakesTheProductIn()
+        public void TheAppServersTransferRoute_TakesTheProductIn_AndRefusesItsExternalSerialTwice()
         {
             var storeId = installs.Server.Run(c =>
             {
@@ -249,6 +249,11 @@ namespace Grassland.Client.Tests
                 var stock = c.Resolve<IServiceBase<Grassland.Enterprise.Domain.StockSerial>>().GetCollection("it.Serial = 'TR-SN-1'", "Stock").Single().Stock;
                 return c.Resolve<IServiceBase<Grassland.Enterprise.Domain.Product>>().GetItemById(stock.ProductId).ItemCode + " " + stock.Status + " " + stock.StoreId;
             }));
+
+            // Another product under the same external serial is refused, as a duplicate internal serial is.
+            (status, body) = postToAppServer("api/transfer/Transfer", new { ProductModel = "TR-MODEL-2", InternalSerialNumber = "TR-SN-2", Serial = "TR-EXT-1", CostPrice = 40m, StoreId = storeId });
+            Assert.Equal(HttpStatusCode.BadRequest, status);
+            Assert.Contains("Serial Number duplicate", body);
         }
 
         [Fact]

@@ -245,6 +245,28 @@ namespace ObsaLin.Services.Tests
         }
 
         [Fact]
+        public void AStockIssueOfASerialTheStoreDoesNotHold_IsRefusedBeforeAnyLinePosts()
+        {
+            KeepStockPerStore();
+            var south = Save(new Store { Name = "South" });
+            var nuts = Save(new Product { ItemCode = "SOUTH-NUT", Name = "Nut", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var drills = Save(new Product { ItemCode = "SOUTH-DRILL", Name = "Drill", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var stocks = container.Resolve<StockService>();
+            stocks.Buy(nuts, new StockUnit { Quantity = 15, UnitValue = 1m, StoreId = south.Id }, new EntityLink());
+            stocks.Buy(drills, new StockUnit { Quantity = 2, UnitValue = 80m, StoreId = south.Id, Serials = new List<string> { "DRL-1", "DRL-2" } }, new EntityLink());
+            var drill = new StockIssueLine { ProductId = drills.Id, Quantity = 1, Unit = "PCS" };
+            drill.Dynamic.SetProperty("Serials", new List<string> { "DRL-9" });
+            drill.Dynamic.Serialize();
+            var issue = Save(new StockIssue { StoreId = south.Id, StockIssueLines = { new StockIssueLine { ProductId = nuts.Id, Quantity = 2, Unit = "PCS" }, drill } });
+
+            // What the stock issue screen's Process (021 StockIssueV) calls.
+            Assert.Equal("Can not find Stock with particular serial: DRL-9", Assert.Throws<ApplicationException>(() => container.Resolve<StockIssueService>().StockIssueProcessed(issue.Id)).Message);
+
+            Assert.Equal(15, stocks.GetCollection($"it.ProductId = {nuts.Id}").Single().Quantity);
+            Assert.DoesNotContain(container.Resolve<IServiceBase<StockTransaction>>().GetCollection($"it.ProductId = {nuts.Id}"), x => x.TransactionType == StockTransactionType.StockIssue);
+        }
+
+        [Fact]
         public void QuotationSubmit_TotalsTheLinesItsTotalTypeCounts()
         {
             var quotations = container.Resolve<QuotationService>();

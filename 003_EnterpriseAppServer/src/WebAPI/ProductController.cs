@@ -141,7 +141,7 @@ namespace Enterprise.AppServer.WebAPI
                 return BadRequest("Serial Number duplicate");
             }
 
-            var serial2 = serialService.GetCollection(string.Format("it.Dynamic.Expansion LIKE '%\"SerialSecondary\":\"{0}\"%'", EscapeLiteral(model.Serial)), new string[] { "Stock" }).FirstOrDefault();
+            var serial2 = serialService.GetCollection(string.Format("it.Dynamic.Expansion LIKE '%\"SecondarySerial\":\"{0}\"%'", EscapeLiteral(model.Serial)), new string[] { "Stock" }).FirstOrDefault();
             if (serial2 != null)
             {
                 return BadRequest("Serial Number duplicate");

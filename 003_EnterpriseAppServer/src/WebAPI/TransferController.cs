@@ -38,7 +38,7 @@ namespace Enterprise.AppServer.WebAPI
                 return BadRequest("Serial Number duplicate");
             }
 
-            StockSerial sSerial = serialService.GetCollection(string.Format("it.Dynamic.Expansion LIKE '%\"SerialSecondary\":{0}'", EscapeLiteral(model.Serial)), "Stock").FirstOrDefault();
+            StockSerial sSerial = serialService.GetCollection(string.Format("it.Dynamic.Expansion LIKE '%\"SecondarySerial\":\"{0}\"%'", EscapeLiteral(model.Serial)), "Stock").FirstOrDefault();
             if (sSerial != null)
             {
                 return BadRequest("Serial Number duplicate");
