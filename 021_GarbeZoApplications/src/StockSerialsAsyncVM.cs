@@ -33,7 +33,7 @@ namespace GarbeZo.Applications
             EnableSecondarySerial = configurationManager.Set<ERPConfiguration>().Get<Boolean>(x => x.Stock.EnableSecondarySerial);
             if (EnableSecondarySerial)
             {
-                QueryActions.Add(new Tuple<string, string>("it.Dynamic.Expansion LIKE '%\"SerialSecondary\":\"{0}\"%'", "Secondary Serial"));
+                QueryActions.Add(new Tuple<string, string>("it.Dynamic.Expansion LIKE '%\"SecondarySerial\":\"{0}\"%'", "Secondary Serial"));
             }
         }
 
