@@ -50,7 +50,14 @@ namespace Grassland.Client.Tests
         {
             this.standalone = standalone.Program;
         }
+    }
 
+    /// <summary>
+    /// What the jobs call in the install's domain (a member of PrintTests would load that class there,
+    /// and with it xunit, which the install does not hold).
+    /// </summary>
+    public static class Print
+    {
         /// <summary>
         /// Runs the print in the install and returns the text lines of each document the shell's
         /// viewer (007 GrasslandDocumentViewer, a WPF window, opened by MainWindow on

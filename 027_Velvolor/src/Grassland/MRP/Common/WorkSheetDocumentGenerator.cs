@@ -1,0 +1,33 @@
+using Grassland.Domain;
+using Grassland.Enterprise.Common;
+using Grassland.Enterprise.Domain;
+using Grassland.Foundation;
+using Microsoft.Practices.Unity;
+using System;
+using System.Collections.Generic;
+
+namespace Grassland.MRP.Common
+{
+    /// <summary>
+    /// Prints a stored work sheet (026 WorkSheetActionVM's print passes its Id) with the template of
+    /// the "WorkSheet" control, or the one given.
+    /// </summary>
+    public class WorkSheetDocumentGenerator : DocumentGenerator<WorkSheet>
+    {
+        public override DocumentGenerationData PrepareDataForTemplate(WorkSheet document = null, DocumentTemplate template = null, DocumentViewData viewData = null)
+        {
+            var result = new DocumentGenerationData();
+            document = Container.Resolve<IServiceBase<WorkSheet>>().GetItem((string)viewData.Data.Id.ToString());
+
+            result.DocumentName = viewData.DocumentName;
+            if (template == null) template = getDocumentControl("WorkSheet").Template;
+            result.TemplateStream = template.FileStream;
+            result.Type = template.Type;
+
+            // The dataset names must match those defined in the report template.
+            result.Data.Add(new Tuple<string, object>("DataSet1", new List<object> { document }));
+            result.Data.Add(new Tuple<string, object>("DataSet2", new List<object> { Company }));
+            return result;
+        }
+    }
+}
