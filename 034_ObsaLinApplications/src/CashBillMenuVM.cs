@@ -74,7 +74,7 @@ namespace ObsaLin.Applications {
                 model.DocumentType = actionName;
                 model.Data.DateRange = "Today " + System.DateTime.Today.ToString("d");
 
-                this.NavigationService.RequestDocument(typeof(SettlementReportItem), model);
+                this.NavigationService.RequestDocument(typeof(TodayCashierSettlementReportGenerator), model);
                 return;
             }
         }

@@ -66,7 +66,7 @@ namespace ObsaLin.Applications
             var viewData = new DocumentViewData();
             viewData.Data.Id = Model.Id;
             viewData.DocumentName = Model.Document.DocumentId;
-            NavigationService.RequestDocument(typeof(CreditNote), viewData);
+            NavigationService.RequestDocument(typeof(CreditNoteDocumentGenerator), viewData);
         }
 
 
@@ -261,7 +261,7 @@ namespace ObsaLin.Applications
                 viewData.Data.Id = Model.Id;
                 viewData.DocumentName = Model.Document.DocumentId;
                 viewData.Data.Template = documentTemplate;
-                NavigationService.RequestDocument(typeof(CreditNote), viewData);
+                NavigationService.RequestDocument(typeof(CreditNoteDocumentGenerator), viewData);
             }
         }
         #endregion

@@ -473,7 +473,7 @@ namespace ObsaLin.Applications
             dv.DocumentName = "Preview";
             dv.Data.Model = Model;
             dv.Data.IsPreview = true;
-            NavigationService.RequestDocument(typeof(CreditNote), dv);
+            NavigationService.RequestDocument(typeof(CreditNoteDocumentGenerator), dv);
         }
 
         private bool CanPreview()

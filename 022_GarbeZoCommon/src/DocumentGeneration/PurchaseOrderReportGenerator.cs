@@ -15,7 +15,7 @@ namespace GarbeZo.Common.DocumentGeneration
     /// <summary>
     /// Builds the purchase order list for a date range, leaving out voided orders.
     /// </summary>
-    public class PurchaseOrderReportGenerator : IDocumentGenerator<PurchaseOrder>
+    public class PurchaseOrderReportGenerator : IDocumentGenerator
     {
 
         [Dependency]
