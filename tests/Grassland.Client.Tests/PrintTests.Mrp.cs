@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using System.Windows.Input;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
-using Microsoft.Practices.Prism.Regions;
 using Xunit;
 
 namespace Grassland.Client.Tests
@@ -19,12 +17,7 @@ namespace Grassland.Client.Tests
         {
             var printed = standalone.Run(c =>
             {
-                Func<string, int, string> print = (actionVM, id) =>
-                {
-                    var vm = (INavigationAware)c.Resolve(Type.GetType("Grassland.MRP.Applications." + actionVM + ", Grassland.MRP.Applications", true));
-                    vm.OnNavigatedTo(new NavigationContext(null, new Uri("?id=" + id, UriKind.Relative)));
-                    return string.Join("\n", Print.Printed(c, () => ((ICommand)vm.GetType().GetProperty("PrintCommand").GetValue(vm)).Execute(null)).Single());
-                };
+                Func<string, int, string> print = (actionVM, id) => string.Join("\n", Print.FromActionView(c, "Grassland.MRP.Applications." + actionVM + ", Grassland.MRP.Applications", id));
                 var bom = c.Resolve<IServiceBase<BillOfMaterial>>().Submit(new BillOfMaterial { ReferenceID = "CHAIR" });
                 var order = c.Resolve<IServiceBase<WorkOrder>>().Submit(new WorkOrder
                 {

@@ -1,26 +1,13 @@
 using System;
 using System.Linq;
-using System.Windows.Input;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
-using Microsoft.Practices.Prism.Regions;
 using Xunit;
 
 namespace Grassland.Client.Tests
 {
     public partial class PrintTests
     {
-        /// <summary>
-        /// The action view of a stored document, opened as the screen opens it (its "id"), prints it:
-        /// the lines of what the shell's viewer is given.
-        /// </summary>
-        private static string[] printedFromActionView(IUnityContainer container, string actionView, int id)
-        {
-            var action = container.Resolve(Type.GetType(actionView, true));
-            ((INavigationAware)action).OnNavigatedTo(new NavigationContext(null, new Uri("ActionV?id=" + id, UriKind.Relative)));
-            return Printed(container, () => ((ICommand)action.GetType().GetProperty("PrintCommand").GetValue(action)).Execute(null)).Single();
-        }
-
         [Fact]
         public void PurchaseOrderAndGoodsReceivedNote_PrintFromTheirActionViewsWithTheLayoutsTheirTypesShip()
         {
@@ -40,8 +27,8 @@ namespace Grassland.Client.Tests
                 // Each: the document's number, then the printed lines (the report's name, its title, ...).
                 return new[]
                 {
-                    new[] { order.DocumentId }.Concat(printedFromActionView(c, "GarbeZo.Applications.PurchaseOrderActionVM, GarbeZo.Applications", order.Id)).ToArray(),
-                    new[] { note.DocumentId }.Concat(printedFromActionView(c, "GarbeZo.Applications.GoodsReceivedNoteActionVM, GarbeZo.Applications", note.Id)).ToArray()
+                    new[] { order.DocumentId }.Concat(Print.FromActionView(c, "GarbeZo.Applications.PurchaseOrderActionVM, GarbeZo.Applications", order.Id)).ToArray(),
+                    new[] { note.DocumentId }.Concat(Print.FromActionView(c, "GarbeZo.Applications.GoodsReceivedNoteActionVM, GarbeZo.Applications", note.Id)).ToArray()
                 };
             });
 
@@ -67,7 +54,7 @@ namespace Grassland.Client.Tests
                     BillTo = "1 Main Street",
                     CreditNoteLines = { new CreditNoteLine { No = 1, Item = "CH-1", Description = "Chair", Quantity = 2, UnitValue = 25m } }
                 });
-                return new[] { note.DocumentId }.Concat(printedFromActionView(c, "ObsaLin.Applications.CreditNoteActionVM, ObsaLin.Applications", note.Id)).ToArray();
+                return new[] { note.DocumentId }.Concat(Print.FromActionView(c, "ObsaLin.Applications.CreditNoteActionVM, ObsaLin.Applications", note.Id)).ToArray();
             });
 
             Assert.Equal("Credit Note", printed[2]);

@@ -4,10 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Windows.Input;
 using Grassland.Foundation;
 using Grassland.Infrastructure.Event;
 using Grassland.Services;
 using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Prism.Regions;
 using Microsoft.Reporting.WinForms;
 using Xunit;
 
@@ -78,6 +80,17 @@ namespace Grassland.Client.Tests
                 show.Unsubscribe(token);
             }
             return shown.Select(render).ToArray();
+        }
+
+        /// <summary>
+        /// The action view of a stored document, opened as the screen opens it (its "id"), prints it:
+        /// the lines of what the shell's viewer is given.
+        /// </summary>
+        public static string[] FromActionView(IUnityContainer container, string actionView, int id)
+        {
+            var action = container.Resolve(Type.GetType(actionView, true));
+            ((INavigationAware)action).OnNavigatedTo(new NavigationContext(null, new Uri("ActionV?id=" + id, UriKind.Relative)));
+            return Printed(container, () => ((ICommand)action.GetType().GetProperty("PrintCommand").GetValue(action)).Execute(null)).Single();
         }
 
         private static string[] render(DocumentGenerationData data)
