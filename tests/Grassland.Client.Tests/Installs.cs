@@ -53,10 +53,8 @@ namespace Grassland.Client.Tests
             if (server)
                 Directory.CreateDirectory(Path.Combine(Folder, "App"));
             domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = Folder, ConfigurationFile = configuration });
-            // The tests' assembly (the jobs come from it) joins the folder, so the program's assemblies answer its references;
-            // with xunit.core, which a job calling a test class's helper (PrintTests.Printed) loads for the class's IClassFixture.
-            foreach (var assembly in new[] { typeof(Program).Assembly, typeof(Xunit.IClassFixture<>).Assembly })
-                File.Copy(assembly.Location, Path.Combine(Folder, Path.GetFileName(assembly.Location)));
+            // The tests' assembly (the jobs come from it) joins the folder, so the program's assemblies answer its references.
+            File.Copy(typeof(Program).Assembly.Location, Path.Combine(Folder, Path.GetFileName(typeof(Program).Assembly.Location)));
             program = (Program)domain.CreateInstanceAndUnwrap(typeof(Program).Assembly.FullName, typeof(Program).FullName);
             program.Prepare();
             try

@@ -13,12 +13,10 @@ namespace Grassland.Client.Tests
     public partial class PrintTests
     {
         [Fact]
-        public void The_stock_issues_report_lists_each_issue_of_the_period_with_its_lines()
+        public void StockIssuesReport_ListsEachIssueOfThePeriodWithItsLines()
         {
             var run = standalone.Run(c =>
             {
-                // The company the first run's wizard (034 CompanySetupWizardVM) saves; the report's heading names it.
-                c.Resolve<IServiceBase<CompanyProfile>>().Submit(new CompanyProfile { Name = "Northwind" });
                 var chair = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "CHAIR", Name = "Chair", Type = ProductType.Physical });
                 var table = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "TABLE", Name = "Table", Type = ProductType.Physical });
                 var store = c.Resolve<IServiceBase<Store>>().Submit(new Store { Name = "Back Store" });
@@ -30,7 +28,7 @@ namespace Grassland.Client.Tests
                 var report = c.Resolve(Type.GetType("GarbeZo.Applications.GenericReportGeneratorVM, GarbeZo.Applications", true));
                 ((INavigationAware)report).OnNavigatedTo(new NavigationContext(null, new Uri("GenericReportGeneratorV" + query, UriKind.Relative)));
                 return Tuple.Create(new[] { first.DocumentId, second.DocumentId },
-                    Printed(c, () => ((ICommand)report.GetType().GetProperty("AcceptCommand").GetValue(report)).Execute(null)));
+                    Print.Printed(c, () => ((ICommand)report.GetType().GetProperty("AcceptCommand").GetValue(report)).Execute(null)));
             });
 
             var printed = run.Item2.Single();

@@ -18,8 +18,8 @@ namespace Grassland.Client.Tests
     /// <summary>
     /// A fresh standalone install (the shipped Grassland.exe.config as is: IsStandalone True), on a
     /// database of its own dropped after it, after its first run: the document controls, each with the
-    /// layout its type ships, as the first-run setup (034 DataPreparationModule) prepares them before its
-    /// company wizard (a window).
+    /// layout its type ships, as the first-run setup (034 DataPreparationModule) prepares them, and the company
+    /// its wizard (a window) saves.
     /// </summary>
     public sealed class Standalone : IDisposable
     {
@@ -29,7 +29,13 @@ namespace Grassland.Client.Tests
         public Standalone()
         {
             Program = new Install("standalone", new string[0], false, database);
-            Program.Run(c => { c.Resolve<GrasslandDocumentService>().PrepareDocumentControls(); return true; });
+            Program.Run(c =>
+            {
+                c.Resolve<GrasslandDocumentService>().PrepareDocumentControls();
+                // The company its wizard (034 CompanySetupWizardVM) saves.
+                c.Resolve<IServiceBase<Grassland.Enterprise.Domain.CompanyProfile>>().Submit(new Grassland.Enterprise.Domain.CompanyProfile { Name = "Northwind" });
+                return true;
+            });
         }
 
         public void Dispose()
