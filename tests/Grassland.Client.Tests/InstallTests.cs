@@ -42,6 +42,14 @@ namespace Grassland.Client.Tests
             // rights its gateway schema was seeded with (FileOrganizerContext's initializer).
             if (Server.Run(c => c.Resolve<IServiceBase<AccessRight>>().GetCollection().Count()) != 3)
                 throw new InvalidOperationException("The server's gateway access rights are not there.");
+            // Its first run: the document controls, each with the layout its type ships, as the first-run setup
+            // (034 DataPreparationModule) prepares them, and the company its wizard (a window) saves.
+            Server.Run(c =>
+            {
+                c.Resolve<Grassland.Services.GrasslandDocumentService>().PrepareDocumentControls();
+                c.Resolve<IServiceBase<Grassland.Enterprise.Domain.CompanyProfile>>().Submit(new Grassland.Enterprise.Domain.CompanyProfile { Name = "Northwind" });
+                return true;
+            });
             Client = new Install("client", new[] { "IsClient=True", "IsStandalone=False", "ServerAddress=127.0.0.1:8520" }, false);
         }
 
@@ -56,9 +64,7 @@ namespace Grassland.Client.Tests
         /// <summary>The first value the query gives on the server's database.</summary>
         public static object Query(string sql, int id) => run(Install.Database, sql, id);
 
-        private static void dropDatabase() => DropDatabase(Install.Database);
-
-        public static void DropDatabase(string database) => run("postgres", "DROP DATABASE IF EXISTS " + database + " WITH (FORCE)", 0);
+        private static void dropDatabase() => run("postgres", "DROP DATABASE IF EXISTS " + Install.Database + " WITH (FORCE)", 0);
 
         private static object run(string database, string sql, int id)
         {
@@ -76,8 +82,18 @@ namespace Grassland.Client.Tests
     /// The client install's calls through 004's clients and guard, as its bootstrapper registers
     /// them, to the hosts the server install opens; each result computed from the server's database.
     /// </summary>
+    /// <summary>
+    /// The tests of the installs and of the hosts they open, one at a time, on one server and client install:
+    /// under Mono a net.tcp host opened in an application domain after another domain's host was unloaded
+    /// brings the process down.
+    /// </summary>
+    [CollectionDefinition("Hosts")]
+    public class Hosts : ICollectionFixture<Installs>
+    {
+    }
+
     [Collection("Hosts")]
-    public class InstallTests : IClassFixture<Installs>
+    public class InstallTests
     {
         private readonly Installs installs;
 
@@ -125,14 +141,14 @@ namespace Grassland.Client.Tests
 
         /// <summary>
         /// 021's document manager, built by the client's container: its report reads the company
-        /// profile and the purchase orders through the paged services, from the server.
+        /// profile (the server's first run saved it) and the purchase orders through the paged services, from the server.
         /// </summary>
         [Fact]
         public void ADocumentManager_OnTheClient_ReadsItsReportFromTheServer()
         {
-            Assert.Equal("Northwind 0 1", installs.Client.Run(c =>
+            var orders = installs.Server.Run(c => c.Resolve<IServiceBase<Grassland.Enterprise.Domain.PurchaseOrder>>().GetCollection().Count());
+            Assert.Equal("Northwind " + orders + " 1", installs.Client.Run(c =>
             {
-                c.Resolve<IServiceBase<Grassland.Enterprise.Domain.CompanyProfile>>().Submit(new Grassland.Enterprise.Domain.CompanyProfile { Name = "Northwind" });
                 IDictionary<string, object> data = new System.Dynamic.ExpandoObject();
                 data["Start"] = DateTime.Today.AddDays(-1);
                 data["End"] = DateTime.Today.AddDays(1);

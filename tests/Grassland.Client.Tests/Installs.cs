@@ -33,8 +33,7 @@ namespace Grassland.Client.Tests
         private readonly Program program;
 
         /// <param name="settings">The local settings, as name=value pairs.</param>
-        /// <param name="database">The database of the install (the server's, by default).</param>
-        public Install(string name, string[] settings, bool server, string database = Database)
+        public Install(string name, string[] settings, bool server)
         {
             Folder = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
             foreach (var file in Directory.GetFiles(ShellFolder, "*", SearchOption.AllDirectories).Where(x => !x.EndsWith(".log")))
@@ -45,7 +44,7 @@ namespace Grassland.Client.Tests
             }
             var configuration = Path.Combine(Folder, "Grassland.exe.config");
             File.WriteAllText(configuration, File.ReadAllText(configuration)
-                .Replace("Database=grassland;", "Database=" + database + ";")
+                .Replace("Database=grassland;", "Database=" + Database + ";")
                 .Replace("</configuration>", "<userSettings><ObsaLin.Properties.Settings>"
                     + string.Concat(settings.Select(x => x.Split('=')).Select(x => "<setting name=\"" + x[0] + "\" serializeAs=\"String\"><value>" + x[1] + "</value></setting>"))
                     + "</ObsaLin.Properties.Settings></userSettings></configuration>"));

@@ -15,7 +15,7 @@ namespace Grassland.Client.Tests
         [Fact]
         public void WorkOrderAndWorkSheet_PrintFromTheirActionViews()
         {
-            var printed = standalone.Run(c =>
+            var printed = server.Run(c =>
             {
                 Func<string, int, string> print = (actionVM, id) => string.Join("\n", Print.FromActionView(c, "Grassland.MRP.Applications." + actionVM + ", Grassland.MRP.Applications", id));
                 var bom = c.Resolve<IServiceBase<BillOfMaterial>>().Submit(new BillOfMaterial { ReferenceID = "CHAIR" });

@@ -11,7 +11,7 @@ namespace Grassland.Client.Tests
         [Fact]
         public void PurchaseOrderAndGoodsReceivedNote_PrintFromTheirActionViewsWithTheLayoutsTheirTypesShip()
         {
-            var printed = standalone.Run(c =>
+            var printed = server.Run(c =>
             {
                 var order = c.Resolve<IServiceBase<PurchaseOrder>>().Submit(new PurchaseOrder
                 {
@@ -46,7 +46,7 @@ namespace Grassland.Client.Tests
         [Fact]
         public void CreditNote_PrintsFromItsActionViewWithTheCreditNoteLayout()
         {
-            var printed = standalone.Run(c =>
+            var printed = server.Run(c =>
             {
                 var note = c.Resolve<IServiceBase<CreditNote>>().Submit(new CreditNote
                 {

@@ -15,7 +15,7 @@ namespace Grassland.Client.Tests
         [Fact]
         public void StockIssuesReport_ListsEachIssueOfThePeriodWithItsLines()
         {
-            var run = standalone.Run(c =>
+            var run = server.Run(c =>
             {
                 var chair = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "CHAIR", Name = "Chair", Type = ProductType.Physical });
                 var table = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "TABLE", Name = "Table", Type = ProductType.Physical });

@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Grassland.Foundation;
 using Grassland.Infrastructure.Event;
-using Grassland.Services;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Reporting.WinForms;
@@ -16,47 +15,18 @@ using Xunit;
 namespace Grassland.Client.Tests
 {
     /// <summary>
-    /// A fresh standalone install (the shipped Grassland.exe.config as is: IsStandalone True), on a
-    /// database of its own dropped after it, after its first run: the document controls, each with the
-    /// layout its type ships, as the first-run setup (034 DataPreparationModule) prepares them, and the company
-    /// its wizard (a window) saves.
-    /// </summary>
-    public sealed class Standalone : IDisposable
-    {
-        private readonly string database = "grassland_standalone_" + Guid.NewGuid().ToString("N");
-        public readonly Install Program;
-
-        public Standalone()
-        {
-            Program = new Install("standalone", new string[0], false, database);
-            Program.Run(c =>
-            {
-                c.Resolve<GrasslandDocumentService>().PrepareDocumentControls();
-                // The company its wizard (034 CompanySetupWizardVM) saves.
-                c.Resolve<IServiceBase<Grassland.Enterprise.Domain.CompanyProfile>>().Submit(new Grassland.Enterprise.Domain.CompanyProfile { Name = "Northwind" });
-                return true;
-            });
-        }
-
-        public void Dispose()
-        {
-            Program.Dispose();
-            Installs.DropDatabase(database);
-        }
-    }
-
-    /// <summary>
     /// Printing as the screens print: the action view's or menu's call, through the shell's document view
     /// manager and the generator it resolves, to what the shell's document viewer shows.
     /// </summary>
     [Collection("Hosts")]
-    public partial class PrintTests : IClassFixture<Standalone>
+    public partial class PrintTests
     {
-        private readonly Install standalone;
+        /// <summary>The server install after its first run (Installs): its own screens print.</summary>
+        private readonly Install server;
 
-        public PrintTests(Standalone standalone)
+        public PrintTests(Installs installs)
         {
-            this.standalone = standalone.Program;
+            server = installs.Server;
         }
     }
 
