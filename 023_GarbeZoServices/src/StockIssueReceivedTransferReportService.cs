@@ -32,25 +32,19 @@ namespace GarbeZo.Services
             using (var context = new EnterpriseContext())
             {
                 if (query.Payload.ContainsKey("StockIssues"))
-                    list = context.StockIssues.Include(x => x.Store).Include(x => x.StockIssueLines.Select(y => y.Product))
-                        .Where(x => !x.Audit.Deleted && x.Document.Date >= query.StartDate && x.Document.Date < query.EndDate)
-                        .OrderBy(x => x.Document.Date).ThenBy(x => x.Id).ToList()
+                    list = inPeriod(context.StockIssues.Include(x => x.Store).Include(x => x.StockIssueLines.Select(y => y.Product)), query)
                         .SelectMany(x => x.StockIssueLines.OrderBy(y => y.Order).Select(y => fill(new StockIssueReceivedTransferReportDTO
                         {
                             StoreId = x.StoreId, StoreName = x.StoreName, IssuesStatus = x.Status, StatusText = x.Status.ToString(), BranchId = x.BranchId, StockReceiveId = y.StockReceiveId
                         }, x, y))).ToList();
                 else if (query.Payload.ContainsKey("StockReceived"))
-                    list = context.StockReceives.Include(x => x.Store).Include(x => x.StockReceiveLines.Select(y => y.Product))
-                        .Where(x => !x.Audit.Deleted && x.Document.Date >= query.StartDate && x.Document.Date < query.EndDate)
-                        .OrderBy(x => x.Document.Date).ThenBy(x => x.Id).ToList()
+                    list = inPeriod(context.StockReceives.Include(x => x.Store).Include(x => x.StockReceiveLines.Select(y => y.Product)), query)
                         .SelectMany(x => x.StockReceiveLines.OrderBy(y => y.Order).Select(y => fill(new StockIssueReceivedTransferReportDTO
                         {
                             StoreId = x.StoreId, StoreName = x.StoreName, ReceivedStatus = x.Status, StatusText = x.Status.ToString(), BranchId = x.BranchId, StockReceiveId = y.StockReceiveId
                         }, x, y))).ToList();
                 else if (query.Payload.ContainsKey("StockTransfer"))
-                    list = context.StockTransfers.Include(x => x.SourceStore).Include(x => x.DestinationStore).Include(x => x.StockTransferLines.Select(y => y.Product))
-                        .Where(x => !x.Audit.Deleted && x.Document.Date >= query.StartDate && x.Document.Date < query.EndDate)
-                        .OrderBy(x => x.Document.Date).ThenBy(x => x.Id).ToList()
+                    list = inPeriod(context.StockTransfers.Include(x => x.SourceStore).Include(x => x.DestinationStore).Include(x => x.StockTransferLines.Select(y => y.Product)), query)
                         .SelectMany(x => x.StockTransferLines.OrderBy(y => y.Order).Select(y => fill(new StockIssueReceivedTransferReportDTO
                         {
                             StoreId = x.SourceStoreId, StoreName = x.SourceStoreName, DstoreId = x.DestinationStoreId, DstoreName = x.DestinationStoreName,
@@ -58,6 +52,13 @@ namespace GarbeZo.Services
                         }, x, y))).ToList();
             }
             return new ResultSet<StockIssueReceivedTransferReportDTO> { List = list, PageSize = 0 };
+        }
+
+        /// <summary>The documents not deleted, dated in the period, by date and id.</summary>
+        private static List<T> inPeriod<T>(IQueryable<T> documents, QueryModel query) where T : GrasslandDocumentable
+        {
+            return documents.Where(x => !x.Audit.Deleted && x.Document.Date >= query.StartDate && x.Document.Date < query.EndDate)
+                .OrderBy(x => x.Document.Date).ThenBy(x => x.Id).ToList();
         }
 
         /// <summary>The document's number, date and remark and the line's fields (the three line types name them alike).</summary>

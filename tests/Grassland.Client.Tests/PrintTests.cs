@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
-using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Grassland.Foundation;
 using Grassland.Infrastructure.Event;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Reporting.WinForms;
 using Xunit;
 
 namespace Grassland.Client.Tests
@@ -39,8 +35,7 @@ namespace Grassland.Client.Tests
         /// <summary>
         /// Runs the print in the install and returns the text lines of each document the shell's
         /// viewer (007 GrasslandDocumentViewer, a WPF window, opened by MainWindow on
-        /// ShowTemplatedDocumentEvent) is given: its layout loaded with the data sets and parameters,
-        /// rendered here to PDF.
+        /// ShowTemplatedDocumentEvent) is given, as ObsaLin.Services.Tests' Viewer renders it.
         /// </summary>
         public static string[][] Printed(IUnityContainer container, Action print)
         {
@@ -55,7 +50,7 @@ namespace Grassland.Client.Tests
             {
                 show.Unsubscribe(token);
             }
-            return shown.Select(render).ToArray();
+            return shown.Select(ObsaLin.Services.Tests.Viewer.Show).ToArray();
         }
 
         /// <summary>
@@ -67,16 +62,6 @@ namespace Grassland.Client.Tests
             var action = container.Resolve(Type.GetType(actionView, true));
             ((INavigationAware)action).OnNavigatedTo(new NavigationContext(null, new Uri("ActionV?id=" + id, UriKind.Relative)));
             return Printed(container, () => ((ICommand)action.GetType().GetProperty("PrintCommand").GetValue(action)).Execute(null)).Single();
-        }
-
-        private static string[] render(DocumentGenerationData data)
-        {
-            var report = new LocalReport();
-            report.LoadReportDefinition(new MemoryStream(data.TemplateStream));
-            data.Data.ForEach(x => report.DataSources.Add(new ReportDataSource(x.Item1, x.Item2)));
-            report.SetParameters(data.Parameters.Select(x => new ReportParameter(x.Item1, x.Item2 == null ? null : x.Item2.ToString())));
-            var pdf = Encoding.GetEncoding(1252).GetString(report.Render("PDF", null, out _, out _, out _, out _, out _));
-            return Regex.Matches(pdf, @"\(((?:\\.|[^\\)])*)\) Tj").Cast<Match>().Select(x => Regex.Replace(x.Groups[1].Value, @"\\(.)", "$1")).ToArray();
         }
     }
 }
