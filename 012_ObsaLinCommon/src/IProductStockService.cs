@@ -22,10 +22,10 @@ namespace ObsaLin.Common
 
         /// <summary>
         /// Refuses a document before any of its lines is posted, when its lines together ask a
-        /// store for more than it holds.
+        /// store for more than it holds or name a serial it does not hold (a sale may, with unrestricted checkout).
         /// </summary>
         [OperationContract]
-        void CheckStock(List<StockUnit> units);
+        void CheckStock(List<StockUnit> units, bool sale = false);
 
         [OperationContract]
         Product Purchase(Product model, StockUnit unit, EntityLink docLink);

@@ -229,7 +229,7 @@ namespace ObsaLin.Services
                             }).ToList();
                 if (check)
                 {
-                    this.Container.Resolve<IProductStockService>().CheckStock(data.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = cashBill.StoreId, Serials = x.Serials }).ToList());
+                    this.Container.Resolve<IProductStockService>().CheckStock(data.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = cashBill.StoreId, Serials = x.Serials }).ToList(), sale: true);
                     return;
                 }
                 data.ForEach(x =>

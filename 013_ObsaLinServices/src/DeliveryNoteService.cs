@@ -200,7 +200,7 @@ namespace ObsaLin.Services
                 .ToList();
             // A note the stock check refuses is not saved Delivered.
             if (issueStock)
-                Container.Resolve<IProductStockService>().CheckStock(descLines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = rst.StoreId, Serials = x.Serials }).ToList());
+                Container.Resolve<IProductStockService>().CheckStock(descLines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = rst.StoreId, Serials = x.Serials }).ToList(), sale: true);
 
             // The note is saved as Delivered before stock is issued. Because the status is not
             // Canceled, Submit does not run the cancel path here.

@@ -263,7 +263,7 @@ namespace ObsaLin.Services
 
                 if (check)
                 {
-                    Container.Resolve<IProductStockService>().CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = invoice.StoreId, Serials = x.Serials }).ToList());
+                    Container.Resolve<IProductStockService>().CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = invoice.StoreId, Serials = x.Serials }).ToList(), sale: true);
                     return;
                 }
 

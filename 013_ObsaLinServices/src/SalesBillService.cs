@@ -150,7 +150,7 @@ namespace ObsaLin.Services
                     });
                 });
                 if (check)
-                    Container.Resolve<IProductStockService>().CheckStock(units);
+                    Container.Resolve<IProductStockService>().CheckStock(units, sale: true);
             }
         }
     }

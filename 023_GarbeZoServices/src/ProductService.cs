@@ -163,10 +163,10 @@ namespace GarbeZo.Services
         /// <summary>
         /// Only multi store mode refuses a sale or issue; a package asks for its items.
         /// </summary>
-        public void CheckStock(List<StockUnit> units)
+        public void CheckStock(List<StockUnit> units, bool sale = false)
         {
             if (this.quantityStoring == StockQuantityStoring.Stock)
-                Stocks.CheckStock(units.SelectMany(items));
+                Stocks.CheckStock(units.SelectMany(items), sale);
         }
 
         IEnumerable<StockUnit> items(StockUnit unit)

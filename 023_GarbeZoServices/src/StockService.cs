@@ -921,10 +921,10 @@ namespace GarbeZo.Services
         /// <summary>
         /// Refuses a whole document before any of its lines is posted: its lines without serials
         /// are added up per product and store and weighed against the rows, as each line is; each
-        /// serial of the others must be on that product's rows in that store, as the posting finds
-        /// it (a sale with unrestricted checkout takes serials the rows do not hold).
+        /// serial of the others must be on that product's rows in that store as often as the document
+        /// names it, as the posting finds it (a sale with unrestricted checkout takes serials the rows do not hold).
         /// </summary>
-        public void CheckStock(IEnumerable<StockUnit> units)
+        public void CheckStock(IEnumerable<StockUnit> units, bool sale = false)
         {
             IEnumerable<Stock> rows(int product, int? store, params string[] includes) => store == null
                 ? getQueryCollection("it.ProductId = @product", includes, null, null, new ObjectParameter("product", product))
@@ -937,17 +937,17 @@ namespace GarbeZo.Services
                 }
             }
 
-            if (ConfigurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Serial.UnrestrictedCheckout))
+            if (sale && ConfigurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Serial.UnrestrictedCheckout))
             {
                 return;
             }
-            foreach (var line in units.Where(x => x.Serials != null && x.Serials.Any()))
+            foreach (var line in units.Where(x => x.Serials != null && x.Serials.Any()).GroupBy(x => new { x.ProductId, x.StoreId }))
             {
-                var list = rows(line.ProductId, line.StoreId, "Serials");
-                var serial = line.Serials.FirstOrDefault(s => !list.Any(x => x.Serials.Any(y => y.Serial == s)));
+                var list = rows(line.Key.ProductId, line.Key.StoreId, "Serials");
+                var serial = line.SelectMany(x => x.Serials).GroupBy(s => s).FirstOrDefault(s => s.Count() > list.Sum(x => x.Serials.Count(y => y.Serial == s.Key)));
                 if (serial != null)
                 {
-                    throw new ApplicationException("Can not find Stock with particular serial: " + serial);
+                    throw new ApplicationException("Can not find Stock with particular serial: " + serial.Key);
                 }
             }
         }

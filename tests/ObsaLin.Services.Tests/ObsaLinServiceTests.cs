@@ -22,7 +22,7 @@ using Xunit;
 namespace ObsaLin.Services.Tests
 {
     [Collection("Database")]
-    public class ObsaLinServiceTests
+    public partial class ObsaLinServiceTests
     {
         class NoRecheck : ILicenseManager
         {

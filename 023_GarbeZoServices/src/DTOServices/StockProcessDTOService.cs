@@ -440,7 +440,7 @@ namespace GarbeZo.Services.DTOServices
                         Serials = x.Dynamic.GetProperty<List<string>>("Serials")
                     }).ToList();
 
-                this.Container.Resolve<IProductStockService>().CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = model.StoreId, Serials = x.Serials }).ToList());
+                this.Container.Resolve<IProductStockService>().CheckStock(lines.Select(x => new StockUnit { ProductId = x.ProductId, Quantity = x.Quantity, StoreId = model.StoreId, Serials = x.Serials }).ToList(), sale: true);
                 lines.ForEach(x =>
                 {
                     var product = this.Products.GetItem(x.ProductId.ToString());
