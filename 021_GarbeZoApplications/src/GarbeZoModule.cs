@@ -7,6 +7,9 @@ using Grassland.Infrastructure.Navigation;
 using Grassland.Applications;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
+using GarbeZo.Client;
+using GarbeZo.Common;
+using GarbeZo.Services;
 
 namespace GarbeZo.Applications
 {
@@ -24,12 +27,23 @@ namespace GarbeZo.Applications
         public IUnityContainer Container { get; set; }
         [Dependency]
         public IEventAggregator EventService { get; set; }
+        [Dependency]
+        public ILocalSettingsManager LocalSettingsManager { get; set; }
         public void Initialize()
         {
             // Pairs with the closing "Performance" entry to bracket module start-up.
             Logger.Write("Start ERP Module", "Performance");
             // The ERP services (023) read their data through the context named "GarbeZoData".
             Container.RegisterType<IGrasslandDataContext, EnterpriseContext>("GarbeZoData");
+            // The stock documents' action views' services: on a client 038's proxies, else 023's services.
+            if (LocalSettingsManager.IsClient && !LocalSettingsManager.IsStandalone)
+                Container.RegisterType<IExtraStockIssueService, StockIssueProxy>()
+                    .RegisterType<IExtraStockReceiveService, StockReceiveProxy>()
+                    .RegisterType<IExtraStockTransferService, StockTransferProxy>();
+            else
+                Container.RegisterType<IExtraStockIssueService, StockIssueService>()
+                    .RegisterType<IExtraStockReceiveService, StockReceiveService>()
+                    .RegisterType<IExtraStockTransferService, StockTransferService>();
             
             // All four menus go into the same region, registered in this order.
             RegionManager.RegisterViewWithRegion("OutlookMenuRegion", typeof(ExpenseMenuV));
