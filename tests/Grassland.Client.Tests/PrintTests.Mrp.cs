@@ -11,6 +11,7 @@ namespace Grassland.Client.Tests
         /// <summary>
         /// 026's work order and work sheet action views print the item their list opens them on (the id in
         /// the navigation's query): 027's generator of each, with the layout the first run stored for its type.
+        /// The sheet is the one its screen would save, with the work order picked there.
         /// </summary>
         [Fact]
         public void WorkOrderAndWorkSheet_PrintFromTheirActionViews()
@@ -24,14 +25,18 @@ namespace Grassland.Client.Tests
                     BillOfMaterialId = bom.Id, ProductName = "Chair", Quantity = 10, Status = WorkOrderStatus.Confirmed,
                     WorkOrderLines = { new WorkOrderLine { No = 1, ItemCode = "LEG", Name = "Chair leg", Unit = "PCS", Quantity = 40 } }
                 });
-                var sheet = c.Resolve<IServiceBase<WorkSheet>>().Submit(new WorkSheet { WorkOrderId = order.Id, WOID = order.DocumentId, Quantity = 10 });
+                // The sheet the work sheet screen would save, its work order picked there.
+                dynamic edit = c.Resolve(Type.GetType("Grassland.MRP.Applications.WorkSheetEditVM, Grassland.MRP.Applications", true));
+                edit.OnNavigatedTo(new Microsoft.Practices.Prism.Regions.NavigationContext(null, new Uri("WorkSheetEditV", UriKind.Relative)));
+                edit.SelectedWorkOrder = order;
+                edit.Model.Quantity = 10;
+                var sheet = c.Resolve<IServiceBase<WorkSheet>>().Submit((WorkSheet)edit.Model);
                 return new[] { print("WorkOrderActionVM", order.Id), print("WorkSheetActionVM", sheet.Id) };
             });
 
             Assert.Contains("WO 00001", printed[0]);
             Assert.Contains("LEG | Chair leg | PCS | 40", printed[0]);
-            Assert.Contains("WS 00001", printed[1]);
-            Assert.Contains("WO 00001 | 10 | 0 | 0", printed[1]);
+            Assert.Contains("WS 00001 | WO 00001 | 10 | 0 | 10", printed[1]);
         }
     }
 }

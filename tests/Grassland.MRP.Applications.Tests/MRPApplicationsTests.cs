@@ -33,6 +33,24 @@ namespace Grassland.MRP.Applications.Tests
             Assert.Equal(new double?[] { 10, 7 }, order.WorkOrderLines.Select(x => x.Quantity));
         }
 
+        /// <summary>A new order is stored Confirmed, not as the 0 status, Cancelled.</summary>
+        [Fact]
+        public void WorkOrderEdit_ANewOrderIsSavedConfirmed()
+        {
+            var store = new Store<WorkOrder>();
+            var edit = new WorkOrderEditVM { Service = store, WorkOrderLines = new WorkOrderLinesVM() };
+            edit.OnNavigatedTo(Open("WorkOrderEditV"));
+
+            // The save's continuation is posted to the current context, here the thread pool's.
+            var window = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext());
+            edit.SaveCommand.Execute(null);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(window);
+            for (var i = 0; i < 100 && store.Count == 0; i++) System.Threading.Thread.Sleep(50);
+
+            Assert.Equal(WorkOrderStatus.Confirmed, store.Single().Status);
+        }
+
         [Fact]
         public void WorkOrderLines_AddNumbersOnePastTheNumberedLines_RemoveRenumbersTheRest()
         {
@@ -64,9 +82,10 @@ namespace Grassland.MRP.Applications.Tests
         }
 
         [Fact]
-        public void WorkSheetEdit_PickingAWorkOrderCountsItsReportedOffSheetsAndTheBalance()
+        public void WorkSheetEdit_PickingAWorkOrderTakesItsIdAndNumber_AndCountsItsReportedOffSheetsAndTheBalance()
         {
             var order = new WorkOrder { Id = 4, Quantity = 100 };
+            order.Document.DocumentId = "WO-4";
             order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Closed, Quantity = 30 });
             order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Closed, Quantity = 20 });
             order.WorkSheets.Add(new WorkSheet { Status = WorkSheetStatus.Confirmed, Quantity = 40 });
@@ -77,6 +96,8 @@ namespace Grassland.MRP.Applications.Tests
 
             Assert.Equal(50, edit.Model.QuantityProduced);
             Assert.Equal(50, edit.Model.QuantityBalance);
+            Assert.Equal(4, edit.Model.WorkOrderId);
+            Assert.Equal("WO-4", edit.Model.WOID);
         }
 
         [Fact]

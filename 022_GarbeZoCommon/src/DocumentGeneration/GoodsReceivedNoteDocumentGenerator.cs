@@ -31,9 +31,9 @@ namespace GarbeZo.Common.DocumentGeneration
             else if (viewData != null && ((IDictionary<string, object>)viewData.Data).ContainsKey("Id") && viewData.Data.Id != null)
             {
                 var service = Container.Resolve<IServiceBase<GoodsReceivedNote>>();
-                // Lines are loaded along with the note because the serial and line steps below
-                // read GoodsReceivedNoteLines.
-                document = service.GetItem((string)viewData.Data.Id.ToString(), "GoodsReceivedNoteLines"); 
+                // Lines and store are loaded along with the note because the serial and line steps
+                // below read GoodsReceivedNoteLines and the templates print the store.
+                document = service.GetItem((string)viewData.Data.Id.ToString(), "GoodsReceivedNoteLines", "Store"); 
             }
             else
             {

@@ -130,7 +130,11 @@ namespace Grassland.MRP.Applications
                 .ForEach(x => x.BillOfMaterialLine = null);
             Model.Quantity = Quantity;
 
-            return base.preSave(out isNew);
+            var success = base.preSave(out isNew);
+            // New orders start Confirmed.
+            if (isNew)
+                Model.Status = WorkOrderStatus.Confirmed;
+            return success;
         }
 
         public virtual void OnPropertyChanged(string propertyName) { RaisePropertyChanged(propertyName); }

@@ -67,10 +67,13 @@ namespace Grassland.MRP.Applications
 
         private void resetWorkOrder()
         {
+            Model.WOID = string.Empty;
         }
 
         private void confirmWorkOrder(WorkOrder selectedWorkOrder)
         {
+            Model.WorkOrderId = selectedWorkOrder.Id;
+            Model.WOID = selectedWorkOrder.DocumentId;
             updateQuantities();
         }
 
