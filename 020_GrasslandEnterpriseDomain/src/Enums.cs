@@ -65,7 +65,6 @@ namespace Grassland.Enterprise.Domain
         Draft, Approved, Received, Closed, Canceled,
         // Other spellings the callers use for the same member.
         Cancelled = Canceled,
-        Draff = Draft,
     }
 
     /// <summary>

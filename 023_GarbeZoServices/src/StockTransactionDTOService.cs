@@ -54,7 +54,7 @@ namespace GarbeZo.Services
             CashBills.GetCollection(query3, new string[] { "CashBillLines" });
             // Credit notes must be neither voided nor draft; both statuses are excluded in one
             // clause.
-            var query4 = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled, CreditNoteStatus.Draff), query.StartDate, query.EndDate);
+            var query4 = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled, CreditNoteStatus.Draft), query.StartDate, query.EndDate);
             CreditNotes.GetCollection(query4, new string[] { "CreditNoteLines" });
             // This replaces any includes the caller set, because the projection below reads
             // Product and Store.

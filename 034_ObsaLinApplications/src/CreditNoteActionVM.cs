@@ -9,6 +9,7 @@ using Grassland.Applications;
 using Grassland.Foundation;
 using Grassland.Declarative;
 using ObsaLin.Common;
+using ObsaLin.Common.DocumentGeneration;
 using Grassland.Enterprise.Common;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain.DTO;
@@ -66,7 +67,7 @@ namespace ObsaLin.Applications
             var viewData = new DocumentViewData();
             viewData.Data.Id = Model.Id;
             viewData.DocumentName = Model.Document.DocumentId;
-            NavigationService.RequestDocument(typeof(CreditNoteDocumentGenerator), viewData);
+            NavigationService.RequestDocument(Model.Type == CreditNoteType.SalesReturn ? typeof(CreditNoteDocumentGenerator) : typeof(SalesProtectionDocumentGenerator), viewData);
         }
 
 

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using Grassland.Applications;
 using ObsaLin.Common;
+using ObsaLin.Common.DocumentGeneration;
 using Grassland.Declarative;
 using Grassland.Enterprise.Applications;
 using Grassland.Enterprise.Common;
@@ -414,6 +415,11 @@ namespace ObsaLin.Applications
             }
         }
 
+        protected override Type DocumentTargetType
+        {
+            get { return Model.Type == CreditNoteType.SalesReturn ? typeof(CreditNoteDocumentGenerator) : typeof(SalesProtectionDocumentGenerator); }
+        }
+
         protected override bool CanAccept()
         {
             // Accepting needs at least one line and no serial-tracked line still waiting for
@@ -473,7 +479,7 @@ namespace ObsaLin.Applications
             dv.DocumentName = "Preview";
             dv.Data.Model = Model;
             dv.Data.IsPreview = true;
-            NavigationService.RequestDocument(typeof(CreditNoteDocumentGenerator), dv);
+            NavigationService.RequestDocument(DocumentTargetType, dv);
         }
 
         private bool CanPreview()

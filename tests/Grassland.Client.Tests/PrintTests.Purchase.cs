@@ -1,7 +1,11 @@
 using System;
+using System.Data.Entity.Validation;
 using System.Linq;
+using System.Threading;
+using System.Windows.Input;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
+using Microsoft.Practices.Prism.Regions;
 using Xunit;
 
 namespace Grassland.Client.Tests
@@ -43,23 +47,73 @@ namespace Grassland.Client.Tests
             Assert.Contains(note, x => x == "BOLT-8 | Hex bolt | 30");
         }
 
+        /// <summary>
+        /// Each kind of credit note prints with its own layout: a sales return as its screen (034 CreditNoteEditVM)
+        /// prints it right after its save, a sales-protection note from its action view.
+        /// </summary>
         [Fact]
-        public void CreditNote_PrintsFromItsActionViewWithTheCreditNoteLayout()
+        public void CreditNotes_PrintWithTheLayoutsOfTheirKinds()
         {
             var printed = server.Run(c =>
             {
-                var note = c.Resolve<IServiceBase<CreditNote>>().Submit(new CreditNote
+                var edit = c.Resolve(Type.GetType("ObsaLin.Applications.CreditNoteEditVM, ObsaLin.Applications", true));
+                ((INavigationAware)edit).OnNavigatedTo(new NavigationContext(null, new Uri("CreditNoteNewV", UriKind.Relative)));
+                var sale = (CreditNote)edit.GetType().GetProperty("Model").GetValue(edit);
+                sale.CustomerName = "First Customer";
+                sale.BillTo = "1 Main Street";
+                var lines = edit.GetType().GetProperty("CreditNoteLines").GetValue(edit);
+                ((ICommand)lines.GetType().GetProperty("AddCommand").GetValue(lines)).Execute(null);
+                var line = sale.CreditNoteLines.Single();
+                line.Item = "CH-1"; line.Description = "Chair"; line.Quantity = 2; line.UnitValue = 25m;
+                // The save runs in a task whose end (postSave, which prints) is posted to the screen's context.
+                var window = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                var saved = Print.Printed(c, () =>
                 {
-                    CustomerName = "First Customer",
-                    BillTo = "1 Main Street",
-                    CreditNoteLines = { new CreditNoteLine { No = 1, Item = "CH-1", Description = "Chair", Quantity = 2, UnitValue = 25m } }
+                    ((ICommand)edit.GetType().GetProperty("SaveCommand").GetValue(edit)).Execute(null);
+                    for (var i = 0; i < 200 && (bool)edit.GetType().GetProperty("IsBusy").GetValue(edit); i++) Thread.Sleep(50);
                 });
-                return new[] { note.DocumentId }.Concat(Print.FromActionView(c, "ObsaLin.Applications.CreditNoteActionVM, ObsaLin.Applications", note.Id)).ToArray();
+                SynchronizationContext.SetSynchronizationContext(window);
+                var protection = c.Resolve<IServiceBase<CreditNote>>().Submit(new CreditNote
+                {
+                    Type = CreditNoteType.SalesProtection,
+                    CustomerName = "Second Customer",
+                    BillTo = "2 Main Street",
+                    CreditNoteLines = { new CreditNoteLine { No = 1, Item = "TB-1", Description = "Table", Quantity = 1, UnitValue = 5m } }
+                });
+                return new[]
+                {
+                    new[] { sale.DocumentId }.Concat(saved.Single()).ToArray(),
+                    new[] { protection.DocumentId }.Concat(Print.FromActionView(c, "ObsaLin.Applications.CreditNoteActionVM, ObsaLin.Applications", protection.Id)).ToArray()
+                };
             });
 
-            Assert.Equal("Credit Note", printed[2]);
-            Assert.Contains(printed, x => x.Contains(printed[0]) && x.Contains("First Customer"));
-            Assert.Contains(printed, x => x.StartsWith("CH-1 | Chair | 2 | 25"));
+            var sale = printed[0];
+            Assert.Equal("Credit Note", sale[2]);
+            Assert.Contains(sale, x => x.Contains(sale[0]) && x.Contains("First Customer"));
+            Assert.Contains(sale, x => x.StartsWith("CH-1 | Chair | 2 | 25"));
+            var protection = printed[1];
+            Assert.Equal("Sales Protection", protection[2]);
+            Assert.Contains(protection, x => x.Contains(protection[0]) && x.Contains("Second Customer"));
+        }
+
+        /// <summary>A credit note its save refuses takes no number: the next one stored follows the last without a gap.</summary>
+        [Fact]
+        public void CreditNote_RefusedBySaveTakesNoNumber()
+        {
+            var run = server.Run(c =>
+            {
+                var notes = c.Resolve<IServiceBase<CreditNote>>();
+                var first = notes.Submit(new CreditNote { CustomerName = "First Customer", BillTo = "1 Main Street" });
+                string refusal = null;
+                try { notes.Submit(new CreditNote { CustomerName = "Second Customer" }); }
+                catch (DbEntityValidationException e) { refusal = e.EntityValidationErrors.Single().ValidationErrors.Single().ErrorMessage; }
+                var next = notes.Submit(new CreditNote { CustomerName = "Third Customer", BillTo = "3 Main Street" });
+                return Tuple.Create(refusal, first.Document.Serial, next.Document.Serial);
+            });
+
+            Assert.Equal("The BillTo field is required.", run.Item1);
+            Assert.Equal(run.Item2 + 1, run.Item3);
         }
     }
 }

@@ -259,6 +259,14 @@ namespace Grassland.Applications
             }
         }
         /// <summary>
+        /// What prints the document after a save: the model's type (its IDocumentGenerator&lt;T&gt;), or the
+        /// generator a screen names when its model prints one way or another.
+        /// </summary>
+        protected virtual Type DocumentTargetType
+        {
+            get { return Model.GetType(); }
+        }
+        /// <summary>
         /// Same as Save, but the screen closes only when postSave reports success. The catch only
         /// covers errors raised while the task is being started, because failures inside the task
         /// surface in the continuation.
@@ -377,7 +385,7 @@ namespace Grassland.Applications
 
                 if (Model is IDocumentable && DocumentData != null)
                 {
-                    NavigationService.RequestDocument(Model.GetType(), DocumentData);
+                    NavigationService.RequestDocument(DocumentTargetType, DocumentData);
                 }
 
                 // Errors from the snapshot, refresh or event subscribers are shown, but they do

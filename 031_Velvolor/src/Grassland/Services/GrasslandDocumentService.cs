@@ -127,6 +127,21 @@ namespace Grassland.Services
                 + (document.Revision > 0 ? string.Format(control.RevisionFormat ?? string.Empty, document.Revision, document.Date) : string.Empty);
         }
 
+        /// <summary>
+        /// A new document whose save was refused gives back the serial AssignDocumentId gave it (unless a later
+        /// document took one since) and is not numbered any more.
+        /// </summary>
+        public void ReleaseDocumentId(IDocument document)
+        {
+            var control = this.getDocumentControl(document.DocumentTypeName);
+            if (control != null && control.Serial == document.Serial)
+            {
+                control.Serial = control.Serial - 1;
+                this.DocumentControls.Submit(control);
+            }
+            document.Serial = 0;
+        }
+
         private DocumentControl getDocumentControl(string documentTypeName)
         {
             return this.DocumentControls.GetCollection().FirstOrDefault(x => x.DocumentTypeName == documentTypeName);

@@ -176,12 +176,22 @@ namespace Grassland.Services
             if (model is IAuditable)
                 this.AuditService.RecordAudit(model as IAuditable);
 
+            var isNew = (model as IDocumentable)?.Document.Serial == 0;
             if (model is IDocumentable)
                 this.DocumentService.AssignDocumentId((model as IDocumentable).Document);
 
             using (var entities = this.createContext())
             {
-                this.SubmitCore(entities, model);
+                try
+                {
+                    this.SubmitCore(entities, model);
+                }
+                catch when (isNew)
+                {
+                    // A new document its save refuses gives back the number it took.
+                    this.DocumentService.ReleaseDocumentId((model as IDocumentable).Document);
+                    throw;
+                }
             }
 
             return model;
