@@ -303,9 +303,6 @@ namespace Grassland.Enterprise.Domain
         Cancelled = Canceled
     }
 
-    /// <summary>
-    /// Cancelled is 0, so a new work order with unset Status reads as Cancelled.
-    /// </summary>
     public enum WorkOrderStatus
     {
         Cancelled, Confirmed, Closed,
