@@ -41,6 +41,9 @@ namespace ObsaLin.Applications
 
             // The CRM services (013) read their data through the context named "ObsaLinData".
             Container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
+            // One tax processor: the one log-on sets up with the default tax table is the one the
+            // documents' summaries (ReportSummaryProcessor) compute with.
+            Container.RegisterType<GrasslandTaxChargeProcessor>(new ContainerControlledLifetimeManager());
 
             // Named registrations let these views be resolved by name as object.
             Container.RegisterType<object, DeliveryNoteV>("DeliveryNoteV");
