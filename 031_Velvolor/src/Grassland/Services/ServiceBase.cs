@@ -106,8 +106,8 @@ namespace Grassland.Services
 
         /// <summary>
         /// Turns the query model into an Entity SQL filter. Query, when given, replaces the other
-        /// criteria; each of MultipleFilters is added with AND. A PageSize of 0 returns every match,
-        /// otherwise CurrentPage counts from 0.
+        /// criteria; each of MultipleFilters is added with AND, and AdditionalPredicate with AND to
+        /// either. A PageSize of 0 returns every match, otherwise CurrentPage counts from 0.
         /// </summary>
         public virtual IResultSet<T> Query(QueryModel query)
         {
@@ -138,6 +138,9 @@ namespace Grassland.Services
                 queryExpression = query.Query;
                 parameters.Clear();
             }
+
+            if (!string.IsNullOrEmpty(query.AdditionalPredicate))
+                queryExpression = string.Join(" AND ", new[] { queryExpression, query.AdditionalPredicate }.Where(x => !string.IsNullOrEmpty(x)).Select(x => "(" + x + ")"));
 
             var queryDirection = query.SortDirection == QuerySortDirection.Descending ? "DESC" : string.Empty;
 
