@@ -38,8 +38,8 @@ namespace Grassland.MRP.Applications
                 }
                 else
                 {
-                    // Clearing the material blanks name and unit rather than leaving the old
-                    // material's values.
+                    // Clearing the material blanks the line's material, item code, name and unit
+                    // rather than leaving the old material's values.
                     resetMaterial();
                 }
                 RaisePropertyChanged(()=>SelectedMaterial);
@@ -48,12 +48,16 @@ namespace Grassland.MRP.Applications
 
         void confirmMaterial(Material selectedMaterial)
         {
+            this.Model.MaterialId = selectedMaterial.Id;
+            this.Model.ItemCode = selectedMaterial.ItemCode;
             this.Model.Name = selectedMaterial.Name;
             this.Model.Unit = selectedMaterial.Unit;
         }
 
         void resetMaterial()
         {
+            this.Model.MaterialId = null;
+            this.Model.ItemCode = string.Empty;
             this.Model.Name = string.Empty;
             this.Model.Unit =string.Empty;
         }

@@ -73,13 +73,12 @@ namespace Grassland.MRP.Applications
         }
 
         /// <summary>
-        /// Sets MaterialId before SelectedMaterial, whose setter then copies the material's name
-        /// and unit into the line.
+        /// SelectedMaterial's setter copies the material's id, item code, name and unit into the
+        /// line.
         /// </summary>
         public BOMLineVM CreateLine(Material material)
         {
             var line = addLine();
-            line.Model.MaterialId = material.Id;
             line.SelectedMaterial = material;
             return line;
         }

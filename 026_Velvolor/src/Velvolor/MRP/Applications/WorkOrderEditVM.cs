@@ -97,6 +97,7 @@ namespace Grassland.MRP.Applications
 
         private void confirmBillOfMaterial(BillOfMaterial selectedBillOfMaterial)
         {
+            Model.BillOfMaterialId = selectedBillOfMaterial.Id;
             Model.BillOfMaterialReferenceID = selectedBillOfMaterial.ReferenceID;
 
             if (selectedBillOfMaterial.ProductId != null)
