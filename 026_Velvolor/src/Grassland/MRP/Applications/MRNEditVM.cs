@@ -37,7 +37,7 @@ namespace Grassland.MRP.Applications
         {
             // Reloads the work order with its lines' issue and return note links, then adds one
             // return line per work order line.
-            WorkOrder wo = WOSearch.Service.GetItemById(item.Id, "WorkOrderLines.MaterialIssueNoteLines.MaterialIssueNote", "WorkOrderLines.MaterialReturnNoteLines.MaterialReturnNote");
+            WorkOrder wo = WOSearch.Service.GetItemById(item.Id, "WorkOrderLines.MaterialIssueNoteLines.MaterialIssueNote", "WorkOrderLines.MaterialReturnNoteLines.MaterialReturnNote", "WorkOrderLines.BillOfMaterialLine.Material");
             Model.WorkOrderId = wo.Id;
             Model.WOID = wo.DocumentId;
             wo.WorkOrderLines.ToList().ForEach(x =>

@@ -51,11 +51,15 @@ namespace Grassland.MRP.Applications
 
         private void resetRawMaterial()
         {
+            Model.RawMaterialId = null;
+            Model.ItemCode = string.Empty;
             Model.Name = string.Empty;
             Model.Unit = string.Empty;
         }
         private void confirmRawMaterial(Product product)
         {
+            Model.RawMaterialId = product.Id;
+            Model.ItemCode = product.ItemCode;
             Model.Name = product.Name;
             Model.Unit = product.TypicalUnit;
             loadRawMaterialQuantity(product.Id);

@@ -75,6 +75,8 @@ namespace Grassland.MRP.Applications
             vm.Model.QuantityRequired = woLine.Quantity;
             vm.Model.WorkOrderLineId = woLine.Id;
             vm.Model.WorkOrderLine = woLine;
+            // The line returns its work order line's material, as MINLineVM issues it by default.
+            vm.Model.RawMaterialId = woLine.BillOfMaterialLine.Material.ProductId;
             return vm;
         }
 
