@@ -31,12 +31,12 @@ namespace Grassland.Client.Tests
                 edit.SelectedWorkOrder = order;
                 edit.Model.Quantity = 10;
                 var sheet = c.Resolve<IServiceBase<WorkSheet>>().Submit((WorkSheet)edit.Model);
-                return new[] { print("WorkOrderActionVM", order.Id), print("WorkSheetActionVM", sheet.Id) };
+                return new[] { print("WorkOrderActionVM", order.Id), print("WorkSheetActionVM", sheet.Id), order.Document.DocumentId, sheet.Document.DocumentId };
             });
 
-            Assert.Contains("WO 00001", printed[0]);
+            Assert.Contains(printed[2], printed[0]);
             Assert.Contains("LEG | Chair leg | PCS | 40", printed[0]);
-            Assert.Contains("WS 00001 | WO 00001 | 10 | 0 | 10", printed[1]);
+            Assert.Contains(printed[3] + " | " + printed[2] + " | 10 | 0 | 10", printed[1]);
         }
     }
 }

@@ -11,8 +11,6 @@ namespace Grassland.Client.Tests
     /// <summary>
     /// 026's bill of materials and work order screens on the server install (its data local): what is
     /// picked on each edit view model, built as the screen builds it and saved with its SaveCommand, is stored.
-    /// Its work order takes the next number, so it runs after PrintTests (classes run in file order), whose
-    /// work order prints as WO 00001.
     /// </summary>
     [Collection("Hosts")]
     public class WorkOrderScreenTests
