@@ -16,14 +16,14 @@ using System.Windows;
 namespace FileOrganizer
 {
     /// <summary>
-    /// Hosts the local security, standard and stream services, all sharing one child container and
-    /// one authentication manager.
+    /// Hosts the local security, standard, extended and stream services, all sharing one child container
+    /// and one authentication manager.
     /// </summary>
     public class ServerModule : IModule
     {
         private UnityServiceHost host;
         private UnityServiceHost host2;
-
+        private UnityServiceHost host3;
         private UnityServiceHost host4;
 
         [Dependency]
@@ -75,6 +75,10 @@ namespace FileOrganizer
                 host2.Container = childContainer;
                 host2.Open();
 
+                host3 = new UnityServiceHost(typeof(SystemExtendedService));
+                host3.Container = childContainer;
+                host3.Open();
+
                 host4 = new UnityServiceHost(typeof(GrasslandStreamService));
                 host4.Container = childContainer;
                 host4.Open();
@@ -103,6 +107,7 @@ namespace FileOrganizer
         {
             host.Close();
             host2.Close();
+            host3.Close();
             host4.Close();
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using Grassland.Client;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
@@ -139,7 +140,8 @@ namespace GarbeZo.Client
         }
 
         /// <summary>
-        /// Processes the stock issue and returns the updated record, or null on any failure.
+        /// Processes the stock issue and returns the updated record. A failure (a refusal of the server's
+        /// service among them) goes through the "GrasslandPolicy"; when the policy swallows it the call returns null.
         /// </summary>
         public StockIssue StockIssueProcessed(int stockIssueId)
         {
@@ -151,9 +153,11 @@ namespace GarbeZo.Client
                 {
                     return ((IExtraStockIssueService)channel).StockIssueProcessed(stockIssueId);
                 }
-                catch
+                catch (Exception ex)
                 {
                     channel.Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
                     return null;
                 }
             }
@@ -170,7 +174,7 @@ namespace GarbeZo.Client
         }
 
         /// <summary>
-        /// Processes the stock receive and returns the updated record, or null on any failure.
+        /// Processes the stock receive and returns the updated record; a failure as in StockIssueProxy.
         /// </summary>
         public StockReceive StockReceiveProcessed(int stockReceiveId)
         {
@@ -182,9 +186,11 @@ namespace GarbeZo.Client
                 {
                     return ((IExtraStockReceiveService)channel).StockReceiveProcessed(stockReceiveId);
                 }
-                catch
+                catch (Exception ex)
                 {
                     channel.Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
                     return null;
                 }
             }
@@ -201,8 +207,8 @@ namespace GarbeZo.Client
         }
 
         /// <summary>
-        /// Transfer out and transfer in are separate calls, each on its own channel; a null here
-        /// means this step failed and the other is unaffected.
+        /// Transfer out and transfer in are separate calls, each on its own channel; a failure of one
+        /// (as in StockIssueProxy) leaves the other unaffected.
         /// </summary>
         public StockTransfer StockTransferOut(int stockTransferId)
         {
@@ -214,9 +220,11 @@ namespace GarbeZo.Client
                 {
                     return ((IExtraStockTransferService)channel).StockTransferOut(stockTransferId);
                 }
-                catch
+                catch (Exception ex)
                 {
                     channel.Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
                     return null;
                 }
             }
@@ -232,9 +240,11 @@ namespace GarbeZo.Client
                 {
                     return ((IExtraStockTransferService)channel).StockTransferIn(stockTransferId);
                 }
-                catch
+                catch (Exception ex)
                 {
                     channel.Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
                     return null;
                 }
             }

@@ -1,3 +1,4 @@
+using System;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Grassland.MRP.Common;
@@ -21,11 +22,13 @@ namespace Grassland.MRP.Client
                     // without reloading it.
                     return proxy.IndirectMaterialIssueNoteProcessed(indirectMaterialIssueNoteId);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // Any exception ends here, and Abort tears the channel down at once. Callers
-                    // must treat a null result as a failed call.
+                    // The channel is aborted and the failure (a refusal of the server's service
+                    // among them) goes through the "GrasslandPolicy"; null when the policy swallows it.
                     proxy.Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
                     return null;
                 }
             }

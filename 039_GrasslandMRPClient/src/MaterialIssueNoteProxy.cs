@@ -1,3 +1,4 @@
+using System;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Grassland.MRP.Common;
@@ -20,11 +21,13 @@ namespace Grassland.MRP.Client
                 {
                     return proxy.MaterialIssueNoteProcessed(materialIssueNoteId);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // Any exception aborts the channel and becomes a null result, so null from
-                    // this method means the call failed.
+                    // The channel is aborted and the failure (a refusal of the server's service
+                    // among them) goes through the "GrasslandPolicy"; null when the policy swallows it.
                     proxy.Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
                     return null;
                 }
             }

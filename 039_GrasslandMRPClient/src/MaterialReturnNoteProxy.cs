@@ -1,3 +1,4 @@
+using System;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Grassland.MRP.Common;
@@ -19,11 +20,13 @@ namespace Grassland.MRP.Client
                 {
                     return proxy.MaterialReturnNoteProcessed(materialReturnNoteId);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // Failures are not rethrown. The channel is aborted and null is returned, so
-                    // callers must check for null.
+                    // The channel is aborted and the failure (a refusal of the server's service
+                    // among them) goes through the "GrasslandPolicy"; null when the policy swallows it.
                     proxy.Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
                     return null;
                 }
             }

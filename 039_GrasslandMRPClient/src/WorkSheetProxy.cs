@@ -1,3 +1,4 @@
+using System;
 using Grassland.Enterprise.Domain;
 using Grassland.Foundation;
 using Grassland.MRP.Common;
@@ -22,11 +23,13 @@ namespace Grassland.MRP.Client
                     // directly.
                     return proxy.WorkSheetApproved(workSheetId);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // Any exception aborts the channel and gives null, so callers cannot tell one
-                    // kind of failure from another.
+                    // The channel is aborted and the failure (a refusal of the server's service
+                    // among them) goes through the "GrasslandPolicy"; null when the policy swallows it.
                     proxy.Abort();
+                    if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
+                        throw;
                     return null;
                 }
             }

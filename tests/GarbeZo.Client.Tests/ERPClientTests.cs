@@ -20,12 +20,10 @@ namespace GarbeZo.Client.Tests
         static ERPClientTests() => typeof(Grassland.GrSystem.Common.ISystemExtendedServiceChannel).ToString();
 
         /// <summary>
-        /// The server side of the extended goods received note calls: receives note 1, fails on any other.
+        /// The goods received note service of the server's container, to which its extended service hands
+        /// the calls: receives note 1, fails on any other.
         /// </summary>
-        [ServiceContract]
-        public interface IExtendedServer : IExtraGoodReceivedNoteService { }
-
-        public class ExtendedServer : IExtendedServer
+        public class GoodsReceivedNotes : IExtraGoodReceivedNoteService
         {
             public GoodsReceivedNote Received(int goodsReceivedNoteId) =>
                 goodsReceivedNoteId == 1 ? new GoodsReceivedNote { Id = 1, Status = GoodsReceivedNoteStatus.Received } : throw new InvalidOperationException("no such note");
@@ -34,7 +32,7 @@ namespace GarbeZo.Client.Tests
         }
 
         [Fact]
-        public void GoodsReceivedNoteProxy_ReceivesThroughTheExtendedChannelAndGivesNullOnAFailure()
+        public void GoodsReceivedNoteProxy_ReceivesThroughTheExtendedServiceAndGivesNullOnAFailure()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -47,12 +45,13 @@ namespace GarbeZo.Client.Tests
             container.RegisterInstance<IGrasslandSecurityGuard>(new GrasslandClientSecurityGuard(settings));
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             container.RegisterInstance(new ExceptionManager());
+            container.RegisterInstance<IExtraGoodReceivedNoteService>(new GoodsReceivedNotes());
 
             // The program serves its channels through UnityServiceHost (Mono's net.tcp listener loses a
             // connection after a closed one under a plain ServiceHost).
-            using (var host = new Grassland.Host.UnityServiceHost(typeof(ExtendedServer)) { Container = container })
+            using (var host = new Grassland.Host.UnityServiceHost(typeof(Grassland.Host.SystemExtendedService)) { Container = container })
             {
-                host.AddServiceEndpoint(typeof(IExtendedServer), new NetTcpBinding(SecurityMode.None), $"net.tcp://127.0.0.1:{port}/Extended");
+                host.AddServiceEndpoint(typeof(Grassland.Host.ISystemExtendedService), new NetTcpBinding(SecurityMode.None), $"net.tcp://127.0.0.1:{port}/Extended");
                 host.Open();
                 var proxy = container.Resolve<GoodsReceivedNoteProxy>();
 

@@ -16,19 +16,17 @@ namespace Grassland.MRP.Client.Tests
     public class MRPClientTests
     {
         /// <summary>
-        /// The server side of the extended work sheet call: approves sheet 1, fails on any other.
+        /// The work sheet service of the server's container (028's on a server), to which its extended
+        /// service hands the call: approves sheet 1, fails on any other.
         /// </summary>
-        [ServiceContract]
-        public interface IExtendedServer : IExtraWorkSheetService { }
-
-        public class ExtendedServer : IExtendedServer
+        public class WorkSheets : Grassland.Services.ServiceBase<WorkSheet>, IWorkSheetService
         {
             public WorkSheet WorkSheetApproved(int workSheetId) =>
                 workSheetId == 1 ? new WorkSheet { Id = 1, Status = WorkSheetStatus.Confirmed } : throw new InvalidOperationException("no such sheet");
         }
 
         [Fact]
-        public void WorkSheetProxy_ApprovesThroughTheExtendedChannelAndGivesNullOnAFailure()
+        public void WorkSheetProxy_ApprovesThroughTheExtendedServiceAndPassesAFailureOn()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -41,17 +39,18 @@ namespace Grassland.MRP.Client.Tests
             container.RegisterInstance<IGrasslandSecurityGuard>(new GrasslandClientSecurityGuard(settings));
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             container.RegisterInstance(new ExceptionManager());
+            container.RegisterInstance<IWorkSheetService>(new WorkSheets());
 
             // The program serves its channels through UnityServiceHost (Mono's net.tcp listener loses a
             // connection after a closed one under a plain ServiceHost).
-            using (var host = new Grassland.Host.UnityServiceHost(typeof(ExtendedServer)) { Container = container })
+            using (var host = new Grassland.Host.UnityServiceHost(typeof(Grassland.Host.SystemExtendedService)) { Container = container })
             {
-                host.AddServiceEndpoint(typeof(IExtendedServer), new NetTcpBinding(SecurityMode.None), $"net.tcp://127.0.0.1:{port}/Extended");
+                host.AddServiceEndpoint(typeof(Grassland.Host.ISystemExtendedService), new NetTcpBinding(SecurityMode.None), $"net.tcp://127.0.0.1:{port}/Extended");
                 host.Open();
                 var proxy = container.Resolve<WorkSheetProxy>();
 
                 Assert.Equal(WorkSheetStatus.Confirmed, proxy.WorkSheetApproved(1).Status);
-                Assert.Null(proxy.WorkSheetApproved(2));
+                Assert.Throws<FaultException>(() => proxy.WorkSheetApproved(2));
             }
         }
     }
