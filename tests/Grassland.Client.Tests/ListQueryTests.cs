@@ -25,7 +25,8 @@ namespace Grassland.Client.Tests
         }
 
         /// <summary>
-        /// Work order requests, not work orders: PrintTests prints its work order as WO 00001.
+        /// Work order requests: their list sets its archive mode before its refresh starts (the work order
+        /// list sets it after, on a refresh already running).
         /// </summary>
         [Fact]
         public void OpenAndArchiveWorkOrderRequestLists_EachListOnlyItsOwnRequests()
