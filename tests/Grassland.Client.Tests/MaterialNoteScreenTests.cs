@@ -28,18 +28,18 @@ namespace Grassland.Client.Tests
         [Fact]
         public void AnIndirectIssue_MadeOnItsScreen_TakesItsPickedMaterialsFromStock()
         {
-            var onHand = server.Run(c => MaterialNotes.PerStore(c, () =>
+            var onHand = server.Run(c => Screens.PerStore(c, () =>
             {
-                var products = new[] { MaterialNotes.Stocked(c, "IMIN-PAINT", "Paint", 10), MaterialNotes.Stocked(c, "IMIN-BOLT", "Bolt M6", 40) };
-                var edit = MaterialNotes.Open(c, "IMINEditVM");
+                var products = new[] { Screens.Stocked(c, "IMIN-PAINT", "Paint", 10), Screens.Stocked(c, "IMIN-BOLT", "Bolt M6", 40) };
+                var edit = Screens.Open(c, "IMINEditVM");
                 for (var i = 0; i < 2; i++)
                 {
                     ((ICommand)edit.IMINLines.AddCommand).Execute(null);
                     edit.IMINLines.Lines[i].SelectedRawMaterial = products[i];
                     edit.IMINLines.Lines[i].Model.Quantity = i == 0 ? 2.0 : 5.0;
                 }
-                MaterialNotes.Process(c, "IMINActionVM", MaterialNotes.Save(edit));
-                return products.Select(x => MaterialNotes.OnHand(c, x.Id)).ToArray();
+                Screens.Process(c, "IMINActionVM", Screens.Save(edit));
+                return products.Select(x => Screens.OnHand(c, x.Id)).ToArray();
             }));
 
             Assert.Equal(new[] { 8.0, 35.0 }, onHand);
@@ -48,9 +48,9 @@ namespace Grassland.Client.Tests
         [Fact]
         public void AReturnNote_MadeOnItsScreen_PutsBackTheMaterialsOfItsWorkOrderLines()
         {
-            var onHand = server.Run(c => MaterialNotes.PerStore(c, () =>
+            var onHand = server.Run(c => Screens.PerStore(c, () =>
             {
-                var products = new[] { MaterialNotes.Stocked(c, "MRN-SHEET", "Steel sheet", 60), MaterialNotes.Stocked(c, "MRN-BOLT", "Bolt M6", 40) };
+                var products = new[] { Screens.Stocked(c, "MRN-SHEET", "Steel sheet", 60), Screens.Stocked(c, "MRN-BOLT", "Bolt M6", 40) };
                 var bill = new BillOfMaterial { ReferenceID = "MRN-BOM" };
                 foreach (var product in products)
                 {
@@ -63,23 +63,23 @@ namespace Grassland.Client.Tests
                     order.WorkOrderLines.Add(new WorkOrderLine { ItemCode = line.ItemCode, Quantity = line.Quantity * 4, BillOfMaterialLineId = line.Id });
                 order = c.Resolve<IServiceBase<WorkOrder>>().Submit(order);
                 // The work order's materials issued on the MIN screen: sheet 60 -> 48, bolt 40 -> 32.
-                var issue = MaterialNotes.Open(c, "MINEditVM");
+                var issue = Screens.Open(c, "MINEditVM");
                 issue.SelectedWorkOrder = order;
-                MaterialNotes.Process(c, "MINActionVM", MaterialNotes.Save(issue));
-                var ret = MaterialNotes.Open(c, "MRNEditVM");
+                Screens.Process(c, "MINActionVM", Screens.Save(issue));
+                var ret = Screens.Open(c, "MRNEditVM");
                 ret.SelectedWorkOrder = order;
                 foreach (var line in ret.MRNLines.Lines)
                     line.Model.Quantity = line.Model.ItemCode == "MRN-SHEET" ? 2.0 : 1.0;
-                MaterialNotes.Process(c, "MRNActionVM", MaterialNotes.Save(ret));
-                return products.Select(x => MaterialNotes.OnHand(c, x.Id)).ToArray();
+                Screens.Process(c, "MRNActionVM", Screens.Save(ret));
+                return products.Select(x => Screens.OnHand(c, x.Id)).ToArray();
             }));
 
             Assert.Equal(new[] { 50.0, 33.0 }, onHand);
         }
     }
 
-    /// <summary>What MaterialNoteScreenTests' jobs call in the install's domain.</summary>
-    public static class MaterialNotes
+    /// <summary>What the screen tests' jobs call in the install's domain.</summary>
+    public static class Screens
     {
         /// <summary>The job with the settings keeping stock per store (the stock services read it when made), then as they were.</summary>
         public static T PerStore<T>(IUnityContainer c, Func<T> job)
@@ -102,7 +102,7 @@ namespace Grassland.Client.Tests
         public static double OnHand(IUnityContainer c, int productId) =>
             c.Resolve<IServiceBase<Stock>>().GetCollection("it.ProductId = " + productId).Sum(x => x.Quantity);
 
-        /// <summary>A new note's edit view model, opened as its screen opens it.</summary>
+        /// <summary>A new document's 026 edit view model, opened as its screen opens it.</summary>
         public static dynamic Open(IUnityContainer c, string editVM)
         {
             var edit = c.Resolve(Type.GetType("Grassland.MRP.Applications." + editVM + ", Grassland.MRP.Applications", true));
@@ -110,7 +110,7 @@ namespace Grassland.Client.Tests
             return edit;
         }
 
-        /// <summary>Its SaveCommand, whose save runs in a task ending on the screen's context; the stored note's id.</summary>
+        /// <summary>Its SaveCommand, whose save runs in a task ending on the screen's context; the stored document's id.</summary>
         public static int Save(dynamic edit)
         {
             var window = SynchronizationContext.Current;

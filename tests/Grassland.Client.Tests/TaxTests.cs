@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
-using System.Windows.Input;
 using Grassland.Enterprise.Common;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.BusinessDomain;
@@ -78,13 +76,7 @@ namespace Grassland.Client.Tests
                 IEnumerable<TaxChargeItem> shown = lines.Summary.Items;
                 var summary = string.Join(" | ", shown.Select(x => x.Name + " " + x.Total.GetValueOrDefault().ToString("0.00")));
 
-                // The save runs in a task whose end is posted to the screen's context.
-                var window = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-                ((ICommand)edit.SaveCommand).Execute(null);
-                for (var i = 0; i < 200 && (bool)edit.IsBusy; i++) Thread.Sleep(50);
-                SynchronizationContext.SetSynchronizationContext(window);
-                return Tuple.Create(summary, invoice.Id);
+                return Tuple.Create(summary, (int)Screens.Save(edit));
             }
             finally
             {

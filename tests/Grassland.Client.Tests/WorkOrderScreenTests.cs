@@ -32,21 +32,6 @@ namespace Grassland.Client.Tests
         {
             var ids = server.Run(c =>
             {
-                Func<string, dynamic> open = vm =>
-                {
-                    dynamic edit = c.Resolve(Type.GetType("Grassland.MRP.Applications." + vm + ", Grassland.MRP.Applications", true));
-                    edit.OnNavigatedTo(new Microsoft.Practices.Prism.Regions.NavigationContext(null, new Uri(vm, UriKind.Relative)));
-                    return edit;
-                };
-                // The save's continuation is posted to the current context, here the thread pool's.
-                Action<dynamic> save = edit =>
-                {
-                    var window = System.Threading.SynchronizationContext.Current;
-                    System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext());
-                    ((ICommand)edit.SaveCommand).Execute(null);
-                    System.Threading.SynchronizationContext.SetSynchronizationContext(window);
-                    for (var i = 0; i < 100 && edit.Model.Id == 0; i++) System.Threading.Thread.Sleep(100);
-                };
                 var products = c.Resolve<IServiceBase<Product>>();
                 Func<string, string, Material> material = (code, name) => c.Resolve<IServiceBase<Material>>().Submit(new Material
                 {
@@ -56,7 +41,7 @@ namespace Grassland.Client.Tests
                 var sheet = material("SHEET-44", "Steel sheet");
                 var bolt = material("BOLT-44", "Bolt M6");
 
-                var bill = open("BOMEditVM");
+                var bill = Screens.Open(c, "BOMEditVM");
                 bill.Model.ReferenceID = "SW-BOM";
                 bill.Model.ProductId = products.Submit(new Product { ItemCode = "FAN-44", Name = "Wall fan", Type = ProductType.Physical }).Id;
                 foreach (var pick in new[] { Tuple.Create("SHEET-44", 3.0), Tuple.Create("BOLT-44", 2.0) })
@@ -67,14 +52,14 @@ namespace Grassland.Client.Tests
                     line.SelectedMaterial = ((IEnumerable<Material>)bill.BOMLines.MaterialSearch.QueryCollection).Single();
                     line.Model.Quantity = pick.Item2;
                 }
-                save(bill);
+                Screens.Save(bill);
 
-                var order = open("WorkOrderEditVM");
+                var order = Screens.Open(c, "WorkOrderEditVM");
                 int billId = bill.Model.Id;
                 ((ICommand)order.BOMSearch.QueryCommand).Execute((string)bill.Model.Document.DocumentId);
                 order.SelectedBillOfMaterial = ((IEnumerable<BillOfMaterial>)order.BOMSearch.QueryCollection).Single(x => x.Id == billId);
                 order.Quantity = 4;
-                save(order);
+                Screens.Save(order);
                 return new int[] { order.Model.Id, billId, sheet.Id, bolt.Id };
             });
 
