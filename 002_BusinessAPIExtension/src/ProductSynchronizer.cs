@@ -10,7 +10,7 @@ namespace BusinessAPIExtension
 {
     /// <summary>
     /// Copies product records between the local database and the remote CRM service, matching them
-    /// by ItemCode. LastSyncTime is advanced only when the last submitted record succeeded.
+    /// by ItemCode. LastSyncTime is advanced only when every submitted record succeeded.
     /// </summary>
     public class ProductSynchronizer
     {
@@ -79,10 +79,11 @@ namespace BusinessAPIExtension
                 lastSyncTime = DateTime.Now.AddDays(-30);
             }
 
-            // The flag ends up holding the outcome of the last record processed. A success after
-            // earlier failures still sets it to true, and when there are no records in either
-            // direction it stays false.
+            // The flag records that at least one record succeeded; syncFailed records that any
+            // record failed. When there are no records in either direction it stays false.
             var syncSuccess = false;
+            var syncFailed = false;
+            var syncStartTime = DateTime.Now;
 
             using (var context = new EnterpriseContext())
             {
@@ -115,7 +116,7 @@ namespace BusinessAPIExtension
                             this.ExceptionManager.Process<Product>(() => this.ProductsClient.Submit(x), "GrasslandPolicy");
                             syncSuccess = true;
                         }
-                        catch { syncSuccess = false; }
+                        catch { syncSuccess = false; syncFailed = true; }
                     });
                 }
 
@@ -148,17 +149,16 @@ namespace BusinessAPIExtension
                             this.ExceptionManager.Process<Product>(() => this.Products.Submit(x), "GrasslandPolicy");
                             syncSuccess = true;
                         }
-                        catch { syncSuccess = false; }
+                        catch { syncSuccess = false; syncFailed = true; }
                     });
                 }
 
-                // LastSyncTime is set to the end of the run rather than its start. A record
-                // changed while the sync is running can then fall before the new mark and never be
-                // picked up.
-                if (syncSuccess)
+                // LastSyncTime is set to the start of the run, so a record changed while the sync
+                // is running is picked up by the next run.
+                if (syncSuccess && !syncFailed)
                 {
                     this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                        .Configure<DateTime>(x => x.Synchronization.Product.LastSyncTime, DateTime.Now);
+                        .Configure<DateTime>(x => x.Synchronization.Product.LastSyncTime, syncStartTime);
                 }
             }
         }
