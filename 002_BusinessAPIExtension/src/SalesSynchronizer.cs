@@ -173,6 +173,8 @@ namespace BusinessAPIExtension
         private void syncSalesBill(EnterpriseContext context)
         {
             bool syncSuccess = false;
+            bool syncFailed = false;
+            var syncStart = DateTime.Now;
             // Both this list and the remote list use the same filter; the remote list is fetched
             // but not read below.
             var SalesBillCollection = SalesBills.GetCollection(query, "SalesBillLines", "SalesBillReceipts").ToList();
@@ -231,7 +233,7 @@ namespace BusinessAPIExtension
                         });
 
                         // Customers are matched by name, first hit wins. When there is no match,
-                        // the local customer id is kept as it is.
+                        // the bill is sent with no customer.
                         if (x.CustomerId != null)
                         {
                             var customer = Customers.GetItemById(x.CustomerId.Value);
@@ -240,12 +242,15 @@ namespace BusinessAPIExtension
                             {
                                 x.CustomerId = searchCustomer.Id;
                             }
+                            else
+                            {
+                                x.CustomerId = null;
+                            }
                         }
 
 
-                        // Submit returning null counts as failure. The flag holds the result of
-                        // the last submitted bill only, so an earlier failure followed by a
-                        // success still advances the sync time.
+                        // Submit returning null counts as failure. The sync time advances only
+                        // when at least one bill was sent and none failed.
                         try
                         {
                             var result = SalesBillsClient.Submit(x);
@@ -261,16 +266,16 @@ namespace BusinessAPIExtension
                         catch
                         {
                             syncSuccess = false;
+                            syncFailed = true;
                         }
                     }
                 });
 
-                if (syncSuccess)
+                if (syncSuccess && !syncFailed)
                 {
-                    // The stored time is the moment of saving, not the latest update date that was
-                    // sent, so changes made while the loop ran fall inside the next window only if
-                    // they are later than this.
-                    ConfigurationManager.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.SalesBill.LastSyncTime, DateTime.Now);
+                    // The stored time is the moment before the bills were read, so changes made
+                    // while the loop ran fall inside the next window.
+                    ConfigurationManager.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.SalesBill.LastSyncTime, syncStart);
                 }
             }
         }
