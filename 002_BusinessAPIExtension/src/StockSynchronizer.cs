@@ -38,8 +38,8 @@ namespace BusinessAPIExtension
 				var password = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.Password);
 
 				// Credentials are reset only when the configured user name differs from the one
-				// already on the stock client; the branch client is updated in the same step and
-				// assumed to share that state.
+				// already on the stock client; the branch and product clients are updated in the
+				// same step and assumed to share that state.
 				if (this.StocksClient != null &&
 					this.StocksClient.ChannelFactory != null &&
 					this.StocksClient.ChannelFactory.Credentials != null &&
@@ -51,6 +51,9 @@ namespace BusinessAPIExtension
 
 					this.BranchesClient.ChannelFactory.Credentials.UserName.UserName = userName;
 					this.BranchesClient.ChannelFactory.Credentials.UserName.Password = password;
+
+					this.ProductClient.ChannelFactory.Credentials.UserName.UserName = userName;
+					this.ProductClient.ChannelFactory.Credentials.UserName.Password = password;
 				}
 			}
 			catch { }
