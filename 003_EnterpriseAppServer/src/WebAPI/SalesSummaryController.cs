@@ -17,10 +17,10 @@ namespace Enterprise.AppServer.WebAPI
         {
             var start = startDate.Date;
             var end = endDate.Date.AddDays(1);
-            var condition = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}')", start, end);
+            var condition = string.Format("(it.Document.Date >= DATETIME'{0:yyyy-MM-dd HH:mm}' AND it.Document.Date < DATETIME'{1:yyyy-MM-dd HH:mm}')", start, end);
             if (branchId != 0)
             {
-                condition = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND (it.BranchId = {2})", start, end, branchId);
+                condition = string.Format("(it.Document.Date >= DATETIME'{0:yyyy-MM-dd HH:mm}' AND it.Document.Date < DATETIME'{1:yyyy-MM-dd HH:mm}') AND (it.BranchId = {2})", start, end, branchId);
             }
             var report = SalesSummaryReportService.GetCollection(condition, new string[] { "Branch" });
             return report;
