@@ -70,8 +70,10 @@ namespace Grassland.Client
                 }
                 catch (Exception ex)
                 {
-                    ExceptionManager.HandleException(ex, "GrasslandPolicy");
+                    bool rethrow = ExceptionManager.HandleException(ex, "GrasslandPolicy");
                     proxy.Abort();
+                    if (rethrow)
+                        throw;
                 }
             }
         }
