@@ -106,7 +106,7 @@ namespace Grassland.Client
                     RoleAuthorization authorization = role.Authorization;
                     if (authorization == null)
                     {
-                        return false;
+                        continue;
                     }
 
                     if (authorization.Rights.ContainsKey(context) && authorization.Rights[context])
