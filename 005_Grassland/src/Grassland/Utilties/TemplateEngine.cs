@@ -80,7 +80,7 @@ namespace Grassland.Utilties
             Regex regex = new Regex("{{(?<expression>\\S[^|\\s\\\\}]*)(\\|(?<filter>\\w*)(:(?<filterparameter>\\w*))?)?}}");
             IEnumerable<Match> matches = regex.Matches(content).OfType<Match>();
             List<BindResult> bindResults = new List<BindResult>();
-            List<KeyValuePair<string, List<object>>> listsMappedFromBag = bag.Where(x => x.Value.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable))).Select(x => new KeyValuePair<string, List<object>>(x.Key, (x.Value as System.Collections.IEnumerable).OfType<object>().ToList())).ToList();
+            List<KeyValuePair<string, List<object>>> listsMappedFromBag = bag.Where(x => x.Value.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable)) && !(x.Value is string)).Select(x => new KeyValuePair<string, List<object>>(x.Key, (x.Value as System.Collections.IEnumerable).OfType<object>().ToList())).ToList();
             foreach (var match in matches)
             {
                 try
@@ -168,7 +168,7 @@ namespace Grassland.Utilties
 
 
                   Type type = x.Value.GetType();
-                  if (type.GetInterface("IEnumerable") != null)
+                  if (type.GetInterface("IEnumerable") != null && !(x.Value is string))
                   {
 
                       object item = (x.Value as System.Collections.IEnumerable).OfType<object>().FirstOrDefault();
@@ -178,7 +178,8 @@ namespace Grassland.Utilties
                       }
                       else
                       {
-                          mappedType = type.GetGenericArguments().First();
+                          Type elementType = type.IsArray ? type.GetElementType() : type.GetGenericArguments().FirstOrDefault();
+                          mappedType = elementType != null && !elementType.IsValueType ? elementType : typeof(object);
 
                       }
                   }
@@ -199,7 +200,7 @@ namespace Grassland.Utilties
             var script = CSScript.Evaluator.LoadDelegate<Func<Dictionary<string, object>, object>>(cscode);
             Dictionary<string, object> bag2 = bag.ToDictionary(x => x.Key, x =>
              {
-                 if (x.Value.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable)))
+                 if (x.Value.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable)) && !(x.Value is string))
                  {
                      List<object> objects = (x.Value as System.Collections.IEnumerable).OfType<object>().ToList();
                      if (objects.Count > iteration)
@@ -256,7 +257,7 @@ namespace Grassland.Utilties
                     {
                         paragraph.ReplaceText(x.MatchedSyntax, x.Result, false, RegexOptions.None);
                     }
-                    else if (x.Items.Any() && x.Items.First().RetrievedValues != null && x.Items.First().RetrievedValues.Any())
+                    else if (x.Items != null && x.Items.Any() && x.Items.First().RetrievedValues != null && x.Items.First().RetrievedValues.Any())
                     {
                         paragraph.ReplaceText(x.MatchedSyntax, x.Items.First().RetrievedValues.First(), false, RegexOptions.None);
                     }
@@ -272,7 +273,7 @@ namespace Grassland.Utilties
                        {
                            paragraph.ReplaceText(x.MatchedSyntax, x.Result);
                        }
-                       else if (x.Items.Any() && x.Items.First().RetrievedValues != null && x.Items.First().RetrievedValues.Any())
+                       else if (x.Items != null && x.Items.Any() && x.Items.First().RetrievedValues != null && x.Items.First().RetrievedValues.Any())
                        {
                            paragraph.ReplaceText(x.MatchedSyntax, x.Items.First().RetrievedValues.First());
                        }
@@ -320,7 +321,7 @@ namespace Grassland.Utilties
                         if (modifyingTable)
                         {
                             List<List<List<BindResult>>> allBindResults = targetRow.Cells.Select(cell => cell.Paragraphs.Select(paragraph => bindSyntax(bag, paragraph.Text)).ToList()).ToList();
-                            int maxResult = allBindResults.SelectMany(bindResults => bindResults.SelectMany(x => x.SelectMany(y => y.Items))).Max(z => z.RetrievedValues.Count);
+                            int maxResult = allBindResults.SelectMany(bindResults => bindResults.SelectMany(x => x.SelectMany(y => y.Items ?? new List<BindResultItem>()))).Max(z => z.RetrievedValues.Count);
                             for (int j = 0; j < maxResult; j++)
                             {
                                 Row newRow = table.InsertRow(targetRow, i);
@@ -332,8 +333,8 @@ namespace Grassland.Utilties
                                         var workingParagraph = cell.Paragraphs[l];
                                         allBindResults[k][l].ForEach(bindResult =>
                                       {
-                                          string result = string.Empty;
-                                          var longestItem = bindResult.Items.OrderByDescending(x => x.RetrievedValues.Count).FirstOrDefault();
+                                          string result = bindResult.Result ?? string.Empty;
+                                          var longestItem = bindResult.Items == null ? null : bindResult.Items.OrderByDescending(x => x.RetrievedValues.Count).FirstOrDefault();
                                           if (longestItem != null && longestItem.RetrievedValues.Count > j)
                                           {
                                               result = longestItem.RetrievedValues[j];
