@@ -99,6 +99,7 @@ namespace FileOrganizer.Applications
                 // Folders keep the order of GroupUnits, and that order becomes the order of nested
                 // directories under the destination path.
                 Folders = configuration.GroupUnits.Select(x => new FolderUnitVM { Model = x }).ToList();
+                refreshFolder();
             }
         }
 
@@ -218,7 +219,10 @@ namespace FileOrganizer.Applications
                 }
                 path.Add(System.IO.Path.GetFileName(file));
                 var newFile = System.IO.Path.Combine(path.ToArray());
-                // File.Move throws if a file of the same name already exists in the target folder.
+                // File.Move throws if a file of the same name already exists in the target folder,
+                // so such a file is skipped and left where it is.
+                if (System.IO.File.Exists(newFile))
+                    continue;
                 System.IO.File.Move(file, newFile);
             }
         }
