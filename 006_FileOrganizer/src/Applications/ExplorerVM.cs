@@ -207,10 +207,7 @@ namespace FileOrganizer.Applications
                 this.Model = this.Service.GetItem(Model.Id.ToString(), this.includes);
             } else
             {
-                var serverClient = this.Container.Resolve<StandardClient<GatewayExploreDTO>>();
-                serverClient.ChannelFactory.Credentials.UserName.UserName = this.ConfigurationManager.Set<NorrilorConfiguration>().Get<String>(x => x.UserPreference.Username);
-                serverClient.ChannelFactory.Credentials.UserName.Password = this.ConfigurationManager.Set<NorrilorConfiguration>().Get<String>(x => x.UserPreference.Password);
-                this.Model = serverClient.GetItem(Model.Id.ToString(), this.includes);
+                this.Model = this.client.GetItem(Model.Id.ToString(), this.includes);
             }
             this.FolderPath.Clear();
             loadItems(Model.Content);
