@@ -67,6 +67,7 @@ namespace FileOrganizer.Applications
             var serverfileInfo = FileInfoDTOs.GetItem(SourceFilePath);
             long serverfileLength = serverfileInfo.FileLength;
             System.IO.Stream stream = StreamService.DownloadFile(fileDownload);
+            using (stream)
             using (FileStream fileStream = new FileStream(DestinationFilePath, FileMode.Create))
             {
                 bool cancel = false;
@@ -148,6 +149,7 @@ namespace FileOrganizer.Applications
             }
             catch 
             {
+                throw;
                 
             }
         }
@@ -209,6 +211,7 @@ namespace FileOrganizer.Applications
                 long fileLength = Item.Size;                    
                 System.IO.Stream stream = proxy.DownloadFile(fileDownload);
 
+                using (stream)
                 using (FileStream fileStream = new FileStream(destination, FileMode.Create))
                 {
                     bool cancel = false;
@@ -236,6 +239,7 @@ namespace FileOrganizer.Applications
             }
             catch 
             {
+                throw;
                 
             }
         }
