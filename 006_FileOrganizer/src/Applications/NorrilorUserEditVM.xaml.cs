@@ -40,10 +40,14 @@ namespace FileOrganizer.Applications
                 return false;
             }
 
-            // Runs before base.preSave, so the login is created even if the base save then
-            // declines.
-            SecurityGuard.CreateUser(this.Model.Username, this.Password, this.Email);
-            return base.preSave(out isNew);
+            // The login is created only for a new user, and only once the base save accepts it.
+            bool wasNew = this.Model.Id == 0;
+            bool accepted = base.preSave(out isNew);
+            if (accepted && wasNew)
+            {
+                SecurityGuard.CreateUser(this.Model.Username, this.Password, this.Email);
+            }
+            return accepted;
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)
