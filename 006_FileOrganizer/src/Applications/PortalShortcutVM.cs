@@ -224,6 +224,8 @@ namespace FileOrganizer.Applications
         {
             UriQuery query = new UriQuery();
             string[] files = ((string[])item.GetData(DataFormats.FileDrop));
+            if (files == null)
+                return;
             // Paths are joined with ';', so two files become "C:\a.txt;C:\b.txt". The receiving
             // view must split on the same character.
             string value = string.Join(";", files.ToArray());
