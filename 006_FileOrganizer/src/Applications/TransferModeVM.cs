@@ -147,7 +147,7 @@ namespace FileOrganizer.Applications
             }
             // With more than three items, only the first three are listed and the rest are folded
             // into one summary row carrying their combined length. With three or fewer,
-            // DisplayFileList is left unchanged.
+            // every item is listed.
             if (FileList.Count > 3)
             {
                 var files = FileList.Take(3).ToList();
@@ -158,6 +158,10 @@ namespace FileOrganizer.Applications
                 });
 
                 DisplayFileList = files;
+            }
+            else
+            {
+                DisplayFileList = FileList;
             }
 
             AbleCreateGateway = false;
