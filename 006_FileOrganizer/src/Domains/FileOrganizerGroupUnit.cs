@@ -7,7 +7,7 @@ namespace FileOrganizer.Domains
 {
     /// <summary>
     /// Self-referencing group unit: each unit may link to a parent and a child unit of the same
-    /// type, forming a chain that Entity Framework maps through the paired InverseProperty
+    /// type, forming a chain that Entity Framework maps through the ForeignKey
     /// attributes.
     /// </summary>
     [DataContract]
@@ -26,7 +26,7 @@ namespace FileOrganizer.Domains
         /// Nullable, so a unit at the head of the chain has no parent.
         /// </summary>
         [DataMember]
-        [InverseProperty("Child")]
+        [ForeignKey("Parent")]
         public int? ParentId { get; set; }
 
         [DataMember]
@@ -36,7 +36,7 @@ namespace FileOrganizer.Domains
         /// Nullable, so the last unit in the chain has no child.
         /// </summary>
         [DataMember]
-        [InverseProperty("Parent")]
+        [ForeignKey("Child")]
         public int? ChildId { get; set; }
 
         [DataMember]
