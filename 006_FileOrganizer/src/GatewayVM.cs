@@ -146,16 +146,19 @@ namespace FileOrganizer
 		{
 			this.DragOver = false;
 			string[] dataPresent = (string[])item.GetData(DataFormats.FileDrop);
-			string fileName = Path.GetFileName(dataPresent[0].ToString());
-			string str = dataPresent[0].ToString();
-			string str1 = Path.Combine(this.Model.DestinationPath, fileName);
-			if (!Directory.Exists(str))
+			for (int i = 0; i < dataPresent.Length; i++)
 			{
-				File.Copy(str, str1, true);
-			}
-			else
-			{
-				GatewayVM.DirectoryCopy(str, Path.Combine(this.Model.DestinationPath, Path.GetFileName(str)), true);
+				string fileName = Path.GetFileName(dataPresent[i].ToString());
+				string str = dataPresent[i].ToString();
+				string str1 = Path.Combine(this.Model.DestinationPath, fileName);
+				if (!Directory.Exists(str))
+				{
+					File.Copy(str, str1, true);
+				}
+				else
+				{
+					GatewayVM.DirectoryCopy(str, Path.Combine(this.Model.DestinationPath, Path.GetFileName(str)), true);
+				}
 			}
 			this.showNotification("Copied successfully.");
 		}
@@ -165,16 +168,19 @@ namespace FileOrganizer
 		{
 			this.DragOver = false;
 			string[] dataPresent = (string[])item.GetData(DataFormats.FileDrop);
-			string fileName = Path.GetFileName(dataPresent[0].ToString());
-			string str = dataPresent[0].ToString();
-			string str1 = Path.Combine(this.Model.DestinationPath, fileName);
-			if (!Directory.Exists(str))
+			for (int i = 0; i < dataPresent.Length; i++)
 			{
-				File.Move(str, str1);
-			}
-			else
-			{
-				Directory.Move(str, str1);
+				string fileName = Path.GetFileName(dataPresent[i].ToString());
+				string str = dataPresent[i].ToString();
+				string str1 = Path.Combine(this.Model.DestinationPath, fileName);
+				if (!Directory.Exists(str))
+				{
+					File.Move(str, str1);
+				}
+				else
+				{
+					Directory.Move(str, str1);
+				}
 			}
 			this.showNotification("Moved successfully.");
 		}
@@ -195,7 +201,7 @@ namespace FileOrganizer
 			foreach (FileInfo fileInfo in files)
 			{
 				string str = Path.Combine(destDirName, fileInfo.Name);
-				fileInfo.CopyTo(str, false);
+				fileInfo.CopyTo(str, true);
 			}
 			if (copySubDirs)
 			{
