@@ -205,12 +205,15 @@ namespace FileOrganizer
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
-            // Pairs with the subscription made in the constructor.
+            // Pairs with the subscription made in the constructor or in OnNavigatedTo.
             EventAggregator.GetEvent<FileDropEvent>().Unsubscribe(subscriptionToken);
+            subscriptionToken = null;
         }
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
+            if (subscriptionToken == null)
+                subscriptionToken = EventAggregator.GetEvent<FileDropEvent>().Subscribe(fileDropped);
             var id = navigationContext.Parameters["id"];
             // SingleOrDefault leaves Item null for an unknown id and throws if two received items
             // share an id; the Guid constructor throws on a malformed id.
