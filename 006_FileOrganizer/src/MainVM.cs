@@ -193,7 +193,7 @@ namespace FileOrganizer
 					string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
 					saveFileDialog1.InitialDirectory = folderPath;
 					saveFileDialog1.FileName = str1;
-					bool? nullable = saveFileDialog1.ShowDialog();
+					bool? nullable = Application.Current.Dispatcher.Invoke(() => saveFileDialog1.ShowDialog());
 					if (nullable.HasValue && nullable.Value)
 					{
 						string str2 = "http://vendor.example/api/main/download/";
