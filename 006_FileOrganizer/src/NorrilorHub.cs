@@ -59,15 +59,14 @@ namespace FileOrganizer
                 var user = Context.QueryString["user"].ToString();
                 var info = new Tuple<string, string>(user, ip);
 
-                // The live connection is removed whenever any connection for the key is still
-                // listed, before this one is taken off, so it goes on the first disconnect, not
-                // the last.
-                if (ConnectionManager.Connections.GetConnections(info).Any())
+                // This connection is taken off first, and the live connection is removed only when
+                // no connection for the key is still listed, so it goes on the last disconnect.
+                ConnectionManager.Connections.Remove(info, Context.ConnectionId);
+                if (!ConnectionManager.Connections.GetConnections(info).Any())
                 {
                     ConnectionManager.RemoveLiveConnection(info.Item2);
 
                 }
-                ConnectionManager.Connections.Remove(info, Context.ConnectionId);
 
                 // Publishes an empty DTO only as a signal for listeners to reload the connection
                 // list.
