@@ -49,7 +49,7 @@ namespace FileOrganizer.Services
                 context.Configuration.ProxyCreationEnabled = true;
                 var entity = context.FileOrganizerConfigurations.Find(System.Convert.ToInt32(id));
                 var mapper = AutoMapper.Mapper.Map<FileOrganizerConfiguration>(entity);
-                if (mapper.FileOrganizerGroupUnit != null)
+                if (mapper != null && mapper.FileOrganizerGroupUnit != null)
                 {
                     var entityClone = entity.FileOrganizerGroupUnit;
                     var mapperClone = mapper.FileOrganizerGroupUnit;
