@@ -182,7 +182,7 @@ namespace FileOrganizer.Services
             var path = Path.Combine(config.DestinationPath, item.Name);
             var relativePath = Path.Combine(config.DestinationPath, item.Name);
             bool isDirectory = false;
-            if (!isWithin(config.DestinationPath, path))
+            if (!isWithin(config.DestinationPath, path) || isWithin(path, config.DestinationPath))
             {
                 return;
             }
@@ -226,6 +226,7 @@ namespace FileOrganizer.Services
                         Type = AuditLogType.Error
                     };
                     AuditLogs.Submit(log);
+                    return;
                 }
             }
 
