@@ -55,13 +55,13 @@ namespace FileOrganizer
             var baseDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             var fileSystem = Path.Combine(baseDirectory, "App");
 
-            var options = new FileServerOptions { FileSystem = new PhysicalFileSystem(@".\App") };
+            var options = new FileServerOptions { FileSystem = new PhysicalFileSystem(fileSystem) };
 
+            appBuilder.UseCors(CorsOptions.AllowAll);
             ConfigureOAuth(appBuilder);
 
             options.StaticFileOptions.ContentTypeProvider = new APKContentTypeProvider();
             appBuilder.UseFileServer(options);
-            appBuilder.UseCors(CorsOptions.AllowAll);
 
             // Configure Web API for self-host. 
             var config = new HttpConfiguration();
