@@ -132,12 +132,12 @@ namespace FileOrganizer.WebAPI
             if (!isInsideFolder(now, file)) return BadRequest();
 
             System.Drawing.Image image;
+            ImageFormat imageFormat;
             using (var bmpTemp = new Bitmap(file))
             {
                 image = new Bitmap(bmpTemp);
+                imageFormat = bmpTemp.RawFormat;
             }
-
-            ImageFormat imageFormat = image.RawFormat;
 
             if (item.Degree == 90)
             {
