@@ -127,7 +127,8 @@ namespace FileOrganizer.WebAPI
         private HttpResponseMessage prepareThumbnailImage(string path,int width)
         {
             var memoryStream = new MemoryStream();
-            var bitmap = System.Drawing.Image.FromFile(path);
+            using (var bitmap = System.Drawing.Image.FromFile(path))
+            {
             var height = (int)((double)bitmap.Height/(double)bitmap.Width * width);
 
             if (bitmap.Width < width) {
@@ -137,7 +138,7 @@ namespace FileOrganizer.WebAPI
                 _response.Content = new StreamContent(memoryStream);
                 return _response;
             }
-            Bitmap thumb = new Bitmap(width, height);
+            using (Bitmap thumb = new Bitmap(width, height))
             using (Graphics graphic = Graphics.FromImage(thumb))
             {
                 graphic.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -152,6 +153,7 @@ namespace FileOrganizer.WebAPI
                 memoryStream.Position = 0;
                 response.Content = new StreamContent(memoryStream);
                 return response;
+            }
             }
         }
 
@@ -342,8 +344,8 @@ namespace FileOrganizer.WebAPI
         public object PostRetrieveSharedItem(string guid){
             this.WebAccessMonitor.NewRequest(Request);
             SharedItem isExist = SharedItems.GetCollection().Where(x => x.GUID == guid).SingleOrDefault();
-            if(isExist != null)
-                return true;
+            if(isExist == null)
+                return false;
             else
                 return new
                 {
