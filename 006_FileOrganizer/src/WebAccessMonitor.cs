@@ -25,6 +25,8 @@ namespace FileOrganizer
 			set;
 		}
 
+		private readonly object requestsLock = new object();
+
 		public List<WebRequestDashboard> WebRequests
 		{
 			get;
@@ -45,10 +47,13 @@ namespace FileOrganizer
 
 		private void timer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			if (this.WebRequests.Any<WebRequestDashboard>((WebRequestDashboard x) => x.Added.AddMinutes(5) < DateTime.Now))
+			lock (this.requestsLock)
 			{
-				this.WebRequests.RemoveAll((WebRequestDashboard x) => x.Added.AddMinutes(5) < DateTime.Now);
-				this.EventService.GetEvent<WebRequestUpdateEvent>().Publish("");
+				if (this.WebRequests.Any<WebRequestDashboard>((WebRequestDashboard x) => x.Added.AddMinutes(5) < DateTime.Now))
+				{
+					this.WebRequests.RemoveAll((WebRequestDashboard x) => x.Added.AddMinutes(5) < DateTime.Now);
+					this.EventService.GetEvent<WebRequestUpdateEvent>().Publish("");
+				}
 			}
 		}
 
@@ -66,34 +71,38 @@ namespace FileOrganizer
 				{
 				}
 			}
-			if (!this.WebRequests.Any<WebRequestDashboard>((WebRequestDashboard x) => x.IPAddress == remoteIpAddress))
+			lock (this.requestsLock)
 			{
-				WebRequestDashboard webRequestDashboard = new WebRequestDashboard()
+				if (!this.WebRequests.Any<WebRequestDashboard>((WebRequestDashboard x) => x.IPAddress == remoteIpAddress))
 				{
-					Name = "",
-					DeviceName = "",
-					IPAddress = remoteIpAddress,
-					Type = "Desktop"
-				};
-				this.WebRequests.Add(webRequestDashboard);
-				this.EventService.GetEvent<WebRequestUpdateEvent>().Publish("");
-				Task.Factory.StartNew(() => {
-					try
+					WebRequestDashboard webRequestDashboard = new WebRequestDashboard()
 					{
-						webRequestDashboard.DeviceName = System.Net.Dns.GetHostEntry(remoteIpAddress).HostName;
-					}
-					catch (Exception)
-					{
-						webRequestDashboard.Type = "Mobile";
-					}
-				}).ContinueWith((Task x) => {
-				});
-				return;
+						Name = "",
+						DeviceName = "",
+						IPAddress = remoteIpAddress,
+						Type = "Desktop",
+						Added = DateTime.Now
+					};
+					this.WebRequests.Add(webRequestDashboard);
+					this.EventService.GetEvent<WebRequestUpdateEvent>().Publish("");
+					Task.Factory.StartNew(() => {
+						try
+						{
+							webRequestDashboard.DeviceName = System.Net.Dns.GetHostEntry(remoteIpAddress).HostName;
+						}
+						catch (Exception)
+						{
+							webRequestDashboard.Type = "Mobile";
+						}
+					}).ContinueWith((Task x) => {
+					});
+					return;
+				}
+				(
+					from x in this.WebRequests
+					where x.IPAddress == remoteIpAddress
+					select x).ToList<WebRequestDashboard>().ForEach((WebRequestDashboard x) => x.Added = DateTime.Now);
 			}
-			(
-				from x in this.WebRequests
-				where x.IPAddress == remoteIpAddress
-				select x).ToList<WebRequestDashboard>().ForEach((WebRequestDashboard x) => x.Added = DateTime.Now);
 		}
 
 		public bool Process
