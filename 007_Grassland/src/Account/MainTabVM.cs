@@ -71,6 +71,8 @@ namespace Grassland.Account
             {
                 LoggedIn = true;
                 UserName = securityGuard.CurrentUser;
+                canCreateUser = securityGuard.Authorized("AddNewUser");
+                canUpdateRole = securityGuard.Authorized("ChangeRole");
             }
 
             eventService.GetEvent<Infrastructure.Event.UserChangeEvent>().Subscribe(x =>
@@ -79,7 +81,7 @@ namespace Grassland.Account
                     canCreateUser = securityGuard.Authorized("AddNewUser");
                     canUpdateRole = securityGuard.Authorized("ChangeRole");
                 }
-                );
+                , true);
 
             eventService.GetEvent<Infrastructure.Event.PaneViewUpdate>().Subscribe(x => { this.RaisePropertyChanged(() => CanArrangeView); });
 
