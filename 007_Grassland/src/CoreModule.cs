@@ -112,13 +112,18 @@ namespace Grassland
                 if (!regionManager.Regions["NavigationRegion"].Views.Any(x => x is MenuV))
                     regionManager.RegisterViewWithRegion("NavigationRegion", typeof(MenuV));
 
-                // Skipped when the view survived; otherwise a new view and a new scoped manager
+                // Activated when the view survived; otherwise a new view and a new scoped manager
                 // replace the "DataActionManager" instance.
                 if (!regionManager.Regions["MainRegion"].Views.OfType<DataActionView>().Any())
                 {
                     var data = Container.Resolve<DataActionView>("DataActionView");
-                    var dataRegion=regionManager.Regions["MainRegion"].Add(data);
+                    var dataRegion=regionManager.Regions["MainRegion"].Add(data, null, true);
                     Container.RegisterInstance("DataActionManager", dataRegion);
+                }
+                else
+                {
+                    var existing = regionManager.Regions["MainRegion"].Views.OfType<DataActionView>().First();
+                    regionManager.Regions["MainRegion"].Activate(existing);
                 }
                 Container.Resolve<IEventAggregator>().GetEvent<UserChangeEvent>().Publish(null);
                 return;
