@@ -55,15 +55,14 @@ namespace Grassland
             if (result.HasValue && result.Value)
             {
                 // Only the file name is kept, so templates are matched by name and not by folder.
-                Model.Filename = Path.GetFileName(fileDialog.FileName);
+                var newFilename = Path.GetFileName(fileDialog.FileName);
                 // Apostrophes are doubled to keep the name one quoted literal, so O'Neil.rdlc is
                 // queried as 'O''Neil.rdlc'.
-                var exists = DocumentTemplates.GetCollection($"it.Filename = '{Model.Filename.Replace("'", "''")}'", null).Any();
+                var exists = DocumentTemplates.GetCollection($"it.Filename = '{newFilename.Replace("'", "''")}'", null).Any();
 
                 if (exists)
                 {
-                    // If the user declines, Filename has already changed but FileStream keeps the
-                    // old bytes.
+                    // If the user declines, Filename and FileStream both keep their old values.
                     InteractionService.Raise(new Confirmation()
                     {
                         Title = "Template Exists",
@@ -96,6 +95,7 @@ namespace Grassland
         private void saveTemplate(string fileName)
         {
             Model.FileStream = File.ReadAllBytes(fileName);
+            Model.Filename = Path.GetFileName(fileName);
             Model.UpdatedDate = DateTime.Now;
         }
 
