@@ -404,7 +404,7 @@ namespace Grassland
             {
                 var array = JsonConvert.DeserializeObject<List<ConfigurationExportModel>>(File.ReadAllText(fileName));
                 var configurations = Items.SelectMany(x => retrieveConfigurations(x, true)).ToList();
-                foreach (var configuration in configurations.Where(x => x.Field != null))
+                foreach (var configuration in configurations.Where(x => x.Field != null || (x.PropertyInfo != null && x.PropertyInfo.PropertyType == typeof(string))))
                 {
                     // Only the first entry with a matching path is used, and paths absent from the
                     // file keep their current value. Imported values stay in memory until Accept
