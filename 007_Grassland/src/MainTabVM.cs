@@ -51,6 +51,8 @@ namespace Grassland
 
 		private MainTabService mainTabService;
 
+		private List<TabActionGroup> actionGroups;
+
 		[Dependency]
 		public GrasslandInteractionService InteractionService { get; set; }
 
@@ -167,6 +169,7 @@ namespace Grassland
 				.ToList();
 
 			TabGroups.AddRange(mainGroups);
+			actionGroups = mainGroups;
 
 			mainTabService.RibbonGroups.CollectionChanged += RibbonGroups_CollectionChanged;
 
@@ -214,7 +217,7 @@ namespace Grassland
 
 		private void RibbonGroups_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
-			TabGroups = mainTabService.RibbonGroups.ToList();
+			TabGroups = mainTabService.RibbonGroups.Cast<object>().Concat(actionGroups).ToList();
 			RaisePropertyChanged(() => TabGroups);
 		}
 
