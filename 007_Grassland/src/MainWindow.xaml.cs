@@ -125,6 +125,11 @@ namespace Grassland
 
         void MainWindow_Closing(object sender, CancelEventArgs e)
         {
+            if (e.Cancel)
+            {
+                return;
+            }
+
             try
             {
                 this.MyIcon.Dispose();
