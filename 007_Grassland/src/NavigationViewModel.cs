@@ -186,10 +186,17 @@ namespace Grassland
           if (openFileDialog.ShowDialog().Value)
           {
               var datafolder = LocalSettingsManager.CurrentDataFolder;
-              // Extracts over the current data folder. There is no catch here, so a failed unzip
-              // propagates and the success message is skipped.
-              ZipHelper.Unzip(datafolder, openFileDialog.FileName);
-              grasslandInteractionService.Success("Data is successfully restored.");             
+              // Extracts over the current data folder. A failed unzip reports an error and the
+              // success message is skipped.
+              try
+              {
+                  ZipHelper.Unzip(datafolder, openFileDialog.FileName);
+                  grasslandInteractionService.Success("Data is successfully restored.");
+              }
+              catch (Exception)
+              {
+                  grasslandInteractionService.Error("Data restore failed.");
+              }
           }
       } 
 
