@@ -33,6 +33,7 @@ namespace Grassland
 		private DelegateCommand nextTutorialCommand;
 		private DelegateCommand grasslandChannelCommand;
 		private DelegateCommand supportCommand;
+		private readonly object tutorialsLock = new object();
 
 		public IGrasslandOnlineResoucesService OnlineTutorialService
 		{
@@ -107,7 +108,9 @@ namespace Grassland
 			Logger.Write("Requesting online resources", "Info");
 			if (hasTutorial)
 			{
-				if (!contextualTutorials.ContainsKey(context))
+				bool cached;
+				lock (tutorialsLock) cached = contextualTutorials.ContainsKey(context);
+				if (!cached)
 				{
 					// These catches only see errors raised while starting the task. Load failures
 					// surface as a faulted task in the continuation.
@@ -120,17 +123,20 @@ namespace Grassland
 							{
 								// The result is cached even when it is empty, so an empty context
 								// is never fetched again.
-								contextualTutorials.Add(context, result.Result);
-								if (result.Result.Any())
+								lock (tutorialsLock)
 								{
-									Tutorials = contextualTutorials[context];
-									CurrentTutorial = Tutorials.First();
+									contextualTutorials[context] = result.Result;
+									List<OnlineResource> fallback;
+									if (result.Result.Any() || !contextualTutorials.TryGetValue("default", out fallback))
+									{
+										Tutorials = contextualTutorials[context];
+									}
+									else
+									{
+										Tutorials = fallback;
+									}
 								}
-								else
-								{
-									Tutorials = contextualTutorials["default"];
-									CurrentTutorial = Tutorials.First();
-								}
+								CurrentTutorial = Tutorials.FirstOrDefault();
 							}
 							else
 							{
@@ -158,10 +164,14 @@ namespace Grassland
 				}
 				else
 				{
-					Tutorials = contextualTutorials[context];
-					// An empty cached context falls back to the default list.
-					if (!Tutorials.Any()) Tutorials = contextualTutorials["default"];
-					CurrentTutorial = Tutorials.First();
+					List<OnlineResource> fallback;
+					lock (tutorialsLock)
+					{
+						Tutorials = contextualTutorials[context];
+						// An empty cached context falls back to the default list.
+						if (!Tutorials.Any() && contextualTutorials.TryGetValue("default", out fallback)) Tutorials = fallback;
+					}
+					CurrentTutorial = Tutorials.FirstOrDefault();
 				}
 			}
 			Logger.Write("Finished request online resources", "Info");
@@ -203,7 +213,7 @@ namespace Grassland
 		{
 			Uri link;
 			// Only absolute http or https links are opened. Anything else is ignored silently.
-			if (!Uri.TryCreate(CurrentTutorial.Link, UriKind.Absolute, out link)
+			if (CurrentTutorial == null || !Uri.TryCreate(CurrentTutorial.Link, UriKind.Absolute, out link)
 				|| (link.Scheme != Uri.UriSchemeHttp && link.Scheme != Uri.UriSchemeHttps))
 			{
 				return;
