@@ -65,12 +65,17 @@ namespace Grassland
         }
 
         /// <summary>
-        /// Runs on the UI thread once DoWork ends. It clears the busy flag before asking the view
-        /// to close.
+        /// Runs on the UI thread once DoWork ends. It clears the busy flag and, when the message
+        /// was sent, asks the view to close.
         /// </summary>
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             IsBusy = false;
+            if (e.Error != null)
+            {
+                MessageBox.Show("The message could not be sent: " + e.Error.Message);
+                return;
+            }
             if(RequestClose != null)
             {
                 RequestClose();
