@@ -13,6 +13,7 @@ namespace Grassland.Applications
     /// </summary>
     public class AutoRespGrid : RespGrid
     {
+        private readonly List<UIElement> generatedElements = new List<UIElement>();
         public List<FieldGenerationModel> FieldGenerations
         {
             get { return (List<FieldGenerationModel>)base.GetValue(FieldGenerationsProperty); }
@@ -39,8 +40,9 @@ namespace Grassland.Applications
                 // Every child present before the rebuild is kept and, after the generated fields
                 // are added, re-inserted at its attached Index (default 0). Each Index must not
                 // exceed the child count at the moment of its insert.
-                var elements = Children.OfType<UIElement>().ToList();
+                var elements = Children.OfType<UIElement>().Where(x => !generatedElements.Contains(x)).ToList();
                 this.Children.Clear();
+                generatedElements.Clear();
                 FieldGenerations.ForEach((field) =>
                 {
 
@@ -95,6 +97,7 @@ namespace Grassland.Applications
                         }
                     }
                 });
+                generatedElements.AddRange(Children.OfType<UIElement>());
                 elements.ForEach((x) =>
                 {
                     Children.Insert(GetIndex(x), x);
