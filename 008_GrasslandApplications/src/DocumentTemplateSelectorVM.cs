@@ -109,9 +109,13 @@ namespace Grassland.Applications
         protected override bool preSave(out bool isNew)
         {
             Model.TemplateId = SelectedTemplate.Id;
-            // The serial is read again from the store before saving; this fails for a control that
-            // was never saved.
-            Model.Serial = Service.GetItemById(Model.Id).Serial;
+            // The serial is read again from the store before saving; a control that was never
+            // saved keeps its own serial.
+            var stored = Service.GetItemById(Model.Id);
+            if (stored != null)
+            {
+                Model.Serial = stored.Serial;
+            }
             return base.preSave(out isNew);
         }
 
@@ -282,6 +286,10 @@ namespace Grassland.Applications
                 dv.Run(data.TemplateStream, data.Data.ToDictionary(x => x.Item1, y => y.Item2), "Preview " + this.Model.DocumentTypeName);
             }
             catch (GrasslandApplicationException e)
+            {
+                this.Error = e.Message;
+            }
+            catch (ApplicationException e)
             {
                 this.Error = e.Message;
             }
