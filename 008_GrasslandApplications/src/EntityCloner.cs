@@ -14,7 +14,7 @@ namespace Grassland.Applications
         public static T Clone<T>(T clone)
         {
             var text = Serialize(clone);
-            var result = (T)Deserialize(text, typeof(T));
+            var result = (T)Deserialize(text, clone.GetType());
 
             return result;
         }
@@ -23,7 +23,7 @@ namespace Grassland.Applications
         private static string Serialize(object data)
         {
             MemoryStream writer = new MemoryStream();
-            // The writer uses the runtime type, while Deserialize reads as T.
+            // The writer uses the runtime type, and Deserialize reads with the same runtime type.
             DataContractSerializer serializier = new DataContractSerializer(data.GetType());
             serializier.WriteObject(writer, data);
 
