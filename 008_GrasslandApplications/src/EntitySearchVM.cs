@@ -235,9 +235,9 @@ namespace Grassland.Applications
             }
             UriQuery q = new UriQuery();
             q.Add("new", "new");
-            // Create navigates to the edit view, not to createView; the marker new tells it to
+            // Create navigates to the create view; the marker new tells it to
             // open blank.
-            this.NavigationService.RequestNavigateAction(this.editView, q);
+            this.NavigationService.RequestNavigateAction(this.createView, q);
         }
 
         protected virtual bool canCreate(object item)
