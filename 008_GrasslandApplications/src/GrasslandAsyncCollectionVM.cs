@@ -42,7 +42,7 @@ namespace Grassland.Applications
             get { return currentPage; }
             set
             {
-                if(currentPage<0||currentPage>totalPage) currentPage=1;
+                if(value<0||value>totalPage) value=1;
                 currentPage = value;
                 RaisePropertyChanged(() => CurrentPage);
             }
