@@ -126,6 +126,14 @@ namespace Grassland.Applications
                 // told when Mode changes.
                 RaisePropertyChanged(() => CanUpdate);
                 RaisePropertyChanged(() => CanDoneUpdate);
+                if (updateCommand != null)
+                {
+                    updateCommand.RaiseCanExecuteChanged();
+                }
+                if (doneUpdateCommand != null)
+                {
+                    doneUpdateCommand.RaiseCanExecuteChanged();
+                }
             }
         }
 
