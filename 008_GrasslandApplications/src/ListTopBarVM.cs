@@ -437,7 +437,7 @@ namespace Grassland.Applications
                 model.EnumValue = string.Format("{0}.{1}", sFullName, SelectedItem);
                 filterItem.Filter = SelectedItem.ToString();
             }
-            else if (SelectedFilter != null && SelectedFilter.Item3 == typeof(int)) //主键情况
+            else if (SelectedFilter != null && (SelectedFilter.Item3 == typeof(int) || SelectedFilter.Item3 == typeof(int?))) //主键情况
             {
                 if (SelectedItem != null)
                 {
@@ -455,7 +455,7 @@ namespace Grassland.Applications
             else if (SelectedFilter != null && SelectedFilter.Item3 == typeof(Type))
             {
                 // For this type, Item2 is a format string whose {0} receives the typed text.
-                model.Query = string.Format(string.Format(SelectedFilter.Item2, SearchText));
+                model.Query = string.Format(SelectedFilter.Item2, SearchText);
             }
             FilterItems.Add(filterItem);
             // Resetting the inputs runs their own searches only when IsSearch is false. The
