@@ -249,7 +249,8 @@ namespace Grassland.Applications
                 {
                     // Bool filters become a query string of the form "it.<path> = True" or
                     // "it.<path> = False", taken from the chosen value's ToString.
-                    search.Query = "it." + ListTopBar.SelectedFilter.Item2 + " = " + ListTopBar.SelectedItem.ToString();
+                    if (ListTopBar.SelectedItem != null)
+                        search.Query = "it." + ListTopBar.SelectedFilter.Item2 + " = " + ListTopBar.SelectedItem.ToString();
                 }
                 else if (ListTopBar != null && ListTopBar.SelectedFilter != null && ListTopBar.SelectedFilter.Item3 == typeof(Type))
                 {
