@@ -93,12 +93,8 @@ namespace Grassland.Applications
 			{
 				if (this.pageSize != value)
 				{
-					int num = this.pageSize;
 					this.pageSize = value;
-					if (num != 0)
-					{
-						this.goToPage(1);
-					}
+					this.goToPage(1);
 					this.RaisePropertyChanged(() => this.TotalPage);
 					this.RaisePropertyChanged(() => this.CurrentPage);
 					this.RaisePropertyChanged(() => this.CurrentItemIndex);
@@ -135,9 +131,13 @@ namespace Grassland.Applications
 		{
 			get
 			{
-				// With PageSize 0 ("All") the division gives infinity or NaN, so the cast result
-				// is not a real page count. Example: 250 items at size 100 gives ceiling(2.5) = 3
+				// With PageSize 0 ("All") every item is on a single page, or none when empty.
+				// Example: 250 items at size 100 gives ceiling(2.5) = 3
 				// pages.
+				if (this.PageSize == 0)
+				{
+					return this.TotalItems > 0 ? 1 : 0;
+				}
 				return (int)Math.Ceiling((double)this.TotalItems / (double)this.PageSize);
 			}
 		}
@@ -171,7 +171,7 @@ namespace Grassland.Applications
 				// Clamped so the last page ends at the real total, e.g. 250 items on page 3 of
 				// size 100 ends at 250, not 300.
 				int num = this.CurrentPage * this.PageSize;
-				if (this.TotalItems <= num)
+				if (this.PageSize == 0 || this.TotalItems <= num)
 				{
 					return this.TotalItems;
 				}
@@ -246,9 +246,9 @@ namespace Grassland.Applications
 				new Tuple<string, int>("500", 500),
 				new Tuple<string, int>("All", 0)
 			};
-			// Set last, so the PageSize setter sees an old size of 0 and does not trigger a page
+			// Set last, directly on the field, so the constructor does not trigger a page
 			// jump.
-			this.PageSize = 100;
+			this.pageSize = 100;
 		}
 
 		private System.Windows.Input.ICommand goToPageCommand;
