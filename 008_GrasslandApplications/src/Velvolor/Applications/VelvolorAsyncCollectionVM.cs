@@ -101,7 +101,7 @@ namespace Grassland.Applications
                 }
                 if (SelectedQuery == "All")
                 {
-                    var sumQuery = String.Join(" OR ", QueryActions.Select(x => x.Item1).ToArray());
+                    var sumQuery = "(" + String.Join(" OR ", QueryActions.Select(x => x.Item1).ToArray()) + ")";
                     finalQuery += string.Format(sumQuery, queryText);
                 }
                 else
