@@ -157,7 +157,7 @@ namespace Grassland.Business
                             }
                             else
                             {
-                                config.Type = propertyBag[x.Key].Value.GetType().Name;
+                                config.Type = propertyBag[x.Key].Value != null ? propertyBag[x.Key].Value.GetType().Name : config.Type;
                                 var submittedConfig = this.ConfigurationSettings.Submit(config);
 
                                 if (configurationSettings.Any(y => y.Setting.Name == x.Key))
@@ -192,7 +192,7 @@ namespace Grassland.Business
                 var path = localSettingsManager.CurrentDataFolder;
                 var locals = localPropertyBag.Select(x => new ConfigurationExportModel {
                     Name = x.Key,
-                    Value = JsonConvert.SerializeObject(x.Value.Value, x.Value.Value.GetType(), new JsonSerializerSettings())
+                    Value = JsonConvert.SerializeObject(x.Value.Value, x.Value.Value != null ? x.Value.Value.GetType() : null, new JsonSerializerSettings())
                 });
 
                 // With no local values, the local file is not read or rewritten.
