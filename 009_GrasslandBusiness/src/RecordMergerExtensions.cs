@@ -45,7 +45,9 @@ namespace Grassland.Business
                         }
                         else
                         {
-                            row[column.ColumnHeader] = Convert.ChangeType(prop.GetValue(item, null), column.DataColumn.DataType);
+                            row[column.ColumnHeader] = prop.GetValue(item, null) == null
+                                ? DBNull.Value
+                                : Convert.ChangeType(prop.GetValue(item, null), column.DataColumn.DataType);
                         }
                     }
                 }
@@ -83,7 +85,7 @@ namespace Grassland.Business
                                 // boxed int and a boxed long are not seen as different.
                                 oldValue = prop.GetValue(item, null) == null
                                     ? null : Convert.ChangeType(prop.GetValue(item, null), t);
-                                if (!prop.PropertyType.IsEnum)
+                                if (!t.IsEnum)
                                 {
                                     newValue = row[columnName] == null ? null : Convert.ChangeType(row[columnName], t);
                                 }
@@ -91,7 +93,7 @@ namespace Grassland.Business
                                 {
                                     // Enum properties are rebuilt from the int that was stored in
                                     // the row.
-                                    newValue = Enum.ToObject(prop.PropertyType, Convert.ChangeType(row[columnName], typeof(int)));
+                                    newValue = Enum.ToObject(t, Convert.ChangeType(row[columnName], typeof(int)));
                                 }
                             }
                             if (newValue is string
