@@ -232,21 +232,34 @@ namespace Grassland.Business.FNB.Applications
                 try
                 {
                     // If deserialization throws, OrderPoints keeps the list built from the layout.
-                    this.OrderPoints = JsonConvert.DeserializeObject<ObservableCollection<OrderPointVM>>(content);
+                    var restored = JsonConvert.DeserializeObject<ObservableCollection<OrderPointVM>>(content);
 
-                    this.OrderPoints.ToList().ForEach(
-                        x =>
-                        {
-                            this.Refresh(x);
-
-                            if (ids.Any(y => y.Number == x.Number))
+                    if (restored != null)
+                    {
+                        restored.ToList().ForEach(
+                            x =>
                             {
-                                x.Status = OrderPointStatus.Blocked;
-                            }
-                        });
+                                try
+                                {
+                                    this.Refresh(x);
+                                }
+                                catch (Exception ex)
+                                {
+                                    Console.WriteLine($"{DateTime.Now} {ex}");
+                                }
+
+                                if (ids.Any(y => y.Number == x.Number))
+                                {
+                                    x.Status = OrderPointStatus.Blocked;
+                                }
+                            });
+
+                        this.OrderPoints = restored;
+                    }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Console.WriteLine($"{DateTime.Now} {ex}");
                 }
             }
         }
