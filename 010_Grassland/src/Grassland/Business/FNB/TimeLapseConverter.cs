@@ -18,7 +18,7 @@ namespace Grassland.Business.FNB
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (values.Count() == 2 && values[0] != null && values[0] is OrderPointVM)
+            if (values.Count() == 2 && values[0] != null && values[0] is OrderPointVM && values[1] is DateTime)
             {                                
                 var model = values[0] as OrderPointVM;
 
