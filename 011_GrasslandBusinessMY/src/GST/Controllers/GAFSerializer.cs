@@ -11,9 +11,9 @@ namespace Grassland.Business.MY.GST.Controllers
 		{
 			try
 			{
-				// Opened in append mode, so writing to an existing path adds records after its old
-				// content instead of replacing it.
-				using (StreamWriter writer = new StreamWriter(FilePath,true))
+				// Opened in overwrite mode, so writing to an existing path replaces its old
+				// content.
+				using (StreamWriter writer = new StreamWriter(FilePath,false))
 				{
 					// Record order is company, purchase, supply, ledger, then footer; a null list
 					// throws and the method returns false.
@@ -41,7 +41,7 @@ namespace Grassland.Business.MY.GST.Controllers
 				GAFcontainer _item = gafContainer;
 
 				XmlSerializer serializer = new XmlSerializer(typeof(GAFcontainer));
-				// Unlike the bar-delimited writer, this overwrites an existing file.
+				// Like the bar-delimited writer, this overwrites an existing file.
 				using (TextWriter writer = new StreamWriter(filePath))
 				{
 					serializer.Serialize(writer, _item);
