@@ -125,8 +125,8 @@ namespace Grassland.Business.MY.GST.Services
     public List<GAFPurchase> GACPurchaseList = new List<GAFPurchase>();
     public List<GAFSupply> GACSupplyList = new List<GAFSupply>();
     /// <summary>
-    /// GetContainer adds to this list on every call, and the returned container holds this same
-    /// list, so repeated calls accumulate company entries.
+    /// GetContainer replaces this list on every call before adding the company to it, and the
+    /// returned container holds that list.
     /// </summary>
     public List<GAFCompany> GACCompanyList = new List<GAFCompany>();
 
@@ -343,6 +343,7 @@ namespace Grassland.Business.MY.GST.Services
       // sales bills, then cash bills, then invoices, then credit notes, with any repeats dropped.
       var supply = invoiceSupply.Union(cashBillGACSupplyList).Union(invoiceGACSupplyList).Union(creditNoteGACSupplyList).ToList();
 
+      this.GACCompanyList = new List<GAFCompany>();
       // When no company profile exists, Companies is empty; otherwise only the first profile is
       // used.
       if (this.CompanyProfiles.GetCollection().Any())
