@@ -86,10 +86,10 @@ namespace ObsaLin.Common
             {
                 var Data = document.CreditNoteLines.ToList();
                 // Unit values are negated before the summary is rebuilt. DataSet4 then carries
-                // this negated line list instead of the stored Summary.
+                // this rebuilt summary instead of the stored Summary.
                 Data.ForEach(x => { x.UnitValue = -x.UnitValue; });
-                processor.GetSummary(document.Currency.ForeignCurrencyId, Data);
-                data.Data.Add(new Tuple<string, object>("DataSet4", Data));
+                var summary = processor.GetSummary(document.Currency.ForeignCurrencyId, Data);
+                data.Data.Add(new Tuple<string, object>("DataSet4", summary));
             }
             else
             {
