@@ -141,7 +141,7 @@ namespace ObsaLin.Common
 
             // The note takes its number from the invoice's serial using the delivery note format,
             // so the two share a serial.
-            document.DocumentId = string.Format(dc.DocumentIdFormat, invoice.Document.Serial);
+            document.DocumentId = string.Format(dc.DocumentIdFormat, invoice.Document.Serial, DateTime.Now);
             document.CustomTextField1 = invoice.InvoiceTermString;
             document.CustomTextField2 = invoice.CustomTextField2;
             document.CustomTextField3 = invoice.CustomTextField3;
