@@ -51,13 +51,13 @@ namespace ObsaLin.Services
 
                 var models = new List<ARExport>();
 
-                // Both date bounds are exclusive: invoices dated exactly on StartDate or EndDate
-                // are left out. ToList runs the query before the projection, because the tax
+                // Both date bounds are inclusive: invoices dated exactly on StartDate or EndDate
+                // are kept. ToList runs the query before the projection, because the tax
                 // helper methods below cannot be translated to SQL by Entity Framework.
                 var invoices = context.Invoices.Where(x => (int)x.Status != (int)InvoiceStatus.Canceled
                         && (int)x.Status != (int)InvoiceStatus.Draft
-                        && x.Document.Date > query.StartDate
-                        && x.Document.Date < query.EndDate).ToList();
+                        && x.Document.Date >= query.StartDate
+                        && x.Document.Date <= query.EndDate).ToList();
 
                 var newModels = invoices.Select(x => new ARExport()
                 {
