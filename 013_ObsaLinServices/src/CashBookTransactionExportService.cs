@@ -93,11 +93,11 @@ namespace ObsaLin.Services
             var inclusive = this.isInclusive(total, taxTableId);
             if (inclusive)
             {
-                return total;
+                return total / 1.07M * (1.00M);
             }
             else if (taxTableId.HasValue && this.exclusiveTaxIds.Contains(taxTableId.Value))
             {
-                // Net of 7%: 107.00 becomes 100.00. Inclusive and untaxed amounts are returned
+                // Net of 7%: 107.00 becomes 100.00. Untaxed amounts are returned
                 // unchanged.
                 return total / 1.07M * (1.00M);
             }
