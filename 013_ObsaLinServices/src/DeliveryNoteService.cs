@@ -61,9 +61,11 @@ namespace ObsaLin.Services
         public override DeliveryNote Submit(DeliveryNote model)
         {
             // Save the note first so the status is stored before any stock is returned. Only a
-            // submit that sets the status to Canceled triggers the return.
+            // submit that moves a Delivered note to Canceled triggers the return.
+            var stored = model.Id > 0 ? GetItemById(model.Id) : null;
+            DeliveryNoteStatus? previousStatus = stored == null ? default(DeliveryNoteStatus?) : stored.Status;
             var rst = base.Submit(model);
-            if (model.Status == DeliveryNoteStatus.Canceled)
+            if (model.Status == DeliveryNoteStatus.Canceled && previousStatus == DeliveryNoteStatus.Delivered)
             {
                 cancelDeliveryNote(model.Id);
             }
@@ -181,6 +183,10 @@ namespace ObsaLin.Services
         public DeliveryNote Delivered(int deliveryNoteId)
         {
             var rst = GetItem(deliveryNoteId.ToString(),"DeliveryNoteLines.Product","DeliveryNoteLines.InvoiceLine");
+            if (rst.Status == DeliveryNoteStatus.Delivered)
+            {
+                return rst;
+            }
 
             rst.Status = DeliveryNoteStatus.Delivered;
 
