@@ -45,8 +45,8 @@ namespace ObsaLin.Services
         // treated as edits.
         model.Attachments.ToList().ForEach(x =>
         {
-          // The interest Id is copied here before an existing match can replace it, so new
-          // interests hand their attachments an Id that may be 0.
+          // The interest Id is copied here; when an existing match replaces it below, the
+          // attachments are given that Id again.
           x.AttachmentEntityId = model.Id;
           if (x.Id == 0)
           {
@@ -66,6 +66,7 @@ namespace ObsaLin.Services
           if (currentInterest.Any())
           {
             model.Id = currentInterest.Single().Id;
+            model.Attachments.ToList().ForEach(x => x.AttachmentEntityId = model.Id);
             model.EntityHandler.MarkAsModified();
 
 
