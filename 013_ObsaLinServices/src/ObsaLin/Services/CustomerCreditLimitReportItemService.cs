@@ -171,14 +171,38 @@ namespace ObsaLin.Services
         /// </summary>
         public IEnumerable<CustomerCreditLimitReportItem> GetCreditLimitReportItems()
         {
-            var receivableAgings = this.GetReceivableAging();
+            List<Customer> agingCustomers = null;
+
+            using (IGrasslandDataContext dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
+            {
+                var query = dataContext.CreateQuery<Customer>("[Customers]");
+
+                agingCustomers = query.Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Closed))
+                    .ToList();
+            }
+
+            var receivableAgings = agingCustomers.ToDictionary(c => c.Id, c =>
+            {
+                var aging = GetReceivableAgingAccount(c.Id);
+
+                return new ReceivableAgingReportItem()
+                {
+                    CustomerName = c.Name,
+                    BelowThirty = aging.BelowThirty,
+                    Sixty = aging.Sixty,
+                    Ninety = aging.Ninety,
+                    HundredTweenty = aging.HundredTweenty,
+                    HundredFifty = aging.HundredFifty,
+                    AboveHundredFifty = aging.AboveHundredFifty,
+                }.Total;
+            });
 
             return this.Customers.GetCollection()
                 .Select(x => new CustomerCreditLimitReportItem()
                     {
                         CustomerName = x.Name,
                         CreditLimit = x.Dynamic.GetProperty<decimal>("CreditLimit") == 0 ? (decimal?)null : x.Dynamic.GetProperty<decimal>("CreditLimit"),
-                        Used = receivableAgings.SingleOrDefault(y => y.CustomerName == x.Name) != null ? receivableAgings.SingleOrDefault(y => y.CustomerName == x.Name).Total : 0m,
+                        Used = receivableAgings.ContainsKey(x.Id) ? receivableAgings[x.Id] : 0m,
                     });
         }
 
