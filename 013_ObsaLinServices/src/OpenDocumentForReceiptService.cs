@@ -222,7 +222,7 @@ namespace ObsaLin.Services
             // A missing local balance becomes 0 before negation, so the result is 0 rather than
             // null.
             item.Balance = -processor.LocalBalance.GetValueOrDefault();
-            item.ForeignCurrencyId = - processor.ForeignCurrencyId;
+            item.ForeignCurrencyId = processor.ForeignCurrencyId;
 
             return item;
         }
