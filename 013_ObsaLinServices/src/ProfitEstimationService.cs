@@ -394,7 +394,7 @@ namespace ObsaLin.Services
                         ItemCode = product.ItemCode,
                         Date = salesBillLine.SalesBill.Date,
                         UnitPrice =
-                            (salesBillLine.Total ?? 0)/(decimal)salesBillLine.Quantity,
+                            salesBillLine.Quantity != 0 ? (salesBillLine.Total ?? 0)/(decimal)salesBillLine.Quantity : 0,
                         QuantitySold = salesBillLine.Quantity,
                         DocumentId = (salesBillLine.SalesBill.DocumentId),
                         SalesPerson = salesBillLine.SalesBill.SalesPersonName,
