@@ -61,8 +61,8 @@ namespace ObsaLin.Services
                 client.BaseAddress = new Uri(urlAddress);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                // The id is placed into the path as given, without URL encoding.
-                var response = client.GetAsync(string.Format("/ServiceSystemService/searchUnpaid/{0}", id)).Result;
+                // The id is URL encoded before being placed into the path.
+                var response = client.GetAsync(string.Format("/ServiceSystemService/searchUnpaid/{0}", Uri.EscapeDataString(id))).Result;
                 if (response.IsSuccessStatusCode)
                 {
                     var result = await response.Content.ReadAsAsync<List<Tuple<int, string>>>();
