@@ -128,11 +128,15 @@ namespace Grassland.Domain
                     .SelectMany(x => x.Value.ToList(), (key, x) => new CollectionEntry<string, object>(key.Key, x))
                     .ToList();
                 dottedNewItems.ForEach(x=> {
-                    // Members with Id 0 are skipped here. Only items that already exist are
-                    // attached and linked.
+                    // Members with Id 0 are skipped here. Members with a negative temporary Id
+                    // are linked and marked as added; the rest are attached and linked.
                     if (x.Value is IId && ((x.Value as IId).Id != 0))
                     {
                         this.Set(x.Value.GetType()).Attach(x.Value);
+                        if ((x.Value as IId).Id < 0)
+                        {
+                            this.Entry(x.Value).State = EntityState.Added;
+                        }
                         if (this.Entry(x.Value).State == EntityState.Deleted)
                         {
                             this.Set(x.Value.GetType()).Attach(x.Value);   
