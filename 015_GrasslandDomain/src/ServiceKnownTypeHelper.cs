@@ -23,7 +23,7 @@ namespace Grassland.Domain
                     types.Add(x);
                 });
 
-            return new List<Type>();
+            return types;
         }
     }
 }
