@@ -407,9 +407,12 @@ namespace Grassland.Dynamics.Controls
                     } else if (propType == typeof(int)) {
                         if (pathes.Last().Name.EndsWith("Id")) {
                             String entityName = pathes.Last().Name.Substring(0, pathes.Last().Name.Count() - 2);
-                            // Unlike the editor, this looks for the sibling only on DataContext's
-                            // own type, not on the parent segment's type.
+                            // Like the editor, nested paths search the sibling on the parent
+                            // segment's type.
                             var type = DataContext.GetType();
+                            if (pathes.Count() > 1) {
+                                type = pathes[pathes.Count() - 2].PropertyType;
+                            }
                             if (type.GetProperties().Select(x => x.Name).Contains(entityName)) {
                                 PropertyInfo entityProp = type.GetProperties().First(x => x.Name == entityName);
                                 List<string> bindingNames = pathes.Select(x => x.Name).ToList();
