@@ -128,8 +128,11 @@ namespace Grassland.Enterprise.Applications
                     this.IsFound = true;
                     this.Message = string.Format("{0} linked.", demandDocument.DocumentName);
 
-                    GrasslandDynamicHelper.SetProperty(this.currentModel.Dynamic, "LinkedDocument", demandDocument.DocumentName);
-                    GrasslandDynamicHelper.SetProperty(this.currentModel.Dynamic, "LinkedDocumentId", demandDocument.Id);
+                    if (this.currentModel != null)
+                    {
+                        GrasslandDynamicHelper.SetProperty(this.currentModel.Dynamic, "LinkedDocument", demandDocument.DocumentName);
+                        GrasslandDynamicHelper.SetProperty(this.currentModel.Dynamic, "LinkedDocumentId", demandDocument.Id);
+                    }
                     // A null or empty Remark is set to empty before the document name is appended.
                     // Scanning the same document again appends its name again.
                     if (this.currentModel is GrasslandDocumentable)
