@@ -84,7 +84,7 @@ namespace Grassland.Enterprise.Applications
         public void Accept()
         {
             this.compilation = compile();
-            if (compilation == null)
+            if (compilation == null || compilation.Errors.HasErrors)
                 return;
 
             var saveFileDialog1 = new SaveFileDialog();
