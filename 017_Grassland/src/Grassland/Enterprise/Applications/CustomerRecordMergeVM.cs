@@ -154,10 +154,17 @@ namespace Grassland.Enterprise.Applications
         [AutoCommand]
         private async void save()
         {
+            try
+            {
             await Task.Factory.StartNew(() => 
             {
                 this.RecordMerger.Merge();
             });
+            }
+            catch (Exception ex)
+            {
+                this.InteractionService.Error(ex.Message, null);
+            }
         }
 
         public virtual void OnPropertyChanged(string propertyName)
