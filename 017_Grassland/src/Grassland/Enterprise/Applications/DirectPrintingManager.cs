@@ -166,6 +166,7 @@ namespace Grassland.Enterprise.Applications
             }
             catch (Exception)
             {
+                throw;
             }
         }
         
