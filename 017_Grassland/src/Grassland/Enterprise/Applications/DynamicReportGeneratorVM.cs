@@ -83,10 +83,9 @@ namespace Grassland.Enterprise.Applications
                     // no rows, and the file is still saved.
                     if (mydata is System.Collections.IEnumerable)
                     {
-                        // Columns come from the first generic argument of the result's runtime
-                        // type, so a non-generic enumerable or an array has no
-                        // GenericTypeArguments and throws here.
-                        var pis = mydata.GetType().GenericTypeArguments[0].GetProperties().ToList();
+                        // Columns come from the element type of the result: its IEnumerable<T>
+                        // argument, or the first item's type for a non-generic enumerable.
+                        var pis = getElementType((System.Collections.IEnumerable)mydata).GetProperties().ToList();
 
                         foreach (var pi in pis)
                         {
@@ -152,6 +151,19 @@ namespace Grassland.Enterprise.Applications
             }
 
             ws.Column(columnIndex).AutoFit(20);
+        }
+
+        private static Type getElementType(System.Collections.IEnumerable data)
+        {
+            var type = data.GetType();
+            var en = new[] { type }.Concat(type.GetInterfaces())
+                .FirstOrDefault(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IEnumerable<>));
+            if (en != null)
+            {
+                return en.GenericTypeArguments[0];
+            }
+            var first = data.OfType<object>().FirstOrDefault();
+            return first != null ? first.GetType() : typeof(object);
         }
 
         private CompilerResults compile()
