@@ -48,7 +48,7 @@ namespace Grassland.Enterprise.Applications
                         // Each char is turned back into one raw byte so that ConvertToImage can
                         // read the command bytes.
                         var bytes = Encoding.Default.GetBytes(gp.Value);
-                        var base64 = Encoding.UTF7.GetString(bytes);
+                        var base64 = Encoding.GetEncoding(28591).GetString(bytes);
 
                         images.Add(base64);
                         // The placeholder names are numbered 1-based in the order they were added,
@@ -57,9 +57,12 @@ namespace Grassland.Enterprise.Applications
                     }
                 }
             }
-            // '&' is escaped before the XAML tags are added; other markup characters in the
-            // receipt text are not escaped.
+            // Markup characters in the receipt text are escaped before the XAML tags are added;
+            // the image placeholders inserted above are then restored as tags.
+            text = text.Replace(ESCPOSCommands.CashDrawer, "(----Cash Drawer Open----)");
             text = text.Replace("&", "&amp;");
+            text = text.Replace("<", "&lt;").Replace(">", "&gt;");
+            text = System.Text.RegularExpressions.Regex.Replace(text, "&lt;Image Name=\"(image\\d+)\" /&gt;", "<Image Name=\"$1\" />");
 
             text = System.Text.RegularExpressions.Regex.Replace(text, "\n", "<LineBreak />");
 
@@ -88,7 +91,6 @@ namespace Grassland.Enterprise.Applications
             text = text.Replace(ESCPOSCommands.EnterUnderline, string.Empty);
             text = text.Replace(ESCPOSCommands.FullCut, "(----Full Cut----)");
             text = text.Replace(ESCPOSCommands.PartialCut, "(----Partial Cut----)");
-            text = text.Replace(ESCPOSCommands.CashDrawer, "(----Cash Drawer Open----)");
 
             text = text.Replace(ESCPOSCommands.Beep, "(----Beep----)");
 
