@@ -158,9 +158,8 @@ namespace Grassland.Enterprise.Applications
         void setSelfAllChildren(ProductCategoryMultiLevelViewItem item, bool show)
         {
             item.Show = show;
-            // Children is read without a null check, so every item reaching here needs a non-null
-            // Children list.
-            item.Children.ToList().ForEach(x => setSelfAllChildren(x, show));
+            // A null Children list marks a leaf, so there is nothing further to visit.
+            item.Children?.ToList().ForEach(x => setSelfAllChildren(x, show));
         }
 
         #endregion
