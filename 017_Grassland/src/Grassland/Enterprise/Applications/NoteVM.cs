@@ -38,18 +38,14 @@ namespace Grassland.Enterprise.Applications
 
         public void SetInterest(string name, int id)
         {
-            // Model is only replaced when it is null, so a different name or id keeps the existing
-            // Model.
-            if (Model == null || Model.EntityName != name || Model.Id != id)
+            // Model is replaced when it is null or belongs to a different name or id.
+            if (Model == null || Model.EntityName != name || Model.EntityId != id)
             {
-                if (Model == null)
+                Model = new InterestEntity
                 {
-                    Model = new InterestEntity
-                    {
-                        EntityName = name,
-                        EntityId = id
-                    };
-                }
+                    EntityName = name,
+                    EntityId = id
+                };
                 if (Model.Note == null)
                 {
                     Model.Note = new Note();
