@@ -324,7 +324,7 @@ namespace Grassland.Enterprise.Applications
             }
             // Single quotes are doubled so that an item code containing ' does not break the
             // filter string.
-            var exist_list = Service.GetCollection(string.Format("it.ItemCode == '{0}'", (Model.ItemCode ?? string.Empty).Replace("'", "''")));
+            var exist_list = Service.GetCollection(string.Format("it.ItemCode == '{0}'", (Model.ItemCode ?? string.Empty).Trim().Replace("'", "''")));
             // A match is only a duplicate when it belongs to a different product, so saving an
             // existing product under its own code still passes.
             if (exist_list.Any() && exist_list.First().Id != Model.Id)
@@ -349,8 +349,8 @@ namespace Grassland.Enterprise.Applications
                 InteractionService.Warning(string.Format("Unit Cost cannot larger than Unit Price."), string.Format("Input Invalid"));
                 return false;
             }
-            // Trimming happens after the duplicate check, so "A1 " is checked as typed but saved
-            // as "A1".
+            // The duplicate check compares the trimmed code, which is what is saved here, so
+            // "A1 " is checked and saved as "A1".
             if (Model.ItemCode != null)
             {
                 Model.ItemCode = Model.ItemCode.Trim();
@@ -378,13 +378,9 @@ namespace Grassland.Enterprise.Applications
             var res = base.postSave(task, isNew);
             if (res)
             {
-                // Notes and extension ModelSaved run only when product photos are enabled; with
-                // photos off, extensions are not told the save finished.
-                if (ConfigurationManager.Set<EnterpriseConfiguration>().Get(x => x.Product.EnableProductPhoto))
-                {
-                    Note.SaveNote(Model.Id);
-                    FormExtensions.ForEach(x => { x.ModelSaved(Model); });
-                }
+                // Notes and extension ModelSaved run after every successful save.
+                Note.SaveNote(Model.Id);
+                FormExtensions.ForEach(x => { x.ModelSaved(Model); });
             }
             return res;
         }
