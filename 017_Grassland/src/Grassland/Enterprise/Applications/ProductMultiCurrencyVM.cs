@@ -25,15 +25,15 @@ namespace Grassland.Enterprise.Applications
 
         public ProductMultiCurrencyVM(IEventAggregator eventManager)
         {
-            // Any currency refresh reloads the list and resets the selection to the first
-            // currency.
+            // Any currency refresh reloads the list and keeps the selected currency; with none
+            // selected (or it is gone) the first currency is selected.
             eventManager.GetEvent<RefreshEvent<Currency>>().Subscribe(currencyRefreshed);
         }
 
         private void currencyRefreshed(Currency currency)
         {
             CurrencyList = Currencies.GetCollection().ToList();
-            SelectedCurrency = CurrencyList.FirstOrDefault();
+            SelectedCurrency = CurrencyList.FirstOrDefault(x => selectedCurrency != null && x.Id == selectedCurrency.Id) ?? CurrencyList.FirstOrDefault();
         }
 
         private List<Currency> currencyList;
@@ -78,9 +78,9 @@ namespace Grassland.Enterprise.Applications
                 {
                     this.ForeignCurrencySelected(selectedCurrency);
                 }
-                // Writes the chosen id back to the product, but clearing the selection to null
-                // leaves the stored id in place.
-                if (this.product != null && selectedCurrency != null)
+                // Writes the chosen id back to the product while foreign currency is enabled, but
+                // clearing the selection to null leaves the stored id in place.
+                if (this.EnableForeignCurrency && this.product != null && selectedCurrency != null)
                 {
                     this.product.Dynamic.Extension.CurrencyId = selectedCurrency.Id;
                 }
@@ -95,8 +95,12 @@ namespace Grassland.Enterprise.Applications
             {
                 enableForeignCurrency = value;
                 RaisePropertyChanged(() => EnableForeignCurrency);
-                // Enabling re-announces the current selection; disabling announces null and
+                // Enabling re-announces the current selection and stores it; disabling announces null and
                 // removes "CurrencyId" from the product.
+                if (this.EnableForeignCurrency && this.product != null && this.selectedCurrency != null)
+                {
+                    this.product.Dynamic.Extension.CurrencyId = this.selectedCurrency.Id;
+                }
                 if (this.EnableForeignCurrency && ForeignCurrencySelected != null)
                 {
                     this.ForeignCurrencySelected(this.selectedCurrency);
@@ -134,8 +138,9 @@ namespace Grassland.Enterprise.Applications
             {
                 // Enable is set before the selection so that ForeignCurrencySelected fires with
                 // the stored currency.
+                int storedCurrencyId = this.product.Dynamic.GetProperty<int>("CurrencyId");
                 this.EnableForeignCurrency = true;
-                this.SelectedCurrency = this.CurrencyList.SingleOrDefault(x => x.Id == this.product.Dynamic.GetProperty<int>("CurrencyId"));
+                this.SelectedCurrency = this.CurrencyList.SingleOrDefault(x => x.Id == storedCurrencyId);
             }
         }
 
