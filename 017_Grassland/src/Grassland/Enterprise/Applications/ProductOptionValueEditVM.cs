@@ -19,6 +19,7 @@ namespace Grassland.Enterprise.Applications
             this.model = model;
             OptionValueName = model.Name;
             SortOrder = model.SortOrder;
+            No = model.SortOrder;
         }
 
         public ProductOptionValueEditVM() : this(new Domain.ProductOptionValue()) { }
