@@ -32,6 +32,7 @@ namespace Grassland.Enterprise.Applications
         [RaiseChanged]
         public Product SelectedProduct { get; set; }
 
+        [RaiseChanged]
         public ObservableCollection<ProductPackageItem> Items { get; set; }
 
         public ProductPackageVM(IEventAggregator eventService)
