@@ -26,11 +26,11 @@ namespace Grassland.Enterprise.Applications
 		{
 			string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
 
-			string error = string.Empty;
+			string error = files == null ? "Only file accepted" : string.Empty;
 
 			// This is the first dropped path that fails the check. It is null when every path
-			// passes, including an empty drop.
-			string invalidFile = files.FirstOrDefault(x => !string.IsNullOrEmpty(this.checkError(x)));
+			// passes, including an empty drop, and when the drag carries no file list.
+			string invalidFile = files == null ? null : files.FirstOrDefault(x => !string.IsNullOrEmpty(this.checkError(x)));
 
 			if (invalidFile != null)
 			{
