@@ -152,8 +152,15 @@ namespace Grassland.Enterprise.Applications
         private async void save()
         {
             // The merge runs off the UI thread; because this is async void, an exception from
-            // Merge is not caught here.
-            await System.Threading.Tasks.Task.Factory.StartNew(() => Merge());
+            // Merge is caught here and shown as a message.
+            try
+            {
+                await System.Threading.Tasks.Task.Factory.StartNew(() => Merge());
+            }
+            catch (Exception exc)
+            {
+                InteractionService.Error(exc.Message);
+            }
         }
 
         void Merge()
