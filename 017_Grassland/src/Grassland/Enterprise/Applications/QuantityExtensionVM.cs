@@ -97,6 +97,7 @@ namespace Grassland.Enterprise.Applications
                 {
                     HasError = false;
                     Message = "Please update stock manually";
+                    return;
                 }
                 // An existing error such as "Select Store" stays set; a quantity change alone does
                 // not clear it.
