@@ -124,9 +124,9 @@ namespace Grassland.Enterprise.Applications
             openFileDialog.Filter = "Excel files (*.xlsx)|*.xlsx|All files (*.*)|*.*";
             openFileDialog.RestoreDirectory = true;
 
-            if (openFileDialog.ShowDialog() == DialogResult.OK)
+            if (openFileDialog.ShowDialog() == DialogResult.OK && !worker.IsBusy)
             {
-                // RunWorkerAsync throws if an import is still running.
+                // A file picked while an import is still running is ignored.
                 worker.RunWorkerAsync(openFileDialog.FileName);
             }
         }
