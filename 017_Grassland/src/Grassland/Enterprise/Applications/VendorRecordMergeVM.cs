@@ -165,7 +165,14 @@ namespace Grassland.Enterprise.Applications
         async void save()
         {
             // Merge runs off the UI thread; the async void method gives callers nothing to await.
-            await System.Threading.Tasks.Task.Factory.StartNew(() => RecordMerger.Merge());
+            try
+            {
+                await System.Threading.Tasks.Task.Factory.StartNew(() => RecordMerger.Merge());
+            }
+            catch (Exception ex)
+            {
+                this.InteractionService.Error(ex.Message);
+            }
         }
         #endregion
 
