@@ -44,8 +44,8 @@ namespace Grassland.Enterprise.Applications
 
         public void SetModel<T>(T model)
         {
-            // Models that do not implement IExtensible leave currentModel null; DocumentId then
-            // skips its write, but systemIntegration dereferences it.
+            // Models that do not implement IExtensible leave currentModel null; DocumentId and
+            // systemIntegration then skip their writes.
             currentModel = model as IExtensible;
         }
 
@@ -126,7 +126,7 @@ namespace Grassland.Enterprise.Applications
         {
             // The integration flag is checked again here, so the method is a no-op when called
             // with integration off.
-            if (ConfigurationManager.Set<CRMConfiguration>().Get(x => x.SystemIntegration.Enable))
+            if (this.currentModel != null && ConfigurationManager.Set<CRMConfiguration>().Get(x => x.SystemIntegration.Enable))
             {
                 var documentService = Container.Resolve<IServiceBase<SystemIntegrationDocument>>();
                 var document = documentService.GetItem(selectedDocument.DocumentId);
