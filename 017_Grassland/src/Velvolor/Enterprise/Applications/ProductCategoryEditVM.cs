@@ -79,7 +79,7 @@ namespace Grassland.Enterprise.Applications
         protected override void modelRetrieved(UriQuery query)
         {
             ProductCategory parentCategory;
-            if( Model.ParentCategory_Id.HasValue)
+            if( Model.ParentCategory_Id.HasValue && ParentProductCategorySelection != null)
             {
                 parentCategory = this.Service.GetItemById(Model.ParentCategory_Id, null);
                 ParentProductCategorySelection.SelectedProductCategory = parentCategory;
