@@ -148,9 +148,16 @@ namespace Grassland.Enterprise.Applications
         [AutoCommand]
         private async void save()
         {
-            // Merging runs on a pool thread so the UI stays responsive; as async void, an
-            // exception from Merge is not observed here.
-            await Task.Factory.StartNew(mergeRecords);
+            // Merging runs on a pool thread so the UI stays responsive; an exception from Merge
+            // is shown as an error message.
+            try
+            {
+                await Task.Factory.StartNew(mergeRecords);
+            }
+            catch (Exception ex)
+            {
+                InteractionService.Error(ex.Message);
+            }
         }
 
         public virtual void OnPropertyChanged(string propertyName)
