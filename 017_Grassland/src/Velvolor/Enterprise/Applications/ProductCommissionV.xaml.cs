@@ -70,6 +70,8 @@ namespace Grassland.Enterprise.Applications
             // so any type other than Absolute saves and loads as Percentage.
             CommissionRate = Model.Dynamic.GetProperty<double>("CommissionRate");
             CommissionType = Model.Dynamic.GetProperty<bool>("CommissionAbsolute") ? Enterprise.Applications.CommissionType.Absolute : Enterprise.Applications.CommissionType.Percentage;
+            this.RaisePropertyChanged(() => CommissionRate);
+            this.RaisePropertyChanged(() => CommissionType);
         }
     }
 }
