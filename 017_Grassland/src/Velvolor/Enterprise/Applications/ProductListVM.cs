@@ -192,7 +192,7 @@ namespace Grassland.Enterprise.Applications
             if (ShowStockQuantityInProduct)
                 r.Includes = new string[] { "Stocks" };
 
-            return base.processQuery(model);
+            return r;
         }
 
         public override Type ItemEditView => typeof(ProductEditV);
