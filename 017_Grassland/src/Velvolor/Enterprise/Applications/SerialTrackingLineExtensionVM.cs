@@ -113,12 +113,15 @@ namespace Grassland.Enterprise.Applications
 
         public object Controller { get; set; }
 
+        [Unity.Dependency]
+        public IConfigurationManager ConfigurationManager { get; set; }
+
         public void LinePropertyChanged(object line, string propertyName)
         {
 
-            // Only rechecks the product while tracking is already on, so a line whose tracking is
-            // off stays off after a product change.
-            if ("ProductId" == propertyName && SerialTracking == true)
+            // Rechecks the product on every product change while serial tracking in invoices is
+            // on (or the line is already tracked), so tracking follows the new product.
+            if ("ProductId" == propertyName && (SerialTracking || ConfigurationManager.Set<EnterpriseConfiguration>().Get(x => x.Product.SerialTrackingInInvoice)))
             {
                 (Controller as SerialTrackingExtension).UpdateSerialTracking(this);
             }
