@@ -167,12 +167,19 @@ namespace Grassland.Enterprise.Applications
          async void save()
         {
             // The merge runs on a worker thread so the screen stays responsive. Nothing is awaited
-            // after it, so the user gets no result, and an exception from Merge is rethrown inside
-            // this async void method.
-            await Task.Factory.StartNew(() =>
+            // after it, so the user gets no result, and an exception from Merge is shown to the
+            // user as an error.
+            try
             {
-                this.RecordMerger.Merge();
-            });
+                await Task.Factory.StartNew(() =>
+                {
+                    this.RecordMerger.Merge();
+                });
+            }
+            catch (Exception ex)
+            {
+                this.InteractionService.Error(ex.Message);
+            }
         }
 
         public virtual void OnPropertyChanged(string propertyName)
