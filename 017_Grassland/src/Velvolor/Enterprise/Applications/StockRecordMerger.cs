@@ -70,7 +70,7 @@ namespace Grassland.Enterprise.Applications
         protected override StockImportDTO retrieveItem(RecordMergeRow<StockImportDTO> row,out bool isNew,out bool toDelete)
         {
             isNew = false; toDelete = false  ;
-            if (row.DataRow["Id"] != null && (int)row.DataRow["Id"] != 0 && row.DataRow["Id"].ToString() != "")
+            if (row.DataRow["Id"] != null && row.DataRow["Id"] != DBNull.Value && (int)row.DataRow["Id"] != 0 && row.DataRow["Id"].ToString() != "")
                 toDelete = true;
             else
                 isNew = true;
