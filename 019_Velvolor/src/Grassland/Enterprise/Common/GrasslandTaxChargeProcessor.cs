@@ -49,6 +49,7 @@ namespace Grassland.Enterprise.Common
             {
                 decimal? baseValue = total;
                 var currentProcess = TaxChargeCalculationProcesses[i];
+                if (currentProcess.ManualInput) input = 0;
                 if (currentProcess.Process != null)
                 {
                     if (currentProcess.ManualInput && inputs != null && inputs.ContainsKey(currentProcess.InputVariableName))
