@@ -21,20 +21,21 @@ namespace Grassland.Enterprise.Domain
     public class CashBill : GrasslandDocumentable, IEmailSupport
     {
         private TrackableCollection<CashBillReceipt> cashBillReceipts;
+        private TrackableCollection<CashBillLine> cashBillLines;
 
         public CashBill()
         {
             // Lines are created before the handler is hooked, so the empty starting collection
             // raises no change events.
-            CashBillLines = new TrackableCollection<CashBillLine>();
+            cashBillLines = new TrackableCollection<CashBillLine>();
             // Assigning through the property setter hooks the receipts handler; replacing
-            // CashBillLines later through its plain setter leaves the new collection untracked.
+            // CashBillLines later through its setter moves the lines handler to the new collection.
             CashBillReceipts = new TrackableCollection<CashBillReceipt>();
             Currency = new GrasslandCurrency();
 
-            // Only the collection created here is tracked, because the CashBillLines setter never
-            // moves the handler.
-            CashBillLines.CollectionChanged += CashBillLines_CollectionChanged;
+            // The collection created here is hooked directly; later assignments are hooked by the
+            // CashBillLines setter.
+            cashBillLines.CollectionChanged += CashBillLines_CollectionChanged;
 
             // A new bill is dated with the local clock when it is constructed.
             this.Document.Date = DateTime.Now;
@@ -45,8 +46,23 @@ namespace Grassland.Enterprise.Domain
         [AutoNotifyProperty]
         public virtual TrackableCollection<CashBillLine> CashBillLines
         {
-            get;
-            set;
+            get
+            {
+                return cashBillLines;
+            }
+            set
+            {
+                if (cashBillLines != null)
+                {
+                    cashBillLines.CollectionChanged -= CashBillLines_CollectionChanged;
+                }
+                cashBillLines = value;
+                if (cashBillLines != null)
+                {
+                    cashBillLines.CollectionChanged += CashBillLines_CollectionChanged;
+                }
+                this.OnPropertyChanged("CashBillLines");
+            }
         }
 
         [DataMember]
