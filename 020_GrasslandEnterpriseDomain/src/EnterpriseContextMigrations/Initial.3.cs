@@ -128,7 +128,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
                 .Index(t => t.SystemId);
             
             // Principal_Id is an optional reference from a principal to a row of the same table,
-            // and null means no link. It holds at most 128 characters.
+            // and null means no link. It holds the integer ProductId of the referenced row.
             CreateTable(
                 "Grassland.Enterprise_4_0_0_0.Principals",
                 c => new
@@ -146,7 +146,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
                         IsImmutable = c.Int(),
                         Remark = c.String(maxLength: 4000),
                         Password = c.String(),
-                        Principal_Id = c.String(maxLength: 128),
+                        Principal_Id = c.Int(),
                     })
                 .PrimaryKey(t => t.ProductId)
                 .ForeignKey("Grassland.Enterprise_4_0_0_0.Principals", t => t.Principal_Id)
@@ -173,7 +173,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
                         IsImmutable = c.Int(),
                         Remark = c.String(maxLength: 4000),
                         Password = c.String(),
-                        Principal_Id = c.String(maxLength: 128),
+                        Principal_Id = c.Int(),
                         Code = c.String(),
                         BirthDate = c.DateTime(nullable: false),
                         Mobile = c.String(),
@@ -260,7 +260,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
                         XRank = c.Int(nullable: false),
                         YRank = c.Int(nullable: false),
                         Anchor = c.String(),
-                        Principal_Id = c.String(maxLength: 128),
+                        Principal_Id = c.Int(),
                     })
                 .PrimaryKey(t => t.ProductId)
                 .ForeignKey("Grassland.Enterprise_4_0_0_0.Principals", t => t.Principal_Id)
