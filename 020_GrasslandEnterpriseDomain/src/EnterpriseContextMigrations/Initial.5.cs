@@ -56,7 +56,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
                     _Work_Flow_Comment_CommentDate = c.String(maxLength: 4000),
                     _Work_Flow_Comment_CommentType = c.String(maxLength: 4000),
                     _Work_Flow_Comment_User_ID = c.Int(nullable: false),
-                    _Work_Flow_Comment_User_Name = c.Int(),
+                    _Work_Flow_Comment_User_Name = c.String(maxLength: 4000),
                     _Work_Flow_Comment_User_BelongsToDepartment_ID = c.Decimal(precision: 15, scale: 5),
                     _Work_Flow_Comment_User_BelongsToDepartment_Name = c.String(maxLength: 4000),
                     _Work_Flow_Comment_User_BelongsToDepartment_Description = c.String(maxLength: 4000),
