@@ -35,9 +35,7 @@ namespace Grassland.Enterprise.Domain
             // Assigned through the property setter, so building a note raises a change
             // notification for MaterialIssueNoteLines.
             MaterialIssueNoteLines = new TrackableCollection<MaterialIssueNoteLine>();
-            // Only this first collection is watched; replacing MaterialIssueNoteLines later
-            // through the setter leaves the new list without a handler.
-            MaterialIssueNoteLines.CollectionChanged += MaterialIssueNoteLines_CollectionChanged;
+            // The setter moves the change handler onto each collection it is given.
 		}
 
         /// <summary>
@@ -77,6 +75,13 @@ namespace Grassland.Enterprise.Domain
 			set
 			{
 				var oldValue = this.MaterialIssueNoteLines;
+				if (oldValue != null)
+					oldValue.CollectionChanged -= MaterialIssueNoteLines_CollectionChanged;
+				if (value != null)
+				{
+					value.CollectionChanged -= MaterialIssueNoteLines_CollectionChanged;
+					value.CollectionChanged += MaterialIssueNoteLines_CollectionChanged;
+				}
 				_MaterialIssueNoteLines = value;
 				NotificationAmender<MaterialIssueNote>.OnPropertyChanged(this, "MaterialIssueNoteLines", oldValue, value, this.MaterialIssueNoteLines);
 			}
