@@ -28,9 +28,9 @@ namespace Grassland.Enterprise.Domain
 
             this.Currency = new GrasslandCurrency();
 
-            QuotationLines = new TrackableCollection<QuotationLine>();
-            // The constructor wires the handler directly as well; assigning through the setter
-            // also attaches it.
+            quotationLines = new TrackableCollection<QuotationLine>();
+            // The constructor assigns the field and wires the handler directly, so it is attached
+            // once.
             QuotationLines.CollectionChanged += QuotationLines_CollectionChanged;
 
         }
