@@ -35,8 +35,6 @@ namespace Grassland.Enterprise.Domain
 
             Currency = new GrasslandCurrency();
 
-            SalesOrderReceipts.CollectionChanged += SalesOrderReceipts_CollectionChanged;
-
             SalesOrderLines.CollectionChanged += SalesOrderLines_CollectionChanged;
         }
 
@@ -45,7 +43,7 @@ namespace Grassland.Enterprise.Domain
             switch (e.Action)
             {
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
-                    var newItems = e.NewItems.OfType<SalesOrderReceipt>().Where(x => x.Id == 0).ToList();
+                    var newItems = e.NewItems.OfType<SalesOrderLine>().Where(x => x.Id == 0).ToList();
 
                     newItems.ForEach(x =>
                         {
@@ -53,7 +51,7 @@ namespace Grassland.Enterprise.Domain
                         });
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
-                    var oldItems = e.OldItems.OfType<SalesOrderReceipt>().ToList();
+                    var oldItems = e.OldItems.OfType<SalesOrderLine>().ToList();
 
 
                     oldItems.ForEach(x =>
