@@ -119,8 +119,9 @@ namespace Grassland.Enterprise.Domain
             // last day of February.
             this.DueOnDate = DateTime.Today.AddMonths(1);
             this.Currency = new GrasslandCurrency();
-            // The setter above already subscribed this handler, so this second subscription makes
-            // it run twice for each line change until InvoiceLines is reassigned.
+            // The setter above already subscribed this handler, so it is removed first to keep
+            // a single subscription and run once for each line change.
+            this.InvoiceLines.CollectionChanged -= InvoiceLines_CollectionChanged;
             this.InvoiceLines.CollectionChanged += InvoiceLines_CollectionChanged;
             this.SalesOrders.CollectionChanged += SalesOrders_CollectionChanged;
         }
