@@ -20,14 +20,15 @@ namespace Grassland.Enterprise.Domain
     {
         /// <summary>
         /// The constructor sets the collection through the property setter, so that setter detaches
-        /// from any old collection and attaches to the new one. The explicit subscription below is
-        /// therefore a second handler on the same collection, and each change is reported twice.
+        /// from any old collection and attaches to the new one. The explicit subscription below first
+        /// removes that handler, so only one handler is attached and each change is reported once.
         /// </summary>
         public WorkOrderRequest()
         {
             WorkOrderRequestLines = new TrackableCollection<WorkOrderRequestLine>();
 
             // 订阅 WorkOrderRequestLines 的 CollectionChanged 事件，当集合发生变化时触发 workOrderRequestLines_CollectionChanged 方法
+            WorkOrderRequestLines.CollectionChanged -= workOrderRequestLines_CollectionChanged;
             WorkOrderRequestLines.CollectionChanged += workOrderRequestLines_CollectionChanged;
         }
 
