@@ -215,7 +215,7 @@ namespace GarbeZo.Applications {
                 if(currencyUsed !=null){
                     currencyUsed.Rate = value;
                 }
-                Model.Currency.Rate = currencyUsed.Rate;
+                Model.Currency.Rate = value;
 
                 var processor = new GrasslandCurrencyProcessor();
                 CurrencyInformation = processor.ProcessCurrency(Amount, Model.Currency, currencyUsed);
