@@ -174,6 +174,9 @@ namespace GarbeZo.Applications
         protected override Stock saving(Stock model)
         {
 
+            // Reloads the stored entry before saving so the transaction records the old quantity and cost.
+            Stock original = model.Id == 0 ? null : this.Service.GetItem(model.Id.ToString());
+
             // The base save runs first, and the stock transaction is recorded afterwards.
             var item = base.saving(model);
 
@@ -184,18 +187,15 @@ namespace GarbeZo.Applications
             }
             else
             {
-                // Reloads the stored entry so the transaction records the old quantity and cost.
-                var original = this.Service.GetItem(model.Id.ToString());
-
-                if (model.Quantity != Quantity)
+                if (original.Quantity != Quantity)
                 {
-                    StockTransactionService.AdjustQuantity(original, original.Quantity, Quantity, this.Remark);
+                    StockTransactionService.AdjustQuantity(item, original.Quantity, Quantity, this.Remark);
                 }
 
-                if (model.UnitCost != UnitCost)
+                if (original.UnitCost != UnitCost)
                 {
                     // A stored entry with no cost is treated as 0 when recording the change.
-                    StockTransactionService.AdjustCost(original, original.UnitCost.GetValueOrDefault(), UnitCost, this.Remark);
+                    StockTransactionService.AdjustCost(item, original.UnitCost.GetValueOrDefault(), UnitCost, this.Remark);
                 }
 
             }
