@@ -283,6 +283,12 @@ namespace GarbeZo.Applications
                 InteractionService.Error(string.Format("You haven't choose any stock yet. "), string.Format("Merging unavailable"));
                 return false;
             }
+            else if (stockSelect == null)
+            {
+                isNew = false;
+                InteractionService.Error(string.Format("The stock to merge could not be found."), string.Format("Merging unavailable"));
+                return false;
+            }
             else if (stockSelect.Id == Convert.ToInt32(Id))
             {
                 isNew = false;
