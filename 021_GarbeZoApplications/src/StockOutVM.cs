@@ -167,8 +167,8 @@ namespace GarbeZo.Applications
         }
 
         /// <summary>
-        /// The form closes after the attempt whether or not StockOut throws. The success alert
-        /// shows only when it returns.
+        /// The form closes after StockOut returns. If it throws, an error alert is shown and the
+        /// form stays open with the list kept. The success alert shows only when it returns.
         /// </summary>
         private void accept()
         {
@@ -179,7 +179,11 @@ namespace GarbeZo.Applications
                 InteractionService.Raise(new Alert { Title = "Success 完成", Content = "Stock Out Completed. 交货完成" });
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                InteractionService.Raise(new Alert { Title = "Error", Content = "Stock Out Failed. " + ex.Message });
+                return;
+            }
 
             NavigationService.RemoveActionView(this);
         }
