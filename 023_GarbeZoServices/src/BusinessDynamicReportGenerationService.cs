@@ -50,9 +50,9 @@ namespace GarbeZo.Services
             Generator.References = dynamicReport.References.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x).ToList();
             Generator.Compile(dynamicReport.Query);
 
-            Generator.Errors.ForEach(x => errors.Add(x));
-
             var o = Generator.QueryData(queryModel.Inputs);
+
+            Generator.Errors.ForEach(x => errors.Add(x));
 
             var report = new BusinessDynamicReportGeneration();
 
@@ -62,7 +62,9 @@ namespace GarbeZo.Services
 
                 if (o is IEnumerable)
                 {
-                    var properties = (o as IEnumerable).GetType().GenericTypeArguments[0].GetProperties().ToList();
+                    var enumerableType = (o as IEnumerable).GetType();
+                    var itemType = enumerableType.GenericTypeArguments.FirstOrDefault() ?? enumerableType.GetElementType() ?? typeof(object);
+                    var properties = itemType.GetProperties().ToList();
 
                     properties.ForEach(x => setColumnHeader(properties.IndexOf(x) + 1, ws, x.Name, null));
 
