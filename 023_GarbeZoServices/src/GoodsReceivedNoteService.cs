@@ -42,7 +42,7 @@ namespace GarbeZo.Services
                     var qr1 = context.GoodsReceivedNotes.Find(model.Id);
                     // Lines with nothing received are skipped, so their requisitions are not
                     // reported.
-                    foreach (var item in qr1.GoodsReceivedNoteLines.Where(x => x.ReceivedQuantity > 0))
+                    foreach (var item in qr1.GoodsReceivedNoteLines.Where(x => x.Quantity > 0))
                     {
                         // Lines without a purchase order line, requisition line or requisition are
                         // skipped.
