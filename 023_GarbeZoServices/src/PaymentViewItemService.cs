@@ -87,7 +87,7 @@ namespace GarbeZo.Services
                 {
                     Id = x.Id,
                     DocumentId = x.Document.DocumentId,
-                    Date = x.Audit.CreatedDate,
+                    Date = x.Date,
                     Total = x.Currency.Total,
                     Status = x.Status,
                     VendorName = x.Vendor != null ? x.Vendor.Name : string.Empty,
