@@ -33,6 +33,8 @@ namespace GarbeZo.Services
         {
             // Lines are loaded with their Product so the stockable filter can read Product.Type.
             var model = this.GetItemById(stockReceiveId, "StockReceiveLines.Product");
+            if (model.Status == StockReceiveStatus.Processed)
+                return model;
             model.Status = StockReceiveStatus.Processed;
             // Only lines with a product, the Stockable flag and a quantity are booked; Serials
             // comes from the line's dynamic properties and may be absent.
