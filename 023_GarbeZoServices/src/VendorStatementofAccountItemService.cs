@@ -42,6 +42,7 @@ namespace GarbeZo.Services
                   Type = "Payment",
                   DocumentId = x.Payment.DocumentId,
                   Id = x.PaymentId,
+                  Date = x.Payment.Date,
                   Description = x.Payment.DocumentId,
                   Debit = x.LocalPaymentValue,
                   CreatedOn = x.Payment.Audit.CreatedDate,
@@ -80,7 +81,7 @@ namespace GarbeZo.Services
                 });
             }
 
-            var resultList = extractInformation(result);
+            var resultList = extractInformation(result).OrderBy(x => x.Date).ThenBy(x => x.CreatedOn).ToList();
 
             if(resultList.Any())
             {
