@@ -23,9 +23,9 @@ namespace Grassland.Foundation
                 var splitedItem = item.Split('=');
                 if (splitedItem.Length > 1)
                 {
-                    // Only the first key keeps the "?", so it is trimmed off here; for example
+                    // Only the first key keeps the "?", so it and any path before it are cut off here; for example
                     // "x?a=1&b=2" gives a=1 and b=2.
-                    var key = splitedItem[0].Trim('?', ' ');
+                    var key = splitedItem[0].Substring(splitedItem[0].IndexOf('?') + 1).Trim('?', ' ');
                     var value = splitedItem[1].Trim();
                     // Add keeps repeated keys, so "a=1&a=2" gives the value "1,2" for a.
                     collection.Add(key, value);
