@@ -104,7 +104,6 @@ namespace BradaFen.Grassland.Infrastructure
                 }
             }
 
-            _transitionBox.Transition = new TranslateTransition() { StartPoint = new Point(-1, -1), EndPoint = new Point(0, 0), Duration = new Duration(new TimeSpan(1)) };
             // The new content goes to the transition element, not to the base content presenter.
             _transitionBox.Content = newContent;
         }
