@@ -16,7 +16,20 @@ namespace Grassland.Infrastructure
             btnSave.Visibility = System.Windows.Visibility.Hidden;
         }
 
-        public bool ShowSave { get; set; }
+        bool showSave;
+
+        public bool ShowSave
+        {
+            get { return showSave; }
+            set
+            {
+                showSave = value;
+                if (showSave)
+                    btnSave.Visibility = System.Windows.Visibility.Visible;
+                else
+                    btnSave.Visibility = System.Windows.Visibility.Hidden;
+            }
+        }
         bool showProgress;
 
         /// <summary>
