@@ -35,9 +35,13 @@ namespace Grassland.Infrastructure
                     }
                     else
                     {
-                        // Re-enabling expects the grey wrapper set while disabled and restores the
-                        // bitmap inside it.
-                        AutoGreyableImage_Button.Source = ((FormatConvertedBitmap)AutoGreyableImage_Button.Source).Source;
+                        // Re-enabling restores the bitmap inside the grey wrapper when one is set
+                        // and keeps any other source as it is.
+                        FormatConvertedBitmap grey = AutoGreyableImage_Button.Source as FormatConvertedBitmap;
+                        if (null != grey)
+                        {
+                            AutoGreyableImage_Button.Source = grey.Source;
+                        }
                         AutoGreyableImage_Button.OpacityMask = null;
                     }
                 }
