@@ -75,6 +75,7 @@ namespace Grassland.Infrastructure
                     // stroke.
                     this.Strokes.Add(st.Clone());
                     this.Children.Remove(existingText);
+                    st = null;
                 }
                 else if (!(e.Source is TextBox))
                 {
@@ -130,6 +131,7 @@ namespace Grassland.Infrastructure
                     // it.
                     this.Strokes.Remove(st);
                     this.Strokes.Add(st.Clone());
+                    st = null;
                     if (mode == DrawingMode.Instruction)
                     {
                         // Instruction mode follows the arrow with a text box at the release point;
