@@ -39,11 +39,11 @@ namespace Grassland.Infrastructure
         }
         public override bool MoveCurrentToNext()
         {
-            // From the last visible item the cursor jumps past the end of the whole list, so items
+            // From the last visible item the cursor jumps past the end of the visible items, so items
             // beyond the limit never become current.
             if (base.CurrentPosition == (Count - 1))
             {
-                return base.MoveCurrentToPosition(base.Count);
+                return base.MoveCurrentToPosition(Count);
             }
             else
             {
