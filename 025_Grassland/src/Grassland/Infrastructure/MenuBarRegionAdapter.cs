@@ -82,7 +82,7 @@ namespace Grassland.Infrastructure
 		}
 
 		/// <summary>
-		/// Collapsed user controls get no section; a later Remove of that view would then fail in
+		/// Collapsed user controls get no section; a later Remove of that view is ignored in
 		/// RemoveView.
 		/// </summary>
 		private static void AddView(MenuBar menuBar, DependencyObject view)
@@ -109,10 +109,10 @@ namespace Grassland.Infrastructure
 			}
 			SetSectionProperties(section, view);
 			// Inserts before the first section that has a larger Tag. Sections with a null Tag are
-			// skipped, and a section whose own Tag is null throws on the cast.
+			// skipped, and a section whose own Tag is null is added at the end.
 			for (var i = 0; i < menuBar.Sections.Count; i++)
 			{
-				if ((menuBar.Sections[i] as MenuSection).Tag != null && 
+				if (section.Tag != null && (menuBar.Sections[i] as MenuSection).Tag != null && 
 					(int) section.Tag < (int) (menuBar.Sections[i] as MenuSection).Tag)
 				{
 					menuBar.Sections.Insert(i, section);
@@ -133,9 +133,10 @@ namespace Grassland.Infrastructure
 
 		private static void RemoveView(MenuBar menuBar, object view)
 		{
-			// Single throws if no section, or more than one section, holds this view.
-			var section = menuBar.Sections.OfType<MenuSection>().Single(s => s.ChildMenu == view);
-			menuBar.Sections.Remove(section);
+			// SingleOrDefault throws if more than one section holds this view; none is ignored.
+			var section = menuBar.Sections.OfType<MenuSection>().SingleOrDefault(s => s.ChildMenu == view);
+			if (section != null)
+				menuBar.Sections.Remove(section);
 		}
 
 		private static void SetSectionProperties(MenuSection section, DependencyObject view)
