@@ -207,8 +207,13 @@ namespace Grassland.Infrastructure
 
         private static void RemoveView(OutlookBar outlookBar, object view)
         {
-            // Exactly one section must hold the view, or Single throws.
-            var section = outlookBar.Sections.Single(s => s.Content == view);
+            // A view without a section, such as a collapsed one, has nothing to remove; two
+            // sections holding the same view make SingleOrDefault throw.
+            var section = outlookBar.Sections.SingleOrDefault(s => s.Content == view);
+            if (section == null)
+            {
+                return;
+            }
             // The selection is read before removal and restored afterwards, unless the removed
             // section was the selected one.
             var oldSelectedSection = outlookBar.SelectedSection;
