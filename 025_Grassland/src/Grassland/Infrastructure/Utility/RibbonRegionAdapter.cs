@@ -141,8 +141,8 @@ namespace Grassland.Infrastructure.Utility
             if (attribute != null)
             {
                 //判断主菜单上下文菜单是否存在，若存在，则不进行下面的主菜单上下文建立
-                RibbonContextualTabGroup tabgroup = null;
-                if (!ribbon.ContextualTabGroups.Any(x => x.Header.ToString() == attribute.Header || x.GetType() == attribute.ContextualTab))
+                RibbonContextualTabGroup tabgroup = ribbon.ContextualTabGroups.FirstOrDefault(x => x.Header.ToString() == attribute.Header || x.GetType() == attribute.ContextualTab);
+                if (tabgroup == null)
                 {               
                     // Precedence is an explicit group type first, then a domain carrying
                     // UIPresentationAttribute, then the attribute's own Header and
