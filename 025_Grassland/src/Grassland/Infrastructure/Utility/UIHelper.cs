@@ -127,9 +127,8 @@ namespace Grassland.Infrastructure.Utility
                 DependencyObject child = VisualTreeHelper.GetChild(parent, i);
                 T typedChild = child as T;
 
-                // Only children that are not T are descended into. A T whose name does not match
-                // is skipped along with its subtree, so a named Grid inside another Grid is never
-                // found.
+                // Children that are not T are descended into here. A T whose name does not match
+                // is descended into below, so a named Grid inside another Grid is found.
                 if (typedChild == null)
                 {
                     result = FindVisualChild<T>(child, childName);
@@ -147,6 +146,12 @@ namespace Grassland.Infrastructure.Utility
                     FrameworkElement frameworkElement = child as FrameworkElement;
                     if (frameworkElement == null || frameworkElement.Name != childName)
                     {
+                        result = FindVisualChild<T>(child, childName);
+                        if (result != null)
+                        {
+                            break;
+                        }
+
                         continue; 
                     }
 
