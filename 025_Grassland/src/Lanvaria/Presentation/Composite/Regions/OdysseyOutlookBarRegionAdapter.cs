@@ -74,10 +74,12 @@ namespace Lanvaria.Presentation.Composite.Regions {
 			switch (e.Action) {
 				case NotifyCollectionChangedAction.Add:
 					var activeView = e.NewItems[0];
-					// Single throws if the active view has no section, for example a collapsed
-					// UserControl that AddView skipped.
-					OutlookSection section = data.Control.Sections.Single(s => s.Content == activeView);
-					data.Control.SelectedSection = section;
+					// An active view with no section, for example a collapsed
+					// UserControl that AddView skipped, leaves the selection as it is.
+					OutlookSection section = data.Control.Sections.SingleOrDefault(s => s.Content == activeView);
+					if (section != null) {
+						data.Control.SelectedSection = section;
+					}
 					break;
 				case NotifyCollectionChangedAction.Move:
 					// Only Add is mapped; Remove of an active view needs no action because
@@ -129,8 +131,11 @@ namespace Lanvaria.Presentation.Composite.Regions {
 		}
 
 		private static void RemoveView(OutlookBar outlookBar, object view) {
-			// Single throws when the view has no section or when several sections share it.
-			OutlookSection section = outlookBar.Sections.Single(s => s.Content == view);
+			// A view with no section is skipped; SingleOrDefault throws when several sections share it.
+			OutlookSection section = outlookBar.Sections.SingleOrDefault(s => s.Content == view);
+			if (section == null) {
+				return;
+			}
 			// Selection is captured first because removing a section can change the bar's
 			// selection.
 			var currentSelection = outlookBar.SelectedSection;
