@@ -81,9 +81,10 @@ namespace Grassland.MRP.Applications
             {
                 return false;
             }
-            // Only the Processed status blocks this. Every other status, Cancelled included,
+            // The Processed and Cancelled statuses block this. Every other status
             // passes.
-            return Model.Status != MaterialIssueNoteStatus.Processed;
+            return Model.Status != MaterialIssueNoteStatus.Processed
+                && Model.Status != MaterialIssueNoteStatus.Canceled;
         }
 
         [AutoCommand]
