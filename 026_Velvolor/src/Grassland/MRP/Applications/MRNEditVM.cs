@@ -29,7 +29,11 @@ namespace Grassland.MRP.Applications
                 if (selectedWorkOrder == null)
                     resetWorkOrder();
                 else
+                {
+                    Model.MaterialReturnNoteLines.Clear();
+                    MRNLines.Lines.Clear();
                     confirmWorkOrder(selectedWorkOrder);
+                }
             }
         }
 
