@@ -60,9 +60,9 @@ namespace Grassland.MRP.Applications
         {
             Lines.Remove(item);
             Model.IndirectMaterialIssueNoteLines.Remove(item.Model);
-            // Remaining numbered lines are renumbered 1..n in Order sequence, so Nos 1,2,3 become
+            // Remaining numbered lines are renumbered 1..n in list sequence, so Nos 1,2,3 become
             // 1,2 after removing 2. Lines without a No stay unnumbered.
-            var numberedLines = Model.IndirectMaterialIssueNoteLines.Where(x => x.No.HasValue).OrderBy(x => x.Order).ToList();
+            var numberedLines = Lines.Select(x => x.Model).Where(x => x.No.HasValue).ToList();
             numberedLines.ForEach(x => x.No = numberedLines.IndexOf(x) + 1);
         }
 
