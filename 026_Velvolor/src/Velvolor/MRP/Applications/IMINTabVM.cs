@@ -152,6 +152,8 @@ namespace Grassland.MRP.Applications
         {
             // Prints through a template chosen by the domain type name. The note id is passed as
             // the data and its document ID as the printed name.
+            if (this.Model == null)
+                return;
             InteractionDocument document = new InteractionDocument();
             document.Parameters.DocumentType = typeof(IndirectMaterialIssueNote).Name;
             document.Parameters.Data.Id = this.Model.Id;
@@ -206,6 +208,8 @@ namespace Grassland.MRP.Applications
         {
             // Cancelling changes the status and saves through the base save. The record is not
             // deleted.
+            if (this.Model == null)
+                return;
             this.Model.Status = IndirectMaterialIssueNoteStatus.Cancelled;
             this.SaveOperation();
         }
