@@ -21,14 +21,14 @@ namespace Grassland.MRP.Applications
 
             // Entries are added in display order, and separators split materials, raw materials
             // and inventory reports. The third argument carries the permission result for each
-            // entry. The currency reports pass when stock viewing is allowed or when
+            // entry. The currency reports pass when stock viewing is allowed and
             // multi-currency pricing is enabled in the enterprise configuration.
             SetMenuAction("View Materials", () => this.NavigationService.RequestNavigateData(typeof(MaterialsV)))
                 .SetMenuAction("New Material", () => this.NavigationService.RequestNavigateAction(typeof(MaterialEditV), query), secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.Material.Create))).SetMenuSeparator()
                 .SetMenuAction("View Raw Materials", () => this.NavigationService.RequestNavigateData(typeof(RawMaterialListV)), secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.RawMaterial.View)))
                 .SetMenuAction("New Raw Material", () => this.NavigationService.RequestNavigateAction(typeof(RawMaterialEditV), query)).SetMenuSeparator()
                 .SetMenuAction("Finished Goods Inventory", () => this.issueFinishedGoodsInventory(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View))).SetMenuAction("Raw Material Inventory", () => this.issueRawMaterialInventory(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
-                .SetMenuAction("Finished Goods Inventory Currency", () => this.issueFinishedGoodsInventoryCurrency(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) || configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing)).SetMenuAction("Raw Material Inventory Currency", () => this.issueRawMaterialInventoryCurrency(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) || configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing));
+                .SetMenuAction("Finished Goods Inventory Currency", () => this.issueFinishedGoodsInventoryCurrency(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) && configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing)).SetMenuAction("Raw Material Inventory Currency", () => this.issueRawMaterialInventoryCurrency(), secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) && configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing));
             // The whole bar depends on the material view permission, separate from the checks on
             // each entry.
             Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.Material.View));
