@@ -46,8 +46,8 @@ namespace Grassland.MRP.Applications
                 .SetMenuSeparator()
                 .SetMenuActionWithName("Finished Goods Inventory", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
                 .SetMenuActionWithName("Raw Material Inventory", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)))
-                .SetMenuActionWithName("Finished Goods Inventory Currency", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) || configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing))
-                .SetMenuActionWithName("Raw Material Inventory Currency", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) || configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing));
+                .SetMenuActionWithName("Finished Goods Inventory Currency", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) && configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing))
+                .SetMenuActionWithName("Raw Material Inventory Currency", genericReport, secGuard.Authorized(RuleSet<ERPAuthorizationRules>.Rule(x => x.Stock.View)) && configurationManager.Set<EnterpriseConfiguration>().Get<bool>(x => x.Product.MultiCurrencyInPricing));
             // The whole menu needs both material view rights and the material feature enabled in
             // settings; if either is false the entries are disabled.
             Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.Material.View)) && configurationManager.Set<MRPConfiguration>().Get<bool>(x => x.Material.Enable);
