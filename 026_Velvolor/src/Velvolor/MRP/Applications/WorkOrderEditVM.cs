@@ -77,6 +77,7 @@ namespace Grassland.MRP.Applications
 
                 if (selectedBillOfMaterial != null)
                 {
+                    resetBillOfMaterial();
                     confirmBillOfMaterial(selectedBillOfMaterial);
                 }
                 else
