@@ -16,7 +16,7 @@ namespace Grassland.MRP.Applications
         public WorkOrdersAsyncVM(Microsoft.Practices.Prism.Events.IEventAggregator eventService) : base(eventService)
         {
            
-            query = DocumentStatusQuery.Generate(WorkOrderStatus.Canceled,WorkOrderStatus.Closed);
+            query = DocumentStatusQuery.Generate(WorkOrderStatus.Cancelled,WorkOrderStatus.Closed);
             QueryActions = new List<Tuple<string, string>>{
                 new Tuple<string, string>("it.Document.DocumentId LIKE '%{0}%'","Document ID"),
                 new Tuple<string, string>("it.ReferenceID LIKE '%{0}%'","Reference ID"),
