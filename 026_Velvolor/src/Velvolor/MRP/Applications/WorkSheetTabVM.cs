@@ -99,8 +99,8 @@ namespace Grassland.MRP.Applications
             {
                 return false;
             }
-            // Only Closed blocks approval; a cancelled sheet still passes this check.
-            if (Model.Status == WorkSheetStatus.Closed)
+            // Closed and cancelled sheets cannot be approved.
+            if (Model.Status == WorkSheetStatus.Closed || Model.Status == WorkSheetStatus.Cancelled)
             {
                 return false;
             }
