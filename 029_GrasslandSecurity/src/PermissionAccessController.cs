@@ -37,6 +37,11 @@ namespace Grassland.Security
         public Dictionary<string, List<PermissionAccessRule>> RestrictedAccessRules { get; set; }
 
         /// <summary>
+        /// Types currently being expanded on the recursion path
+        /// </summary>
+        private readonly HashSet<Type> visitingTypes = new HashSet<Type>();
+
+        /// <summary>
         /// Retrieve related rules
         /// </summary>
         public void RetrieveRelatedRules()
@@ -69,6 +74,10 @@ namespace Grassland.Security
                     catch (ReflectionTypeLoadException)
                     {
                         // unable to complete loading, just skip
+                    }
+                    catch (BadImageFormatException)
+                    {
+                        // not a managed assembly, just skip
                     }
                 }
             }
@@ -116,9 +125,20 @@ namespace Grassland.Security
                     Path = prefix + x.Name
                 };
 
-                if (x.PropertyType != typeof(bool))
+                if (x.PropertyType != typeof(bool) && !this.visitingTypes.Add(x.PropertyType))
                 {
-                    rule.Children = this.prepareRules(x.PropertyType, prefix + x.Name, new Tuple<Type[], AccessPermission[]>(rule.PermissionAccessTypes, rule.AccessPermissions));
+                    rule.Children = new List<PermissionAccessRule>();
+                }
+                else if (x.PropertyType != typeof(bool))
+                {
+                    try
+                    {
+                        rule.Children = this.prepareRules(x.PropertyType, prefix + x.Name, new Tuple<Type[], AccessPermission[]>(rule.PermissionAccessTypes, rule.AccessPermissions));
+                    }
+                    finally
+                    {
+                        this.visitingTypes.Remove(x.PropertyType);
+                    }
                 }
 
                 return rule;
