@@ -2,6 +2,7 @@ using GrasslandUpdate.Business.DXLDomain;
 using Ionic.Zip;
 using System;
 using System.Linq;
+using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.IO;
 using System.Diagnostics;
@@ -44,13 +45,13 @@ namespace GrasslandUpdate.Business
                 });
 
                 var deploymentFilesPath = deploymentPaths.ToList();
+                var addedFiles = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 deploymentFilesPath.ForEach(deploymentPath =>
                 {
                     update.Files.ToList().ForEach(x =>
                     {
                         // Each deployment path is checked in turn; a file present and matching in
-                        // several is added more than once, which DotNetZip rejects with a
-                        // duplicate-entry exception.
+                        // several is added only from the first one.
                         if (File.Exists(Path.Combine(deploymentPath, x.Name)))
                         {
                             var fileVersion = FileVersionInfo.GetVersionInfo(Path.Combine(deploymentPath, x.Name)).FileVersion;
@@ -58,7 +59,7 @@ namespace GrasslandUpdate.Business
 
                             // Only copies whose hash and version equal those in the update are
                             // shipped.
-                            if (x.Hash == fileHash && x.Version == fileVersion)
+                            if (x.Hash == fileHash && x.Version == fileVersion && addedFiles.Add(x.Name))
                             {
                                 zip.AddFile(Path.Combine(deploymentPath, x.Name), Path.Combine("Content", Path.GetDirectoryName(x.Name)));
                             }
