@@ -28,9 +28,8 @@ namespace GrasslandUpdate.Business
             var pack = mapping(Path.Combine(basePath, "Packages"), parentPath);
             directoryMap.Directories.Add(pack);
 
-            // Path.Combine throws on a null argument, so a null deploy fails here after Packages
-            // has already been added.
-            var deployPack = mapping(Path.Combine(basePath, "deploys", deploy), parentPath);
+            // With no deploy name the whole deploys folder is mapped.
+            var deployPack = mapping(Path.Combine(basePath, "deploys", deploy ?? string.Empty), parentPath);
             // Renamed after mapping, so only this node says Deploy; its Path and child paths keep
             // the real folder name.
             deployPack.Name = "Deploy";
