@@ -15,6 +15,7 @@ namespace GrasslandUpdater
                 var processInfo = new System.Diagnostics.ProcessStartInfo(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
                 processInfo.UseShellExecute = true;
                 processInfo.Verb = "runas";
+                processInfo.Arguments = string.Join(" ", Array.ConvertAll(e.Args, QuoteArgument));
                 try
                 {
                     // Throws if the elevation prompt is declined.
@@ -36,6 +37,22 @@ namespace GrasslandUpdater
             var wp = new WindowsPrincipal(wi);
 
             return wp.IsInRole(WindowsBuiltInRole.Administrator);
+        }
+
+        private static string QuoteArgument(string arg)
+        {
+            var sb = new System.Text.StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in arg)
+            {
+                if (c == '\\') { backslashes++; continue; }
+                sb.Append('\\', c == '"' ? backslashes * 2 + 1 : backslashes);
+                backslashes = 0;
+                sb.Append(c);
+            }
+            sb.Append('\\', backslashes * 2);
+            sb.Append('"');
+            return sb.ToString();
         }
     }
 }
