@@ -77,6 +77,7 @@ namespace ObsaLin.Applications
             // bitmap directly.
             MemoryStream stream = new MemoryStream();
             barcodeBitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+            stream.Position = 0;
             BitmapImage bmpImage = new BitmapImage();
             bmpImage.BeginInit();
             bmpImage.StreamSource = stream;
@@ -102,6 +103,7 @@ namespace ObsaLin.Applications
                 // source.
                 stream = new System.IO.MemoryStream();
                 barcodeBitmap2.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+                stream.Position = 0;
                 BitmapImage bmpImage2 = new BitmapImage();
                 bmpImage2.BeginInit();
                 bmpImage2.StreamSource = stream;
