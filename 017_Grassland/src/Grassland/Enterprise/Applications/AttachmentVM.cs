@@ -71,6 +71,10 @@ namespace Grassland.Enterprise.Applications
                     string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) ;
                     icon = prepareIcon(path + Path.DirectorySeparatorChar + AttachmentPath + Model.Path);
                 }
+                else if (string.IsNullOrEmpty(AddedPath) && !string.IsNullOrEmpty(Model.IconBase64))
+                {
+                    icon = prepareIcon(null);
+                }
 
                 return icon;
             }
