@@ -127,11 +127,12 @@ namespace Grassland.Enterprise.Applications
 
         /// <summary>
         /// One bad file rejects the whole drop, and only the first error found is shown. A non-file
-        /// drop gives null here, so FirstOrDefault would throw.
+        /// drop gives null here and is ignored.
         /// </summary>
         private void Drop(IDataObject item)
         {
                 string[] fileNames = (string[])item.GetData(DataFormats.FileDrop);
+                if (fileNames == null) { return; }
                 string errorMessage = string.Empty;
                 var wrongFile = fileNames.FirstOrDefault(x => { return !string.IsNullOrEmpty(checkError(x)); });
                 if (wrongFile != null){errorMessage = checkError(wrongFile);}
@@ -220,7 +221,7 @@ namespace Grassland.Enterprise.Applications
 
         /// <summary>
         /// Order matters here. New items get their paths and are queued before submit, uploads
-        /// start on background tasks without being awaited, removals are deleted, and then the
+        /// run on background tasks that are awaited, removals are deleted, and then the
         /// submitted model's ids are copied back by name.
         /// </summary>
         public void SaveAttachments(string directoryPath, int modelId)
@@ -240,19 +241,20 @@ namespace Grassland.Enterprise.Applications
             if (!Directory.Exists(attachmentDirectory)){ Directory.CreateDirectory(attachmentDirectory);}
             AttachmentList.Where(x => { return !string.IsNullOrEmpty(x.AddedPath); }).ToList().ForEach(x =>
             {
-                // Each upload runs on its own task, so Submit below can finish before the files
-                // are stored. The flag changes happen off the UI thread.
+                // Each upload runs on its own task and is waited for, so the files are stored
+                // before Submit below. The flag changes happen on the calling thread.
+                x.Saving = true;
+                var uploadPath = x.AddedPath;
                 Task.Factory.StartNew(() =>
                 {
-                    x.Saving = true;
-                    using (FileStream fileStream = File.OpenRead(x.AddedPath))
+                    using (FileStream fileStream = File.OpenRead(uploadPath))
                     {
                         AttachmentStreamService.SaveAttachment(directoryPath, Path.GetFileName(x.Model.Path), fileStream);
                     }                    
-                    x.AddedPath = null;
-                    x.ToSave = false;
-                    x.Saving = false;
-                });
+                }).Wait();
+                x.AddedPath = null;
+                x.ToSave = false;
+                x.Saving = false;
             });
 
             // Entities that are in Model.Attachments but no longer in the list were removed by the
@@ -382,7 +384,7 @@ namespace Grassland.Enterprise.Applications
             try
             {
                 // Any exception during save is reported generically. Background upload failures
-                // are not caught here.
+                // are caught here as well.
                 SaveAttachments(Model.EntityName, Model.EntityId);
                 AttachmentList.ToList().ForEach(x =>
                 {
@@ -406,9 +408,9 @@ namespace Grassland.Enterprise.Applications
 
         public void SetInterest(string name, int id)
         {
-            // The entity reloads only when name or id changes. The comparison uses Model.Id
-            // against the given id, while new models set EntityId.
-            if (Model == null || Model.EntityName != name || Model.Id != id)
+            // The entity reloads only when name or id changes. The comparison uses EntityId
+            // against the given id, which new models also set.
+            if (Model == null || Model.EntityName != name || Model.EntityId != id)
             {
                 Model = Service.GetInterestWithAttachments(name, id);
                 // An unknown entity gets an empty model, so the list still binds.
