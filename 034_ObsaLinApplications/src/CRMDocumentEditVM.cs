@@ -278,6 +278,10 @@ namespace ObsaLin.Applications
                             emailService.Send(preparedEmailPackage.Item1.Subject, preparedEmailPackage.Item1.Content, Model.SendingEmail, preparedEmailPackage.Item2.Select(x => new Tuple<string, byte[]>(x.FileName, x.Data)).ToList());
                             ProgressInformation = "Email sent.";
                         }
+                        else
+                        {
+                            throw new ApplicationException("Email not sent.");
+                        }
 
                     });
                     var conti = task.ContinueWith(x =>
@@ -475,11 +479,14 @@ namespace ObsaLin.Applications
 
             if (!preSaveSuccessful)
                 return;
+            bool success = false;
             Task.Factory.StartNew(() => { return saving(Model); }).ContinueWith((x) =>
             {
                 Logger.Write("Continue with saving", "Performance");
-                postSave(x, isNew);
+                success = postSave(x, isNew);
                 Logger.Write("Saved", "Performance");
+                if (!success)
+                    return;
 
                 UriQuery uri = new UriQuery();
                 Guid guid = Guid.NewGuid();
@@ -502,9 +509,10 @@ namespace ObsaLin.Applications
                 }
             }, TaskScheduler.FromCurrentSynchronizationContext()).ContinueWith((x) =>
             {
+                if (!success)
+                    return;
                 Logger.Write("Navigation Remove Action View", "Performance");
-                // Runs even when saving fails, because the earlier continuation's result is not
-                // checked.
+                // Runs only when saving succeeded.
                 NavigationService.RemoveActionView(this);
             }, TaskScheduler.FromCurrentSynchronizationContext());
 
