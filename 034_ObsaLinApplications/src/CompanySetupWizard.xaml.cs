@@ -85,11 +85,15 @@ namespace ObsaLin.Applications
         bool keyS = false;
 
         /// <summary>
-        /// S then Z, released in that order, sets DialogResult to true and closes the dialog
+        /// S then Z, released in that order outside a text box, sets DialogResult to true and closes the dialog
         /// without running Wizard_Finish. Any other key in between resets the sequence.
         /// </summary>
         void CompanySetupWizard_KeyUp(object sender, KeyEventArgs e)
         {
+            if (e.OriginalSource is System.Windows.Controls.Primitives.TextBoxBase || e.OriginalSource is PasswordBox)
+            {
+                return;
+            }
             if(e.Key == Key.S)
             {
                 keyS = true;
