@@ -98,13 +98,13 @@ namespace ObsaLin.Applications
         [AutoCommand]
         private void ViewInvoice(CreditNote item)
         {
-            if (item == null)
+            if (item == null || !item.InvoiceId.HasValue)
             {
                 return;
             }
 
             var query = new Microsoft.Practices.Prism.UriQuery();
-            // InvoiceId.Value throws on a note with no invoice; there is no CanViewInvoice check,
+            // A note with no invoice returns above; there is no CanViewInvoice check,
             // unlike the customer command.
             query.Add("id", item.InvoiceId.Value.ToString());
             NavigationService.RequestNavigateAction(typeof(InvoiceV), query);
