@@ -88,9 +88,9 @@ namespace ObsaLin.Applications
                 NavigationService.RequestContextualMenu(typeof(CustomerActionV), arguments);
             }
 
-            // Past this point Model is dereferenced without a null check, so a null Model with a
-            // non-null context throws.
-            if (navigationContext == null) { return; }
+            // Past this point Model is dereferenced, so both the context and Model must be
+            // present.
+            if (navigationContext == null || Model == null) { return; }
             // Loads the statement lines for this customer and copies them into a list for binding.
             Statements = CustomerStatementofAccountItems.Query(new Grassland.Enterprise.Domain.DTO.CustomerStatementofAccountItemQueryModel
             {
