@@ -39,10 +39,16 @@ namespace ObsaLin.Applications
 
         /// <summary>
         /// Runs on the UI thread, so adding to the bound Items collection here is permitted. If
-        /// DoWork threw, reading e.Result throws instead.
+        /// DoWork threw, its error is shown and nothing is added.
         /// </summary>
         private void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+                return;
+            }
+
             var result = e.Result as List<ImportViewModel<T>>;
 
             result.ForEach(x => { Items.Add(x); });
@@ -74,11 +80,11 @@ namespace ObsaLin.Applications
                 // Worksheets is 1-based in this EPPlus usage, so index 1 is the first sheet.
                 var excelWorksheet = excelPackage.Workbook.Worksheets[1];
                 // Only the first N header cells are scanned, where N is the property count. A
-                // header placed beyond column N is never matched. An empty header cell makes Value
-                // null and throws here.
+                // header placed beyond column N is never matched. An empty header cell reads as an
+                // empty string and matches nothing.
                 for (int i = 1; i < importProperties.Count() + 1; i++)
                 {
-                    var header = excelWorksheet.Cells[1, i].Value.ToString();
+                    var header = Convert.ToString(excelWorksheet.Cells[1, i].Value);
                     // Headers must equal the display name exactly. SingleOrDefault throws if two
                     // properties share a display name.
                     var property = importProperties.SingleOrDefault(x => x.PropertyName == header);
@@ -199,12 +205,13 @@ namespace ObsaLin.Applications
 
         /// <summary>
         /// Each item is saved independently, and a failure only marks that item as Error.
-        /// canImportState is set to false and never set back, but the command's CanExecuteChanged
-        /// is not raised here.
+        /// canImportState is set to false and never set back, and the command's CanExecuteChanged
+        /// is raised so the import button is disabled.
         /// </summary>
         void import()
         {
             canImportState = false;
+            importCommand.RaiseCanExecuteChanged();
             foreach (var item in Items)
             {
                 try
