@@ -34,8 +34,8 @@ namespace ObsaLin.Applications
 
 		public DeliveryNoteActionVM(IConfigurationManager configurationManager, IEventAggregator eventService)
 		{
-			// Reloads the model from the service whenever any screen publishes a refresh for a
-			// delivery note, so status-based command checks see current data.
+			// Reloads the model from the service whenever any screen publishes a refresh for the
+			// delivery note shown here, so status-based command checks see current data.
 			eventService.GetEvent<RefreshEvent<DeliveryNote>>().Subscribe(deliveryNoteRefreshed);
 
 			// When template selection is off, every split action is turned into a plain button, so
@@ -57,6 +57,8 @@ namespace ObsaLin.Applications
 
 		private void deliveryNoteRefreshed(DeliveryNote item)
 		{
+			if (Model == null || item == null || !Equals(Model.Id, item.Id))
+				return;
 			Model = Service.GetItem(item.Id.ToString());
 		}
 
