@@ -468,8 +468,9 @@ namespace ObsaLin.Applications
 
         private void Preview()
         {
-            // This overwrites the model's DocumentId in place, and the value stays on the model
-            // after the preview.
+            // This overwrites the model's DocumentId in place; the original value is put back
+            // once the preview has been requested.
+            var documentId = Model.DocumentId;
             Model.DocumentId = "***PREVIEW***";
             var s = new DocumentViewData();
 
@@ -477,7 +478,14 @@ namespace ObsaLin.Applications
             s.DocumentName = "Preview";
             s.Data.Model = Model;
             s.Data.IsPreview = true;
-            NavigationService.RequestDocument(typeof(DeliveryNote), s);
+            try
+            {
+                NavigationService.RequestDocument(typeof(DeliveryNote), s);
+            }
+            finally
+            {
+                Model.DocumentId = documentId;
+            }
         }
 
         private bool CanPreview()
