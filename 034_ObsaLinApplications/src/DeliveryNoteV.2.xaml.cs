@@ -68,12 +68,12 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// A note that is already cancelled cannot be cancelled again; Model is read without a null
-        /// check here.
+        /// A note that is already cancelled cannot be cancelled again, and nothing can be cancelled
+        /// while no note is selected.
         /// </summary>
         private bool CanCancel()
         {
-            return Model.Status != DeliveryNoteStatus.Cancelled;
+            return Model != null && Model.Status != DeliveryNoteStatus.Cancelled;
         }
     }
 }
