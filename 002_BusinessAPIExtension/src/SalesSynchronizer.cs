@@ -336,6 +336,10 @@ namespace BusinessAPIExtension
                         {
                             x.CustomerId = searchCustomer.Id;
                         }
+                        else
+                        {
+                            x.CustomerId = null;
+                        }
                     }
 
                     // A bill already on the server only takes the server id locally and is not
@@ -406,6 +410,10 @@ namespace BusinessAPIExtension
                     if (searchCustomer != null)
                     {
                         x.CustomerId = searchCustomer.Id;
+                    }
+                    else
+                    {
+                        x.CustomerId = null;
                     }
                 }
 
