@@ -18,11 +18,11 @@ namespace Enterprise.AppServer.WebAPI
         {
             var start = startDate.Date;
             var end = endDate.Date.AddDays(1);
-            var condition = $"(it.Document.Date BETWEEN DATETIME'{start:yyyy-MM-dd HH:mm}' AND DATETIME'{end:yyyy-MM-dd HH:mm}')";
+            var condition = $"(it.Document.Date >= DATETIME'{start:yyyy-MM-dd HH:mm}' AND it.Document.Date < DATETIME'{end:yyyy-MM-dd HH:mm}')";
 
             if (branchId != 0)
             {
-                condition = $"(it.Document.Date BETWEEN DATETIME'{start:yyyy-MM-dd HH:mm}' AND DATETIME'{end:yyyy-MM-dd HH:mm}') AND (it.BranchId = {branchId})";
+                condition = $"(it.Document.Date >= DATETIME'{start:yyyy-MM-dd HH:mm}' AND it.Document.Date < DATETIME'{end:yyyy-MM-dd HH:mm}') AND (it.BranchId = {branchId})";
             }
 
 
