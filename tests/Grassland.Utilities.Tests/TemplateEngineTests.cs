@@ -71,6 +71,19 @@ namespace Grassland.Utilities.Tests
         }
 
         [Fact]
+        public void PrintsATextValueWholeBesideAnEmptyArray()
+        {
+            var engine = new TemplateEngine(MakeTemplate("Customer: {{customer}}"));
+            engine.ProcessTemplate(new Dictionary<string, object> { { "customer", "Acme" }, { "notes", new string[0] }, { "lines", new List<Line>() } });
+            string file = Path.GetTempFileName();
+            engine.SaveAs(file);
+
+            using (var doc = WordprocessingDocument.Open(file, false))
+                Assert.Equal("Customer: Acme", doc.MainDocumentPart.Document.Body.Elements<Paragraph>().First().InnerText);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void ABadExpressionStopsWithTheSyntaxInTheMessage()
         {
             var engine = new TemplateEngine(MakeTemplate("{{order.Missing}}"));
