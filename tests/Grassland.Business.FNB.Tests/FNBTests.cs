@@ -100,6 +100,11 @@ namespace Grassland.Business.FNB.Tests
             var fresh = Map();
             fresh.Dispose();
             Assert.Equal(OrderPointStatus.Open, fresh.RetrieveOrderPoint(1).Status);
+            // So does an empty one.
+            File.WriteAllText(TempFile, "");
+            var empty = Map();
+            empty.Dispose();
+            Assert.Equal(new[] { 1, 2 }, empty.OrderPoints.Select(x => x.Number));
         }
 
         [Fact]
