@@ -145,6 +145,8 @@ namespace Grassland.Business.MY.Tests
             File.Delete(file);
 
             Assert.True(new GAFSerializer().WriteBarDelimitedFile(service.GetContainer("it.Id > 0"), file));
+            // Made again to the same path, the report replaces the first one.
+            Assert.True(new GAFSerializer().WriteBarDelimitedFile(service.GetContainer("it.Id > 0"), file));
 
             var lines = File.ReadAllLines(file);
             File.Delete(file);
