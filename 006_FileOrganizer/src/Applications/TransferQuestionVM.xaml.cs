@@ -278,7 +278,10 @@ namespace FileOrganizer.Applications
                         Directory.CreateDirectory(Path.Combine(folder.ToArray()));
                     }
 
-                    // File.Move throws if a file of the same name is already in the target folder.
+                    // File.Move throws if a file of the same name is already in the target folder,
+                    // so such a file is skipped and left where it is.
+                    if (File.Exists(combiledPath))
+                        continue;
                     File.Move(pathItem, combiledPath);
                 }
                 else
