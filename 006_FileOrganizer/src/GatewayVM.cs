@@ -146,6 +146,8 @@ namespace FileOrganizer
 		{
 			this.DragOver = false;
 			string[] dataPresent = (string[])item.GetData(DataFormats.FileDrop);
+			if (dataPresent == null)
+				return;
 			for (int i = 0; i < dataPresent.Length; i++)
 			{
 				string fileName = Path.GetFileName(dataPresent[i].ToString());
@@ -168,6 +170,8 @@ namespace FileOrganizer
 		{
 			this.DragOver = false;
 			string[] dataPresent = (string[])item.GetData(DataFormats.FileDrop);
+			if (dataPresent == null)
+				return;
 			for (int i = 0; i < dataPresent.Length; i++)
 			{
 				string fileName = Path.GetFileName(dataPresent[i].ToString());
