@@ -118,6 +118,19 @@ namespace FileOrganizer.Tests
             Assert.Equal(new[] { "first", "second" }, Directory.GetFiles(versions).Select(File.ReadAllText).OrderBy(x => x));
         }
 
+        [Fact]
+        public void AFileWhoseVersionCannotBeKeptIsNotDeleted()
+        {
+            var folder = Server.NewFolder();
+            // The version path names a file, so no version folder can be made there.
+            var gateway = Server.AddGateway("Unversioned", folder, with: x => x.VersionControlDetail = new VersionControlDetail { Mode = VersioningMode.Everytime, VersionPath = Path.GetTempFileName() });
+            File.WriteAllText(Path.Combine(folder, "plan.txt"), "only copy");
+
+            Server.Start(new Server.Settings(), Server.NewFolder()).Resolve<FileOrganizer.Services.GatewayExplorerDTOService>().Delete(new GatewayExploreDTO { Id = gateway.Id, Name = "plan.txt" });
+
+            Assert.Equal("only copy", File.ReadAllText(Path.Combine(folder, "plan.txt")));
+        }
+
         /// <summary>An SMTP server on 127.0.0.1:25, the port EmailService sends to, that takes one message.</summary>
         private sealed class Smtp : IDisposable
         {

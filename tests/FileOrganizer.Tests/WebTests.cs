@@ -100,6 +100,24 @@ namespace FileOrganizer.Tests
         }
 
         [Fact]
+        public async Task ARotatedJpegIsStillAJpeg()
+        {
+            var folder = Server.NewFolder();
+            var gateway = Server.AddGateway("Photos", folder);
+            var photo = Path.Combine(folder, "photo.jpg");
+            using (var image = new System.Drawing.Bitmap(40, 20)) image.Save(photo, System.Drawing.Imaging.ImageFormat.Jpeg);
+            var (_, web, client) = host();
+            using (web)
+            using (client)
+            {
+                var request = new JObject { ["gatewayId"] = gateway.Id, ["explorerItem"] = new JObject { ["name"] = "photo.jpg" }, ["paths"] = new JArray(), ["degree"] = 90 };
+                Assert.Equal(HttpStatusCode.OK, (await client.PostAsync("api/FileExplorer/ImageRotate", new StringContent(request.ToString(), System.Text.Encoding.UTF8, "application/json"))).StatusCode);
+            }
+            using (var rotated = System.Drawing.Image.FromFile(photo))
+                Assert.Equal((System.Drawing.Imaging.ImageFormat.Jpeg.Guid, 20, 40), (rotated.RawFormat.Guid, rotated.Width, rotated.Height));
+        }
+
+        [Fact]
         public async Task TheHubAnswersACallAndDeliversAPushToThePeer()
         {
             var (container, web, client) = host();
