@@ -237,7 +237,7 @@ namespace Grassland.Applications
                     search.FilterType = string.Format("{0}.{1}", enumClass, ListTopBar.SelectedItem);
                 }
                 else
-                if (ListTopBar != null && ListTopBar.SelectedFilter != null && ListTopBar.SelectedFilter.Item3 == typeof(int))
+                if (ListTopBar != null && ListTopBar.SelectedFilter != null && (ListTopBar.SelectedFilter.Item3 == typeof(int) || ListTopBar.SelectedFilter.Item3 == typeof(int?)))
                 {
                     // For int filters the chosen value replaces the typed search text. When no
                     // value is chosen, the typed text is kept.
