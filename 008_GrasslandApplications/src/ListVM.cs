@@ -256,7 +256,7 @@ namespace Grassland.Applications
                 {
                     // When the filter's type is Type itself, the filter path is used as a format
                     // pattern and the search text fills its {0} slot.
-                    search.Query = string.Format(string.Format(ListTopBar.SelectedFilter.Item2, ListTopBar.SearchText));
+                    search.Query = string.Format(ListTopBar.SelectedFilter.Item2, ListTopBar.SearchText);
                 }
 
                 // A reset goes back to the first page after the filters are built. New search text
