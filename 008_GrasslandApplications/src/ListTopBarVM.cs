@@ -446,7 +446,7 @@ namespace Grassland.Applications
                     model.QueryText = SelectedItem.ToString();
                 }
             }
-            else if(SelectedFilter != null && (SelectedFilter.Item3 == typeof(bool) || SelectedFilter.Item3 == typeof(bool?)))
+            else if(SelectedFilter != null && SelectedItem != null && (SelectedFilter.Item3 == typeof(bool) || SelectedFilter.Item3 == typeof(bool?)))
             {
                 // bool.ToString() yields "True" or "False", giving e.g. "it.IsActive = True".
                 model.Query = "it."+SelectedFilter.Item2+" = "+ SelectedItem.ToString();
