@@ -41,7 +41,7 @@ namespace Grassland
 		[AutoCommand]
 		private void Refresh()
 		{
- 			setTemplate();
+ 			try { setTemplate(); } catch (ApplicationException ex) { MessageBox.Show(ex.Message); }
 		}
 
 		[AutoCommand]
@@ -138,8 +138,7 @@ namespace Grassland
 
             if (docGenData == null)
             {
-                // From Refresh this propagates to the caller; on load, modelRetrieved catches it
-                // and shows it.
+                // Refresh and, on load, modelRetrieved catch it and show it.
                 throw new ApplicationException("Document Generation Data is null");
             }
 
