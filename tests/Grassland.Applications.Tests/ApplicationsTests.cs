@@ -85,6 +85,24 @@ namespace Grassland.Applications.Tests
         }
 
         [Fact]
+        public void Paginator_TheAllPageSizeShowsOnePage_AndTheNextSizeReloadsFromPageOne()
+        {
+            var pager = new PaginationVM { TotalItems = 45 };
+            var reloads = 0;
+            pager.PageUpdated += () => reloads++;
+
+            pager.PageSize = 0;
+            Assert.Equal(1, pager.TotalPage);
+            Assert.False(pager.HasPagination);
+            Assert.Equal(45, pager.LastItemIndex);
+
+            pager.CurrentPage = 2;
+            pager.PageSize = 20;
+            Assert.Equal(2, reloads);
+            Assert.Equal(1, pager.CurrentPage);
+        }
+
+        [Fact]
         public void EditVM_RefusesAnInvalidOrderAndSavesAValidOneThroughItsService()
         {
             var saved = new List<Order>();
