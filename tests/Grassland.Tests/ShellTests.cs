@@ -172,6 +172,26 @@ namespace Grassland.Tests
         }
 
         [Fact]
+        public void Settings_ImportSetsAStringSettingThatHasNoValueYet()
+        {
+            var machine = Machine.InNewFolder();
+            var store = new SettingStore();
+            var settings = new GrasslandConfigurationsVM
+            {
+                ConfigurationSettings = store,
+                LocalSettingsManager = machine,
+                ConfigurationManager = new GrasslandConfigurationManager(store, new ExceptionManager(), machine, Licences(machine))
+            };
+            settings.OnNavigatedTo(null);
+            var file = Path.Combine(machine.CurrentDataFolder, "GrSet.gset");
+            File.WriteAllText(file, "[{\"Name\":\"ShelfSettings.Title\",\"Value\":\"Main shelf\"}]");
+
+            Call(settings, "importFrom", file);
+
+            Assert.Equal("Main shelf", settings.Items.Single(x => x.Path == "ShelfSettings").Children[1].Field);
+        }
+
+        [Fact]
         public void DocumentNumbering_GivesTheNextNumber_AndRefusesABadFormat()
         {
             var events = new EventAggregator();
