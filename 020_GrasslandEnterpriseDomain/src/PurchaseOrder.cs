@@ -28,7 +28,6 @@ namespace Grassland.Enterprise.Domain
             PurchaseOrderLines = new TrackableCollection<PurchaseOrderLine>();
             GoodsReceivedNotes = new TrackableCollection<GoodsReceivedNote>();
             PurchaseInvoices = new TrackableCollection<PurchaseInvoice>();
-            PurchaseOrderLines.CollectionChanged += PurchaseOrderLines_CollectionChanged;
         }
 
         private void PurchaseOrderLines_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
