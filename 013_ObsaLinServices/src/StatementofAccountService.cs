@@ -288,21 +288,29 @@ namespace ObsaLin.Services
 
         public IEnumerable<CustomerCreditLimitReportItem> GetCreditLimitReportItems()
         {
-            // This reads every customer's aging, one set of database queries per customer.
-            var receivableAgings = GetReceivableAging();
+            // This reads the aging of every customer GetReceivableAging lists, one set of database
+            // queries per customer, keyed by customer id.
+            List<int> agingIds;
+            using (var dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
+            {
+                agingIds = dataContext.CreateQuery<Customer>("[Customers]")
+                .Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft))
+                .Select(customer => customer.Id).ToList();
+            }
+            var receivableAgings = agingIds.ToDictionary(id => id, id => GetReceivableAgingAccount(id));
             // The Select is lazy, so the projection runs only when the caller enumerates the
             // result. The aging report itself has already been built in full at this point.
             return Customers.GetCollection().Select(x => 
             { 
                 var creditLimit = x.Dynamic.GetProperty<decimal>("CreditLimit");
-                // Aging rows are matched by customer name. SingleOrDefault throws if two aging
-                // rows share a name. A customer with no aging row reports 0 as used.
-                var res = receivableAgings.SingleOrDefault(y => y.CustomerName == x.Name);
+                // Aging rows are matched by customer id. A customer with no aging row reports 0 as
+                // used.
+                var res = receivableAgings.ContainsKey(x.Id) ? receivableAgings[x.Id] : null;
                 return new CustomerCreditLimitReportItem()
                 {
                     CustomerName = x.Name,
                     CreditLimit = creditLimit != 0 ? (decimal?)creditLimit : null,
-                    Used = res != null ? res.Total : 0
+                    Used = res != null ? res.BelowThirty + res.Sixty + res.Ninety + res.HundredTweenty + res.HundredFifty + res.AboveHundredFifty : 0
                 };
             });
         }
