@@ -61,6 +61,27 @@ namespace Grassland.Enterprise.Common.Tests
         }
 
         [Fact]
+        public void ProcessTax_GivesAManualInputWithoutAValueZeroNotTheEarlierInput()
+        {
+            var settings = new TaxChargeSettings();
+            var discount = component("DISC", "Discount {0}%", "ROUND(SUM * PCT / 100, 2)");
+            discount.ManualInput = true;
+            discount.InputVariable = "PCT";
+            settings.TaxComponents.Add(discount);
+            var charge = component("CHG", "Charge {0}", "CHARGE");
+            charge.ManualInput = true;
+            charge.InputVariable = "CHARGE";
+            settings.TaxComponents.Add(charge);
+            var processor = new GrasslandTaxChargeProcessor();
+            processor.SetSettings(settings);
+
+            var items = processor.ProcessTax(lines(), new Dictionary<string, decimal> { { "PCT", 10m } });
+
+            Assert.Equal(new[] { "Discount 10%", "Charge 0" }, items.Select(x => x.Name));
+            Assert.Equal(new decimal?[] { 15.06m, 0m }, items.Select(x => x.Total));
+        }
+
+        [Fact]
         public void ProcessTax_HidesEmptyLinesAndMarksTheLastFinalWithoutAGrandLine()
         {
             var settings = new TaxChargeSettings();
