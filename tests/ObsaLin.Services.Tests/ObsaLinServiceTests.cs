@@ -410,6 +410,23 @@ namespace ObsaLin.Services.Tests
     
 
         [Fact]
+        public void Delivered_OnANoteAlreadyDelivered_IssuesNoStockAgain()
+        {
+            settings.Set<CRMConfiguration>().Configure(x => x.Inventory.Enable, true);
+            settings.Set<EnterpriseConfiguration>().Configure(x => x.Inventory.Type, InventoryConfigurationType.Perpetual);
+            var bench = Save(new Product { ItemCode = "BENCH", Name = "Bench", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var notes = container.Resolve<DeliveryNoteService>();
+            var invoice = container.Resolve<InvoiceService>().Submit(NewInvoice(null, bench));
+            notes.CompleteBackOrder(invoice.Id);
+            var note = notes.GetCollection("it.InvoiceId = " + invoice.Id).Single();
+            movements.Clear();
+
+            notes.Delivered(note.Id);
+
+            Assert.Empty(movements);
+        }
+
+        [Fact]
         public void InvoiceListReport_ShowsTheInvoicesOfTheRangeUnderTheCompanyAndUser()
         {
             container.RegisterInstance<IGrasslandSecurityGuard>(new Clerk());
