@@ -21,13 +21,12 @@ namespace Grassland.Enterprise.Domain
     public class BillOfMaterial : GrasslandDocumentable, INotifyPropertyChangedAmendment
     {
         /// <summary>
-        /// The collection is created and subscribed here so that adds and removes are recorded with
-        /// the entity handler from the start.
+        /// The collection is created here and subscribed by the setter (as is any collection
+        /// assigned later) so that adds and removes are recorded with the entity handler.
         /// </summary>
         public BillOfMaterial()
         {
             this.BillOfMaterialLines = new TrackableCollection<BillOfMaterialLine>();
-            this.BillOfMaterialLines.CollectionChanged += new NotifyCollectionChangedEventHandler(BillOfMaterialLines_CollectionChanged);
         }
 
         /// <summary>
@@ -62,7 +61,13 @@ namespace Grassland.Enterprise.Domain
         public TrackableCollection<BillOfMaterialLine> BillOfMaterialLines
         {
             get { return billOfMaterialLines; }
-            set { var oldValue = BillOfMaterialLines; billOfMaterialLines = value; OnPropertyChanged(s => BillOfMaterialLines, oldValue, value); }
+            set
+            {
+                var oldValue = BillOfMaterialLines;
+                if (oldValue != null) oldValue.CollectionChanged -= BillOfMaterialLines_CollectionChanged;
+                if (value != null) value.CollectionChanged += BillOfMaterialLines_CollectionChanged;
+                billOfMaterialLines = value; OnPropertyChanged(s => BillOfMaterialLines, oldValue, value);
+            }
         }
 
         /// <summary>

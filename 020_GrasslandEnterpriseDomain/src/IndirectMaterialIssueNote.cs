@@ -30,7 +30,11 @@ namespace Grassland.Enterprise.Domain
             }
             set
             {
+                if (this.indirectMaterialIssueNoteLines != null)
+                    this.indirectMaterialIssueNoteLines.CollectionChanged -= IndirectMaterialIssueNoteLines_CollectionChanged;
                 this.indirectMaterialIssueNoteLines = value;
+                if (value != null)
+                    value.CollectionChanged += IndirectMaterialIssueNoteLines_CollectionChanged;
             }
         }
 
@@ -48,10 +52,8 @@ namespace Grassland.Enterprise.Domain
 
         public IndirectMaterialIssueNote()
         {
-            // The handler is attached only to this instance; a collection assigned later through
-            // the setter has no handler, so its edits go untracked.
+            // The setter moves the change handler onto each collection it is given.
             this.IndirectMaterialIssueNoteLines = new TrackableCollection<IndirectMaterialIssueNoteLine>();
-            this.IndirectMaterialIssueNoteLines.CollectionChanged += IndirectMaterialIssueNoteLines_CollectionChanged;
         }
 
         /// <summary>

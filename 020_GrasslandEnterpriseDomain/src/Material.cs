@@ -22,11 +22,8 @@ namespace Grassland.Enterprise.Domain
 		
 		public Material()
 		{
-            // The handler is attached only to the collection built here; a collection assigned
-            // later through the Substitutions setter gets no handler, so its additions and
-            // removals are not recorded.
+            // The setter moves the change handler onto each collection it is given.
             Substitutions = new TrackableCollection<MaterialSubstitution>();
-            Substitutions.CollectionChanged += Substitutions_CollectionChanged;
 		}
 
         /// <summary>
@@ -151,6 +148,10 @@ namespace Grassland.Enterprise.Domain
 			set
 			{
 				var oldValue = this.Substitutions;
+				if (oldValue != null)
+					oldValue.CollectionChanged -= Substitutions_CollectionChanged;
+				if (value != null)
+					value.CollectionChanged += Substitutions_CollectionChanged;
 				_Substitutions = value;
 				NotificationAmender<Material>.OnPropertyChanged(this, "Substitutions", oldValue, value, this.Substitutions);
 			}

@@ -22,10 +22,9 @@ namespace Grassland.Enterprise.Domain
   {
     public MaterialReturnNote()
     {
-      // The handler is attached here, so lines added later are recorded; replacing this collection
-      // through the setter drops that subscription.
+      // The setter attaches the handler, so lines added later are recorded; replacing this
+      // collection through the setter moves that subscription to the new collection.
       MaterialReturnNoteLines = new TrackableCollection<MaterialReturnNoteLine>();
-      MaterialReturnNoteLines.CollectionChanged += MaterialReturnNoteLines_CollectionChanged;
     }
 
     private void MaterialReturnNoteLines_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -45,8 +44,18 @@ namespace Grassland.Enterprise.Domain
       }
     }
 
+    private TrackableCollection<MaterialReturnNoteLine> materialReturnNoteLines;
     [DataMember]
-    public TrackableCollection<MaterialReturnNoteLine> MaterialReturnNoteLines { get; set; }
+    public TrackableCollection<MaterialReturnNoteLine> MaterialReturnNoteLines
+    {
+      get { return materialReturnNoteLines; }
+      set
+      {
+        if (materialReturnNoteLines != null) materialReturnNoteLines.CollectionChanged -= MaterialReturnNoteLines_CollectionChanged;
+        materialReturnNoteLines = value;
+        if (value != null) value.CollectionChanged += MaterialReturnNoteLines_CollectionChanged;
+      }
+    }
 
     [DataMember]
     public int WorkOrderId { get; set; }

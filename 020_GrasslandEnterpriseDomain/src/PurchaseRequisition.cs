@@ -18,10 +18,9 @@ namespace Grassland.Enterprise.Domain
             this.Currency = new GrasslandCurrency();
 
             this.PurchaseOrders = new TrackableCollection<PurchaseOrder>();
+            // Only Lines is observed, its setter moving the handler onto each collection it is
+            // given. Changes to PurchaseOrders are not recorded by this handler.
             this.Lines = new TrackableCollection<PurchaseRequisitionLine>();
-
-            // Only Lines is observed. Changes to PurchaseOrders are not recorded by this handler.
-            this.Lines.CollectionChanged += Lines_CollectionChanged;
         }
 
         private void Lines_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -57,8 +56,18 @@ namespace Grassland.Enterprise.Domain
         [DataMember]
         public TrackableCollection<PurchaseOrder> PurchaseOrders { get; set; }
 
+        private TrackableCollection<PurchaseRequisitionLine> lines;
         [DataMember]
-        public TrackableCollection<PurchaseRequisitionLine> Lines { get; set; }
+        public TrackableCollection<PurchaseRequisitionLine> Lines
+        {
+            get { return lines; }
+            set
+            {
+                if (lines != null) lines.CollectionChanged -= Lines_CollectionChanged;
+                lines = value;
+                if (lines != null) lines.CollectionChanged += Lines_CollectionChanged;
+            }
+        }
         #endregion
 
 

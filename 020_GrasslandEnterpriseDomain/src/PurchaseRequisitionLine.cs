@@ -307,8 +307,8 @@ namespace Grassland.Enterprise.Domain
         private CompanyBranch _Branch;
 
         /// <summary>
-        /// Invoice lines. The constructor creates this collection and subscribes to it so that
-        /// additions and removals are recorded with the EntityHandler.
+        /// Invoice lines. The constructor creates this collection; the setter subscribes to each
+        /// collection it is given so that additions and removals are recorded with the EntityHandler.
         /// </summary>
         [DataMember]
         public TrackableCollection<SelfBilledInvoiceLine> SelfBilledInvoiceLines
@@ -317,6 +317,8 @@ namespace Grassland.Enterprise.Domain
             set
             {
                 var oldValue = SelfBilledInvoiceLines;
+                if (oldValue != null) oldValue.CollectionChanged -= SelfBilledInvoiceLines_CollectionChanged;
+                if (value != null) value.CollectionChanged += SelfBilledInvoiceLines_CollectionChanged;
                 _SelfBilledInvoiceLines = value;
                 NotificationAmender<SelfBilledInvoice>.OnPropertyChanged(this, "SelfBilledInvoiceLines", oldValue, value, SelfBilledInvoiceLines);
             }
@@ -342,11 +344,9 @@ namespace Grassland.Enterprise.Domain
             // Currency and SelfBilledInvoiceLines start non-null. PaymentLines is not created here
             // and stays null until it is assigned.
             Currency = new GrasslandCurrency();
+            // The SelfBilledInvoiceLines setter moves the change handler onto each collection it
+            // is given, this one and any assigned later (by deserialization or the data layer).
             SelfBilledInvoiceLines = new TrackableCollection<SelfBilledInvoiceLine>();
-            // Only the collection created here gets this handler. A collection assigned later
-            // through the SelfBilledInvoiceLines setter, for example by deserialization or the
-            // data layer, is not subscribed, so its additions and removals are not recorded.
-            SelfBilledInvoiceLines.CollectionChanged += SelfBilledInvoiceLines_CollectionChanged;
         }
 
         void SelfBilledInvoiceLines_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)

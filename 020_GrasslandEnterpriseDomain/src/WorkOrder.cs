@@ -19,12 +19,9 @@ namespace Grassland.Enterprise.Domain
         public WorkOrder()
         {
             this.WorkSheets = new TrackableCollection<WorkSheet>();
+            // Only WorkOrderLines is subscribed, by its setter, which moves the handler onto each
+            // collection it is given; changes to WorkSheets are not reported to the entity handler.
             this.WorkOrderLines = new TrackableCollection<WorkOrderLine>();
-
-            // Only WorkOrderLines is subscribed; changes to WorkSheets are not reported to the
-            // entity handler from here. Replacing the collection through the setter also drops
-            // this subscription.
-            this.WorkOrderLines.CollectionChanged += WorkOrderLines_CollectionChanged;
         }
 
         private void WorkOrderLines_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -63,7 +60,16 @@ namespace Grassland.Enterprise.Domain
 
         TrackableCollection<WorkOrderLine> _WorkOrderLines ;
         [DataMember]
-        public TrackableCollection<WorkOrderLine> WorkOrderLines { get => _WorkOrderLines; set => _WorkOrderLines = value; }
+        public TrackableCollection<WorkOrderLine> WorkOrderLines
+        {
+            get => _WorkOrderLines;
+            set
+            {
+                if (_WorkOrderLines != null) _WorkOrderLines.CollectionChanged -= WorkOrderLines_CollectionChanged;
+                _WorkOrderLines = value;
+                if (value != null) value.CollectionChanged += WorkOrderLines_CollectionChanged;
+            }
+        }
 
         string _ReferenceID; [DataMember]
         public string ReferenceID { get => _ReferenceID; set => _ReferenceID = value; }
