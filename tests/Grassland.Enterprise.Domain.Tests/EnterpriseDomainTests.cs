@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
+using System.Runtime.Serialization;
 using Grassland.Declarative;
 using Grassland.Enterprise.Domain;
 using Xunit;
@@ -46,6 +48,22 @@ namespace Grassland.Enterprise.Domain.Tests
             var loaded = new Product();
             loaded.Dynamic.Expansion = product.Dynamic.Expansion;
             Assert.Equal(Tuple.Create(4, 2.5), Assert.Single(loaded.PackageItems));
+        }
+
+        [Fact]
+        public void ALineRemovedFromAReceivedRequisitionIsRecordedForDeletion()
+        {
+            var sent = new PurchaseRequisition();
+            sent.Lines.Add(new PurchaseRequisitionLine { Id = 5, Item = "Pump" });
+            var serializer = new DataContractSerializer(typeof(PurchaseRequisition));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, sent);
+            stream.Position = 0;
+            // As a WCF client receives it: the constructor does not run, the setter gets the lines.
+            var received = (PurchaseRequisition)serializer.ReadObject(stream);
+
+            received.Lines.RemoveAt(0);
+            Assert.Equal(5, ((PurchaseRequisitionLine)Assert.Single(received.EntityHandler.ObjectsRemovedFromCollections["Lines"])).Id);
         }
     }
 }
