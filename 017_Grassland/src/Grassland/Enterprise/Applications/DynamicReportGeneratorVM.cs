@@ -49,9 +49,9 @@ namespace Grassland.Enterprise.Applications
         public void Generate()
         {
             compilation = compile();
-            // A null compilation stops the export before any dialog; the messages are already in
-            // Errors.
-            if (compilation == null)
+            // A null compilation or one with compile errors stops the export before any dialog;
+            // the messages are already in Errors.
+            if (compilation == null || compilation.Errors.HasErrors)
             {
                 return;
             }
