@@ -154,6 +154,7 @@ namespace Grassland.Enterprise.Applications {
         private void Drop(object item) {
             IDataObject data = item as IDataObject;
             string[] filePaths = (string[])data.GetData(DataFormats.FileDrop);
+            if (filePaths == null) { return; }
             var errorMessage = string.Empty;
 
             var path = filePaths.FirstOrDefault(x => !string.IsNullOrEmpty(checkError(x)));
