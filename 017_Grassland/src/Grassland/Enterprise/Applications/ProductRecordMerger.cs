@@ -63,7 +63,7 @@ namespace Grassland.Enterprise.Applications
             isNew = false;
             toDelete = false;
             // A nonzero Id means an existing product; any other value produces a new Product.
-            if (row.DataRow["Id"] != null && (int)row.DataRow["Id"] != 0 && string.IsNullOrEmpty(row.DataRow["Id"].ToString()) == false)
+            if (row.DataRow["Id"] != null && row.DataRow["Id"] != DBNull.Value && (int)row.DataRow["Id"] != 0 && string.IsNullOrEmpty(row.DataRow["Id"].ToString()) == false)
             {
                 // An existing row whose Item Code is empty is marked for deletion, not update.
                 if (row.DataRow["Item Code"] == null || string.IsNullOrEmpty(row.DataRow["Item Code"].ToString()) == true)

@@ -38,9 +38,9 @@ namespace Grassland.Enterprise.Applications
         {
             isNew = false;
             toDelete = false;
-            // The int cast runs before the string test, so a non-null Id that is not a boxed int
-            // throws instead of counting as new.
-            if (row.DataRow["Id"] != null && (int)row.DataRow["Id"] != 0 && !string.IsNullOrEmpty(row.DataRow["Id"].ToString()))
+            // The int cast runs before the string test, so an Id that is neither DBNull nor a
+            // boxed int throws instead of counting as new.
+            if (row.DataRow["Id"] != null && row.DataRow["Id"] != System.DBNull.Value && (int)row.DataRow["Id"] != 0 && !string.IsNullOrEmpty(row.DataRow["Id"].ToString()))
             {
                 // A blank Name on an existing Id is the delete signal; new rows are never marked
                 // for deletion.
