@@ -189,5 +189,32 @@ namespace Grassland.Enterprise.Applications.Tests
             Assert.False(product.Type.HasFlag(ProductType.SerialTracking));
             Assert.True(product.Type.HasFlag(ProductType.Unique));
         }
+
+        [Fact]
+        public void Note_of_a_second_record_is_saved_against_that_record()
+        {
+            var interests = new Store<InterestEntity>();
+            var note = new NoteVM { InterestEntities = interests };
+            note.SetInterest("Product", 1);
+            note.SaveNote(1);
+            note.SetInterest("Product", 2);
+            note.SaveNote(2);
+
+            Assert.Equal(new[] { 1, 2 }, interests.Select(x => x.EntityId).OrderBy(x => x).ToArray());
+        }
+
+        [Fact]
+        public void Opening_a_product_keeps_its_stored_foreign_currency()
+        {
+            var currencies = new Store<Currency> { new Currency { Id = 1 }, new Currency { Id = 2 } };
+            var vm = new ProductMultiCurrencyVM(new Microsoft.Practices.Prism.Events.EventAggregator()) { Currencies = currencies };
+            var product = new Product { Id = 1 };
+            product.Dynamic.SetProperty("CurrencyId", 2);
+
+            vm.SetModel(product);
+
+            Assert.Equal(2, vm.SelectedCurrency.Id);
+            Assert.Equal(2, product.Dynamic.GetProperty<int>("CurrencyId"));
+        }
     }
 }
