@@ -233,7 +233,7 @@ namespace GarbeZo.Applications
                 }
                 // Copies the rate onto the payment's own currency before the currency figures are
                 // recalculated.
-                Model.Currency.Rate = currencyUsed.Rate;
+                Model.Currency.Rate = value;
                 var currencyProcessor = new GrasslandCurrencyProcessor();
                 CurrencyInformation = currencyProcessor.ProcessCurrency(Amount, Model.Currency, currencyUsed);
                 RaisePropertyChanged(() => Rate);
