@@ -233,6 +233,8 @@ namespace GarbeZo.Services.DTOServices
         public StockProcessDTO StockReceiveProcessed(int stockReceiveId)
         {
             var stockReceive = this.StockReceives.GetItemById(stockReceiveId, includes: new[] { "StockReceiveLines.Product" });
+            if (stockReceive.Status == StockReceiveStatus.Processed)
+                return new StockProcessDTO { Type = StockProcessType.Receive, StockDocumentId = stockReceive.Id };
             stockReceive.Status = StockReceiveStatus.Processed;
 
             var lines = stockReceive.StockReceiveLines.Where(x => x.ProductId.HasValue && x.Product.Type.HasFlag(ProductType.Physical) && x.Quantity.HasValue)
