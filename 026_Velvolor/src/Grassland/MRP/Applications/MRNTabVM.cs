@@ -145,7 +145,7 @@ namespace Grassland.MRP.Applications
         }
 
         /// <summary>
-        /// Needs the Process rule, and a note already processed cannot be processed again; Model
+        /// Needs the Process rule, and a processed or canceled note cannot be processed; Model
         /// must be set or this throws.
         /// </summary>
         private bool canProcess()
@@ -154,7 +154,7 @@ namespace Grassland.MRP.Applications
             {
                 return false;
             }
-            return Model.Status != MaterialReturnNoteStatus.Processed;
+            return Model.Status != MaterialReturnNoteStatus.Processed && Model.Status != MaterialReturnNoteStatus.Canceled;
         }
 
         public ICommand CancelCommand

@@ -84,8 +84,8 @@ namespace Grassland.MRP.Applications
             if (!this.SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>
                 .Rule(x => x.MaterialReturnNote.Process))) return false;
 
-            // Only Processed blocks processing. A Canceled note still passes this check.
-            return Model.Status != MaterialReturnNoteStatus.Processed;
+            // Processed and Canceled notes are blocked.
+            return Model.Status != MaterialReturnNoteStatus.Processed && Model.Status != MaterialReturnNoteStatus.Canceled;
         }
 
         [GrasslandActionTab("cancel", GroupName = "Operation", Icon = "Close", Color = "#ea5238"), AutoCommand]

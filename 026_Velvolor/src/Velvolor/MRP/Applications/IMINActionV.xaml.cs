@@ -75,14 +75,13 @@ namespace Grassland.MRP.Applications
             EventService.GetEvent<RefreshEvent<IndirectMaterialIssueNote>>().Publish(Model);
         }
         /// <summary>
-        /// This needs Process permission and a model. Only Processed notes are excluded, so a
-        /// Cancelled note can still be processed.
+        /// This needs Process permission and a model. Processed and Cancelled notes are excluded.
         /// </summary>
         private bool canProcess()
         {
             if (!SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.IndirectMaterialIssueNote.Process))) return false;
             if (Model == null) return false;
-            return Model.Status != IndirectMaterialIssueNoteStatus.Processed;
+            return Model.Status != IndirectMaterialIssueNoteStatus.Processed && Model.Status != IndirectMaterialIssueNoteStatus.Canceled;
         }
 
         [AutoCommand]

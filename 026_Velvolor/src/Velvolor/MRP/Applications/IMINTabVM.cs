@@ -124,8 +124,8 @@ namespace Grassland.MRP.Applications
             if (this.Model == null)
                 return false;
 
-            // Only the processed status blocks this. Every other status passes.
-            if (this.Model.Status == IndirectMaterialIssueNoteStatus.Processed)
+            // The processed and cancelled statuses block this. Every other status passes.
+            if (this.Model.Status == IndirectMaterialIssueNoteStatus.Processed || this.Model.Status == IndirectMaterialIssueNoteStatus.Canceled)
             {
                 return false;
             }

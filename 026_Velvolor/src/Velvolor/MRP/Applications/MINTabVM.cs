@@ -94,8 +94,8 @@ namespace Grassland.MRP.Applications
             // Without the Process permission the command stays disabled whatever the status.
             if (!this.SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.MaterialIssueNote.Process)))
                 return false;
-            // Only a Processed note is blocked, so a Cancelled note can still be processed.
-            return !(this.Model.Status == MaterialIssueNoteStatus.Processed);
+            // Processed and Canceled notes are blocked.
+            return !(this.Model.Status == MaterialIssueNoteStatus.Processed || this.Model.Status == MaterialIssueNoteStatus.Canceled);
         }
 
         public ICommand PrintCommand

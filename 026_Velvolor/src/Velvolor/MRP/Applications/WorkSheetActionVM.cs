@@ -85,7 +85,7 @@ namespace Grassland.MRP.Applications
         }
 
         /// <summary>
-        /// False without the approve permission or when the worksheet is already approved.
+        /// False without the approve permission or when the worksheet is already approved or cancelled.
         /// </summary>
         private bool canApprove()
         {
@@ -94,7 +94,7 @@ namespace Grassland.MRP.Applications
                 return false;
             }
 
-            return this.Model.Status != WorkSheetStatus.Confirmed;
+            return this.Model.Status != WorkSheetStatus.Confirmed && this.Model.Status != WorkSheetStatus.Cancelled;
         }
     }
 }
