@@ -155,14 +155,14 @@ namespace GarbeZo.Applications
             get { return removeCommand ?? (removeCommand = new DelegateCommand<PurchaseRequisitionLineVM>(Remove, CanRemove)); }
         }
         /// <summary>
-        /// After removal, numbered lines are renumbered 1..n in Order sequence. Unnumbered lines
+        /// After removal, numbered lines are renumbered 1..n in list sequence. Unnumbered lines
         /// keep a null No. For example, numbers 1,2,3 with 2 removed become 1,2.
         /// </summary>
         internal void Remove(PurchaseRequisitionLineVM item)
         {
             this.PurchaseRequisitionLines.Remove(item);
             this.Model.Lines.Remove(item.Model);
-            var numberedLines = this.Model.Lines.Where(x => x.No.HasValue).OrderBy(x => x.Order).ToList();
+            var numberedLines = this.PurchaseRequisitionLines.Select(x => x.Model).Where(x => x.No.HasValue).ToList();
             numberedLines.ForEach(x =>
             {
                 x.No = numberedLines.IndexOf(x) + 1;

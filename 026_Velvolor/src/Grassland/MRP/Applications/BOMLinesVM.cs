@@ -55,8 +55,8 @@ namespace Grassland.MRP.Applications
             Lines.Remove(item);
             Model.BillOfMaterialLines.Remove(item.Model);
             // Reorder
-            var numberedLines = Model.BillOfMaterialLines.Where(x => x.No.HasValue).OrderBy(x => x.Order).ToList();
-            // Renumbers only lines that have a No, by Order, so three numbered lines after a
+            var numberedLines = Lines.Select(x => x.Model).Where(x => x.No.HasValue).ToList();
+            // Renumbers only lines that have a No, in list sequence, so three numbered lines after a
             // removal become 1, 2, 3; unnumbered lines stay unnumbered.
             numberedLines.ForEach(x => x.No = numberedLines.IndexOf(x) + 1);
         }

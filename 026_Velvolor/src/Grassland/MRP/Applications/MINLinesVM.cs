@@ -62,9 +62,9 @@ namespace Grassland.MRP.Applications
             // The line leaves both the view list and the model so the two stay in step.
             Lines.Remove(item);
             Model.MaterialIssueNoteLines.Remove(item.Model);
-            // Remaining numbered lines are renumbered 1..n in Order sequence; with numbers 1,2,3
+            // Remaining numbered lines are renumbered 1..n in list sequence; with numbers 1,2,3
             // and line 2 removed, line 3 becomes 2. Unnumbered lines keep a null No.
-            var numberedLines = Model.MaterialIssueNoteLines.Where(x => x.No.HasValue).OrderBy(x => x.Order).ToList();
+            var numberedLines = Lines.Select(x => x.Model).Where(x => x.No.HasValue).ToList();
             numberedLines.ForEach(x => x.No = numberedLines.IndexOf(x) + 1);
         }
 

@@ -47,9 +47,9 @@ namespace Grassland.MRP.Applications
             this.Lines.Remove(item);
             // Removes from both the view list and the note so they stay in step.
             this.Model.MaterialReturnNoteLines.Remove(item.Model);
-            // Renumbers only lines that already have a No, in Order sequence, closing the gap:
+            // Renumbers only lines that already have a No, in list sequence, closing the gap:
             // removing No 2 of 1,2,3 leaves 1,2.
-            List<MaterialReturnNoteLine> numberedLines= (from x in this.Model.MaterialReturnNoteLines where x.No.HasValue  orderby x.Order select x).ToList();
+            List<MaterialReturnNoteLine> numberedLines= (from x in this.Lines where x.Model.No.HasValue select x.Model).ToList();
             numberedLines.ForEach(x => x.No = numberedLines.IndexOf(x) + 1);
         }
 
