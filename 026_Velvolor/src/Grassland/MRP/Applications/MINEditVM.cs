@@ -26,9 +26,8 @@ namespace Grassland.MRP.Applications
             {
                 if (selectedWorkOrder == value) return;
                 selectedWorkOrder = value;
-                if (selectedWorkOrder == null)
-                    resetWorkOrder();
-                else
+                resetWorkOrder();
+                if (selectedWorkOrder != null)
                     confirmWorkOrder(selectedWorkOrder);
             }
         }
