@@ -91,6 +91,8 @@ namespace Grassland.MRP.Applications
         /// </summary>
         private void print()
         {
+            if (this.Model == null)
+                return;
             var notification = new InteractionDocument();
             notification.Parameters.DocumentType = "MaterialReturnNote" as String;
             notification.Parameters.Data.Id = this.Model.Id;

@@ -109,6 +109,8 @@ namespace Grassland.MRP.Applications
 
         private void print()
         {
+            if (this.Model == null)
+                return;
             InteractionDocument notification = new InteractionDocument();
             notification.Parameters.DocumentType = "MaterialIssueNote";
             notification.Parameters.Data.Id = this.Model.Id;

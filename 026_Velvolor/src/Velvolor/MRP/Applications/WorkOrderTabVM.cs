@@ -86,6 +86,8 @@ namespace Grassland.MRP.Applications
 
         private void print()
         {
+            if (Model == null)
+                return;
             // The request carries the document type, the order Id and the order's document id as
             // name; templates are enabled for it.
             InteractionDocument e = new InteractionDocument();

@@ -29,6 +29,8 @@ namespace Grassland.MRP.Applications
         }
         private void print()
         {
+            if (Model == null)
+                return;
             // The print request identifies the sheet by id and by its document number, with
             // templates allowed.
             var newNotification = new InteractionDocument();
