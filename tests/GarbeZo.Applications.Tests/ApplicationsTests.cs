@@ -31,6 +31,13 @@ namespace GarbeZo.Applications.Tests
             public Stock Save(Stock stock) => saving(stock);
         }
 
+        /// <summary>Reaches the stock-in form's save step.</summary>
+        class StockIn : StockAddVM
+        {
+            public StockIn() : base(new Microsoft.Practices.Prism.Events.EventAggregator()) { }
+            public Stock Save(Stock stock) => saving(stock);
+        }
+
         static IUnityContainer Container()
         {
             var container = new UnityContainer();
@@ -93,6 +100,26 @@ namespace GarbeZo.Applications.Tests
             vm.AdjustmentType = StockAdjustmentType.Quantity;
             Assert.ThrowsAny<Exception>(() => vm.Save(orphan));
             Assert.Equal(2, transactions.GetCollection().Count());
+        }
+
+        [Fact]
+        public void StockIn_EditingAnEntryLogsTheQuantityChangeFromTheStoredQuantity()
+        {
+            var c = Container();
+            c.RegisterType<IGrasslandDataContext, EnterpriseContext>("GarbeZoData");
+            var product = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "IN", Name = "IN", Type = ProductType.Physical });
+            var stocks = c.Resolve<IServiceBase<Stock>>();
+            var stock = stocks.Submit(new Stock { ProductId = product.Id, Quantity = 10, UnitCost = 2m, Unit = "PCS" });
+            var vm = new StockIn { Service = stocks, StockTransactionService = c.Resolve<GarbeZo.Services.StockTransactionService>(), Quantity = 12, UnitCost = 2m };
+
+            // The form's preSave has copied its fields onto the entry before the save.
+            stock.Quantity = 12;
+            vm.Save(stock);
+
+            var log = Assert.Single(c.Resolve<IServiceBase<StockTransaction>>().GetCollection($"it.StockId = {stock.Id}"));
+            Assert.Equal(StockTransactionType.QuantityAdjustment, log.TransactionType);
+            Assert.Equal(12, log.Quantity);
+            Assert.Equal(10, log.Dynamic.GetProperty<double>("PreviousQuantity"));
         }
 
         [Fact]
