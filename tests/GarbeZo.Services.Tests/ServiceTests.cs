@@ -275,6 +275,21 @@ namespace GarbeZo.Services.Tests
         }
 
         [Fact]
+        public void StockReceive_ProcessedTwice_BooksItsLinesOnce()
+        {
+            var c = Container();
+            var store = NewStore(c);
+            var product = NewProduct(c, "RECEIVED-ONCE");
+            var receives = c.Resolve<StockReceiveService>();
+            var receive = receives.Submit(new StockReceive { StoreId = store.Id, StockReceiveLines = { new StockReceiveLine { ProductId = product.Id, Item = product.ItemCode, Quantity = 3 } } });
+
+            receives.StockReceiveProcessed(receive.Id);
+            receives.StockReceiveProcessed(receive.Id);
+
+            Assert.Equal(3, OnHand(c, product));
+        }
+
+        [Fact]
         public void RefusedIssueOrTransfer_LeavesTheStockAsItWas()
         {
             var c = Container();
