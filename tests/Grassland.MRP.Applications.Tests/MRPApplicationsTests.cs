@@ -149,6 +149,27 @@ namespace Grassland.MRP.Applications.Tests
         }
 
         [Fact]
+        public void MRNEdit_PickingAnotherWorkOrderReplacesTheLines()
+        {
+            var first = new WorkOrder { Id = 1 };
+            first.WorkOrderLines.Add(WorkOrderLine(1, 3));
+            var second = new WorkOrder { Id = 2 };
+            second.WorkOrderLines.Add(WorkOrderLine(2, 4));
+            var edit = new MRNEditVM
+            {
+                Service = new Store<MaterialReturnNote>(),
+                WOSearch = Search.WorkOrders(new Store<WorkOrder> { first, second }),
+                MRNLines = new MRNLinesVM { WorkOrderLines = new Store<WorkOrderLine>(), StockUnits = new Stock() }
+            };
+            edit.OnNavigatedTo(Open("MRNEditV"));
+
+            edit.SelectedWorkOrder = first;
+            edit.SelectedWorkOrder = second;
+            Assert.Equal(new[] { "M2" }, edit.Model.MaterialReturnNoteLines.Select(x => x.ItemCode));
+            Assert.Equal(new[] { "M2" }, edit.MRNLines.Lines.Select(x => x.Model.ItemCode));
+        }
+
+        [Fact]
         public void MRNLines_IssuedCountsProcessedIssueNotesOnly_AndRemoveKeepsTheNoteInStep()
         {
             var woLine = WorkOrderLine(6, 12);
