@@ -182,11 +182,11 @@ namespace Grassland.Infrastructure
             // Sections are kept ordered by their int Tag: the new one goes before the first
             // section with a larger Tag, else it is appended after the last, so equal Tags keep
             // insertion order. Example: Tags 10, 30 and a new 20 give 10, 20, 30; a new 40 is
-            // appended. Sections with a null Tag are passed over, but the new section must carry a
-            // Tag whenever an existing one does, since it is unboxed for the comparison.
+            // appended. Sections with a null Tag are passed over, and a new section without a Tag
+            // is appended.
             for (int i = 0; i < outlookBar.Sections.Count; i++)
             {
-                if (outlookBar.Sections[i].Tag != null && (int)outlookBarSection.Tag < (int)outlookBar.Sections[i].Tag)
+                if (outlookBarSection.Tag != null && outlookBar.Sections[i].Tag != null && (int)outlookBarSection.Tag < (int)outlookBar.Sections[i].Tag)
                 {
                     outlookBar.Sections.Insert(i, outlookBarSection);
                     break;
