@@ -740,6 +740,7 @@ namespace ObsaLin.Applications
         private void Preview()
         {
             Model.Summary = CashBillLines.Summary.Items;
+            var documentId = Model.DocumentId;
             Model.DocumentId = "***PREVIEW***";
             var data = new DocumentViewData();
             data.Data.Id = Model.Id;
@@ -748,6 +749,7 @@ namespace ObsaLin.Applications
             data.DocumentName = "Preview";
 
             NavigationService.RequestDocument(typeof(CashBill), data);
+            Model.DocumentId = documentId;
         }
 
         private bool CanPreview()

@@ -472,7 +472,8 @@ namespace ObsaLin.Applications
         {
             Model.Summary = CreditNoteLines.Summary.Items;
             // The marker document id and the IsPreview flag tell the document view that this is
-            // not a saved document.
+            // not a saved document. The document id is put back once the preview is requested.
+            var documentId = Model.DocumentId;
             Model.DocumentId = "***PREVIEW***";
             DocumentViewData dv = new DocumentViewData();
             dv.Data.Id = Model.Id;
@@ -480,6 +481,7 @@ namespace ObsaLin.Applications
             dv.Data.Model = Model;
             dv.Data.IsPreview = true;
             NavigationService.RequestDocument(DocumentTargetType, dv);
+            Model.DocumentId = documentId;
         }
 
         private bool CanPreview()

@@ -719,7 +719,9 @@ namespace ObsaLin.Applications
             //Set current summary item into Model
             Model.Summary = InvoiceLines.Summary.Items;
 
-            // The placeholder document id is written to the live model itself, not to a copy.
+            // The placeholder document id is written to the live model itself, not to a copy, and
+            // the document id is put back once the preview is requested.
+            var documentId = Model.DocumentId;
             Model.DocumentId = "***PREVIEW***";
 
             DocumentViewData viewData = new DocumentViewData();
@@ -728,6 +730,7 @@ namespace ObsaLin.Applications
             viewData.Data.IsPreview = true;
             viewData.DocumentName = "Preview";
             NavigationService.RequestDocument(typeof(Invoice), viewData);
+            Model.DocumentId = documentId;
         }
 
         private bool CanPreview()

@@ -491,8 +491,10 @@ namespace ObsaLin.Applications
         private void Preview()
         {
             // The preview shows the current summary and a placeholder document number. These
-            // values are written into the live model.
+            // values are written into the live model; the document id is put back once the
+            // preview is requested.
             this.Model.Summary = this.ReceiptLines.Summary.Items;
+            var documentId = this.Model.DocumentId;
             this.Model.DocumentId = "***PREVIEW***";
             var dataContainer = new DocumentViewData();
             dataContainer.Data.Id = this.Model.Id;
@@ -500,6 +502,7 @@ namespace ObsaLin.Applications
             dataContainer.Data.Model = this.Model;
             dataContainer.Data.IsPreview = true;
             this.NavigationService.RequestDocument(typeof(Receipt), dataContainer);
+            this.Model.DocumentId = documentId;
         }
 
         private bool CanPreview()

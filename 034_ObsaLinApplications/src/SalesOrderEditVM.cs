@@ -368,7 +368,8 @@ namespace ObsaLin.Applications
         {
             Model.Summary = SalesOrderLines.Summary.Items;
             // The placeholder document id marks the printout as a preview, because no number
-            // exists before saving.
+            // exists before saving; the document id is put back once the preview is requested.
+            var documentId = Model.DocumentId;
             Model.DocumentId = "***PREVIEW***";
             DocumentViewData data = new DocumentViewData();
             data.DocumentType = "SalesOrder";
@@ -377,6 +378,7 @@ namespace ObsaLin.Applications
             data.Data.Model = Model;
             data.Data.IsPreview = true;
             NavigationService.RequestDocument(typeof(SalesOrder), data);
+            Model.DocumentId = documentId;
         }
 
         private bool CanPreview()
