@@ -239,6 +239,29 @@ namespace ObsaLin.Applications.Tests
         }
 
         [Fact]
+        public void ADeliveryNotePreviewed_KeepsItsNumber()
+        {
+            var editor = container.Resolve<DeliveryNoteEditVM>();
+            editor.Model = new DeliveryNote { DocumentId = "DN 00007" };
+
+            editor.PreviewCommand.Execute(null);
+
+            Assert.Equal("DN 00007", editor.Model.DocumentId);
+        }
+
+        [Fact]
+        public void ADeliveryNoteScreen_KeepsItsNote_WhenAnotherNoteIsRefreshed()
+        {
+            var shown = new DeliveryNote { Id = 1 };
+            var actions = container.Resolve<DeliveryNoteActionVM>();
+            actions.Model = shown;
+
+            container.Resolve<IEventAggregator>().GetEvent<Grassland.Infrastructure.Event.RefreshEvent<DeliveryNote>>().Publish(new DeliveryNote { Id = 2 });
+
+            Assert.Same(shown, actions.Model);
+        }
+
+        [Fact]
         public void TransactionExport_Resolves()
         {
             Assert.NotNull(container.Resolve<TransactionExportVM>());
