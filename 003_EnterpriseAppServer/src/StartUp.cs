@@ -45,16 +45,16 @@ namespace Enterprise.AppServer
 
             var fileServerOptions = new FileServerOptions
             {
-                FileSystem = new PhysicalFileSystem(".\\App"),
+                FileSystem = new PhysicalFileSystem(docPath),
             };
+
+            appBuilder.UseCors(Microsoft.Owin.Cors.CorsOptions.AllowAll);
 
             //Enable OAuth Authentication
             this.ConfigureOAuth(appBuilder);
 
             fileServerOptions.StaticFileOptions.ContentTypeProvider = new APKContentTypeProvider();
             appBuilder.UseFileServer(fileServerOptions);
-
-            appBuilder.UseCors(Microsoft.Owin.Cors.CorsOptions.AllowAll);
 
             var config = new HttpConfiguration();
             config.Formatters.JsonFormatter.SupportedMediaTypes.Add(new MediaTypeHeaderValue("text/html"));
