@@ -340,9 +340,9 @@ namespace ObsaLin.Applications
             Model.EntityHandler.RecordRemovalFromCollectionProperties("CashBillLines", item.Model);
             item.ItemChanged -= lineVM_ItemChanged;
             item.PriceChanged -= lineVM_PriceChanged;
-            // Only numbered lines are renumbered, in Order sequence, so after removing line 2 of
+            // Only numbered lines are renumbered, in list sequence, so after removing line 2 of
             // 1,2,3 the rest become 1,2; extra lines from AddExtra stay unnumbered.
-            var numberedLines = Model.CashBillLines.Where(x => x.No.HasValue).OrderBy(x => x.Order).ToList();
+            var numberedLines = CashBillLines.Select(x => x.Model).Where(x => x.No.HasValue).ToList();
             numberedLines.ForEach(x => x.No = numberedLines.IndexOf(x) + 1);
             UpdateTotal();
         }

@@ -172,7 +172,7 @@ namespace ObsaLin.Applications
         {
             CreditNoteLines.Remove(item);
             Model.CreditNoteLines.Remove(item.Model);
-            var numberedLines = Model.CreditNoteLines.Where(x => x.No.HasValue).OrderBy(x => x.Order).ToList();
+            var numberedLines = CreditNoteLines.Select(x => x.Model).Where(x => x.No.HasValue).ToList();
             // IndexOf on the same list gives each line its position, so numbers 1, 3, 4 become 1,
             // 2, 3.
             numberedLines.ForEach(x => x.No = numberedLines.IndexOf(x) + 1);

@@ -414,7 +414,7 @@ namespace ObsaLin.Applications
             InvoiceLines.Remove(item);
             Model.InvoiceLines.Remove(item.Model);
             //重新编号未删除的行
-            var numberedLines = Model.InvoiceLines.Where(x => x.No.HasValue).OrderBy(x=>x.Order).ToList();
+            var numberedLines = InvoiceLines.Select(x => x.Model).Where(x => x.No.HasValue).ToList();
             numberedLines.ForEach(x=>x.No=numberedLines.IndexOf(x)+1);
         }
 
