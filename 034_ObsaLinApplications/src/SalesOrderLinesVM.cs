@@ -190,9 +190,9 @@ namespace ObsaLin.Applications
             SalesOrderLines.Remove(item);
             Model.SalesOrderLines.Remove(item.Model);
             Model.EntityHandler.RecordRemovalFromCollectionProperties("SalesOrderLines", item.Model);
-            // Renumbers the remaining numbered lines 1..n in Order sequence; removing line 2 of 4
+            // Renumbers the remaining numbered lines 1..n in list sequence; removing line 2 of 4
             // turns 3 and 4 into 2 and 3.
-            var numberedLines = Model.SalesOrderLines.Where(x=>x.No.HasValue).OrderBy(x=>x.Order).ToList();
+            var numberedLines = SalesOrderLines.Select(x=>x.Model).Where(x=>x.No.HasValue).ToList();
             numberedLines.ForEach(x=>x.No = numberedLines.IndexOf(x) + 1);
         }
 
