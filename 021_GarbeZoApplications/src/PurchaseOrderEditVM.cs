@@ -570,9 +570,11 @@ namespace GarbeZo.Applications
         private void Preview()
         {
             // The preview changes the edited model itself, setting its summary and DocumentId
-            // before the document is requested.
+            // before the document is requested; the document id is put back once the preview is
+            // requested.
             Model.Summary = PurchaseOrderLines.Summary.Items;
 
+            var documentId = Model.DocumentId;
             Model.DocumentId = "***PREVIEW***";
             DocumentViewData data = new DocumentViewData();
             dynamic dynamic = data.Data;
@@ -581,6 +583,7 @@ namespace GarbeZo.Applications
             dynamic.Model = Model;
             dynamic.IsPreview = true;
             NavigationService.RequestDocument(typeof(PurchaseOrder), data);
+            Model.DocumentId = documentId;
 
         }
 
