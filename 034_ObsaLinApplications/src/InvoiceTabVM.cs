@@ -154,7 +154,7 @@ namespace ObsaLin.Applications
         /// Document-control records are matched by the literal type name "DeliveryNote".
         /// SingleOrDefault throws if more than one matches, and returns null if none match, which
         /// the format call then reads. DocumentIdFormat is passed to string.Format with the invoice
-        /// serial as argument {0}.
+        /// serial as argument {0} and the current date as argument {1}.
         /// </summary>
         void PrintDeliveryNote()
         {
@@ -165,7 +165,7 @@ namespace ObsaLin.Applications
                 InteractionDocument document = new InteractionDocument();
                 document.Parameters.DocumentType = "DeliveryNote";
                 document.Parameters.Data.Id = Model.Id;
-                document.Parameters.DocumentName = string.Format(control.DocumentIdFormat,Model.Document.Serial);
+                document.Parameters.DocumentName = string.Format(control.DocumentIdFormat,Model.Document.Serial, System.DateTime.Now);
                 InteractionService.Raise(document);
             }
         }
