@@ -16,17 +16,25 @@ namespace FileOrganizer.Domains
         [DataMember]
         public string Name { get; set; }
 
+        private TrackableCollection<NorrilorUser> norrilorUsers;
         [DataMember]
-        public virtual TrackableCollection<NorrilorUser> NorrilorUsers { get; set; }
+        public virtual TrackableCollection<NorrilorUser> NorrilorUsers
+        {
+            get { return norrilorUsers; }
+            set
+            {
+                if (norrilorUsers != null) norrilorUsers.CollectionChanged -= Users_CollectionChanged;
+                norrilorUsers = value;
+                if (norrilorUsers != null) norrilorUsers.CollectionChanged += Users_CollectionChanged;
+            }
+        }
 
         /// <summary>
-        /// The handler is attached only to the collection created here; assigning a new
-        /// NorrilorUsers collection later leaves it without change recording.
+        /// The setter moves the change handler onto each NorrilorUsers collection it is given.
         /// </summary>
         public UserGroup()
         {
             NorrilorUsers = new TrackableCollection<NorrilorUser>();
-            NorrilorUsers.CollectionChanged += Users_CollectionChanged;
         }
 
         /// <summary>

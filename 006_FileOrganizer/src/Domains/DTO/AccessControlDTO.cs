@@ -10,14 +10,11 @@ namespace FileOrganizer.Domains.DTO
     public class AccessControlDTO : GrasslandStandardEntity
     {
         /// <summary>
-        /// The handler is attached only to the collection created here. A collection assigned later
-        /// through the setter is not tracked.
+        /// The setter moves the change handler onto each collection it is given.
         /// </summary>
         public AccessControlDTO()
         {
             this.AccessControlDetails = new TrackableCollection<AccessControlDetail>();
-
-            this.AccessControlDetails.CollectionChanged += AccessControlDetails_CollectionChanged;
         }
 
         /// <summary>
@@ -52,8 +49,18 @@ namespace FileOrganizer.Domains.DTO
             }
         }
 
+        private TrackableCollection<AccessControlDetail> accessControlDetails;
         [DataMember]
-        public virtual TrackableCollection<AccessControlDetail> AccessControlDetails { get; set; }
+        public virtual TrackableCollection<AccessControlDetail> AccessControlDetails
+        {
+            get { return accessControlDetails; }
+            set
+            {
+                if (accessControlDetails != null) accessControlDetails.CollectionChanged -= AccessControlDetails_CollectionChanged;
+                accessControlDetails = value;
+                if (accessControlDetails != null) accessControlDetails.CollectionChanged += AccessControlDetails_CollectionChanged;
+            }
+        }
 
         [DataMember]
         public string Name { get; set; }

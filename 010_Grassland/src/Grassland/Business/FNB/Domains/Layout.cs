@@ -16,18 +16,30 @@ namespace Grassland.Business.FNB.Domains
     {
         public Layout()
         {
+            // The setter moves the change handler onto each collection it is given.
             OrderPoints = new TrackableCollection<OrderPoint>();
-            OrderPoints.CollectionChanged += (sender, e) =>
-            {
-                if (e.Action == NotifyCollectionChangedAction.Remove)
-                    e.OldItems.OfType<OrderPoint>().Where(x => x.Id != 0).ToList().ForEach(x => EntityHandler.RecordRemovalFromCollectionProperties("OrderPoints", x));
-            };
+        }
+
+        private void OrderPoints_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action == NotifyCollectionChangedAction.Remove)
+                e.OldItems.OfType<OrderPoint>().Where(x => x.Id != 0).ToList().ForEach(x => EntityHandler.RecordRemovalFromCollectionProperties("OrderPoints", x));
         }
 
         public byte[] Image { get; set; }
 
         public string ImageType { get; set; }
 
-        public virtual TrackableCollection<OrderPoint> OrderPoints { get; set; }
+        private TrackableCollection<OrderPoint> orderPoints;
+        public virtual TrackableCollection<OrderPoint> OrderPoints
+        {
+            get { return orderPoints; }
+            set
+            {
+                if (orderPoints != null) orderPoints.CollectionChanged -= OrderPoints_CollectionChanged;
+                orderPoints = value;
+                if (orderPoints != null) orderPoints.CollectionChanged += OrderPoints_CollectionChanged;
+            }
+        }
     }
 }
