@@ -35,17 +35,17 @@ namespace Grassland.Enterprise.Domain
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
                     // Only items with Id 0 are recorded as additions, since a nonzero Id marks a
                     // row that already exists in the store.
-                    e.NewItems.OfType<PurchaseOrderLine>()
+                    e.NewItems.OfType<PurchaseInvoiceLine>()
                         .Where(x => x.Id == 0)
                         .ToList()
-                        .ForEach(x => this.EntityHandler.RecordAdditionToCollectionProperties("DirectPurchaseOrderLines", x));
+                        .ForEach(x => this.EntityHandler.RecordAdditionToCollectionProperties("PurchaseInvoiceLines", x));
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                     // Removals are recorded whatever the Id, so deleting a stored line can be
                     // tracked.
-                    e.OldItems.OfType<PurchaseOrderLine>()
+                    e.OldItems.OfType<PurchaseInvoiceLine>()
                         .ToList()
-                        .ForEach(x => this.EntityHandler.RecordRemovalFromCollectionProperties("DirectPurchaseOrderLines", x));
+                        .ForEach(x => this.EntityHandler.RecordRemovalFromCollectionProperties("PurchaseInvoiceLines", x));
                     break;
                 default:
                     break;
