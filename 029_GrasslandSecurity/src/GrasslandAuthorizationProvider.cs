@@ -85,7 +85,7 @@ namespace Grassland.Security
                 {
                    RoleAuthorization a = r.Authorization;
                    if(a == null)
-                       return false;
+                       continue;
                    if (a.Rights.ContainsKey(context))
                    {
                        if (a.Rights[context])
