@@ -20,8 +20,8 @@ namespace FileOrganizer
         {
             this.webAccessMonitor = webAccessMonitor;
             Gateways = gateways.GetCollection().Select(x => new GatewayVM { Model = x }).ToList();
-            WebRequests = webAccessMonitor.WebRequests.ToList();
-            eventService.GetEvent<WebRequestUpdateEvent>().Subscribe(x => WebRequests = this.webAccessMonitor.WebRequests.ToList(), ThreadOption.UIThread);
+            lock (webAccessMonitor.requestsLock) WebRequests = webAccessMonitor.WebRequests.ToList();
+            eventService.GetEvent<WebRequestUpdateEvent>().Subscribe(x => { lock (this.webAccessMonitor.requestsLock) WebRequests = this.webAccessMonitor.WebRequests.ToList(); }, ThreadOption.UIThread);
         }
 
         public bool DragOver { get; set; }

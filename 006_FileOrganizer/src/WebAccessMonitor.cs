@@ -25,7 +25,7 @@ namespace FileOrganizer
 			set;
 		}
 
-		private readonly object requestsLock = new object();
+		internal readonly object requestsLock = new object();
 
 		public List<WebRequestDashboard> WebRequests
 		{
