@@ -252,6 +252,21 @@ namespace GarbeZo.Services.Tests
         }
 
         [Fact]
+        public void PurchaseInvoice_ALineRemovedFromASavedInvoiceIsDeleted()
+        {
+            var invoices = Container().Resolve<IServiceBase<PurchaseInvoice>>();
+            var invoice = new PurchaseInvoice { VendorName = "Acme" };
+            invoice.PurchaseInvoiceLines.Add(new PurchaseInvoiceLine { Item = "Bolt", Quantity = 4, UnitValue = 2.5m });
+            invoice.PurchaseInvoiceLines.Add(new PurchaseInvoiceLine { Item = "Nut", Quantity = 2, UnitValue = 1m });
+            invoice = invoices.GetItemById(invoices.Submit(invoice).Id, "PurchaseInvoiceLines");
+
+            invoice.PurchaseInvoiceLines.Remove(invoice.PurchaseInvoiceLines.Single(x => x.Item == "Nut"));
+            invoices.Submit(invoice);
+
+            Assert.Equal("Bolt", Assert.Single(invoices.GetItemById(invoice.Id, "PurchaseInvoiceLines").PurchaseInvoiceLines).Item);
+        }
+
+        [Fact]
         public void TransferBetweenStores_KeepsTheProductTotalWhenQuantitiesAreKeptOnTheProduct()
         {
             var c = Container(settings => settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Product));
