@@ -23,7 +23,6 @@ namespace Grassland.Enterprise.Domain
             // Currency on a new invoice.
             Currency = new GrasslandCurrency();
             PurchaseInvoiceLines = new TrackableCollection<PurchaseInvoiceLine>();
-            PurchaseInvoiceLines.CollectionChanged += DirectPurchaseOrderLines_CollectionChanged;
         }
 
         private void DirectPurchaseOrderLines_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -91,8 +90,18 @@ namespace Grassland.Enterprise.Domain
         [DataMember]
         public PurchaseInvoiceStatus Status { get; set; }
 
+        private TrackableCollection<PurchaseInvoiceLine> purchaseInvoiceLines;
         [DataMember]
-        public virtual TrackableCollection<PurchaseInvoiceLine> PurchaseInvoiceLines { get; set; }
+        public virtual TrackableCollection<PurchaseInvoiceLine> PurchaseInvoiceLines
+        {
+            get { return purchaseInvoiceLines; }
+            set
+            {
+                if (purchaseInvoiceLines != null) purchaseInvoiceLines.CollectionChanged -= DirectPurchaseOrderLines_CollectionChanged;
+                purchaseInvoiceLines = value;
+                if (purchaseInvoiceLines != null) purchaseInvoiceLines.CollectionChanged += DirectPurchaseOrderLines_CollectionChanged;
+            }
+        }
 
         [DataMember]
         public virtual TrackableCollection<PaymentLine> PaymentLines { get; set; }
