@@ -237,7 +237,7 @@ namespace Grassland.Applications
                     search.FilterType = string.Format("{0}.{1}", enumClass, ListTopBar.SelectedItem);
                 }
                 else
-                if (ListTopBar != null && ListTopBar.SelectedFilter != null && ListTopBar.SelectedFilter.Item3 == typeof(int))
+                if (ListTopBar != null && ListTopBar.SelectedFilter != null && (ListTopBar.SelectedFilter.Item3 == typeof(int) || ListTopBar.SelectedFilter.Item3 == typeof(int?)))
                 {
                     // For int filters the chosen value replaces the typed search text. When no
                     // value is chosen, the typed text is kept.
@@ -249,13 +249,14 @@ namespace Grassland.Applications
                 {
                     // Bool filters become a query string of the form "it.<path> = True" or
                     // "it.<path> = False", taken from the chosen value's ToString.
-                    search.Query = "it." + ListTopBar.SelectedFilter.Item2 + " = " + ListTopBar.SelectedItem.ToString();
+                    if (ListTopBar.SelectedItem != null)
+                        search.Query = "it." + ListTopBar.SelectedFilter.Item2 + " = " + ListTopBar.SelectedItem.ToString();
                 }
                 else if (ListTopBar != null && ListTopBar.SelectedFilter != null && ListTopBar.SelectedFilter.Item3 == typeof(Type))
                 {
                     // When the filter's type is Type itself, the filter path is used as a format
                     // pattern and the search text fills its {0} slot.
-                    search.Query = string.Format(string.Format(ListTopBar.SelectedFilter.Item2, ListTopBar.SearchText));
+                    search.Query = string.Format(ListTopBar.SelectedFilter.Item2, ListTopBar.SearchText);
                 }
 
                 // A reset goes back to the first page after the filters are built. New search text

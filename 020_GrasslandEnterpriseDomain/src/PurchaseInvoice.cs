@@ -23,7 +23,6 @@ namespace Grassland.Enterprise.Domain
             // Currency on a new invoice.
             Currency = new GrasslandCurrency();
             PurchaseInvoiceLines = new TrackableCollection<PurchaseInvoiceLine>();
-            PurchaseInvoiceLines.CollectionChanged += DirectPurchaseOrderLines_CollectionChanged;
         }
 
         private void DirectPurchaseOrderLines_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
@@ -35,17 +34,17 @@ namespace Grassland.Enterprise.Domain
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Add:
                     // Only items with Id 0 are recorded as additions, since a nonzero Id marks a
                     // row that already exists in the store.
-                    e.NewItems.OfType<PurchaseOrderLine>()
+                    e.NewItems.OfType<PurchaseInvoiceLine>()
                         .Where(x => x.Id == 0)
                         .ToList()
-                        .ForEach(x => this.EntityHandler.RecordAdditionToCollectionProperties("DirectPurchaseOrderLines", x));
+                        .ForEach(x => this.EntityHandler.RecordAdditionToCollectionProperties("PurchaseInvoiceLines", x));
                     break;
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                     // Removals are recorded whatever the Id, so deleting a stored line can be
                     // tracked.
-                    e.OldItems.OfType<PurchaseOrderLine>()
+                    e.OldItems.OfType<PurchaseInvoiceLine>()
                         .ToList()
-                        .ForEach(x => this.EntityHandler.RecordRemovalFromCollectionProperties("DirectPurchaseOrderLines", x));
+                        .ForEach(x => this.EntityHandler.RecordRemovalFromCollectionProperties("PurchaseInvoiceLines", x));
                     break;
                 default:
                     break;
@@ -91,8 +90,18 @@ namespace Grassland.Enterprise.Domain
         [DataMember]
         public PurchaseInvoiceStatus Status { get; set; }
 
+        private TrackableCollection<PurchaseInvoiceLine> purchaseInvoiceLines;
         [DataMember]
-        public virtual TrackableCollection<PurchaseInvoiceLine> PurchaseInvoiceLines { get; set; }
+        public virtual TrackableCollection<PurchaseInvoiceLine> PurchaseInvoiceLines
+        {
+            get { return purchaseInvoiceLines; }
+            set
+            {
+                if (purchaseInvoiceLines != null) purchaseInvoiceLines.CollectionChanged -= DirectPurchaseOrderLines_CollectionChanged;
+                purchaseInvoiceLines = value;
+                if (purchaseInvoiceLines != null) purchaseInvoiceLines.CollectionChanged += DirectPurchaseOrderLines_CollectionChanged;
+            }
+        }
 
         [DataMember]
         public virtual TrackableCollection<PaymentLine> PaymentLines { get; set; }

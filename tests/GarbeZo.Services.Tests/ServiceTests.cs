@@ -252,6 +252,21 @@ namespace GarbeZo.Services.Tests
         }
 
         [Fact]
+        public void PurchaseInvoice_ALineRemovedFromASavedInvoiceIsDeleted()
+        {
+            var invoices = Container().Resolve<IServiceBase<PurchaseInvoice>>();
+            var invoice = new PurchaseInvoice { VendorName = "Acme" };
+            invoice.PurchaseInvoiceLines.Add(new PurchaseInvoiceLine { Item = "Bolt", Quantity = 4, UnitValue = 2.5m });
+            invoice.PurchaseInvoiceLines.Add(new PurchaseInvoiceLine { Item = "Nut", Quantity = 2, UnitValue = 1m });
+            invoice = invoices.GetItemById(invoices.Submit(invoice).Id, "PurchaseInvoiceLines");
+
+            invoice.PurchaseInvoiceLines.Remove(invoice.PurchaseInvoiceLines.Single(x => x.Item == "Nut"));
+            invoices.Submit(invoice);
+
+            Assert.Equal("Bolt", Assert.Single(invoices.GetItemById(invoice.Id, "PurchaseInvoiceLines").PurchaseInvoiceLines).Item);
+        }
+
+        [Fact]
         public void TransferBetweenStores_KeepsTheProductTotalWhenQuantitiesAreKeptOnTheProduct()
         {
             var c = Container(settings => settings.Set<ERPConfiguration>().Configure(x => x.Inventory.QuantityStoring, StockQuantityStoring.Product));
@@ -272,6 +287,21 @@ namespace GarbeZo.Services.Tests
             transfers.StockTransferIn(second.Id);
 
             Assert.Equal(10, c.Resolve<IServiceBase<Product>>().GetItemById(product.Id).Quantity);
+        }
+
+        [Fact]
+        public void StockReceive_ProcessedTwice_BooksItsLinesOnce()
+        {
+            var c = Container();
+            var store = NewStore(c);
+            var product = NewProduct(c, "RECEIVED-ONCE");
+            var receives = c.Resolve<StockReceiveService>();
+            var receive = receives.Submit(new StockReceive { StoreId = store.Id, StockReceiveLines = { new StockReceiveLine { ProductId = product.Id, Item = product.ItemCode, Quantity = 3 } } });
+
+            receives.StockReceiveProcessed(receive.Id);
+            receives.StockReceiveProcessed(receive.Id);
+
+            Assert.Equal(3, OnHand(c, product));
         }
 
         [Fact]

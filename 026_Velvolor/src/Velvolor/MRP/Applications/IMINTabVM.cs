@@ -124,8 +124,8 @@ namespace Grassland.MRP.Applications
             if (this.Model == null)
                 return false;
 
-            // Only the processed status blocks this. Every other status passes.
-            if (this.Model.Status == IndirectMaterialIssueNoteStatus.Processed)
+            // The processed and cancelled statuses block this. Every other status passes.
+            if (this.Model.Status == IndirectMaterialIssueNoteStatus.Processed || this.Model.Status == IndirectMaterialIssueNoteStatus.Canceled)
             {
                 return false;
             }
@@ -152,6 +152,8 @@ namespace Grassland.MRP.Applications
         {
             // Prints through a template chosen by the domain type name. The note id is passed as
             // the data and its document ID as the printed name.
+            if (this.Model == null)
+                return;
             InteractionDocument document = new InteractionDocument();
             document.Parameters.DocumentType = typeof(IndirectMaterialIssueNote).Name;
             document.Parameters.Data.Id = this.Model.Id;
@@ -206,6 +208,8 @@ namespace Grassland.MRP.Applications
         {
             // Cancelling changes the status and saves through the base save. The record is not
             // deleted.
+            if (this.Model == null)
+                return;
             this.Model.Status = IndirectMaterialIssueNoteStatus.Cancelled;
             this.SaveOperation();
         }

@@ -29,6 +29,8 @@ namespace Grassland.MRP.Applications
         }
         private void print()
         {
+            if (Model == null)
+                return;
             // The print request identifies the sheet by id and by its document number, with
             // templates allowed.
             var newNotification = new InteractionDocument();
@@ -99,8 +101,8 @@ namespace Grassland.MRP.Applications
             {
                 return false;
             }
-            // Only Closed blocks approval; a cancelled sheet still passes this check.
-            if (Model.Status == WorkSheetStatus.Closed)
+            // Closed and cancelled sheets cannot be approved.
+            if (Model.Status == WorkSheetStatus.Closed || Model.Status == WorkSheetStatus.Cancelled)
             {
                 return false;
             }
