@@ -193,8 +193,16 @@ namespace ObsaLin.Services
 		
 		public IEnumerable<ReceivableAgingReportItem> GetReceivableAging()
 		{
+		    return receivableAgingByCustomer().Select(x => x.Value).ToList();
+		}
+
+        /// <summary>
+        /// The aging rows of GetReceivableAging, each with its customer's id.
+        /// </summary>
+		private List<KeyValuePair<int, ReceivableAgingReportItem>> receivableAgingByCustomer()
+		{
 		    var customers = new List<Customer>();
-		    var receivableAgingReportItems = new List<ReceivableAgingReportItem>();
+		    var receivableAgingReportItems = new List<KeyValuePair<int, ReceivableAgingReportItem>>();
 		    using (var dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
                 customers = dataContext.CreateQuery<Customer>("[Customers]")
@@ -204,7 +212,7 @@ namespace ObsaLin.Services
             foreach (var customer in customers)
             {
                 var agingAccount = GetReceivableAgingAccount(customer.Id);
-                receivableAgingReportItems.Add(new ReceivableAgingReportItem()
+                receivableAgingReportItems.Add(new KeyValuePair<int, ReceivableAgingReportItem>(customer.Id, new ReceivableAgingReportItem()
                 {
                     CustomerName = customer.Name,
                     BelowThirty = agingAccount.BelowThirty,
@@ -213,7 +221,7 @@ namespace ObsaLin.Services
                     HundredTweenty = agingAccount.HundredTweenty,
                     HundredFifty = agingAccount.HundredFifty,
                     AboveHundredFifty = agingAccount.AboveHundredFifty
-                });
+                }));
             }
 		    return receivableAgingReportItems;
 		}
@@ -290,14 +298,7 @@ namespace ObsaLin.Services
         {
             // This reads the aging of every customer GetReceivableAging lists, one set of database
             // queries per customer, keyed by customer id.
-            List<int> agingIds;
-            using (var dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
-            {
-                agingIds = dataContext.CreateQuery<Customer>("[Customers]")
-                .Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft))
-                .Select(customer => customer.Id).ToList();
-            }
-            var receivableAgings = agingIds.ToDictionary(id => id, id => GetReceivableAgingAccount(id));
+            var receivableAgings = receivableAgingByCustomer().ToDictionary(x => x.Key, x => x.Value.Total);
             // The Select is lazy, so the projection runs only when the caller enumerates the
             // result. The aging report itself has already been built in full at this point.
             return Customers.GetCollection().Select(x => 
@@ -305,12 +306,11 @@ namespace ObsaLin.Services
                 var creditLimit = x.Dynamic.GetProperty<decimal>("CreditLimit");
                 // Aging rows are matched by customer id. A customer with no aging row reports 0 as
                 // used.
-                var res = receivableAgings.ContainsKey(x.Id) ? receivableAgings[x.Id] : null;
                 return new CustomerCreditLimitReportItem()
                 {
                     CustomerName = x.Name,
                     CreditLimit = creditLimit != 0 ? (decimal?)creditLimit : null,
-                    Used = res != null ? res.BelowThirty + res.Sixty + res.Ninety + res.HundredTweenty + res.HundredFifty + res.AboveHundredFifty : 0
+                    Used = receivableAgings.ContainsKey(x.Id) ? receivableAgings[x.Id] : 0
                 };
             });
         }

@@ -30,7 +30,15 @@ namespace ObsaLin.Services
         /// </summary>
         public IEnumerable<ReceivableAgingReportItem> GetReceivableAging()
         {
-            List<ReceivableAgingReportItem> outputList = new List<ReceivableAgingReportItem>();
+            return this.receivableAgingByCustomer().Select(x => x.Value).ToList();
+        }
+
+        /// <summary>
+        /// The aging rows of GetReceivableAging, each with its customer's id.
+        /// </summary>
+        private List<KeyValuePair<int, ReceivableAgingReportItem>> receivableAgingByCustomer()
+        {
+            var outputList = new List<KeyValuePair<int, ReceivableAgingReportItem>>();
 
             List<Customer> customerList = null;
 
@@ -48,7 +56,7 @@ namespace ObsaLin.Services
             {
                 var aging = GetReceivableAgingAccount(customer.Id);
 
-                outputList.Add(new ReceivableAgingReportItem()
+                outputList.Add(new KeyValuePair<int, ReceivableAgingReportItem>(customer.Id, new ReceivableAgingReportItem()
                 {
                     CustomerName = customer.Name,
                     BelowThirty = aging.BelowThirty,
@@ -57,7 +65,7 @@ namespace ObsaLin.Services
                     HundredTweenty = aging.HundredTweenty,
                     HundredFifty = aging.HundredFifty,
                     AboveHundredFifty = aging.AboveHundredFifty,
-                });
+                }));
             }
 
             return outputList;
@@ -171,31 +179,7 @@ namespace ObsaLin.Services
         /// </summary>
         public IEnumerable<CustomerCreditLimitReportItem> GetCreditLimitReportItems()
         {
-            List<Customer> agingCustomers = null;
-
-            using (IGrasslandDataContext dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
-            {
-                var query = dataContext.CreateQuery<Customer>("[Customers]");
-
-                agingCustomers = query.Where(customer => customer.Invoices.Any(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Closed))
-                    .ToList();
-            }
-
-            var receivableAgings = agingCustomers.ToDictionary(c => c.Id, c =>
-            {
-                var aging = GetReceivableAgingAccount(c.Id);
-
-                return new ReceivableAgingReportItem()
-                {
-                    CustomerName = c.Name,
-                    BelowThirty = aging.BelowThirty,
-                    Sixty = aging.Sixty,
-                    Ninety = aging.Ninety,
-                    HundredTweenty = aging.HundredTweenty,
-                    HundredFifty = aging.HundredFifty,
-                    AboveHundredFifty = aging.AboveHundredFifty,
-                }.Total;
-            });
+            var receivableAgings = this.receivableAgingByCustomer().ToDictionary(x => x.Key, x => x.Value.Total);
 
             return this.Customers.GetCollection()
                 .Select(x => new CustomerCreditLimitReportItem()
