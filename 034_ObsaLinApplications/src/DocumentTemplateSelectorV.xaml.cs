@@ -96,9 +96,10 @@ namespace ObsaLin.Applications
 
         protected override bool preSave(out bool isNew)
         {
-            // SelectedTemplate must be set before saving, because its Id is copied onto the
-            // document control.
-            Model.TemplateId = SelectedTemplate.Id;
+            // When a template is selected, its Id is copied onto the document control; otherwise
+            // the stored TemplateId is kept.
+            if (SelectedTemplate != null)
+                Model.TemplateId = SelectedTemplate.Id;
             return base.preSave(out isNew);
         }
 
