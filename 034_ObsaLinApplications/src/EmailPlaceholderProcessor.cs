@@ -72,7 +72,7 @@ namespace ObsaLin.Applications
                     }
                     // Item1 is used as a regular expression, so any special characters in it act
                     // as regex syntax, not literal text.
-                    text = Regex.Replace(text, $"({placeholder.Item1})", val);
+                    text = Regex.Replace(text, $"({placeholder.Item1})", val ?? string.Empty);
                 }
             }
             return text;
@@ -111,7 +111,7 @@ namespace ObsaLin.Applications
                             val = val.Replace("$", "$$");
                             break;
                     }
-                    text = Regex.Replace(text, $"({placeholder.Item1})", val);
+                    text = Regex.Replace(text, $"({placeholder.Item1})", val ?? string.Empty);
                 }
             }
             return text;
@@ -150,7 +150,7 @@ namespace ObsaLin.Applications
                             val = val.Replace("$", "$$");
                             break;
                     }
-                    text = Regex.Replace(text, $"({placeholder.Item1})", val);
+                    text = Regex.Replace(text, $"({placeholder.Item1})", val ?? string.Empty);
                 }
             }
             return text;
@@ -189,7 +189,7 @@ namespace ObsaLin.Applications
                             val = val.Replace("$", "$$");
                             break;
                     }
-                    text = Regex.Replace(text, $"({placeholder.Item1})", val);
+                    text = Regex.Replace(text, $"({placeholder.Item1})", val ?? string.Empty);
                 }
             }
             return text;
