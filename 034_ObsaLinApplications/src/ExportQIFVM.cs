@@ -266,6 +266,7 @@ namespace ObsaLin.Applications
 					};
 				}
 			}
+			System.DateTime exportTime = System.DateTime.Now;
 			System.String filter = null;
 			if (LastExportDate.HasValue)
 			{
@@ -289,9 +290,9 @@ namespace ObsaLin.Applications
 			integration.ProcessInvoices(invoices.ToList());
 			System.Collections.Generic.IEnumerable<Grassland.Enterprise.Domain.Receipt> receipts = Container.Resolve<Grassland.Foundation.IServiceBase<Grassland.Enterprise.Domain.Receipt>>().GetCollection(query: filter);
 			// Each payment method is looked up by its Id as a Debit mapping. The projection reads
-			// Name and PayLoadId from the result, so every payment method returned by the service
-			// needs a mapping. This list is assigned before ProcessReceipts runs below.
-			integration.PaymentMethodAccount = PaymentMethods.GetCollection().Select(x =>  retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.PaymentMethod, Grassland.Enterprise.Common.DebitCredit.Debit, x.Id)).Select(x => new Grassland.Enterprise.Business.Accounting.Account()
+			// Name and PayLoadId from the result, so payment methods without a mapping are
+			// skipped. This list is assigned before ProcessReceipts runs below.
+			integration.PaymentMethodAccount = PaymentMethods.GetCollection().Select(x =>  retrieveAccount(accountNames, Grassland.Enterprise.Common.AccountItemType.PaymentMethod, Grassland.Enterprise.Common.DebitCredit.Debit, x.Id)).Where(x => x != null).Select(x => new Grassland.Enterprise.Business.Accounting.Account()
 				{
 					Name = x.Name,
 					Type = Grassland.Enterprise.Business.Accounting.AccountType.Others,
@@ -345,6 +346,7 @@ namespace ObsaLin.Applications
 					}
 				}
 			}
+			exported = false;
 			// The bundle flag is set only by navigation, so a view model that was never navigated
 			// to with a bundle parameter writes a single file.
 			if (bundle)
@@ -358,10 +360,14 @@ namespace ObsaLin.Applications
 			// Setting this property also raises the change for HaveConflicts.
 			WarningTransactions = integration.WarningTransactions;
 			// The stored date becomes the lower bound of the filter on the next run. Records
-			// updated after this moment are picked up next time. The date is saved only after the
-			// output step returns.
-			ConfigurationManager.Set<Grassland.Enterprise.Common.AccountingConfiguration>().Configure(x => x.LastExportDate, System.DateTime.Now);
-			ConfigurationManager.Save();
+			// updated after the queries started are picked up next time. The date is saved only
+			// when the output step wrote its files.
+			if (exported)
+			{
+				ConfigurationManager.Set<Grassland.Enterprise.Common.AccountingConfiguration>().Configure(x => x.LastExportDate, exportTime);
+				ConfigurationManager.Save();
+				LastExportDate = exportTime;
+			}
 		}
 		private void exportSingleQIF(Grassland.Enterprise.Business.AccountingIntegration integration)
 		{
@@ -379,6 +385,7 @@ namespace ObsaLin.Applications
 			{
 				// WriteAllText replaces any existing file of the same name.
 				System.IO.File.WriteAllText(SaveFileDialog1.FileName, integration.OutputQif());
+				exported = true;
 			}
 		}
 		private void exportBundleQIF(Grassland.Enterprise.Business.AccountingIntegration integration)
@@ -408,6 +415,7 @@ namespace ObsaLin.Applications
 					// "SalesRetail.qif".
 					System.IO.File.WriteAllText(System.IO.Path.Combine(fullTargetPath, qif.Item1.Name.Replace(":", "") + ".qif"), qif.Item2);
 				}
+				exported = true;
 			}
 		}
 		private System.Collections.Generic.List<Grassland.Enterprise.Business.Accounting.Transaction> warningTransactions;
@@ -469,6 +477,7 @@ namespace ObsaLin.Applications
 			return true;
 		}
 		private System.Boolean bundle;
+		private System.Boolean exported;
 		public void OnNavigatedFrom(Microsoft.Practices.Prism.Regions.NavigationContext navigationContext)
 		{
 
