@@ -142,6 +142,8 @@ namespace ObsaLin.Applications
             else
             {
                 RaisePropertyChanged(() => AcceptCommand);
+                if (acceptCommand != null)
+                    acceptCommand.RaiseCanExecuteChanged();
             }
         }
 
@@ -306,10 +308,10 @@ namespace ObsaLin.Applications
         /// </summary>
         void Accept()
         {
-            GeneratedInvoices.Where(x => x.Status == GenerationStatus.Ready).ToList().ForEach(x => savingQueue.Enqueue(x));
+            GeneratedInvoices.Where(x => x.Status == GenerationStatus.Ready && !savingQueue.Contains(x)).ToList().ForEach(x => savingQueue.Enqueue(x));
 
             // Starts the first save; the completion handler drains the rest of savingQueue.
-            if (savingQueue.Any())
+            if (!saveWorker.IsBusy && savingQueue.Any())
             {
                 saveWorker.RunWorkerAsync(savingQueue.Dequeue());
             }
