@@ -152,8 +152,8 @@ namespace ObsaLin.Applications
 
         /// <summary>
         /// Document-control records are matched by the literal type name "DeliveryNote".
-        /// SingleOrDefault throws if more than one matches, and returns null if none match, which
-        /// the format call then reads. DocumentIdFormat is passed to string.Format with the invoice
+        /// SingleOrDefault throws if more than one matches, and returns null if none match, in which
+        /// case nothing is printed. DocumentIdFormat is passed to string.Format with the invoice
         /// serial as argument {0} and the current date as argument {1}.
         /// </summary>
         void PrintDeliveryNote()
@@ -162,6 +162,10 @@ namespace ObsaLin.Applications
             {
                 var controlService = Container.Resolve<IServiceBase<DocumentControl>>();
                 var control = controlService.GetCollection().Where(x => x.DocumentTypeName == "DeliveryNote").SingleOrDefault();
+                if (control == null)
+                {
+                    return;
+                }
                 InteractionDocument document = new InteractionDocument();
                 document.Parameters.DocumentType = "DeliveryNote";
                 document.Parameters.Data.Id = Model.Id;
