@@ -86,7 +86,7 @@ namespace ObsaLin.Data
                     // The token is used as a regex pattern unescaped, so a token containing regex
                     // metacharacters would match more than itself. A property with no matching
                     // case replaces its token with an empty string.
-                    text = Regex.Replace(text, "(" + placeholder.Item1 + ")", replacement);
+                    text = Regex.Replace(text, "(" + placeholder.Item1 + ")", replacement ?? string.Empty);
                 }
             }
 
@@ -117,11 +117,11 @@ namespace ObsaLin.Data
                             break;
 
                         case "CustomerName":
-                            replacement = invoice.CustomerName;
+                            replacement = invoice.CustomerName ?? string.Empty;
                             break;
 
                         case "ContactPerson":
-                            replacement = invoice.CustomerContactPerson;
+                            replacement = invoice.CustomerContactPerson ?? string.Empty;
                             break;
 
                         case "DocumentName":
@@ -188,7 +188,7 @@ namespace ObsaLin.Data
                             replacement = replacement.Replace("$", "$$");
                             break;
                     }
-                    text = Regex.Replace(text, "(" + placeholder.Item1 + ")", replacement);
+                    text = Regex.Replace(text, "(" + placeholder.Item1 + ")", replacement ?? string.Empty);
                 }
             }
 
@@ -239,7 +239,7 @@ namespace ObsaLin.Data
                             replacement = replacement.Replace("$", "$$");
                             break;
                     }
-                    text = Regex.Replace(text, "(" + placeholder.Item1 + ")", replacement);
+                    text = Regex.Replace(text, "(" + placeholder.Item1 + ")", replacement ?? string.Empty);
                 }
             }
 
