@@ -231,6 +231,8 @@ namespace ObsaLin.Applications
 
         void SetDevices()
         {
+            if (channelFactory == null)
+                return;
             var client = retrievePOSClient();
 
             if (this.EnableCashDrawer)
