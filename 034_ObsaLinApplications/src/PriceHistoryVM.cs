@@ -30,6 +30,7 @@ namespace ObsaLin.Applications
 		[Dependency]
 		public IServiceBase<PriceProtectionItem> PriceProtectionItems { get; set; }
 
+		[RaiseChanged]
 		public System.Collections.Generic.List<PriceProtectionItem> PriceHistories { get; set; }
 		[RaiseChanged]
 		public Product Product { get; set; }
