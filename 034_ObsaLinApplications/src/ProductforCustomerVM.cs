@@ -48,14 +48,15 @@ namespace ObsaLin.Applications
 
         public ProductforCustomerVM(IEventAggregator eventService)
         {
-            // Reloads the customer whenever a refresh of any customer is published, not only this
-            // one.
+            // Reloads the customer whenever a refresh of this customer is published.
             eventService.GetEvent<RefreshEvent<Customer>>()
                 .Subscribe(customerRefreshed);
         }
 
         private void customerRefreshed(Customer item)
         {
+            if (item == null || Model == null || !Equals(Model.Id, item.Id))
+                return;
             // Replaces Model with a fresh copy fetched by the refreshed item's id.
             Model = Service.GetItem(item.Id.ToString(), null);
         }
