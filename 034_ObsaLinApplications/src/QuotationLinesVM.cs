@@ -42,6 +42,7 @@ namespace ObsaLin.Applications
         private DelegateCommand<QuotationLineVM> removeCommand;
         private IEnumerable itemList;
         private Queue<QuotationLineVM> linkQueue = new Queue<QuotationLineVM>();
+        private QuotationLineVM linkingLine;
         private DelegateCommand<QuotationLine> viewCommand;
         private DelegateCommand<QuotationLine> createCommand;
         private DelegateCommand selectCommand;
@@ -117,7 +118,7 @@ namespace ObsaLin.Applications
 
         private void listWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.ItemList = e.Result as IEnumerable;
+            this.ItemList = e.Error == null ? e.Result as IEnumerable : new List<object>();
         }
 
         private void listWorker_DoWork(object sender, DoWorkEventArgs e)
@@ -129,6 +130,15 @@ namespace ObsaLin.Applications
 
         private void linkWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                this.linkingLine.IsBusy = false;
+                if (this.linkQueue.Any())
+                {
+                    this.linkWorker.RunWorkerAsync(this.linkQueue.Dequeue());
+                }
+                return;
+            }
             // The argument and the result here are both built by linkWorker_DoWork, so the cast
             // always yields a pair; the line half is never null for a line passed to LinkItem.
             var rawResult = e.Result as Tuple<Product, QuotationLineVM>;
@@ -215,6 +225,7 @@ namespace ObsaLin.Applications
         private void linkWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             var line = e.Argument as QuotationLineVM;
+            this.linkingLine = line;
             // This is set on the worker thread. When the line raises change notifications, the UI
             // binding receives them from that thread.
             line.IsBusy = true;
