@@ -202,6 +202,8 @@ namespace ObsaLin.Applications
 
                 textsToPrint.AddRange(this.textPrinter.PrinterFooter());
 
+                var barcodeIndex = -1;
+
                 if (this.ConfigurationManager.Set<CRMConfiguration>().Get<Boolean>(x => x.Retail.Receipt.ThirdPartyIntegration.Enable))
                 {
                     try
@@ -213,11 +215,9 @@ namespace ObsaLin.Applications
 
                         if (dllAssembly != null)
                         {
-                            // Type.GetType with a name that is not assembly-qualified only
-                            // searches the calling assembly and mscorlib. The configured
-                            // TypeFullName must therefore resolve through that lookup, or the
-                            // plug-in is skipped and returns null.
-                            var dllType = Type.GetType(this.ConfigurationManager.Set<CRMConfiguration>().Get<String>(x => x.Retail.Receipt.ThirdPartyIntegration.TypeFullName));
+                            // The configured TypeFullName is looked up in the loaded plug-in
+                            // assembly. If it is not found there, the plug-in is skipped.
+                            var dllType = dllAssembly.GetType(this.ConfigurationManager.Set<CRMConfiguration>().Get<String>(x => x.Retail.Receipt.ThirdPartyIntegration.TypeFullName));
 
                             if (dllType != null)
                             {
@@ -247,10 +247,11 @@ namespace ObsaLin.Applications
 
                                     barcodeImg.Save(barcodeMemory, System.Drawing.Imaging.ImageFormat.Jpeg);
 
-                                    // The QR image goes into the line list as one entry, so it
-                                    // gets the same code-page handling as the text lines below.
+                                    // The QR image goes into the line list as one entry. Its
+                                    // position is kept so the code-page handling below skips it.
                                     var barcodeHex = ESCPOSImage.GetImage(Convert.ToBase64String(barcodeMemory.ToArray()), (double)this.ConfigurationManager.Set<CRMConfiguration>().Get<Int32>(x => x.Retail.Receipt.Multiplier));
 
+                                    barcodeIndex = textsToPrint.Count;
                                     textsToPrint.Add(barcodeHex);
                                 }
                             }
@@ -287,7 +288,7 @@ namespace ObsaLin.Applications
                     // string through ISO-8859-1, which maps every byte to one char. This way the
                     // raw printer receives the GBK bytes unchanged. Without this step, Chinese
                     // text would reach the printer in the wrong encoding.
-                    texts = string.Join(ESCPOSCommands.LineFeed, textsToPrint.Select(x => Encoding.GetEncoding("ISO-8859-1").GetString(Encoding.GetEncoding(936).GetBytes(x))).ToArray());
+                    texts = string.Join(ESCPOSCommands.LineFeed, textsToPrint.Select((x, i) => i == barcodeIndex ? x : Encoding.GetEncoding("ISO-8859-1").GetString(Encoding.GetEncoding(936).GetBytes(x))).ToArray());
                 }
 
                 if (this.ConfigurationManager.Set<CRMConfiguration>().Get<Boolean>(x => x.Retail.Receipt.ShowLogo))
