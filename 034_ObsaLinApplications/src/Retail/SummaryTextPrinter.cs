@@ -445,11 +445,10 @@ namespace ObsaLin.Applications.Retail
                     {
                         var escpos = new Grassland.Enterprise.Applications.ESCPOSPrinterDemo();
                         escpos.SetText(texts, printerName);
-                        escpos.ShowDialog();
-                        // ShowDialog blocks until the window closes, so this handler is attached
-                        // only after it returns. Dispatcher.Run then keeps the thread alive until
-                        // the dispatcher is shut down.
+                        // The handler is attached before the window is shown. Dispatcher.Run
+                        // keeps the thread alive until the window closes and shuts it down.
                         escpos.Closed += (sender2, e2) => escpos.Dispatcher.InvokeShutdown();
+                        escpos.Show();
                         System.Windows.Threading.Dispatcher.Run();
                     });
                     thread.SetApartmentState(System.Threading.ApartmentState.STA);
