@@ -238,9 +238,9 @@ namespace ObsaLin.Applications
             if (model != null)
                 CustomFields.SetModel(model);
 
-            // This reads Model.Currency without a null check, so it expects a loaded model at this
-            // point.
-            MultiCurrency.SetForeignCurrency(Model.Currency.ForeignCurrencyId);
+            // This reads Model.Currency, so it runs only when a model is loaded.
+            if (Model != null)
+                MultiCurrency.SetForeignCurrency(Model.Currency.ForeignCurrencyId);
 
             if (SalesOrderLines != null && SalesOrderLines.Summary != null && Model != null)
             {
