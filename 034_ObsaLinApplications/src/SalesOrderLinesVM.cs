@@ -49,6 +49,13 @@ namespace ObsaLin.Applications
                 this.SalesOrderLines = new ObservableCollection<SalesOrderLineVM>
                     ((from x in model.SalesOrderLines
                       select new SalesOrderLineVM(x)).OrderBy(x => x.Model.Order));
+                // Resets every receipt row to an empty receipt's values before the stored ones are copied.
+                var emptyReceipt = new SalesOrderReceipt();
+                SalesOrderReceipts.ForEach(r =>
+                {
+                    r.PaymentDetail = emptyReceipt.PaymentDetail;
+                    r.UnitValue = emptyReceipt.UnitValue;
+                });
                 // Copies each stored receipt onto the row with the same payment method; every
                 // stored method must also be in the loaded list, or SingleOrDefault yields null
                 // and the assignment throws.
