@@ -221,7 +221,7 @@ namespace ObsaLin.Applications
 
         bool CanEdit()
         {
-            return true;
+            return EnableEdit;
         }
 
         // Custom Methods
