@@ -92,11 +92,12 @@ namespace ObsaLin.Applications
             {
                 PendingPayment = true;
 
+                var amount = Tender;
                 var task = new Task(() =>
                 {
                     // Tender before the machine's own intake; each poll sets Tender to this base
                     // plus the machine's running total.
-                    var amount = Tender;
+                    amount = Tender;
                     // Change is negative while money is still owed, so its negation is the amount
                     // left to collect.
                     paymentMachine.CollectAmount(-Change);
@@ -138,7 +139,7 @@ namespace ObsaLin.Applications
                     PaymentDone = true;
 
                     var tenderAmount = paymentMachine.TenderAmount();
-                    Tender += tenderAmount;
+                    Tender = amount + tenderAmount;
                     // The cart is copied before submitting so the slip still gets the lines sold
                     // even if submitting changes the cart.
                     List<CartListItem> cartItemsSnapshot = CartItems.ToList();
