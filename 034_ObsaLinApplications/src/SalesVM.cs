@@ -46,6 +46,10 @@ namespace ObsaLin.Applications
                 {
                     query = string.Format("it.Audit.CreatedDate BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}'", DateTime.Today.AddDays(-1), DateTime.Today);
                 }
+                else
+                {
+                    query = null;
+                }
 
                 // Branch filtering applies only when branches are enabled and sales bills are kept
                 // separate per branch.
@@ -60,9 +64,9 @@ namespace ObsaLin.Applications
                         var currentBranch = ConfigurationManager
                         .Set<EnterpriseConfiguration>()
                         .Get<int>(x => x.Branch.CurrentBranchId);
-                        // Appended with AND, so the branch filter needs a preceding condition when
-                        // neither today nor yesterday was given.
-                        query += string.Format(" AND it.BranchId = {0}", currentBranch);
+                        // Appended with AND only when a preceding condition exists.
+                        var branchFilter = string.Format("it.BranchId = {0}", currentBranch);
+                        query = string.IsNullOrEmpty(query) ? branchFilter : query + " AND " + branchFilter;
                     }
                 }
 
