@@ -107,7 +107,10 @@ namespace ObsaLin.Applications
                     // A pending amount, percentage or price discount is applied first, using the
                     // text typed so far. The key buffer is cleared before this.
                     if (manualInputDiscount != null)
+                    {
                         updateCart(manualInputDiscount);
+                        manualInputDiscount = null;
+                    }
 
                     if (InputType == InputType.Measurement)
                     {
@@ -118,7 +121,7 @@ namespace ObsaLin.Applications
                             var product = Products.GetItemById(selectedCartItem.ProductId.Value);
 
                             decimal rate = 0;
-                            if (!String.IsNullOrEmpty(discountAmountRateText))
+                            if (!String.IsNullOrEmpty(discountAmountRateText) && decimal.TryParse(discountAmountRateText, out rate))
                             {
                                 // The typed value is the measured quantity. For example, 2.5 at a
                                 // unit price of 4.00 gives a Price and UnitPrice of 10.00, with
@@ -140,8 +143,8 @@ namespace ObsaLin.Applications
                             }
                             else
                             {
-                                // Reached only when nothing was typed. The dialog stays open so
-                                // the cashier can enter a value.
+                                // Reached when nothing, or only a point, was typed. The dialog
+                                // stays open so the cashier can enter a value.
                                 MessageBox.Show("Measurement not allow value 0", "Invalid Value", MessageBoxButton.OK);
                             }
                         }
@@ -732,7 +735,7 @@ namespace ObsaLin.Applications
                 Unit = selectedItem.Unit,
                 UnitPrice = selectedItem.UnitPrice,
                 TaxChargeCode = selectedItem.TaxChargeCode,
-                Price = selectedItem.UnitPrice * selectedItem.Quantity,
+                Price = selectedItem.UnitPrice,
                 PriceAdjust = selectedItem.PriceAdjust / selectedItem.Quantity
             };
             processDiscount(newItem, discount);
