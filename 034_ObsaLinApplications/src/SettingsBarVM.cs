@@ -40,16 +40,22 @@ namespace ObsaLin.Applications
 
         protected override void MenuNavigate(string menu)
         {
-            // This default "new" query is used only by NewSettings; every other branch replaces it
-            // or ignores it.
+            // This default "new" query is used only by NewSettings and by ViewProfile when no profile
+            // exists; every other branch replaces it or ignores it.
             var queries = new UriQuery() { { "new", "new" } }; // Add new parameter just for action navigation
 
             switch (menu)
             {
-                // Edits the last company profile in the collection. Last throws when no profile
-                // exists, and CompanyProfiles must already be injected.
+                // Edits the last company profile in the collection, or opens create mode when no
+                // profile exists. CompanyProfiles must already be injected.
                 case "ViewProfile":
-                    int id = CompanyProfiles.GetCollection().Last().Id;
+                    var lastProfile = CompanyProfiles.GetCollection().LastOrDefault();
+                    if (lastProfile == null)
+                    {
+                        NavigationService.RequestNavigateAction(typeof(CompanyProfileEditV), queries);
+                        break;
+                    }
+                    int id = lastProfile.Id;
                     queries = new UriQuery() { { "id", id.ToString() } };
                     NavigationService.RequestNavigateAction(typeof(CompanyProfileEditV), queries);
                     break;
