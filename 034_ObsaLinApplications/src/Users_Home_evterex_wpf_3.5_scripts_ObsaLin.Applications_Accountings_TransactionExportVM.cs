@@ -155,8 +155,9 @@ namespace ObsaLin.Applications
 					StartDate = (LastExportDate ?? DateTime.Today.AddYears(-1)),
 					EndDate = EndDate
 				});
-				// ExcelPackage opens an existing file at this path, so if the chosen file already
-				// has an "ARInvoices" sheet, Worksheets.Add throws before anything is saved.
+				// The chosen file is replaced, since the dialog has already confirmed overwriting it,
+				// so the "ARInvoices" sheet is always added to a new workbook.
+				File.Delete(saveFileDialog.FileName);
 				using (var excelPackage = new ExcelPackage(new FileInfo(saveFileDialog.FileName)))
 				{
 					var excelWorksheet = excelPackage.Workbook.Worksheets.Add("ARInvoices");
@@ -224,8 +225,9 @@ namespace ObsaLin.Applications
 					EndDate = EndDate
 				});
 				// For example, choosing C:\out\May.xlsx produces C:\out\May-CB.xlsx. An existing
-				// file with that name is opened and gets one more sheet added.
+				// file with that name, an earlier export's, is replaced like the chosen one.
 				var path = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-CB.xlsx";
+				File.Delete(path);
 				using (var excelPackage2 = new ExcelPackage(new FileInfo(path)))
 				{
 					var excelWorksheet2 = excelPackage2.Workbook.Worksheets.Add("CashBook");
@@ -256,6 +258,7 @@ namespace ObsaLin.Applications
 				});
 				// The cash book lines go to a separate "-CBTrans" workbook beside the chosen file.
 				var path2 = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-CBTrans.xlsx";
+				File.Delete(path2);
 				using (var excelPackage3 = new ExcelPackage(new FileInfo(path2)))
 				{
 					var excelWorksheet3 = excelPackage3.Workbook.Worksheets.Add("CashBookTrans");
@@ -294,6 +297,7 @@ namespace ObsaLin.Applications
 				// The invoice detail goes to a separate "-ARInvoiceDetail" workbook beside the
 				// chosen file.
 				var path3 = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-ARInvoiceDetail.xlsx";
+				File.Delete(path3);
 				using (var excelPackage4 = new ExcelPackage(new FileInfo(path3)))
 				{
 					var excelWorksheet = excelPackage4.Workbook.Worksheets.Add("AR Invoice");
@@ -344,6 +348,7 @@ namespace ObsaLin.Applications
 					EndDate = EndDate
 				});
 				var path4 = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-ARPaymentDetail.xlsx";
+				File.Delete(path4);
 				using (var excelPackage5 = new ExcelPackage(new FileInfo(path4)))
 				{
 					var excelWorksheet = excelPackage5.Workbook.Worksheets.Add("AR Payment");
@@ -390,8 +395,10 @@ namespace ObsaLin.Applications
 				ConfigurationManager.Set<AccountingConfiguration>().Configure(x => x.LastExportDate, EndDate);
 				// This runs only after all five workbooks have been saved. An exception part-way
 				// through leaves the old date in place, so the next run queries the same window
-				// again and writes into the files already created.
+				// again and replaces the files already created.
 				ConfigurationManager.Save();
+				LastExportDate = EndDate;
+				EndDate = DateTime.Now;
 			}
 		}
 
