@@ -121,8 +121,15 @@ namespace WordHTMLConverter
                     string htmlString = htmlBody.Nodes() != null ? string.Concat(htmlBody.Nodes()) : "";
                     style = styleString;
                     html = htmlString;
+#if DEBUG
+                    try
+                    {
                     FileInfo fileInfo = new FileInfo(Path.Combine("./", $"sample.html"));
                   System.IO.File.WriteAllText(fileInfo.FullName, html, System.Text.Encoding.UTF8);
+                    }
+                    catch (IOException) { }
+                    catch (UnauthorizedAccessException) { }
+#endif
                 }
             }
             return new Tuple<string, string>(html, style);
