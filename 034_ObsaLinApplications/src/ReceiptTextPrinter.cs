@@ -393,15 +393,14 @@ namespace ObsaLin.Applications
                 if (this.ConfigurationManager.Set<CRMConfiguration>().Get<Boolean>(x => x.Retail.ESCPOSPrintingDebugMode))
                 {
                     // The preview window needs its own STA thread and dispatcher, because this
-                    // code runs on a worker thread. ShowDialog blocks until the window closes, so
-                    // the handler and Dispatcher.Run that come after it only run afterwards.
+                    // code runs on a worker thread.
                     ThreadStart ts = delegate
                     {
                         ESCPOSPrinterDemo escpos = new ESCPOSPrinterDemo();
                         escpos.SetText(texts,printerName);
-                        escpos.ShowDialog();
                         // When the window closes, shut down the dispatcher
                         escpos.Closed += (sender2, e2) => escpos.Dispatcher.InvokeShutdown();
+                        escpos.Show();
 
                         // Start the dispatcher processing
 
