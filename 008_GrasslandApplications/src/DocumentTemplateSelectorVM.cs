@@ -108,7 +108,8 @@ namespace Grassland.Applications
 
         protected override bool preSave(out bool isNew)
         {
-            Model.TemplateId = SelectedTemplate.Id;
+            if (SelectedTemplate != null)
+                Model.TemplateId = SelectedTemplate.Id;
             // The serial is read again from the store before saving; a control that was never
             // saved keeps its own serial.
             var stored = Service.GetItemById(Model.Id);
