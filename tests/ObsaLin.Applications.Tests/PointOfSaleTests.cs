@@ -85,7 +85,8 @@ namespace ObsaLin.Applications.Tests
                 .RegisterInstance<IRuntimeStorage>(new Grassland.RuntimeStorage())
                 .RegisterType<IGrasslandDataContext, EnterpriseContext>()
                 .RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data")
-                .RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
+                .RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>))
+                .RegisterType(typeof(IAsyncServiceBase<>), typeof(ServiceBase<>));
             // ObsaLinModule.Initialize's own line.
             container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
             // Found beside the program by the shell's GenericServiceRegistry.
@@ -259,6 +260,18 @@ namespace ObsaLin.Applications.Tests
             container.Resolve<IEventAggregator>().GetEvent<Grassland.Infrastructure.Event.RefreshEvent<DeliveryNote>>().Publish(new DeliveryNote { Id = 2 });
 
             Assert.Same(shown, actions.Model);
+        }
+
+        [Fact]
+        public void ACustomersProductScreen_KeepsItsCustomer_WhenAnotherCustomerIsRefreshed()
+        {
+            var shown = new Customer { Id = 1 };
+            var screen = container.Resolve<ProductforCustomerVM>();
+            screen.Model = shown;
+
+            container.Resolve<IEventAggregator>().GetEvent<Grassland.Infrastructure.Event.RefreshEvent<Customer>>().Publish(new Customer { Id = 2 });
+
+            Assert.Same(shown, screen.Model);
         }
 
         [Fact]
