@@ -274,6 +274,33 @@ namespace ObsaLin.Applications.Tests
             Assert.Same(shown, screen.Model);
         }
 
+        /// <summary>A receipt's third-party QR plug-in, as a plug-in assembly holds it.</summary>
+        public static class ReceiptPlugIn
+        {
+            public static string Qr(string branch, string user, string bill, string amount, string date)
+            {
+                AppDomain.CurrentDomain.SetData("ReceiptPlugIn", bill);
+                return bill;
+            }
+        }
+
+        [Fact]
+        public void AReceipt_CallsTheThirdPartyPlugIn_InTheAssemblyItNames()
+        {
+            var plugIn = settings.Set<CRMConfiguration>();
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.Enable, true);
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.AssemblyName, typeof(ReceiptPlugIn).Assembly.Location);
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.TypeFullName, typeof(ReceiptPlugIn).FullName);
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.MethodInvoke, "Qr");
+
+            new ReceiptTextPrinter(settings) { ConfigurationManager = settings, InteractionService = container.Resolve<Grassland.Applications.GrasslandInteractionService>() }
+                .Print(new SalesBill { DocumentId = "SB 00009", Currency = new GrasslandCurrency(), Summary = new List<TaxChargeItem>() }, false);
+            for (var i = 0; i < 100 && AppDomain.CurrentDomain.GetData("ReceiptPlugIn") == null; i++) Thread.Sleep(50);
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.Enable, false);
+
+            Assert.Equal("SB 00009", AppDomain.CurrentDomain.GetData("ReceiptPlugIn"));
+        }
+
         [Fact]
         public void TransactionExport_Resolves()
         {
