@@ -306,5 +306,20 @@ namespace ObsaLin.Applications.Tests
         {
             Assert.NotNull(container.Resolve<TransactionExportVM>());
         }
+
+        [Fact]
+        public void AQifExportWhoseSaveIsCancelled_KeepsTheLastExportDate()
+        {
+            var accounting = settings.Set<Grassland.Enterprise.Common.AccountingConfiguration>();
+            accounting.Configure(x => x.AccountNames, new List<Grassland.Enterprise.Common.AccountName>());
+            var before = accounting.Get(x => x.LastExportDate);
+            // The user closes the save dialog with Cancel.
+            EventHandler cancel = (s, e) => { foreach (System.Windows.Forms.Form dialog in new System.Collections.ArrayList(System.Windows.Forms.Application.OpenForms)) dialog.DialogResult = System.Windows.Forms.DialogResult.Cancel; };
+            System.Windows.Forms.Application.Idle += cancel;
+            try { container.Resolve<ExportQIFVM>().ExportCommand.Execute(null); }
+            finally { System.Windows.Forms.Application.Idle -= cancel; }
+
+            Assert.Equal(before, settings.Set<Grassland.Enterprise.Common.AccountingConfiguration>().Get(x => x.LastExportDate));
+        }
     }
 }
