@@ -321,5 +321,16 @@ namespace ObsaLin.Applications.Tests
 
             Assert.Equal(before, settings.Set<Grassland.Enterprise.Common.AccountingConfiguration>().Get(x => x.LastExportDate));
         }
+
+        [Fact]
+        public void AnInvoiceWithoutAContactPerson_FillsItsEmail()
+        {
+            Save(new CompanyProfile { Name = "Shop" });
+            var email = new EmailTemplate { Subject = "@DocumentName", Content = "Dear @ContactPerson," };
+
+            container.Resolve<EmailPlaceholderProcessor>().Process(email, new Invoice { DocumentId = "INV 00009", Currency = new GrasslandCurrency() });
+
+            Assert.Equal(new[] { "INV 00009", "Dear ," }, new[] { email.Subject, email.Content });
+        }
     }
 }
