@@ -361,6 +361,8 @@ namespace ObsaLin.Applications
                 // The lines view model shares this receipt instance, so line edits go straight
                 // into the model being saved.
                 this.ReceiptLines.Model = this.Model;
+                // The receipt's stored method is selected, else the first method in SortOrder.
+                this.SelectedPaymentMethod = this.PaymentMethodList.FirstOrDefault(x => x.Id == this.Model.PaymentMethodId) ?? this.PaymentMethodList.FirstOrDefault();
 
                 // The customer name is put back into the search box only when the box is empty, so
                 // text the user has typed is kept.
