@@ -251,6 +251,22 @@ namespace ObsaLin.Applications.Tests
         }
 
         [Fact]
+        public void AReceiptOpened_KeepsItsPaymentMethod()
+        {
+            Save(new PaymentMethod { Name = "Cash" });
+            var cheque = new PaymentMethod { Name = "Cheque", SortOrder = 1 };
+            cheque.Dynamic.Serialize();
+            cheque = Save(cheque);
+            var receipt = Save(new Receipt { PaymentMethodId = cheque.Id });
+            var editor = container.Resolve<PaymentEditVM>();
+            Assert.NotEmpty(editor.PaymentMethodList); // read by the screen's list as it is built
+
+            editor.OnNavigatedTo(Open("PaymentEditV?id=" + receipt.Id));
+
+            Assert.Equal(cheque.Id, editor.SelectedPaymentMethod.Id);
+        }
+
+        [Fact]
         public void ADeliveryNoteScreen_KeepsItsNote_WhenAnotherNoteIsRefreshed()
         {
             var shown = new DeliveryNote { Id = 1 };
