@@ -363,6 +363,9 @@ namespace ObsaLin.Applications
                 this.ReceiptLines.Model = this.Model;
                 // The receipt's stored method is selected, else the first method in SortOrder.
                 this.SelectedPaymentMethod = this.PaymentMethodList.FirstOrDefault(x => x.Id == this.Model.PaymentMethodId) ?? this.PaymentMethodList.FirstOrDefault();
+                // The detail box shows the stored reference, which preSave writes back.
+                this.PaymentMethodDetail = this.Model.PaymentReference;
+                this.RaisePropertyChanged(() => this.PaymentMethodDetail);
 
                 // The customer name is put back into the search box only when the box is empty, so
                 // text the user has typed is kept.
