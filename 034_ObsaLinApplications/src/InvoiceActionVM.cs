@@ -122,8 +122,12 @@ namespace ObsaLin.Applications
             {
                 IServiceBase<DocumentControl> documentControlService = Container.Resolve<IServiceBase<DocumentControl>>();
                 // SingleOrDefault throws if more than one DeliveryNote control record exists. If
-                // none exists, the result is null and the string.Format below fails on it.
+                // none exists, the result is null and nothing is printed.
                 var deliveryNoteDocument = documentControlService.GetCollection().Where(x => x.DocumentTypeName == "DeliveryNote").SingleOrDefault();
+                if (deliveryNoteDocument == null)
+                {
+                    return;
+                }
 
                 DocumentViewData documentViewData = new DocumentViewData();
                 documentViewData.Data.Id = Model.Id;
