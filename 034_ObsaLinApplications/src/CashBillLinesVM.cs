@@ -146,7 +146,7 @@ namespace ObsaLin.Applications
 
         void listWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            ItemList = e.Result as IEnumerable;
+            ItemList = e.Error == null ? e.Result as IEnumerable : new List<object>();
         }
 
         void listWorker_DoWork(object sender, DoWorkEventArgs e)
@@ -160,6 +160,13 @@ namespace ObsaLin.Applications
 
         void linkWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                linkingLine.IsBusy = false;
+                if (linkQueue.Any())
+                    linkWorker.RunWorkerAsync(linkQueue.Dequeue());
+                return;
+            }
             var product = (e.Result as Tuple<Product, CashBillLineVM>).Item1;
             var container = (e.Result as Tuple<Product, CashBillLineVM>).Item2;
             container.IsBusy = false;
@@ -261,6 +268,7 @@ namespace ObsaLin.Applications
         void linkWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             var container = e.Argument as CashBillLineVM;
+            linkingLine = container;
             // IsBusy is set here on the worker thread and cleared in the completed handler on the
             // UI thread.
             container.IsBusy = true;
@@ -390,6 +398,7 @@ namespace ObsaLin.Applications
         public IEnumerable WaitingMessage { get { return new List<string> { "Please wait" }; } }
 
         Queue<CashBillLineVM> linkQueue = new Queue<CashBillLineVM>();
+        CashBillLineVM linkingLine;
 
         /// <summary>
         /// A BackgroundWorker cannot start again while running, so requests made during a lookup
