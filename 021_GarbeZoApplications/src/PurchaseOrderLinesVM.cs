@@ -219,7 +219,7 @@ namespace GarbeZo.Applications
 
         void listWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.ItemList = e.Result as IEnumerable;
+            this.ItemList = e.Error == null ? e.Result as IEnumerable : new List<object>();
         }
 
 
@@ -255,6 +255,11 @@ namespace GarbeZo.Applications
 
         void linkWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                this.linkingLine.IsBusy = false;
+                return;
+            }
             if (usePurchaseItem)
             {
                 var result = e.Result as Tuple<PurchaseItem, PurchaseOrderLineVM>;
@@ -342,6 +347,7 @@ namespace GarbeZo.Applications
         void linkWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             PurchaseOrderLineVM line = e.Argument as PurchaseOrderLineVM;
+            this.linkingLine = line;
             line.IsBusy = true;
             // Single quotes are doubled so the code can sit inside the quoted literal of the
             // filter expression below.
@@ -478,6 +484,7 @@ namespace GarbeZo.Applications
         }
         BackgroundWorker linkWorker;
         BackgroundWorker listWorker;
+        PurchaseOrderLineVM linkingLine;
 
         public void LinkItem(PurchaseOrderLineVM line)
         {
