@@ -85,7 +85,8 @@ namespace ObsaLin.Applications.Tests
                 .RegisterInstance<IRuntimeStorage>(new Grassland.RuntimeStorage())
                 .RegisterType<IGrasslandDataContext, EnterpriseContext>()
                 .RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data")
-                .RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>));
+                .RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>))
+                .RegisterType(typeof(IAsyncServiceBase<>), typeof(ServiceBase<>));
             // ObsaLinModule.Initialize's own line.
             container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
             // Found beside the program by the shell's GenericServiceRegistry.
@@ -250,6 +251,22 @@ namespace ObsaLin.Applications.Tests
         }
 
         [Fact]
+        public void AReceiptOpened_KeepsItsPaymentMethod()
+        {
+            Save(new PaymentMethod { Name = "Cash" });
+            var cheque = new PaymentMethod { Name = "Cheque", SortOrder = 1 };
+            cheque.Dynamic.Serialize();
+            cheque = Save(cheque);
+            var receipt = Save(new Receipt { PaymentMethodId = cheque.Id });
+            var editor = container.Resolve<PaymentEditVM>();
+            Assert.NotEmpty(editor.PaymentMethodList); // read by the screen's list as it is built
+
+            editor.OnNavigatedTo(Open("PaymentEditV?id=" + receipt.Id));
+
+            Assert.Equal(cheque.Id, editor.SelectedPaymentMethod.Id);
+        }
+
+        [Fact]
         public void ADeliveryNoteScreen_KeepsItsNote_WhenAnotherNoteIsRefreshed()
         {
             var shown = new DeliveryNote { Id = 1 };
@@ -262,9 +279,74 @@ namespace ObsaLin.Applications.Tests
         }
 
         [Fact]
+        public void ACustomersProductScreen_KeepsItsCustomer_WhenAnotherCustomerIsRefreshed()
+        {
+            var shown = new Customer { Id = 1 };
+            var screen = container.Resolve<ProductforCustomerVM>();
+            screen.Model = shown;
+
+            container.Resolve<IEventAggregator>().GetEvent<Grassland.Infrastructure.Event.RefreshEvent<Customer>>().Publish(new Customer { Id = 2 });
+
+            Assert.Same(shown, screen.Model);
+        }
+
+        /// <summary>A receipt's third-party QR plug-in, as a plug-in assembly holds it.</summary>
+        public static class ReceiptPlugIn
+        {
+            public static string Qr(string branch, string user, string bill, string amount, string date)
+            {
+                AppDomain.CurrentDomain.SetData("ReceiptPlugIn", bill);
+                return bill;
+            }
+        }
+
+        [Fact]
+        public void AReceipt_CallsTheThirdPartyPlugIn_InTheAssemblyItNames()
+        {
+            var plugIn = settings.Set<CRMConfiguration>();
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.Enable, true);
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.AssemblyName, typeof(ReceiptPlugIn).Assembly.Location);
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.TypeFullName, typeof(ReceiptPlugIn).FullName);
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.MethodInvoke, "Qr");
+
+            new ReceiptTextPrinter(settings) { ConfigurationManager = settings, InteractionService = container.Resolve<Grassland.Applications.GrasslandInteractionService>() }
+                .Print(new SalesBill { DocumentId = "SB 00009", Currency = new GrasslandCurrency(), Summary = new List<TaxChargeItem>() }, false);
+            for (var i = 0; i < 100 && AppDomain.CurrentDomain.GetData("ReceiptPlugIn") == null; i++) Thread.Sleep(50);
+            plugIn.Configure(x => x.Retail.Receipt.ThirdPartyIntegration.Enable, false);
+
+            Assert.Equal("SB 00009", AppDomain.CurrentDomain.GetData("ReceiptPlugIn"));
+        }
+
+        [Fact]
         public void TransactionExport_Resolves()
         {
             Assert.NotNull(container.Resolve<TransactionExportVM>());
+        }
+
+        [Fact]
+        public void AQifExportWhoseSaveIsCancelled_KeepsTheLastExportDate()
+        {
+            var accounting = settings.Set<Grassland.Enterprise.Common.AccountingConfiguration>();
+            accounting.Configure(x => x.AccountNames, new List<Grassland.Enterprise.Common.AccountName>());
+            var before = accounting.Get(x => x.LastExportDate);
+            // The user closes the save dialog with Cancel.
+            EventHandler cancel = (s, e) => { foreach (System.Windows.Forms.Form dialog in new System.Collections.ArrayList(System.Windows.Forms.Application.OpenForms)) dialog.DialogResult = System.Windows.Forms.DialogResult.Cancel; };
+            System.Windows.Forms.Application.Idle += cancel;
+            try { container.Resolve<ExportQIFVM>().ExportCommand.Execute(null); }
+            finally { System.Windows.Forms.Application.Idle -= cancel; }
+
+            Assert.Equal(before, settings.Set<Grassland.Enterprise.Common.AccountingConfiguration>().Get(x => x.LastExportDate));
+        }
+
+        [Fact]
+        public void AnInvoiceWithoutAContactPerson_FillsItsEmail()
+        {
+            Save(new CompanyProfile { Name = "Shop" });
+            var email = new EmailTemplate { Subject = "@DocumentName", Content = "Dear @ContactPerson," };
+
+            container.Resolve<EmailPlaceholderProcessor>().Process(email, new Invoice { DocumentId = "INV 00009", Currency = new GrasslandCurrency() });
+
+            Assert.Equal(new[] { "INV 00009", "Dear ," }, new[] { email.Subject, email.Content });
         }
     }
 }
