@@ -346,16 +346,16 @@ namespace ObsaLin.Applications
 					}
 				}
 			}
-			exported = false;
+			System.Boolean exported;
 			// The bundle flag is set only by navigation, so a view model that was never navigated
 			// to with a bundle parameter writes a single file.
 			if (bundle)
 			{
-				exportBundleQIF(integration);
+				exported = exportBundleQIF(integration);
 			}
 			else
 			{
-				exportSingleQIF(integration);
+				exported = exportSingleQIF(integration);
 			}
 			// Setting this property also raises the change for HaveConflicts.
 			WarningTransactions = integration.WarningTransactions;
@@ -369,7 +369,7 @@ namespace ObsaLin.Applications
 				LastExportDate = exportTime;
 			}
 		}
-		private void exportSingleQIF(Grassland.Enterprise.Business.AccountingIntegration integration)
+		private System.Boolean exportSingleQIF(Grassland.Enterprise.Business.AccountingIntegration integration)
 		{
 			System.Windows.Forms.SaveFileDialog SaveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
 			SaveFileDialog1.Filter = "QIF files (*.qif)|*.qif|All files (*.*)|*.*";
@@ -385,10 +385,10 @@ namespace ObsaLin.Applications
 			{
 				// WriteAllText replaces any existing file of the same name.
 				System.IO.File.WriteAllText(SaveFileDialog1.FileName, integration.OutputQif());
-				exported = true;
 			}
+			return result == System.Windows.Forms.DialogResult.OK;
 		}
-		private void exportBundleQIF(Grassland.Enterprise.Business.AccountingIntegration integration)
+		private System.Boolean exportBundleQIF(Grassland.Enterprise.Business.AccountingIntegration integration)
 		{
 			System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
 			folderBrowserDialog1.RootFolder = System.Environment.SpecialFolder.DesktopDirectory;
@@ -415,8 +415,8 @@ namespace ObsaLin.Applications
 					// "SalesRetail.qif".
 					System.IO.File.WriteAllText(System.IO.Path.Combine(fullTargetPath, qif.Item1.Name.Replace(":", "") + ".qif"), qif.Item2);
 				}
-				exported = true;
 			}
+			return result == System.Windows.Forms.DialogResult.OK;
 		}
 		private System.Collections.Generic.List<Grassland.Enterprise.Business.Accounting.Transaction> warningTransactions;
 		public System.Collections.Generic.List<Grassland.Enterprise.Business.Accounting.Transaction> WarningTransactions
@@ -477,7 +477,6 @@ namespace ObsaLin.Applications
 			return true;
 		}
 		private System.Boolean bundle;
-		private System.Boolean exported;
 		public void OnNavigatedFrom(Microsoft.Practices.Prism.Regions.NavigationContext navigationContext)
 		{
 

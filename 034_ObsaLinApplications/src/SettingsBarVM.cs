@@ -50,13 +50,8 @@ namespace ObsaLin.Applications
                 // profile exists. CompanyProfiles must already be injected.
                 case "ViewProfile":
                     var lastProfile = CompanyProfiles.GetCollection().LastOrDefault();
-                    if (lastProfile == null)
-                    {
-                        NavigationService.RequestNavigateAction(typeof(CompanyProfileEditV), queries);
-                        break;
-                    }
-                    int id = lastProfile.Id;
-                    queries = new UriQuery() { { "id", id.ToString() } };
+                    if (lastProfile != null)
+                        queries = new UriQuery() { { "id", lastProfile.Id.ToString() } };
                     NavigationService.RequestNavigateAction(typeof(CompanyProfileEditV), queries);
                     break;
 

@@ -117,11 +117,11 @@ namespace ObsaLin.Data
                             break;
 
                         case "CustomerName":
-                            replacement = invoice.CustomerName ?? string.Empty;
+                            replacement = invoice.CustomerName;
                             break;
 
                         case "ContactPerson":
-                            replacement = invoice.CustomerContactPerson ?? string.Empty;
+                            replacement = invoice.CustomerContactPerson;
                             break;
 
                         case "DocumentName":
@@ -137,7 +137,7 @@ namespace ObsaLin.Data
                             replacement = replacement.Replace("$", "$$");
                             break;
                     }
-                    text = Regex.Replace(text, "(" + placeholder.Item1 + ")", replacement);
+                    text = Regex.Replace(text, "(" + placeholder.Item1 + ")", replacement ?? string.Empty);
                 }
             }
 
