@@ -109,11 +109,9 @@ namespace ObsaLin.Services
                         return item;
                     }).ToList();
 
-                // list2 and list3 are the same list as list, so cash bill lines and then sales
-                // bill lines are appended after the invoice lines. Each group is ordered by
-                // document id only within itself.
-                var list2 = list;
-                list2.AddRange(
+                // Cash bill lines and then sales bill lines are appended after the invoice
+                // lines. Each group is ordered by document id only within itself.
+                list.AddRange(
                     context.CashBills.Where(x => x.Document.Date >= query.StartDate && x.Document.Date <= query.EndDate)
                         .OrderBy(x => x.Document.DocumentId)
                         .SelectMany(x => x.CashBillLines).ToList()
@@ -147,8 +145,7 @@ namespace ObsaLin.Services
                             return item;
                         }).ToList());
 
-                var list3 = list;
-                list3.AddRange(
+                list.AddRange(
                     context.SalesBills.Where(x => x.Status != SalesBillStatus.Void && x.Document.Date >= query.StartDate && x.Document.Date <= query.EndDate)
                         .OrderBy(x => x.Document.DocumentId)
                         .SelectMany(x => x.SalesBillLines).ToList()

@@ -57,24 +57,24 @@ namespace ObsaLin.Services
         public IEnumerable<CloseSalesReportItem> GetCollection(string query = null, string[] includes = null)
         {
             // The loaded payment methods are discarded; the call is made before the cash bills are
-            // read, and line 67 includes the payment method of each cash bill receipt.
+            // read, and the cash bill read below includes the payment method of each receipt.
             PaymentMethods.GetCollection();
 
             List<CloseSalesReportItem> list = new List<CloseSalesReportItem>();
 
-            var q0 = query;
+            var queryWithoutBranch = query;
             // A branch filter is cut from the query for receipts and cash bills only; sales bills
             // get the full query. The cut only happens when the marker is past position 0, and
             // Substring(0, index - 1) also drops the one character before it, so "X AND
             // (it.BranchId = 1)" becomes "X" without its trailing space.
             var index = query == null ? -1 : query.IndexOf("AND (it.BranchId");
-            if (index > 0) q0 = query.Substring(0, index - 1);
+            if (index > 0) queryWithoutBranch = query.Substring(0, index - 1);
 
-            var Receipts = this.Receipts.GetCollection(q0, new[] { "ReceiptLines.Invoice", "Customer" });
+            var Receipts = this.Receipts.GetCollection(queryWithoutBranch, new[] { "ReceiptLines.Invoice", "Customer" });
 
             var SalesOrders = this.SalesBills.GetCollection(query, new[] { "Customer" });
 
-            var CashBills = this.CashBills.GetCollection(q0, new[] { "CashBillReceipts.PaymentMethod", "Customer" });
+            var CashBills = this.CashBills.GetCollection(queryWithoutBranch, new[] { "CashBillReceipts.PaymentMethod", "Customer" });
 
             // An invoice is counted once per fully settled receipt line that points to it, so an
             // invoice reached through two normal receipts with zero balance lists its summary
@@ -259,17 +259,17 @@ namespace ObsaLin.Services
                 }).ToList();
 
 
-            List<CloseSalesReportItem> list1 = new List<CloseSalesReportItem>();
-            list1.AddRange(InvoicesSum);
-            list1.AddRange(OrdersSum);
-            list1.AddRange(CashBillsSum);
+            List<CloseSalesReportItem> list = new List<CloseSalesReportItem>();
+            list.AddRange(InvoicesSum);
+            list.AddRange(OrdersSum);
+            list.AddRange(CashBillsSum);
 
             // The whole result comes back in one page; TotalItems equals the row count and
             // PageSize is 0.
             return new ResultSet<CloseSalesReportItem>()
             {
-                List = list1,
-                TotalItems = list1.Count,
+                List = list,
+                TotalItems = list.Count,
                 PageSize = 0
             };
         }
