@@ -112,18 +112,18 @@ namespace ObsaLin.Services
                 // grows with the number of customers.
                 using (EnterpriseContext context = new EnterpriseContext())
                 {
-                    // Excludes deleted invoices and status codes 5, 0 and 6, and takes the newest
+                    // Excludes deleted, cancelled, draft and recurring invoices, and takes the newest
                     // by document date. LastInvoice is then taken from that invoice's own Date, so
                     // it can differ from the date used to choose it.
-                    Invoice lastInvoice = context.Invoices.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && (int)y.Status != 5 && (int)y.Status != 0 && (int)y.Status != 6).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    Invoice lastInvoice = context.Invoices.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)InvoiceStatus.Canceled && (int)y.Status != (int)InvoiceStatus.Draft && (int)y.Status != (int)InvoiceStatus.Recurring).OrderByDescending(y => y.Document.Date).FirstOrDefault();
                     if (lastInvoice != null)
                     {
                         lastInvoiceDate = lastInvoice.Date;
                     }
 
-                    // Picks the newest non-deleted receipt whose status is not 1, ordered by
+                    // Picks the newest non-deleted receipt that is not cancelled, ordered by
                     // document date; LastPayment takes the receipt's own Date.
-                    Receipt lastReceipt = context.Receipts.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && (int)y.Status != 1).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    Receipt lastReceipt = context.Receipts.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)ReceiptStatus.Canceled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
                     if (lastReceipt != null)
                     {
                         lastPaymentDate = lastReceipt.Date;
