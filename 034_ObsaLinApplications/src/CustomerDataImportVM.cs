@@ -1,37 +1,47 @@
 using Grassland.Applications;
-using Microsoft.Practices.Unity;
+using Grassland.Declarative;
+using Grassland.Foundation;
+using Grassland.Infrastructure;
 using Grassland.Enterprise.Domain;
+using Grassland.POSDevice;
+using Microsoft.Practices.Prism.Modularity;
+using Microsoft.Practices.Prism.Regions;
+using Microsoft.Practices.Prism.ViewModel;
+using Microsoft.Practices.Unity;
+using OfficeOpenXml;
+using System.ComponentModel.DataAnnotations;
+using System.Windows.Forms;
+using Grassland.Enterprise.Common;
 
 namespace ObsaLin.Applications
 {
-    public class CustomerDataImportV : DataImportV
+    /// <summary>
+    /// Imports customers. The column headers must match the display names of CustomerImport's
+    /// properties.
+    /// </summary>
+    public class CustomerDataImportVM : DataImportVM<CustomerImport>
     {
-        public CustomerDataImportV(CustomerDataImportVM vm)
+        [Dependency]
+        public IServiceBase<Customer> Customers { get; set; }
+
+        /// <summary>
+        /// Each row becomes a new Customer on Submit, and nothing here checks for existing records.
+        /// An exception marks the row as Error.
+        /// </summary>
+        protected override void saving(CustomerImport model)
         {
-            this.DataContext = vm;
+            Customers.Submit(new Customer 
+            {
+                Name = model.Name,
+                PhonePrimary = model.PhonePrimary,
+                PhoneAlternative = model.PhoneAlternative,
+                ContactPerson = model.ContactPerson,
+                Email = model.Email,
+                Fax = model.Fax,
+                Address = model.Address,
+                ShippingAddress = model.ShippingAddress
+            });
+        
         }
     }
-
-    public class CustomerImport
-    {
-        public string Name { get; set; }
-
-        [System.ComponentModel.DataAnnotations.Display(Name = "Phone (Primary)")]
-        public string PhonePrimary { get; set; }
-
-        [System.ComponentModel.DataAnnotations.Display(Name = "Phone (Alternative)")]
-        public string PhoneAlternative { get; set; }
-
-        public string ContactPerson { get; set; }
-
-        public string Email { get; set; }
-
-        public string Fax { get; set; }
-
-        public string Address { get; set; }
-
-        public string ShippingAddress { get; set; }
-    }
-
-
 }

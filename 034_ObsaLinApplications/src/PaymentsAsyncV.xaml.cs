@@ -1,15 +1,20 @@
-using Grassland.Applications;
-using System.Windows;
+using System.Windows.Controls;
 
 namespace ObsaLin.Applications
 {
-    public partial class ReceiptsAsyncV
+    /// <summary>
+    /// Interaction logic for PaymentsAsyncV.xaml
+    /// </summary>
+    public partial class PaymentsAsyncV : UserControl
     {
-        public ReceiptsAsyncV(PaymentsAsyncVM vm)
+        /// <summary>
+        /// The view model comes in through the constructor and becomes the DataContext, so bindings
+        /// in the XAML resolve against it.
+        /// </summary>
+        public PaymentsAsyncV(PaymentsAsyncVM vm)
         {
             InitializeComponent();
-
-            DataContext = vm;
+            this.DataContext = vm;
         }
     }
 }
