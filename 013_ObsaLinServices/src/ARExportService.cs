@@ -54,8 +54,8 @@ namespace ObsaLin.Services
                 // Both date bounds are inclusive: invoices dated exactly on StartDate or EndDate
                 // are kept. ToList runs the query before the projection, because the tax
                 // helper methods below cannot be translated to SQL by Entity Framework.
-                var invoices = context.Invoices.Where(x => (int)x.Status != (int)InvoiceStatus.Canceled
-                        && (int)x.Status != (int)InvoiceStatus.Draft
+                var invoices = context.Invoices.Where(x => x.Status != InvoiceStatus.Canceled
+                        && x.Status != InvoiceStatus.Draft
                         && x.Document.Date >= query.StartDate
                         && x.Document.Date <= query.EndDate).ToList();
 

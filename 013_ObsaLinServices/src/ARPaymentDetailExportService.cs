@@ -54,10 +54,9 @@ namespace ObsaLin.Services
                 context.Configuration.ProxyCreationEnabled = true;
                 context.Configuration.LazyLoadingEnabled = true;
 
-                // The enum cast to int lets Entity Framework translate the comparison. The ToList
-                // here runs the database query, and everything after it runs in memory.
+                // The ToList here runs the database query, and everything after it runs in memory.
                 var receipts = context.SalesBills
-                    .Where(x => (int)x.Status != (int)SalesBillStatus.Void && x.Document.Date >= query.StartDate && x.Document.Date <= query.EndDate)
+                    .Where(x => x.Status != SalesBillStatus.Void && x.Document.Date >= query.StartDate && x.Document.Date <= query.EndDate)
                     .SelectMany(x => x.SalesBillReceipts)
                     .ToList();
 

@@ -83,15 +83,15 @@ namespace ObsaLin.Services
             {
                 var query =
                     context.CreateQuery<Invoice>("[Invoices]").Where("it.Audit.Deleted = False")
-                        .Where(x => (int)x.Status != (int)InvoiceStatus.Canceled &&
-                                    (int)x.Status != (int)InvoiceStatus.Draft &&
-                                    (int)x.Status != (int)InvoiceStatus.Closed).Include("InvoiceLines").Include("ReceiptLines.Receipt");
+                        .Where(x => x.Status != InvoiceStatus.Canceled &&
+                                    x.Status != InvoiceStatus.Draft &&
+                                    x.Status != InvoiceStatus.Closed).Include("InvoiceLines").Include("ReceiptLines.Receipt");
                 invoices = query.ToList();
 
                 var cnQuery =
                     context.CreateQuery<CreditNote>("[CreditNotes]").Where("it.Audit.Deleted = False")
-                        .Where(x => (int)x.Status == (int)CreditNoteStatus.Approved ||
-                                    (int)x.Status == (int)CreditNoteStatus.Received).Include("ReceiptLines.Receipt");
+                        .Where(x => x.Status == CreditNoteStatus.Approved ||
+                                    x.Status == CreditNoteStatus.Received).Include("ReceiptLines.Receipt");
                 creditNotes = cnQuery.ToList();
             }
 
@@ -115,7 +115,7 @@ namespace ObsaLin.Services
                     // Excludes deleted, cancelled, draft and recurring invoices, and takes the newest
                     // by document date. LastInvoice is then taken from that invoice's own Date, so
                     // it can differ from the date used to choose it.
-                    Invoice lastInvoice = context.Invoices.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)InvoiceStatus.Canceled && (int)y.Status != (int)InvoiceStatus.Draft && (int)y.Status != (int)InvoiceStatus.Recurring).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    Invoice lastInvoice = context.Invoices.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && y.Status != InvoiceStatus.Canceled && y.Status != InvoiceStatus.Draft && y.Status != InvoiceStatus.Recurring).OrderByDescending(y => y.Document.Date).FirstOrDefault();
                     if (lastInvoice != null)
                     {
                         lastInvoiceDate = lastInvoice.Date;
@@ -123,7 +123,7 @@ namespace ObsaLin.Services
 
                     // Picks the newest non-deleted receipt that is not cancelled, ordered by
                     // document date; LastPayment takes the receipt's own Date.
-                    Receipt lastReceipt = context.Receipts.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)ReceiptStatus.Canceled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    Receipt lastReceipt = context.Receipts.Where(y => y.CustomerId == x.Key && !y.Audit.Deleted && y.Status != ReceiptStatus.Canceled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
                     if (lastReceipt != null)
                     {
                         lastPaymentDate = lastReceipt.Date;

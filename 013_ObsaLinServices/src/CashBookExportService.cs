@@ -38,7 +38,7 @@ namespace ObsaLin.Services
                 var list = new List<CashBookExport>();
                 // The date filter uses strict bounds on both ends, so bills dated exactly on
                 // StartDate or EndDate are left out; void bills are excluded from both sources.
-                var cashBillReceipt = context.CashBills.Where(x => (int)x.Status != (int)CashBillStatus.Canceled && 
+                var cashBillReceipt = context.CashBills.Where(x => x.Status != CashBillStatus.Canceled && 
                                                 x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
                                     .SelectMany(x => x.CashBillReceipts)
                                     .ToList()
@@ -51,7 +51,7 @@ namespace ObsaLin.Services
                                         PaymentAmount = x.UnitValue
                                     })
                                     .ToList();
-                var salesBillRecepit = context.SalesBills.Where(x => (int)x.Status != (int)SalesBillStatus.Void &&
+                var salesBillRecepit = context.SalesBills.Where(x => x.Status != SalesBillStatus.Void &&
                                                 x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
                                     .SelectMany(x => x.SalesBillReceipts)
                                     .ToList()

@@ -119,7 +119,7 @@ namespace ObsaLin.Services
                 // EndDate are left out. Only void bills are skipped. One export line is
                 // produced per receipt, not per bill.
                 var cashs = ctx.CashBills.Where(
-                            x => (int)x.Status != (int)CashBillStatus.Canceled &&
+                            x => x.Status != CashBillStatus.Canceled &&
                                 x.Document.Date > query.StartDate &&
                                 x.Document.Date < query.EndDate)
                             .SelectMany(x => x.CashBillReceipts).Where(x => x.CashBill != null)
@@ -138,7 +138,7 @@ namespace ObsaLin.Services
                 // POS sales follow the same rules as cash sales and are posted to the same sales
                 // account.
                 var retails = ctx.SalesBills.Where(
-                    x => (int)x.Status != (int)SalesBillStatus.Void &&
+                    x => x.Status != SalesBillStatus.Void &&
                     x.Document.Date > query.StartDate &&
                     x.Document.Date < query.EndDate)
                     .SelectMany(x => x.SalesBillReceipts).Where(x => x.SalesBill != null)

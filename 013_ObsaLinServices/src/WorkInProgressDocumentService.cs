@@ -28,7 +28,7 @@ namespace ObsaLin.Services
                 result = db.Stocks
                     .Where(x =>
                         !x.Audit.Deleted &&
-                        (int)x.Status == (int)StockStatus.WorkInProgress &&
+                        x.Status == StockStatus.WorkInProgress &&
                         x.Link.ItemIdentifier.Contains(query)
                         )
                     .GroupBy(x => x.Link.ItemIdentifier)
