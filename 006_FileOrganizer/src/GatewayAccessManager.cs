@@ -39,8 +39,8 @@ namespace FileOrganizer
 
 		public bool Auth(int gatewayId, IPrincipal user)
 		{
-			FileOrganizerConfiguration item = Gateways.GetItemById(new int?(gatewayId), new string[0]);
-			bool flag;
+			FileOrganizerConfiguration item = Gateways.GetItemById(gatewayId, new string[0]);
+			bool authorized;
 			if (item != null)
 			{
 				if (!item.Audit.Deleted)
@@ -49,33 +49,32 @@ namespace FileOrganizer
 					{
 						if (!item.EnableAccessCode || user != null && user.Identity.Name == item.AccessCode || user != null && user.Identity.Name == ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey))
 						{
-							flag = true;
+							authorized = true;
 						}
 						else
 						{
-							flag = false;
+							authorized = false;
 						}
 					}
 					else
 					{
-						flag = false;
+						authorized = false;
 					}
 				}
 				else
 				{
-					flag = false;
+					authorized = false;
 				}
 			}
 			else
 			{
-				flag = false;
+				authorized = false;
 			}
-			return flag;
+			return authorized;
 		}
 
 		public List<FileOrganizerConfiguration> GetAvailableGateway(IPrincipal user)
 		{
-			Func<FileOrganizerConfiguration, bool> func = null;
 			List<FileOrganizerConfiguration> list = (
 				from x in this.FOCs.GetCollection(null, new string[0])
 				where x.WebAccess && !x.Audit.Deleted
@@ -85,14 +84,9 @@ namespace FileOrganizer
 			{
 				if (this.ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey) != user.Identity.Name)
 				{
-					List<FileOrganizerConfiguration> fileOrganizerConfigurations = list;
-					if (func == null)
-					{
-						func = (FileOrganizerConfiguration x) => (!x.PrivateAccess ? true : x.AccessCode == user.Identity.Name);
-					}
 					list = (
-						from x in fileOrganizerConfigurations
-						where func(x)
+						from x in list
+						where !x.PrivateAccess || x.AccessCode == user.Identity.Name
 						select x).ToList<FileOrganizerConfiguration>();
 				}
 			}

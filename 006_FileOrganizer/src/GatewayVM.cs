@@ -43,9 +43,9 @@ namespace FileOrganizer
 			}
 			set
 			{
-				bool flag = this.DragOver;
+				bool old = this.DragOver;
 				this.dragOver = value;
-				NotificationAmender<GatewayVM>.OnPropertyChanged<bool>(this, "DragOver", flag, value, this.DragOver);
+				NotificationAmender<GatewayVM>.OnPropertyChanged<bool>(this, "DragOver", old, value, this.DragOver);
 			}
 		}
 
@@ -57,9 +57,9 @@ namespace FileOrganizer
 			}
 			set
 			{
-				bool flag = this.DragLeave;
+				bool old = this.DragLeave;
 				this.dragLeave = value;
-				NotificationAmender<GatewayVM>.OnPropertyChanged<bool>(this, "DragLeave", flag, value, this.DragLeave);
+				NotificationAmender<GatewayVM>.OnPropertyChanged<bool>(this, "DragLeave", old, value, this.DragLeave);
 			}
 		}
 
@@ -71,9 +71,9 @@ namespace FileOrganizer
 			}
 			set
 			{
-				FileOrganizer.Domains.FileOrganizerConfiguration configuration = this.Model;
+				FileOrganizer.Domains.FileOrganizerConfiguration old = this.Model;
 				this.model = value;
-				NotificationAmender<GatewayVM>.OnPropertyChanged<FileOrganizer.Domains.FileOrganizerConfiguration>(this, "Model", configuration, value, this.Model);
+				NotificationAmender<GatewayVM>.OnPropertyChanged<FileOrganizer.Domains.FileOrganizerConfiguration>(this, "Model", old, value, this.Model);
 			}
 		}
 
@@ -85,9 +85,9 @@ namespace FileOrganizer
 			}
 			set
 			{
-				bool flag = this.EnableAccess;
+				bool old = this.EnableAccess;
 				this.enableAccess = value;
-				NotificationAmender<GatewayVM>.OnPropertyChanged<bool>(this, "EnableAccess", flag, value, this.EnableAccess);
+				NotificationAmender<GatewayVM>.OnPropertyChanged<bool>(this, "EnableAccess", old, value, this.EnableAccess);
 			}
 		}
 
@@ -99,9 +99,9 @@ namespace FileOrganizer
 			}
 			set
 			{
-				GrasslandInteractionService interactionService = this.InteractionService;
+				GrasslandInteractionService old = this.InteractionService;
 				this.interactionService = value;
-				NotificationAmender<GatewayVM>.OnPropertyChanged<GrasslandInteractionService>(this, "InteractionService", interactionService, value, this.InteractionService);
+				NotificationAmender<GatewayVM>.OnPropertyChanged<GrasslandInteractionService>(this, "InteractionService", old, value, this.InteractionService);
 			}
 		}
 
@@ -145,21 +145,21 @@ namespace FileOrganizer
 		private void dropGatewayCopy(IDataObject item)
 		{
 			this.DragOver = false;
-			string[] dataPresent = (string[])item.GetData(DataFormats.FileDrop);
-			if (dataPresent == null)
+			string[] droppedPaths = (string[])item.GetData(DataFormats.FileDrop);
+			if (droppedPaths == null)
 				return;
-			for (int i = 0; i < dataPresent.Length; i++)
+			for (int i = 0; i < droppedPaths.Length; i++)
 			{
-				string fileName = Path.GetFileName(dataPresent[i].ToString());
-				string str = dataPresent[i].ToString();
-				string str1 = Path.Combine(this.Model.DestinationPath, fileName);
-				if (!Directory.Exists(str))
+				string fileName = Path.GetFileName(droppedPaths[i]);
+				string source = droppedPaths[i];
+				string destination = Path.Combine(this.Model.DestinationPath, fileName);
+				if (!Directory.Exists(source))
 				{
-					File.Copy(str, str1, true);
+					File.Copy(source, destination, true);
 				}
 				else
 				{
-					GatewayVM.DirectoryCopy(str, Path.Combine(this.Model.DestinationPath, Path.GetFileName(str)), true);
+					GatewayVM.DirectoryCopy(source, Path.Combine(this.Model.DestinationPath, Path.GetFileName(source)), true);
 				}
 			}
 			this.showNotification("Copied successfully.");
@@ -169,21 +169,21 @@ namespace FileOrganizer
 		private void dropGatewayMove(IDataObject item)
 		{
 			this.DragOver = false;
-			string[] dataPresent = (string[])item.GetData(DataFormats.FileDrop);
-			if (dataPresent == null)
+			string[] droppedPaths = (string[])item.GetData(DataFormats.FileDrop);
+			if (droppedPaths == null)
 				return;
-			for (int i = 0; i < dataPresent.Length; i++)
+			for (int i = 0; i < droppedPaths.Length; i++)
 			{
-				string fileName = Path.GetFileName(dataPresent[i].ToString());
-				string str = dataPresent[i].ToString();
-				string str1 = Path.Combine(this.Model.DestinationPath, fileName);
-				if (!Directory.Exists(str))
+				string fileName = Path.GetFileName(droppedPaths[i]);
+				string source = droppedPaths[i];
+				string destination = Path.Combine(this.Model.DestinationPath, fileName);
+				if (!Directory.Exists(source))
 				{
-					File.Move(str, str1);
+					File.Move(source, destination);
 				}
 				else
 				{
-					Directory.Move(str, str1);
+					Directory.Move(source, destination);
 				}
 			}
 			this.showNotification("Moved successfully.");
@@ -204,17 +204,16 @@ namespace FileOrganizer
 			FileInfo[] files = directoryInfo.GetFiles();
 			foreach (FileInfo fileInfo in files)
 			{
-				string str = Path.Combine(destDirName, fileInfo.Name);
-				fileInfo.CopyTo(str, true);
+				string destinationFile = Path.Combine(destDirName, fileInfo.Name);
+				fileInfo.CopyTo(destinationFile, true);
 			}
 			if (copySubDirs)
 			{
-				DirectoryInfo[] directoryInfoArray = directories;
-				for (int j = 0; j < (int)directoryInfoArray.Length; j++)
+				for (int j = 0; j < directories.Length; j++)
 				{
-					DirectoryInfo directoryInfo1 = directoryInfoArray[j];
-					string str1 = Path.Combine(destDirName, directoryInfo1.Name);
-					GatewayVM.DirectoryCopy(directoryInfo1.FullName, str1, copySubDirs);
+					DirectoryInfo subdirectory = directories[j];
+					string destinationSubdirectory = Path.Combine(destDirName, subdirectory.Name);
+					GatewayVM.DirectoryCopy(subdirectory.FullName, destinationSubdirectory, copySubDirs);
 				}
 			}
 		}

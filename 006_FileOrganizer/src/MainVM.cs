@@ -176,35 +176,34 @@ namespace FileOrganizer
 
 		public void Update()
 		{
-			string str = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+			string currentVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 			WebClient webClient = new WebClient();
-			string str1 = string.Empty;
-			str1 = webClient.DownloadString(string.Concat("http://vendor.example/api/main/update?version=", str));
-			if (str1 != "false")
+			string updateFileName = webClient.DownloadString(string.Concat("http://vendor.example/api/main/update?version=", currentVersion));
+			if (updateFileName != "false")
 			{
-				str1 = str1.Replace("\"", "");
+				updateFileName = updateFileName.Replace("\"", "");
 				MessageBoxResult messageBoxResult = MessageBox.Show(string.Concat("An update is available. Do you wish to download and install now?", Environment.NewLine, "(Automatic update can be turned off in About)"), "Update Available", MessageBoxButton.YesNoCancel);
 				if (messageBoxResult == MessageBoxResult.Yes)
 				{
-					SaveFileDialog saveFileDialog1 = new SaveFileDialog();
-					saveFileDialog1.Filter = "executables (*.exe)|*.exe|All files (*.*)|*.*";
-					saveFileDialog1.FilterIndex = 1;
-					saveFileDialog1.RestoreDirectory = true;
+					SaveFileDialog saveFileDialog = new SaveFileDialog();
+					saveFileDialog.Filter = "executables (*.exe)|*.exe|All files (*.*)|*.*";
+					saveFileDialog.FilterIndex = 1;
+					saveFileDialog.RestoreDirectory = true;
 					string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-					saveFileDialog1.InitialDirectory = folderPath;
-					saveFileDialog1.FileName = str1;
-					bool? nullable = Application.Current.Dispatcher.Invoke(() => saveFileDialog1.ShowDialog());
+					saveFileDialog.InitialDirectory = folderPath;
+					saveFileDialog.FileName = updateFileName;
+					bool? nullable = Application.Current.Dispatcher.Invoke(() => saveFileDialog.ShowDialog());
 					if (nullable.HasValue && nullable.Value)
 					{
-						string str2 = "http://vendor.example/api/main/download/";
-						System.IO.Path.GetFileNameWithoutExtension(str1);
-						webClient.DownloadFileTaskAsync(string.Concat(str2, str.Replace(".", "-")), saveFileDialog1.FileName).ContinueWith((Task x) => {
+						string downloadUrl = "http://vendor.example/api/main/download/";
+						System.IO.Path.GetFileNameWithoutExtension(updateFileName);
+						webClient.DownloadFileTaskAsync(string.Concat(downloadUrl, currentVersion.Replace(".", "-")), saveFileDialog.FileName).ContinueWith((Task x) => {
 							if (x.IsCompleted && x.Exception == null)
 							{
 								MessageBoxResult messageBoxResult = MessageBox.Show("Update is ready to install. Do you want to install now?", "Download Completed", MessageBoxButton.YesNoCancel);
 								if (messageBoxResult == MessageBoxResult.Yes)
 								{
-									Process.Start(saveFileDialog1.FileName);
+									Process.Start(saveFileDialog.FileName);
 									Process process = Process.GetCurrentProcess();
 									process.Kill();
 								}

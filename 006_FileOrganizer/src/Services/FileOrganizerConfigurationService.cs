@@ -27,8 +27,7 @@ namespace FileOrganizer.Services
                 context.Configuration.LazyLoadingEnabled = true;
                 context.Configuration.ProxyCreationEnabled = true;
                 var entity = context.FileOrganizerConfigurations.Find(id);
-                var mapper = AutoMapper.Mapper.Map<FileOrganizerConfiguration>(entity);
-                return mapper;
+                return AutoMapper.Mapper.Map<FileOrganizerConfiguration>(entity);
             }
         }
 
