@@ -21,10 +21,10 @@ namespace FileOrganizer
     /// </summary>
     public class ServerModule : IModule
     {
-        private UnityServiceHost host;
-        private UnityServiceHost host2;
-        private UnityServiceHost host3;
-        private UnityServiceHost host4;
+        private UnityServiceHost securityServiceHost;
+        private UnityServiceHost standardServiceHost;
+        private UnityServiceHost extendedServiceHost;
+        private UnityServiceHost streamServiceHost;
 
         [Dependency]
         public IUnityContainer Container { get; set; }
@@ -67,21 +67,21 @@ namespace FileOrganizer
 
             try
             {
-                host = new UnityServiceHost(typeof(SecurityCenter));
-                host.Container = childContainer;
-                host.Open();
+                securityServiceHost = new UnityServiceHost(typeof(SecurityCenter));
+                securityServiceHost.Container = childContainer;
+                securityServiceHost.Open();
 
-                host2 = new UnityServiceHost(typeof(GrasslandStandardService));
-                host2.Container = childContainer;
-                host2.Open();
+                standardServiceHost = new UnityServiceHost(typeof(GrasslandStandardService));
+                standardServiceHost.Container = childContainer;
+                standardServiceHost.Open();
 
-                host3 = new UnityServiceHost(typeof(SystemExtendedService));
-                host3.Container = childContainer;
-                host3.Open();
+                extendedServiceHost = new UnityServiceHost(typeof(SystemExtendedService));
+                extendedServiceHost.Container = childContainer;
+                extendedServiceHost.Open();
 
-                host4 = new UnityServiceHost(typeof(GrasslandStreamService));
-                host4.Container = childContainer;
-                host4.Open();
+                streamServiceHost = new UnityServiceHost(typeof(GrasslandStreamService));
+                streamServiceHost.Container = childContainer;
+                streamServiceHost.Open();
             }
             catch (Exception exception)
             {
@@ -105,10 +105,10 @@ namespace FileOrganizer
         /// </summary>
         public void Dispose()
         {
-            host.Close();
-            host2.Close();
-            host3.Close();
-            host4.Close();
+            securityServiceHost.Close();
+            standardServiceHost.Close();
+            extendedServiceHost.Close();
+            streamServiceHost.Close();
         }
     }
 }

@@ -36,12 +36,12 @@ namespace FileOrganizer
 		public WebAccessMonitor()
 		{
 			this.WebRequests = new List<WebRequestDashboard>();
-			System.Timers.Timer vsTypesTimer = new System.Timers.Timer()
+			System.Timers.Timer expiredRequestsTimer = new System.Timers.Timer()
 			{
 				Interval = 60 * 1000
 			};
-			vsTypesTimer.Elapsed += new ElapsedEventHandler(this.timer_Elapsed);
-			vsTypesTimer.Start();
+			expiredRequestsTimer.Elapsed += new ElapsedEventHandler(this.timer_Elapsed);
+			expiredRequestsTimer.Start();
 			this.Process = true;
 		}
 
