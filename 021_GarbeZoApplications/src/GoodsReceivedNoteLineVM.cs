@@ -100,7 +100,7 @@ namespace GarbeZo.Applications
             // with 4 it does not.
             if (Model.Dynamic.GetProperty<List<string>>("Serials") != null)
             {
-                this.SerialEntered = (int)Model.Quantity.GetValueOrDefault() == ((List<string>)Model.Dynamic.GetProperty<List<string>>("Serials")).Count;
+                this.SerialEntered = (int)Model.Quantity.GetValueOrDefault() == Model.Dynamic.GetProperty<List<string>>("Serials").Count;
             }
             else
             {

@@ -40,7 +40,7 @@ namespace GarbeZo.Services
                 // Both range ends are exclusive, so a transaction created exactly at start or end
                 // is left out.
                 return context.StockTransactions
-                    .Where(x => (int)x.TransactionType == (int)StockTransactionType.Purchase && x.Audit.CreatedDate> start && x.Audit.CreatedDate< end)
+                    .Where(x => x.TransactionType == StockTransactionType.Purchase && x.Audit.CreatedDate> start && x.Audit.CreatedDate< end)
                     .ToList()
                     .Select(x =>
                     {
@@ -141,7 +141,7 @@ namespace GarbeZo.Services
                 // ToList fetches the rows before the projection runs. Find and the navigation
                 // walks in the projection run in memory, not in SQL.
                 var results = context.StockTransactions
-                    .Where(x => (int)x.TransactionType == (int)StockTransactionType.Purchase && x.Audit.CreatedDate > query.StartDate && x.Audit.CreatedDate < query.EndDate)
+                    .Where(x => x.TransactionType == StockTransactionType.Purchase && x.Audit.CreatedDate > query.StartDate && x.Audit.CreatedDate < query.EndDate)
                     .ToList()
                     .Select(x =>
                     {
