@@ -69,11 +69,11 @@ namespace GarbeZo.Services
 
             using (var entities = new EnterpriseContext())
             {
-                // Only orders with status values 0 or 1 are taken, compared as raw integers.
+                // Only open or received orders are taken.
                 purchaseOrders =
                     entities.PurchaseOrders.Where(
                             purchaseOrder => !purchaseOrder.Audit.Deleted &&
-                                             ((int) purchaseOrder.Status == 0 || (int) purchaseOrder.Status == 1))
+                                             (purchaseOrder.Status == PurchaseOrderStatus.Open || purchaseOrder.Status == PurchaseOrderStatus.Received))
                         .ToList();
                 purchaseOrders.ForEach(x =>
                 {
@@ -119,7 +119,7 @@ namespace GarbeZo.Services
                 purchaseOrders =
                     entities.PurchaseOrders.Where(
                             purchaseOrder => !purchaseOrder.Audit.Deleted && purchaseOrder.VendorId.HasValue && purchaseOrder.VendorId.Value == vendorId&&
-                                             ((int) purchaseOrder.Status == 0 || (int) purchaseOrder.Status == 1))
+                                             (purchaseOrder.Status == PurchaseOrderStatus.Open || purchaseOrder.Status == PurchaseOrderStatus.Received))
                         .ToList();
                 purchaseOrders.ForEach(x =>
                 {
@@ -287,7 +287,7 @@ namespace GarbeZo.Services
                 purchaseOrders =
                     entities.PurchaseOrders.Where(
                             purchaseOrder => !purchaseOrder.Audit.Deleted &&
-                                             ((int) purchaseOrder.Status == 0 || (int) purchaseOrder.Status == 1))
+                                             (purchaseOrder.Status == PurchaseOrderStatus.Open || purchaseOrder.Status == PurchaseOrderStatus.Received))
                         .ToList();
                 purchaseOrders.ForEach(x =>
                 {

@@ -53,9 +53,9 @@ namespace GarbeZo.Services
             var invoices = new List<PurchaseOrder>();
             using (var entities = new EnterpriseContext())
             {
-                // Only orders not soft-deleted with status 0, 1 or 4 are reported; the list is
+                // Only open, received or receiving orders not soft-deleted are reported; the list is
                 // materialized before the context closes.
-                invoices = entities.PurchaseOrders.Where(purchaseOrder => !purchaseOrder.Audit.Deleted && ((int)purchaseOrder.Status == 0 ||  (int)purchaseOrder.Status == 1 || (int)purchaseOrder.Status == 4))
+                invoices = entities.PurchaseOrders.Where(purchaseOrder => !purchaseOrder.Audit.Deleted && (purchaseOrder.Status == PurchaseOrderStatus.Open ||  purchaseOrder.Status == PurchaseOrderStatus.Received || purchaseOrder.Status == PurchaseOrderStatus.Receiving))
                     .ToList();
 
                 invoices.ForEach(x =>

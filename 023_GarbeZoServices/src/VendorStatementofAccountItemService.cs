@@ -66,7 +66,7 @@ namespace GarbeZo.Services
                             purchaseOrder.VendorId.HasValue &&
                             purchaseOrder.VendorId.Value == vendorId
                             &&
-                            ((int)purchaseOrder.Status == 0 || (int)purchaseOrder.Status == 1)
+                            (purchaseOrder.Status == PurchaseOrderStatus.Open || purchaseOrder.Status == PurchaseOrderStatus.Received)
                     ).ToList();
 
                 result.ForEach(x =>
