@@ -244,12 +244,11 @@ namespace Grassland.Dynamics.Controls
                                 if (itemList.Any()) {
 
                                     Type entityType = itemList.First().GetType();
-                                    PropertyInfo pKeyName = ItemIdentifierHelper.GetIdentitierFromType(entityProp.PropertyType);
+                                    PropertyInfo pValue = ItemIdentifierHelper.GetIdentitierFromType(entityProp.PropertyType);
                                     // The stored key is always read from the entity's "Id"
                                     // property. The shown text comes from the identifier property
                                     // reported for the entity type.
                                     PropertyInfo pKey = entityType.GetProperty("Id");
-                                    PropertyInfo pValue = pKeyName;
                                     var dict = itemList.Select(x => new {
                                         Key = pKey.GetValue(x, null),
                                         Value = pValue.GetValue(x, null)

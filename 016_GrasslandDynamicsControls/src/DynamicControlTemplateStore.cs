@@ -94,8 +94,7 @@ namespace Grassland.Dynamics.Controls {
                     // Type entries are resolved from ServiceLocator.Current on every call.
                     // Instance entries return the same stored object each time.
                     if (this.editorStore[key] is Type) {
-                        Object obj = ServiceLocator.Current.GetInstance(this.editorStore[key] as Type);
-                        return obj as Control;
+                        return ServiceLocator.Current.GetInstance(this.editorStore[key] as Type) as Control;
                     }
                     else {
                         return this.editorStore[key] as Control;
@@ -108,8 +107,7 @@ namespace Grassland.Dynamics.Controls {
             else {
                 if (this.displayStore.ContainsKey(key)) {
                     if (this.displayStore[key] is Type) {
-                        Object obj = ServiceLocator.Current.GetInstance(this.displayStore[key] as Type);
-                        return obj as Control;
+                        return ServiceLocator.Current.GetInstance(this.displayStore[key] as Type) as Control;
                     }
                     else {
                         return this.displayStore[key] as Control;

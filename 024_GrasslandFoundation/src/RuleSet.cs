@@ -16,8 +16,7 @@ namespace Grassland.Foundation
         public static string Rule(Expression<Func<TRule, bool>> expression)
         {
             var memberExpression = (MemberExpression)expression.Body;
-            var rule = retrieve(expression);
-            return rule;
+            return retrieve(expression);
         }
 
         private static string retrieve<T, P>(Expression<Func<T, P>> expr)

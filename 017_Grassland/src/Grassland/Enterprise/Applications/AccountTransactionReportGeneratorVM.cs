@@ -67,8 +67,7 @@ namespace Grassland.Enterprise.Applications
 		/// </summary>
 		private bool CanAccept()
 		{
-			bool h1 = PaymentMethodId == 0;
-			return !h1;
+			return PaymentMethodId != 0;
 		}
 
 

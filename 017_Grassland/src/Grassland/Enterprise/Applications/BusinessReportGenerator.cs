@@ -107,8 +107,7 @@ namespace Grassland.Enterprise.Applications
                 var instance = Activator.CreateInstance(type);
 
                 type.GetProperty("Parameters").SetValue(instance, inputs);
-                var data = type.GetMethod("Export").Invoke(instance, new object[0]);
-                return data;
+                return type.GetMethod("Export").Invoke(instance, new object[0]);
             }
             catch (TargetInvocationException ex)
             {
