@@ -32,7 +32,7 @@ namespace Grassland.Enterprise.Applications
             bitmapImage.BeginInit();
             // Saving leaves the position at the end; without rewinding, the image would read no
             // bytes.
-            memoryStream.Seek((long)0, System.IO.SeekOrigin.Begin);
+            memoryStream.Seek(0, System.IO.SeekOrigin.Begin);
             bitmapImage.StreamSource = memoryStream;
             bitmapImage.EndInit();
             this.attachment1.Icon = bitmapImage;
