@@ -73,7 +73,7 @@ namespace Grassland.Enterprise.Applications
         }
         private static Object TryParse(Object value, Type targetType, CultureInfo culture)
         {
-            Object value2 = DependencyProperty.UnsetValue;
+            Object result = DependencyProperty.UnsetValue;
             String str = value as String;
             if (str != null)
             {
@@ -86,25 +86,25 @@ namespace Grassland.Enterprise.Applications
                         (method = targetType.GetMethod("Parse", BindingFlags.Static | BindingFlags.Public, null,
                         new Type[] { typeof(String), typeof(NumberStyles), typeof(IFormatProvider) }, null)) != null))
                     {
-                        value2 = method.Invoke(null, new Object[] { str, NumberStyles.Any, culture });
+                        result = method.Invoke(null, new Object[] { str, NumberStyles.Any, culture });
                     }
                     else if (culture != null && (
                         (method = targetType.GetMethod("Parse", BindingFlags.Static | BindingFlags.Public, null,
                         new[] { typeof(String), typeof(IFormatProvider) }, null)) != null))
                     {
-                        value2 = method.Invoke(null, new Object[] { str, culture });
+                        result = method.Invoke(null, new Object[] { str, culture });
                     }
                     else if ((method = targetType.GetMethod("Parse", BindingFlags.Static | BindingFlags.Public, null,
                         new[] { typeof(String) }, null)) != null)
                     {
-                        value2 = method.Invoke(null, new Object[] { str });
+                        result = method.Invoke(null, new Object[] { str });
                     }
                 }
                 catch (TargetInvocationException)
                 {
                 }
             }
-            return value2;
+            return result;
         }
     }
 }
