@@ -20,54 +20,29 @@ using System.Windows.Input;
 
 namespace ObsaLin.Applications
 {
-	// Token: 0x02000F2E RID: 3886
 	public class TransactionExportVM : NotificationObject, INavigationAware
 	{
-		// Token: 0x17002016 RID: 8214
-		// (get) Token: 0x0600CEFC RID: 52988 RVA: 0x003488C8 File Offset: 0x00346AC8
-		// (set) Token: 0x0600CEFD RID: 52989 RVA: 0x003488D0 File Offset: 0x00346AD0
 		[Dependency]
 		public IConfigurationManager ConfigurationManager { get; set; }
 
-		// Token: 0x17002017 RID: 8215
-		// (get) Token: 0x0600CEFE RID: 52990 RVA: 0x003488D9 File Offset: 0x00346AD9
-		// (set) Token: 0x0600CEFF RID: 52991 RVA: 0x003488E1 File Offset: 0x00346AE1
 		[Dependency]
 		public IUnityContainer Container { get; set; }
 
-		// Token: 0x17002018 RID: 8216
-		// (get) Token: 0x0600CF00 RID: 52992 RVA: 0x003488EA File Offset: 0x00346AEA
-		// (set) Token: 0x0600CF01 RID: 52993 RVA: 0x003488F2 File Offset: 0x00346AF2
 		[Dependency]
 		public IServiceBase<ARExport> ARExports { get; set; }
 
-		// Token: 0x17002019 RID: 8217
-		// (get) Token: 0x0600CF02 RID: 52994 RVA: 0x003488FB File Offset: 0x00346AFB
-		// (set) Token: 0x0600CF03 RID: 52995 RVA: 0x00348903 File Offset: 0x00346B03
 		[Dependency]
 		public IServiceBase<CashBookExport> CashBookExports { get; set; }
 
-		// Token: 0x1700201A RID: 8218
-		// (get) Token: 0x0600CF04 RID: 52996 RVA: 0x0034890C File Offset: 0x00346B0C
-		// (set) Token: 0x0600CF05 RID: 52997 RVA: 0x00348914 File Offset: 0x00346B14
 		[Dependency]
 		public IServiceBase<CashBookTransactionExport> CashBookTransactionExports { get; set; }
 
-		// Token: 0x1700201B RID: 8219
-		// (get) Token: 0x0600CF06 RID: 52998 RVA: 0x0034891D File Offset: 0x00346B1D
-		// (set) Token: 0x0600CF07 RID: 52999 RVA: 0x00348925 File Offset: 0x00346B25
 		[Dependency]
 		public IServiceBase<DetailInvoiceTransactionExport> DetailInvoiceTransactions { get; set; }
 
-		// Token: 0x1700201C RID: 8220
-		// (get) Token: 0x0600CF08 RID: 53000 RVA: 0x0034892E File Offset: 0x00346B2E
-		// (set) Token: 0x0600CF09 RID: 53001 RVA: 0x00348936 File Offset: 0x00346B36
 		[Dependency]
 		public IServiceBase<DetailPaymentTransactionExport> DetailPaymentTransactions { get; set; }
 
-		// Token: 0x1700201E RID: 8222
-		// (get) Token: 0x0600CF14 RID: 53012 RVA: 0x0034894D File Offset: 0x00346B4D
-		// (set) Token: 0x0600CF15 RID: 53013 RVA: 0x00348955 File Offset: 0x00346B55
 		[UIHint("DateTime")]
 		public DateTime? LastExportDate
 		{
@@ -82,9 +57,6 @@ namespace ObsaLin.Applications
 			}
 		}
 
-		// Token: 0x1700201F RID: 8223
-		// (get) Token: 0x0600CF16 RID: 53014 RVA: 0x00348985 File Offset: 0x00346B85
-		// (set) Token: 0x0600CF17 RID: 53015 RVA: 0x0034898D File Offset: 0x00346B8D
 		[UIHint("DateTime")]
 		public DateTime EndDate
 		{
@@ -99,8 +71,6 @@ namespace ObsaLin.Applications
 			}
 		}
 
-		// Token: 0x17002020 RID: 8224
-		// (get) Token: 0x0600CF18 RID: 53016 RVA: 0x00348042 File Offset: 0x00346242
 		public string ViewName
 		{
 			get
@@ -109,7 +79,6 @@ namespace ObsaLin.Applications
 			}
 		}
 
-		// Token: 0x0600CF19 RID: 53017 RVA: 0x003489BD File Offset: 0x00346BBD
 		public TransactionExportVM(IConfigurationManager configurationManager)
 		{
 			// The constructor reads the stored date into the field directly, so no change
@@ -121,8 +90,6 @@ namespace ObsaLin.Applications
 			EndDate = DateTime.Now;
 		}
 
-		// Token: 0x17002021 RID: 8225
-		// (get) Token: 0x0600CF1A RID: 53018 RVA: 0x003489FD File Offset: 0x00346BFD
 		public ICommand ExportCommand
 		{
 			get
@@ -133,7 +100,6 @@ namespace ObsaLin.Applications
 			}
 		}
 
-		// Token: 0x0600CF1B RID: 53019 RVA: 0x00348A24 File Offset: 0x00346C24
 		private void Export()
 		{
 			// A Windows Forms dialog is used from WPF. Only the chosen name matters: every other
@@ -402,9 +368,6 @@ namespace ObsaLin.Applications
 			}
 		}
 
-		// Token: 0x17002022 RID: 8226
-		// (get) Token: 0x0600CF1C RID: 53020 RVA: 0x00348A64 File Offset: 0x00346C64
-		// (set) Token: 0x0600CF1D RID: 53021 RVA: 0x00348A7F File Offset: 0x00346C7F
 		public List<Transaction> WarningTransactions
 		{
 			get
@@ -421,13 +384,8 @@ namespace ObsaLin.Applications
 			}
 		}
 
-		// Token: 0x17002023 RID: 8227
-		// (get) Token: 0x0600CF1E RID: 53022 RVA: 0x00348ABE File Offset: 0x00346CBE
-		// (set) Token: 0x0600CF1F RID: 53023 RVA: 0x00348AC6 File Offset: 0x00346CC6
 		public bool SupportSplitTransaction { get; set; }
 
-		// Token: 0x17002024 RID: 8228
-		// (get) Token: 0x0600CF20 RID: 53024 RVA: 0x00348ACF File Offset: 0x00346CCF
 		public bool HaveConflicts
 		{
 			get
@@ -437,39 +395,31 @@ namespace ObsaLin.Applications
 			}
 		}
 
-		// Token: 0x0600CF21 RID: 53025 RVA: 0x00348AA0 File Offset: 0x00346CA0
 		private bool CanExport()
 		{
 			return true;
 		}
 
-		// Token: 0x0600CF22 RID: 53026 RVA: 0x00003099 File Offset: 0x00001299
 		public bool IsNavigationTarget(NavigationContext navigationContext)
 		{
 			// The same instance is reused whenever navigation comes back to this view.
 			return true;
 		}
 
-		// Token: 0x0600CF23 RID: 53027 RVA: 0x00006111 File Offset: 0x00004311
 		public void OnNavigatedFrom(NavigationContext navigationContext)
 		{
 		}
 
-		// Token: 0x0600CF24 RID: 53028 RVA: 0x00006111 File Offset: 0x00004311
 		public void OnNavigatedTo(NavigationContext navigationContext)
 		{
 		}
 
-		// Token: 0x04005EA2 RID: 24226
 		private DateTime? lastExportDate;
 
-		// Token: 0x04005EA3 RID: 24227
 		private DateTime endDate;
 
-		// Token: 0x04005EA4 RID: 24228
 		private DelegateCommand exportCommand;
 
-		// Token: 0x04005EA5 RID: 24229
 		private List<Transaction> warningTransactions;
 	}
 }

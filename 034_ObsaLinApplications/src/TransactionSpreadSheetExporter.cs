@@ -5,10 +5,8 @@ using System.IO;
 
 namespace ObsaLin.Applications
 {
-	// Token: 0x02000F2D RID: 3885
 	public class TransactionSpreadSheetExporter
 	{
-		// Token: 0x0600CEF8 RID: 52984 RVA: 0x00348866 File Offset: 0x00346A66
 		public void AddTransactions(List<Transaction> transactions)
 		{
 			// Transactions are added in list order, so within each account they keep the order in
@@ -16,7 +14,6 @@ namespace ObsaLin.Applications
 			transactions.ForEach(x => AddTransaction(x));
 		}
 
-		// Token: 0x0600CEF9 RID: 52985 RVA: 0x00348894 File Offset: 0x00346A94
 		public void AddTransaction(Transaction transaction)
 		{
 			// Transactions are grouped by Account using the dictionary's equality for that type,
@@ -32,7 +29,6 @@ namespace ObsaLin.Applications
 			});
 		}
 
-		// Token: 0x0600CEFA RID: 52986 RVA: 0x0034893C File Offset: 0x00346B3C
 		public string Export(FileInfo excelFile)
 		{
 			string result;
@@ -45,7 +41,6 @@ namespace ObsaLin.Applications
 			return result;
 		}
 
-		// Token: 0x04005EA1 RID: 24225
 		public Dictionary<Account, List<Transaction>> IndexedTransactions = new Dictionary<Account, List<Transaction>>();
 	}
 }
