@@ -288,8 +288,7 @@ namespace ObsaLin.Services
             using (var entities = Container.Resolve<IGrasslandDataContext>(ContainerName))
             {
                 var invs = processCollection(entities).Include("InvoiceLines");
-                var all = invs.Where(x => x.Status == InvoiceStatus.Recurring).ToList();
-                return all;
+                return invs.Where(x => x.Status == InvoiceStatus.Recurring).ToList();
             }
         }
 

@@ -94,8 +94,7 @@ namespace ObsaLin.Services
                     x.Dynamic.Serialize();
                 }
             );
-            var returnModel = Receipts.Submit(model);
-            return returnModel;
+            return Receipts.Submit(model);
         }  
 
         void processExternalService(Invoice invoice)
