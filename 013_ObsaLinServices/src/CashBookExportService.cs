@@ -51,7 +51,7 @@ namespace ObsaLin.Services
                                         PaymentAmount = x.UnitValue
                                     })
                                     .ToList();
-                var salesBillRecepit = context.SalesBills.Where(x => x.Status != SalesBillStatus.Void &&
+                var salesBillReceipts = context.SalesBills.Where(x => x.Status != SalesBillStatus.Void &&
                                                 x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
                                     .SelectMany(x => x.SalesBillReceipts)
                                     .ToList()
@@ -68,7 +68,7 @@ namespace ObsaLin.Services
                 // Cash sales rows come first, then point-of-sale rows; no sorting is applied, and
                 // an empty range yields an empty list.
                 list.AddRange(cashBillReceipt);
-                list.AddRange(salesBillRecepit);
+                list.AddRange(salesBillReceipts);
 
                 resultSet.List = list;
             }

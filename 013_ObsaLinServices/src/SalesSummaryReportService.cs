@@ -71,15 +71,15 @@ namespace ObsaLin.Services
             string invoiceQuery = query;
             // IndexOf returns -1 when the marker is absent, so only a match past position 0 trims
             // the query; a query starting with the marker keeps it whole.
-            int queryIncludesBranchId = query == null ? -1 : query.IndexOf("AND (it.BranchId");
-            if (queryIncludesBranchId > 0)
+            int branchIdIndex = query == null ? -1 : query.IndexOf("AND (it.BranchId");
+            if (branchIdIndex > 0)
             {
                 // Substring stops one character before the marker, dropping the space that
                 // precedes "AND" as well. Example: for "A = 1 AND (it.BranchId = 3)" the marker
                 // sits at index 6 and the result is "A = 1". Everything after the marker is
                 // dropped too, so any condition placed after the branch filter is lost for these
                 // documents.
-                invoiceQuery = query.Substring(0, queryIncludesBranchId - 1);
+                invoiceQuery = query.Substring(0, branchIdIndex - 1);
             }
 
             var invoices = Invoices.GetCollection(invoiceQuery);

@@ -91,26 +91,26 @@ namespace ObsaLin.Services
 
 			// Rows are grouped by the pair of tax code and name, so one code with two names gives
 			// two report rows.
-			var b = taxItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
+			var salesBillTaxes = taxItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
 					{ Name = x.Key.Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y=>y.Amount.GetValueOrDefault()) }).ToList();
 
 			// Taking the first row's Name gives the same value as the key, since Name is part of
 			// the key.
-			var a = cashbillItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
+			var cashBillTaxes = cashbillItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
 					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
-			var c = invoiceItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
+			var invoiceTaxes = invoiceItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
 					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
 			// Only Total is negated for credit notes; TaxableTotal keeps its sign. Example:
 			// summary totals 5 and 3 give Total -8.
-			var d = creditNoteItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
+			var creditNoteTaxes = creditNoteItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
 					{ Name = x.Key.Name, Total = -x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
@@ -119,9 +119,9 @@ namespace ObsaLin.Services
 
 			//Purchase Orders
 			#region Purchase Orders
-			string purhcaseOrderQuery = string.Format("{0} AND {1}", query,
+			string purchaseOrderQuery = string.Format("{0} AND {1}", query,
 				DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Canceled));
-			var taxItem = PurchaseOrders.GetCollection(purhcaseOrderQuery).Where(x => x.Summary != null).SelectMany(x =>
+			var taxItem = PurchaseOrders.GetCollection(purchaseOrderQuery).Where(x => x.Summary != null).SelectMany(x =>
 			{
 				if (x.Currency.Rate != 0)
 				{
@@ -145,8 +145,7 @@ namespace ObsaLin.Services
 
 			// The five lists are combined with no cross-type merging, so the same tax code can
 			// appear once per document type.
-			var r = c.Union(d).Union(a).Union(b).Union(taxChargeItemsForPurchase);
-			return r;
+			return invoiceTaxes.Union(creditNoteTaxes).Union(cashBillTaxes).Union(salesBillTaxes).Union(taxChargeItemsForPurchase);
 		}
 
 		/// <summary>
@@ -231,22 +230,22 @@ namespace ObsaLin.Services
 				return x.Summary;
 			});
 
-			var b = taxItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
+			var salesBillTaxes = taxItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
 					{ Name = x.Key.Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
-			var a = cashbillItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
+			var cashBillTaxes = cashbillItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
 					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
-			var c = invoiceItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
+			var invoiceTaxes = invoiceItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
 					{ Name = x.First().Name, Total = x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
 
-			var d = creditNoteItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
+			var creditNoteTaxes = creditNoteItems.GroupBy(x => new { x.TaxCode, x.Name }).Select(
 				x =>
 					new TaxChargeReportItem()
 					{ Name = x.Key.Name, Total = -x.Sum(y => y.Total.GetValueOrDefault()), TaxCode = x.Key.TaxCode, Type = TaxChargeType.Collected, TaxableTotal = x.Sum(y => y.Amount.GetValueOrDefault()) }).ToList();
@@ -277,11 +276,11 @@ namespace ObsaLin.Services
 				   }).ToList();
 			#endregion
 
-			var r = c.Union(d).Union(a).Union(b).Union(taxChargeItemsForPurchase);
+			var allTaxes = invoiceTaxes.Union(creditNoteTaxes).Union(cashBillTaxes).Union(salesBillTaxes).Union(taxChargeItemsForPurchase);
 
 			// The deferred Union is materialised once so Count and List see the same rows.
 			var items = new List<TaxChargeReportItem>();
-			items.AddRange(r);
+			items.AddRange(allTaxes);
 
 			// All rows are returned in one set; PageSize zero marks the result as unpaged.
 			return new ResultSet<TaxChargeReportItem>()

@@ -170,8 +170,8 @@ namespace Grassland.Infrastructure
 
             if (item is FrameworkElement && (item as FrameworkElement).DataContext != null)
             {
-                var obj = (item as FrameworkElement).DataContext;
-                if (obj is INavigationAware) (obj as INavigationAware).OnNavigatedFrom(null);
+                var dataContext = (item as FrameworkElement).DataContext;
+                if (dataContext is INavigationAware) (dataContext as INavigationAware).OnNavigatedFrom(null);
             }
         }
 
