@@ -42,9 +42,9 @@ namespace GarbeZo.Applications
 
             var printerName = ConfigurationManager.Set<GarbeZo.Common.ERPConfiguration>().Get(x => x.SerialGeneration.PrintSettings.PrinterName);
 
-            var colourPick = prepareBarcodeSticker(Model.Serial);
+            var label = prepareBarcodeSticker(Model.Serial);
 
-            var printData = new List<BarcodeLabelData> { colourPick };
+            var printData = new List<BarcodeLabelData> { label };
 
             var documentView = Container.Resolve<BarcodeLabelDocumentGenerator>().PrepareDataForTemplate(printData);
             documentView.DocumentName = "Barcode";
@@ -78,20 +78,20 @@ namespace GarbeZo.Applications
         /// </summary>
         public BarcodeLabelData prepareBarcodeSticker(String content)
         {
-            var colourPick = new BarcodeLabelData() { Content = content, Date = DateTime.Now };
+            var label = new BarcodeLabelData() { Content = content, Date = DateTime.Now };
 
-            var qrCodeWriter = new BarcodeWriter { Format = BarcodeFormat.CODE_128, Options = new EncodingOptions { Height = 100, Width = 400, PureBarcode = true } };
+            var barcodeWriter = new BarcodeWriter { Format = BarcodeFormat.CODE_128, Options = new EncodingOptions { Height = 100, Width = 400, PureBarcode = true } };
 
-            var pixelData = qrCodeWriter.Write(colourPick.Content);
+            var pixelData = barcodeWriter.Write(label.Content);
 
             var bitmap = new System.Drawing.Bitmap(pixelData);
             var newPicture = new System.IO.MemoryStream();
             bitmap.Save(newPicture, System.Drawing.Imaging.ImageFormat.Jpeg);
             newPicture.Position = 0;
 
-            colourPick.Picture = newPicture.ToArray();
+            label.Picture = newPicture.ToArray();
 
-            return colourPick;
+            return label;
         }
 
         /// <summary>

@@ -12,11 +12,11 @@ namespace GarbeZo.Common
         {
             string unitQueryFormat = "it.Status = {0}";
 
-            var statusesT = statuses.Select(x =>
+            var conditions = statuses.Select(x =>
                  string.Format(unitQueryFormat, getFullName(x))
               ).ToArray();
 
-            return string.Join(string.Format(" {0} ", "OR"), statusesT);
+            return string.Join(string.Format(" {0} ", "OR"), conditions);
         }
 
         /// <summary>
@@ -26,11 +26,11 @@ namespace GarbeZo.Common
         {
             string unitQueryFormat = "it.Status != {0}";
 
-            var statusesT = statuses.Select(x =>
+            var conditions = statuses.Select(x =>
                  string.Format(unitQueryFormat, getFullName(x))
               ).ToArray();
 
-            return string.Join(string.Format(" {0} ", "AND"), statusesT);
+            return string.Join(string.Format(" {0} ", "AND"), conditions);
         }
 
         /// <summary>

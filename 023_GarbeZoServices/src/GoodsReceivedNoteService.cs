@@ -39,25 +39,25 @@ namespace GarbeZo.Services
                     // line to requisition load on access.
                     context.Configuration.LazyLoadingEnabled = true;
                     context.Configuration.ProxyCreationEnabled = true;
-                    var qr1 = context.GoodsReceivedNotes.Find(model.Id);
+                    var note = context.GoodsReceivedNotes.Find(model.Id);
                     // Lines with nothing received are skipped, so their requisitions are not
                     // reported.
-                    foreach (var item in qr1.GoodsReceivedNoteLines.Where(x => x.Quantity > 0))
+                    foreach (var item in note.GoodsReceivedNoteLines.Where(x => x.Quantity > 0))
                     {
                         // Lines without a purchase order line, requisition line or requisition are
                         // skipped.
                         if (item.PurchaseOrderLine != null && item.PurchaseOrderLine.PurchaseRequisitionLine != null && item.PurchaseOrderLine.PurchaseRequisitionLine.PurchaseRequisition != null)
                         {
-                            var improvementProblem = item.PurchaseOrderLine.PurchaseRequisitionLine.PurchaseRequisition;
+                            var requisition = item.PurchaseOrderLine.PurchaseRequisitionLine.PurchaseRequisition;
 
                             // Only requisitions with a nonzero IntegrationId are reported to the
                             // external system.
-                            if (improvementProblem.Dynamic.GetProperty<int>("IntegrationId") != 0)
+                            if (requisition.Dynamic.GetProperty<int>("IntegrationId") != 0)
                             {
                                 var integrationService = Container.Resolve<PurchaseRequisitionIntegrationService>();
                                 // Called once per qualifying line, so a requisition on several
                                 // lines is reported more than once.
-                                integrationService.SubmitGoodsReceived(improvementProblem, model);
+                                integrationService.SubmitGoodsReceived(requisition, model);
 
                             }
                         }

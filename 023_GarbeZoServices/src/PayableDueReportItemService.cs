@@ -26,7 +26,7 @@ namespace GarbeZo.Services
         {
             var ps = new List<PayableDueReportItem>();
 
-            var passified = purchaseOrders.Select(x =>
+            var items = purchaseOrders.Select(x =>
                 new PayableDueReportItem()
                 {
                     Id = x.Id,
@@ -42,7 +42,7 @@ namespace GarbeZo.Services
 
             // AddRange enumerates the projection once, so RetrieveBalance runs exactly once per
             // order here.
-            ps.AddRange(passified);
+            ps.AddRange(items);
 
             return ps;
         }
@@ -147,11 +147,11 @@ namespace GarbeZo.Services
         public IResultSet<PayableDueReportItem> Query(QueryModel queryModel)
         {
             // The query model is not applied; the full report is always returned.
-            var ys = RetrievePayableDueReport();
+            var items = RetrievePayableDueReport();
 
             var rs = new ResultSet<PayableDueReportItem>()
             {
-                List = ys
+                List = items
             };
 
             return rs;

@@ -109,13 +109,13 @@ namespace GarbeZo.Services
                             ctx.Configuration.LazyLoadingEnabled = true;
                             ctx.Configuration.ProxyCreationEnabled = true;
                             var pr = ctx.PurchaseRequisitionLines.Find(item.PurchaseRequisitionLine_Id);
-                            var o = pr.PurchaseRequisition.Dynamic.GetProperty<int>("IntegrationId");
+                            var integrationId = pr.PurchaseRequisition.Dynamic.GetProperty<int>("IntegrationId");
                             // An IntegrationId of 0 means the requisition has no external
                             // counterpart.
-                            if (o != 0)
+                            if (integrationId != 0)
                             {
-                                var prorderiService = this.Container.Resolve<PurchaseRequisitionIntegrationService>();
-                                prorderiService.SubmitPurchaseOrder(pr.PurchaseRequisition, model);
+                                var integrationService = this.Container.Resolve<PurchaseRequisitionIntegrationService>();
+                                integrationService.SubmitPurchaseOrder(pr.PurchaseRequisition, model);
                             }
                         }
                     }

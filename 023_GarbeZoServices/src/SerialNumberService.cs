@@ -17,15 +17,15 @@ namespace GarbeZo.Services
         /// </summary>
         public SerialNumber GetItem(string id, string[] includes = null)
         {
-            var sodItemIndex = 0;
+            var skipCount = 0;
             using (var ctx=new EnterpriseContext())
             {
                 StockTransaction latest = null;
                 while (true)
                 {
-                    // Each pass runs a fresh query skipping sodItemIndex rows, so each non-numeric
+                    // Each pass runs a fresh query skipping skipCount rows, so each non-numeric
                     // serial costs one extra round trip.
-                    latest = ctx.StockTransactions.Where(x => (x.TransactionType == StockTransactionType.QuantityAdjustment || x.TransactionType == StockTransactionType.Purchase) && !string.IsNullOrEmpty(x.Serial)).OrderByDescending(x => x.Id).Skip(sodItemIndex).FirstOrDefault();
+                    latest = ctx.StockTransactions.Where(x => (x.TransactionType == StockTransactionType.QuantityAdjustment || x.TransactionType == StockTransactionType.Purchase) && !string.IsNullOrEmpty(x.Serial)).OrderByDescending(x => x.Id).Skip(skipCount).FirstOrDefault();
                     if (latest == null)
                     {
                         return new SerialNumber { LatestSerialNumber=0 };
@@ -37,7 +37,7 @@ namespace GarbeZo.Services
                         {
                             return new SerialNumber { LatestSerialNumber = serial };
                         }
-                        sodItemIndex++;
+                        skipCount++;
                     }
                 }
             }
