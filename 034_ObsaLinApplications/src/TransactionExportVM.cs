@@ -96,7 +96,7 @@ namespace ObsaLin.Applications
 			{
 				// The command is created on first access and reused after that; CanExport always
 				// returns true, so the button is never disabled.
-				return exportCommand ?? (exportCommand = new DelegateCommand(new Action(Export), new Func<bool>(CanExport)));
+				return exportCommand ?? (exportCommand = new DelegateCommand(Export, CanExport));
 			}
 		}
 
@@ -192,30 +192,30 @@ namespace ObsaLin.Applications
 				});
 				// For example, choosing C:\out\May.xlsx produces C:\out\May-CB.xlsx. An existing
 				// file with that name, an earlier export's, is replaced like the chosen one.
-				var path = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-CB.xlsx";
-				File.Delete(path);
-				using (var excelPackage2 = new ExcelPackage(new FileInfo(path)))
+				var cashBookPath = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-CB.xlsx";
+				File.Delete(cashBookPath);
+				using (var excelPackage = new ExcelPackage(new FileInfo(cashBookPath)))
 				{
-					var excelWorksheet2 = excelPackage2.Workbook.Worksheets.Add("CashBook");
-					excelWorksheet2.SetValue(1, 1, "DocNo");
-					excelWorksheet2.SetValue(1, 2, "DocDate");
-					excelWorksheet2.SetValue(1, 3, "Desc");
-					excelWorksheet2.SetValue(1, 4, "ReceiveFrom");
-					excelWorksheet2.SetValue(1, 5, "Payment Method");
-					excelWorksheet2.SetValue(1, 6, "Payment Amount");
+					var excelWorksheet = excelPackage.Workbook.Worksheets.Add("CashBook");
+					excelWorksheet.SetValue(1, 1, "DocNo");
+					excelWorksheet.SetValue(1, 2, "DocDate");
+					excelWorksheet.SetValue(1, 3, "Desc");
+					excelWorksheet.SetValue(1, 4, "ReceiveFrom");
+					excelWorksheet.SetValue(1, 5, "Payment Method");
+					excelWorksheet.SetValue(1, 6, "Payment Amount");
 					var list = cashBookExports.List.ToList();
-					for (int j = 0; j < list.Count; j++)
+					for (int i = 0; i < list.Count; i++)
 					{
-						excelWorksheet2.SetValue(j + 2, 1, list[j].DocumentNumber);
-						excelWorksheet2.SetValue(j + 2, 2, list[j].DocumentDate);
-						excelWorksheet2.Cells[j + 2, 2].Style.Numberformat.Format = "dd/MM/yy";
-						excelWorksheet2.SetValue(j + 2, 3, list[j].Description);
-						excelWorksheet2.SetValue(j + 2, 4, list[j].ReceiveFrom);
-						excelWorksheet2.SetValue(j + 2, 5, list[j].PaymentMethod);
-						excelWorksheet2.SetValue(j + 2, 6, Math.Round(list[j].PaymentAmount, 2));
-						excelWorksheet2.Cells[j + 2, 6].Style.Numberformat.Format = "0.00";
+						excelWorksheet.SetValue(i + 2, 1, list[i].DocumentNumber);
+						excelWorksheet.SetValue(i + 2, 2, list[i].DocumentDate);
+						excelWorksheet.Cells[i + 2, 2].Style.Numberformat.Format = "dd/MM/yy";
+						excelWorksheet.SetValue(i + 2, 3, list[i].Description);
+						excelWorksheet.SetValue(i + 2, 4, list[i].ReceiveFrom);
+						excelWorksheet.SetValue(i + 2, 5, list[i].PaymentMethod);
+						excelWorksheet.SetValue(i + 2, 6, Math.Round(list[i].PaymentAmount, 2));
+						excelWorksheet.Cells[i + 2, 6].Style.Numberformat.Format = "0.00";
 					}
-					excelPackage2.Save();
+					excelPackage.Save();
 				}
 				var cashBookTransactionExports = CashBookTransactionExports.Query(new QueryModel
 				{
@@ -223,37 +223,37 @@ namespace ObsaLin.Applications
 					EndDate = EndDate
 				});
 				// The cash book lines go to a separate "-CBTrans" workbook beside the chosen file.
-				var path2 = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-CBTrans.xlsx";
-				File.Delete(path2);
-				using (var excelPackage3 = new ExcelPackage(new FileInfo(path2)))
+				var cashBookTransactionsPath = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-CBTrans.xlsx";
+				File.Delete(cashBookTransactionsPath);
+				using (var excelPackage = new ExcelPackage(new FileInfo(cashBookTransactionsPath)))
 				{
-					var excelWorksheet3 = excelPackage3.Workbook.Worksheets.Add("CashBookTrans");
-					excelWorksheet3.SetValue(1, 1, "Acc. No.");
-					excelWorksheet3.SetValue(1, 2, "Account Desc.");
-					excelWorksheet3.SetValue(1, 3, "Description");
-					excelWorksheet3.SetValue(1, 4, "Amount");
-					excelWorksheet3.SetValue(1, 5, "TaxType");
-					excelWorksheet3.SetValue(1, 6, "GST");
-					excelWorksheet3.SetValue(1, 7, "DocNo");
-					excelWorksheet3.SetValue(1, 8, "InclusiveTax");
-					excelWorksheet3.SetValue(1, 9, "BeforeTaxAmount");
+					var excelWorksheet = excelPackage.Workbook.Worksheets.Add("CashBookTrans");
+					excelWorksheet.SetValue(1, 1, "Acc. No.");
+					excelWorksheet.SetValue(1, 2, "Account Desc.");
+					excelWorksheet.SetValue(1, 3, "Description");
+					excelWorksheet.SetValue(1, 4, "Amount");
+					excelWorksheet.SetValue(1, 5, "TaxType");
+					excelWorksheet.SetValue(1, 6, "GST");
+					excelWorksheet.SetValue(1, 7, "DocNo");
+					excelWorksheet.SetValue(1, 8, "InclusiveTax");
+					excelWorksheet.SetValue(1, 9, "BeforeTaxAmount");
 					var list = cashBookTransactionExports.List.ToList();
-					for (int k = 0; k < list.Count; k++)
+					for (int i = 0; i < list.Count; i++)
 					{
-						excelWorksheet3.SetValue(k + 2, 1, list[k].AccountNumber);
-						excelWorksheet3.SetValue(k + 2, 2, list[k].AccountDescription);
-						excelWorksheet3.SetValue(k + 2, 3, list[k].Description);
-						excelWorksheet3.SetValue(k + 2, 4, Math.Round(list[k].Amount, 2));
-						excelWorksheet3.Cells[k + 2, 4].Style.Numberformat.Format = "0.00";
-						excelWorksheet3.SetValue(k + 2, 5, list[k].TaxType);
-						excelWorksheet3.SetValue(k + 2, 6, Math.Round(list[k].GST, 2));
-						excelWorksheet3.Cells[k + 2, 6].Style.Numberformat.Format = "0.00";
-						excelWorksheet3.SetValue(k + 2, 7, list[k].DocumentNumber);
-						excelWorksheet3.SetValue(k + 2, 8, list[k].InclusiveTax ? "T" : "F");
-						excelWorksheet3.SetValue(k + 2, 9, Math.Round(list[k].BeforeTaxAmount, 2));
-						excelWorksheet3.Cells[k + 2, 9].Style.Numberformat.Format = "0.00";
+						excelWorksheet.SetValue(i + 2, 1, list[i].AccountNumber);
+						excelWorksheet.SetValue(i + 2, 2, list[i].AccountDescription);
+						excelWorksheet.SetValue(i + 2, 3, list[i].Description);
+						excelWorksheet.SetValue(i + 2, 4, Math.Round(list[i].Amount, 2));
+						excelWorksheet.Cells[i + 2, 4].Style.Numberformat.Format = "0.00";
+						excelWorksheet.SetValue(i + 2, 5, list[i].TaxType);
+						excelWorksheet.SetValue(i + 2, 6, Math.Round(list[i].GST, 2));
+						excelWorksheet.Cells[i + 2, 6].Style.Numberformat.Format = "0.00";
+						excelWorksheet.SetValue(i + 2, 7, list[i].DocumentNumber);
+						excelWorksheet.SetValue(i + 2, 8, list[i].InclusiveTax ? "T" : "F");
+						excelWorksheet.SetValue(i + 2, 9, Math.Round(list[i].BeforeTaxAmount, 2));
+						excelWorksheet.Cells[i + 2, 9].Style.Numberformat.Format = "0.00";
 					}
-					excelPackage3.Save();
+					excelPackage.Save();
 				}
 				var ardetailInvoice = DetailInvoiceTransactions.Query(new QueryModel
 				{
@@ -262,11 +262,11 @@ namespace ObsaLin.Applications
 				});
 				// The invoice detail goes to a separate "-ARInvoiceDetail" workbook beside the
 				// chosen file.
-				var path3 = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-ARInvoiceDetail.xlsx";
-				File.Delete(path3);
-				using (var excelPackage4 = new ExcelPackage(new FileInfo(path3)))
+				var invoiceDetailPath = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-ARInvoiceDetail.xlsx";
+				File.Delete(invoiceDetailPath);
+				using (var excelPackage = new ExcelPackage(new FileInfo(invoiceDetailPath)))
 				{
-					var excelWorksheet = excelPackage4.Workbook.Worksheets.Add("AR Invoice");
+					var excelWorksheet = excelPackage.Workbook.Worksheets.Add("AR Invoice");
 					excelWorksheet.SetValue(1, 1, "DocNo");
 					excelWorksheet.SetValue(1, 2, "DocDate");
 					excelWorksheet.SetValue(1, 3, "DebtorCode");
@@ -284,40 +284,40 @@ namespace ObsaLin.Applications
 					excelWorksheet.SetValue(1, 15, "TaxAdjustment");
 					excelWorksheet.SetValue(1, 16, "Amount");
 					var list = ardetailInvoice.List.ToList();
-					for (int l = 0; l < list.Count; l++)
+					for (int i = 0; i < list.Count; i++)
 					{
-						excelWorksheet.SetValue(l + 2, 1, list[l].DocumentNumber);
+						excelWorksheet.SetValue(i + 2, 1, list[i].DocumentNumber);
 						// In this workbook and the payment one, dates and rates are written as
 						// formatted strings, so Excel treats them as text, not numbers. "F2" uses
 						// the current culture's decimal separator.
-						excelWorksheet.SetValue(l + 2, 2, list[l].DocumentDate.ToString("dd/MM/yy"));
-						excelWorksheet.SetValue(l + 2, 3, list[l].DebtorCode);
-						excelWorksheet.SetValue(l + 2, 4, list[l].JournalType);
-						excelWorksheet.SetValue(l + 2, 5, list[l].DisplayTerm);
-						excelWorksheet.SetValue(l + 2, 6, list[l].Description);
-						excelWorksheet.SetValue(l + 2, 7, list[l].CurrencyCode);
-						excelWorksheet.SetValue(l + 2, 8, list[l].CurrencyRate);
-						excelWorksheet.SetValue(l + 2, 9, list[l].InclusiveTax ? "T" : "F");
-						excelWorksheet.SetValue(l + 2, 10, list[l].AccountNumber);
-						excelWorksheet.SetValue(l + 2, 11, list[l].ToAccountRate.ToString("F2"));
-						excelWorksheet.SetValue(l + 2, 12, list[l].DetailDescription);
-						excelWorksheet.SetValue(l + 2, 13, list[l].TaxType);
-						excelWorksheet.SetValue(l + 2, 14, list[l].TaxableAmount.ToString("F2"));
-						excelWorksheet.SetValue(l + 2, 15, list[l].TaxAdjustment.ToString("F2"));
-						excelWorksheet.SetValue(l + 2, 16, list[l].Amount.ToString("F2"));
+						excelWorksheet.SetValue(i + 2, 2, list[i].DocumentDate.ToString("dd/MM/yy"));
+						excelWorksheet.SetValue(i + 2, 3, list[i].DebtorCode);
+						excelWorksheet.SetValue(i + 2, 4, list[i].JournalType);
+						excelWorksheet.SetValue(i + 2, 5, list[i].DisplayTerm);
+						excelWorksheet.SetValue(i + 2, 6, list[i].Description);
+						excelWorksheet.SetValue(i + 2, 7, list[i].CurrencyCode);
+						excelWorksheet.SetValue(i + 2, 8, list[i].CurrencyRate);
+						excelWorksheet.SetValue(i + 2, 9, list[i].InclusiveTax ? "T" : "F");
+						excelWorksheet.SetValue(i + 2, 10, list[i].AccountNumber);
+						excelWorksheet.SetValue(i + 2, 11, list[i].ToAccountRate.ToString("F2"));
+						excelWorksheet.SetValue(i + 2, 12, list[i].DetailDescription);
+						excelWorksheet.SetValue(i + 2, 13, list[i].TaxType);
+						excelWorksheet.SetValue(i + 2, 14, list[i].TaxableAmount.ToString("F2"));
+						excelWorksheet.SetValue(i + 2, 15, list[i].TaxAdjustment.ToString("F2"));
+						excelWorksheet.SetValue(i + 2, 16, list[i].Amount.ToString("F2"));
 					}
-					excelPackage4.Save();
+					excelPackage.Save();
 				}
 				var ardetailPayment = DetailPaymentTransactions.Query(new QueryModel
 				{
 					StartDate = (LastExportDate ?? DateTime.Today.AddYears(-1)),
 					EndDate = EndDate
 				});
-				var path4 = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-ARPaymentDetail.xlsx";
-				File.Delete(path4);
-				using (var excelPackage5 = new ExcelPackage(new FileInfo(path4)))
+				var paymentDetailPath = Path.GetDirectoryName(saveFileDialog.FileName) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(saveFileDialog.FileName) + "-ARPaymentDetail.xlsx";
+				File.Delete(paymentDetailPath);
+				using (var excelPackage = new ExcelPackage(new FileInfo(paymentDetailPath)))
 				{
-					var excelWorksheet = excelPackage5.Workbook.Worksheets.Add("AR Payment");
+					var excelWorksheet = excelPackage.Workbook.Worksheets.Add("AR Payment");
 					excelWorksheet.SetValue(1, 1, "DocNo");
 					excelWorksheet.SetValue(1, 2, "DocDate");
 					excelWorksheet.SetValue(1, 3, "DebtorCode");
@@ -333,29 +333,29 @@ namespace ObsaLin.Applications
 					excelWorksheet.SetValue(1, 13, "KnockOffDocNo");
 					excelWorksheet.SetValue(1, 14, "KnockOffAmt");
 					var list = ardetailPayment.List.ToList();
-					for (int m = 0; m < list.Count; m++)
+					for (int i = 0; i < list.Count; i++)
 					{
-						excelWorksheet.SetValue(m + 2, 1, list[m].DocumentNumber);
+						excelWorksheet.SetValue(i + 2, 1, list[i].DocumentNumber);
 						// The date is written as dd/MM/yy text, so the value written does not
 						// depend on the cell's format.
-						excelWorksheet.SetValue(m + 2, 2, list[m].DocumentDate.ToString("dd/MM/yy"));
-						excelWorksheet.SetValue(m + 2, 3, list[m].DebtorCode);
-						excelWorksheet.SetValue(m + 2, 4, list[m].Description);
-						excelWorksheet.SetValue(m + 2, 5, list[m].CurrencyCode);
-						excelWorksheet.SetValue(m + 2, 6, list[m].ToHomeRate.ToString("F2"));
-						excelWorksheet.SetValue(m + 2, 7, list[m].ToDebtorRate.ToString("F2"));
-						excelWorksheet.SetValue(m + 2, 8, list[m].PaymentMethod);
+						excelWorksheet.SetValue(i + 2, 2, list[i].DocumentDate.ToString("dd/MM/yy"));
+						excelWorksheet.SetValue(i + 2, 3, list[i].DebtorCode);
+						excelWorksheet.SetValue(i + 2, 4, list[i].Description);
+						excelWorksheet.SetValue(i + 2, 5, list[i].CurrencyCode);
+						excelWorksheet.SetValue(i + 2, 6, list[i].ToHomeRate.ToString("F2"));
+						excelWorksheet.SetValue(i + 2, 7, list[i].ToDebtorRate.ToString("F2"));
+						excelWorksheet.SetValue(i + 2, 8, list[i].PaymentMethod);
 						// The ChequeNo column is always written empty.
-						excelWorksheet.SetValue(m + 2, 9, string.Empty);
+						excelWorksheet.SetValue(i + 2, 9, string.Empty);
 						// PaymentAmount is written as a raw number with no rounding or format,
 						// unlike the other amounts in this workbook.
-						excelWorksheet.SetValue(m + 2, 10, list[m].PaymentAmount);
-						excelWorksheet.SetValue(m + 2, 11, list[m].ToBankRate.ToString("F2"));
-						excelWorksheet.SetValue(m + 2, 12, list[m].KnockOffDocumentType);
-						excelWorksheet.SetValue(m + 2, 13, list[m].KnockOffDocumentNumber);
-						excelWorksheet.SetValue(m + 2, 14, list[m].KnockOffAmount.ToString("F2"));
+						excelWorksheet.SetValue(i + 2, 10, list[i].PaymentAmount);
+						excelWorksheet.SetValue(i + 2, 11, list[i].ToBankRate.ToString("F2"));
+						excelWorksheet.SetValue(i + 2, 12, list[i].KnockOffDocumentType);
+						excelWorksheet.SetValue(i + 2, 13, list[i].KnockOffDocumentNumber);
+						excelWorksheet.SetValue(i + 2, 14, list[i].KnockOffAmount.ToString("F2"));
 					}
-					excelPackage5.Save();
+					excelPackage.Save();
 				}
 				// Save the last export date
 				ConfigurationManager.Set<AccountingConfiguration>().Configure(x => x.LastExportDate, EndDate);
@@ -391,7 +391,7 @@ namespace ObsaLin.Applications
 			get
 			{
 				// A null list and an empty list both count as having no conflicts.
-				return warningTransactions != null && warningTransactions.Any<Transaction>();
+				return warningTransactions != null && warningTransactions.Any();
 			}
 		}
 

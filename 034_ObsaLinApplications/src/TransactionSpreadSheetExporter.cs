@@ -31,14 +31,12 @@ namespace ObsaLin.Applications
 
 		public string Export(FileInfo excelFile)
 		{
-			string result;
 			// The package is opened and disposed without Save being called, so the file is not
 			// written; the method always returns null.
 			using (var excelPackage = new ExcelPackage(excelFile))
 			{
 			}
-			result = null;
-			return result;
+			return null;
 		}
 
 		public Dictionary<Account, List<Transaction>> IndexedTransactions = new Dictionary<Account, List<Transaction>>();
