@@ -33,9 +33,7 @@ namespace FileOrganizer.WebAPI
 
             if (!File.Exists(FI.FullName)) throw new HttpResponseException(HttpStatusCode.NotFound);
 
-            var Out = WordHTMLConverter.HtmlRenderer.RenderHtml(FI);
-
-            return Out;
+            return WordHTMLConverter.HtmlRenderer.RenderHtml(FI);
         }
 
         private static bool IsInsideFolder(string baseFolder, string fullPath)

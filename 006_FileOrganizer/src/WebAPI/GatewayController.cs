@@ -49,9 +49,9 @@ namespace FileOrganizer.WebAPI
         public object GetByAccess()
         {
             WebAccessMonitor.NewRequest(this.Request);
-            var D = GatewayAccessManager.GetAvailableGateway(User).Where(x => x.AccessCode == User.Identity.Name).FirstOrDefault();
+            var gateway = GatewayAccessManager.GetAvailableGateway(User).Where(x => x.AccessCode == User.Identity.Name).FirstOrDefault();
 
-            if (D != null) return new { gid = D.Id };
+            if (gateway != null) return new { gid = gateway.Id };
             else return null;
         }
 
@@ -66,11 +66,10 @@ namespace FileOrganizer.WebAPI
             //AccessGranted
             WebAccessMonitor.NewRequest(this.Request);
 
-            var D = Gateways.GetItemById(id);
-            if (D != null)
+            var gateway = Gateways.GetItemById(id);
+            if (gateway != null)
             {
-                DirectoryRequestVM Vm = new DirectoryRequestVM() { GatewayId = D.Id, GatewayName = D.Name, EnableAccessCode = D.EnableAccessCode, PrivateAccess = D.PrivateAccess, WebAccess = D.WebAccess, EnableUpload = D.EnableUpload };
-                return Vm;
+                return new DirectoryRequestVM() { GatewayId = gateway.Id, GatewayName = gateway.Name, EnableAccessCode = gateway.EnableAccessCode, PrivateAccess = gateway.PrivateAccess, WebAccess = gateway.WebAccess, EnableUpload = gateway.EnableUpload };
             }
             return null;
         }

@@ -19,9 +19,9 @@ namespace FileOrganizer.WebAPI
         [Route("CheckIP")]
         public object GetRequestURL(string GUID)
         {
-            var VC = ConfigurationManager.Set<NorrilorConfiguration>().Get(x => x.CloudAssist.Guid).ToString();
+            var cloudAssistGuid = ConfigurationManager.Set<NorrilorConfiguration>().Get(x => x.CloudAssist.Guid).ToString();
 
-            if (GUID != null && GUID == VC)
+            if (GUID != null && GUID == cloudAssistGuid)
                 return Ok();
             else return BadRequest();
         }
