@@ -65,7 +65,7 @@ namespace Grassland
 		[Dependency]
 		public IGrasslandSecurityGuard SecurityGuard { get; set; }
 
-		bool canUpdateRuleRule;
+		bool canUpdateRoleRule;
 
 		bool canViewUsersRule;
 
@@ -74,12 +74,12 @@ namespace Grassland
 		[RaiseChanged()]
 		public bool CanUpdateRoleRule
 		{
-			get => canUpdateRuleRule;
+			get => canUpdateRoleRule;
 
 			set
 			{
 				var old = CanUpdateRoleRule;
-				canUpdateRuleRule = value;
+				canUpdateRoleRule = value;
 				NotificationAmender<MainTabVM>.OnQuickPropertyChanged(this, "CanUpdateRoleRule", old, value, CanUpdateRoleRule);
 			}
 		}
