@@ -71,9 +71,9 @@ namespace GrasslandUpdater
 			set { outputDirectory = value; OnPropertyChanged("OutputDirectory"); }
 		}
 
-		private string parameter2 = null;
+		private string processName = null;
 
-		private string parameter3 = null;
+		private string exeFileName = null;
 
 		private string outputDirectoryPath;
 
@@ -100,11 +100,11 @@ namespace GrasslandUpdater
 				SimpleLogger.Instance.WriteLog("Output Directory: " + outputDirectoryPath);
 				if (commandValues == null)
 				{
-					parameter2 = args[2];
-					SimpleLogger.Instance.WriteLog("Parameter 2: " + parameter2);
+					processName = args[2];
+					SimpleLogger.Instance.WriteLog("Parameter 2: " + processName);
 
-					parameter3 = args[3];
-					SimpleLogger.Instance.WriteLog("Parameter 3: " + parameter3);
+					exeFileName = args[3];
+					SimpleLogger.Instance.WriteLog("Parameter 3: " + exeFileName);
 
 					if (args.Length > 4)
 					{
@@ -119,10 +119,10 @@ namespace GrasslandUpdater
 						switch (command.Key)
 						{
 							case "process":
-								this.parameter2 = command.Value;
+								this.processName = command.Value;
 								break;
 							case "exefile":
-								this.parameter3 = command.Value;
+								this.exeFileName = command.Value;
 								break;
 							case "dxlpath":
 								dxlPath = command.Value;
@@ -151,7 +151,7 @@ namespace GrasslandUpdater
 		    if (shouldUpdate)
 		    {
 		        this.Loading = true;
-		        this.Button1.IsEnabled = false;
+		        this.actionButton.IsEnabled = false;
 		        this.cleanUpdateFiles();
 		        this.update();
 		    }
@@ -280,7 +280,7 @@ namespace GrasslandUpdater
         {
             if (result != null)
             {
-                this.Button1.IsEnabled = true;
+                this.actionButton.IsEnabled = true;
 
                 var updateItem = new UpdateItem
                 {
@@ -359,9 +359,9 @@ namespace GrasslandUpdater
 				{
 					this.Items.First().Status = UpdatePackageStatus.Installing;
 
-                    SimpleLogger.Instance.WriteLog("Killing process: " + parameter2);
+                    SimpleLogger.Instance.WriteLog("Killing process: " + processName);
 
-                    killProcess(this.parameter2);
+                    killProcess(this.processName);
 
 					DXL deliveryInfo = null;
 					using (var zip = ZipFile.Read(@"update-diff.zip"))
@@ -374,13 +374,13 @@ namespace GrasslandUpdater
 								{
 									entry.Extract(stream);
 									stream.Position = 0;
-									XmlSerializer x2 = new XmlSerializer(typeof(DXL));
-									deliveryInfo = (DXL)x2.Deserialize(stream);
+									XmlSerializer deliverySerializer = new XmlSerializer(typeof(DXL));
+									deliveryInfo = (DXL)deliverySerializer.Deserialize(stream);
 
-                                    XmlSerializer x1 = new XmlSerializer(typeof(DXL));
-                                    StreamReader readerkps = new StreamReader(this.outputDirectoryPath + "\\deliver.dxl");
-                                    var KPS = (DXL)x1.Deserialize(readerkps);
-                                    readerkps.Close();
+                                    XmlSerializer currentSerializer = new XmlSerializer(typeof(DXL));
+                                    StreamReader currentReader = new StreamReader(this.outputDirectoryPath + "\\deliver.dxl");
+                                    var currentDeliveryInfo = (DXL)currentSerializer.Deserialize(currentReader);
+                                    currentReader.Close();
 								}
 							}
 						}
@@ -460,17 +460,17 @@ namespace GrasslandUpdater
 		{
 			try
 			{
-				if (this.chk1.IsChecked == true && this.parameter3 != null)
+				if (this.startAppCheckBox.IsChecked == true && this.exeFileName != null)
 				{
-					SimpleLogger.Instance.WriteLog("Start " + this.parameter3);
+					SimpleLogger.Instance.WriteLog("Start " + this.exeFileName);
                     Process.Start(new ProcessStartInfo
                     {
-                        FileName = this.outputDirectoryPath + "\\" + this.parameter3
+                        FileName = this.outputDirectoryPath + "\\" + this.exeFileName
                     });
 
                    System.Windows.Application.Current.Shutdown();
 				}
-				else if (this.chk1.IsChecked == true)
+				else if (this.startAppCheckBox.IsChecked == true)
 				{
                     var dirinfo = new DirectoryInfo(this.outputDirectoryPath);
                     var files = dirinfo.GetFiles("*.exe").Where(p => p.Extension == ".exe").ToArray();
@@ -650,9 +650,9 @@ namespace GrasslandUpdater
 			}
 		}
 
-		private void Button_Click_1(object sender, RoutedEventArgs e)
+		private void actionButton_Click(object sender, RoutedEventArgs e)
 		{
-			if ((string)this.Button1.Content == "Download")
+			if ((string)this.actionButton.Content == "Download")
 			{
 				try
 				{
@@ -663,7 +663,7 @@ namespace GrasslandUpdater
 					{
 						if (result.IsCompleted && !result.IsFaulted)
 						{
-							this.Button1.Content = "Install";
+							this.actionButton.Content = "Install";
 						}
                         else if (result.IsFaulted)
                         {
@@ -679,7 +679,7 @@ namespace GrasslandUpdater
 					MessageBox.Show(ex.Message, "Grassland Update Manager");
 				}
 			}
-			else if ((string)this.Button1.Content == "Install")
+			else if ((string)this.actionButton.Content == "Install")
 			{
 				try
 				{
@@ -719,7 +719,7 @@ namespace GrasslandUpdater
 
 				            if (result.Result)
 				            {
-				                this.Button1.Content = "Finish";
+				                this.actionButton.Content = "Finish";
 				                this.startApp();
 				            }
 
@@ -739,14 +739,14 @@ namespace GrasslandUpdater
 					MessageBox.Show(ex.Message, "Grassland Update Manager");
 				}
 			}
-			else if ((string)this.Button1.Content == "Finish")
+			else if ((string)this.actionButton.Content == "Finish")
 			{
 				this.startApp();
                 System.Windows.Application.Current.Shutdown();
 			}
 		}
 
-		private void Button2_Click(object sender, RoutedEventArgs e)
+		private void closeButton_Click(object sender, RoutedEventArgs e)
 		{
             System.Windows.Application.Current.Shutdown();
 		}
@@ -862,7 +862,7 @@ namespace GrasslandUpdater
             SimpleLogger.Instance.WriteLog("Start updating");
 
             this.Loading = true;
-            this.Button1.IsEnabled = false;
+            this.actionButton.IsEnabled = false;
             this.cleanUpdateFiles();
             this.update();
 		}
