@@ -85,11 +85,11 @@ namespace Grassland.MRP.Applications
             units.AddRange(woLine.BillOfMaterialLine.Material.Substitutions.Select(x => x.Product));
             // Stock per product is the sum over its stock units, with null totals taken as zero.
             // The query runs once per product when the list is built.
-            var temp = units.Select(x => new RawMaterialSelectionItem() { RawMaterial = x, Quantity = this.StockUnits.GetCollection(new UriQuery()
+            var selection = units.Select(x => new RawMaterialSelectionItem() { RawMaterial = x, Quantity = this.StockUnits.GetCollection(new UriQuery()
             {
                 {"productId",x.Id.ToString() }
             }.ToString()).Sum(y => y.Quantity).GetValueOrDefault() });
-            RawMaterialSelection = temp.ToList();
+            RawMaterialSelection = selection.ToList();
             // The first entry, the main material, is picked by default, which also sets
             // RawMaterialId.
             if(RawMaterialSelection.Any())

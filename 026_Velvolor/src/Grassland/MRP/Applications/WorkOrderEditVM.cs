@@ -106,9 +106,9 @@ namespace Grassland.MRP.Applications
 
             // The bill is fetched again with its lines included, and each line becomes a new work
             // order line.
-            var fBillOfMaterial = BOMSearch.Service.GetItemById(selectedBillOfMaterial.Id, "BillOfMaterialLines");
+            var billOfMaterialWithLines = BOMSearch.Service.GetItemById(selectedBillOfMaterial.Id, "BillOfMaterialLines");
 
-            fBillOfMaterial.BillOfMaterialLines.ToList().ForEach(x => WorkOrderLines.CreateLine(x));
+            billOfMaterialWithLines.BillOfMaterialLines.ToList().ForEach(x => WorkOrderLines.CreateLine(x));
         }
 
         protected override void onModelChanged(WorkOrder model)

@@ -70,18 +70,18 @@ namespace Grassland.MRP.Applications
 
         public WorkOrderLineVM CreateLine(BillOfMaterialLine bomLine)
         {
-            var wordOrderLine = addLine();
+            var workOrderLine = addLine();
 
-            wordOrderLine.Model.ItemCode = bomLine.ItemCode;
-            wordOrderLine.Model.Name = bomLine.Name;
-            wordOrderLine.Model.Unit = bomLine.Unit;
+            workOrderLine.Model.ItemCode = bomLine.ItemCode;
+            workOrderLine.Model.Name = bomLine.Name;
+            workOrderLine.Model.Unit = bomLine.Unit;
             // This is the per-unit quantity. The kept bill line lets the order quantity scale it
             // later.
-            wordOrderLine.Model.Quantity = bomLine.Quantity;
-            wordOrderLine.Model.BillOfMaterialLineId = bomLine.Id;
-            wordOrderLine.Model.BillOfMaterialLine = bomLine;
+            workOrderLine.Model.Quantity = bomLine.Quantity;
+            workOrderLine.Model.BillOfMaterialLineId = bomLine.Id;
+            workOrderLine.Model.BillOfMaterialLine = bomLine;
 
-            return wordOrderLine;
+            return workOrderLine;
         }
 
         public virtual void OnPropertyChanged(string propertyName) { RaisePropertyChanged(propertyName); }

@@ -28,9 +28,9 @@ namespace Grassland.MRP.Common
                 }
                 else if (((IDictionary<string, object>)viewData.Data).ContainsKey("Id") && viewData.Data.Id != null)
                 {
-                    var serivce = Container.Resolve<IServiceBase<IndirectMaterialIssueNote>>();
+                    var service = Container.Resolve<IServiceBase<IndirectMaterialIssueNote>>();
                     // Loads the lines with the note so both template types can bind them.
-                    document = serivce.GetItem((string)viewData.Data.Id.ToString(), "IndirectMaterialIssueNoteLines");
+                    document = service.GetItem((string)viewData.Data.Id.ToString(), "IndirectMaterialIssueNoteLines");
                 }
                 else
                 {
@@ -96,10 +96,10 @@ namespace Grassland.MRP.Common
             // Shows the next id in sequence (Serial + 1) with the current time, without reserving
             // that serial.
             data.Document.DocumentId = string.Format(dc.DocumentIdFormat, dc.Serial + 1, DateTime.Now);
-            var pr101 = new IndirectMaterialIssueNoteLine { No = 1, ItemCode = "PART01", Name = "Part 01",  Unit = "PCS", Quantity = 150 };
-            var pr102 = new IndirectMaterialIssueNoteLine { No = 2, ItemCode = "PART02", Name = "Part 02",  Unit = "KG", Quantity = 100 };
-            data.IndirectMaterialIssueNoteLines.Add(pr101);
-            data.IndirectMaterialIssueNoteLines.Add(pr102);
+            var line1 = new IndirectMaterialIssueNoteLine { No = 1, ItemCode = "PART01", Name = "Part 01",  Unit = "PCS", Quantity = 150 };
+            var line2 = new IndirectMaterialIssueNoteLine { No = 2, ItemCode = "PART02", Name = "Part 02",  Unit = "KG", Quantity = 100 };
+            data.IndirectMaterialIssueNoteLines.Add(line1);
+            data.IndirectMaterialIssueNoteLines.Add(line2);
 
             data.Document.Remark = "[Document Remark]";
             return data;

@@ -48,7 +48,7 @@ namespace Grassland.MRP.Services
                         unitCost = stockValue / x.Stocks.Sum(y => (decimal)y.Quantity);
                     }
 
-                    var currenySymbol = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencySymbol;
+                    var currencySymbol = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencySymbol;
 
                     var currencyValue = x.UnitPrice;
                     var currencyRate = 1.0m;
@@ -60,7 +60,7 @@ namespace Grassland.MRP.Services
                         // Single throws if the id matches no currency that is not deleted, or
                         // matches more than one.
                         var currency = currencies.Single(y=> y.Id== x.Dynamic.GetProperty<int>("CurrencyId"));
-                        currenySymbol = currency.Symbol;
+                        currencySymbol = currency.Symbol;
                         currencyRate = currency.Rate;
                         // Cost and price are divided by the rate; for example, a price of 100 at
                         // rate 4 becomes 25. A null cost stays null.
@@ -77,7 +77,7 @@ namespace Grassland.MRP.Services
                         Unit=x.TypicalUnit,
                         Quantity = x.Stocks.Sum(y => y.Quantity),
                         UnitCost = unitCost,
-                        CurrencySymbol = currenySymbol,
+                        CurrencySymbol = currencySymbol,
                         CurrencyValue = currencyValue,
                         CurrencyRate = currencyRate
                     };

@@ -32,7 +32,7 @@ namespace Grassland.MRP.Common.DocumentGeneration
             // Must match the embedded resource name exactly, or the stream is null and the
             // StreamReader constructor throws.
             var resourceName = "Grassland.MRP.Common.Reports.RawMaterialInventory.rdlc";
-            var qm = new Foundation.DTO.QueryModel();
+            var queryModel = new Foundation.DTO.QueryModel();
 
 
             using (Stream stream = assembly.GetManifestResourceStream(resourceName))
@@ -44,15 +44,15 @@ namespace Grassland.MRP.Common.DocumentGeneration
 
             // First() throws if no CompanyProfile exists, so at least one must be stored before
             // the report runs.
-            var da = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
-            var users = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
+            var company = Container.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First();
+            var user = Container.Resolve<IGrasslandSecurityGuard>().CurrentUser;
 
             //Parameter
-            data.Parameters.Add(new Tuple<string, object>("CompanyName", da.Name));
-            data.Parameters.Add(new Tuple<string, object>("User", users));
+            data.Parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
+            data.Parameters.Add(new Tuple<string, object>("User", user));
             // An empty QueryModel applies no filter here, so the whole stock list is bound to
             // DataSet1.
-            data.Data.Add(new Tuple<string, object>("DataSet1", RawMaterialStockItems.Query(qm).List));
+            data.Data.Add(new Tuple<string, object>("DataSet1", RawMaterialStockItems.Query(queryModel).List));
 
             
 
