@@ -21,7 +21,7 @@ namespace Grassland.Infrastructure {
 
         public object Data
         {
-            get { return (object)GetValue(DataProperty); }
+            get { return GetValue(DataProperty); }
             set { SetValue(DataProperty, value); }
         }
 

@@ -67,7 +67,7 @@ namespace Grassland.Infrastructure
 
         public object ActionOn
         {
-            get { return (object)GetValue(ActionOnProperty); }
+            get { return GetValue(ActionOnProperty); }
             set { SetValue(ActionOnProperty, value); }
         }
 
@@ -177,7 +177,7 @@ namespace Grassland.Infrastructure
 
         public object KeyValueBinding
         {
-            get { return (object)GetValue(KeyValueBindingProperty); }
+            get { return GetValue(KeyValueBindingProperty); }
             set { SetValue(KeyValueBindingProperty, value); }
 
         }
