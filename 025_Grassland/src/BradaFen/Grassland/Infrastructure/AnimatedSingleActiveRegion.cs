@@ -14,11 +14,11 @@ namespace BradaFen.Grassland.Infrastructure
         /// </summary>
         public override void Activate(object view)
         {
-           object preview = ActiveViews.FirstOrDefault();
+           object previousView = ActiveViews.FirstOrDefault();
             base.Activate(view);
-            if (preview != null && preview != view && this.Views.Contains(preview)) 
+            if (previousView != null && previousView != view && this.Views.Contains(previousView)) 
             {
-                base.Deactivate(preview);
+                base.Deactivate(previousView);
             }
         }
     }
