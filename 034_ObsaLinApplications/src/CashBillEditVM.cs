@@ -716,7 +716,7 @@ namespace ObsaLin.Applications
             Model.TaxTableUsedId = CashBillLines.Summary.CurrentTaxTableId;
             Model.Summary = CashBillLines.Summary.Items;
 
-            var i = base.preSave(out isNew);
+            var preSaveSuccessful = base.preSave(out isNew);
 
             foreach (var line in Model.CashBillLines)
             {
@@ -724,7 +724,7 @@ namespace ObsaLin.Applications
             }
 
             Model.CashBillLines.ToList().ForEach(x => x.Dynamic.Serialize());
-            return i;
+            return preSaveSuccessful;
         }
 
         private DelegateCommand previewCommand;

@@ -656,7 +656,7 @@ namespace ObsaLin.Applications
 
             // The base preSave decides whether the invoice is new. The status and revision rules
             // below depend on its result.
-            var flag = base.preSave(out isNew);
+            var preSaveSuccessful = base.preSave(out isNew);
 
             // A new invoice is saved with status Open. Edits to any invoice that is not a draft
             // bump the document revision.
@@ -674,7 +674,7 @@ namespace ObsaLin.Applications
             // Dynamic properties such as Serials and SalesOrderId are serialized into each line
             // before it is persisted.
             Model.InvoiceLines.ToList().ForEach(x => x.Dynamic.Serialize());
-            return flag;
+            return preSaveSuccessful;
         }
 
         #region Delivery Note
@@ -756,14 +756,14 @@ namespace ObsaLin.Applications
         {
             bool isNew;
 
-            var flag = preSave(out isNew);
+            var preSaveSuccessful = preSave(out isNew);
 
             // Draft status is applied after preSave, overriding the Saved status and the revision
             // flag that preSave may set.
             Model.Status = InvoiceStatus.Draft;
             Model.Document.UpdateRevision = false;
             // If validation fails, the model keeps its Draft status, but nothing is saved.
-            if (!flag)
+            if (!preSaveSuccessful)
                 return;
 
             // The save runs off the UI thread. The continuation is posted back to the UI context

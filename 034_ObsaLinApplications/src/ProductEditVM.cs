@@ -112,7 +112,7 @@ namespace ObsaLin.Applications
                 return false;
             }
             
-            var b = base.preSave(out isNew);
+            var preSaveSuccessful = base.preSave(out isNew);
             // Package state is copied onto the model after base.preSave, so these values are set
             // on every save that passes the code check.
             Model.IsPackage = EnablePackage;
@@ -121,7 +121,7 @@ namespace ObsaLin.Applications
             if(EnablePackage)
                 Model.PackageItems = this.ProductPackage.Items
                     .Select(x => Tuple.Create(x.Product.Id, x.PackageQuantity)).ToList();
-            return b;
+            return preSaveSuccessful;
         }
 
         public ProductPackageVM ProductPackage { get; set; }

@@ -320,7 +320,7 @@ namespace ObsaLin.Applications
             }).ToList().ForEach(x => Model.SalesOrderReceipts.Add(x));
             // The new-record flag comes from the base preSave, so the status can only be set after
             // it runs.
-            var r = base.preSave(out isNew);
+            var preSaveSuccessful = base.preSave(out isNew);
             if (IsNew)
             {
                 Model.Status = SalesOrderStatus.Open;
@@ -338,7 +338,7 @@ namespace ObsaLin.Applications
                 // edits are in.
                 x.Dynamic.Serialize();
             });
-            return r;
+            return preSaveSuccessful;
         }
 
         protected override bool validate()

@@ -36,7 +36,7 @@ namespace ObsaLin.Applications
             TaxChargeSettings.UpdateSettings();
             Model.Settings = TaxChargeSettings.CurrentSettings;
             Model.TaxStructure = TaxChargeSettings.TaxStructure;
-            var e = base.preSave(out isNew);
+            var preSaveSuccessful = base.preSave(out isNew);
 
             // Checked after base.preSave, so a settings error cancels the save even when the base
             // check passed.
@@ -46,7 +46,7 @@ namespace ObsaLin.Applications
                 return false;
             }
 
-            return e;
+            return preSaveSuccessful;
         }
     }
 }
