@@ -116,9 +116,7 @@ namespace GarbeZo.Services
 
                 type.GetProperty("Parameters").SetValue(instance, inputs);
 
-                var rtn = type.GetMethod("Export").Invoke(instance, new object[] { });
-
-                return rtn;
+                return type.GetMethod("Export").Invoke(instance, new object[] { });
             }
             catch (TargetInvocationException e)
             {
