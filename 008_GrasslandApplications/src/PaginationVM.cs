@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
-using System.Threading;
 
 namespace Grassland.Applications
 {
@@ -13,49 +12,17 @@ namespace Grassland.Applications
 	[AutoCommands]
 	public class PaginationVM : NotificationObject, INotifyPropertyChangedAmendment
 	{
-		private Action pageUpdated;
+		public event Action PageUpdated;
 		private int currentPage;
-
-		/// <summary>
-		/// Lock-free subscribe and unsubscribe: the combined delegate is swapped in only if no
-		/// other thread changed the field meanwhile, otherwise it retries.
-		/// </summary>
-		public event Action PageUpdated
-		{
-			add
-			{
-				Action action = this.pageUpdated;
-				Action action2;
-				do
-				{
-					action2 = action;
-					Action value2 = (Action)Delegate.Combine(action2, value);
-					action = Interlocked.CompareExchange<Action>(ref this.pageUpdated, value2, action2);
-				}
-				while (action != action2);
-			}
-			remove
-			{
-				Action action = this.pageUpdated;
-				Action action2;
-				do
-				{
-					action2 = action;
-					Action value2 = (Action)Delegate.Remove(action2, value);
-					action = Interlocked.CompareExchange<Action>(ref this.pageUpdated, value2, action2);
-				}
-				while (action != action2);
-			}
-		}
 
 		/// <summary>
 		/// Raised after every page jump so listeners can reload the page's data.
 		/// </summary>
 		public void OnPageUpdated()
 		{
-			if (this.pageUpdated != null)
+			if (this.PageUpdated != null)
 			{
-				this.pageUpdated();
+				this.PageUpdated();
 			}
 		}
 
@@ -170,12 +137,12 @@ namespace Grassland.Applications
 			{
 				// Clamped so the last page ends at the real total, e.g. 250 items on page 3 of
 				// size 100 ends at 250, not 300.
-				int num = this.CurrentPage * this.PageSize;
-				if (this.PageSize == 0 || this.TotalItems <= num)
+				int pageEnd = this.CurrentPage * this.PageSize;
+				if (this.PageSize == 0 || this.TotalItems <= pageEnd)
 				{
 					return this.TotalItems;
 				}
-				return num;
+				return pageEnd;
 			}
 		}
 
