@@ -42,8 +42,7 @@ namespace Grassland.Applications
             DataContractSerializer serializier = new DataContractSerializer(type);
             using (System.IO.MemoryStream reader = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(text)))
             {
-                var obj = serializier.ReadObject(reader);
-                return obj;
+                return serializier.ReadObject(reader);
             }
         }
     }

@@ -352,8 +352,7 @@ namespace Grassland.Business
             }
             else if(this.configurationSettings.Any(x => x.Setting.Name == configurationName))
             {
-                var value = JsonConvert.DeserializeObject(this.configurationSettings.Last(x => x.Setting.Name == configurationName).Setting.Value, type);
-                return value;
+                return JsonConvert.DeserializeObject(this.configurationSettings.Last(x => x.Setting.Name == configurationName).Setting.Value, type);
             }
             return this.getDefault(type);
         }

@@ -20,8 +20,8 @@ namespace ObsaLin.Common
 
              if (viewData != null && ((IDictionary<string, object>)viewData.Data).ContainsKey("IsPreview"))
              {
-                 ((CashBill)(viewData.Data.Model as CashBill)).Dynamic.Serialize();
-                 ((CashBill)(viewData.Data.Model as CashBill)).CashBillLines.ToList().ForEach(x => { x.Dynamic.Serialize(); x.CashBill = null; });
+                 (viewData.Data.Model as CashBill).Dynamic.Serialize();
+                 (viewData.Data.Model as CashBill).CashBillLines.ToList().ForEach(x => { x.Dynamic.Serialize(); x.CashBill = null; });
                  // The preview model is round-tripped through JSON so the edits below, such as
                  // appending serials and prefixing the status, land on a copy and not on the
                  // caller's model.

@@ -48,28 +48,28 @@ namespace ObsaLin.Common
             }
 
             List<TaxChargeItem> results = new List<TaxChargeItem>();
-            System.Nullable<decimal> num = !taxables.Any(x => x.Total.HasValue) ? new System.Nullable<decimal>() : taxables.Sum(x => x.Total);
+            decimal? taxableTotal = !taxables.Any(x => x.Total.HasValue) ? new System.Nullable<decimal>() : taxables.Sum(x => x.Total);
             if (this.taxChargeCalculationProcesses.Count == 0)
             {
                 results.Add(new TaxChargeItem()
                 {
                     Name = "Total",
-                    Total = num.GetValueOrDefault()
+                    Total = taxableTotal.GetValueOrDefault()
                 });
             }
-            System.Nullable<decimal> num2 = num;
+            decimal? processTotal = taxableTotal;
             for (int i = 0; i < this.taxChargeCalculationProcesses.Count; i++)
             {
                 TaxChargeSettingProcess currentProcess = this.taxChargeCalculationProcesses[i];
                 if (currentProcess.Process != null)
                 {
-                    num2 = currentProcess.Process(num, taxables.Where(x => string.IsNullOrEmpty(currentProcess.Code) || x.TaxChargeCode == currentProcess.Code).ToList<ITaxable>(), results);
+                    processTotal = currentProcess.Process(taxableTotal, taxables.Where(x => string.IsNullOrEmpty(currentProcess.Code) || x.TaxChargeCode == currentProcess.Code).ToList<ITaxable>(), results);
                 }
-                num2 = (currentProcess.Process != null) ? num2 : num;
+                processTotal = (currentProcess.Process != null) ? processTotal : taxableTotal;
                 TaxChargeItem newTaxChargeItem = new TaxChargeItem
                 {
                     Name = currentProcess.Name,
-                    Total = num2,
+                    Total = processTotal,
                     FinalAmount = currentProcess.Grand
                 };
                 results.Add(newTaxChargeItem);
