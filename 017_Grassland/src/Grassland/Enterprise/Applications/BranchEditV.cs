@@ -9,7 +9,7 @@ namespace Grassland.Enterprise.Applications
     {
         public BranchEditV()
         {
-            // Marks this view's auto fields with the EF generation type.
+            // Marks this view's auto fields with the Edit generation type.
             AutoField.SetFieldType(this, GenerationType.Edit);
         }
     }
