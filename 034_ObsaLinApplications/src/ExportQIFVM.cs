@@ -371,35 +371,35 @@ namespace ObsaLin.Applications
 		}
 		private System.Boolean exportSingleQIF(Grassland.Enterprise.Business.AccountingIntegration integration)
 		{
-			System.Windows.Forms.SaveFileDialog SaveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
-			SaveFileDialog1.Filter = "QIF files (*.qif)|*.qif|All files (*.*)|*.*";
+			System.Windows.Forms.SaveFileDialog saveFileDialog = new System.Windows.Forms.SaveFileDialog();
+			saveFileDialog.Filter = "QIF files (*.qif)|*.qif|All files (*.*)|*.*";
 			// The default file name is the current minute in yyMMddHHmm form. The dialog appends
 			// the .qif extension from the selected filter.
-			SaveFileDialog1.FileName = System.DateTime.Now.ToString("yyMMddHHmm");
-			SaveFileDialog1.FilterIndex = 1;
-			SaveFileDialog1.RestoreDirectory = true;
+			saveFileDialog.FileName = System.DateTime.Now.ToString("yyMMddHHmm");
+			saveFileDialog.FilterIndex = 1;
+			saveFileDialog.RestoreDirectory = true;
 			System.String desktopPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory);
-			SaveFileDialog1.InitialDirectory = desktopPath;
-			var result = SaveFileDialog1.ShowDialog();
+			saveFileDialog.InitialDirectory = desktopPath;
+			var result = saveFileDialog.ShowDialog();
 			if (result == System.Windows.Forms.DialogResult.OK)
 			{
 				// WriteAllText replaces any existing file of the same name.
-				System.IO.File.WriteAllText(SaveFileDialog1.FileName, integration.OutputQif());
+				System.IO.File.WriteAllText(saveFileDialog.FileName, integration.OutputQif());
 			}
 			return result == System.Windows.Forms.DialogResult.OK;
 		}
 		private System.Boolean exportBundleQIF(Grassland.Enterprise.Business.AccountingIntegration integration)
 		{
-			System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
-			folderBrowserDialog1.RootFolder = System.Environment.SpecialFolder.DesktopDirectory;
-			var result = folderBrowserDialog1.ShowDialog();
+			System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
+			folderBrowserDialog.RootFolder = System.Environment.SpecialFolder.DesktopDirectory;
+			var result = folderBrowserDialog.ShowDialog();
 			if (result == System.Windows.Forms.DialogResult.OK)
 			{
 				// The subfolder is named by the current minute, for example 2405141437 for
 				// yyMMddHHmm. A second bundle export within the same minute reuses the folder and
 				// overwrites files with the same account names.
 				System.String targetPath = System.DateTime.Now.ToString("yyMMddHHmm");
-				System.String fullTargetPath = System.IO.Path.Combine(folderBrowserDialog1.SelectedPath, targetPath);
+				System.String fullTargetPath = System.IO.Path.Combine(folderBrowserDialog.SelectedPath, targetPath);
 				if (!System.IO.Directory.Exists(fullTargetPath))
 				{
 					System.IO.Directory.CreateDirectory(fullTargetPath);
