@@ -48,9 +48,9 @@ namespace Grassland.Enterprise.Applications
                         // Each char is turned back into one raw byte so that ConvertToImage can
                         // read the command bytes.
                         var bytes = Encoding.Default.GetBytes(gp.Value);
-                        var base64 = Encoding.GetEncoding(28591).GetString(bytes);
+                        var imageCode = Encoding.GetEncoding(28591).GetString(bytes);
 
-                        images.Add(base64);
+                        images.Add(imageCode);
                         // The placeholder names are numbered 1-based in the order they were added,
                         // and the loop after parsing depends on that numbering.
                         text = text.Replace(gp.Value, string.Format("<Image Name=\"{0}\" />", "image" + images.Count));
