@@ -88,14 +88,14 @@ namespace GarbeZo.Services
                     // The latest order is chosen by Document.Date but the reported date is the
                     // order's own Date, and the search covers every order of the vendor, not just
                     // those in the report.
-                    var lastPurchaseOrder = entities.PurchaseOrders.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)PurchaseOrderStatus.Canceled && (int)y.Status != (int)PurchaseOrderStatus.Draft).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    var lastPurchaseOrder = entities.PurchaseOrders.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && y.Status != PurchaseOrderStatus.Canceled && y.Status != PurchaseOrderStatus.Draft).OrderByDescending(y => y.Document.Date).FirstOrDefault();
 
                     if (lastPurchaseOrder != null)
                     {
                         lastPurchaseOrderDate = lastPurchaseOrder.Date;
                     }
 
-                    var lastPayment = entities.Payments.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && (int)y.Status != (int)PaymentStatus.Canceled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
+                    var lastPayment = entities.Payments.Where(y => y.VendorId == x.Key && !y.Audit.Deleted && y.Status != PaymentStatus.Canceled).OrderByDescending(y => y.Document.Date).FirstOrDefault();
 
                     if (lastPayment != null)
                     {
