@@ -39,7 +39,7 @@ namespace ObsaLin.Applications
 
             if (EnableBarcodeSerialSearch)
             {
-                formExtensions.Add((IFormExtension)container.Resolve<BarcodeSerialSearchExVM>());
+                formExtensions.Add(container.Resolve<BarcodeSerialSearchExVM>());
             }
 
             if (multipleCurrency)
