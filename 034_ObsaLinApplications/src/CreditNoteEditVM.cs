@@ -259,7 +259,7 @@ namespace ObsaLin.Applications
             }
             Model.TaxTableUsedId = CreditNoteLines.Summary.CurrentTaxTableId;
             Model.Summary = CreditNoteLines.Summary.Items;
-            var isSaving = base.preSave(out isNew);
+            var preSaveSuccessful = base.preSave(out isNew);
             // A new note takes its initial status from the CRM configuration. An existing note is
             // marked to update its revision instead.
             if (IsNew)
@@ -364,7 +364,7 @@ namespace ObsaLin.Applications
             // Dynamic data is serialized last, after the serial lists have been read for the stock
             // check.
             Model.CreditNoteLines.ToList().ForEach(x =>x.Dynamic.Serialize());
-            return isSaving;
+            return preSaveSuccessful;
         }
         protected override bool postSave(Task<CreditNote> task, bool isNew)
         {
