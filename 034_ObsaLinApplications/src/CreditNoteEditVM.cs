@@ -500,7 +500,7 @@ namespace ObsaLin.Applications
         {
             bool isNew;
             var valid = preSave(out isNew);
-            // A draft is saved as Open without a revision update, whatever preSave set.
+            // A draft is saved as Draft without a revision update, whatever preSave set.
             Model.Status = CreditNoteStatus.Draft;
             Model.Document.UpdateRevision = false;
             if (!valid)
