@@ -50,15 +50,15 @@ namespace GarbeZo.Services
         public List<PayableDueReportItem> RetrievePayableDueReport()
         {
             var ps = new List<PayableDueReportItem>();
-            var invoices = new List<PurchaseOrder>();
+            var purchaseOrders = new List<PurchaseOrder>();
             using (var entities = new EnterpriseContext())
             {
                 // Only open, received or receiving orders not soft-deleted are reported; the list is
                 // materialized before the context closes.
-                invoices = entities.PurchaseOrders.Where(purchaseOrder => !purchaseOrder.Audit.Deleted && (purchaseOrder.Status == PurchaseOrderStatus.Open ||  purchaseOrder.Status == PurchaseOrderStatus.Received || purchaseOrder.Status == PurchaseOrderStatus.Receiving))
+                purchaseOrders = entities.PurchaseOrders.Where(purchaseOrder => !purchaseOrder.Audit.Deleted && (purchaseOrder.Status == PurchaseOrderStatus.Open ||  purchaseOrder.Status == PurchaseOrderStatus.Received || purchaseOrder.Status == PurchaseOrderStatus.Receiving))
                     .ToList();
 
-                invoices.ForEach(x =>
+                purchaseOrders.ForEach(x =>
                 {
                     // Payment lines and each line's Payment are loaded here while the context is
                     // still open, so the balance computed after the context is disposed can read
@@ -72,7 +72,7 @@ namespace GarbeZo.Services
 
 
             }
-            ps = extractDueReportInformation(invoices);
+            ps = extractDueReportInformation(purchaseOrders);
             // Orders without a vendor stay in the report but never get vendor name, phone or last
             // dates.
             ps.Where(x => x.VendorId.HasValue).GroupBy(x => x.VendorId.Value).ToList().ForEach(x =>

@@ -45,17 +45,17 @@ namespace GarbeZo.Services
             // Dates are formatted to the minute, so seconds are dropped: an end time of 14:30:59
             // becomes 14:30, and documents later in that minute fall outside. BETWEEN includes
             // both ends.
-            var inv = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled), query.StartDate, query.EndDate);
+            var invoiceQuery = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(InvoiceStatus.Canceled), query.StartDate, query.EndDate);
             // Canceled invoices are left out, and their lines are included.
-            Invoices.GetCollection(inv, new string[] { "InvoiceLines" });
-            var query2 = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(SalesBillStatus.Void), query.StartDate, query.EndDate);
-            SalesBills.GetCollection(query2, new string[] { "SalesBillLines" });
-            var query3 = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), query.StartDate, query.EndDate);
-            CashBills.GetCollection(query3, new string[] { "CashBillLines" });
+            Invoices.GetCollection(invoiceQuery, new string[] { "InvoiceLines" });
+            var salesBillQuery = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(SalesBillStatus.Void), query.StartDate, query.EndDate);
+            SalesBills.GetCollection(salesBillQuery, new string[] { "SalesBillLines" });
+            var cashBillQuery = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled), query.StartDate, query.EndDate);
+            CashBills.GetCollection(cashBillQuery, new string[] { "CashBillLines" });
             // Credit notes must be neither voided nor draft; both statuses are excluded in one
             // clause.
-            var query4 = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled, CreditNoteStatus.Draft), query.StartDate, query.EndDate);
-            CreditNotes.GetCollection(query4, new string[] { "CreditNoteLines" });
+            var creditNoteQuery = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " + ObsaLin.Common.DocumentStatusQuery.GenerateNot(CreditNoteStatus.Canceled, CreditNoteStatus.Draft), query.StartDate, query.EndDate);
+            CreditNotes.GetCollection(creditNoteQuery, new string[] { "CreditNoteLines" });
             // This replaces any includes the caller set, because the projection below reads
             // Product and Store.
             query.Includes = new string[] {  "Product", "Stock", "Store", "StockState" };
