@@ -382,14 +382,13 @@ namespace Grassland.Applications
             {
                 ExceptionManager.Process(() =>
                 {
-                    var interactionService = InteractionService;
                     var n = new Confirmation();
                     n.Title = string.Format(Resources.Msgbox_ConfirmDelete_Title, ItemName);
                     n.Content = string.Format(Resources.Msgbox_ConfirmDelete_Content, ListBuilder.BuildList(x => ItemIdentifier(x), collection));
 
                     // The deletion runs only inside the confirmation callback; if the user
                     // declines, nothing is deleted and no reload happens.
-                    interactionService.Raise(n, cf =>
+                    InteractionService.Raise(n, cf =>
                     {
                         if ((cf as Confirmation).Confirmed)
                         {

@@ -73,7 +73,6 @@ namespace Grassland.Business.MY
             docData.Parameters.Add(new Tuple<string, object>("User", userName));
             docData.Parameters.Add(new Tuple<string, object>("DateRange", viewData.Data.DateRange));
 
-            var model1 = GSTFillingModels;
            
             {
 
@@ -82,7 +81,7 @@ namespace Grassland.Business.MY
                 query.EndDate = (DateTime)viewData.Data.End;
                 
                 
-                var result= model1.Query(query);
+                var result= GSTFillingModels.Query(query);
                                                                     
                 
 

@@ -38,13 +38,11 @@ namespace Grassland.Business.MY.GST.Controllers
 		{
 			try
 			{
-				GAFcontainer _item = gafContainer;
-
 				XmlSerializer serializer = new XmlSerializer(typeof(GAFcontainer));
 				// Like the bar-delimited writer, this overwrites an existing file.
 				using (TextWriter writer = new StreamWriter(filePath))
 				{
-					serializer.Serialize(writer, _item);
+					serializer.Serialize(writer, gafContainer);
 				}
 				return true;
 			}
