@@ -29,9 +29,9 @@ namespace GarbeZo.Applications {
             set {
                 // The old value is read before the field changes, so the notification can carry
                 // both the old and the new value.
-                var itemValue = PurchaseInvoice;
+                var oldValue = PurchaseInvoice;
                 po = value;
-                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "PurchaseInvoice", itemValue, value, PurchaseInvoice);
+                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "PurchaseInvoice", oldValue, value, PurchaseInvoice);
             }
         }
 
@@ -46,9 +46,9 @@ namespace GarbeZo.Applications {
         public string Balance {
             get { return balance; }
             set {
-                var itemValue = Balance;
+                var oldValue = Balance;
                 balance = value;
-                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "Balance", itemValue, value, Balance);
+                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "Balance", oldValue, value, Balance);
             }
         }
 
@@ -58,9 +58,9 @@ namespace GarbeZo.Applications {
         public string Total {
             get { return total; }
             set {
-                var itemValue = Total;
+                var oldValue = Total;
                 total = value;
-                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "Total", itemValue, value, Total);
+                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "Total", oldValue, value, Total);
             }
         }
 
@@ -90,9 +90,9 @@ namespace GarbeZo.Applications {
         public bool ClosePurchaseInvoice {
             get { return closePo; }
             set {
-                var itemValue = ClosePurchaseInvoice;
+                var oldValue = ClosePurchaseInvoice;
                 closePo = value;
-                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "ClosePurchaseInvoice", itemValue, value, ClosePurchaseInvoice);
+                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "ClosePurchaseInvoice", oldValue, value, ClosePurchaseInvoice);
             }
         }
 
@@ -104,9 +104,9 @@ namespace GarbeZo.Applications {
         public CurrencyProcessResult CurrencyInformation {
             get { return currencyInformation; }
             set {
-                var itemValue = CurrencyInformation;
+                var oldValue = CurrencyInformation;
                 currencyInformation = value;
-                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "CurrencyInformation", itemValue, value, CurrencyInformation);
+                NotificationAmender<PurchaseInvoicePaymentEditVM>.OnQuickPropertyChanged(this, "CurrencyInformation", oldValue, value, CurrencyInformation);
             }
         }
 
@@ -235,8 +235,8 @@ namespace GarbeZo.Applications {
         /// Explicit implementation, so property setters routed through NotificationAmender raise
         /// PropertyChanged via NotifyHelper.
         /// </summary>
-        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg0) {
-            NotifyHelper.RaiseArgEvent(this, arg0);
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) {
+            NotifyHelper.RaiseArgEvent(this, args);
         }
     }
 }
