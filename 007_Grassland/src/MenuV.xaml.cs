@@ -117,9 +117,9 @@ namespace Grassland
                         }
                         else
                         {
-                            var treeViews1 = FindVisualChildren<System.Windows.Controls.TreeView>(x);
+                            var sectionTreeViews = FindVisualChildren<System.Windows.Controls.TreeView>(x);
                             var hasItems = false;
-                            treeViews1.ForEach(treeView =>
+                            sectionTreeViews.ForEach(treeView =>
                             {
                                 Grassland.Applications.MenuItemVM item = treeView.DataContext as Grassland.Applications.MenuItemVM;
                                 if (item != null && item.ItemsView != null)

@@ -61,8 +61,8 @@ namespace Grassland.Tabs
             }
             );
 
-            var actions2 = groups.SelectMany(x => x.ToList());
-            var q = actions2.Select(y =>
+            var resolvedActions = groups.SelectMany(x => x.ToList());
+            var tabActions = resolvedActions.Select(y =>
                 {
                     return new TabAction
                     {
@@ -91,7 +91,7 @@ namespace Grassland.Tabs
 
                     };
                 });
-            this.Actions = q.ToList();
+            this.Actions = tabActions.ToList();
         }
 
         /// <summary>
@@ -100,14 +100,14 @@ namespace Grassland.Tabs
         /// </summary>
         private ImageSource generateIcon(string icon, string color)
         {
-            FontAwesomeIcon fai = FontAwesomeIcon.CircleOutline;
-            if (!Enum.TryParse(icon, out fai)) { fai = FontAwesomeIcon.CircleOutline; }
+            FontAwesomeIcon iconValue = FontAwesomeIcon.CircleOutline;
+            if (!Enum.TryParse(icon, out iconValue)) { iconValue = FontAwesomeIcon.CircleOutline; }
 
             string scolor = "blue";
             if (!String.IsNullOrEmpty(color)) { scolor = color; }
             // ConvertFromString throws on an unrecognised color string.
-            SolidColorBrush scb = new SolidColorBrush((System.Windows.Media.Color)ColorConverter.ConvertFromString(scolor));
-            return ImageAwesome.CreateImageSource(fai, scb);
+            SolidColorBrush brush = new SolidColorBrush((System.Windows.Media.Color)ColorConverter.ConvertFromString(scolor));
+            return ImageAwesome.CreateImageSource(iconValue, brush);
         }
     }
 }
