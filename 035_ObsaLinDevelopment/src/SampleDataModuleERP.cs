@@ -19,7 +19,7 @@ namespace ObsaLin.Development
             // name is "Vendor 012".
             int count = Vendors.GetAsyncCollectionCount();
 
-            var obj = new Grassland.Enterprise.Domain.Vendor()
+            var vendor = new Grassland.Enterprise.Domain.Vendor()
             {
                 Name = string.Format("Vendor {0:D3}", count)
                 ,
@@ -44,7 +44,7 @@ namespace ObsaLin.Development
                     "IJ Country"
                 ,
             };
-            return obj;
+            return vendor;
         }
         #endregion
         #region - PurchaseItem -

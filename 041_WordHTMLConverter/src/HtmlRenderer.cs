@@ -89,8 +89,6 @@ namespace WordHTMLConverter
             }
             else if (file.Extension == ".txt" || file.Extension == ".srt" || file.Extension == ".vtt" || file.Extension == ".lrc")
             {
-                string txt = File.ReadAllText(file.FullName, Encoding.Default);
-
                 returnRes = new Tuple<string, string>(File.ReadAllText(file.FullName, Encoding.Default), string.Empty); 
             }
             
