@@ -80,8 +80,7 @@ namespace Grassland.Domain
                                         {
                                             try
                                             {
-                                                var obj = serializer.Deserialize(reader);
-                                                property.SetValue(this, obj, null);
+                                                property.SetValue(this, serializer.Deserialize(reader), null);
                                             }
                                             catch
                                             {
@@ -250,8 +249,7 @@ namespace Grassland.Domain
                 {
                     try
                     {
-                        object obj = serializer.Deserialize(reader);
-                        return (T)obj;
+                        return (T)serializer.Deserialize(reader);
                     }
                     catch
                     {

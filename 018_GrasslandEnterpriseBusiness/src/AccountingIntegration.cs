@@ -438,8 +438,8 @@ namespace Grassland.Enterprise.Business
         {
             // Missing quantity or unit cost counts as zero. The quantity goes through double
             // before decimal, so it may lose precision. Example: 3 × 2.50 = 7.50.
-            decimal amount = (decimal)(double)stockTransaction.Quantity.GetValueOrDefault() * stockTransaction.UnitCost.GetValueOrDefault();
-            Transaction transaction = new Transaction
+            decimal amount = (decimal)stockTransaction.Quantity.GetValueOrDefault() * stockTransaction.UnitCost.GetValueOrDefault();
+            return new Transaction
             {
                 Account = CostOfGoodsSoldDebit,
                 AccountTransferTo = InventoryDebit,
@@ -448,8 +448,6 @@ namespace Grassland.Enterprise.Business
                 Date = stockTransaction.Audit.CreatedDate,
                 Number = stockTransaction.Id.ToString()
             };
-
-            return transaction;
         }
 
 

@@ -250,7 +250,7 @@ namespace Grassland.Enterprise.Domain
                 // NaN, infinite or beyond the decimal range makes this conversion throw an
                 // OverflowException rather than return null.
                 if (Quantity != null && UnitValue != null)
-                    return (decimal)(double)Quantity.Value * UnitValue.Value;
+                    return (decimal)Quantity.Value * UnitValue.Value;
                 else
                     return null;
             }
