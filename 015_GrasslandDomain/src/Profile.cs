@@ -137,24 +137,24 @@ namespace Grassland.Domain
         /// <summary>
         /// Raises model changed event
         /// </summary>
-        /// <param name="arg0">Property name</param>
-        void Declarative.INotifyPropertyChangedAmendment.OnPropertyChanged(string arg0)
+        /// <param name="propertyName">Property name</param>
+        void Declarative.INotifyPropertyChangedAmendment.OnPropertyChanged(string propertyName)
         {
             // Raising by name goes through the shared helper, which ends up in
             // NotifyPropertyChanged below.
-            Declarative.NotifyHelper.RaiseEvent(this, arg0);
+            Declarative.NotifyHelper.RaiseEvent(this, propertyName);
         }
 
         /// <summary>
         /// Notifies that the value for the specified property has changed.
         /// </summary>
-        /// <param name="arg0">Property argument</param>
-        void Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg0)
+        /// <param name="args">Property argument</param>
+        void Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
         {
             // With no subscribers the field is null, and the notification is dropped instead of
             // throwing.
             if ((this.M__propertyChanged != null))
-                this.M__propertyChanged(this, arg0);
+                this.M__propertyChanged(this, args);
         }
     }
 }

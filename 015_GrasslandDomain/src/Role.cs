@@ -156,12 +156,12 @@ namespace Grassland.Domain
         /// <summary>
         /// Notifies that the value for the specified property has changed.
         /// </summary>
-        /// <param name="arg0">Property argument</param>
-        void Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg0)
+        /// <param name="args">Property argument</param>
+        void Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
         {
             // Forwards the prepared event arguments to the shared helper, which raises the event
             // on this instance.
-            Declarative.NotifyHelper.RaiseArgEvent(this, arg0);
+            Declarative.NotifyHelper.RaiseArgEvent(this, args);
         }
     }
 }

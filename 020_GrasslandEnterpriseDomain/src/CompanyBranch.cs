@@ -181,9 +181,9 @@ namespace Grassland.Enterprise.Domain
         /// Explicit implementation, so the raise hook is reachable only through the interface and
         /// not as a public member of the entity.
         /// </summary>
-        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(global::System.ComponentModel.PropertyChangedEventArgs arg0)
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(global::System.ComponentModel.PropertyChangedEventArgs args)
         {
-            global::Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, arg0);
+            global::Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, args);
         }
 
         #endregion

@@ -223,9 +223,9 @@ using Grassland.Foundation;
 
         #region INotifyPropertyChanged Members
 
-        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(global::System.ComponentModel.PropertyChangedEventArgs arg0)
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(global::System.ComponentModel.PropertyChangedEventArgs args)
         {
-            global::Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, arg0);
+            global::Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, args);
         }
 
         #endregion

@@ -202,9 +202,9 @@ namespace Grassland.Enterprise.Domain
 
         #region INotifyPropertyChanged Members
 
-        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(global::System.ComponentModel.PropertyChangedEventArgs arg0)
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(global::System.ComponentModel.PropertyChangedEventArgs args)
         {
-            global::Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, arg0);
+            global::Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, args);
         }
 
         #endregion

@@ -184,6 +184,6 @@ namespace Grassland.Enterprise.Domain
         /// Explicit implementation that lets the amender raise PropertyChanged on this instance
         /// through NotifyHelper.
         /// </summary>
-        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg0) { NotifyHelper.RaiseArgEvent(this, arg0); }
+        void INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args) { NotifyHelper.RaiseArgEvent(this, args); }
     }
 }
