@@ -111,22 +111,22 @@ namespace FileOrganizer
 
             IRuntimeStorage storage = Container.Resolve<IRuntimeStorage>();
 
-            var dic = new Dictionary<string, RemoteServerProxy>();
-            storage.Configure<Dictionary<string, RemoteServerProxy>>("Proxies", dic);
+            var proxiesByServer = new Dictionary<string, RemoteServerProxy>();
+            storage.Configure<Dictionary<string, RemoteServerProxy>>("Proxies", proxiesByServer);
             foreach (var server in proxies.Where(x => x.Status == ConnectionStatus.Active))
             {
                 RemoteServerProxy proxy = new RemoteServerProxy(server.IPAddress);
                 proxy.Container = this.Container;
 
 
-                dic.Add(server.ServerName, proxy);
+                proxiesByServer.Add(server.ServerName, proxy);
 
-                var sc = Task.Factory.StartNew(() =>
+                var gatewaysTask = Task.Factory.StartNew(() =>
                 {
                     proxy.Login(server.Username, server.Password);
 
-                    var gc = proxy.RetrieveClient<ConfigurationDTO>();
-                    var gateways = gc.GetCollection();
+                    var gatewayClient = proxy.RetrieveClient<ConfigurationDTO>();
+                    var gateways = gatewayClient.GetCollection();
                     gateways.ToList().ForEach(x =>
                     {
                         x.ServerName = server.ServerName;
@@ -134,7 +134,7 @@ namespace FileOrganizer
                     return gateways;
                 });
 
-                sc.ContinueWith(x =>
+                gatewaysTask.ContinueWith(x =>
                 {
                     if (x.IsCompleted && x.Exception == null)
                     {

@@ -121,19 +121,19 @@ namespace FileOrganizer
                 // preselected path.
                 _folderName = System.IO.Directory.Exists(_folderName) ? _folderName : "";
 
-                FolderBrowserDialogEx dfg = new FolderBrowserDialogEx();
-                dfg.Description = "Select a folder for the received files:";
-                dfg.ShowNewFolderButton = true;
-                dfg.ShowEditBox = true;
-                dfg.SelectedPath = _folderName;
-                dfg.ShowFullPathInEditBox = true;
+                FolderBrowserDialogEx folderDialog = new FolderBrowserDialogEx();
+                folderDialog.Description = "Select a folder for the received files:";
+                folderDialog.ShowNewFolderButton = true;
+                folderDialog.ShowEditBox = true;
+                folderDialog.SelectedPath = _folderName;
+                folderDialog.ShowFullPathInEditBox = true;
                 //set the root folder     
-                dfg.RootFolder = Environment.SpecialFolder.Desktop;
+                folderDialog.RootFolder = Environment.SpecialFolder.Desktop;
                 // Show the FolderBrowserDialogEx.     
-                DialogResult result = dfg.ShowDialog();
+                DialogResult result = folderDialog.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
-                    _folderName = dfg.SelectedPath;
+                    _folderName = folderDialog.SelectedPath;
                     String tempPath = Path.GetTempFileName();
                     Task.Factory.StartNew(() =>
                     {

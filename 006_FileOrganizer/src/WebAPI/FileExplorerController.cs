@@ -115,9 +115,9 @@ namespace FileOrganizer.WebAPI
             if (!GatewayAccessManager.Auth(item.GatewayId, User)) return null;
             
             var gateway = Gateways.GetItemById(item.GatewayId);
-            var now = gateway.DestinationPath;
-            var file = Path.Combine(now, String.Join(Path.DirectorySeparatorChar.ToString(), item.Paths.ToArray()), item.ExplorerItem.Name);
-            if (!isInsideFolder(now, file)) return null;
+            var gatewayFolder = gateway.DestinationPath;
+            var file = Path.Combine(gatewayFolder, String.Join(Path.DirectorySeparatorChar.ToString(), item.Paths.ToArray()), item.ExplorerItem.Name);
+            if (!isInsideFolder(gatewayFolder, file)) return null;
 
             return retrieveFileInfo(file);
         }
@@ -127,9 +127,9 @@ namespace FileOrganizer.WebAPI
             if (!GatewayAccessManager.Auth(item.GatewayId, User)) return Unauthorized();
             
             var gateway = Gateways.GetItemById(item.GatewayId);
-            var now = gateway.DestinationPath;
-            var file = Path.Combine(now, String.Join(Path.DirectorySeparatorChar.ToString(), item.Paths.ToArray()), item.ExplorerItem.Name);
-            if (!isInsideFolder(now, file)) return BadRequest();
+            var gatewayFolder = gateway.DestinationPath;
+            var file = Path.Combine(gatewayFolder, String.Join(Path.DirectorySeparatorChar.ToString(), item.Paths.ToArray()), item.ExplorerItem.Name);
+            if (!isInsideFolder(gatewayFolder, file)) return BadRequest();
 
             System.Drawing.Image image;
             ImageFormat imageFormat;
