@@ -34,14 +34,14 @@ namespace Enterprise.AppServer
             Microsoft.Practices.EnterpriseLibrary.Logging.Logger.Write("Start Web Module", "Performance");
             Task.Factory.StartNew(() =>
             {
-                int portal = 11995;
-                int newPortal = RuntimeStorage.GetConfiguration<int>("PortNumber");
-                if (newPortal != 0)
+                int port = 11995;
+                int configuredPort = RuntimeStorage.GetConfiguration<int>("PortNumber");
+                if (configuredPort != 0)
                 {
-                    portal = newPortal;
+                    port = configuredPort;
                 }
 
-                string uri = "http://*:" + portal + "/";
+                string uri = "http://*:" + port + "/";
                 Container.RegisterType<IGrasslandSecurityGuard, GrasslandSecurityGuard>("Web", new PerResolveLifetimeManager());
                 Microsoft.Practices.EnterpriseLibrary.Logging.Logger.Write("App Path:" + Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "App"), "Performance");
                 if (Directory.Exists(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "App")) == true)

@@ -26,9 +26,9 @@ namespace Enterprise.AppServer.WebAPI
             }
 
 
-            var battered = SalesBills.GetCollection(condition, nameof(SalesBill.Branch));
+            var bills = SalesBills.GetCollection(condition, nameof(SalesBill.Branch));
 
-            return battered.OrderBy(x => x.Document.DocumentId).GroupBy(x => x.BranchId).Select(x => new {
+            return bills.OrderBy(x => x.Document.DocumentId).GroupBy(x => x.BranchId).Select(x => new {
                 Id = x.Key,
                 Name = x.First().Branch.Name,
                 Bills = x.GroupBy(y => y.Date.Date).Select(y => new

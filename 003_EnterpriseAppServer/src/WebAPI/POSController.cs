@@ -43,19 +43,19 @@ namespace Enterprise.AppServer.WebAPI
 
             if (orderPointsLayout != null)
             {
-                var orderPointS = orderPointsLayout.RetrieveOrderPoint(model.OrderPointId);
+                var orderPoint = orderPointsLayout.RetrieveOrderPoint(model.OrderPointId);
 
 
-                if (orderPointS != null)
+                if (orderPoint != null)
                 {
                     if (model.Delete != Guid.Empty)
                     {
 
 
-                        var deleting = orderPointS.ItemsOrdered.FirstOrDefault(x => x.Guid == model.Delete);
+                        var deleting = orderPoint.ItemsOrdered.FirstOrDefault(x => x.Guid == model.Delete);
                         if (deleting != null)
                         {
-                            orderPointS.ItemsOrdered.Remove(deleting);
+                            orderPoint.ItemsOrdered.Remove(deleting);
 
                         }
                     }
@@ -65,25 +65,25 @@ namespace Enterprise.AppServer.WebAPI
                         {
                             x.Price = x.UnitPrice * x.Quantity;
                         });
-                        var oldOrder = orderPointS.ItemsOrdered.ToList();
+                        var oldOrder = orderPoint.ItemsOrdered.ToList();
                         var newOrder = model.Carts.ToList();
                         if (newOrder.Count == 0)
                         {
-                            orderPointS.ItemsOrdered = new System.Collections.ObjectModel.ObservableCollection<CartListItem>();
+                            orderPoint.ItemsOrdered = new System.Collections.ObjectModel.ObservableCollection<CartListItem>();
                         }
                         else
                         {
                             var orderItems = model.Carts.Select(y => y.Guid).ToList();
                             var newItems = oldOrder.Where(x => !orderItems.Contains(x.Guid)).ToList();
-                            orderPointS.ItemsOrdered = new System.Collections.ObjectModel.ObservableCollection<CartListItem>(model.Carts);
+                            orderPoint.ItemsOrdered = new System.Collections.ObjectModel.ObservableCollection<CartListItem>(model.Carts);
                             newItems.ForEach(x =>
                             {
-                                orderPointS.ItemsOrdered.Add(x);
+                                orderPoint.ItemsOrdered.Add(x);
                             });
                         }
 
                     }
-                    orderPointsLayout.Refresh(orderPointS);
+                    orderPointsLayout.Refresh(orderPoint);
 
                 }
             }
@@ -109,11 +109,11 @@ namespace Enterprise.AppServer.WebAPI
 
             if(orderPointsLayout != null)
             {
-                var orderPoints = orderPointsLayout.RetrieveOrderPoint(orderPointId);
+                var orderPoint = orderPointsLayout.RetrieveOrderPoint(orderPointId);
 
-                if(orderPoints != null)
+                if(orderPoint != null)
                 {
-                    orderPoints.ItemsOrdered.ToList().ForEach(x =>
+                    orderPoint.ItemsOrdered.ToList().ForEach(x =>
                     {
                         x.IsSelected = false;
                         if(x.Guid == Guid.Empty)
@@ -122,13 +122,13 @@ namespace Enterprise.AppServer.WebAPI
                         }
                     });
 
-                    orderPoints.LastUpdated = DateTime.Now;
+                    orderPoint.LastUpdated = DateTime.Now;
                     var model = new OrderPointModel
                     {
-                        LastUpdate = orderPoints.LastUpdated,
+                        LastUpdate = orderPoint.LastUpdated,
                         OrderPointId = orderPointId,
-                        OrderPointName = orderPoints.OrderPointName,
-                        Carts = orderPoints.ItemsOrdered.ToList()
+                        OrderPointName = orderPoint.OrderPointName,
+                        Carts = orderPoint.ItemsOrdered.ToList()
                 };
 
 

@@ -141,8 +141,8 @@ namespace Enterprise.AppServer.WebAPI
                 return BadRequest("Serial Number duplicate");
             }
 
-            var serial2 = serialService.GetCollection(string.Format("it.Dynamic.Expansion LIKE '%\"SecondarySerial\":\"{0}\"%'", EscapeLiteral(model.Serial)), new string[] { "Stock" }).FirstOrDefault();
-            if (serial2 != null)
+            var secondarySerial = serialService.GetCollection(string.Format("it.Dynamic.Expansion LIKE '%\"SecondarySerial\":\"{0}\"%'", EscapeLiteral(model.Serial)), new string[] { "Stock" }).FirstOrDefault();
+            if (secondarySerial != null)
             {
                 return BadRequest("Serial Number duplicate");
             }
@@ -176,19 +176,19 @@ namespace Enterprise.AppServer.WebAPI
             });
 
 
-            var serialified = serialService.GetCollection(string.Format("it.Serial = '{0}'", EscapeLiteral(unit.Serials.First())), new string[] { "Stock" }).First();
+            var receivedSerial = serialService.GetCollection(string.Format("it.Serial = '{0}'", EscapeLiteral(unit.Serials.First())), new string[] { "Stock" }).First();
             switch (model.ProductCondition)
             {
                 case ProductCondition.Faulty:
-                    serialified.Stock.Status = StockStatus.Faulty;
+                    receivedSerial.Stock.Status = StockStatus.Faulty;
                     break;
 
                 case ProductCondition.PartiallyWorking:
-                    serialified.Stock.Status = StockStatus.PartiallyFaulty;
+                    receivedSerial.Stock.Status = StockStatus.PartiallyFaulty;
                     break;
 
             }
-            stockService.Submit(serialified.Stock);
+            stockService.Submit(receivedSerial.Stock);
 
             return Ok();
         }

@@ -38,8 +38,8 @@ namespace Enterprise.AppServer.WebAPI
                 return BadRequest("Serial Number duplicate");
             }
 
-            StockSerial sSerial = serialService.GetCollection(string.Format("it.Dynamic.Expansion LIKE '%\"SecondarySerial\":\"{0}\"%'", EscapeLiteral(model.Serial)), "Stock").FirstOrDefault();
-            if (sSerial != null)
+            StockSerial secondarySerial = serialService.GetCollection(string.Format("it.Dynamic.Expansion LIKE '%\"SecondarySerial\":\"{0}\"%'", EscapeLiteral(model.Serial)), "Stock").FirstOrDefault();
+            if (secondarySerial != null)
             {
                 return BadRequest("Serial Number duplicate");
             }
@@ -73,17 +73,17 @@ namespace Enterprise.AppServer.WebAPI
                 DocLink = new Grassland.Domain.EntityLink { EntityType = "Purchase", ItemIdentifier = model.PurchaseOrderNumber, LinkedId = model.PurchaseOrderId, Name = "Purchase", TypeName = "Purchase" }
             });
 
-            StockSerial sSerial2 = serialService.GetCollection(string.Format("it.Serial = '{0}'", EscapeLiteral(sUnit.Serials.First())), "Stock").First();
+            StockSerial receivedSerial = serialService.GetCollection(string.Format("it.Serial = '{0}'", EscapeLiteral(sUnit.Serials.First())), "Stock").First();
             switch (model.ProductCondition)
             {
                 case ProductCondition.Faulty:
-                    sSerial2.Stock.Status = StockStatus.Faulty;
+                    receivedSerial.Stock.Status = StockStatus.Faulty;
                     break;
                 case ProductCondition.PartiallyWorking:
-                    sSerial2.Stock.Status = StockStatus.PartiallyFaulty;
+                    receivedSerial.Stock.Status = StockStatus.PartiallyFaulty;
                     break;
             }
-            stockService.Submit(sSerial2.Stock);
+            stockService.Submit(receivedSerial.Stock);
             return Ok();
         }
 
