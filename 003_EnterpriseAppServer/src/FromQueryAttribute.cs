@@ -14,12 +14,11 @@ namespace Enterprise.AppServer
     {
         public override HttpParameterBinding GetBinding(HttpParameterDescriptor parameter)
         {
-            var binding = new FromQueryParameterBinding(parameter)
+            return new FromQueryParameterBinding(parameter)
             {
                 ParameterName = parameter.ParameterName,
                 ParameterType = parameter.ParameterType
             };
-            return binding;
         }
 
         public partial class FromQueryParameterBinding : HttpParameterBinding

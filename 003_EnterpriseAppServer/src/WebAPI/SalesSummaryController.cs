@@ -22,8 +22,7 @@ namespace Enterprise.AppServer.WebAPI
             {
                 condition = string.Format("(it.Document.Date >= DATETIME'{0:yyyy-MM-dd HH:mm}' AND it.Document.Date < DATETIME'{1:yyyy-MM-dd HH:mm}') AND (it.BranchId = {2})", start, end, branchId);
             }
-            var report = SalesSummaryReportService.GetCollection(condition, new string[] { "Branch" });
-            return report;
+            return SalesSummaryReportService.GetCollection(condition, new string[] { "Branch" });
         }
 
     }

@@ -35,8 +35,7 @@ namespace Enterprise.AppServer.WebAPI
                 includes = data.Select(x => x.Trim()).ToArray();
 
             }
-            var entity = Service.GetItem(id, includes);
-            return entity;
+            return Service.GetItem(id, includes);
         }
 
         [Route("Query")]

@@ -39,8 +39,7 @@ namespace Enterprise.AppServer.WebAPI
             {
                 condition = "it.ProductId = {1}";
             }
-            var report = StockService.GetCollection(string.Format(condition, storeId, productId), new string[] { "Product", "Store" });
-            return report;
+            return StockService.GetCollection(string.Format(condition, storeId, productId), new string[] { "Product", "Store" });
         }
 
         [Route("StockTake")]
@@ -51,8 +50,7 @@ namespace Enterprise.AppServer.WebAPI
             {
                 condition += " AND it.StoreId = " + storeId;
             }
-            var stock_unit = StockUnits.GetCollection("?query=" + condition);
-            return stock_unit;
+            return StockUnits.GetCollection("?query=" + condition);
         }
 
         [Route("StockTakeConfirm")]
