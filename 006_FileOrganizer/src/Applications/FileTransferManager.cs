@@ -9,7 +9,6 @@ using Grassland.Foundation;
 using Grassland.Host;
 using Microsoft.Practices.Unity;
 
-using SWSFile = System.Windows.Shapes.Path;
 using FileOrganizer.Common;
 using FileOrganizer.Domains.DTO;
 using FileOrganizer.Domains;
