@@ -106,10 +106,10 @@ namespace Grassland.Utilties
                         if (expression.Contains("["))
                         {
                             Regex highlighterRegex = new Regex(@"\[(?<indexer>\d*)\]");
-                            var match2 = highlighterRegex.Match(expression);
-                            if (match2 != null)
+                            var indexerMatch = highlighterRegex.Match(expression);
+                            if (indexerMatch != null)
                             {
-                                int indexer = Convert.ToInt32(match2.Groups["indexer"].ToString());
+                                int indexer = Convert.ToInt32(indexerMatch.Groups["indexer"].ToString());
                                 expression = highlighterRegex.Replace(expression, string.Empty);
                                 bindResult.Type = BindResultType.Single;
                                 bindResult.Result = useFilters(filterNames.Zip(filterParameters, (x, y) => new Tuple<string, string>(x, y)).ToList(), translateSyntax(bag, expression, indexer));
@@ -198,7 +198,7 @@ namespace Grassland.Utilties
             string theNamespace = bag.First().Value.GetType().Namespace;
             string cscode = string.Format(formatString, String.Join(Environment.NewLine, declarations), expression, String.Join(Environment.NewLine, namespaces.Select(x => string.Format("using {0};", x))));
             var script = CSScript.Evaluator.LoadDelegate<Func<Dictionary<string, object>, object>>(cscode);
-            Dictionary<string, object> bag2 = bag.ToDictionary(x => x.Key, x =>
+            Dictionary<string, object> iterationBag = bag.ToDictionary(x => x.Key, x =>
              {
                  if (x.Value.GetType().GetInterfaces().Contains(typeof(System.Collections.IEnumerable)) && !(x.Value is string))
                  {
@@ -211,8 +211,7 @@ namespace Grassland.Utilties
                  }
                  return x.Value;
              });
-            var result = script(bag2);
-            return result;
+            return script(iterationBag);
         }
 
         public void ProcessTemplate(Dictionary<string, object> dataBag)
@@ -248,8 +247,8 @@ namespace Grassland.Utilties
             }
             List<Paragraph> documentParagraphs = document.Paragraphs;
             //Load all paragraph out of table.
-            List<Paragraph> parasExcId3 = footerParagraphs.Union(headerParagraphs).Union(documentParagraphs).Where(x => x.ParentContainer != ContainerType.Cell).ToList();
-            parasExcId3.ForEach(paragraph =>
+            List<Paragraph> paragraphsOutsideTables = footerParagraphs.Union(headerParagraphs).Union(documentParagraphs).Where(x => x.ParentContainer != ContainerType.Cell).ToList();
+            paragraphsOutsideTables.ForEach(paragraph =>
             {
                 bindSyntax(dataBag, paragraph.Text).ForEach(x =>
                 {
