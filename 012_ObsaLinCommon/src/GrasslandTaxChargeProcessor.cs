@@ -48,7 +48,7 @@ namespace ObsaLin.Common
             }
 
             List<TaxChargeItem> results = new List<TaxChargeItem>();
-            decimal? taxableTotal = !taxables.Any(x => x.Total.HasValue) ? new System.Nullable<decimal>() : taxables.Sum(x => x.Total);
+            decimal? taxableTotal = !taxables.Any(x => x.Total.HasValue) ? null : taxables.Sum(x => x.Total);
             if (this.taxChargeCalculationProcesses.Count == 0)
             {
                 results.Add(new TaxChargeItem()
