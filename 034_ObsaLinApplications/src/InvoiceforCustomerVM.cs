@@ -100,8 +100,7 @@ namespace ObsaLin.Applications
         {
             get
             {
-                var dic = typeof(InvoicePaymentTerm).GetValueDescription();
-                return dic;
+                return typeof(InvoicePaymentTerm).GetValueDescription();
             }
         }
         bool issueDeliveryNote;

@@ -60,8 +60,7 @@ namespace ObsaLin.Applications.Retail
                     // followed by a number become buttons.
                     if (index > 0)
                     {
-                        var output = x.ItemCode.Substring(0, index);
-                        return output;
+                        return x.ItemCode.Substring(0, index);
                     }
 
                     return string.Empty;
