@@ -152,8 +152,7 @@ namespace Grassland.Client
                 IIdentity identity = new GenericIdentity(username);
                 string[] roles = client.GetRoles(identity.Name);
 
-                IPrincipal userPrincipal = new GenericPrincipal(identity, roles);
-                UserPrincipal = userPrincipal;
+                UserPrincipal = new GenericPrincipal(identity, roles);
                 OnUserChanged();
                 OnUserLogOn();
                 return true;
