@@ -240,21 +240,21 @@ namespace GarbeZo.Services
             }
 
             {
-                // FIFO by creation date. md is the quantity still to take. Example: rows of 5 and
+                // FIFO by creation date; remaining is the quantity still to take. Example: rows of 5 and
                 // 8, selling 7, takes all 5 from the first row and 2 from the second, leaving 6.
                 var sortedList = list.OrderBy(x => x.Audit.CreatedDate).ToList();
                 // Default First-In-First-Out (FIFO)
-                var md = unit.Quantity.GetValueOrDefault();
+                var remaining = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
                 // Refused before any row is saved or deleted when the rows hold too little.
-                if (md > sortedList.Sum(x => x.Quantity))
+                if (remaining > sortedList.Sum(x => x.Quantity))
                 {
                     throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
                 foreach (var stock in sortedList)
                 {
                     // The loop stops once the request is met, so newer rows are not touched.
-                    if (md == 0)
+                    if (remaining == 0)
                     {
                         break;
                     }
@@ -262,9 +262,9 @@ namespace GarbeZo.Services
                     // The row's quantity before taking, used below to work out how much this row
                     // gave.
                     double quantity = stock.Quantity;
-                    if (md >= quantity)
+                    if (remaining >= quantity)
                     {
-                        md -= quantity;
+                        remaining -= quantity;
                         // totalPrice adds up the cost of the units taken, at each row's own unit
                         // cost. A null cost counts as 0.
                         totalPrice += (decimal)stock.Quantity * stock.UnitCost.GetValueOrDefault();
@@ -272,9 +272,9 @@ namespace GarbeZo.Services
                     }
                     else
                     {
-                        stock.Quantity -= md;
-                        totalPrice += (decimal)md * stock.UnitCost.GetValueOrDefault();
-                        md = 0;
+                        stock.Quantity -= remaining;
+                        totalPrice += (decimal)remaining * stock.UnitCost.GetValueOrDefault();
+                        remaining = 0;
                     }
                     // The sale price is set on every row touched, before it is submitted and
                     // logged.
@@ -691,32 +691,32 @@ namespace GarbeZo.Services
                 // row and leaves 2 in the second.
                 var sortedList = list.OrderBy(x => x.Audit.CreatedDate).ToList();
                 // Default First-In-First-Out (FIFO)
-                var md = unit.Quantity.GetValueOrDefault();
+                var remaining = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
                 // Refused before any row is saved or deleted when the rows hold too little.
-                if (md > sortedList.Sum(x => x.Quantity))
+                if (remaining > sortedList.Sum(x => x.Quantity))
                 {
                     throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
                 foreach (var stock in sortedList)
                 {
-                    if (md == 0)
+                    if (remaining == 0)
                     {
                         break;
                     }
 
                     double quantity = stock.Quantity;
-                    if (md >= quantity)
+                    if (remaining >= quantity)
                     {
-                        md -= quantity;
+                        remaining -= quantity;
                         totalPrice += (decimal)stock.Quantity * stock.UnitCost.GetValueOrDefault();
                         stock.Quantity = 0;
                     }
                     else
                     {
-                        stock.Quantity -= md;
-                        totalPrice += (decimal)md * stock.UnitCost.GetValueOrDefault();
-                        md = 0;
+                        stock.Quantity -= remaining;
+                        totalPrice += (decimal)remaining * stock.UnitCost.GetValueOrDefault();
+                        remaining = 0;
                     }
                     Submit(stock);
                     double q = stock.Quantity == 0 ? quantity : quantity - stock.Quantity;
@@ -784,32 +784,32 @@ namespace GarbeZo.Services
             {
                 var sortedList = list.OrderBy(x => x.Audit.CreatedDate).ToList();
                 // Default First-In-First-Out (FIFO)
-                var md = unit.Quantity.GetValueOrDefault();
+                var remaining = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
                 // Refused before any row is saved or deleted when the rows hold too little.
-                if (md > sortedList.Sum(x => x.Quantity))
+                if (remaining > sortedList.Sum(x => x.Quantity))
                 {
                     throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
                 foreach (var stock in sortedList)
                 {
-                    if (md == 0)
+                    if (remaining == 0)
                     {
                         break;
                     }
 
                     double quantity = stock.Quantity;
-                    if (md >= quantity)
+                    if (remaining >= quantity)
                     {
-                        md -= quantity;
+                        remaining -= quantity;
                         totalPrice += (decimal)stock.Quantity * stock.UnitCost.GetValueOrDefault();
                         stock.Quantity = 0;
                     }
                     else
                     {
-                        stock.Quantity -= md;
-                        totalPrice += (decimal)md * stock.UnitCost.GetValueOrDefault();
-                        md = 0;
+                        stock.Quantity -= remaining;
+                        totalPrice += (decimal)remaining * stock.UnitCost.GetValueOrDefault();
+                        remaining = 0;
                     }
                     Submit(stock);
                     double q = stock.Quantity == 0 ? quantity : quantity - stock.Quantity;
@@ -877,32 +877,32 @@ namespace GarbeZo.Services
             {
                 var sortedList = list.OrderBy(x => x.Audit.CreatedDate).ToList();
                 // Default First-In-First-Out (FIFO)
-                var md = unit.Quantity.GetValueOrDefault();
+                var remaining = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
                 // Refused before any row is saved or deleted when the rows hold too little.
-                if (md > sortedList.Sum(x => x.Quantity))
+                if (remaining > sortedList.Sum(x => x.Quantity))
                 {
                     throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
                 foreach (var stock in sortedList)
                 {
-                    if (md == 0)
+                    if (remaining == 0)
                     {
                         break;
                     }
 
                     double quantity = stock.Quantity;
-                    if (md >= quantity)
+                    if (remaining >= quantity)
                     {
-                        md -= quantity;
+                        remaining -= quantity;
                         totalPrice += (decimal)stock.Quantity * stock.UnitCost.GetValueOrDefault();
                         stock.Quantity = 0;
                     }
                     else
                     {
-                        stock.Quantity -= md;
-                        totalPrice += (decimal)md * stock.UnitCost.GetValueOrDefault();
-                        md = 0;
+                        stock.Quantity -= remaining;
+                        totalPrice += (decimal)remaining * stock.UnitCost.GetValueOrDefault();
+                        remaining = 0;
                     }
                     Submit(stock);
                     double q = stock.Quantity == 0 ? quantity : quantity - stock.Quantity;
@@ -1033,32 +1033,32 @@ namespace GarbeZo.Services
                 // FIFO works as in Sell, and totalPrice collects the cost of the units taken.
                 var sortedList = list.OrderBy(x => x.Audit.CreatedDate).ToList();
                 // Default First-In-First-Out (FIFO)
-                var md = unit.Quantity.GetValueOrDefault();
+                var remaining = unit.Quantity.GetValueOrDefault();
                 decimal totalPrice = 0;
                 // Refused before any row is saved or deleted when the rows hold too little.
-                if (md > sortedList.Sum(x => x.Quantity))
+                if (remaining > sortedList.Sum(x => x.Quantity))
                 {
                     throw new ApplicationException($"Out of Stock: {model.Id}");
                 }
                 foreach (var stock in sortedList)
                 {
-                    if (md == 0)
+                    if (remaining == 0)
                     {
                         break;
                     }
 
                     double quantity = stock.Quantity;
-                    if (md >= quantity)
+                    if (remaining >= quantity)
                     {
-                        md -= quantity;
+                        remaining -= quantity;
                         totalPrice += (decimal)stock.Quantity * stock.UnitCost.GetValueOrDefault();
                         stock.Quantity = 0;
                     }
                     else
                     {
-                        stock.Quantity -= md;
-                        totalPrice += (decimal)md * stock.UnitCost.GetValueOrDefault();
-                        md = 0;
+                        stock.Quantity -= remaining;
+                        totalPrice += (decimal)remaining * stock.UnitCost.GetValueOrDefault();
+                        remaining = 0;
                     }
                     Submit(stock);
                     double q = stock.Quantity == 0 ? quantity : quantity - stock.Quantity;
@@ -1237,28 +1237,28 @@ namespace GarbeZo.Services
             }
 
             // Default First-In-First-Out (FIFO)
-            var md = missingUnit.Quantity.GetValueOrDefault();
+            var remaining = missingUnit.Quantity.GetValueOrDefault();
             decimal totalPrice = 0;
             // A shortfall larger than the stock is not reported; the rows are simply emptied.
             foreach (var stock in stockList)
             {
-                if (md == 0)
+                if (remaining == 0)
                 {
                     break;
                 }
 
                 double quantity = stock.Quantity;
-                if (md >= quantity)
+                if (remaining >= quantity)
                 {
-                    md -= quantity;
+                    remaining -= quantity;
                     totalPrice += (decimal)stock.Quantity * stock.UnitCost.GetValueOrDefault();
                     stock.Quantity = 0;
                 }
                 else
                 {
-                    stock.Quantity -= md;
-                    totalPrice += (decimal)md * stock.UnitCost.GetValueOrDefault();
-                    md = 0;
+                    stock.Quantity -= remaining;
+                    totalPrice += (decimal)remaining * stock.UnitCost.GetValueOrDefault();
+                    remaining = 0;
                 }
                 Submit(stock);
                 double q = stock.Quantity == 0 ? quantity : quantity - stock.Quantity;
