@@ -70,7 +70,7 @@ namespace Grassland.Domain
                 }
                 else
                 {
-                    attach(item as Object);
+                    attach(item);
                 }
             }
         }
@@ -97,7 +97,7 @@ namespace Grassland.Domain
                             {
                                 x.Value.ToList().ForEach(y =>
                                     {
-                                        (collectionProperty.GetValue(item as IGrasslandChangeTracker) as System.Collections.IList).Remove(y);
+                                        (collectionProperty.GetValue(item) as System.Collections.IList).Remove(y);
                                     });
                             }
                         });
@@ -109,7 +109,7 @@ namespace Grassland.Domain
                         {
                             x.Value.ToList().ForEach(y =>
                             {
-                                (collectionProperty.GetValue(item as IGrasslandChangeTracker) as System.Collections.IList).Add(y);
+                                (collectionProperty.GetValue(item) as System.Collections.IList).Add(y);
                             });
                         }
                     });
@@ -144,8 +144,8 @@ namespace Grassland.Domain
                         var collectionProperty = item.GetType().GetProperty(x.CollectionName);
                         if (collectionProperty != null)
                         {
-                            var collection = collectionProperty.GetValue(item as IGrasslandChangeTracker);
-                            (collectionProperty.GetValue(item as IGrasslandChangeTracker) as System.Collections.IList).Add(x.Value);
+                            var collection = collectionProperty.GetValue(item);
+                            (collectionProperty.GetValue(item) as System.Collections.IList).Add(x.Value);
                         }
                     }
                 });
@@ -161,8 +161,8 @@ namespace Grassland.Domain
                         var collectionProperty = item.GetType().GetProperty(x.CollectionName);
                         if (collectionProperty != null)
                         {
-                           var collection = collectionProperty.GetValue(item as IGrasslandChangeTracker);
-                            (collectionProperty.GetValue(item as IGrasslandChangeTracker) as System.Collections.IList).Remove(x.Value);
+                           var collection = collectionProperty.GetValue(item);
+                            (collectionProperty.GetValue(item) as System.Collections.IList).Remove(x.Value);
                         }
                     }
                 });
