@@ -6,16 +6,16 @@ namespace Grassland.Domain
     [System.Runtime.Serialization.DataContract()]
     public class Profile : System.ComponentModel.INotifyPropertyChanged, Declarative.INotifyPropertyChangedAmendment
     {
-        private int M__id;
-        private System.DateTime M__lastUpdatedDate;
-        private string M__propertyNames;
-        private string M__propertyValuesString;
-        private byte[] M__propertyValuesBinary;
+        private int id;
+        private System.DateTime lastUpdatedDate;
+        private string propertyNames;
+        private string propertyValuesString;
+        private byte[] propertyValuesBinary;
         /// <summary>
         /// The handler is stored in this internal field and not in a compiler-generated event, so
         /// NotifyPropertyChanged below can invoke it directly.
         /// </summary>
-        internal System.ComponentModel.PropertyChangedEventHandler M__propertyChanged;
+        internal System.ComponentModel.PropertyChangedEventHandler propertyChanged;
 
         /// <summary>
         /// Occurs when a property value changes.
@@ -26,12 +26,12 @@ namespace Grassland.Domain
             {
                 // Delegate combine and remove are not made atomic here, so subscriptions from
                 // several threads at once can lose a handler.
-                this.M__propertyChanged += value;
+                this.propertyChanged += value;
             }
 
             remove
             {
-                this.M__propertyChanged -= value;
+                this.propertyChanged -= value;
             }
         }
 
@@ -43,7 +43,7 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__id;
+                return this.id;
             }
 
             set
@@ -51,7 +51,7 @@ namespace Grassland.Domain
                 // The old value is captured before the field is written so the notifier can
                 // compare the value before and after the assignment.
                 int oldValue = this.Id;
-                this.M__id = value;
+                this.id = value;
                 Declarative.NotificationAmender<Profile>.OnPropertyChanged<int>(this, "Id", oldValue, value, this.Id);
             }
         }
@@ -64,13 +64,13 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__lastUpdatedDate;
+                return this.lastUpdatedDate;
             }
 
             set
             {
                 System.DateTime oldValue = this.LastUpdatedDate;
-                this.M__lastUpdatedDate = value;
+                this.lastUpdatedDate = value;
                 Declarative.NotificationAmender<Profile>.OnPropertyChanged<System.DateTime>(this, "LastUpdatedDate", oldValue, value, this.LastUpdatedDate);
             }
         }
@@ -83,13 +83,13 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__propertyNames;
+                return this.propertyNames;
             }
 
             set
             {
                 string oldValue = this.PropertyNames;
-                this.M__propertyNames = value;
+                this.propertyNames = value;
                 Declarative.NotificationAmender<Profile>.OnPropertyChanged<string>(this, "PropertyNames", oldValue, value, this.PropertyNames);
             }
         }
@@ -102,13 +102,13 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__propertyValuesString;
+                return this.propertyValuesString;
             }
 
             set
             {
                 string oldValue = this.PropertyValuesString;
-                this.M__propertyValuesString = value;
+                this.propertyValuesString = value;
                 Declarative.NotificationAmender<Profile>.OnPropertyChanged<string>(this, "PropertyValuesString", oldValue, value, this.PropertyValuesString);
             }
         }
@@ -121,13 +121,13 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__propertyValuesBinary;
+                return this.propertyValuesBinary;
             }
 
             set
             {
                 byte[] oldValue = this.PropertyValuesBinary;
-                this.M__propertyValuesBinary = value;
+                this.propertyValuesBinary = value;
                 // The array is stored by reference, so changing its elements in place raises no
                 // notification; only assigning a new array does.
                 Declarative.NotificationAmender<Profile>.OnPropertyChanged<byte[]>(this, "PropertyValuesBinary", oldValue, value, this.PropertyValuesBinary);
@@ -153,8 +153,8 @@ namespace Grassland.Domain
         {
             // With no subscribers the field is null, and the notification is dropped instead of
             // throwing.
-            if ((this.M__propertyChanged != null))
-                this.M__propertyChanged(this, args);
+            if ((this.propertyChanged != null))
+                this.propertyChanged(this, args);
         }
     }
 }

@@ -10,20 +10,20 @@ namespace Grassland.Domain
     [System.Runtime.Serialization.DataContract()]
     public class Role : GrasslandAuditable, Declarative.INotifyPropertyChangedAmendment
     {
-        private string M__name;
+        private string name;
         /// <summary>
         /// ApplicationId and Application are set separately; assigning one does not update the
         /// other.
         /// </summary>
-        private int M__applicationId;
-        private Application M__application;
-        private System.Collections.Generic.ICollection<User> M__users;
+        private int applicationId;
+        private Application application;
+        private System.Collections.Generic.ICollection<User> users;
         /// <summary>
         /// A null AuthorizationId means the role has no authorization record, so Authorization may
         /// be null as well.
         /// </summary>
-        private int? M__authorizationId;
-        private RoleAuthorization M__authorization;
+        private int? authorizationId;
+        private RoleAuthorization authorization;
 
         public Role()
         {
@@ -41,7 +41,7 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__name;
+                return this.name;
             }
 
             set
@@ -49,7 +49,7 @@ namespace Grassland.Domain
                 // The old value is read through the getter before the field is overwritten, so the
                 // notifier receives the value the property had before this assignment.
                 string oldValue = this.Name;
-                this.M__name = value;
+                this.name = value;
                 // The value is passed twice: once as assigned and once read back through the
                 // getter, so the notifier sees what the property now reports.
                 Declarative.NotificationAmender<Role>.OnPropertyChanged<string>(this, "Name", oldValue, value, this.Name);
@@ -64,13 +64,13 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__applicationId;
+                return this.applicationId;
             }
 
             set
             {
                 int oldValue = this.ApplicationId;
-                this.M__applicationId = value;
+                this.applicationId = value;
                 Declarative.NotificationAmender<Role>.OnPropertyChanged<int>(this, "ApplicationId", oldValue, value, this.ApplicationId);
             }
         }
@@ -83,13 +83,13 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__application;
+                return this.application;
             }
 
             set
             {
                 Application oldValue = this.Application;
-                this.M__application = value;
+                this.application = value;
                 Declarative.NotificationAmender<Role>.OnPropertyChanged<Application>(this, "Application", oldValue, value, this.Application);
             }
         }
@@ -102,7 +102,7 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__users;
+                return this.users;
             }
 
             set
@@ -110,7 +110,7 @@ namespace Grassland.Domain
                 // Replacing the whole collection raises a Users change, while adding or removing
                 // members of the existing collection raises nothing from this setter.
                 System.Collections.Generic.ICollection<User> oldValue = this.Users;
-                this.M__users = value;
+                this.users = value;
                 Declarative.NotificationAmender<Role>.OnPropertyChanged<System.Collections.Generic.ICollection<User>>(this, "Users", oldValue, value, this.Users);
             }
         }
@@ -123,13 +123,13 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__authorizationId;
+                return this.authorizationId;
             }
 
             set
             {
                 int? oldValue = this.AuthorizationId;
-                this.M__authorizationId = value;
+                this.authorizationId = value;
                 Declarative.NotificationAmender<Role>.OnPropertyChanged<int?>(this, "AuthorizationId", oldValue, value, this.AuthorizationId);
             }
         }
@@ -142,13 +142,13 @@ namespace Grassland.Domain
         {
             get
             {
-                return this.M__authorization;
+                return this.authorization;
             }
 
             set
             {
                 RoleAuthorization oldValue = this.Authorization;
-                this.M__authorization = value;
+                this.authorization = value;
                 Declarative.NotificationAmender<Role>.OnPropertyChanged<RoleAuthorization>(this, "Authorization", oldValue, value, this.Authorization);
             }
         }
