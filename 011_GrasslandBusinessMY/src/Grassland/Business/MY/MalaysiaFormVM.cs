@@ -784,9 +784,9 @@ namespace Grassland.Business.MY
         /// <summary>
         /// This raises the event args passed in by the declarative notification helper.
         /// </summary>
-        void Grassland.Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs arg0)
+        void Grassland.Declarative.INotifyPropertyChangedAmendment.NotifyPropertyChanged(System.ComponentModel.PropertyChangedEventArgs args)
         {
-            Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, arg0);
+            Grassland.Declarative.NotifyHelper.RaiseArgEvent(this, args);
         }
 
         #endregion
