@@ -105,11 +105,11 @@ namespace GarbeZo.Services
                     }
                     stockSerial.Dynamic.Serialize();
                     stock.Serials.Add(stockSerial);
-                    var stock1 = Submit(stock);
+                    var savedStock = Submit(stock);
 
                     if (recordStockTransaction)
                     {
-                        StockTransactions.Buy(stock1, documentLink, serial, secondarySerial);
+                        StockTransactions.Buy(savedStock, documentLink, serial, secondarySerial);
                     }
                 }
             }
@@ -127,11 +127,11 @@ namespace GarbeZo.Services
                     StockStateId = unit.StockStateId,
                     Link = documentLink
                 };
-                var stock1 = Submit(stock);
+                var savedStock = Submit(stock);
 
                 if (recordStockTransaction)
                 {
-                    StockTransactions.Buy(stock1, documentLink);
+                    StockTransactions.Buy(savedStock, documentLink);
                 }
             }
         }
@@ -344,11 +344,11 @@ namespace GarbeZo.Services
                     stock.Serials = new List<StockSerial>();
                     StockSerial stockSerial = new StockSerial() { Serial = serial, SecondarySerial = tran.SecondarySerial };
                     stock.Serials.Add(stockSerial);
-                    Stock stock1 = Submit(stock);
+                    Stock savedStock = Submit(stock);
 
                     if (recordStockTransaction)
                     {
-                        StockTransactions.Return(stock1, documentLink, serial, stockSerial.SecondarySerial);
+                        StockTransactions.Return(savedStock, documentLink, serial, stockSerial.SecondarySerial);
                     }
                 }
             }
@@ -378,11 +378,11 @@ namespace GarbeZo.Services
                     Quantity = unit.Quantity.GetValueOrDefault()
                 };
                 stock.UnitCost = cost;
-                var stock1 = Submit(stock);
+                var savedStock = Submit(stock);
 
                 if (recordStockTransaction)
                 {
-                    StockTransactions.Return(stock1, documentLink);
+                    StockTransactions.Return(savedStock, documentLink);
                 }
             }
         }
@@ -423,12 +423,12 @@ namespace GarbeZo.Services
                     stockSerial.SecondarySerial = tran.SecondarySerial;
                 }
                 newstock.Serials.Add(stockSerial);
-                var stock1 = Submit(newstock);
+                var savedStock = Submit(newstock);
 
                 if (recordStockTransaction)
                 {
                     // Logged against the original entry's link, not a new document.
-                    StockTransactions.VoidReturn(stock1, tran.Link, tran.Serial, stockSerial.SecondarySerial);
+                    StockTransactions.VoidReturn(savedStock, tran.Link, tran.Serial, stockSerial.SecondarySerial);
                 }
             });
         }
@@ -476,11 +476,11 @@ namespace GarbeZo.Services
                     }
                     stock.Serials = new List<StockSerial>();
                     stock.Serials.Add(new StockSerial { Serial = serial });
-                    var stock1 = Submit(stock);
+                    var savedStock = Submit(stock);
 
                     if (recordStockTransaction)
                     {
-                        StockTransactions.Return(stock1, documentLink, serial);
+                        StockTransactions.Return(savedStock, documentLink, serial);
                     }
                 }
             }
@@ -508,11 +508,11 @@ namespace GarbeZo.Services
                     Quantity = unit.Quantity.GetValueOrDefault()
                 };
                 stock.UnitCost = cost;
-                var stock1 = Submit(stock);
+                var savedStock = Submit(stock);
 
                 if (recordStockTransaction)
                 {
-                    StockTransactions.MaterialReturn(stock1, documentLink);
+                    StockTransactions.MaterialReturn(savedStock, documentLink);
                 }
             }
         }
@@ -558,11 +558,11 @@ namespace GarbeZo.Services
                     };
                     stock.Serials = new List<StockSerial>();
                     stock.Serials.Add(new StockSerial { Serial = serial });
-                    var stock1 = Submit(stock);
+                    var savedStock = Submit(stock);
 
                     if (recordStockTransaction)
                     {
-                        StockTransactions.StockReceive(stock1, documentLink, serial);
+                        StockTransactions.StockReceive(savedStock, documentLink, serial);
                     }
                 }
             }
@@ -578,11 +578,11 @@ namespace GarbeZo.Services
                     StockStateId = unit.StockStateId,
                     Link = documentLink
                 };
-                var stock1 = Submit(stock);
+                var savedStock = Submit(stock);
 
                 if (recordStockTransaction)
                 {
-                    StockTransactions.StockReceive(stock1, documentLink);
+                    StockTransactions.StockReceive(savedStock, documentLink);
                 }
             }
         }
@@ -606,11 +606,11 @@ namespace GarbeZo.Services
                     };
                     stock.Serials = new List<StockSerial>();
                     stock.Serials.Add(new StockSerial { Serial = serial });
-                    var stock1 = Submit(stock);
+                    var savedStock = Submit(stock);
 
                     if (recordStockTransaction)
                     {
-                        StockTransactions.Produce(stock1, documentLink, serial);
+                        StockTransactions.Produce(savedStock, documentLink, serial);
                     }
                 }
             }
@@ -626,11 +626,11 @@ namespace GarbeZo.Services
                     StockStateId = unit.StockStateId,
                     Link = documentLink
                 };
-                var stock1 = Submit(stock);
+                var savedStock = Submit(stock);
 
                 if (recordStockTransaction)
                 {
-                    StockTransactions.Produce(stock1, documentLink);
+                    StockTransactions.Produce(savedStock, documentLink);
                 }
             }
         }
@@ -985,10 +985,10 @@ namespace GarbeZo.Services
 
                         stock.Quantity -= 1;
                         // The row returned by Submit decides whether the row is deleted.
-                        var stock1 = Submit(stock);
-                        if (stock1.Quantity == 0)
+                        var savedStock = Submit(stock);
+                        if (savedStock.Quantity == 0)
                         {
-                            Delete(stock1);
+                            Delete(savedStock);
                         }
 
                         if (recordStockTransaction)
@@ -1087,10 +1087,10 @@ namespace GarbeZo.Services
                 };
                 // The transfer line is stored both as a column and in the extension.
                 newStock.Dynamic.Extension.StockTransferLineId = transferLineId;
-                var stock1 = Submit(newStock);
+                var savedStock = Submit(newStock);
                 if (recordStockTransaction)
                 {
-                    StockTransactions.Transfer(stock1, docLink);
+                    StockTransactions.Transfer(savedStock, docLink);
                 }
             }
         }
@@ -1196,11 +1196,11 @@ namespace GarbeZo.Services
                 StockStateId = extraUnit.StockStateId,
                 Link = docLink,
             };
-            var stock1 = Submit(stock);
+            var savedStock = Submit(stock);
 
             if (recordStockTransaction)
             {
-                StockTransactions.StockTakeExtra(stock1, docLink);
+                StockTransactions.StockTakeExtra(savedStock, docLink);
             }
         }
 
@@ -1282,11 +1282,11 @@ namespace GarbeZo.Services
         {
             // Makes an InTransfer row available as normal stock.
             stock.Status = StockStatus.Normal;
-            var stock1 = Submit(stock);
+            var savedStock = Submit(stock);
 
             if (recordStockTransaction)
             {
-                StockTransactions.TransferIn(stock1, docLink);
+                StockTransactions.TransferIn(savedStock, docLink);
             }
         }
 
@@ -1317,11 +1317,11 @@ namespace GarbeZo.Services
         {
             stock.Status = StockStatus.WorkInProgress;
             stock.Link = docLink;
-            var stock1 = Submit(stock);
+            var savedStock = Submit(stock);
 
             if (recordStockTransaction)
             {
-                StockTransactions.WorkInProgress(stock1, docLink);
+                StockTransactions.WorkInProgress(savedStock, docLink);
             }
         }
 
