@@ -118,11 +118,11 @@ namespace GarbeZo.Services.DTOServices
 
         public MaterialProcessDTO IndirectMaterialIssueNoteProcessed(int indirectMaterialIssueNoteId)
         {
-            var m = IndirectMaterialIssueNotes.GetItemById(indirectMaterialIssueNoteId, new[] { "IndirectMaterialIssueNoteLines.RawMaterial" });
+            var note = IndirectMaterialIssueNotes.GetItemById(indirectMaterialIssueNoteId, new[] { "IndirectMaterialIssueNoteLines.RawMaterial" });
             // Stock movements are submitted line by line before the note itself is saved; a note
             // the stock check refuses posts none and is not marked Issued.
-            var m1 = processed(m);
-            m1 = IndirectMaterialIssueNotes.Submit(m1);
+            var processedNote = processed(note);
+            processedNote = IndirectMaterialIssueNotes.Submit(processedNote);
             // The result echoes only the type and the id that was passed in, not the saved
             // document.
             return new MaterialProcessDTO
@@ -177,9 +177,9 @@ namespace GarbeZo.Services.DTOServices
 
         public MaterialProcessDTO MaterialIssueNoteProcessed(int materialIssueNoteId)
         {
-            var m = MaterialIssueNotes.GetItemById(materialIssueNoteId, new[] { "MaterialIssueNoteLines.RawMaterial" });
-            var m1 = processed(m);
-            m1 = MaterialIssueNotes.Submit(m1);
+            var note = MaterialIssueNotes.GetItemById(materialIssueNoteId, new[] { "MaterialIssueNoteLines.RawMaterial" });
+            var processedNote = processed(note);
+            processedNote = MaterialIssueNotes.Submit(processedNote);
             return new MaterialProcessDTO
             {
                 Type = MaterialProcessType.MaterialIssueNote,
@@ -231,9 +231,9 @@ namespace GarbeZo.Services.DTOServices
         public MaterialProcessDTO MaterialReturnNoteProcessed(int materialReturnNoteId)
         {
             // WorkOrder is also loaded with the return note.
-            var m = MaterialReturnNotes.GetItemById(materialReturnNoteId, new[] { "MaterialReturnNoteLines.RawMaterial", "WorkOrder" });
-            var m1 = processed(m);
-            m1 = MaterialReturnNotes.Submit(m1);
+            var note = MaterialReturnNotes.GetItemById(materialReturnNoteId, new[] { "MaterialReturnNoteLines.RawMaterial", "WorkOrder" });
+            var processedNote = processed(note);
+            processedNote = MaterialReturnNotes.Submit(processedNote);
             return new MaterialProcessDTO
             {
                 Type = MaterialProcessType.MaterialReturnNote,
@@ -268,12 +268,12 @@ namespace GarbeZo.Services.DTOServices
         {
             // The include path loads WorkOrder, BillOfMaterial and Product together, because
             // approved reads all three.
-            var m = WorkSheets.GetItemById(workSheetId, new[] { "WorkOrder.BillOfMaterial.Product" });
-            var m1 = approved(m);
+            var sheet = WorkSheets.GetItemById(workSheetId, new[] { "WorkOrder.BillOfMaterial.Product" });
+            var approvedSheet = approved(sheet);
             // Status is changed in memory before the worksheet is saved. The stock movement has
             // already been submitted, so if this save fails the movement is still recorded while
             // the status is not.
-            m1 = WorkSheets.Submit(m1);
+            approvedSheet = WorkSheets.Submit(approvedSheet);
             return new MaterialProcessDTO
             {
                 Type = MaterialProcessType.WorkSheet,
