@@ -18,7 +18,6 @@ using System.IO;
 using System.Data.SqlClient;
 
 
-using GA = Grassland.Business.MY.GST.Applications; 
 
 namespace Grassland.Business.MY.Utilities
 {

@@ -9,7 +9,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Xceed.Wpf.Toolkit;
-using Color = System.Windows.Media.Color;
 
 namespace Grassland.Applications
 {
