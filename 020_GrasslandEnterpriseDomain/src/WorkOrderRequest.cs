@@ -115,9 +115,9 @@ namespace Grassland.Enterprise.Domain
                 // The previous value is captured before assignment so the amender receives the old
                 // value, the new value and the current value, in that order. The other setters in
                 // this class follow the same pattern.
-                var o = this.CustomerName;
+                var oldValue = this.CustomerName;
                 this.customerName = value;
-                NotificationAmender<WorkOrderRequest>.OnPropertyChanged(this, "CustomerName", o, value, this.CustomerName);
+                NotificationAmender<WorkOrderRequest>.OnPropertyChanged(this, "CustomerName", oldValue, value, this.CustomerName);
             }
         }
 
@@ -134,9 +134,9 @@ namespace Grassland.Enterprise.Domain
             }
             set
             {
-                var o = this.CustomerId;
+                var oldValue = this.CustomerId;
                 this.customerId = value;
-                NotificationAmender<WorkOrderRequest>.OnPropertyChanged(this, "CustomerId", o, value, this.CustomerId);
+                NotificationAmender<WorkOrderRequest>.OnPropertyChanged(this, "CustomerId", oldValue, value, this.CustomerId);
             }
         }
 
@@ -152,9 +152,9 @@ namespace Grassland.Enterprise.Domain
             }
             set
             {
-                var o = this.Customer;
+                var oldValue = this.Customer;
                 this.customer = value;
-                NotificationAmender<WorkOrderRequest>.OnPropertyChanged(this, "Customer", o, value, this.Customer);
+                NotificationAmender<WorkOrderRequest>.OnPropertyChanged(this, "Customer", oldValue, value, this.Customer);
             }
         }
 
@@ -170,9 +170,9 @@ namespace Grassland.Enterprise.Domain
             }
             set
             {
-                var o = this.Status;
+                var oldValue = this.Status;
                 this.status = value;
-                NotificationAmender<WorkOrderRequest>.OnPropertyChanged(this, "Status", o, value, this.Status);
+                NotificationAmender<WorkOrderRequest>.OnPropertyChanged(this, "Status", oldValue, value, this.Status);
             }
         }
         private TrackableCollection<WorkOrderRequestLine> workOrderRequestLines;
