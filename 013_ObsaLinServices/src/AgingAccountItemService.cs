@@ -57,7 +57,7 @@ namespace ObsaLin.Services
             List<decimal> totals = new List<decimal>();
             // Five passes with start at 30, 60, 90, 120 and 150 days back, since the loop stops
             // once start is more than 150 days ago. With the remainder after the loop, that yields
-            // exactly six totals, which lines 73-78 index as 0 to 5.
+            // exactly six totals, which the band assignments below index as 0 to 5.
             for (DateTime start = DateTime.Today.AddDays(-30); DateTime.Today - start <= TimeSpan.FromDays(150); start = start.AddDays(-30))
             {
                 // The comparison is strict, so a document dated exactly 30 days ago falls into the
