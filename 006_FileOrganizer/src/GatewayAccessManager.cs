@@ -39,7 +39,7 @@ namespace FileOrganizer
 
 		public bool Auth(int gatewayId, IPrincipal user)
 		{
-			FileOrganizerConfiguration item = Gateways.GetItemById(gatewayId, new string[0]);
+			FileOrganizerConfiguration item = Gateways.GetItemById(gatewayId);
 			bool authorized;
 			if (item != null)
 			{
@@ -76,10 +76,10 @@ namespace FileOrganizer
 		public List<FileOrganizerConfiguration> GetAvailableGateway(IPrincipal user)
 		{
 			List<FileOrganizerConfiguration> list = (
-				from x in this.FOCs.GetCollection(null, new string[0])
+				from x in this.FOCs.GetCollection(null)
 				where x.WebAccess && !x.Audit.Deleted
 				orderby x.EnableAccessCode, x.PrivateAccess, x.Id
-				select x).ToList<FileOrganizerConfiguration>();
+				select x).ToList();
 			if (user != null)
 			{
 				if (this.ConfigurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<string>((FileOrganizer.Common.NorrilorConfiguration x) => x.MasterAccessKey) != user.Identity.Name)
@@ -87,7 +87,7 @@ namespace FileOrganizer
 					list = (
 						from x in list
 						where !x.PrivateAccess || x.AccessCode == user.Identity.Name
-						select x).ToList<FileOrganizerConfiguration>();
+						select x).ToList();
 				}
 			}
 			else
@@ -95,7 +95,7 @@ namespace FileOrganizer
 				list = (
 					from x in list
 					where !x.PrivateAccess
-					select x).ToList<FileOrganizerConfiguration>();
+					select x).ToList();
 			}
 			return list;
 		}

@@ -102,7 +102,7 @@ namespace FileOrganizer
 				Thread.Sleep(8000);
 				try
 				{
-					IConfigurationManager configurationManager = this.Container.Resolve<IConfigurationManager>(new ResolverOverride[0]);
+					IConfigurationManager configurationManager = this.Container.Resolve<IConfigurationManager>();
 					bool autoUpdate = configurationManager.Set<FileOrganizer.Common.NorrilorConfiguration>().Get<bool>((FileOrganizer.Common.NorrilorConfiguration x) => x.AutoUpdate);
 					if (autoUpdate)
 					{

@@ -49,9 +49,9 @@ namespace FileOrganizer
 		{
 			lock (this.requestsLock)
 			{
-				if (this.WebRequests.Any<WebRequestDashboard>((WebRequestDashboard x) => x.Added.AddMinutes(5) < DateTime.Now))
+				if (this.WebRequests.Any(x => x.Added.AddMinutes(5) < DateTime.Now))
 				{
-					this.WebRequests.RemoveAll((WebRequestDashboard x) => x.Added.AddMinutes(5) < DateTime.Now);
+					this.WebRequests.RemoveAll(x => x.Added.AddMinutes(5) < DateTime.Now);
 					this.EventService.GetEvent<WebRequestUpdateEvent>().Publish("");
 				}
 			}
@@ -73,7 +73,7 @@ namespace FileOrganizer
 			}
 			lock (this.requestsLock)
 			{
-				if (!this.WebRequests.Any<WebRequestDashboard>((WebRequestDashboard x) => x.IPAddress == remoteIpAddress))
+				if (!this.WebRequests.Any(x => x.IPAddress == remoteIpAddress))
 				{
 					WebRequestDashboard webRequestDashboard = new WebRequestDashboard()
 					{
@@ -94,14 +94,14 @@ namespace FileOrganizer
 						{
 							webRequestDashboard.Type = "Mobile";
 						}
-					}).ContinueWith((Task x) => {
+					}).ContinueWith(x => {
 					});
 					return;
 				}
 				(
 					from x in this.WebRequests
 					where x.IPAddress == remoteIpAddress
-					select x).ToList<WebRequestDashboard>().ForEach((WebRequestDashboard x) => x.Added = DateTime.Now);
+					select x).ToList().ForEach(x => x.Added = DateTime.Now);
 			}
 		}
 
