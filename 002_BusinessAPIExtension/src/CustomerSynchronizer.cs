@@ -51,9 +51,9 @@ namespace BusinessAPIExtension
             try
             {
                 var username = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                    .Get<string>((BusinessAPIConfiguration x) => x.Synchronization.Username);
+                    .Get<string>(x => x.Synchronization.Username);
                 var password = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                    .Get<string>((BusinessAPIConfiguration x) => x.Synchronization.Password);
+                    .Get<string>(x => x.Synchronization.Password);
 
                 // Credentials are only rewritten when the user name differs from the configured
                 // one, so a changed password alone is not applied.
@@ -76,7 +76,7 @@ namespace BusinessAPIExtension
             using (var context = new EnterpriseContext())
             {
                 var lastSync = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                   .Get<DateTime>((BusinessAPIConfiguration x) => x.Synchronization.Customer.LastSyncTime);
+                   .Get<DateTime>(x => x.Synchronization.Customer.LastSyncTime);
 
                 // An unset LastSyncTime falls back to a rolling 30-day window. For example, a run
                 // at 10:00 on the 31st of a month picks up records changed after 10:00 on the 1st.
@@ -87,7 +87,7 @@ namespace BusinessAPIExtension
 
                 // sync to server.
                 var shouldSyncToServer = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                    .Get<bool>((BusinessAPIConfiguration x) => x.Synchronization.Customer.SyncToServer);
+                    .Get<bool>(x => x.Synchronization.Customer.SyncToServer);
 
                 if (shouldSyncToServer)
                 {
@@ -123,7 +123,7 @@ namespace BusinessAPIExtension
 
                 // sync to client.
                 var shouldSyncToClient = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                       .Get<bool>((BusinessAPIConfiguration x) => x.Synchronization.Customer.SyncToClient);
+                       .Get<bool>(x => x.Synchronization.Customer.SyncToClient);
 
                 if (shouldSyncToClient)
                 {

@@ -50,9 +50,9 @@ namespace BusinessAPIExtension
             try
             {
                 var username = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                    .Get<string>((BusinessAPIConfiguration x) => x.Synchronization.Username);
+                    .Get<string>(x => x.Synchronization.Username);
                 var password = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                    .Get<string>((BusinessAPIConfiguration x) => x.Synchronization.Password);
+                    .Get<string>(x => x.Synchronization.Password);
 
                 // Credentials are only rewritten when the user name differs, so a changed password
                 // alone is not applied.
@@ -71,7 +71,7 @@ namespace BusinessAPIExtension
             #endregion
 
             var lastSyncTime = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                .Get<DateTime>((BusinessAPIConfiguration x) => x.Synchronization.Product.LastSyncTime);
+                .Get<DateTime>(x => x.Synchronization.Product.LastSyncTime);
 
             // An unset LastSyncTime falls back to a rolling 30-day window before the current time.
             if (lastSyncTime == DateTime.MinValue)
@@ -89,7 +89,7 @@ namespace BusinessAPIExtension
             {
                 // sync to server.
                 var shouldSyncToServer = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                    .Get<bool>((BusinessAPIConfiguration x) => x.Synchronization.Product.SyncToServer);
+                    .Get<bool>(x => x.Synchronization.Product.SyncToServer);
 
                 if (shouldSyncToServer)
                 {
@@ -122,7 +122,7 @@ namespace BusinessAPIExtension
 
                 // sync to client.
                 var shouldSyncToClient = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
-                       .Get<bool>((BusinessAPIConfiguration x) => x.Synchronization.Product.SyncToClient);
+                       .Get<bool>(x => x.Synchronization.Product.SyncToClient);
 
                 if (shouldSyncToClient)
                 {

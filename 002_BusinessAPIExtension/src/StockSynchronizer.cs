@@ -34,8 +34,8 @@ namespace BusinessAPIExtension
 		{
 			try
 			{
-				var userName = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.Username);
-				var password = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.Password);
+				var userName = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.Username);
+				var password = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.Password);
 
 				// Credentials are reset only when the configured user name differs from the one
 				// already on the stock client; the branch and product clients are updated in the
@@ -58,9 +58,9 @@ namespace BusinessAPIExtension
 			}
 			catch { }
 
-			var currentBranchId = this.ConfigurationManager.Set<Grassland.Enterprise.Common.EnterpriseConfiguration>().Get((Grassland.Enterprise.Common.EnterpriseConfiguration x) => x.Branch.CurrentBranchId);
-			var branchIdentifier = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.BranchIdentifier);
-			var syncStock = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.Stock.SyncToServer);
+			var currentBranchId = this.ConfigurationManager.Set<Grassland.Enterprise.Common.EnterpriseConfiguration>().Get(x => x.Branch.CurrentBranchId);
+			var branchIdentifier = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.BranchIdentifier);
+			var syncStock = this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.Stock.SyncToServer);
 			if (syncStock)
 			{
 				// The branch is looked up on the server by the configured identifier, not by the

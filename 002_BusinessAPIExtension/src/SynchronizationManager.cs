@@ -33,16 +33,16 @@ namespace BusinessAPIExtension
 		/// </summary>
 		public void Synchronize()
 		{
-			if (this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.Product.Enable))
+			if (this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.Product.Enable))
 				this.ProductSynchronizer.Synchronize();
 
-			if (this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.Customer.Enable))
+			if (this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.Customer.Enable))
 				this.CustomerSynchronizer.Synchronize();
 
-			if (this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.SalesBill.Enable))
+			if (this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.SalesBill.Enable))
 				this.SalesSynchronizer.Synchronize();
 
-			if (this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get((BusinessAPIConfiguration x) => x.Synchronization.Stock.Enable))
+			if (this.ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.Stock.Enable))
 				this.StockSynchronizer.Synchronize();
 
 			// Saved only when every enabled synchronizer finished; an exception skips the save.
