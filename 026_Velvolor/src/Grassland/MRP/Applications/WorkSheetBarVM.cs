@@ -19,10 +19,10 @@ namespace Grassland.MRP.Applications
             query.Add("new", "new");
             // The third argument is true for both lists but depends on the Create rule for the
             // new-sheet entry.
-            SetMenuAction("View Work Sheet", new Action(() => NavigationService.RequestNavigateData(typeof(WorkSheetsV))), true).SetMenuAction("New Work Sheet", new Action(() => {
+            SetMenuAction("View Work Sheet", () => NavigationService.RequestNavigateData(typeof(WorkSheetsV)), true).SetMenuAction("New Work Sheet", () => {
                 NavigationService.RequestNavigateAction(typeof(WorkSheetEditV), query);
-            }), secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkSheet.Create)))
-            .SetMenuAction("Archive", new Action(()=>NavigationService.RequestNavigateData(typeof(WorkSheetsAsyncV))), true);
+            }, secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkSheet.Create)))
+            .SetMenuAction("Archive", ()=>NavigationService.RequestNavigateData(typeof(WorkSheetsAsyncV)), true);
             // The bar is enabled only when the View rule passes, separately from the Create check.
             Enabled = secGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.WorkSheet.View));
 
