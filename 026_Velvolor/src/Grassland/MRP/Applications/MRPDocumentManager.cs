@@ -43,8 +43,8 @@ namespace Grassland.MRP.Applications
         public Tuple<String, List<Tuple<String, Object>>, List<Tuple<String, Object>>> GetReportData(DocumentViewData viewData)
         {
             var filePath = String.Empty;
-            var reportParameters = new List<Tuple<String, Object>>();
-            var reportData = new List<Tuple<String, Object>>();
+            var datasets = new List<Tuple<String, Object>>();
+            var parameters = new List<Tuple<String, Object>>();
             var invalidOperation = false;
             // First() throws if no company profile exists, even for an unknown document type.
             var company = Container.Resolve<IAsyncServiceBase<CompanyProfile>>().GetCollection().First();
@@ -56,38 +56,37 @@ namespace Grassland.MRP.Applications
             {
                 case "FinishedGoodInventory":
                     filePath = @"Documents\FinishedGoodInventory.rdlc";
-                    reportData.Add(new Tuple<string, object>("CompanyName", company.Name));
-                    reportData.Add(new Tuple<string, object>("User", user));
+                    parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
+                    parameters.Add(new Tuple<string, object>("User", user));
                     var finishedGoodStockCollection = Container.Resolve<ICollectionService<FinishedGoodStockItem>>().GetCollection();
-                    // Data sets go in reportParameters and scalar values in reportData, so the
-                    // returned tuple's second item holds data sets and its third holds parameters.
-                    reportParameters.Add(new Tuple<string, object>("DataSet1", finishedGoodStockCollection));
+                    // The returned tuple holds the data sets second and the parameters third.
+                    datasets.Add(new Tuple<string, object>("DataSet1", finishedGoodStockCollection));
                     break;
 
                 case "RawMaterialInventory":
                     filePath = @"Documents\RawMaterialInventory.rdlc";
-                    reportData.Add(new Tuple<string, object>("CompanyName", company.Name));
-                    reportData.Add(new Tuple<string, object>("User", user));
+                    parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
+                    parameters.Add(new Tuple<string, object>("User", user));
                     var rawMaterialStockCollection = Container.Resolve<ICollectionService<RawMaterialStockItem>>().GetCollection();
-                    reportParameters.Add(new Tuple<string, object>("DataSet1", rawMaterialStockCollection));
+                    datasets.Add(new Tuple<string, object>("DataSet1", rawMaterialStockCollection));
                     break;
 
                 // The Currency variants use the same stock collections as the plain ones and
                 // differ only in the report file.
                 case "FinishedGoodInventoryCurrency":
                     filePath = @"Documents\FinishedGoodInventory-Currency.rdlc";
-                    reportData.Add(new Tuple<string, object>("CompanyName", company.Name));
-                    reportData.Add(new Tuple<string, object>("User", user));
+                    parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
+                    parameters.Add(new Tuple<string, object>("User", user));
                     var finishedGoodStockCollectionCurrency = Container.Resolve<ICollectionService<FinishedGoodStockItem>>().GetCollection();
-                    reportParameters.Add(new Tuple<string, object>("DataSet1", finishedGoodStockCollectionCurrency));
+                    datasets.Add(new Tuple<string, object>("DataSet1", finishedGoodStockCollectionCurrency));
                     break;
 
                 case "RawMaterialInventoryCurrency":
                     filePath = @"Documents\RawMaterialInventory-Currency.rdlc";
-                    reportData.Add(new Tuple<string, object>("CompanyName", company.Name));
-                    reportData.Add(new Tuple<string, object>("User", user));
+                    parameters.Add(new Tuple<string, object>("CompanyName", company.Name));
+                    parameters.Add(new Tuple<string, object>("User", user));
                     var rawMaterialStockCollectionCurrency = Container.Resolve<ICollectionService<RawMaterialStockItem>>().GetCollection();
-                    reportParameters.Add(new Tuple<string, object>("DataSet1", rawMaterialStockCollectionCurrency));
+                    datasets.Add(new Tuple<string, object>("DataSet1", rawMaterialStockCollectionCurrency));
                     break;
 
                 default:
@@ -98,7 +97,7 @@ namespace Grassland.MRP.Applications
             // Null signals that this module does not handle the document type.
             if (invalidOperation)
                 return null;
-            return new Tuple<string, List<Tuple<string, object>>, List<Tuple<string, object>>>(filePath, reportParameters, reportData);
+            return new Tuple<string, List<Tuple<string, object>>, List<Tuple<string, object>>>(filePath, datasets, parameters);
         }
 
         /// <summary>
