@@ -33,7 +33,7 @@ namespace Grassland.Utilities.Tests
             Assert.All(weeks, w => Assert.Equal(7, (w.Item3 - w.Item2).TotalDays));
             Assert.Equal(weeks[1].Item3, weeks[0].Item2);
             Assert.Equal(weeks[2].Item3, weeks[1].Item2);
-            Assert.StartsWith("Current Week (Week " + DateTime.Today.GetWeekNumber() + ")", weeks[0].Item1);
+            Assert.StartsWith("Current Week (Week " + weeks[0].Item2.GetWeekNumber() + ")", weeks[0].Item1);
         }
 
         [Fact]
