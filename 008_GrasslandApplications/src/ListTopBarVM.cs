@@ -454,8 +454,9 @@ namespace Grassland.Applications
             }
             else if (SelectedFilter != null && SelectedFilter.Item3 == typeof(Type))
             {
-                // For this type, Item2 is a format string whose {0} receives the typed text.
-                model.Query = string.Format(SelectedFilter.Item2, SearchText);
+                // For this type, Item2 is a format string whose {0} receives the typed text,
+                // inside a quoted literal, so its single quotes are doubled.
+                model.Query = string.Format(SelectedFilter.Item2, (SearchText ?? string.Empty).Replace("'", "''"));
             }
             FilterItems.Add(filterItem);
             // Resetting the inputs runs their own searches only when IsSearch is false. The

@@ -255,8 +255,9 @@ namespace Grassland.Applications
                 else if (ListTopBar != null && ListTopBar.SelectedFilter != null && ListTopBar.SelectedFilter.Item3 == typeof(Type))
                 {
                     // When the filter's type is Type itself, the filter path is used as a format
-                    // pattern and the search text fills its {0} slot.
-                    search.Query = string.Format(ListTopBar.SelectedFilter.Item2, ListTopBar.SearchText);
+                    // pattern and the search text fills its {0} slot, inside a quoted literal, so
+                    // its single quotes are doubled.
+                    search.Query = string.Format(ListTopBar.SelectedFilter.Item2, (ListTopBar.SearchText ?? string.Empty).Replace("'", "''"));
                 }
 
                 // A reset goes back to the first page after the filters are built. New search text
