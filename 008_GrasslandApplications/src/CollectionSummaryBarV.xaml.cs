@@ -105,12 +105,12 @@ namespace Grassland.Applications
             }
             decimal sum = 0;
             object value;
-            // Items whose value resolves to null add zero; all other values are cast to decimal.
+            // Items whose value resolves to null add zero; all other values are converted to decimal.
             foreach (object item in this.ItemCollectionView)
             {
                 var propertyPath = PropertyHelper.GetPropertyPath(item, this.SummaryBinding.Path.Path);
                 value = PropertyHelper.RetrieveValueFromPropertyPath(propertyPath, item);
-                sum += value != null ? (decimal)value : 0;
+                sum += value != null ? Convert.ToDecimal(value) : 0;
             }
             this.tbSum.Text = sum.ToString(this.SummaryBinding.StringFormat);
             // E.g. sum 1800 over 18 items shows 100; an empty view shows a dash.
