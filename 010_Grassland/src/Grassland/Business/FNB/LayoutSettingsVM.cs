@@ -154,7 +154,7 @@ namespace Grassland.Business.FNB
         /// </summary>
         private void loadImage(string path)
         {
-            using (var stream = File.Open(path, FileMode.Open))
+            using (var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 if (stream.Length > (1024 * 1024 * 5))
                 {
