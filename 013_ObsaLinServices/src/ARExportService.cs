@@ -135,15 +135,15 @@ namespace ObsaLin.Services
             return false;
         }
         /// <summary>
-        /// For exclusive tables, a total of 107 gives 100. For inclusive, null or unlisted tables,
-        /// the total is returned unchanged.
+        /// For inclusive and exclusive tables, a total of 107 gives 100. For null or unlisted
+        /// tables, the total is returned unchanged.
         /// </summary>
         private decimal retrieveBeforeTaxAmount(decimal total, int? taxTableId)
         {
             var inclusive = isInclusive(total, taxTableId);
 
             if (inclusive)
-                return total;
+                return (total / 1.07m) * 1.00m;
 
             if (taxTableId != null && exclusiveTaxIds.Contains(taxTableId.Value))
                 return (total / 1.07m) * 1.00m;

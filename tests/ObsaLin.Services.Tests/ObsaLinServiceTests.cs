@@ -351,6 +351,23 @@ namespace ObsaLin.Services.Tests
         }
 
         [Fact]
+        public void ARExport_OfAnInvoiceWhoseTaxIsIncluded_TakesTheTaxOutOfTheBeforeTaxAmount()
+        {
+            var tax = Gst().Id;
+            settings.Set<EnterpriseConfiguration>().Configure(x => x.TransactionExport.InclusiveTaxIds, tax.ToString());
+            var invoice = container.Resolve<InvoiceService>().Submit(NewInvoice(tax));
+
+            // What the transaction export screen (034 TransactionExportVM) asks for.
+            var row = container.Resolve<ARExportService>().Query(new QueryModel { StartDate = DateTime.Today, EndDate = DateTime.Today })
+                .List.Single(x => x.DocumentNumber == invoice.DocumentId);
+
+            Assert.True(row.InclusiveTax);
+            Assert.Equal(106m, row.Amount);
+            Assert.Equal(6.93m, Math.Round(row.TaxAmount, 2));
+            Assert.Equal(99.07m, Math.Round(row.BeforeTaxAmount, 2));
+        }
+
+        [Fact]
         public void FirstRunNumbering_NumbersSalesOrdersAndTheOtherDocumentsThatCarryAFormat()
         {
             // What the first run (034 DataPreparationModule) prepares.
