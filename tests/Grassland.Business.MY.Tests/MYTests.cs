@@ -25,7 +25,7 @@ namespace Grassland.Business.MY.Tests
         /// <summary>
         /// What the setup wizard page's Finish runs (MalaysiaFormV, a view), for the company profile saved first.
         /// </summary>
-        void FinishSetup()
+        void FinishSetup(Action<MalaysiaFormVM> choose = null)
         {
             var profiles = Container.Resolve<IServiceBase<CompanyProfile>>();
             if (!profiles.GetCollection().Any())
@@ -41,6 +41,7 @@ namespace Grassland.Business.MY.Tests
                 Products = Container.Resolve<IServiceBase<Product>>(),
                 HasGST = HasGST.Yes, GSTRegistrationNumber = "GST-77", POSType = POSType.Retail, PrinterType = PrinterType.Narrow
             };
+            choose?.Invoke(form);
             typeof(MalaysiaFormVM).GetMethod("Finish", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, null);
         }
 
@@ -60,6 +61,32 @@ namespace Grassland.Business.MY.Tests
             Assert.Equal(new[] { "SUM", "SUM * 0.06", "SUM * 1.06" }, tables.Single(x => x.Name == "GST").Settings.TaxComponents.Select(x => x.Formula));
             Assert.Equal("SUM / 1.06 * 0.06", tables.Single(x => x.Name == "Incl. GST").Settings.TaxComponents[0].Formula);
             Assert.Equal(tables.Single(x => x.Name == "Incl. GST").Id, Container.Resolve<IRuntimeStorage>().GetConfiguration<int>("DefaultTaxTable"));
+        }
+
+        [Fact]
+        public void SetupWizard_WithAServiceCharge_BuildsTablesThatAddTheChargeAndTheTaxOnItOnce()
+        {
+            // A tax name typed in by hand, so the tables are this test's own.
+            FinishSetup(x => { x.TaxName = "SST"; x.HasServiceCharge = true; });
+            var taxTables = Container.Resolve<IServiceBase<TaxTable>>();
+            var tables = taxTables.GetCollection().Where(x => x.Name.Contains("SST")).ToList();
+            try
+            {
+                // What a bill on the table gets as its summary (013 CashBillService, the register).
+                decimal?[] Summary(string table, decimal price)
+                {
+                    var processor = new GrasslandTaxChargeProcessor();
+                    processor.SetSettings(tables.Single(x => x.Name == table).Settings);
+                    return processor.ProcessTax(new List<ITaxable> { new CashBillLine { Quantity = 1, UnitValue = price, TaxChargeCode = "SR" } }).Select(x => x.Total).ToArray();
+                }
+
+                // At 10% service and 6% tax, 100 gives a charge of 10 and a tax of 110 * 0.06 = 6.6.
+                Assert.Equal(new decimal?[] { 100m, 10m, 6.6m, 116.6m }, Summary("SST", 100m));
+            }
+            finally
+            {
+                tables.ForEach(taxTables.Delete);
+            }
         }
 
         [Fact]

@@ -688,7 +688,7 @@ namespace Grassland.Business.MY
                             new TaxChargeSetting() { ShortName = "Subtotal", VariableName = "SUBTOTAL", Formula = "SUM" },
                             new TaxChargeSetting() { ShortName = "Service Charge", VariableName = "SVC", Formula = string.Format("SUM * {0}", ServiceChargeRate/100) },
                             new TaxChargeSetting() { ShortName = string.Format("{1} @{0}%", TaxRate, TaxName), VariableName = TaxName, Formula = string.Format("(SUM + SVC) * {0}", TaxRate/100) },
-                            new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = string.Format("(SUM + SVC + TAX) * {0}", (1 + TaxRate/100)) }
+                            new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = string.Format("SUM + SVC + {0}", TaxName) }
                         }
                     }
                 };
