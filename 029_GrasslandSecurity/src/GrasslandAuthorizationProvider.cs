@@ -71,8 +71,8 @@ namespace Grassland.Security
             //caller is contianed in Authorization?
             if(RoleNames.Intersect(roleList.Select(x=>x.Name)).Count() == 0)
             {
-                //Authorization is not set for the application
-                return true;
+                //none of the caller's roles is a stored role (e.g. it was deleted): no rights
+                return false;
             }
             return getAuthorization(RoleNames, context);
         }

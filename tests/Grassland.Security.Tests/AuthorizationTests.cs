@@ -76,10 +76,9 @@ namespace Grassland.Security.Tests
         }
 
         [Fact]
-        public void Authorized_LetsAdministratorsAndRolesWithoutConfiguredRightsThrough()
+        public void Authorized_LetsAdministratorsAndInstallsWithoutAuthenticationThrough()
         {
             Assert.True(authorized("bob", delete));
-            Assert.True(authorized("cid", delete));
             Assert.True(provider(noAuthentication: true).Authorize(new GenericPrincipal(new GenericIdentity(""), null), delete));
         }
 
@@ -89,6 +88,8 @@ namespace Grassland.Security.Tests
             Assert.False(authorized(null, create));
             Assert.False(authorized("eve", create));
             Assert.False(authorized("dan", create));
+            // A role the role service does not return (as a deleted role) grants nothing.
+            Assert.False(authorized("cid", create));
             // Two stored roles of one name make the lookup fail, which the guard turns into a refusal.
             Assert.False(authorized("fay", create));
         }
