@@ -69,7 +69,7 @@ namespace Grassland.Client
             if (RoleNames.Intersect(from x in roleList
                                     select x.Name).Count() == 0)
             {
-                return true;
+                return false;
             }
             return getAuthorization(RoleNames, context);
         }
