@@ -81,6 +81,28 @@ namespace FileOrganizer.Tests
         }
 
         [Fact]
+        public async Task APrivateGatewaysDocumentIsShownOnlyWithItsToken()
+        {
+            var folder = Server.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "minutes");
+            var closed = Server.AddGateway("Minutes", folder, privateAccess: true, accessCode: "code-" + Guid.NewGuid().ToString("N"));
+            var (_, web, client) = host();
+            using (web)
+            using (client)
+            {
+                var address = $"api/Document?gatewayId={closed.Id}&path=notes.txt";
+                Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync(address)).StatusCode);
+
+                var bearer = (string)JObject.Parse(await (await token(client, closed.AccessCode)).Content.ReadAsStringAsync())["access_token"];
+                var request = new HttpRequestMessage(HttpMethod.Get, address);
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearer);
+                var answer = await client.SendAsync(request);
+                Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+                Assert.Contains("minutes", await answer.Content.ReadAsStringAsync());
+            }
+        }
+
+        [Fact]
         public async Task AnUploadIsFiledUnderTheFirstLetterOfItsName_AndDownloadsBack()
         {
             var folder = Server.NewFolder();

@@ -22,8 +22,13 @@ namespace FileOrganizer.WebAPI
         [Dependency]
         public WebAccessMonitor WebAccessMonitor { get; set; }
 
+        [Dependency]
+        public GatewayAccessManager GatewayAccessManager { get; set; }
+
         public object Get([FromUri]DownloadRequestDTO model)
         {
+            if (!GatewayAccessManager.Auth(model.GatewayId, User)) return Unauthorized();
+
             WebAccessMonitor.NewRequest(this.Request);
 
             FileOrganizerConfiguration FOC = FOCs.GetItemById(model.GatewayId, null);
