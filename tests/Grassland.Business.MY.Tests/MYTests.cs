@@ -82,6 +82,8 @@ namespace Grassland.Business.MY.Tests
 
                 // At 10% service and 6% tax, 100 gives a charge of 10 and a tax of 110 * 0.06 = 6.6.
                 Assert.Equal(new decimal?[] { 100m, 10m, 6.6m, 116.6m }, Summary("SST", 100m));
+                // Tax included per item: 106 holds 6 of tax, the charge is on the 100 before it.
+                Assert.Equal(new decimal?[] { 6m, 0m, 10m, 0.6m, 116.6m }, Summary("Incl. SST Adv", 106m));
             }
             finally
             {

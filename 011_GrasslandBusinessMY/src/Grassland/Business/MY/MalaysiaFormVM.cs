@@ -726,8 +726,8 @@ namespace Grassland.Business.MY
 
             if (!taxTables.Any(x => x.Name == string.Format("Incl. {0} Adv", TaxName)))
             {
-                // The service charge is based on the per-item inclusive tax amounts InclZR and
-                // InclSR, divided by (1 + rate). TAXSVC is then the tax rate applied to that
+                // The service charge is based on SUM less the per-item inclusive tax amounts InclZR
+                // and InclSR, the tax-free base. TAXSVC is then the tax rate applied to that
                 // charge.
                 var tableInclAdv = new TaxTable()
                 {
@@ -739,7 +739,7 @@ namespace Grassland.Business.MY
                         {
                             new TaxChargeSetting() { ShortName = string.Format("Incl. SR @{0}%", TaxRate), VariableName = "InclSR", Formula = string.Format("ITEM / {0} * {1}", (1+TaxRate/100), TaxRate/100), ShortCode = "SR" },
                             new TaxChargeSetting() { ShortName = "Incl. ZR @0%", VariableName = "InclZR", Formula = "ITEM / 1.00 * 0.00", ShortCode = "ZR" },
-                            new TaxChargeSetting() { ShortName = string.Format("Service Charge @{0}%", ServiceChargeRate), VariableName = "SVC", Formula = string.Format("(InclZR + InclSR) / {0} * {1}", (1 + TaxRate/100), ServiceChargeRate/100) },
+                            new TaxChargeSetting() { ShortName = string.Format("Service Charge @{0}%", ServiceChargeRate), VariableName = "SVC", Formula = string.Format("(SUM - InclZR - InclSR) * {0}", ServiceChargeRate/100) },
                             new TaxChargeSetting() { ShortName = string.Format("{0} Service Charge", TaxName, ServiceChargeRate), VariableName = "TAXSVC", Formula = string.Format("SVC * {0}",  (TaxRate/100)) },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = "SUM + SVC + TAXSVC", Grand = true }
                         }
