@@ -309,6 +309,33 @@ namespace ObsaLin.Services.Tests
         }
 
         [Fact]
+        public void CustomerAging_CountsTheIssuedInvoicesLessTheApprovedCreditNotes()
+        {
+            var customer = Save(new Customer { Name = "Aging Ltd" });
+            foreach (var status in new[] { InvoiceStatus.Draft, InvoiceStatus.Open })
+            {
+                var invoice = NewInvoice(null);
+                invoice.CustomerId = customer.Id;
+                invoice.Status = status;
+                container.Resolve<InvoiceService>().Submit(invoice);
+            }
+            var note = container.Resolve<CreditNoteService>().Submit(new CreditNote
+            {
+                CustomerId = customer.Id,
+                CustomerName = customer.Name,
+                BillTo = customer.Name,
+                Status = CreditNoteStatus.Approved,
+                CreditNoteLines = { new CreditNoteLine { Description = "Chair returned", Quantity = 1, UnitValue = 25m } }
+            });
+
+            // What the customer screen (034 CustomerVM) shows.
+            var aging = container.Resolve<AgingAccountItemService>().GetItem(customer.Id.ToString());
+
+            Assert.Equal(25m, note.Currency.Total);
+            Assert.Equal(75m, aging.BelowThirty);
+        }
+
+        [Fact]
         public void InvoiceSubmit_WithAnInvalidTaxFormulaFailsAndSavesNothing()
         {
             var invoices = container.Resolve<InvoiceService>();
