@@ -92,6 +92,29 @@ namespace Grassland.Business.MY.Tests
         }
 
         [Fact]
+        public void SetupWizard_OnAMachineThatWritesDecimalCommas_BuildsTablesTheTaxProcessorReads()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var taxTables = Container.Resolve<IServiceBase<TaxTable>>();
+            try
+            {
+                // Indonesian regional settings write a tenth as 0,1.
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("id-ID");
+                FinishSetup(x => { x.TaxName = "PPN"; x.TaxRate = 10; });
+
+                var processor = new GrasslandTaxChargeProcessor();
+                processor.SetSettings(taxTables.GetCollection().Single(x => x.Name == "Incl. PPN").Settings);
+                var line = new CashBillLine { Quantity = 1, UnitValue = 110m };
+                Assert.Equal(new decimal?[] { 10m, 110m }, processor.ProcessTax(new List<ITaxable> { line }).Select(x => x.Total));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                taxTables.GetCollection().Where(x => x.Name.Contains("PPN")).ToList().ForEach(taxTables.Delete);
+            }
+        }
+
+        [Fact]
         public void GSTReturn_SumsTheConfiguredTaxLinesPerSourceAndCodeInLocalCurrency()
         {
             var salesBill = new SalesBill { Currency = new GrasslandCurrency { Rate = 1 }, Summary = new List<TaxChargeItem> { Line("SR @6%", 6, 100), Line("Total", 106, 106) } };

@@ -200,10 +200,9 @@ namespace Grassland.Business.MY
             // configuration back and write data through services.
             ConfigurationManager.Save();
 
-            // The thread culture is changed before the tax tables are built on purpose. The rates
-            // are written into the formula strings with string.Format, which uses the current
-            // culture. As a result, the decimal separator inside each formula follows the number
-            // format set here.
+            // The thread culture is changed before the tax tables are built. The rates are written
+            // into the formula strings in the invariant culture, as the tax processor reads them,
+            // so the decimal separator inside each formula is always a point.
             this.setBusinessSystemSettings();
 
             if (POSType == POSType.FNB)
@@ -557,8 +556,8 @@ namespace Grassland.Business.MY
                         TaxComponents = new List<TaxChargeSetting>()
                         {
                             new TaxChargeSetting() { ShortName = "Subtotal", VariableName = "SUBTOTAL", Formula = "SUM" },
-                            new TaxChargeSetting() { ShortName = string.Format("{1} @{0}%", TaxRate, TaxName), VariableName = TaxName, Formula = string.Format("SUM * {0}", TaxRate/100) },
-                            new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = string.Format("SUM * {0}", (1 + TaxRate/100)) }
+                            new TaxChargeSetting() { ShortName = string.Format("{1} @{0}%", TaxRate, TaxName), VariableName = TaxName, Formula = string.Format(CultureInfo.InvariantCulture, "SUM * {0}", TaxRate/100) },
+                            new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = string.Format(CultureInfo.InvariantCulture, "SUM * {0}", (1 + TaxRate/100)) }
                         }
                     }
                 };
@@ -581,7 +580,7 @@ namespace Grassland.Business.MY
                     {
                         TaxComponents = new List<TaxChargeSetting>()
                         {
-                            new TaxChargeSetting() { ShortName = string.Format("Incl. {1} @{0}%", TaxRate, TaxName), VariableName = "Incl"+TaxName, Formula = string.Format("SUM / {0} * {1}", (1 + TaxRate/100), TaxRate/100) },
+                            new TaxChargeSetting() { ShortName = string.Format("Incl. {1} @{0}%", TaxRate, TaxName), VariableName = "Incl"+TaxName, Formula = string.Format(CultureInfo.InvariantCulture, "SUM / {0} * {1}", (1 + TaxRate/100), TaxRate/100) },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = "SUM", Grand = true }
                         }
                     }
@@ -604,7 +603,7 @@ namespace Grassland.Business.MY
                     {
                         TaxComponents = new List<TaxChargeSetting>()
                         {
-                            new TaxChargeSetting() { ShortName = string.Format("Incl. SR @{0}%", TaxRate), VariableName = "InclSR", Formula = string.Format("ITEM / {0} * {1}", (1+TaxRate/100), TaxRate/100), ShortCode = "SR" },
+                            new TaxChargeSetting() { ShortName = string.Format("Incl. SR @{0}%", TaxRate), VariableName = "InclSR", Formula = string.Format(CultureInfo.InvariantCulture, "ITEM / {0} * {1}", (1+TaxRate/100), TaxRate/100), ShortCode = "SR" },
                             new TaxChargeSetting() { ShortName = "Incl. ZR @0%", VariableName = "InclZR", Formula = "ITEM / 1.00 * 0.00", ShortCode = "ZR" },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = "SUM", Grand = true }
                         }
@@ -627,7 +626,7 @@ namespace Grassland.Business.MY
                     {
                         TaxComponents = new List<TaxChargeSetting>()
                         {
-                            new TaxChargeSetting() { ShortName = string.Format("SR @{0}%", TaxRate), VariableName = "SR", Formula = string.Format("ITEM * {0}", TaxRate/100), ShortCode = "SR" },
+                            new TaxChargeSetting() { ShortName = string.Format("SR @{0}%", TaxRate), VariableName = "SR", Formula = string.Format(CultureInfo.InvariantCulture, "ITEM * {0}", TaxRate/100), ShortCode = "SR" },
                             new TaxChargeSetting() { ShortName = "ZR @0%", VariableName = "ZR", Formula = "ITEM * 0.00", ShortCode = "ZR" },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = "SUM + ZR + SR", Grand = true }
                         }
@@ -663,7 +662,7 @@ namespace Grassland.Business.MY
                         TaxComponents = new List<TaxChargeSetting>()
                         {
                             new TaxChargeSetting() { ShortName = "Subtotal", VariableName = "SUBTOTAL", Formula = "SUM" },
-                            new TaxChargeSetting() { ShortName = "Service Charge", VariableName = "SVC", Formula = string.Format("SUM * {0}", ServiceChargeRate/100) },
+                            new TaxChargeSetting() { ShortName = "Service Charge", VariableName = "SVC", Formula = string.Format(CultureInfo.InvariantCulture, "SUM * {0}", ServiceChargeRate/100) },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = "SUM + SVC"  }
                         }
                     }
@@ -686,8 +685,8 @@ namespace Grassland.Business.MY
                         TaxComponents = new List<TaxChargeSetting>()
                         {
                             new TaxChargeSetting() { ShortName = "Subtotal", VariableName = "SUBTOTAL", Formula = "SUM" },
-                            new TaxChargeSetting() { ShortName = "Service Charge", VariableName = "SVC", Formula = string.Format("SUM * {0}", ServiceChargeRate/100) },
-                            new TaxChargeSetting() { ShortName = string.Format("{1} @{0}%", TaxRate, TaxName), VariableName = TaxName, Formula = string.Format("(SUM + SVC) * {0}", TaxRate/100) },
+                            new TaxChargeSetting() { ShortName = "Service Charge", VariableName = "SVC", Formula = string.Format(CultureInfo.InvariantCulture, "SUM * {0}", ServiceChargeRate/100) },
+                            new TaxChargeSetting() { ShortName = string.Format("{1} @{0}%", TaxRate, TaxName), VariableName = TaxName, Formula = string.Format(CultureInfo.InvariantCulture, "(SUM + SVC) * {0}", TaxRate/100) },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = string.Format("SUM + SVC + {0}", TaxName) }
                         }
                     }
@@ -712,9 +711,9 @@ namespace Grassland.Business.MY
                     {
                         TaxComponents = new List<TaxChargeSetting>()
                         {
-                            new TaxChargeSetting() { ShortName = string.Format("Incl. {1} @{0}%", TaxRate, TaxName), VariableName = "Incl"+TaxName, Formula = string.Format("SUM / {0} * {1}", (1 + TaxRate/100), TaxRate/100) },
-                            new TaxChargeSetting() { ShortName = string.Format("Service Charge @{0}%", ServiceChargeRate), VariableName = "SVC", Formula = string.Format("SUM / {0} * {1}", (1 + TaxRate/100), ServiceChargeRate/100) },
-                            new TaxChargeSetting() { ShortName = string.Format("{0} Service Charge", TaxName, ServiceChargeRate), VariableName = "TAXSVC", Formula = string.Format("SVC * {0}",  (TaxRate/100)) },
+                            new TaxChargeSetting() { ShortName = string.Format("Incl. {1} @{0}%", TaxRate, TaxName), VariableName = "Incl"+TaxName, Formula = string.Format(CultureInfo.InvariantCulture, "SUM / {0} * {1}", (1 + TaxRate/100), TaxRate/100) },
+                            new TaxChargeSetting() { ShortName = string.Format("Service Charge @{0}%", ServiceChargeRate), VariableName = "SVC", Formula = string.Format(CultureInfo.InvariantCulture, "SUM / {0} * {1}", (1 + TaxRate/100), ServiceChargeRate/100) },
+                            new TaxChargeSetting() { ShortName = string.Format("{0} Service Charge", TaxName, ServiceChargeRate), VariableName = "TAXSVC", Formula = string.Format(CultureInfo.InvariantCulture, "SVC * {0}",  (TaxRate/100)) },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = "SUM + SVC + TAXSVC", Grand = true }
                         }
                     }
@@ -737,10 +736,10 @@ namespace Grassland.Business.MY
                     {
                         TaxComponents = new List<TaxChargeSetting>()
                         {
-                            new TaxChargeSetting() { ShortName = string.Format("Incl. SR @{0}%", TaxRate), VariableName = "InclSR", Formula = string.Format("ITEM / {0} * {1}", (1+TaxRate/100), TaxRate/100), ShortCode = "SR" },
+                            new TaxChargeSetting() { ShortName = string.Format("Incl. SR @{0}%", TaxRate), VariableName = "InclSR", Formula = string.Format(CultureInfo.InvariantCulture, "ITEM / {0} * {1}", (1+TaxRate/100), TaxRate/100), ShortCode = "SR" },
                             new TaxChargeSetting() { ShortName = "Incl. ZR @0%", VariableName = "InclZR", Formula = "ITEM / 1.00 * 0.00", ShortCode = "ZR" },
-                            new TaxChargeSetting() { ShortName = string.Format("Service Charge @{0}%", ServiceChargeRate), VariableName = "SVC", Formula = string.Format("(SUM - InclZR - InclSR) * {0}", ServiceChargeRate/100) },
-                            new TaxChargeSetting() { ShortName = string.Format("{0} Service Charge", TaxName, ServiceChargeRate), VariableName = "TAXSVC", Formula = string.Format("SVC * {0}",  (TaxRate/100)) },
+                            new TaxChargeSetting() { ShortName = string.Format("Service Charge @{0}%", ServiceChargeRate), VariableName = "SVC", Formula = string.Format(CultureInfo.InvariantCulture, "(SUM - InclZR - InclSR) * {0}", ServiceChargeRate/100) },
+                            new TaxChargeSetting() { ShortName = string.Format("{0} Service Charge", TaxName, ServiceChargeRate), VariableName = "TAXSVC", Formula = string.Format(CultureInfo.InvariantCulture, "SVC * {0}",  (TaxRate/100)) },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = "SUM + SVC + TAXSVC", Grand = true }
                         }
                     }
@@ -763,10 +762,10 @@ namespace Grassland.Business.MY
                     {
                         TaxComponents = new List<TaxChargeSetting>()
                         {
-                            new TaxChargeSetting() { ShortName = string.Format("SR @{0}%", TaxRate), VariableName = "SR", Formula = string.Format("ITEM * {0}", TaxRate/100), ShortCode = "SR" },
+                            new TaxChargeSetting() { ShortName = string.Format("SR @{0}%", TaxRate), VariableName = "SR", Formula = string.Format(CultureInfo.InvariantCulture, "ITEM * {0}", TaxRate/100), ShortCode = "SR" },
                             new TaxChargeSetting() { ShortName = "ZR @0%", VariableName = "ZR", Formula = "ITEM * 0.00", ShortCode = "ZR" },
-                            new TaxChargeSetting() { ShortName = "Service Charge", VariableName = "SVC", Formula = string.Format("SUM * {0}", (ServiceChargeRate/100)) },
-                            new TaxChargeSetting() { ShortName = string.Format("{0} Service Charge", TaxName), VariableName = "TAXSVC", Formula = string.Format("SVC * {0}",  (TaxRate/100)) },
+                            new TaxChargeSetting() { ShortName = "Service Charge", VariableName = "SVC", Formula = string.Format(CultureInfo.InvariantCulture, "SUM * {0}", (ServiceChargeRate/100)) },
+                            new TaxChargeSetting() { ShortName = string.Format("{0} Service Charge", TaxName), VariableName = "TAXSVC", Formula = string.Format(CultureInfo.InvariantCulture, "SVC * {0}",  (TaxRate/100)) },
                             new TaxChargeSetting() { ShortName = "Total", VariableName = "TOTAL", Formula = "SUM + ZR + SR + SVC + TAXSVC", Grand = true }
                         }
                     }
