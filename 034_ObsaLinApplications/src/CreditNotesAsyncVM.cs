@@ -31,7 +31,7 @@ namespace ObsaLin.Applications
             QueryActions = new List<Tuple<string, string>>
             {
                 new Tuple<string, string>(
-                                     @"it.Document.Serial = {0}", "Credit Note No"), 
+                                     @"it.Document.Serial = CAST('{0}' AS System.Int32)", "Credit Note No"), 
                 new Tuple<string, string>(
                                      @"it.InvoiceDocumentId LIKE '%{0}%'", "Invoice No"), 
                 new Tuple<string, string>(

@@ -30,8 +30,8 @@ namespace ObsaLin.Applications
             // the strings tested in SelectedQuery and Refresh.
             QueryActions = new List<Tuple<string, string>>
             {
-                new Tuple<string, string>("it.Document.Serial = {0}", "Delivery Note No"),
-                new Tuple<string, string>("it.Invoice.Serial = {0}", "Invoice No"),
+                new Tuple<string, string>("it.Document.Serial = CAST('{0}' AS System.Int32)", "Delivery Note No"),
+                new Tuple<string, string>("it.Invoice.Serial = CAST('{0}' AS System.Int32)", "Invoice No"),
                 new Tuple<string, string>("it.Document.Date {0}", "Delivery Note Date")
             };
         }

@@ -22,7 +22,7 @@ namespace ObsaLin.Applications
 
             this.QueryActions = new List<Tuple<string, string>>()
             {
-                new Tuple<string,string>("it.Document.Serial = {0}", "Invoice No"),
+                new Tuple<string,string>("it.Document.Serial = CAST('{0}' AS System.Int32)", "Invoice No"),
                 new Tuple<string, string>("it.CustomerName LIKE '%{0}%'", "Customer"),
                 new Tuple<string, string>("it.Document.Date {0}", "Invoice Date")
             };

@@ -35,7 +35,7 @@ namespace ObsaLin.Applications
             // caption; "12" gives "it.Document.Serial = 12".
             QueryActions = new List<Tuple<string, string>>()
             {
-                Tuple.Create("it.Document.Serial = {0}","Quotation No"),
+                Tuple.Create("it.Document.Serial = CAST('{0}' AS System.Int32)","Quotation No"),
                 Tuple.Create("it.CustomerName LIKE '%{0}%'","Customer"),
             };
 

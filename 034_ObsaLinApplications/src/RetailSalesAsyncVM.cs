@@ -27,7 +27,7 @@ namespace ObsaLin.Applications
             DateTimeFilter = new DateTimeFilterVM();
             QueryActions = new List<Tuple<string, string>>
             {
-                new Tuple<string, string>("it.Document.Serial = {0}", "Sales Bill No"),
+                new Tuple<string, string>("it.Document.Serial = CAST('{0}' AS System.Int32)", "Sales Bill No"),
                 new Tuple<string, string>("it.Document.Date {0}", "Sales Date")
             };
         }

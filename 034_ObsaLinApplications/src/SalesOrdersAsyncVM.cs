@@ -26,7 +26,7 @@ namespace ObsaLin.Applications
 
             QueryActions = new List<Tuple<string, string>>()
             {
-                new Tuple<string, string>("it.Document.Serial = {0}","Sales Order No"),
+                new Tuple<string, string>("it.Document.Serial = CAST('{0}' AS System.Int32)","Sales Order No"),
                 new Tuple<string, string>("it.CustomerName LIKE '%{0}%'","Customer"),
                 new Tuple<string, string>("it.Document.Date {0}","Date")
             };
