@@ -99,8 +99,8 @@ namespace ObsaLin.Services
                 var balance = invoiceBalances.Sum(x => x.Currency.Total)
                                 - invoiceBalances.Sum(x => x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
 
-                // Credit notes count negatively: a note of 100 with 40 received adds -100 - 40 =
-                // -140 to the band.
+                // Credit notes count negatively: a receipt enters a note's payments as negative, so a
+                // note of 100 with 40 used adds -100 - (-40) = -60 to the band.
                 balance += creditNoteBalance.Sum(x =>-x.Currency.Total
                         -x.ReceiptLines.Where(y => y.Receipt.Status == ReceiptStatus.Paid).Sum(y => y.LocalPaymentValue) ?? 0);
 

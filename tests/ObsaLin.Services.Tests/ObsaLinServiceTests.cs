@@ -336,6 +336,36 @@ namespace ObsaLin.Services.Tests
         }
 
         [Fact]
+        public void ACreditNotePartlyApplied_IsOfferedForWhatIsLeftOfIt()
+        {
+            var customer = Save(new Customer { Name = "Credit Ltd" });
+            var note = container.Resolve<CreditNoteService>().Submit(new CreditNote
+            {
+                CustomerId = customer.Id,
+                CustomerName = customer.Name,
+                BillTo = customer.Name,
+                Status = CreditNoteStatus.Approved,
+                CreditNoteLines = { new CreditNoteLine { Description = "Chair returned", Quantity = 1, UnitValue = 25m } }
+            });
+            // The receipt screen (034 PaymentLinesVM) enters a credit note's line at its negated balance; 10 of it is used.
+            container.Resolve<ReceiptProcessDTOService>().Submit(new ReceiptProcessDTO
+            {
+                Receipt = new Receipt
+                {
+                    CustomerId = customer.Id,
+                    CustomerName = customer.Name,
+                    Status = ReceiptStatus.Paid,
+                    ReceiptLines = { new ReceiptLine { CreditNoteId = note.Id, Due = -25m, PaymentValue = -10m, Balance = -15m } }
+                },
+                PaidDocumentList = new List<Tuple<int, string>>()
+            });
+
+            var offered = container.Resolve<OpenDocumentForReceiptService>().GetCollection($"?customerId={customer.Id}");
+
+            Assert.Equal(-15m, offered.Single(x => x.DocumentType == "CreditNote" && x.Id == note.Id).Balance);
+        }
+
+        [Fact]
         public void InvoiceSubmit_WithAnInvalidTaxFormulaFailsAndSavesNothing()
         {
             var invoices = container.Resolve<InvoiceService>();

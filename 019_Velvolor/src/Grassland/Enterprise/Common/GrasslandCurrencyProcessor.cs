@@ -115,7 +115,9 @@ namespace Grassland.Enterprise.Common
         }
 
         /// <summary>
-        /// Same rules as the invoice balance, applied to credit note receipts.
+        /// Same rules as the invoice balance, applied to credit note receipts. A receipt enters a
+        /// credit note's line at the note's negated balance, so its payments are negative and are
+        /// added to the total: a note of 100 with -30 used has 70 left.
         /// </summary>
         public CreditNotePaymentProcessResult RetrieveBalance(CreditNote creditNote, Currency currencyUsed = null)
         {
@@ -126,7 +128,7 @@ namespace Grassland.Enterprise.Common
                 .Where(y => y.Receipt.Status == ReceiptStatus.Paid)
                 .Sum(x => x.LocalPaymentValue);
 
-            result.LocalBalance = localInv - localPay;
+            result.LocalBalance = localInv + localPay;
 
             if (creditNote.Currency.ForeignCurrencyId != 0)
             {
@@ -147,7 +149,7 @@ namespace Grassland.Enterprise.Common
                             return x.PaymentValue.GetValueOrDefault() * x.Receipt.Currency.Rate / creditNoteRate;
                     });
 
-                result.ForeignBalance = foreignInv - foreignPay;
+                result.ForeignBalance = foreignInv + foreignPay;
                 if (currencyUsed != null)
                 {
                     result.ForeignCurrencyFormat = currencyUsed.NumberFormat;
