@@ -31,7 +31,7 @@ namespace ObsaLin.Applications
             QueryActions = new List<Tuple<string, string>>
             {
                 new Tuple<string, string>("it.Document.Serial = CAST('{0}' AS System.Int32)", "Delivery Note No"),
-                new Tuple<string, string>("it.Invoice.Serial = CAST('{0}' AS System.Int32)", "Invoice No"),
+                new Tuple<string, string>("it.Invoice.Document.Serial = CAST('{0}' AS System.Int32)", "Invoice No"),
                 new Tuple<string, string>("it.Document.Date {0}", "Delivery Note Date")
             };
         }

@@ -86,7 +86,8 @@ namespace ObsaLin.Applications.Tests
                 .RegisterType<IGrasslandDataContext, EnterpriseContext>()
                 .RegisterType<IGrasslandDataContext, GrasslandDataContext>("Data")
                 .RegisterType(typeof(IServiceBase<>), typeof(ServiceBase<>))
-                .RegisterType(typeof(IAsyncServiceBase<>), typeof(ServiceBase<>));
+                .RegisterType(typeof(IAsyncServiceBase<>), typeof(ServiceBase<>))
+                .RegisterType(typeof(IAsyncCollectionService<>), typeof(ServiceBase<>));
             // ObsaLinModule.Initialize's own line.
             container.RegisterType<IGrasslandDataContext, CRMContext>("ObsaLinData");
             // Found beside the program by the shell's GenericServiceRegistry.
@@ -248,6 +249,24 @@ namespace ObsaLin.Applications.Tests
             editor.PreviewCommand.Execute(null);
 
             Assert.Equal("DN 00007", editor.Model.DocumentId);
+        }
+
+        [Fact]
+        public void TheDeliveryNoteList_FindsANoteByItsInvoicesNumber()
+        {
+            var documents = container.Resolve<GrasslandDocumentService>();
+            if (!documents.CheckDocumentControlExists("Invoice"))
+                documents.AddDocumentControl("Invoice", "Invoice", "INV {0:D5}", "-{0:D2}");
+            var invoice = Save(new Invoice { CustomerName = "Acme" });
+            var note = Save(new DeliveryNote { InvoiceId = invoice.Id });
+            Save(new DeliveryNote());
+            var list = container.Resolve<DeliveryNotesAsyncVM>();
+
+            list.SelectedQuery = "Invoice No";
+            list.QueryText = invoice.Document.Serial.ToString();
+            list.Refresh();
+
+            Assert.Equal(new[] { note.Id }, list.Items.Select(x => x.Id));
         }
 
         [Fact]
