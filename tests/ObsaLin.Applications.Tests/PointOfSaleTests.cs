@@ -270,6 +270,18 @@ namespace ObsaLin.Applications.Tests
         }
 
         [Fact]
+        public void TheReceiptList_FindsTodaysReceiptsByDate()
+        {
+            var receipt = Save(new Receipt { CustomerName = "Acme" });
+            var list = container.Resolve<PaymentsAsyncVM>();
+
+            list.SelectedQuery = "Receipt Date";
+            list.Refresh();
+
+            Assert.Contains(receipt.Id, list.Items.Select(x => x.Id));
+        }
+
+        [Fact]
         public void AReceiptOpened_KeepsItsPaymentMethod()
         {
             Save(new PaymentMethod { Name = "Cash" });

@@ -95,18 +95,23 @@ namespace Grassland.Applications
             if (!string.IsNullOrEmpty(SelectedQuery) && !string.IsNullOrEmpty(QueryText))
             {
                 var queryText = QueryText.Replace("'", "''");
+                // Only a search whose {0} stands inside a quoted literal takes the typed text; the
+                // others take a text the list builds itself, such as a date range
+                // (BETWEEN DATETIME'...' AND DATETIME'...'), as it is.
+                Func<string, bool> quoted = x => x.Substring(0, x.IndexOf("{0}")).Count(c => c == '\'') % 2 == 1;
                 if(!string.IsNullOrEmpty(finalQuery))
                 {
                     finalQuery = string.Format("({0}) AND ", finalQuery);
                 }
                 if (SelectedQuery == "All")
                 {
-                    var sumQuery = "(" + String.Join(" OR ", QueryActions.Select(x => x.Item1).ToArray()) + ")";
+                    var sumQuery = "(" + String.Join(" OR ", QueryActions.Select(x => x.Item1).Where(quoted).ToArray()) + ")";
                     finalQuery += string.Format(sumQuery, queryText);
                 }
                 else
                 {
-                    finalQuery += string.Format(QueryActions.Single(x => x.Item2 == SelectedQuery).Item1,queryText);  
+                    var action = QueryActions.Single(x => x.Item2 == SelectedQuery).Item1;
+                    finalQuery += string.Format(action, quoted(action) ? queryText : QueryText);
                 }
             }
             TotalItem = Controller.GetAsyncCollectionCount(finalQuery);
