@@ -21,8 +21,8 @@ namespace GarbeZo.Applications
 
             QueryActions = new List<Tuple<string, string>>()
             {
-               new Tuple<string,string>("it.Document.Serial = {0}","Goods Received Note No"),
-               new Tuple<string,string>("it.PurchaseOrder.Document.Serial = {0}","Purchase Order No"),
+               new Tuple<string,string>("it.Document.Serial = CAST('{0}' AS System.Int32)","Goods Received Note No"),
+               new Tuple<string,string>("it.PurchaseOrder.Document.Serial = CAST('{0}' AS System.Int32)","Purchase Order No"),
                new Tuple<string,string>("it.Document.Date {0}","Goods Received Note Date"),
             };
 

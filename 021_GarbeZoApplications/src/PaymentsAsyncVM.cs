@@ -27,7 +27,7 @@ namespace GarbeZo.Applications
             DateTimeFilter = new DateTimeFilterVM();
             QueryActions = new List<Tuple<string, string>>
                                {
-                                   new Tuple<string, string>("it.Document.Serial = {0}", "Payment No"),
+                                   new Tuple<string, string>("it.Document.Serial = CAST('{0}' AS System.Int32)", "Payment No"),
                                    new Tuple<string, string>("it.Document.Date {0}", "Payment Date"),
                                };
 

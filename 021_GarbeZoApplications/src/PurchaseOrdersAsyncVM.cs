@@ -28,7 +28,7 @@ namespace GarbeZo.Applications
 
             QueryActions = new List<Tuple<string, string>>()
             {
-               new Tuple<string,string>("it.Document.Serial = {0}","Purchase Order No"),
+               new Tuple<string,string>("it.Document.Serial = CAST('{0}' AS System.Int32)","Purchase Order No"),
                new Tuple<string,string>("it.VendorName LIKE '%{0}%'","Vendor"),
                new Tuple<string,string>("it.Document.Date {0}","Purchase Order Date"),
                new Tuple<string,string>("it.SupplierInvoice {0}","Supplier Invoice"),

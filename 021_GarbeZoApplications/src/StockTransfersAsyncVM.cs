@@ -24,7 +24,7 @@ namespace GarbeZo.Applications
 
             QueryActions = new List<Tuple<string, string>>
                                {
-                                   new Tuple<string, string>("it.Document.Serial = {0}", "Purchase Order No"),
+                                   new Tuple<string, string>("it.Document.Serial = CAST('{0}' AS System.Int32)", "Purchase Order No"),
                                    new Tuple<string, string>("it.SourceStore.Name LIKE '%{0}%'", "Source"),
                                    new Tuple<string, string>("it.DestinationStore.Name LIKE '%{0}%'", "Destination"),
                                    new Tuple<string, string>("it.Document.Date {0}", "Stock Transfer Date"),
