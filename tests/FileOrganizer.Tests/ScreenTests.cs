@@ -1,8 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
 using FileOrganizer.Applications;
 using FileOrganizer.Domains;
+using FileOrganizer.Domains.DTO;
+using Grassland.Foundation;
+using Grassland.Host;
+using Grassland.Infrastructure.Navigation;
+using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Xunit;
 
@@ -81,6 +90,59 @@ namespace FileOrganizer.Tests
             search.QueryCommand.Execute("ac");
 
             Assert.Equal(new[] { "ACME", "Acme-Asia", "Cactus" }, search.QueryCollection.Select(x => x.Name));
+        }
+
+        /// <summary>Runs what is posted at once, on the caller's thread, as the window's dispatcher would.</summary>
+        private class AtOnce : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                try { d(state); }
+                // The side bar's list view is refreshed last, through WPF's CollectionViewSource: Mono has
+                // no WPF, and its shadow (WpfShadow) no members.
+                catch (MissingMethodException) { }
+            }
+        }
+
+        [Fact]
+        public void TheExplorerMenuOpensARemoteGatewayOnItsServer()
+        {
+            // On a thread of its own, which ends with the test: under Mono a net.tcp host or channel leaves
+            // a transaction open on the thread that opens it.
+            Task.Factory.StartNew(() =>
+            {
+                var container = Server.Shell(new Server.Settings(), Server.NewFolder());
+                var gateway = Server.AddGateway("Abroad", Server.NewFolder());
+                var address = "127.0.0.1:" + Server.FreePort();
+                var remote = new UnityServiceHost(typeof(GrasslandStandardService)) { Container = container };
+                remote.AddServiceEndpoint(typeof(IGrasslandCenter), new NetTcpBinding(SecurityMode.None), "net.tcp://" + address + "/GrasslandCenter");
+                remote.Open();
+                try
+                {
+                    // This client's server is the remote gateway's server too; its proxy is kept by the server
+                    // connection's name, as FileOrganizerModule keeps it.
+                    container.Resolve<ILocalSettingsManager>().ServerAddress = address;
+                    container.Resolve<IRuntimeStorage>().Configure("Proxies", new Dictionary<string, RemoteServerProxy> { ["Office"] = new RemoteServerProxy(address) { Container = container } });
+                    container.Resolve<IRegionManager>().Regions.Add(new Region { Name = GrasslandNavigationService.MainRegion });
+                    // The explore view (WPF), which the shell's navigation loader pairs with ExplorerVM, stands as that view model.
+                    container.RegisterType<object, ExplorerVM>("ExplorerV");
+                    SynchronizationContext.SetSynchronizationContext(new AtOnce());
+                    var menu = container.Resolve<ExplorerMenuVM>();
+
+                    container.Resolve<IEventAggregator>().GetEvent<ServerGatewayAddedEvent>().Publish(new List<ConfigurationDTO>
+                    {
+                        new ConfigurationDTO { Id = gateway.Id, Name = "Abroad", ReadAccess = true, ServerName = "Office" },
+                    });
+                    menu.SelectMenuCommand.Execute(menu.Items.Single(x => x.DisplayName == "Abroad"));
+
+                    var explorer = (ExplorerVM)container.Resolve<IRegionManager>("DataActionManager").Regions[GrasslandNavigationService.ActionRegion].Views.Single();
+                    Assert.Equal("Abroad", explorer.Model?.Name);
+                }
+                finally
+                {
+                    remote.Close();
+                }
+            }, TaskCreationOptions.LongRunning).GetAwaiter().GetResult();
         }
     }
 }

@@ -126,7 +126,8 @@ namespace FileOrganizer.Tests
 
         /// <summary>
         /// A server install's screens on the same container: what the shell registers (its regions, the
-        /// work pane's region manager, runtime storage, the guard), then FileOrganizerModule as the shell starts it.
+        /// work pane's region manager, runtime storage, the guard, the regions' navigation), then
+        /// FileOrganizerModule as the shell starts it.
         /// </summary>
         public static IUnityContainer Shell(Settings settings, string dataFolder)
         {
@@ -137,7 +138,13 @@ namespace FileOrganizer.Tests
                 .RegisterInstance<IRegionManager>("DataActionManager", dataAction)
                 .RegisterInstance<IRegionViewRegistry>(new ViewTypes(new UnityServiceLocatorAdapter(container)))
                 .RegisterInstance<IRuntimeStorage>(new Storage())
-                .RegisterType<IGrasslandSecurityGuard, GrasslandSecurityGuard>();
+                .RegisterType<IGrasslandSecurityGuard, GrasslandSecurityGuard>()
+                // The regions' navigation, as the bootstrapper registers it.
+                .RegisterSingleton<IServiceLocator, UnityServiceLocatorAdapter>()
+                .RegisterType<IRegionNavigationJournalEntry, RegionNavigationJournalEntry>()
+                .RegisterType<IRegionNavigationJournal, RegionNavigationJournal>()
+                .RegisterType<IRegionNavigationService, RegionNavigationService>()
+                .RegisterSingleton<IRegionNavigationContentLoader, RegionNavigationContentLoader>();
             container.Resolve<FileOrganizerModule>().Initialize();
             return container;
         }

@@ -70,9 +70,9 @@ namespace FileOrganizer.Applications
                 {
                     UriQuery query = new UriQuery();
                     query.Add("id", dto.Id.ToString());
-                    // The remote flag tells the explore view that the id refers to a gateway on a
-                    // server.
-                    query.Add("remote", "true");
+                    // The server's name tells the explore view that the id refers to a gateway on
+                    // that server, and whose proxy to ask.
+                    query.Add("remote", dto.ServerName);
                     NavigationService.RequestWork(typeof(ExplorerV), query);
                 });
             }
