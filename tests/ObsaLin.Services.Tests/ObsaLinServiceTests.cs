@@ -308,6 +308,15 @@ namespace ObsaLin.Services.Tests
                 offered.Where(x => x.DocumentType == "Invoice").Select(x => saved[x.Id]).OrderBy(x => x).ToArray());
         }
 
+        CreditNote ApprovedCreditNote(Customer customer, decimal value) => container.Resolve<CreditNoteService>().Submit(new CreditNote
+        {
+            CustomerId = customer.Id,
+            CustomerName = customer.Name,
+            BillTo = customer.Name,
+            Status = CreditNoteStatus.Approved,
+            CreditNoteLines = { new CreditNoteLine { Description = "Returned", Quantity = 1, UnitValue = value } }
+        });
+
         [Fact]
         public void CustomerAging_CountsTheIssuedInvoicesLessTheApprovedCreditNotes()
         {
@@ -319,14 +328,7 @@ namespace ObsaLin.Services.Tests
                 invoice.Status = status;
                 container.Resolve<InvoiceService>().Submit(invoice);
             }
-            var note = container.Resolve<CreditNoteService>().Submit(new CreditNote
-            {
-                CustomerId = customer.Id,
-                CustomerName = customer.Name,
-                BillTo = customer.Name,
-                Status = CreditNoteStatus.Approved,
-                CreditNoteLines = { new CreditNoteLine { Description = "Chair returned", Quantity = 1, UnitValue = 25m } }
-            });
+            var note = ApprovedCreditNote(customer, 25m);
 
             // What the customer screen (034 CustomerVM) shows.
             var aging = container.Resolve<AgingAccountItemService>().GetItem(customer.Id.ToString());
@@ -339,14 +341,7 @@ namespace ObsaLin.Services.Tests
         public void ACreditNotePartlyApplied_IsOfferedForWhatIsLeftOfIt()
         {
             var customer = Save(new Customer { Name = "Credit Ltd" });
-            var note = container.Resolve<CreditNoteService>().Submit(new CreditNote
-            {
-                CustomerId = customer.Id,
-                CustomerName = customer.Name,
-                BillTo = customer.Name,
-                Status = CreditNoteStatus.Approved,
-                CreditNoteLines = { new CreditNoteLine { Description = "Chair returned", Quantity = 1, UnitValue = 25m } }
-            });
+            var note = ApprovedCreditNote(customer, 25m);
             // The receipt screen (034 PaymentLinesVM) enters a credit note's line at its negated balance; 10 of it is used.
             container.Resolve<ReceiptProcessDTOService>().Submit(new ReceiptProcessDTO
             {
