@@ -31,7 +31,7 @@ namespace GarbeZo.Applications
                new Tuple<string,string>("it.Document.Serial = CAST('{0}' AS System.Int32)","Purchase Order No"),
                new Tuple<string,string>("it.VendorName LIKE '%{0}%'","Vendor"),
                new Tuple<string,string>("it.Document.Date {0}","Purchase Order Date"),
-               new Tuple<string,string>("it.SupplierInvoice {0}","Supplier Invoice"),
+               new Tuple<string,string>("it.SupplierInvoice LIKE '%{0}%'","Supplier Invoice"),
             };
 
         }

@@ -68,6 +68,23 @@ namespace GarbeZo.Applications.Tests
         }
 
         [Fact]
+        public void PurchaseOrderList_FindsAnOrderByItsSupplierInvoice()
+        {
+            var c = Container();
+            var orders = c.Resolve<IServiceBase<PurchaseOrder>>();
+            var order = orders.Submit(new PurchaseOrder { VendorName = "Supplier", Status = PurchaseOrderStatus.Closed, SupplierInvoice = "SI-" + Guid.NewGuid().ToString("N") });
+            orders.Submit(new PurchaseOrder { VendorName = "Supplier", Status = PurchaseOrderStatus.Closed, SupplierInvoice = "SI-other" });
+            // The list (closed and canceled orders) searches through its data service alone (IAsyncCollectionService<>, ServiceBase<> in the shell).
+            var list = new PurchaseOrdersAsyncVM(new Microsoft.Practices.Prism.Events.EventAggregator()) { Controller = c.Resolve<ServiceBase<PurchaseOrder>>() };
+
+            list.SelectedQuery = "Supplier Invoice";
+            list.QueryText = order.SupplierInvoice;
+            list.Refresh();
+
+            Assert.Equal(new[] { order.Id }, list.Items.Select(x => x.Id));
+        }
+
+        [Fact]
         public void StockAdjustment_StoresTheNewValueAndLogsTheChangeAsADelta()
         {
             var c = Container();
