@@ -32,7 +32,7 @@ namespace ObsaLin.Applications
             EnableWorkInProgress = configurationManager.Set<CRMConfiguration>().Get(x => x.CashBill.WorkInProgressAutoFill);
 
             // Each query template has the entered text substituted at {0}, paired with its
-            // caption; "12" gives "it.Document.Serial = 12".
+            // caption; "12" gives "it.Document.Serial = CAST('12' AS System.Int32)".
             QueryActions = new List<Tuple<string, string>>()
             {
                 Tuple.Create("it.Document.Serial = CAST('{0}' AS System.Int32)","Quotation No"),
