@@ -69,7 +69,7 @@ namespace Grassland.Enterprise.Applications {
             }
         }
         private BitmapSource loadImage(string path) {
-            using (FileStream fileStream = File.Open(path, FileMode.Open)) {
+            using (FileStream fileStream = File.Open(path, FileMode.Open, FileAccess.Read)) {
                 // A file over 5 MB only shows a message. Loading still continues.
                 if (fileStream.Length > 5 * 1024 * 1024) MessageBox.Show("Image size must be less than 5MB.");
                 try {
@@ -171,6 +171,7 @@ namespace Grassland.Enterprise.Applications {
                 // same extension, but an older picture with another extension stays alongside it.
                 string fullName = Path.Combine(attachmentPath, string.Format("{0:D5}", product.Id) + Path.GetExtension(filePaths.First()));
                 File.Copy(filePaths.First(), fullName, true);
+                File.SetAttributes(fullName, File.GetAttributes(fullName) & ~FileAttributes.ReadOnly);
                 var vm = new ProductPhotoVM() { Photo = loadImage(fullName) };
                 Photos = new List<ProductPhotoVM>() { vm };
             }
