@@ -31,6 +31,27 @@ namespace Grassland.MRP.Applications.Tests
         public void Delete(StockUnit item) => Remove(item);
     }
 
+    /// <summary>A user granted every right.</summary>
+    class Guard : IGrasslandSecurityGuard
+    {
+        public bool Authorized(string rule) => true;
+        public string CurrentUser => "planner";
+        public void AddUserToRole(string username, string[] roles) { }
+        public bool Authenticate(string username, string password) => true;
+        public void ChangePassword(string username, string oldPassword, string newPassword) { }
+        public bool CreateUser(string username, string password, string email = null) => true;
+        public void Logout() { }
+        public void ResetPassword(string username) { }
+        public void UnblockUser(string username) { }
+        public event Action UserChanged { add { } remove { } }
+        public event Action UserLogOff { add { } remove { } }
+        public event Action UserLogOn { add { } remove { } }
+        public System.Security.Principal.IPrincipal UserPrincipal { get; set; }
+        public bool ValidateUser(string username, string password) => true;
+        public string Password { get; set; }
+        public string[] GetRoles(string username) => new string[0];
+    }
+
     static class Search
     {
         /// <summary>

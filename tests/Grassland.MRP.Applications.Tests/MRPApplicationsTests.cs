@@ -249,6 +249,22 @@ namespace Grassland.MRP.Applications.Tests
             Assert.IsType<Grassland.MRP.Services.MaterialIssueNoteService>(c.Resolve<MINTabVM>().MaterialIssueNoteService);
         }
 
+        /// <summary>
+        /// A note that could not be loaded (no Model) offers no process or cancel, even to a user
+        /// with both rights.
+        /// </summary>
+        [Fact]
+        public void NoteActions_WithNoNoteLoaded_OfferNeitherProcessNorCancel()
+        {
+            var imin = new IMINActionVM { SecurityGuard = new Guard() };
+            var min = new MINActionVM { SecurityGuard = new Guard() };
+            var mrn = new MRNActionVM { SecurityGuard = new Guard() };
+
+            Assert.False(imin.CancelCommand.CanExecute(null));
+            Assert.Equal(new[] { false, false, false, false },
+                new[] { min.ProcessCommand, min.CancelCommand, mrn.ProcessCommand, mrn.CancelCommand }.Select(x => x.CanExecute(null)));
+        }
+
         [Fact]
         public void MaterialSubstitutions_PickingAProductSetsTheSubstitute_RemoveDropsItFromTheMaterial()
         {

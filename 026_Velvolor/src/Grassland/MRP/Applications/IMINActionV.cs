@@ -93,12 +93,12 @@ namespace Grassland.MRP.Applications
             SaveOperation();
         }
         /// <summary>
-        /// This checks permission only, not status or whether a model is present.
+        /// This checks permission and that a model is present, not status.
         /// </summary>
         private bool canCancel()
         {
             if (!SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>.Rule(x => x.IndirectMaterialIssueNote.Cancel))) return false;
-            return true;
+            return Model != null;
         }
     }
 }

@@ -81,6 +81,7 @@ namespace Grassland.MRP.Applications
             {
                 return false;
             }
+            if (Model == null) return false;
             // The Processed and Cancelled statuses block this. Every other status
             // passes.
             return Model.Status != MaterialIssueNoteStatus.Processed
@@ -102,6 +103,7 @@ namespace Grassland.MRP.Applications
             {
                 return false;
             }
+            if (Model == null) return false;
             return Model.Status != MaterialIssueNoteStatus.Canceled;
         }
     }

@@ -83,6 +83,7 @@ namespace Grassland.MRP.Applications
             // process a note, whatever its status.
             if (!this.SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>
                 .Rule(x => x.MaterialReturnNote.Process))) return false;
+            if (Model == null) return false;
 
             // Processed and Canceled notes are blocked.
             return Model.Status != MaterialReturnNoteStatus.Processed && Model.Status != MaterialReturnNoteStatus.Canceled;
@@ -101,6 +102,7 @@ namespace Grassland.MRP.Applications
 
             if (!this.SecurityGuard.Authorized(RuleSet<MRPAuthorizationRules>
                 .Rule(x => x.MaterialReturnNote.Cancel))) return false;
+            if (Model == null) return false;
 
             // A note that is already Canceled cannot be cancelled again. A Processed note still can.
             return Model.Status != MaterialReturnNoteStatus.Canceled;
