@@ -92,7 +92,7 @@ namespace ObsaLin.Applications
         public void RetrieveAndProcessCurrentTaxSettings(TaxStructure taxStructure, 
             TaxChargeSettings taxChargeSettings)
         {
-            // Defaults that the loaded Tier1 settings may overwrite; index 0 and 1 are fixed slots
+            // Defaults that the loaded tier settings may overwrite; index 0 and 1 are fixed slots
             // read by the tier translators.
             StandardRates = new List<TaxChargeStandardEditVM>
             {
@@ -133,7 +133,7 @@ namespace ObsaLin.Applications
 
             if (taxStructure == TaxStructure.NoTaxCharge || TaxStructure == TaxStructure.SingleTier || TaxStructure == TaxStructure.TwoTier)
             {
-                if (TaxStructure == TaxStructure.SingleTier)
+                if (TaxStructure == TaxStructure.SingleTier || TaxStructure == TaxStructure.TwoTier)
                 {
                     Match rateMatch = Regex.Match(CurrentSettings.TaxComponents.First(x=>x.VariableName == "TIER1").Formula, @"\* (?<rate>(\d+(\.\d+)?))");
                     double upperRate = 0;
@@ -152,14 +152,18 @@ namespace ObsaLin.Applications
                     {
                         Match rateUpperMatch = Regex.Match(CurrentSettings.TaxComponents.First(x => x.VariableName == "TIER2").Formula, @" \* (?<rate>(\d+(\.\d+)?))");
                         double lowerRate = 0;
-                        if (rateMatch != null && rateMatch.Groups != null)
+                        if (rateUpperMatch != null && rateUpperMatch.Groups != null)
                         {
-                            lowerRate = Convert.ToDouble(rateMatch.Groups["rate"].ToString());
+                            lowerRate = Convert.ToDouble(rateUpperMatch.Groups["rate"].ToString());
                         }
 
-                        StandardRates[0].Name = CurrentSettings.TaxComponents.First(x => x.VariableName == "TIER2").Name;
-                        StandardRates[0].Rate = lowerRate;
-                        StandardRates[0].ShortName = CurrentSettings.TaxComponents.First(x => x.VariableName == "TIER2").ShortName;
+                        // translateTier2 turns index 0 back into TIER1 and index 1 into TIER2.
+                        StandardRates[0].Name = StandardRates[1].Name;
+                        StandardRates[0].Rate = upperRate;
+                        StandardRates[0].ShortName = StandardRates[1].ShortName;
+                        StandardRates[1].Name = CurrentSettings.TaxComponents.First(x => x.VariableName == "TIER2").Name;
+                        StandardRates[1].Rate = lowerRate;
+                        StandardRates[1].ShortName = CurrentSettings.TaxComponents.First(x => x.VariableName == "TIER2").ShortName;
                     }
                 }
 

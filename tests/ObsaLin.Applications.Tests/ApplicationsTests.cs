@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
+using Grassland.Enterprise.Domain.BusinessDomain;
 using Grassland.Foundation;
 using Grassland.Business;
 using Grassland.Services;
@@ -83,6 +84,26 @@ namespace ObsaLin.Applications.Tests
             Assert.Equal("Invoice", page[1]);
             Assert.Contains(page, x => x.Contains("| First Customer |") && x.Contains("| " + invoice.DocumentId + " |"));
             Assert.Contains(page, x => x.Contains("| Chair |"));
+        }
+
+        [Fact]
+        public void ATwoTierTaxTable_IsSavedAgainWithItsStoredRates()
+        {
+            container.RegisterInstance<IRuntimeStorage>(new Grassland.RuntimeStorage());
+            container.RegisterInstance<IConfigurationManager>(new GrasslandConfigurationManager(
+                container.Resolve<IServiceBase<ConfigurationSetting>>(), new ExceptionManager(), new GrasslandLocalSettingsManager(), new NoRecheck()));
+            var stored = new TaxChargeSettings();
+            stored.TaxComponents.Add(new TaxChargeSetting { Name = "Service", ShortName = "SVC 5%", Formula = "SUM * 0.05", VariableName = "TIER1" });
+            stored.TaxComponents.Add(new TaxChargeSetting { Name = "Sales Tax", ShortName = "ST 8%", Formula = "(SUM + TIER1) * 0.08", VariableName = "TIER2" });
+            stored.TaxComponents.Add(new TaxChargeSetting { Name = "Grand Total", ShortName = "Total", Formula = "TIER1 + TIER2 + SUM", VariableName = "GTOTAL" });
+            var settings = container.Resolve<TaxChargeSettingsVM>();
+
+            // The tax table screen (TaxTableEditVM): its OnNavigatedTo, then its preSave.
+            settings.RetrieveAndProcessCurrentTaxSettings(TaxStructure.TwoTier, stored);
+            settings.UpdateSettings();
+
+            Assert.Equal(new[] { "SVC 5% SUM * 0.05", "ST 8% (SUM + TIER1) * 0.08" },
+                settings.CurrentSettings.TaxComponents.Where(x => x.VariableName.StartsWith("TIER")).Select(x => x.ShortName + " " + x.Formula));
         }
     }
 
