@@ -222,9 +222,6 @@ namespace Grassland.Domain
                             dbContext.ConfigurationSettings.Add(extraProperty);
                         }
                     }
-                    // Clearing after saving means a second Save without new Configure calls writes
-                    // no extra settings. GetConfiguration also stops finding the cleared ones.
-                    propertyBag.Clear();
                     dbContext.SaveChanges();
                 }
             }
