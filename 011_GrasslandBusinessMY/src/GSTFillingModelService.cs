@@ -173,7 +173,7 @@ namespace Grassland.Business.MY
                 TaxAmount = -x.Sum(y => y.Total.GetValueOrDefault()),
                 TaxCode = x.Key.TaxCode,
                 Type = TaxChargeType.Collected,
-                TaxableAmount = x.Sum(y => y.Amount.GetValueOrDefault()) - (inclusiveTaxCodes.Contains(x.Key.Name) ? x.Sum(y => y.Total.GetValueOrDefault()) : 0)
+                TaxableAmount = -(x.Sum(y => y.Amount.GetValueOrDefault()) - (inclusiveTaxCodes.Contains(x.Key.Name) ? x.Sum(y => y.Total.GetValueOrDefault()) : 0))
             }).ToList();
 
             var purchaseOrderKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(PurchaseOrderStatus.Canceled);
