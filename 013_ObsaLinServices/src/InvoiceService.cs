@@ -150,6 +150,9 @@ namespace ObsaLin.Services
             // Taken before base.Submit, since after saving the model can no longer be told apart
             // as new.
             bool isNew = model.Id == 0;
+            // The invoice as stored before this submit: its lines are the ones delivered so far,
+            // and its status tells whether it is voided already.
+            var stored = isNew ? null : GetItemById(model.Id, "InvoiceLines");
 
             // A new invoice the stock check refuses is not stored.
             if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ProcessInventory) && isNew)
@@ -166,15 +169,15 @@ namespace ObsaLin.Services
             }
             else if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ProcessInventory) && !isNew && model.Status == InvoiceStatus.Open)
             {
-                voidInvoice(model.Id);
+                voidInvoice(stored);
                 deliverInvoice(invoice);
             }
 
-            // A voided invoice returns its stock whether or not it is new; voidInvoice checks the
-            // inventory settings on its own.
-            if (model.Status == InvoiceStatus.Canceled)
+            // A voided invoice returns its stock whether or not it is new, on the save that voids
+            // it only; voidInvoice checks the inventory settings on its own.
+            if (model.Status == InvoiceStatus.Canceled && (isNew || stored.Status != InvoiceStatus.Canceled))
             {
-                voidInvoice(model.Id);
+                voidInvoice(stored ?? invoice);
             }
 
             //System Integration
@@ -201,10 +204,10 @@ namespace ObsaLin.Services
 
         /// <summary>
         /// Stock only goes back when inventory, invoice stock processing and stock return are all
-        /// enabled. The invoice is reloaded by id, so the lines put back are the ones saved before
-        /// this submit.
+        /// enabled. The lines put back are those of the invoice given: for an invoice stored
+        /// before, its lines as they were before this submit.
         /// </summary>
-        private void voidInvoice(int invoiceId)
+        private void voidInvoice(Invoice inv)
         {
             if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Inventory.Enable))
             {
@@ -212,8 +215,6 @@ namespace ObsaLin.Services
                 {
                     if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ReturnStock))
                     {
-                        var inv = GetItemById(invoiceId, "InvoiceLines");
-
                         // Perpetual inventory adds each stockable line back to the invoice's
                         // store; any other inventory type sends one Resolve request keyed by the
                         // document link.

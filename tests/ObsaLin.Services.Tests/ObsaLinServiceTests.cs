@@ -515,5 +515,33 @@ namespace ObsaLin.Services.Tests
             var row = Assert.Single(page, x => x.Contains(invoice.DocumentId));
             Assert.Contains("| Walk-in |", row);
         }
-    }
+
+        void ReturnStockPerLine()
+        {
+            var crm = settings.Set<CRMConfiguration>();
+            crm.Configure(x => x.Inventory.Enable, true);
+            crm.Configure(x => x.Invoicing.ProcessInventory, true);
+            crm.Configure(x => x.Invoicing.ReturnStock, true);
+            crm.Configure(x => x.CashBill.ReturnStock, true);
+            settings.Set<EnterpriseConfiguration>().Configure(x => x.Inventory.Type, InventoryConfigurationType.Perpetual);
+        }
+
+        [Fact]
+        public void AnOpenInvoiceEdited_PutsBackTheLinesItHadDelivered()
+        {
+            ReturnStockPerLine();
+            var sofa = Save(new Product { ItemCode = "SOFA", Name = "Sofa", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var invoices = container.Resolve<InvoiceService>();
+            var invoice = invoices.Submit(NewInvoice(null, sofa));
+            movements.Clear();
+
+            // An open invoice saved with its line changed, then cancelled, then saved once more.
+            invoice.InvoiceLines.First().Quantity = 5;
+            invoices.Submit(invoice);
+            invoice.Status = InvoiceStatus.Canceled;
+            invoices.Submit(invoice);
+            invoices.Submit(invoice);
+
+            Assert.Equal(new[] { "SalesReturn 2", "Sales 5", "SalesReturn 5" }, movements.Select(x => x.Type + " " + x.StockUnit.Quantity));
+        }    }
 }
