@@ -160,6 +160,8 @@ namespace ObsaLin.Services
             // Taken before the base save, since that save can set the Id and newness could no
             // longer be told apart afterwards.
             bool isNew = model.Id == 0;
+            // The status stored before this save, so that a bill already void is not voided again.
+            CashBillStatus? previousStatus = isNew ? default(CashBillStatus?) : this.GetItemById(model.Id).Status;
             // A new bill the stock check refuses is not stored.
             if (this.ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.CashBill.ProcessInventory) && isNew)
                 this.deliverCashBill(model, check: true);
@@ -179,9 +181,9 @@ namespace ObsaLin.Services
                 if (isNew)
                     this.deliverCashBill(result);
             }
-            // The void check runs on every save whose status is Canceled, so saving an already voided
-            // bill again returns its stock again.
-            if (model.Status == CashBillStatus.Canceled)
+            // Only a save that moves the bill to Canceled returns its stock; saving an already voided
+            // bill again returns nothing.
+            if (model.Status == CashBillStatus.Canceled && previousStatus != CashBillStatus.Canceled)
             {
                 // voidcashbill
                 voidCashBill(model.Id);

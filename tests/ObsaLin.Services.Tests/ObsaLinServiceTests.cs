@@ -527,6 +527,22 @@ namespace ObsaLin.Services.Tests
         }
 
         [Fact]
+        public void AVoidCashBillSavedAgain_ReturnsNoStockAgain()
+        {
+            ReturnStockPerLine();
+            var lamp = Save(new Product { ItemCode = "LAMP", Name = "Lamp", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var cashBills = container.Resolve<CashBillService>();
+            var bill = cashBills.Submit(new CashBill { CustomerName = "Walk-in", Status = CashBillStatus.Closed, CashBillLines = { new CashBillLine { Description = "Lamp", ProductId = lamp.Id, Quantity = 3, UnitValue = 25m, Unit = "PCS" } } });
+            bill.Status = CashBillStatus.Canceled;
+            cashBills.Submit(bill);
+            movements.Clear();
+
+            cashBills.Submit(bill);
+
+            Assert.Empty(movements);
+        }
+
+        [Fact]
         public void AnOpenInvoiceEdited_PutsBackTheLinesItHadDelivered()
         {
             ReturnStockPerLine();
@@ -543,5 +559,6 @@ namespace ObsaLin.Services.Tests
             invoices.Submit(invoice);
 
             Assert.Equal(new[] { "SalesReturn 2", "Sales 5", "SalesReturn 5" }, movements.Select(x => x.Type + " " + x.StockUnit.Quantity));
-        }    }
+        }
+    }
 }
