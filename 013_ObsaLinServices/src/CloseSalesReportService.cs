@@ -189,10 +189,11 @@ namespace ObsaLin.Services
             var CashBills = this.CashBills.GetCollection(null, new[] { "CashBillReceipts.PaymentMethod", "Customer" });
 
             // For invoices the range is tested on the receipt date, not the invoice date, so a
-            // paid invoice falls in the period in which it was received. Both ends are exclusive:
-            // a document dated exactly StartDate or EndDate is left out.
+            // paid invoice falls in the period in which it was received. The range runs from
+            // StartDate up to but excluding EndDate, which the report screen passes as the start
+            // of the period after the range.
             var InvoicesSum = Receipts
-                .Where(x => x.Status == ReceiptStatus.Paid && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
+                .Where(x => x.Status == ReceiptStatus.Paid && x.Document.Date >= query.StartDate && x.Document.Date < query.EndDate)
                 .SelectMany(x => x.ReceiptLines)
                 .Where(x => x.Balance == 0m && x.Invoice != null)
                 .Where(x => x.Invoice != null)
@@ -217,7 +218,7 @@ namespace ObsaLin.Services
                 }).ToList();
 
             var OrdersSum = SalesOrders
-                .Where(x => x.Status == SalesBillStatus.Paid && x.Summary != null && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
+                .Where(x => x.Status == SalesBillStatus.Paid && x.Summary != null && x.Document.Date >= query.StartDate && x.Document.Date < query.EndDate)
                 .SelectMany(x => x.Summary, (salesBill, item) => new { Document = salesBill, Summary = item })
                 .Select(x => new CloseSalesReportItem
                 {
@@ -237,7 +238,7 @@ namespace ObsaLin.Services
                 }).ToList();
 
             var CashBillsSum = CashBills
-                .Where(x => x.Status == CashBillStatus.Closed && x.Summary != null && x.Document.Date > query.StartDate && x.Document.Date < query.EndDate)
+                .Where(x => x.Status == CashBillStatus.Closed && x.Summary != null && x.Document.Date >= query.StartDate && x.Document.Date < query.EndDate)
                 .SelectMany(x => x.Summary, (cashBill, item) => new { Document = cashBill, Summary = item })
                 .Select(x => new CloseSalesReportItem
                 {

@@ -560,5 +560,21 @@ namespace ObsaLin.Services.Tests
 
             Assert.Equal(new[] { "SalesReturn 2", "Sales 5", "SalesReturn 5" }, movements.Select(x => x.Type + " " + x.StockUnit.Quantity));
         }
+
+        [Fact]
+        public void CloseSalesReport_OfToday_CountsTheInvoicesPaidToday()
+        {
+            var invoice = container.Resolve<InvoiceService>().Submit(NewInvoice(null));
+            container.Resolve<ReceiptProcessDTOService>().Submit(new ReceiptProcessDTO
+            {
+                Receipt = new Receipt { CustomerName = "Walk-in", Status = ReceiptStatus.Paid, ReceiptLines = { new ReceiptLine { InvoiceId = invoice.Id, Due = 100m, PaymentValue = 100m, Balance = 0m } } },
+                PaidDocumentList = new List<Tuple<int, string>> { Tuple.Create(invoice.Id, "Invoice") }
+            });
+
+            // What the report's generator (012 CloseSalesReportGenerator) asks for on "Today".
+            var rows = container.Resolve<CloseSalesReportService>().Query(new QueryModel { StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(1), Type = "Document.Date", QueryType = "DateTime" }).List;
+
+            Assert.Contains(rows, x => x.DocumentId == invoice.DocumentId);
+        }
     }
 }
