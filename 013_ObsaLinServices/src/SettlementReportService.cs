@@ -50,21 +50,20 @@ namespace ObsaLin.Services
             var commonCondition = string.Format("(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
                                       DocumentStatusQuery.GenerateNot(SalesBillStatus.Void),
                                       start, end);
-            // These bounds are formatted to the minute, and the seconds are cut off, not rounded.
-            // A start of 09:00:59 becomes 09:00 and an end of 17:45:30 becomes 17:45, so documents
-            // later in that last minute fall outside the range.
+            // The other sources' bounds are formatted to the second as well, so every source
+            // covers the same range.
             var salesCostCommonCondition = string.Format(
-                "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
+                "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
                 DocumentStatusQuery.GenerateNot(CashBillStatus.Canceled),
                 start, end);
             var receiptCommonCondition = string.Format(
-                "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
+                "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
                 DocumentStatusQuery.GenerateNot(ReceiptStatus.Canceled), start, end);
             var paymentCommonCondition = string.Format(
-                "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
+                "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
                 DocumentStatusQuery.GenerateNot(PaymentStatus.Canceled), start, end);
             var orderCommonCondition = string.Format(
-                "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm}' AND DATETIME'{1:yyyy-MM-dd HH:mm}') AND " +
+                "(it.Document.Date BETWEEN DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND DATETIME'{1:yyyy-MM-dd HH:mm:ss}') AND " +
                 DocumentStatusQuery.GenerateNot(SalesOrderStatus.Canceled), start, end);
             // A null, zero or negative branch id means all branches. Only a positive id adds the
             // branch clause, and it goes onto all five conditions so every source covers the same
@@ -185,8 +184,8 @@ namespace ObsaLin.Services
         }
 
         /// <summary>
-        /// This is the same as GetSettlementReport, but every date bound keeps its seconds, and the
-        /// result can be narrowed to one payment method.
+        /// This is the same as GetSettlementReport, but the result can be narrowed to one payment
+        /// method.
         /// </summary>
         public IEnumerable<SettlementReportItem> GetPaymentMethodDetailReport(DateTime start, DateTime end, int? branchId, int paymentMethodId = 0, string[] includes = null)
         {

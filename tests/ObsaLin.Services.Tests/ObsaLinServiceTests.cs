@@ -576,5 +576,21 @@ namespace ObsaLin.Services.Tests
 
             Assert.Contains(rows, x => x.DocumentId == invoice.DocumentId);
         }
+
+        [Fact]
+        public void SettlementReport_CountsAReceiptOfItsLastMinute()
+        {
+            container.RegisterType(typeof(ICollectionService<>), typeof(ServiceBase<>)); // as the shell (007 GrasslandBootstrapper) maps it
+            var cash = Save(new PaymentMethod { Name = "Cash" });
+            var paidAt = new DateTime(2020, 3, 4, 17, 45, 20);
+            var receipt = new Receipt { CustomerName = "Walk-in", Status = ReceiptStatus.Paid, PaymentMethodId = cash.Id };
+            receipt.Document.Date = paidAt;
+            receipt = container.Resolve<ReceiptService>().Submit(receipt);
+
+            // What the register's summary print (034 SummaryTextPrinter) asks for, up to the moment it prints.
+            var rows = container.Resolve<SettlementReportService>().Query(new SettlementReportItemQueryModel { StartDate = paidAt.Date, EndDate = paidAt.AddSeconds(10) }).List;
+
+            Assert.Contains(rows, x => x.DocumentId == receipt.DocumentId);
+        }
     }
 }
