@@ -146,8 +146,8 @@ namespace ObsaLin.Services
             {
 
                 // Only invoices that are not deleted, cancelled, converted to a credit note or
-                // inventoried are included. The start and end arguments are not used to filter, so
-                // every date is returned.
+                // inventoried are included. All dates are read for the running balance; the
+                // entries returned are those dated from start up to but excluding end.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
                           .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Canceled)
@@ -189,7 +189,7 @@ namespace ObsaLin.Services
 
             }
 
-            return results;
+            return results.Where(x => x.Date >= start && x.Date < end).ToList();
         }
 
         public List<CustomerStatementofAccountItem> GetReceivableAccountItems(int customerId)

@@ -104,7 +104,8 @@ namespace ObsaLin.Services
 
 	    /// <summary>
 	    /// Builds one statement across all customers. The running balance is therefore a single
-	    /// total over every customer's entries, not one per customer.
+	    /// total over every customer's entries, not one per customer. Only the entries dated from
+	    /// start up to but excluding end are returned, with the balance run over all entries.
 	    /// </summary>
 	    public List<CustomerStatementofAccountItem> GetAllReceivableAccountItems(DateTime start, DateTime end)
 	    {       
@@ -146,7 +147,7 @@ namespace ObsaLin.Services
 	                item.Balance = (item.Debit.HasValue ? item.Debit.Value : 0)  - (item.Credit.HasValue ? item.Credit.Value : 0) + items[items.IndexOf(item) - 1].Balance;
 				}	            
 	        }  
-            return items;
+            return items.Where(x => x.Date >= start && x.Date < end).ToList();
 	    }
 
 		/// <summary>

@@ -592,5 +592,24 @@ namespace ObsaLin.Services.Tests
 
             Assert.Contains(rows, x => x.DocumentId == receipt.DocumentId);
         }
+
+        [Fact]
+        public void InvoicingTransactionHistory_ListsOnlyTheEntriesOfItsRange()
+        {
+            var old = NewInvoice(null);
+            old.Document.Date = new DateTime(2019, 5, 6);
+            old = container.Resolve<InvoiceService>().Submit(old);
+            var today = container.Resolve<InvoiceService>().Submit(NewInvoice(null));
+
+            // What the transaction history report (034 CRMDocumentManager, 012 InvoicingTransactionHistoryReportGenerator) asks for on "Today".
+            var direct = container.Resolve<StatementofAccountService>().GetAllReceivableAccountItems(DateTime.Today, DateTime.Today.AddDays(1));
+            var queried = container.Resolve<CustomerStatementofAccountItemService>().Query(new CustomerStatementofAccountItemQueryModel { StartDate = DateTime.Today, EndDate = DateTime.Today.AddDays(1), GetAllReceivableAccountItems = true }).List;
+
+            foreach (var items in new[] { direct, queried })
+            {
+                Assert.Contains(items, x => x.DocumentId == today.DocumentId);
+                Assert.DoesNotContain(items, x => x.DocumentId == old.DocumentId);
+            }
+        }
     }
 }
