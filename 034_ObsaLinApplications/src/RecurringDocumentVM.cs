@@ -31,8 +31,8 @@ namespace ObsaLin.Applications
         {
             get { return enableRecurring; }
             // Switching recurring on also marks the attached invoice as a template at once;
-            // switching it off leaves the status unchanged here, and SavingModel clears only the
-            // recurring parameters.
+            // switching it off leaves the status unchanged here, and SavingModel clears the
+            // recurring parameters and turns a template back into an open invoice.
             set
             {
                 enableRecurring = value;
@@ -283,6 +283,8 @@ namespace ObsaLin.Applications
             }
             else
             {
+                if ((model as Invoice).Status == InvoiceStatus.Recurring)
+                    (model as Invoice).Status = InvoiceStatus.Open;
                 (model as Invoice).Extension.Recurring = null;
             }
         }

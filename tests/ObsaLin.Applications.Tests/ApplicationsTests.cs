@@ -107,6 +107,24 @@ namespace ObsaLin.Applications.Tests
         }
     }
 
+    public class RecurringInvoiceTests
+    {
+        [Fact]
+        public void ARecurringInvoiceSwitchedOffAndSaved_ReopensWithoutRecurring()
+        {
+            var invoice = new Invoice { Status = InvoiceStatus.Recurring };
+            var recurring = new RecurringDocumentVM();
+            recurring.SetModel(invoice);
+            recurring.EnableRecurring = false;
+            // The invoice screen's save (InvoiceEditVM.saving), then its reopening.
+            recurring.SavingModel(invoice);
+            var reopened = new RecurringDocumentVM();
+            reopened.SetModel(invoice);
+
+            Assert.False(reopened.EnableRecurring);
+        }
+    }
+
     public class RetailTests
     {
         [Fact]
