@@ -160,7 +160,6 @@ namespace ObsaLin.Applications
                     BitmapCreateOptions.PreservePixelFormat,
                     BitmapCacheOption.OnLoad);
             }
-            logoType = null;
             throw new ArgumentException("File format not supported");
         }
 

@@ -137,12 +137,13 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Clears the preview and the type, but Model.Logo keeps its bytes.
+        /// Clears the preview, the type and Model.Logo's bytes.
         /// </summary>
         private void removeImage()
         {
             CompanyLogo = null;
             logoType = null;
+            Model.Logo = null;
         }
 
         BitmapSource companyLogo;
@@ -188,7 +189,6 @@ namespace ObsaLin.Applications
                 logoType = "image/bmp";
                 return new BmpBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
             }
-            logoType = null;
             throw new ArgumentException("File format not supported");
         }
 
