@@ -494,13 +494,11 @@ namespace ObsaLin.Applications
 
         public void SetPossibleMoves(List<string> possibleMoves, bool firstEntry = false)
         {
-            // Edits alphaKeySet in place, so the suggestion labels written here stay in that
-            // shared dictionary and also change what ResetPossibleMoves later shows. The digit
-            // keys that are not overwritten are removed outright, and nothing in this class
-            // restores them.
-            var keySet = alphaKeySet;
+            // Edits a copy of alphaKeySet, so the suggestion labels written here and the digit
+            // keys removed here leave the shared layout that ResetPossibleMoves shows unchanged.
+            var keySet = new Dictionary<SmartMovKey, Tuple<SmartMovFunctionKey, string, ImageSource>>(alphaKeySet);
 
-            // On a null or empty list the dictionary is left unchanged and the keypad is simply
+            // On a null or empty list the copy is left unchanged and the keypad is simply
             // repainted from alphaKeySet. The firstEntry parameter has no effect on the result.
             if (possibleMoves != null && possibleMoves.Any())
             {
@@ -567,8 +565,7 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Repaints the keypad from alphaKeySet as it stands now, which includes any suggestion
-        /// labels left by an earlier SetPossibleMoves call.
+        /// Repaints the keypad from alphaKeySet, which SetPossibleMoves leaves as it was built.
         /// </summary>
         public void ResetPossibleMoves()
         {
