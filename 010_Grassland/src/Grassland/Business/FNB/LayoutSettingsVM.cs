@@ -150,7 +150,7 @@ namespace Grassland.Business.FNB
 
         /// <summary>
         /// Files over 5,242,880 bytes are rejected, and exactly 5 MB is accepted. Only
-        /// ArgumentException is caught, so file I/O errors propagate.
+        /// ArgumentException and FileFormatException are caught, so file I/O errors propagate.
         /// </summary>
         private void loadImage(string path)
         {
@@ -162,6 +162,7 @@ namespace Grassland.Business.FNB
                     return;
                 }
 
+                var imageType = Model.ImageType;
                 try
                 {
                     // With BitmapCacheOption.OnLoad the decoder reads the whole stream now. The
@@ -177,6 +178,13 @@ namespace Grassland.Business.FNB
                 }
                 catch (ArgumentException ex)
                 {
+                    MessageBox.Show(ex.Message);
+                }
+                catch (FileFormatException ex)
+                {
+                    // A damaged image, or one whose content does not match its extension. The
+                    // stored image stays, so the type SetDecoder took from the file is put back.
+                    Model.ImageType = imageType;
                     MessageBox.Show(ex.Message);
                 }
             }
