@@ -145,12 +145,12 @@ namespace ObsaLin.Services
             using (IGrasslandDataContext dataContext = Container.Resolve<IGrasslandDataContext>("ObsaLinData"))
             {
 
-                // Only invoices that are not deleted, cancelled, converted to a credit note or
-                // inventoried are included. All dates are read for the running balance; the
-                // entries returned are those dated from start up to but excluding end.
+                // Only invoices that are not deleted, cancelled, recurring templates or drafts are
+                // included. All dates are read for the running balance; the entries returned are
+                // those dated from start up to but excluding end.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Canceled)
+                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft)
                           .Include("InvoiceLines")
                           .Include("ReceiptLines.Receipt")
                           .ToList();
@@ -206,7 +206,7 @@ namespace ObsaLin.Services
                 // to have a value equal to the requested id.
                 entitiesI = dataContext.CreateQuery<Invoice>("[Invoices]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Canceled)
+                          .Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft)
                           .Where(x => x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                           .Include("ReceiptLines.Receipt")
                           .ToList();

@@ -611,5 +611,23 @@ namespace ObsaLin.Services.Tests
                 Assert.DoesNotContain(items, x => x.DocumentId == old.DocumentId);
             }
         }
+
+        [Fact]
+        public void CustomerStatement_LeavesOutTheDraftInvoices()
+        {
+            var customer = Save(new Customer { Name = "Draft Ltd" });
+            foreach (var status in new[] { InvoiceStatus.Draft, InvoiceStatus.Open })
+            {
+                var invoice = NewInvoice(null);
+                invoice.CustomerId = customer.Id;
+                invoice.Status = status;
+                container.Resolve<InvoiceService>().Submit(invoice);
+            }
+
+            // What the customer screen (034 CustomerVM) and the invoice screen's credit limit check read.
+            var statement = container.Resolve<CustomerStatementofAccountItemService>().Query(new CustomerStatementofAccountItemQueryModel { CustomerId = customer.Id }).List;
+
+            Assert.Equal(100m, statement.Last().Balance);
+        }
     }
 }
