@@ -185,8 +185,11 @@ namespace ObsaLin.Applications
                         .Contains("FIVESEN") ? RoundingType.FiveSen : RoundingType.Normal;
                 }
 
-                // First throws InvalidOperationException if no GTOTAL component exists.
-                TaxChargeDecoSetting.GrandTotalName = CurrentSettings.TaxComponents.First(x => x.VariableName == "GTOTAL").ShortName;
+                TaxChargeDecoSetting.WithGrandTotal = CurrentSettings.TaxComponents.Any(x => x.VariableName == "GTOTAL");
+                if (TaxChargeDecoSetting.WithGrandTotal)
+                {
+                    TaxChargeDecoSetting.GrandTotalName = CurrentSettings.TaxComponents.First(x => x.VariableName == "GTOTAL").ShortName;
+                }
 
                 return;
 

@@ -87,7 +87,7 @@ namespace ObsaLin.Applications.Tests
         }
 
         [Fact]
-        public void ATwoTierTaxTable_IsSavedAgainWithItsStoredRates()
+        public void ATwoTierTaxTable_IsSavedAgainWithItsStoredTaxesAndTotal()
         {
             container.RegisterInstance<IRuntimeStorage>(new Grassland.RuntimeStorage());
             container.RegisterInstance<IConfigurationManager>(new GrasslandConfigurationManager(
@@ -102,8 +102,8 @@ namespace ObsaLin.Applications.Tests
             settings.RetrieveAndProcessCurrentTaxSettings(TaxStructure.TwoTier, stored);
             settings.UpdateSettings();
 
-            Assert.Equal(new[] { "SVC 5% SUM * 0.05", "ST 8% (SUM + TIER1) * 0.08" },
-                settings.CurrentSettings.TaxComponents.Where(x => x.VariableName.StartsWith("TIER")).Select(x => x.ShortName + " " + x.Formula));
+            Assert.Equal(new[] { "SVC 5% SUM * 0.05", "ST 8% (SUM + TIER1) * 0.08", "Total TIER1 + TIER2 + SUM" },
+                settings.CurrentSettings.TaxComponents.Select(x => x.ShortName + " " + x.Formula));
         }
     }
 
