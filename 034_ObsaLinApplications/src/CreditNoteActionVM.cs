@@ -192,8 +192,9 @@ namespace ObsaLin.Applications
             {
                 return false;
             }
-            // Receiving applies only to SalesReturn notes, and only once.
-            return this.Model.Status != CreditNoteStatus.Received && this.Model.Type == CreditNoteType.SalesReturn;
+            // Receiving applies only to SalesReturn notes that are not Cancelled or Closed, and
+            // only once.
+            return this.Model.Status != CreditNoteStatus.Received && this.Model.Status != CreditNoteStatus.Cancelled && this.Model.Status != CreditNoteStatus.Closed && this.Model.Type == CreditNoteType.SalesReturn;
         }
         #endregion
 

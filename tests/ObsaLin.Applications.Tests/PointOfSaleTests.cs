@@ -379,5 +379,14 @@ namespace ObsaLin.Applications.Tests
 
             Assert.Equal(new[] { "INV 00009", "Dear ," }, new[] { email.Subject, email.Content });
         }
+
+        [Fact]
+        public void ACancelledSalesReturnNote_CannotBeReceived()
+        {
+            var actions = container.Resolve<CreditNoteActionVM>();
+            actions.Model = new CreditNote { Type = CreditNoteType.SalesReturn, Status = CreditNoteStatus.Cancelled };
+
+            Assert.False(actions.ReturnedProcessCommand.CanExecute(null));
+        }
     }
 }
