@@ -71,10 +71,11 @@ namespace ObsaLin.Applications
             set
             {
                 this.model = value;
-                // The lines are rebuilt in Order. They get no ItemChanged or PriceChanged handlers
-                // here, so loaded lines only relink through SearchCommand or LinkItem until lines
-                // are added through Add, AddExtra or AddLine.
+                // The lines are rebuilt in Order, with the ItemChanged and PriceChanged handlers,
+                // which are taken off the lines they replace.
+                this.QuotationLines?.ToList().ForEach(x => { x.ItemChanged -= lineVM_ItemChanged; x.PriceChanged -= lineVM_PriceChanged; });
                 this.QuotationLines = new ObservableCollection<QuotationLineVM>(model.QuotationLines.Select(x => new QuotationLineVM(x)).OrderBy(x => x.Model.Order));
+                this.QuotationLines.ToList().ForEach(x => { x.ItemChanged += lineVM_ItemChanged; x.PriceChanged += lineVM_PriceChanged; });
                 // Summary is set by the constructor before any Model is assigned; Model must not
                 // be null here.
                 this.Summary.Currency = model.Currency;

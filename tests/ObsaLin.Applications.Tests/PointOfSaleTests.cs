@@ -381,6 +381,43 @@ namespace ObsaLin.Applications.Tests
         }
 
         [Fact]
+        public void ASavedCashBillsLine_TakesTheProductOfTheCodeTypedOnIt()
+        {
+            container.RegisterType(typeof(ICollectionService<>), typeof(ServiceBase<>)); // as the shell (007 GrasslandBootstrapper) maps it
+            var cup = container.Resolve<ServiceBase<Product>>().Submit(new Product { ItemCode = "CUP", Name = "Cup" });
+            var bill = Save(new CashBill { CashBillLines = { new CashBillLine { No = 1, Item = "CU", Quantity = 1 } } });
+            var lines = container.Resolve<CashBillLinesVM>();
+            lines.Model = container.Resolve<IServiceBase<CashBill>>().GetItemById(bill.Id, "CashBillLines", "CashBillReceipts"); // as CashBillEditVM opens it
+
+            var line = lines.CashBillLines.Single();
+            var window = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            line.Model.Item = "CUP";
+            SynchronizationContext.SetSynchronizationContext(window);
+            for (var i = 0; i < 100 && line.Model.ProductId == null; i++) Thread.Sleep(50);
+
+            Assert.Equal(cup.Id, line.Model.ProductId);
+        }
+
+        [Fact]
+        public void ASavedQuotationsLine_TakesTheProductOfTheCodeTypedOnIt()
+        {
+            var jug = container.Resolve<ServiceBase<Product>>().Submit(new Product { ItemCode = "JUG", Name = "Jug" });
+            var quotation = Save(new Quotation { CustomerName = "Acme", QuotationLines = { new QuotationLine { No = 1, Item = "JU", Quantity = 1 } } });
+            var lines = container.Resolve<QuotationLinesVM>();
+            lines.Model = container.Resolve<IServiceBase<Quotation>>().GetItemById(quotation.Id, "QuotationLines"); // as QuotationEditVM opens it
+
+            var line = lines.QuotationLines.Single();
+            var window = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            line.Model.Item = "JUG";
+            SynchronizationContext.SetSynchronizationContext(window);
+            for (var i = 0; i < 100 && line.Model.ProductId == null; i++) Thread.Sleep(50);
+
+            Assert.Equal(jug.Id, line.Model.ProductId);
+        }
+
+        [Fact]
         public void ACancelledSalesReturnNote_CannotBeReceived()
         {
             var actions = container.Resolve<CreditNoteActionVM>();
