@@ -258,7 +258,7 @@ namespace ObsaLin.Applications
                 var queryLine = CashBillLines.CashBillLines.First(x =>
                                     x.Model.ProductId.HasValue && x.Model.ProductId.Value == item.ProductId);
 
-                if (GrasslandDynamicHelper.ContainsProperty(queryLine.Model.Dynamic, "Serials") && GrasslandDynamicHelper.GetProperty<List<string>>(queryLine.Model.Dynamic, "Serials").Contains(item.Serials.First().Serial))
+                if (item.Serials.Any() && GrasslandDynamicHelper.ContainsProperty(queryLine.Model.Dynamic, "Serials") && GrasslandDynamicHelper.GetProperty<List<string>>(queryLine.Model.Dynamic, "Serials").Contains(item.Serials.First().Serial))
                 {
                     return;
                 }
