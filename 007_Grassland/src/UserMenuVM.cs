@@ -97,7 +97,7 @@ namespace Grassland
             if (!string.IsNullOrEmpty(this.Model.Username))
             {
                 this.SecurityGuard.ResetPassword(this.Model.Username);
-                this.InteractionService.Info(string.Format("User: {0} reset password to 1234567", this.Model.Username));
+                this.InteractionService.Info(string.Format("User: {0} reset password to {1:ddMMyyyy}", this.Model.Username, System.DateTime.Today));
             }
         }
 
