@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Grassland.Domain;
 using Grassland.Foundation;
+using Grassland.Foundation.MailServices;
 using Xunit;
 
 namespace Grassland.Services.Tests
@@ -67,6 +69,31 @@ namespace Grassland.Services.Tests
             Assert.Throws<InvalidOperationException>(() => orders.Submit(new TestOrder()));
             Assert.Throws<InvalidOperationException>(() => orders.GetCollection());
             Assert.Empty(this.context.Applied);
+        }
+
+        [Fact]
+        public void ASupportRequestIsSentWhileTheLoggerHoldsTheErrorLog()
+        {
+            var mails = new Mails();
+            this.container.RegisterInstance<IEmailGrasslandService>(mails);
+            try
+            {
+                using (new FileStream("error.log", FileMode.Create, FileAccess.Write, FileShare.None))
+                    this.container.Resolve<GrasslandSupportService>().Submit("It stopped", "Help");
+            }
+            finally
+            {
+                File.Delete("error.log");
+                File.Delete("error.txt");
+            }
+
+            Assert.Equal("Help", Assert.Single(mails).Subject);
+        }
+
+        private class Mails : List<GrasslandEmail>, IEmailGrasslandService
+        {
+            public void SendEmail(GrasslandEmail mail) => this.Add(mail);
+            public void Send(string subject, string content, string desinationEmailAddress, List<Tuple<string, byte[]>> attachments) => throw new NotSupportedException();
         }
 
         /// <summary>

@@ -21,8 +21,8 @@ namespace Grassland.Services
         /// </summary>
         public void Submit(string message, string title, List<byte[]> screenshots = null)
         {
-            // Exceptions other than IOException thrown while building or sending are handled by
-            // the "GrasslandPolicy" exception policy.
+            // Exceptions thrown while building or sending, other than an IOException while the
+            // error log is read, are handled by the "GrasslandPolicy" exception policy.
             this.ExceptionManager.Process(() =>
             {
                 var mail = new GrasslandEmail()
@@ -52,8 +52,7 @@ namespace Grassland.Services
                         });
                     });
 
-                // An IOException here is swallowed, and since sending sits inside this block, the
-                // mail is then never sent.
+                // An IOException here is swallowed, and the mail is then sent without the error log.
                 try
                 {
                     if (File.Exists("error.log"))
@@ -73,12 +72,12 @@ namespace Grassland.Services
                             FileContentBase64 = Convert.ToBase64String(fileBytes)
                         });
                     }
-                    this.EmailGrasslandService.SendEmail(mail);
                 }
                 catch (IOException)
                 {
 
                 }
+                this.EmailGrasslandService.SendEmail(mail);
             }, "GrasslandPolicy");
         }
     }
