@@ -52,8 +52,8 @@ namespace Grassland.Business.MY
             // status set instead.
             var salesBillKeyword = datetime + " AND " + DocumentStatusQuery.GenerateNot(SalesBillStatus.Void);
             // The projection changes each Summary item in place and runs only when the sequence is
-            // enumerated. That happens at the ToList for the POS models below. Only Total is
-            // converted. Amount stays in the document currency.
+            // enumerated. That happens at the ToList for the POS models below. Total and Amount
+            // are converted to the local currency.
             var salesBills = SalesBills.GetCollection(salesBillKeyword).Where(x => x.Summary != null).SelectMany(x =>
             {
                 // A rate of 0 is treated as unset, so totals are kept as they are rather than
@@ -63,6 +63,7 @@ namespace Grassland.Business.MY
                     x.Summary.ForEach(y =>
                     {
                         y.Total = y.Total * x.Currency.Rate;
+                        y.Amount = y.Amount * x.Currency.Rate;
                     });
                 }
 
@@ -77,6 +78,7 @@ namespace Grassland.Business.MY
                     x.Summary.ForEach(y =>
                     {
                         y.Total = y.Total * x.Currency.Rate;
+                        y.Amount = y.Amount * x.Currency.Rate;
                     });
                 }
 
@@ -91,6 +93,7 @@ namespace Grassland.Business.MY
                     x.Summary.ForEach(y =>
                     {
                         y.Total = y.Total * x.Currency.Rate;
+                        y.Amount = y.Amount * x.Currency.Rate;
                     });
                 }
 
@@ -106,6 +109,7 @@ namespace Grassland.Business.MY
                     x.Summary.ForEach(y =>
                     {
                         y.Total = y.Total * x.Currency.Rate;
+                        y.Amount = y.Amount * x.Currency.Rate;
                     });
                 }
 
@@ -186,6 +190,7 @@ namespace Grassland.Business.MY
                     x.Summary.ForEach(y =>
                     {
                         y.Total = y.Total * x.Currency.Rate;
+                        y.Amount = y.Amount * x.Currency.Rate;
                     });
                 }
 

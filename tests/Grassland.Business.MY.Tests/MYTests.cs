@@ -137,7 +137,7 @@ namespace Grassland.Business.MY.Tests
             Assert.Equal(new[] { "Credit Notes", "Cash Sales", "POS", "Purchases" }, rows.Select(x => x.Source));
             Assert.Equal(new[] { -3m, 1.2m, 6m, 4m }, rows.Select(x => x.TaxAmount));
             // Inclusive lines carry their tax in the amount.
-            Assert.Equal(new[] { -50m, 20m, 100m, 10m }, rows.Select(x => x.TaxableAmount));
+            Assert.Equal(new[] { -50m, 20m, 100m, 40m }, rows.Select(x => x.TaxableAmount));
             Assert.Equal(new[] { TaxChargeType.Collected, TaxChargeType.Collected, TaxChargeType.Collected, TaxChargeType.Paid }, rows.Select(x => x.Type).ToArray());
         }
 
