@@ -115,6 +115,7 @@ namespace ObsaLin.Applications
                     return;
                 }
 
+                var type = logoType;
                 try
                 {
                     // The decoder is picked by file extension, not by content. An unknown
@@ -130,6 +131,13 @@ namespace ObsaLin.Applications
                 }
                 catch (ArgumentException ex)
                 {
+                    MessageBox.Show(ex.Message);
+                }
+                catch (FileFormatException ex)
+                {
+                    // A damaged image, or one whose content does not match its extension. The
+                    // logo shown stays, so the type the decoder took from the file is put back.
+                    logoType = type;
                     MessageBox.Show(ex.Message);
                 }
 
