@@ -317,10 +317,10 @@ namespace ObsaLin.Services.Tests
             CreditNoteLines = { new CreditNoteLine { Description = "Returned", Quantity = 1, UnitValue = value } }
         });
 
-        [Fact]
-        public void CustomerAging_CountsTheIssuedInvoicesLessTheApprovedCreditNotes()
+        /// <summary>A customer with a draft and an open invoice of 100 each.</summary>
+        Customer CustomerWithADraftAndAnOpenInvoice(string name)
         {
-            var customer = Save(new Customer { Name = "Aging Ltd" });
+            var customer = Save(new Customer { Name = name });
             foreach (var status in new[] { InvoiceStatus.Draft, InvoiceStatus.Open })
             {
                 var invoice = NewInvoice(null);
@@ -328,6 +328,13 @@ namespace ObsaLin.Services.Tests
                 invoice.Status = status;
                 container.Resolve<InvoiceService>().Submit(invoice);
             }
+            return customer;
+        }
+
+        [Fact]
+        public void CustomerAging_CountsTheIssuedInvoicesLessTheApprovedCreditNotes()
+        {
+            var customer = CustomerWithADraftAndAnOpenInvoice("Aging Ltd");
             var note = ApprovedCreditNote(customer, 25m);
 
             // What the customer screen (034 CustomerVM) shows.
@@ -615,14 +622,7 @@ namespace ObsaLin.Services.Tests
         [Fact]
         public void CustomerStatement_LeavesOutTheDraftInvoices()
         {
-            var customer = Save(new Customer { Name = "Draft Ltd" });
-            foreach (var status in new[] { InvoiceStatus.Draft, InvoiceStatus.Open })
-            {
-                var invoice = NewInvoice(null);
-                invoice.CustomerId = customer.Id;
-                invoice.Status = status;
-                container.Resolve<InvoiceService>().Submit(invoice);
-            }
+            var customer = CustomerWithADraftAndAnOpenInvoice("Draft Ltd");
 
             // What the customer screen (034 CustomerVM) and the invoice screen's credit limit check read.
             var statement = container.Resolve<CustomerStatementofAccountItemService>().Query(new CustomerStatementofAccountItemQueryModel { CustomerId = customer.Id }).List;
