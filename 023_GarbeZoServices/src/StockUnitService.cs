@@ -86,8 +86,10 @@ namespace GarbeZo.Services
             {
                 queryString = "it.StoreId = {1}";
             }
-
-            queryString = "it.Product.ItemCode = '{0}' OR EXISTS(SELECT r.Id FROM it.Serials AS r WHERE r.Serial = '%{0}%')";
+            else
+            {
+                queryString = "it.Product.ItemCode = '{0}' OR EXISTS(SELECT r.Id FROM it.Serials AS r WHERE r.Serial = '%{0}%')";
+            }
 
             string realqueryString = null;
             if (!string.IsNullOrEmpty(queryString))
@@ -98,7 +100,7 @@ namespace GarbeZo.Services
 
             var result = Stocks.GetCollection(realqueryString, includes: new string[] { "Serials" });
 
-            result.Select(x => new Grassland.Enterprise.Domain.DTO.StockUnit()
+            return result.Select(x => new Grassland.Enterprise.Domain.DTO.StockUnit()
             {
                 ProductId = x.ProductId,
                 Quantity = x.Quantity,
@@ -106,10 +108,7 @@ namespace GarbeZo.Services
                 Unit = x.Unit,
                 UnitValue = x.UnitCost,
                 Serials = x.Serials.Select(y => y.Serial).ToList()
-            }).ToList();
-            
-
-            return null;
+            }).FirstOrDefault();
         }
 
         public StockUnit GetItemById(int? id, string[] includes = null)

@@ -216,6 +216,24 @@ namespace GarbeZo.Services.Tests
             Assert.Throws<ApplicationException>(() => stocks.Sell(product, new StockUnit { Quantity = 1, StoreId = store.Id, Serials = new List<string> { "NO-SUCH" } }, new EntityLink()));
         }
 
+        [Fact]
+        public void StockUnit_GetItemReturnsTheStockOfTheProductInTheStoreAsked()
+        {
+            var c = Container();
+            var main = NewStore(c);
+            var other = NewStore(c);
+            var product = NewProduct(c, "UNIT-ITEM");
+            var stocks = c.Resolve<StockService>();
+            stocks.Buy(product, new StockUnit { Quantity = 3, UnitValue = 1m, StoreId = other.Id }, new EntityLink());
+            stocks.Buy(product, new StockUnit { Quantity = 5, UnitValue = 2m, StoreId = main.Id }, new EntityLink());
+
+            var unit = c.Resolve<StockUnitService>().GetItem($"?storeId={main.Id}&productId={product.Id}");
+
+            Assert.Equal(product.Id, unit.ProductId);
+            Assert.Equal(main.Id, unit.StoreId);
+            Assert.Equal(5, unit.Quantity);
+        }
+
         static StockTransfer NewTransfer(IUnityContainer c, Store from, Store to, Product product, double quantity)
         {
             var transfer = new StockTransfer { SourceStoreId = from.Id, DestinationStoreId = to.Id };
