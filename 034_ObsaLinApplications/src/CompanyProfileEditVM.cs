@@ -79,10 +79,11 @@ namespace ObsaLin.Applications
                 {
                     MessageBox.Show(ex.Message);
                 }
-                catch (FileFormatException ex)
+                catch (Exception ex) when (ex is FileFormatException || ex is NotSupportedException)
                 {
-                    // A damaged image, or one whose content does not match its extension. The
-                    // logo shown stays, so the type the decoder took from the file is put back.
+                    // A damaged image, one whose content does not match its extension, or a file
+                    // no decoder knows, such as a document named logo.png. The logo shown stays,
+                    // so the type the decoder took from the file is put back.
                     logoType = type;
                     MessageBox.Show(ex.Message);
                 }
