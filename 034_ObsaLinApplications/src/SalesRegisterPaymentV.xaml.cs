@@ -37,11 +37,14 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// A handler is added on every DataContext change and is never removed, so the status
-        /// handler can run more than once.
+        /// A new DataContext brings new payment rows, so the boxes of the old rows leave the
+        /// navigation, and the status handler is attached once.
         /// </summary>
         private void SalesRegisterPaymentV_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            paymentTextBoxes.Clear();
+            textBoxes.RemoveRange(1, textBoxes.Count - 1);
+            paymentList.ItemContainerGenerator.StatusChanged -= ItemContainerGenerator_StatusChanged;
             paymentList.ItemContainerGenerator.StatusChanged += new EventHandler(ItemContainerGenerator_StatusChanged);
         }
 
@@ -109,6 +112,9 @@ namespace ObsaLin.Applications
         private void currencyTextBox_Loaded(object sender, RoutedEventArgs e)
         {
             CurrencyTextBoxControl.CurrencyTextBox currencyTextBox = Grassland.Infrastructure.Utility.UIHelper.FindVisualChild<CurrencyTextBoxControl.CurrencyTextBox>(sender as DependencyObject);
+            // A row loaded again (the view shown once more) already has its handlers and its place.
+            if (textBoxes.Contains(currencyTextBox))
+                return;
             // FindVisualChild's result is not checked. A template without a CurrencyTextBox or
             // txtReference throws here.
             currencyTextBox.PreviewKeyDown += new KeyEventHandler(textBox_PreviewKeyDown);
