@@ -180,10 +180,11 @@ namespace Grassland.Business.FNB
                 {
                     MessageBox.Show(ex.Message);
                 }
-                catch (FileFormatException ex)
+                catch (Exception ex) when (ex is FileFormatException || ex is NotSupportedException)
                 {
-                    // A damaged image, or one whose content does not match its extension. The
-                    // stored image stays, so the type SetDecoder took from the file is put back.
+                    // A damaged image, one whose content does not match its extension, or a file
+                    // no decoder knows, such as a document named layout.png. The stored image
+                    // stays, so the type SetDecoder took from the file is put back.
                     Model.ImageType = imageType;
                     MessageBox.Show(ex.Message);
                 }
