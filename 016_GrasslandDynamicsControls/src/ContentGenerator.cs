@@ -247,11 +247,12 @@ namespace Grassland.Dynamics.Controls
                                     PropertyInfo pValue = ItemIdentifierHelper.GetIdentitierFromType(entityProp.PropertyType);
                                     // The stored key is always read from the entity's "Id"
                                     // property. The shown text comes from the identifier property
-                                    // reported for the entity type.
+                                    // reported for the entity type, or its ToString() when it
+                                    // reports none, as ItemIdentifierHelper names such an item.
                                     PropertyInfo pKey = entityType.GetProperty("Id");
                                     var dict = itemList.Select(x => new {
                                         Key = pKey.GetValue(x, null),
-                                        Value = pValue.GetValue(x, null)
+                                        Value = pValue != null ? pValue.GetValue(x, null) : x.ToString()
                                     }).OfType<Object>().ToList();
                                     // Here any non-empty UIHint text, not a parameter, becomes the
                                     // header entry's caption.
