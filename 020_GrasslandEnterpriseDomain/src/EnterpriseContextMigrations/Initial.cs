@@ -49,7 +49,7 @@ namespace Grassland.Enterprise.Domain.EnterpriseContextMigrations
                         enterprise_name = c.String(maxLength: 4000),
                         registration_date = c.DateTime(nullable: false),
                         referenced_name = c.String(maxLength: 4000),
-                        legal_representative = c.DateTime(nullable: false),
+                        legal_representative = c.String(maxLength: 4000),
                         enterprise_state = c.String(maxLength: 4000),
                         enterprise_type = c.String(maxLength: 4000),
                         corporate = c.Boolean(nullable: false),
