@@ -105,8 +105,8 @@ namespace GarbeZo.Applications
         {
             base.OnNavigatedTo(navigationContext);
 
-            // Fields are filled only when the entry's product has loaded. Otherwise they keep
-            // their defaults, and a save writes those back onto Model.
+            // The fields are filled from the stored entry, which a save writes them back onto; the
+            // product name only when the entry's product has loaded.
             if (navigationContext != null)
             {
                 if (Model != null)
@@ -114,14 +114,14 @@ namespace GarbeZo.Applications
                     if (Model.Product != null)
                     {
                         ProductName = Model.Product.Name;
-
-                        Quantity = Model.Quantity;
-
-                        // A missing cost shows as 0.
-                        UnitPrice = Model.UnitCost.GetValueOrDefault();
-
-                        Unit = Model.Unit;
                     }
+
+                    Quantity = Model.Quantity;
+
+                    // A missing cost shows as 0.
+                    UnitPrice = Model.UnitCost.GetValueOrDefault();
+
+                    Unit = Model.Unit;
                 }
             }
         }

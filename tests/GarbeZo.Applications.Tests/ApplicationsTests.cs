@@ -31,6 +31,13 @@ namespace GarbeZo.Applications.Tests
             public Stock Save(Stock stock) => saving(stock);
         }
 
+        /// <summary>Opens an entry without its product, as when the product did not load, and runs the save steps.</summary>
+        class Change : StockChangeVM
+        {
+            public Change() : base(new Microsoft.Practices.Prism.Events.EventAggregator()) { includes = new string[0]; }
+            public Stock Save() { bool isNew; preSave(out isNew); return saving(Model); }
+        }
+
         /// <summary>Reaches the stock-in form's save step.</summary>
         class StockIn : StockAddVM
         {
@@ -137,6 +144,24 @@ namespace GarbeZo.Applications.Tests
             Assert.Equal(StockTransactionType.QuantityAdjustment, log.TransactionType);
             Assert.Equal(12, log.Quantity);
             Assert.Equal(10, log.Dynamic.GetProperty<double>("PreviousQuantity"));
+        }
+
+        [Fact]
+        public void StockChange_SavingAnEntryWhoseProductDidNotLoadKeepsItsStoredFigures()
+        {
+            var c = Container();
+            var product = c.Resolve<IServiceBase<Product>>().Submit(new Product { ItemCode = "CHG", Name = "CHG", Type = ProductType.Physical });
+            var stocks = c.Resolve<IServiceBase<Stock>>();
+            var stock = stocks.Submit(new Stock { ProductId = product.Id, Quantity = 10, UnitCost = 2m, Unit = "PCS" });
+            var vm = new Change { Service = stocks };
+
+            vm.OnNavigatedTo(new Microsoft.Practices.Prism.Regions.NavigationContext(null, new Uri("StockChangeV?id=" + stock.Id, UriKind.Relative)));
+            vm.Save();
+
+            var saved = stocks.GetItemById(stock.Id);
+            Assert.Equal(10, saved.Quantity);
+            Assert.Equal(2m, saved.UnitCost);
+            Assert.Equal("PCS", saved.Unit);
         }
 
         [Fact]
