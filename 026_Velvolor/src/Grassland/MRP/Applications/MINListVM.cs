@@ -60,7 +60,7 @@ namespace Grassland.MRP.Applications
         }
 
         /// <summary>
-        /// Archived lists show Completed or Cancelled notes, open lists only Imported ones; the
+        /// Archived lists show Processed or Canceled notes, open lists only Open ones; the
         /// base predicate is replaced, not extended.
         /// </summary>
         protected override QueryModel processQuery(QueryModel model)

@@ -69,7 +69,7 @@ namespace Grassland.MRP.Applications
         }
 
         /// <summary>
-        /// Archived lists show Completed or Cancelled return notes, open lists only Imported ones;
+        /// Archived lists show Processed or Cancelled return notes, open lists only Open ones;
         /// the base predicate is replaced, not extended.
         /// </summary>
         protected override QueryModel processQuery(QueryModel model)
