@@ -155,10 +155,10 @@ namespace ObsaLin.Services
                           .Include("ReceiptLines.Receipt")
                           .ToList();
 
-                // Only confirmed or allocated credit notes count toward the receivable.
+                // Only confirmed, received or allocated credit notes count toward the receivable.
                 entitiesC = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed)
+                          .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received || x.Status == CreditNoteStatus.Closed)
                           .Include("ReceiptLines.Receipt")
                           .ToList();
             }
@@ -213,7 +213,7 @@ namespace ObsaLin.Services
 
                 entitiesC = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                           .Where("it.Audit.Deleted = False")
-                          .Where(x => (x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
+                          .Where(x => (x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received || x.Status == CreditNoteStatus.Closed) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                           .Include("ReceiptLines.Receipt")
                           .ToList();
             }

@@ -123,7 +123,7 @@ namespace ObsaLin.Services
 
                 creditNotes = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                     .Where(x => x.Audit.Deleted == false)
-                    .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed)
+                    .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received || x.Status == CreditNoteStatus.Closed)
                     .Include("ReceiptLines.Receipt")
                     .ToList();
             }
@@ -152,7 +152,7 @@ namespace ObsaLin.Services
 
 		/// <summary>
 		/// Builds the statement for one customer: non-deleted invoices outside the Returned, None
-		/// and Pending statuses, and credit notes that are Issued or Settled, each with its
+		/// and Pending statuses, and credit notes that are Issued, Received or Settled, each with its
 		/// payments.
 		/// </summary>
 		public List<CustomerStatementofAccountItem> GetReceivableAccountItems(int customerId)
@@ -171,7 +171,7 @@ namespace ObsaLin.Services
 
                 creditNotes = dataContext.CreateQuery<CreditNote>("[CreditNotes]")
                     .Where(x => x.Audit.Deleted == false)
-                    .Where(x => (x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
+                    .Where(x => (x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received || x.Status == CreditNoteStatus.Closed) && x.CustomerId.HasValue && x.CustomerId.Value == customerId)
                     .Include("ReceiptLines.Receipt")
                     .ToList();
 
@@ -241,7 +241,7 @@ namespace ObsaLin.Services
                 var returnedCreditNotes = dataContext.CreateQuery<CreditNote>("[CreditNotes]").Where(x => x.Audit.Deleted == false);
                 var filteredInvoices = returnedInvoices.Where(x => x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Draft)
                                                        .Include("ReceiptLines.Receipt");
-                var filteredCreditNotes = returnedCreditNotes.Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed)
+                var filteredCreditNotes = returnedCreditNotes.Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received || x.Status == CreditNoteStatus.Closed)
                                                              .Include("ReceiptLines.Receipt");
                 // With no customer id, the bands cover all customers together.
                 if (customerId.HasValue)

@@ -629,5 +629,21 @@ namespace ObsaLin.Services.Tests
 
             Assert.Equal(100m, statement.Last().Balance);
         }
+
+        [Fact]
+        public void AReceivedSalesReturnNote_LowersTheCustomersAgingAndStatement()
+        {
+            var customer = CustomerWithADraftAndAnOpenInvoice("Return Ltd");
+            // What the credit note screen's Receive (034 CreditNoteActionVM) saves.
+            var note = ApprovedCreditNote(customer, 25m);
+            note.Status = CreditNoteStatus.Received;
+            container.Resolve<CreditNoteService>().Submit(note);
+
+            var aging = container.Resolve<AgingAccountItemService>().GetItem(customer.Id.ToString());
+            var statement = container.Resolve<CustomerStatementofAccountItemService>().Query(new CustomerStatementofAccountItemQueryModel { CustomerId = customer.Id }).List;
+
+            Assert.Equal(75m, aging.BelowThirty);
+            Assert.Equal(75m, statement.Last().Balance);
+        }
     }
 }

@@ -72,8 +72,8 @@ namespace ObsaLin.Services
         }
 
         /// <summary>
-        /// Totals open invoices and printed or applied credit notes, less authorised receipts, into
-        /// age bands. A null customerId covers every customer.
+        /// Totals open invoices and printed, received or applied credit notes, less authorised
+        /// receipts, into age bands. A null customerId covers every customer.
         /// </summary>
         public AgingAccountItem GetReceivableAgingAccount(int? customerId)
         {
@@ -100,7 +100,7 @@ namespace ObsaLin.Services
 
                     var creditNotesIncludings = "ReceiptLines.Receipt";
                     var clearedCreditNotes = creditNotesQuery
-                        .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Closed)
+                        .Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received || x.Status == CreditNoteStatus.Closed)
                         .Include(creditNotesIncludings);
 
                     // With no customer given, the filter is skipped and all customers' documents
