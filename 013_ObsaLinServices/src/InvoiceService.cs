@@ -167,7 +167,8 @@ namespace ObsaLin.Services
             {
                 deliverInvoice(invoice);
             }
-            else if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ProcessInventory) && !isNew && model.Status == InvoiceStatus.Open)
+            // An edited open invoice is delivered again only when voidInvoice puts its earlier lines back.
+            else if (ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ProcessInventory) && !isNew && model.Status == InvoiceStatus.Open && ConfigurationManager.Set<CRMConfiguration>().Get<bool>(x => x.Invoicing.ReturnStock))
             {
                 voidInvoice(stored);
                 deliverInvoice(invoice);

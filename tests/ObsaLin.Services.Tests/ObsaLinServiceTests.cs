@@ -645,5 +645,20 @@ namespace ObsaLin.Services.Tests
             Assert.Equal(75m, aging.BelowThirty);
             Assert.Equal(75m, statement.Last().Balance);
         }
+
+        [Fact]
+        public void AnOpenInvoiceSavedAgain_WithoutStockReturn_TakesNoStockAgain()
+        {
+            ReturnStockPerLine();
+            settings.Set<CRMConfiguration>().Configure(x => x.Invoicing.ReturnStock, false);
+            var bed = Save(new Product { ItemCode = "BED", Name = "Bed", TypicalUnit = "PCS", Type = ProductType.Physical });
+            var invoices = container.Resolve<InvoiceService>();
+            var invoice = invoices.Submit(NewInvoice(null, bed));
+            movements.Clear();
+
+            invoices.Submit(invoice);
+
+            Assert.Empty(movements);
+        }
     }
 }
