@@ -78,7 +78,6 @@ namespace ObsaLin.Services
             IEnumerable<InventorySalesReportItem> query = invoices
                 .SelectMany(invoice => invoice.InvoiceLines)
                 .GroupBy(invoiceLine => invoiceLine.ProductId)
-                .Where(@group => @group.Key.HasValue)
                 .SelectMany(@group => @group, (@group, invoiceLine) =>
                 {
                     var x = new InventorySalesReportItem
@@ -97,8 +96,8 @@ namespace ObsaLin.Services
                         SalesPersonId = invoiceLine.Invoice.SalesPersonId,
                         BranchId = invoiceLine.Invoice.BranchId,
                     };
-                    // Invoice lines without a product are already dropped by the Where above, so
-                    // this check always passes here.
+                    // Invoice lines without a product keep ItemId 0 and the line's own text, as
+                    // the other three sources' lines do.
                     if (@group.Key.HasValue)
                     {
                         // The product is fetched once per line rather than once per group. Its

@@ -660,5 +660,16 @@ namespace ObsaLin.Services.Tests
 
             Assert.Empty(movements);
         }
+
+        [Fact]
+        public void InventorySalesReport_ListsAnInvoicesLineWithoutAProduct()
+        {
+            var invoice = container.Resolve<InvoiceService>().Submit(NewInvoice(null));
+
+            // What the report screen (034 CRMDocumentManager) asks for on "Today".
+            var rows = container.Resolve<InventorySalesReportService>().GetReport(DateTime.Today, DateTime.Today.AddDays(1));
+
+            Assert.Contains(rows, x => x.DocumentId == invoice.DocumentId && x.Description == "Delivery" && x.ItemId == 0);
+        }
     }
 }
