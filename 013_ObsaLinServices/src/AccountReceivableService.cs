@@ -84,7 +84,7 @@ namespace ObsaLin.Services
                 var query =
                     context.CreateQuery<Invoice>("[Invoices]").Where("it.Audit.Deleted = False")
                         .Where(x => x.Status != InvoiceStatus.Canceled &&
-                                    x.Status != InvoiceStatus.Draft &&
+                                    x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Recurring &&
                                     x.Status != InvoiceStatus.Closed).Include("InvoiceLines").Include("ReceiptLines.Receipt");
                 invoices = query.ToList();
 

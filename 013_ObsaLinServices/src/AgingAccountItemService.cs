@@ -41,7 +41,7 @@ namespace ObsaLin.Services
             {
                 var invs = db.CreateQuery<Invoice>("[Invoices]").Where("it.Audit.Deleted = False");
                 var cns = db.CreateQuery<CreditNote>("[CreditNotes]").Where("it.Audit.Deleted = False");
-                IQueryable<Invoice> invsA = invs.Where(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Closed && x.Status != InvoiceStatus.Canceled).Include("ReceiptLines.Receipt");
+                IQueryable<Invoice> invsA = invs.Where(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Closed && x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring).Include("ReceiptLines.Receipt");
                 IQueryable<CreditNote> cnsA = cns.Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received || x.Status == CreditNoteStatus.Closed).Include("ReceiptLines.Receipt");
                 // A null customerId covers all customers, including documents with no customer
                 // set.

@@ -65,7 +65,7 @@ namespace ObsaLin.Services
 
                 // ReceiptLines.Receipt is included because the receipt status is read after the
                 // context is disposed.
-                var bufferInvoice = invoiceQuery.Where(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Canceled)
+                var bufferInvoice = invoiceQuery.Where(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Recurring && x.Status != InvoiceStatus.Canceled)
                     .Include("ReceiptLines.Receipt");
                 var bufferCreditNotes = creditNoteQuery.Where(x => x.Status == CreditNoteStatus.Approved || x.Status == CreditNoteStatus.Received)
                     .Include("ReceiptLines.Receipt");

@@ -671,5 +671,20 @@ namespace ObsaLin.Services.Tests
 
             Assert.Contains(rows, x => x.DocumentId == invoice.DocumentId && x.Description == "Delivery" && x.ItemId == 0);
         }
+
+        [Fact]
+        public void CustomerAging_LeavesOutTheRecurringTemplates()
+        {
+            var customer = CustomerWithADraftAndAnOpenInvoice("Template Ltd");
+            // What the recurring screen (034 RecurringDocumentVM) saves as the template.
+            var template = NewInvoice(null);
+            template.CustomerId = customer.Id;
+            template.Status = InvoiceStatus.Recurring;
+            container.Resolve<InvoiceService>().Submit(template);
+
+            var aging = container.Resolve<AgingAccountItemService>().GetItem(customer.Id.ToString());
+
+            Assert.Equal(100m, aging.BelowThirty);
+        }
     }
 }

@@ -94,7 +94,7 @@ namespace ObsaLin.Services
                     // context is disposed.
                     var invoicesIncludings = "ReceiptLines.Receipt";
                     var openInvoices = invoicesQuery
-                        .Where(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Closed && x.Status != InvoiceStatus.Canceled)
+                        .Where(x => x.Status != InvoiceStatus.Draft && x.Status != InvoiceStatus.Closed && x.Status != InvoiceStatus.Canceled && x.Status != InvoiceStatus.Recurring)
                         .Include(invoicesIncludings);
 
 
