@@ -71,8 +71,12 @@ namespace BusinessAPIExtension
 
             #endregion
 
-            // The customer LastSyncTime is read here but never written back, so every run uses the
-            // same window until the setting is changed elsewhere.
+            // The flag records that at least one record succeeded; syncFailed records that any
+            // record failed. When there are no records in either direction it stays false.
+            var syncSuccess = false;
+            var syncFailed = false;
+            var syncStartTime = DateTime.Now;
+
             using (var context = new EnterpriseContext())
             {
                 var lastSync = this.ConfigurationManager.Set<BusinessAPIConfiguration>()
@@ -116,8 +120,9 @@ namespace BusinessAPIExtension
                             // still rethrown is swallowed, so one bad record does not stop the
                             // rest.
                             this.ExceptionManager.Process<Customer>(() => this.CustomersClient.Submit(x), "GrasslandPolicy");
+                            syncSuccess = true;
                         }
-                        catch { }
+                        catch { syncSuccess = false; syncFailed = true; }
                     });
                 }
 
@@ -150,9 +155,18 @@ namespace BusinessAPIExtension
                         try
                         {
                             this.ExceptionManager.Process<Customer>(() => this.Customers.Submit(x), "GrasslandPolicy");
+                            syncSuccess = true;
                         }
-                        catch { }
+                        catch { syncSuccess = false; syncFailed = true; }
                     });
+                }
+
+                // LastSyncTime is set to the start of the run, so a record changed while the sync
+                // is running is picked up by the next run.
+                if (syncSuccess && !syncFailed)
+                {
+                    this.ConfigurationManager.Set<BusinessAPIConfiguration>()
+                        .Configure<DateTime>(x => x.Synchronization.Customer.LastSyncTime, syncStartTime);
                 }
             }
         }

@@ -190,15 +190,49 @@ namespace BusinessAPIExtension.Tests
             }
         }
 
+        [Fact]
+        public void Synchronization_DoesNotDownloadACustomerAgainOnTheNextRunOnceItWasTaken()
+        {
+            var central = new UnityContainer();
+            var remote = new RemoteCustomers();
+            remote.Submit(new Customer { Name = "Far Co", Email = "central@far" }).Audit.UpdatedDate = DateTime.Now.AddMinutes(-1);
+            central.RegisterInstance<IServiceBase<Customer>>(remote);
+            central.RegisterInstance<ICollectionService<Customer>>(remote);
+
+            using (Host<GrasslandCenter, IGrasslandCenter>(central, out var address))
+            {
+                var settings = new GrasslandLocalSettingsManager { ServerAddress = "" };
+                var c = Container(settings, configuration =>
+                {
+                    configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.ServerAddress, address);
+                    configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.Customer.Enable, true);
+                    configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.Customer.SyncToClient, true);
+                });
+                var module = new SynchronizationModule { Container = c, LocalSettingsManager = settings };
+                module.Initialize();
+                module.SynchronizationManager.Synchronize();
+
+                // The branch corrects the address; the central office has not changed the customer since.
+                var customers = c.Resolve<IServiceBase<Customer>>();
+                var taken = customers.GetCollection("it.Name = 'Far Co'").Single();
+                taken.Email = "branch@far";
+                customers.Submit(taken);
+                module.SynchronizationManager.Synchronize();
+
+                Assert.Equal("branch@far", customers.GetCollection("it.Name = 'Far Co'").Single().Email);
+            }
+        }
+
         /// <summary>
-        /// The central server's customers: a list, filtered by the synchronizer's name query.
+        /// The central server's customers: a list, filtered by the synchronizer's name or changed-since query.
         /// </summary>
         class RemoteCustomers : IServiceBase<Customer>, ICollectionService<Customer>
         {
             public readonly List<Customer> Items = new List<Customer>();
 
             public IEnumerable<Customer> GetCollection(string query = null, params string[] includes) =>
-                Items.Where(x => query == null || query == $"it.Name = '{x.Name}'").ToList();
+                Items.Where(x => query == null || query == $"it.Name = '{x.Name}'"
+                    || query.StartsWith("it.Audit.UpdatedDate > ") && x.Audit.UpdatedDate > DateTime.Parse(query.Split('\'')[1])).ToList();
 
             public Customer Submit(Customer model)
             {
