@@ -6,6 +6,8 @@ using Grassland.Applications;
 using Grassland.Declarative;
 using Grassland.Foundation;
 using Grassland.Infrastructure.Event;
+using Grassland.Infrastructure.Interaction;
+using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
 using Microsoft.Practices.Prism.Events;
@@ -16,6 +18,8 @@ namespace Grassland.Applications.Tests
 {
     public class OrderEditVM : GrasslandEditVM<Order>
     {
+        /// <summary>Goes on as the save-changes prompt's answer does.</summary>
+        public void Answer(bool? result) => RequestCloseProcess(new ResponseRequest { Result = result });
     }
 
     public class OrderMenuVM : MenuItemVM
@@ -133,6 +137,41 @@ namespace Grassland.Applications.Tests
             Assert.Same(edit.Model, saved.Single());
             Assert.Equal("Record Created", toasts.Single().Title);
             Assert.False(edit.IsModified);
+        }
+
+        [Fact]
+        public void EditVM_AYesToSaveChangesWhoseSaveFailsKeepsTheScreenOpenAndItsChanges()
+        {
+            var toasts = Shell.Toasts(events);
+            var actions = new Region { Name = GrasslandNavigationService.ActionRegion };
+            var dataAction = new RegionManager();
+            dataAction.Regions.Add(actions);
+            var container = new UnityContainer().RegisterInstance<IRegionManager>("DataActionManager", dataAction);
+            // The message boxes belong to a UI thread that does not run here: they are held.
+            var ui = new HeldContext();
+            SynchronizationContext.SetSynchronizationContext(ui);
+            var interaction = Shell.Interaction(events);
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            var edit = new OrderEditVM
+            {
+                Service = new RefusingOrderService(),
+                ValidationService = new ValidatorFactory(),
+                EventService = events,
+                InteractionService = interaction,
+                ExceptionManager = new ExceptionManager(),
+                NavigationService = new GrasslandNavigationService(container, new RegionManager(), events)
+            };
+            edit.OnNavigatedTo(new NavigationContext(null, new Uri("OrderEditV", UriKind.Relative)));
+            actions.Add(edit);
+            edit.Model.Name = "Bolts";
+
+            edit.Answer(true);
+            WaitFor(() => edit.IsBusy ? null : "done");
+
+            Assert.Empty(toasts);
+            Assert.True(edit.IsModified);
+            Assert.Contains(edit, actions.Views);
+            Assert.NotEmpty(ui.Held);
         }
 
         [Fact]

@@ -62,6 +62,19 @@ namespace Grassland.Applications.Tests
         public void Delete(Order item) => Orders.Remove(item);
     }
 
+    /// <summary>An order service whose store refuses every save.</summary>
+    public class RefusingOrderService : OrderService, IServiceBase<Order>
+    {
+        public new Order Submit(Order model) => throw new InvalidOperationException("The store refused the order.");
+    }
+
+    /// <summary>A UI thread that never runs what is posted to it: keeps it.</summary>
+    public class HeldContext : SynchronizationContext
+    {
+        public readonly List<object> Held = new List<object>();
+        public override void Post(SendOrPostCallback d, object state) { lock (Held) Held.Add(state); }
+    }
+
     /// <summary>Runs posted continuations on the calling thread, as the UI thread would.</summary>
     public class InlineContext : SynchronizationContext
     {

@@ -305,9 +305,8 @@ namespace Grassland.Applications
         }
 
         /// <summary>
-        /// This runs on a background thread. Any exception from Submit is caught here, so the task
-        /// never faults from Submit. Model then keeps its previous value, and that value is
-        /// returned.
+        /// This runs on a background thread. An exception from Submit is shown here and thrown
+        /// again, so the task faults and the save counts as failed; Model keeps its previous value.
         /// </summary>
         protected virtual T saving(T model)
         {
@@ -318,6 +317,7 @@ namespace Grassland.Applications
             catch (Exception e)
             {
                 InteractionService.Raise(new Alert { Content = e.ToString() });
+                throw;
             }
             return Model;
         }
