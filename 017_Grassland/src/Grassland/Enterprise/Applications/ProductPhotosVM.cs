@@ -89,6 +89,8 @@ namespace Grassland.Enterprise.Applications {
         }
 
         private BitmapDecoder SetDecoder(Stream stream, string path) {
+            // The extension is matched in any case, so PHOTO.JPG is read as a JPEG.
+            path = path.ToLowerInvariant();
             if (path.EndsWith(".jpg") || path.EndsWith(".jpeg")) {
                 // OnLoad caching reads the whole image before the stream is disposed, so the file
                 // is not held open afterwards.
