@@ -184,6 +184,8 @@ namespace Grassland.Enterprise.Applications {
             if (!File.Exists(filePath)) return "Only file accepted";
 
             var file = Path.GetFileName(filePath);
+            // Only the picture types SetDecoder reads are taken, in any case.
+            if (!supportFileTypes.Contains(Path.GetExtension(file).ToLowerInvariant())) return "File format not supported";
             var fileInfo = new FileInfo(filePath);
             // The limit is 2,000,000 bytes, a bit under 2 MiB. It is stricter than the 5 MB
             // warning in loadImage.
