@@ -540,8 +540,8 @@ namespace GarbeZo.Services
 
         public void StockReceive(Product model, StockUnit unit, EntityLink documentLink)
         {
-            // As in SalesReturn, an empty serial list creates nothing.
-            if (unit.Serials != null)
+            // As in Buy, an empty serial list is taken as no serials: the quantity goes into one row.
+            if (unit.Serials != null && unit.Serials.Any())
             {
                 foreach (var serial in unit.Serials)
                 {
@@ -589,8 +589,8 @@ namespace GarbeZo.Services
 
         public void Produce(Product model, StockUnit unit, EntityLink documentLink)
         {
-            // Works like StockReceive. An empty serial list creates nothing.
-            if (unit.Serials != null)
+            // Works like StockReceive. An empty serial list is taken as no serials.
+            if (unit.Serials != null && unit.Serials.Any())
             {
                 foreach (var serial in unit.Serials)
                 {

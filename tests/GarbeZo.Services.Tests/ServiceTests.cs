@@ -323,6 +323,17 @@ namespace GarbeZo.Services.Tests
         }
 
         [Fact]
+        public void StockReceive_WithAnEmptySerialList_BooksItsQuantity()
+        {
+            var c = Container();
+            var product = NewProduct(c, "RECEIVED-NO-SERIAL");
+
+            c.Resolve<StockService>().StockReceive(product, new StockUnit { Quantity = 3, UnitValue = 1m, StoreId = NewStore(c).Id, Serials = new List<string>() }, new EntityLink());
+
+            Assert.Equal(3, OnHand(c, product));
+        }
+
+        [Fact]
         public void RefusedIssueOrTransfer_LeavesTheStockAsItWas()
         {
             var c = Container();
