@@ -53,7 +53,7 @@ namespace ObsaLin.Applications
 
         private void loadImage(string path)
         {
-            using (FileStream fileStream = System.IO.File.Open(path, FileMode.Open, FileAccess.Read))
+            using (FileStream fileStream = System.IO.File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 if (fileStream.Length > 1024 * 1024 * 5)
                 {

@@ -105,7 +105,7 @@ namespace ObsaLin.Applications
 
         private void loadImage(string path)
         {
-            using (FileStream stream = File.Open(path, FileMode.Open, FileAccess.Read))
+            using (FileStream stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 // 5242880 bytes is 5 × 1024 × 1024, so the limit is 5 MB. A larger file is
                 // rejected before any decoding, and the current logo stays unchanged.
