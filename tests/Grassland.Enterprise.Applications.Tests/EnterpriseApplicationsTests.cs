@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using GarbeZo.Common;
 using Grassland.Business;
 using Grassland.Domain;
@@ -215,6 +216,21 @@ namespace Grassland.Enterprise.Applications.Tests
 
             Assert.Equal(2, vm.SelectedCurrency.Id);
             Assert.Equal(2, product.Dynamic.GetProperty<int>("CurrencyId"));
+        }
+
+        [Fact]
+        public async Task Choosing_one_of_two_categories_saved_as_each_others_parent_ends_its_path()
+        {
+            var categories = new Store<ProductCategory>
+            {
+                new ProductCategory { Id = 1, Name = "Food", ParentCategory_Id = 2 },
+                new ProductCategory { Id = 2, Name = "Drinks", ParentCategory_Id = 1 },
+            };
+            var vm = new ParentProductCategorySelectionVM { ProductCategories = categories };
+
+            var select = Task.Run(() => vm.SelectedProductCategory = categories[0]);
+            Assert.Same(select, await Task.WhenAny(select, Task.Delay(10000)));
+            Assert.Equal("Drinks > Food", vm.CategoryTree);
         }
     }
 }

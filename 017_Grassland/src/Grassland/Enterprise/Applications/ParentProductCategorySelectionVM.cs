@@ -4,6 +4,7 @@ using Grassland.Foundation;
 using Grassland.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
+using System.Collections.Generic;
 
 namespace Grassland.Enterprise.Applications
 {
@@ -33,8 +34,10 @@ namespace Grassland.Enterprise.Applications
                     this.CategoryTree = this.selectedProductCategory.Name;
                     ProductCategory currentCat = this.selectedProductCategory;
                     // Walks up through ParentCategory_Id, loading one ancestor per step. The loop
-                    // ends only when it reaches a category that has no parent.
-                    while (currentCat.ParentCategory_Id.HasValue)
+                    // ends at a category that has no parent, or where the chain comes back to a
+                    // category already in the path (two categories saved as each other's parent).
+                    var visited = new HashSet<int> { currentCat.Id };
+                    while (currentCat.ParentCategory_Id.HasValue && visited.Add(currentCat.ParentCategory_Id.Value))
                     {
                         currentCat = this.ProductCategories.GetItemById(currentCat.ParentCategory_Id,null);
                         // Each ancestor is prepended. Starting from "Leaf", the text becomes

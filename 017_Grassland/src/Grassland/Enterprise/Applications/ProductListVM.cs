@@ -106,13 +106,14 @@ namespace Grassland.Enterprise.Applications
                 catList = productCategories.GetCollection().ToList();
 
                 // Each filter label is the full path from the root, e.g. "Tools > Hand > Saws". A
-                // parent id missing from the list makes First throw, and a cycle in the parent
-                // chain never ends.
+                // parent id missing from the list makes First throw; a cycle in the parent chain
+                // ends where it comes back to a category already in the path.
                 categoryFilters = catList.Select(cat=> {
                     string catString = cat.Name;
                     int catValue = cat.Id;
+                    var visited = new HashSet<int> { catValue };
 
-                    while(cat.ParentCategory_Id != null)
+                    while(cat.ParentCategory_Id != null && visited.Add(cat.ParentCategory_Id.Value))
                     {
                         catString = catList.First(x=> x.Id == cat.ParentCategory_Id).Name + " > " + catString;
                         cat = catList.First(x=> x.Id == cat.ParentCategory_Id);

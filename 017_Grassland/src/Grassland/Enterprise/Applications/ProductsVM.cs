@@ -59,8 +59,10 @@ public class ProductsVM : GrasslandCollectionVM<Product>
                 // rather than the root.
                 var catId = cat.Id;
                 // Builds the full path by walking up parents, e.g. "Food > Dairy > Milk". First
-                // throws if a parent id is missing from the list, and a parent cycle never ends.
-                while (cat.ParentCategory_Id.HasValue)
+                // throws if a parent id is missing from the list; a parent cycle ends where it
+                // comes back to a category already in the path.
+                var visited = new HashSet<int> { catId };
+                while (cat.ParentCategory_Id.HasValue && visited.Add(cat.ParentCategory_Id.Value))
                 {
                     name = catList.First(x => x.Id == cat.ParentCategory_Id).Name + " > " + name;
                     cat = catList.First(x => x.Id == cat.ParentCategory_Id);
