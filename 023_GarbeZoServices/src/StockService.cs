@@ -305,8 +305,8 @@ namespace GarbeZo.Services
             // All stores are included. These rows are used only to find a cost for returns without
             // serials.
             var list = GetCollection(filter);
-            // A non-null but empty serial list goes down this branch and adds nothing.
-            if (unit.Serials != null)
+            // As in Buy, an empty serial list is taken as no serials: the quantity goes into one row.
+            if (unit.Serials != null && unit.Serials.Any())
             {
                 foreach (var serial in unit.Serials)
                 {
@@ -441,7 +441,7 @@ namespace GarbeZo.Services
         {
             string filter = $"it.ProductId = {model.Id}";
             var list = GetCollection(filter);
-            if (unit.Serials != null)
+            if (unit.Serials != null && unit.Serials.Any())
             {
                 foreach (var serial in unit.Serials)
                 {

@@ -334,6 +334,17 @@ namespace GarbeZo.Services.Tests
         }
 
         [Fact]
+        public void SalesReturn_WithAnEmptySerialList_PutsItsQuantityBack()
+        {
+            var c = Container();
+            var product = NewProduct(c, "RETURNED-NO-SERIAL");
+
+            c.Resolve<StockService>().SalesReturn(product, new StockUnit { Quantity = 2, StoreId = NewStore(c).Id, Serials = new List<string>() }, new EntityLink());
+
+            Assert.Equal(2, OnHand(c, product));
+        }
+
+        [Fact]
         public void RefusedIssueOrTransfer_LeavesTheStockAsItWas()
         {
             var c = Container();
