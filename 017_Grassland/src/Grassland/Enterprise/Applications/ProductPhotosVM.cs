@@ -74,14 +74,16 @@ namespace Grassland.Enterprise.Applications {
                 if (fileStream.Length > 5 * 1024 * 1024) MessageBox.Show("Image size must be less than 5MB.");
                 try {
                     // The decoder is picked by file extension. An unknown extension throws
-                    // ArgumentException, which is shown to the user, and null is returned.
+                    // ArgumentException, and a damaged picture or one whose content does not match
+                    // its extension makes the decoder throw; either is shown to the user, and null
+                    // is returned.
                     BitmapDecoder decoder = SetDecoder(fileStream, path);
 
                     MemoryStream buf = new MemoryStream();
                     fileStream.Position = 0;
                     fileStream.CopyTo(buf);
                     return decoder.Frames[0];
-                } catch (ArgumentException ae) {
+                } catch (Exception ae) when (ae is ArgumentException || ae is FileFormatException || ae is NotSupportedException) {
                     MessageBox.Show(ae.Message);
                 }
             }
