@@ -53,7 +53,18 @@ namespace ObsaLin.Applications
 
         private void loadImage(string path)
         {
-            using (FileStream fileStream = System.IO.File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            FileStream opened;
+            try
+            {
+                opened = System.IO.File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                // A dropped folder, or a file another program holds or that may not be read.
+                MessageBox.Show(ex.Message);
+                return;
+            }
+            using (FileStream fileStream = opened)
             {
                 if (fileStream.Length > 1024 * 1024 * 5)
                 {

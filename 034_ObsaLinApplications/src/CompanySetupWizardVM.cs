@@ -105,7 +105,18 @@ namespace ObsaLin.Applications
 
         private void loadImage(string path)
         {
-            using (FileStream stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            FileStream opened;
+            try
+            {
+                opened = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                // A dropped folder, or a file another program holds or that may not be read.
+                MessageBox.Show(ex.Message);
+                return;
+            }
+            using (FileStream stream = opened)
             {
                 // 5242880 bytes is 5 × 1024 × 1024, so the limit is 5 MB. A larger file is
                 // rejected before any decoding, and the current logo stays unchanged.

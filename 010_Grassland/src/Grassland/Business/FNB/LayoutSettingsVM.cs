@@ -149,12 +149,23 @@ namespace Grassland.Business.FNB
         #endregion
 
         /// <summary>
-        /// Files over 5,242,880 bytes are rejected, and exactly 5 MB is accepted. Only
-        /// ArgumentException and FileFormatException are caught, so file I/O errors propagate.
+        /// Files over 5,242,880 bytes are rejected, and exactly 5 MB is accepted. A file that
+        /// cannot be opened (held by another program, or not readable) is shown as a message, as
+        /// are the decoder's ArgumentException, FileFormatException and NotSupportedException.
         /// </summary>
         private void loadImage(string path)
         {
-            using (var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            FileStream opened;
+            try
+            {
+                opened = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
+            using (var stream = opened)
             {
                 if (stream.Length > (1024 * 1024 * 5))
                 {
