@@ -172,9 +172,13 @@ namespace Grassland.Enterprise.Applications {
                 });
             } else {
                 // The target keeps the dropped file's extension. Copy overwrites a file with the
-                // same extension, but an older picture with another extension stays alongside it.
+                // same extension, and an older picture with another extension is then deleted, so
+                // the new picture is the only one found under the product's id.
                 string fullName = Path.Combine(attachmentPath, string.Format("{0:D5}", product.Id) + Path.GetExtension(filePaths.First()));
                 File.Copy(filePaths.First(), fullName, true);
+                Directory.GetFiles(attachmentPath)
+                .Where(x => Path.GetFileNameWithoutExtension(x) == string.Format("{0:D5}", product.Id) && !string.Equals(x, fullName, StringComparison.OrdinalIgnoreCase)).ToList()
+                .ForEach(x => File.Delete(x));
                 File.SetAttributes(fullName, File.GetAttributes(fullName) & ~FileAttributes.ReadOnly);
                 var vm = new ProductPhotoVM() { Photo = loadImage(fullName) };
                 Photos = new List<ProductPhotoVM>() { vm };
