@@ -412,13 +412,14 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Only Email is checked. The user name and password are not part of this check.
+        /// The page needs a user name, an email and a password, and the confirmation must match
+        /// the password.
         /// </summary>
         public bool PassUserAccount
         {
             get
             {
-                return !string.IsNullOrEmpty(Email);
+                return !(string.IsNullOrEmpty(UserName) || string.IsNullOrEmpty(Email) || string.IsNullOrEmpty(NewPassword) || ConfirmPassword != NewPassword);
             }
         }
 
