@@ -1120,10 +1120,11 @@ namespace GarbeZo.Services
             var list = GetCollection(filter, "Serials");
             stockList = list.OrderBy(x => x.Audit.CreatedDate).ToList();
             // 1. stock is confirmed
-            if (actual.Serials != null)
+            if (actual.Serials != null && actual.Serials.Any())
             {
-                // Only the first serial is used to narrow the rows, and rows without it drop out.
-                stockList = stockList.Where(x => x.Serials.Any(y => y.Serial == actual.Serials.First())).ToList();
+                // The rows are narrowed to those holding one of the listed serials. An empty list, as
+                // elsewhere, is taken as no serials.
+                stockList = stockList.Where(x => x.Serials.Any(y => actual.Serials.Contains(y.Serial))).ToList();
             }
 
             // 2. >= 0 && Checked with StockVerification

@@ -256,6 +256,18 @@ namespace GarbeZo.Services.Tests
         }
 
         [Fact]
+        public void StockTake_RemovesEveryMissingSerialListed()
+        {
+            var c = Container();
+            var meters = NewProduct(c, "TAKE-METER");
+            c.Resolve<StockService>().Buy(meters, new StockUnit { Quantity = 3, UnitValue = 1m, StoreId = NewStore(c).Id, Serials = new List<string> { "TM-1", "TM-2", "TM-3" } }, new EntityLink());
+
+            c.Resolve<IProductStockService>().StockTake(meters.Id, 3, new StockUnit { Quantity = 1, Serials = new List<string> { "TM-1", "TM-2" } }, null, "counted");
+
+            Assert.Equal("TM-3", Assert.Single(c.Resolve<StockService>().GetCollection($"it.ProductId = {meters.Id}", "Serials")).Serials.Single().Serial);
+        }
+
+        [Fact]
         public void PurchaseInvoice_IsSavedWithItsLinesAndTotal()
         {
             var invoices = Container().Resolve<IServiceBase<PurchaseInvoice>>();
