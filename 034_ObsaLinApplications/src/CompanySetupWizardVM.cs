@@ -92,9 +92,11 @@ namespace ObsaLin.Applications
         }
         private void Drop(IDataObject item)
         {
-            // Only the first dropped file is used. The cast assumes the drop carries the FileDrop
-            // format.
+            // Only the first dropped file is used. A drop without the FileDrop format, such as
+            // dragged text, gives no list and is ignored.
             var filelist = (string[])item.GetData(DataFormats.FileDrop);
+            if (filelist == null || filelist.Length == 0)
+                return;
             loadImage(filelist[0]);
 
         }
