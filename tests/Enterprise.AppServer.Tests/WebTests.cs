@@ -155,5 +155,17 @@ namespace Enterprise.AppServer.Tests
             Assert.Contains("Drinks > Tea", server.Json("api/Category").Select(x => (string)x["name"]));
             Assert.Contains("Euro", server.Container.Resolve<IServiceBase<Currency>>().GetCollection().Select(x => x.Name));
         }
+
+        [Fact]
+        public void TwoCategoriesSavedAsEachOthersParentAreListed()
+        {
+            var categories = server.Container.Resolve<IServiceBase<ProductCategory>>();
+            var food = categories.Submit(new ProductCategory { Name = "Loop Food" });
+            var drinks = categories.Submit(new ProductCategory { Name = "Loop Drinks", ParentCategory_Id = food.Id });
+            food.ParentCategory_Id = drinks.Id;
+            categories.Submit(food);
+
+            Assert.Contains("Loop Drinks > Loop Food", server.Json("api/Category").Select(x => (string)x["name"]));
+        }
     }
 }

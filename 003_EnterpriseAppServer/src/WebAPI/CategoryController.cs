@@ -21,8 +21,9 @@ namespace Enterprise.AppServer.WebAPI
                 var name = cat.Name;
                 var code = cat.Id;
                 var catP = cat;
+                var visited = new HashSet<int> { code };
 
-                while (catP.ParentCategory_Id != null)
+                while (catP.ParentCategory_Id != null && visited.Add(catP.ParentCategory_Id.Value))
                 {
                     name = catList.First(x => x.Id == catP.ParentCategory_Id).Name + " > " + name;
                     catP = catList.First(x => x.Id == catP.ParentCategory_Id);
