@@ -123,9 +123,8 @@ namespace GarbeZo.Services
                             x.ParameterName = "Audit.CreatedDate";
                             break;
                         case "Serial":
-                            // The pattern uses query.SearchText, not a value taken from the filter
-                            // itself.
-                            x.Query = $"EXISTS(SELECT r.Id FROM it.Serials AS r WHERE r.Serial LIKE'%{EscapeSearchText(query.SearchText)}%')";
+                            // The pattern uses the filter's own text.
+                            x.Query = $"EXISTS(SELECT r.Id FROM it.Serials AS r WHERE r.Serial LIKE'%{EscapeSearchText(x.QueryText)}%')";
                             break;
                         case "StoreName":
                             x.ParameterName = "Store.Name";

@@ -11,6 +11,7 @@ using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
 using Grassland.Foundation;
+using Grassland.Foundation.DTO;
 using Grassland.Services;
 using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 using GarbeZo.Common.DocumentGeneration;
@@ -116,6 +117,21 @@ namespace GarbeZo.Services.Tests
             Assert.Equal(new[] { "Stock Report", c.Resolve<IServiceBase<CompanyProfile>>().GetCollection().First().Name, "tester" }, page.Skip(1).Take(3));
             var row = Assert.Single(page, x => x.Contains("| RPT-ITEM |"));
             Assert.Contains("| 12 | " + store.Id + " | Report Store |", row);
+        }
+
+        [Fact]
+        public void StockDetails_ASerialFilterMatchesItsOwnText()
+        {
+            var c = Container();
+            c.RegisterType<IServiceBase<StockDetailViewItem>, StockDetailViewItemService>();
+            var product = NewProduct(c, "SDV-ITEM");
+            c.Resolve<StockService>().Buy(product, new StockUnit { Quantity = 2, UnitValue = 1m, StoreId = NewStore(c).Id, Serials = new List<string> { "SDV-A1", "SDV-B2" } }, new EntityLink());
+
+            // As the list top bar adds a Serial filter while searching by product name.
+            var page = c.Resolve<IServiceBase<StockDetailViewItem>>().Query(new QueryModel { Type = "ProductName", SearchText = "SDV-ITEM",
+                MultipleFilters = new List<QueryModelDetail> { new QueryModelDetail { ParameterName = "Serial", ParameterType = "String", QueryText = "SDV-B" } } });
+
+            Assert.Equal("SDV-B2", Assert.Single(page.List).Serial);
         }
 
         [Fact]

@@ -106,8 +106,9 @@ namespace Grassland.Services
 
         /// <summary>
         /// Turns the query model into an Entity SQL filter. Query, when given, replaces the other
-        /// criteria; each of MultipleFilters is added with AND, and AdditionalPredicate with AND to
-        /// either. A PageSize of 0 returns every match, otherwise CurrentPage counts from 0.
+        /// criteria; each of MultipleFilters (or its own Query, when given) is added with AND, and
+        /// AdditionalPredicate with AND to either. A PageSize of 0 returns every match, otherwise
+        /// CurrentPage counts from 0.
         /// </summary>
         public virtual IResultSet<T> Query(QueryModel query)
         {
@@ -126,7 +127,7 @@ namespace Grassland.Services
             criteria.Add(criterion(query.QueryType, query.Type, query.SearchText, query.FilterType, query.StartDate, query.EndDate, parameters));
 
             if (query.MultipleFilters != null)
-                query.MultipleFilters.ForEach(x => criteria.Add(criterion(x.ParameterType, x.ParameterName, x.QueryText, x.EnumValue, x.StartDate, x.EndDate, parameters)));
+                query.MultipleFilters.ForEach(x => criteria.Add(string.IsNullOrEmpty(x.Query) ? criterion(x.ParameterType, x.ParameterName, x.QueryText, x.EnumValue, x.StartDate, x.EndDate, parameters) : "(" + x.Query + ")"));
 
             if (query.Archive != null && query.Archive.Value)
                 criteria.Add("it.Archive = true");
