@@ -778,8 +778,7 @@ namespace ObsaLin.Applications
 
             if (Model.SalesOrderId.HasValue)
             {
-                selectedSalesOrder = SalesOrderSelection.SalesOrderSearch.Service
-                    .GetItemById(Model.SalesOrderId);
+                selectedSalesOrder = SalesOrders.GetItemById(Model.SalesOrderId);
             }
 
             if (ConfigurationManager.Set<CRMConfiguration>().Get(x => x.SalesPerson.LinkUser))

@@ -425,5 +425,24 @@ namespace ObsaLin.Applications.Tests
 
             Assert.False(actions.ReturnedProcessCommand.CanExecute(null));
         }
+
+        [Fact]
+        public void ACashBillOfASalesOrder_OpensWithTheSalesOrderFeatureOff()
+        {
+            settings.Set<CRMConfiguration>().Configure(x => x.SalesOrder.Enable, false);
+            container.RegisterType(typeof(ICollectionService<>), typeof(ServiceBase<>)); // as the shell (007 GrasslandBootstrapper) maps it
+            var order = Save(new SalesOrder { CustomerName = "Acme" });
+            // Its customer search names WPF views, so the screen is built with what opening a bill reads.
+            var editor = new CashBillEditVM(container, container.Resolve<IEventAggregator>(), settings)
+            {
+                ConfigurationManager = settings,
+                SalesOrders = container.Resolve<IServiceBase<SalesOrder>>(),
+                CashBillLines = container.Resolve<CashBillLinesVM>()
+            };
+
+            editor.Model = new CashBill { SalesOrderId = order.Id };
+
+            Assert.Equal(order.Id, editor.SelectedSalesOrder.Id);
+        }
     }
 }
