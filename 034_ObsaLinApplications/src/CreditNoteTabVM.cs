@@ -180,13 +180,16 @@ namespace ObsaLin.Applications
         }
 
         /// <summary>
-        /// Approves the note and marks its invoice Processed in the same save. The refresh event only
-        /// fires when the save succeeds.
+        /// Approves the note and marks its invoice, if it has one, Processed in the same save. The
+        /// refresh event only fires when the save succeeds.
         /// </summary>
         private void Approve()
         {
             Model.Status = CreditNoteStatus.Approved;
-            Model.Invoice.Status = InvoiceStatus.Processed;
+            if (Model.Invoice != null)
+            {
+                Model.Invoice.Status = InvoiceStatus.Processed;
+            }
             if (SaveOperation())
             {
                 EventService.GetEvent<RefreshEvent<Invoice>>().Publish(Model.Invoice);

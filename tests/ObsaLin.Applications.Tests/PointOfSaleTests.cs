@@ -444,5 +444,16 @@ namespace ObsaLin.Applications.Tests
 
             Assert.Equal(order.Id, editor.SelectedSalesOrder.Id);
         }
+
+        [Fact]
+        public void ACreditNoteWithoutAnInvoice_IsApproved()
+        {
+            var tab = container.Resolve<CreditNoteTabVM>();
+            tab.Model = Save(new CreditNote { CustomerName = "Acme", BillTo = "Main Street" });
+
+            tab.ApproveCommand.Execute(null);
+
+            Assert.Equal(CreditNoteStatus.Approved, container.Resolve<IServiceBase<CreditNote>>().GetItemById(tab.Model.Id).Status);
+        }
     }
 }
