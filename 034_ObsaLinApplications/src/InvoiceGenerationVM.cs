@@ -89,10 +89,18 @@ namespace ObsaLin.Applications
 
         /// <summary>
         /// Runs on the UI thread; chains the next save so the worker is never started while busy,
-        /// which would throw.
+        /// which would throw. A failed save is shown and its item goes back to Ready, and the
+        /// queue waits for the next Accept.
         /// </summary>
         void saveWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                GeneratedInvoices.Where(x => x.Status == GenerationStatus.Saving).ToList().ForEach(x => x.Status = GenerationStatus.Ready);
+                InteractionService.Error(e.Error.Message);
+                return;
+            }
+
             if (savingQueue.Any())
             {
                 saveWorker.RunWorkerAsync(savingQueue.Dequeue());

@@ -455,5 +455,26 @@ namespace ObsaLin.Applications.Tests
 
             Assert.Equal(CreditNoteStatus.Approved, container.Resolve<IServiceBase<CreditNote>>().GetItemById(tab.Model.Id).Status);
         }
+
+        class FailingInvoices : ServiceBase<Invoice>
+        {
+            public override Invoice Submit(Invoice model) => throw new InvalidOperationException("The database is down");
+        }
+
+        [Fact]
+        public void AGeneratedInvoiceWhoseSaveFails_IsReadyToSaveAgain()
+        {
+            var generation = container.Resolve<InvoiceGenerationVM>();
+            generation.Service = new FailingInvoices();
+            var item = new DocumentGenerationVM { Model = new Invoice(), Status = GenerationStatus.Ready };
+            generation.GeneratedInvoices = new System.Collections.ObjectModel.ObservableCollection<DocumentGenerationVM> { item };
+            var statuses = new List<GenerationStatus>();
+            item.PropertyChanged += (s, e) => statuses.Add(item.Status);
+
+            generation.AcceptCommand.Execute(null);
+            for (var i = 0; i < 100 && statuses.Count < 2; i++) Thread.Sleep(50);
+
+            Assert.Equal("Saving Ready", string.Join(" ", statuses));
+        }
     }
 }
