@@ -385,7 +385,7 @@ namespace ObsaLin.Applications
                     var item = this.ReceiptLines.DocumentListItems.GetItem(navigationContext.Parameters.ToString());
                     var lineVM = this.ReceiptLines.AddLine(new ReceiptLine());
                     this.ReceiptLines.EnterLineInformation(lineVM, item);
-                    this.QueryText = "Customer";
+                    this.QueryText = item.CustomerName;
                 }
             }
 

@@ -456,6 +456,21 @@ namespace ObsaLin.Applications.Tests
             Assert.Equal(CreditNoteStatus.Approved, container.Resolve<IServiceBase<CreditNote>>().GetItemById(tab.Model.Id).Status);
         }
 
+        [Fact]
+        public void AReceiptOpenedForAnInvoice_TakesTheInvoicesCustomer()
+        {
+            container.RegisterType<IServiceBase<DocumentListItem>, OpenDocumentForReceiptService>(); // found beside the program
+            var documents = container.Resolve<GrasslandDocumentService>();
+            if (!documents.CheckDocumentControlExists("Invoice"))
+                documents.AddDocumentControl("Invoice", "Invoice", "INV {0:D5}", "-{0:D2}");
+            var invoice = Save(new Invoice { CustomerName = "Acme", Status = InvoiceStatus.Open });
+            var editor = container.Resolve<PaymentEditVM>();
+
+            editor.OnNavigatedTo(Open("PaymentEditV?invoiceid=" + invoice.Id));
+
+            Assert.Equal("Acme", editor.Model.CustomerName);
+        }
+
         class FailingInvoices : ServiceBase<Invoice>
         {
             public override Invoice Submit(Invoice model) => throw new InvalidOperationException("The database is down");
