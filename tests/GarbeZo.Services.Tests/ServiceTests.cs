@@ -10,6 +10,7 @@ using Grassland.Business;
 using Grassland.Domain;
 using Grassland.Enterprise.Domain;
 using Grassland.Enterprise.Domain.DTO;
+using Grassland.Enterprise.Domain.DTO.Material;
 using Grassland.Foundation;
 using Grassland.Foundation.DTO;
 using Grassland.Services;
@@ -370,6 +371,20 @@ namespace GarbeZo.Services.Tests
             c.Resolve<StockService>().SalesReturn(product, new StockUnit { Quantity = 2, StoreId = NewStore(c).Id, Serials = new List<string>() }, new EntityLink());
 
             Assert.Equal(2, OnHand(c, product));
+        }
+
+        [Fact]
+        public void WorkSheetApproval_ProducesItsQuantityIntoStock()
+        {
+            var c = Container();
+            var product = NewProduct(c, "SHEET-CHAIR");
+            var bill = c.Resolve<IServiceBase<BillOfMaterial>>().Submit(new BillOfMaterial { ProductId = product.Id, ReferenceID = "BOM" });
+            var order = c.Resolve<IServiceBase<WorkOrder>>().Submit(new WorkOrder { BillOfMaterialId = bill.Id, Quantity = 10 });
+            var sheet = c.Resolve<IServiceBase<WorkSheet>>().Submit(new WorkSheet { WorkOrderId = order.Id, Quantity = 7, StoreId = NewStore(c).Id });
+
+            c.Resolve<MaterialProcessDTOService>().Submit(new MaterialProcessDTO { Type = MaterialProcessType.WorkSheet, WorkSheetId = sheet.Id });
+
+            Assert.Equal(7, OnHand(c, product));
         }
 
         [Fact]

@@ -248,9 +248,10 @@ namespace GarbeZo.Services.DTOServices
             // no stock movement.
             if (model.WorkOrder.BillOfMaterial.ProductId == null)
                 return model;
-            // No Type is set here, so the movement carries the default ProductProcessType value.
+            // The finished quantity is produced into the worksheet's store.
             ProductProcessDTOs.Submit(new ProductProcessDTO
             {
+                Type = ProductProcessType.Produce,
                 ProductId = model.WorkOrder.BillOfMaterial.ProductId.Value,
                 StockUnit = new StockUnit
                 {
