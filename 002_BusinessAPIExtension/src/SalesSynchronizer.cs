@@ -24,6 +24,8 @@ namespace BusinessAPIExtension
         private string query;
         private string invoiceQuery;
         private string cashBillQuery;
+        private string invoiceDocument;
+        private string cashBillDocument;
         private DateTime salesBillLastSync;
         private DateTime cashBillLastSync;
         private DateTime invoiceLastSync;
@@ -141,8 +143,8 @@ namespace BusinessAPIExtension
 
             // Cash bills and invoices are filtered by document id prefix, not by branch; the
             // configured initials are escaped before going into the LIKE pattern.
-            var invoiceDocument = ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.InvoiceDocumentInitial);
-            var cashBillDocument = ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.CashBillDocumentInitial);
+            invoiceDocument = ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.InvoiceDocumentInitial);
+            cashBillDocument = ConfigurationManager.Set<BusinessAPIConfiguration>().Get(x => x.Synchronization.CashBillDocumentInitial);
 
 
             invoiceQuery = String.Format("it.Audit.UpdatedDate > DATETIME'{0:yyyy-MM-dd HH:mm:ss}' AND it.Document.DocumentId LIKE '{1}%'", invoiceLastSync, EscapeLiteral(invoiceDocument));
@@ -294,8 +296,9 @@ namespace BusinessAPIExtension
             {
                 cashBillCollection.ForEach(delegate(CashBill x)
                 {
-                    // The duplicate check uses serial alone, across all branches.
-                    var search = CashBillsClient.GetCollection(String.Format("it.Document.Serial = {0}", x.Document.Serial), "CashBillLines").FirstOrDefault();
+                    // The duplicate check takes the serial under this branch's document initial,
+                    // as the bills were picked: another branch's bill may carry the same serial.
+                    var search = CashBillsClient.GetCollection(String.Format("it.Document.Serial = {0} AND it.Document.DocumentId LIKE '{1}%'", x.Document.Serial, EscapeLiteral(cashBillDocument)), "CashBillLines").FirstOrDefault();
 
                     x.Id = 0;
                     // The document type name is blanked before sending.
@@ -377,7 +380,7 @@ namespace BusinessAPIExtension
             invoiceCollection.ForEach(delegate(Invoice x)
             {
                 // Matching, remapping and sending follow the same steps as cash bills.
-                var search = InvoicesClient.GetCollection(String.Format("it.Document.Serial = {0}", x.Document.Serial), "InvoiceLines").FirstOrDefault();
+                var search = InvoicesClient.GetCollection(String.Format("it.Document.Serial = {0} AND it.Document.DocumentId LIKE '{1}%'", x.Document.Serial, EscapeLiteral(invoiceDocument)), "InvoiceLines").FirstOrDefault();
 
                 x.Id = 0;
                 x.Document.DocumentTypeName = String.Empty;

@@ -223,6 +223,61 @@ namespace BusinessAPIExtension.Tests
             }
         }
 
+        [Fact]
+        public void Synchronization_SendsACashBillWhoseSerialAnotherBranchHasOnTheServer()
+        {
+            var settings = new GrasslandLocalSettingsManager { ServerAddress = "" };
+            var c = Container(settings, configuration =>
+            {
+                configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.SalesBill.Enable, true);
+                configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBill.Enable, true);
+                configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBill.SyncToServer, true);
+                configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBillDocumentInitial, "CB");
+            });
+            c.Resolve<IServiceBase<CashBill>>().Submit(new CashBill { Document = { Serial = 1, DocumentId = "CB 00001" } });
+            var central = new UnityContainer();
+            var remote = new RemoteBills<CashBill>();
+            remote.Submit(new CashBill { Document = { Serial = 1, DocumentId = "CA 00001" } });
+            var salesBills = new RemoteBills<SalesBill>();
+            central.RegisterInstance<IServiceBase<CashBill>>(remote).RegisterInstance<ICollectionService<CashBill>>(remote);
+            central.RegisterInstance<IServiceBase<SalesBill>>(salesBills).RegisterInstance<ICollectionService<SalesBill>>(salesBills);
+
+            using (Host<GrasslandCenter, IGrasslandCenter>(central, out var address))
+            {
+                c.Resolve<IConfigurationManager>().Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.ServerAddress, address);
+                var module = new SynchronizationModule { Container = c, LocalSettingsManager = settings };
+                module.Initialize();
+                module.SynchronizationManager.Synchronize();
+
+                Assert.Equal(new[] { "CA 00001", "CB 00001" }, remote.Items.Select(x => x.Document.DocumentId).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// The central server's bills: a list, filtered by the synchronizer's changed-since, serial and document id queries.
+        /// </summary>
+        class RemoteBills<T> : IServiceBase<T>, ICollectionService<T> where T : GrasslandDocumentable, new()
+        {
+            public readonly List<T> Items = new List<T>();
+
+            public IEnumerable<T> GetCollection(string query = null, params string[] includes) =>
+                Items.Where(x => query.Split(new[] { " AND " }, StringSplitOptions.None).All(q => q.StartsWith("it.Audit.UpdatedDate > ")
+                    || q == $"it.Document.Serial = {x.Document.Serial}"
+                    || q.StartsWith("it.Document.DocumentId LIKE '") && x.Document.DocumentId.StartsWith(q.Split('\'')[1].TrimEnd('%')))).ToList();
+
+            public T Submit(T model)
+            {
+                model.Id = Items.Count + 100;
+                Items.Add(model);
+                return model;
+            }
+
+            public T GetItemById(int? id, string[] includes = null) => throw new NotSupportedException();
+            public T GetItem(string id, string[] includes = null) => throw new NotSupportedException();
+            public IResultSet<T> Query(QueryModel query) => throw new NotSupportedException();
+            public void Delete(T item) => throw new NotSupportedException();
+        }
+
         /// <summary>
         /// The central server's customers: a list, filtered by the synchronizer's name or changed-since query.
         /// </summary>
