@@ -131,6 +131,18 @@ namespace FileOrganizer.Tests
             Assert.Equal("only copy", File.ReadAllText(Path.Combine(folder, "plan.txt")));
         }
 
+        [Fact]
+        public void ALocalCopyThatCannotReadItsFileIsNotReportedAsCopied()
+        {
+            var folder = Server.NewFolder();
+            var manager = new FileTransferManager { SourceFilePath = Path.Combine(folder, "gone.txt"), DestinationFilePath = Path.Combine(folder, "copy.txt") };
+            var copied = false;
+            manager.CopyCompleted += () => copied = true;
+
+            Assert.Throws<FileNotFoundException>(() => manager.LocalUpload());
+            Assert.False(copied);
+        }
+
         /// <summary>An SMTP server on 127.0.0.1:25, the port EmailService sends to, that takes one message.</summary>
         private sealed class Smtp : IDisposable
         {

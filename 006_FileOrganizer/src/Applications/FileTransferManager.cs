@@ -190,8 +190,9 @@ namespace FileOrganizer.Applications
             {
                 destinationStream.Close();
                 destinationStream.Dispose();
+                throw;
             }
-            // CopyCompleted is raised even after a cancel or a failure.
+            // CopyCompleted is raised even after a cancel; a failure is thrown on instead.
             if (CopyCompleted != null) CopyCompleted();
         }
 
