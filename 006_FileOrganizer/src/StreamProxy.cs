@@ -6,6 +6,7 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Unity;
 using System;
 using System.IO;
+using System.ServiceModel;
 
 namespace FileOrganizer
 {
@@ -44,9 +45,11 @@ namespace FileOrganizer
             try
             {
                 channel.TransferFileWithMessageContract(fileStream);
+                ((IClientChannel)channel).Close();
             }
             catch (Exception ex)
             {
+                ((IClientChannel)channel).Abort();
                 if (ExceptionManager.HandleException(ex, "GrasslandPolicy"))
                     throw;
             }

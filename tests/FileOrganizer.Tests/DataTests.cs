@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.ServiceModel;
 using System.Text;
+using System.Threading.Tasks;
 using AutoMapper;
 using FileOrganizer.Common;
 using FileOrganizer.Applications;
@@ -85,6 +87,49 @@ namespace FileOrganizer.Tests
             {
                 // The stored file's rights (Windows ACLs), its last step.
             }
+        }
+
+        /// <summary>A stream client's channel factory that keeps the channels it makes.</summary>
+        private class Channels : ChannelFactory<IGrasslandStreamService>
+        {
+            public readonly List<IClientChannel> Made = new List<IClientChannel>();
+            public Channels(System.ServiceModel.Channels.Binding binding, string address) : base(binding, address) { }
+
+            public override IGrasslandStreamService CreateChannel(EndpointAddress address, Uri via)
+            {
+                var channel = base.CreateChannel(address, via);
+                Made.Add((IClientChannel)channel);
+                return channel;
+            }
+        }
+
+        [Fact]
+        public void TheStreamProxyClosesTheChannelOfAnUpload()
+        {
+            // On a thread of its own: under Mono a net.tcp host or channel leaves a transaction open on its thread.
+            Task.Factory.StartNew(() =>
+            {
+                var container = Server.Shell(new Server.Settings(), Server.NewFolder());
+                var gateway = Server.AddGateway("Streamed", Server.NewFolder());
+                var binding = new NetTcpBinding(SecurityMode.None) { TransferMode = TransferMode.Streamed };
+                var address = "net.tcp://127.0.0.1:" + Server.FreePort() + "/StreamService";
+                var host = new UnityServiceHost(typeof(GrasslandStreamService)) { Container = container };
+                host.AddServiceEndpoint(typeof(IGrasslandStreamService), binding, address);
+                host.Open();
+                try
+                {
+                    var proxy = container.Resolve<StreamProxy>();
+                    var channels = new Channels(binding, address);
+                    proxy.ChannelFactory = channels;
+                    proxy.TransferFileWithMessageContract(upload(gateway.Id, "a.txt", "hello"));
+
+                    Assert.Equal(CommunicationState.Closed, channels.Made.Single().State);
+                }
+                finally
+                {
+                    host.Close();
+                }
+            }, TaskCreationOptions.LongRunning).GetAwaiter().GetResult();
         }
 
         /// <summary>Runs the action with this process's local clock at UTC+hours (the machine's clock is left alone).</summary>
