@@ -463,7 +463,7 @@ namespace ObsaLin.Applications.Tests
             var documents = container.Resolve<GrasslandDocumentService>();
             if (!documents.CheckDocumentControlExists("Invoice"))
                 documents.AddDocumentControl("Invoice", "Invoice", "INV {0:D5}", "-{0:D2}");
-            var invoice = Save(new Invoice { CustomerName = "Acme", Status = InvoiceStatus.Open });
+            var invoice = Save(new Invoice { CustomerName = "Acme" });
             var editor = container.Resolve<PaymentEditVM>();
 
             editor.OnNavigatedTo(Open("PaymentEditV?invoiceid=" + invoice.Id));
