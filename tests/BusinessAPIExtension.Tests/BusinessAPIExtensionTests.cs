@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.Threading.Tasks;
 using BusinessAPI;
 using GarbeZo.Common;
 using GarbeZo.Services;
@@ -226,31 +227,35 @@ namespace BusinessAPIExtension.Tests
         [Fact]
         public void Synchronization_SendsACashBillWhoseSerialAnotherBranchHasOnTheServer()
         {
-            var settings = new GrasslandLocalSettingsManager { ServerAddress = "" };
-            var c = Container(settings, configuration =>
+            // On a thread of its own: under Mono a net.tcp host or channel leaves a transaction open on its thread.
+            Task.Factory.StartNew(() =>
             {
-                configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.SalesBill.Enable, true);
-                configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBill.Enable, true);
-                configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBill.SyncToServer, true);
-                configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBillDocumentInitial, "CB");
-            });
-            c.Resolve<IServiceBase<CashBill>>().Submit(new CashBill { Document = { Serial = 1, DocumentId = "CB 00001" } });
-            var central = new UnityContainer();
-            var remote = new RemoteBills<CashBill>();
-            remote.Submit(new CashBill { Document = { Serial = 1, DocumentId = "CA 00001" } });
-            var salesBills = new RemoteBills<SalesBill>();
-            central.RegisterInstance<IServiceBase<CashBill>>(remote).RegisterInstance<ICollectionService<CashBill>>(remote);
-            central.RegisterInstance<IServiceBase<SalesBill>>(salesBills).RegisterInstance<ICollectionService<SalesBill>>(salesBills);
+                var settings = new GrasslandLocalSettingsManager { ServerAddress = "" };
+                var c = Container(settings, configuration =>
+                {
+                    configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.SalesBill.Enable, true);
+                    configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBill.Enable, true);
+                    configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBill.SyncToServer, true);
+                    configuration.Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.CashBillDocumentInitial, "CB");
+                });
+                c.Resolve<IServiceBase<CashBill>>().Submit(new CashBill { Document = { Serial = 1, DocumentId = "CB 00001" } });
+                var central = new UnityContainer();
+                var remote = new RemoteBills<CashBill>();
+                remote.Submit(new CashBill { Document = { Serial = 1, DocumentId = "CA 00001" } });
+                var salesBills = new RemoteBills<SalesBill>();
+                central.RegisterInstance<IServiceBase<CashBill>>(remote).RegisterInstance<ICollectionService<CashBill>>(remote);
+                central.RegisterInstance<IServiceBase<SalesBill>>(salesBills).RegisterInstance<ICollectionService<SalesBill>>(salesBills);
 
-            using (Host<GrasslandCenter, IGrasslandCenter>(central, out var address))
-            {
-                c.Resolve<IConfigurationManager>().Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.ServerAddress, address);
-                var module = new SynchronizationModule { Container = c, LocalSettingsManager = settings };
-                module.Initialize();
-                module.SynchronizationManager.Synchronize();
+                using (Host<GrasslandCenter, IGrasslandCenter>(central, out var address))
+                {
+                    c.Resolve<IConfigurationManager>().Set<BusinessAPIConfiguration>().Configure(x => x.Synchronization.ServerAddress, address);
+                    var module = new SynchronizationModule { Container = c, LocalSettingsManager = settings };
+                    module.Initialize();
+                    module.SynchronizationManager.Synchronize();
 
-                Assert.Equal(new[] { "CA 00001", "CB 00001" }, remote.Items.Select(x => x.Document.DocumentId).OrderBy(x => x));
-            }
+                    Assert.Equal(new[] { "CA 00001", "CB 00001" }, remote.Items.Select(x => x.Document.DocumentId).OrderBy(x => x));
+                }
+            }, TaskCreationOptions.LongRunning).GetAwaiter().GetResult();
         }
 
         /// <summary>
